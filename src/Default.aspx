@@ -1,0 +1,22 @@
+<%@ Page Language="c#" %>
+<html>
+	<head><title>Customer Relationship Management</title></head>
+	<body>
+		<h1>Customer Relationship Management</h1>
+		<ul>
+			<li><a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet">Take a call</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.SRLookupApplet">Look up service requests</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.DispatchApplet">Dispatch requests</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.ReassignApplet">Reassign inspectors</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.CheckToDoListApplet">Inspection to-do list</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.InspectorToDoListApplet">Inspector's to-do list</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.ResolutionApplet">Resolve inspected requests</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.ServiceRequestCalendarApplet">Service request calendar</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.ServiceRequestAssignedCalendarApplet">Assigned requests calendar</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeApplet">Request types</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.KnowledgeBaseApplet">Knowledge base</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.SearchKnowledgeBaseApplet">Search the knowledge base</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.IntakeInstructionsApplet&amp;arg=Ask+the+caller+for+the+address.">Intake instructions (example)</a></li>
+		</ul>
+	</body>
+</html>

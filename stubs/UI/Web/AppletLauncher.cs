@@ -1,0 +1,37 @@
+// Stand-in for the platform's menu entry point: Applet.aspx?name=<applet moniker>&arg=<value>...
+// makes the applet, runs the InitView overload that takes the given arguments and shows its page.
+using System;
+using System.Web;
+using Welririx.Core;
+
+namespace Welririx.UI.Web
+{
+	public class AppletLauncher : System.Web.UI.Page
+	{
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			string name = Request.QueryString["name"];
+			VisualApplet applet = string.IsNullOrEmpty(name) ? null : AppletSession.Current.Create(name);
+			if (applet == null)
+			{
+				Fail("No applet named \"" + name + "\" is in this build.");
+				return;
+			}
+			string[] values = Request.QueryString.GetValues("arg") ?? new string[0];
+			Result result = applet.Open((object[])values);
+			if (result.HasFailed)
+				Fail(result.Description);
+			else if (applet.ViewPage == null)
+				Fail(name + " opened no page.");
+			else
+				Response.Redirect(Welririx.UI.Web.Controls.Page.AppletUrl(applet), false);
+		}
+
+		void Fail(string message)
+		{
+			Response.StatusCode = 404;
+			Response.Write("<html><body><p>" + HttpUtility.HtmlEncode(message) + "</p><p><a href=\"Default.aspx\">Back</a></p></body></html>");
+		}
+	}
+}

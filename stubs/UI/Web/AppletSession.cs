@@ -1,0 +1,57 @@
+// Stand-in for the platform's applet host: the applets of one user's session, found by id.
+using System.Collections.Generic;
+using System.Web;
+using Welririx.Core;
+using Welririx.Core.Users;
+
+namespace Welririx.UI.Web
+{
+	public class AppletSession
+	{
+		readonly Dictionary<string, VisualApplet> m_Applets = new Dictionary<string, VisualApplet>();
+		int m_NextId;
+
+		public User User { get; private set; }
+
+		public AppletSession(User user)
+		{
+			User = user;
+		}
+
+		/// <summary>The applets of the current ASP.NET session, made on its first use.</summary>
+		public static AppletSession Current
+		{
+			get
+			{
+				HttpSessionStateBase session = new HttpSessionStateWrapper(HttpContext.Current.Session);
+				AppletSession applets = session["Welririx.Applets"] as AppletSession;
+				if (applets == null)
+				{
+					applets = new AppletSession(User.FromConfiguration());
+					session["Welririx.Applets"] = applets;
+				}
+				return applets;
+			}
+		}
+
+		/// <summary>Makes the applet a moniker names and sets its default values; null when no
+		/// class of that name is an applet.</summary>
+		public VisualApplet Create(string moniker)
+		{
+			VisualApplet applet = Monikers.Create(moniker) as VisualApplet;
+			if (applet == null)
+				return null;
+			applet.AppletID = (++m_NextId).ToString();
+			applet.AppletSession = this;
+			m_Applets[applet.AppletID] = applet;
+			applet.Start();
+			return applet;
+		}
+
+		public VisualApplet Get(string id)
+		{
+			VisualApplet applet;
+			return id != null && m_Applets.TryGetValue(id, out applet) ? applet : null;
+		}
+	}
+}

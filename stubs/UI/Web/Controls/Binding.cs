@@ -1,0 +1,85 @@
+// Stand-in for the platform's data binding: a control's Bind attribute in the markup names a path,
+// the id of a component in the applet's CompList and then its properties, resolved by reflection
+// (Bind="ServiceRequest.RequestType.IntakeInstructions").
+using System;
+using System.Reflection;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Welririx.Core.Business;
+
+namespace Welririx.UI.Web.Controls
+{
+	public static class Binding
+	{
+		/// <summary>Fills every bound control from the components.</summary>
+		public static void Read(Control root, ComponentList components)
+		{
+			foreach (Control control in root.Controls)
+			{
+				string path = BindPath(control);
+				if (path != null)
+				{
+					object value = GetValue(components, path);
+					if (control is ICheckBoxControl)
+						((ICheckBoxControl)control).Checked = value is bool && (bool)value;
+					else if (control is ITextControl)
+						((ITextControl)control).Text = Convert.ToString(value);
+				}
+				Read(control, components);
+			}
+		}
+
+		/// <summary>Writes the posted value of every bound control into the components.</summary>
+		public static void Write(Control root, ComponentList components)
+		{
+			foreach (Control control in root.Controls)
+			{
+				string path = BindPath(control);
+				if (path != null)
+				{
+					if (control is ICheckBoxControl)
+						SetValue(components, path, ((ICheckBoxControl)control).Checked);
+					else if (control is IEditableTextControl)
+						SetValue(components, path, ((ITextControl)control).Text);
+				}
+				Write(control, components);
+			}
+		}
+
+		static string BindPath(Control control)
+		{
+			IAttributeAccessor attributes = control as IAttributeAccessor;
+			string path = attributes == null ? null : attributes.GetAttribute("Bind");
+			return string.IsNullOrEmpty(path) ? null : path;
+		}
+
+		/// <summary>The value at a path, null where a link of it is missing.</summary>
+		public static object GetValue(ComponentList components, string path)
+		{
+			string[] names = path.Split('.');
+			object target = components.GetByID(names[0]);
+			for (int i = 1; i < names.Length && target != null; i++)
+			{
+				PropertyInfo property = target.GetType().GetProperty(names[i]);
+				target = property == null ? null : property.GetValue(target, null);
+			}
+			return target;
+		}
+
+		/// <summary>Sets the property at a path, converting text to its type; an empty text clears it.</summary>
+		public static void SetValue(ComponentList components, string path, object value)
+		{
+			int last = path.LastIndexOf('.');
+			object target = last < 0 ? null : GetValue(components, path.Substring(0, last));
+			PropertyInfo property = target == null ? null : target.GetType().GetProperty(path.Substring(last + 1));
+			if (property == null || !property.CanWrite)
+				return;
+			Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+			if (value is string && type != typeof(string))
+				value = (string)value == "" ? null : Convert.ChangeType(value, type);
+			if (value == null && type.IsValueType && property.PropertyType == type)
+				value = Activator.CreateInstance(type);
+			property.SetValue(target, value, null);
+		}
+	}
+}

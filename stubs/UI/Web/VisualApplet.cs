@@ -1,0 +1,131 @@
+// Stand-in for the platform's applets (Welririx.UI.Web): the controllers of the module's pages.
+// An applet lives in the user's AppletSession, keeps its components in CompList and its state in
+// SaveStateValue/GetStateValue, and names the page to show through SetViewPage/OpenWindow.
+using System;
+using System.Collections;
+using System.Reflection;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Users;
+
+namespace Welririx.UI.Web
+{
+	public delegate Result EventDelegate(params object[] args);
+
+	public abstract class VisualApplet
+	{
+		readonly Hashtable m_State = new Hashtable();
+		readonly ComponentList m_CompList = new ComponentList();
+
+		public string AppletID { get; internal set; }
+		public AppletSession AppletSession { get; internal set; }
+
+		/// <summary>The page the applet shows now, as its code named it.</summary>
+		public string ViewPage { get; private set; }
+
+		public ComponentList CompList { get { return m_CompList; } }
+		public User CurrentUser { get { return AppletSession.User; } }
+
+		/// <summary>The folder of the module's pages: the root of the web application.</summary>
+		protected string PagePath { get { return "~"; } }
+		protected virtual string PageUrl { get { return null; } }
+
+		protected virtual Result SetDefaultValues() { return Result.Success; }
+		protected virtual Result InitialLoad() { return Result.Success; }
+		protected virtual void CleanUpStateSettings() { }
+
+		public virtual Result InitView() { return SetViewPage(PageUrl); }
+		public virtual Result InitView(object arg) { return InitView(); }
+
+		#region state
+		public void SaveStateValue(string key, object value) { m_State[key] = value; }
+		public object GetStateValue(string key) { return m_State[key]; }
+		public void ClearStateValue(string key) { m_State.Remove(key); }
+		#endregion
+
+		#region components
+		public IComponent NewComponent(string moniker)
+		{
+			IComponent component = Monikers.Create(moniker) as IComponent;
+			if (component != null)
+				component.CurrentUser = CurrentUser;
+			return component;
+		}
+
+		public IComponent NewComponent(string moniker, User user)
+		{
+			IComponent component = NewComponent(moniker);
+			if (component != null && user != null)
+				component.CurrentUser = user;
+			return component;
+		}
+		#endregion
+
+		#region pages
+		protected Result SetViewPage(string url)
+		{
+			ViewPage = url;
+			return Result.Success;
+		}
+
+		/// <summary>A window is plainly another page.</summary>
+		protected Result OpenWindow(string url, int width, int height)
+		{
+			return SetViewPage(url);
+		}
+		#endregion
+
+		#region engine: the calls the pages and the launcher make
+		internal Result Start()
+		{
+			return SetDefaultValues();
+		}
+
+		/// <summary>Runs the InitView overload that takes these arguments, converting text to the
+		/// parameter types where it must.</summary>
+		public Result Open(params object[] args)
+		{
+			args = args ?? new object[0];
+			foreach (MethodInfo method in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+			{
+				object[] converted;
+				if (method.Name == "InitView" && TryConvert(method.GetParameters(), args, out converted))
+					return (Result)method.Invoke(this, converted);
+			}
+			return new Result(1, ResultSeverity.Error, GetType().FullName + " has no InitView for " + args.Length + " argument(s).");
+		}
+
+		/// <summary>Runs when the applet's page first loads.</summary>
+		public Result LoadPage()
+		{
+			return InitialLoad();
+		}
+
+		static bool TryConvert(ParameterInfo[] parameters, object[] args, out object[] converted)
+		{
+			converted = new object[args.Length];
+			if (parameters.Length != args.Length)
+				return false;
+			for (int i = 0; i < args.Length; i++)
+			{
+				Type type = parameters[i].ParameterType;
+				object arg = args[i];
+				if (arg == null || type.IsInstanceOfType(arg))
+					converted[i] = arg;
+				else if (arg is string && (type.IsPrimitive || type == typeof(DateTime) || type == typeof(decimal)))
+				{
+					try { converted[i] = Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture); }
+					catch (FormatException) { return false; }
+				}
+				else
+					return false;
+			}
+			return true;
+		}
+		#endregion
+	}
+
+	public class ChildVisualApplet : VisualApplet
+	{
+	}
+}
