@@ -227,7 +227,7 @@ namespace Welririx.CRM
             // count as open.
             dbReqOpNotResolved.Add(new IDOperativeByCommonID(requestTablePrefix, requestCompID + ".IsResolved", ComparisonOperator.wotEqual, "N"));
             dbReqOpNotResolved.Add(new IDOperativeByCommonID(requestTablePrefix, requestCompID + ".IsResolved", ComparisonOperator.wotIsNull, "null"));
-            dbReqOpColFilter.Add(new IDOpNestCollection(dbReqOpNotResolved, Concatinator.opAnd, Concatinator.opNone));
+            dbReqOpColFilter.Add(new IDOpNestCollection(dbReqOpNotResolved, Concatinator.opOr, Concatinator.opNone));
 
             DataSource dsSrch = new DataSource();
 

@@ -1,4 +1,14 @@
 // Namespaces that the module's using directives name and that no class of this build fills:
 // declared here so that the directives stand as written.
-namespace Welririx.Core.Data { }
 namespace Welririx.Core.Data.Schema { }
+namespace Welririx.Core.Data.Conversion { }
+namespace Welririx.Core.Business.Statistics { }
+namespace Welririx.Core.Business.DualCalendarSupport { }
+namespace Welririx.Core.Business.DataProviders { }
+namespace Welririx.Core.Strings { }
+namespace Welririx.UI.Web.Events { }
+namespace Welririx.UI.Web.Controls.API { }
+namespace Welririx.CRM.Common { }
+namespace Welririx.Core.Security { }
+namespace Welririx.Core.GIS { }
+namespace Welririx.Security.Authentication { }

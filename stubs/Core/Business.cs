@@ -1,6 +1,11 @@
 // Stand-in for the platform's business components (Welririx.Core.Business): the component base
-// that the module's components derive from, and the applet's list of components by id.
+// that the module's components derive from, persisted through the table mapping of
+// Welririx.Core.Data, the component collections, and the applet's list of components by id.
+using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using Welririx.Core.Data;
 using Welririx.Core.Users;
 
 namespace Welririx.Core.Business
@@ -8,11 +13,255 @@ namespace Welririx.Core.Business
 	public interface IComponent
 	{
 		User CurrentUser { get; set; }
+		bool AutoLoad { get; set; }
+		Result LoadByKey();
+		Result LoadByID();
+		Result Load();
+		Result Load(DBOperativeCollection criteria);
+		Result Add();
+		Result Update();
+		Result Save();
+		Result Delete();
+		Result BeginTransaction(string name);
+		Result CommitTransaction(string name);
+		Result RollBackTransaction(string name);
+	}
+
+	public interface IComponentCollection : IComponent, IEnumerable
+	{
+		int Count { get; }
+		Result Clear();
 	}
 
 	public abstract class Component : IComponent
 	{
+		[ThreadStatic] static HashSet<string> s_Loading;
+
+		protected Component()
+		{
+			AutoLoad = true;
+		}
+
 		public User CurrentUser { get; set; }
+
+		/// <summary>When true, the component loads by its key as part of the load of the
+		/// component that holds it.</summary>
+		public bool AutoLoad { get; set; }
+
+		internal ComponentMap Map { get { return ComponentMap.For(GetType()); } }
+
+		protected CDBProvider Provider
+		{
+			get { return CurrentUser != null ? CurrentUser.GetProvider() : CDBProvider.Default; }
+		}
+
+		public virtual Result LoadByKey() { return LoadBy(Map.Checked().Key); }
+		public virtual Result LoadByID() { return LoadBy(Map.Checked().ID ?? Map.Key); }
+		public virtual Result Load() { return LoadByKey(); }
+
+		/// <summary>Loads the first row the criteria find.</summary>
+		public virtual Result Load(DBOperativeCollection criteria)
+		{
+			return Run(delegate
+			{
+				DataTable rows = Select(Map.Checked(), criteria);
+				if (rows.Rows.Count == 0)
+					return Result.NoDataFound;
+				Fill(rows.Rows[0]);
+				return Result.Success;
+			});
+		}
+
+		Result LoadBy(ColumnMap column)
+		{
+			return Run(delegate
+			{
+				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				parameters["@v"] = CDBProvider.DbValue(column.Read(this));
+				DataTable rows = Provider.Select("SELECT * FROM " + Map.Table + " WHERE " + column.Column + " = @v", parameters);
+				if (rows.Rows.Count == 0)
+					return Result.NoDataFound;
+				Fill(rows.Rows[0]);
+				return Result.Success;
+			});
+		}
+
+		/// <summary>Inserts the component; an integer key of 0 is made by the database.</summary>
+		public virtual Result Add()
+		{
+			return Run(delegate
+			{
+				ComponentMap map = Map.Checked();
+				bool newKey = IsEmptyKey(map.Key.Read(this)) && map.Key.Property.PropertyType == typeof(int);
+				List<string> columns = new List<string>();
+				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				foreach (ColumnMap column in map.Columns)
+				{
+					if (newKey && column == map.Key)
+						continue;
+					columns.Add(column.Column);
+					parameters["@" + column.Column] = column.Read(this);
+				}
+				Provider.Execute("INSERT INTO " + map.Table + (columns.Count == 0 ? " DEFAULT VALUES" : " (" + string.Join(", ", columns.ToArray()) +
+					") VALUES (@" + string.Join(", @", columns.ToArray()) + ")"), parameters);
+				if (newKey)
+					map.Key.Property.SetValue(this, Convert.ToInt32(Provider.Scalar("SELECT last_insert_rowid()", null)), null);
+				return Result.Success;
+			});
+		}
+
+		/// <summary>Writes the component over its row; NoDataFound when there is none.</summary>
+		public virtual Result Update()
+		{
+			return Run(delegate
+			{
+				ComponentMap map = Map.Checked();
+				List<string> sets = new List<string>();
+				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				foreach (ColumnMap column in map.Columns)
+				{
+					parameters["@" + column.Column] = column.Read(this);
+					if (column != map.Key)
+						sets.Add(column.Column + " = @" + column.Column);
+				}
+				int rows = Provider.Execute("UPDATE " + map.Table + " SET " + string.Join(", ", sets.ToArray()) +
+					" WHERE " + map.Key.Column + " = @" + map.Key.Column, parameters);
+				return rows == 0 ? Result.NoDataFound : Result.Success;
+			});
+		}
+
+		/// <summary>Updates the component's row, or adds it when it has none.</summary>
+		public virtual Result Save()
+		{
+			if (IsEmptyKey(Map.Checked().Key.Read(this)))
+				return Add();
+			Result result = Update();
+			return result.IsNoDataFound ? Add() : result;
+		}
+
+		public virtual Result Delete()
+		{
+			return Run(delegate
+			{
+				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				parameters["@v"] = Map.Checked().Key.Read(this);
+				Provider.Execute("DELETE FROM " + Map.Table + " WHERE " + Map.Key.Column + " = @v", parameters);
+				return Result.Success;
+			});
+		}
+
+		public Result BeginTransaction(string name) { return Provider.BeginTransaction(name); }
+		public Result CommitTransaction(string name) { return Provider.CommitTransaction(name); }
+		public Result RollBackTransaction(string name) { return Provider.RollBackTransaction(name); }
+
+		static bool IsEmptyKey(object key)
+		{
+			return key == null || key.Equals(0) || key.Equals("");
+		}
+
+		internal DataTable Select(ComponentMap map, DBOperativeCollection criteria)
+		{
+			SqlQuery query = new SqlQuery();
+			string alias = query.AddRoot(map);
+			string filter = query.Where(criteria, Concatinator.And);
+			return Provider.Select("SELECT " + alias + ".* FROM " + query.From() + (filter.Length > 0 ? " WHERE " + filter : ""), query.Parameters);
+		}
+
+		/// <summary>Sets the properties from a row of the component's table. A sub-component
+		/// gets its key, and loads by it when its AutoLoad is on.</summary>
+		internal void Fill(DataRow row)
+		{
+			foreach (ColumnMap column in Map.Columns)
+			{
+				if (!row.Table.Columns.Contains(column.Column))
+					continue;
+				object value = row[column.Column];
+				if (!column.IsComponent)
+				{
+					if (column.Property.CanWrite)
+						column.Property.SetValue(this, ComponentMap.Convert(value, column.Property.PropertyType), null);
+					continue;
+				}
+				Component sub = column.Property.GetValue(this, null) as Component;
+				if (sub == null)
+					continue;
+				sub.CurrentUser = CurrentUser;
+				ColumnMap key = sub.Map.Checked().Key;
+				key.Property.SetValue(sub, ComponentMap.Convert(value, key.Property.PropertyType), null);
+				string loading = sub.GetType().FullName + "|" + value;
+				if (sub.AutoLoad && !(value is DBNull) && (s_Loading ?? (s_Loading = new HashSet<string>())).Add(loading))
+				{
+					try { sub.LoadByKey(); }
+					finally { s_Loading.Remove(loading); }
+				}
+			}
+		}
+
+		protected static Result Run(Func<Result> action)
+		{
+			try
+			{
+				return action();
+			}
+			catch (Exception e)
+			{
+				return new Result(31000, ResultSeverity.Error, e.Message, e);
+			}
+		}
+	}
+
+	/// <summary>A list of components of one kind, loaded by criteria.</summary>
+	public abstract class ComponentCollection<T> : Component, IComponentCollection where T : Component, new()
+	{
+		readonly List<T> m_Items = new List<T>();
+
+		public int Count { get { return m_Items.Count; } }
+		public T this[int index] { get { return m_Items[index]; } }
+
+		public Result Add(T item)
+		{
+			m_Items.Add(item);
+			return Result.Success;
+		}
+
+		public Result Remove(T item)
+		{
+			m_Items.Remove(item);
+			return Result.Success;
+		}
+
+		public Result Clear()
+		{
+			m_Items.Clear();
+			return Result.Success;
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return m_Items.GetEnumerator();
+		}
+
+		public override Result Load()
+		{
+			return Load(new DBOperativeCollection());
+		}
+
+		/// <summary>Adds every row the criteria find.</summary>
+		public override Result Load(DBOperativeCollection criteria)
+		{
+			return Run(delegate
+			{
+				DataTable rows = Select(ComponentMap.For(typeof(T)).Checked(), criteria);
+				foreach (DataRow row in rows.Rows)
+				{
+					T item = new T();
+					item.CurrentUser = CurrentUser;
+					item.Fill(row);
+					m_Items.Add(item);
+				}
+				return rows.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+			});
+		}
 	}
 
 	public class ComponentList

@@ -1,11 +1,25 @@
 // Stand-in for the platform's signed-in user. Sign-in is not rebuilt: the user named in Web.config
-// (setting Welririx.User) is the one signed in.
+// (setting Welririx.User) is the one signed in, and his employee row is the EMPLOYEE row of that
+// id. Each user has his own database provider.
 using System.Configuration;
+using Welririx.Core.Data;
+using Welririx.Resources;
+
+namespace Welririx.Core.AccessControl
+{
+	public interface IAccessUser
+	{
+		IEmployee Employee { get; }
+	}
+}
 
 namespace Welririx.Core.Users
 {
-	public class User
+	public class User : Welririx.Core.AccessControl.IAccessUser
 	{
+		CDBProvider m_Provider;
+		Employee m_Employee;
+
 		public string Name { get; private set; }
 
 		public User(string name)
@@ -17,6 +31,24 @@ namespace Welririx.Core.Users
 		public static User FromConfiguration()
 		{
 			return new User(ConfigurationManager.AppSettings["Welririx.User"] ?? "admin");
+		}
+
+		public CDBProvider GetProvider()
+		{
+			return m_Provider ?? (m_Provider = new CDBProvider());
+		}
+
+		public IEmployee Employee
+		{
+			get
+			{
+				if (m_Employee == null)
+				{
+					m_Employee = new Employee { EmployeeID = Name, CurrentUser = this };
+					m_Employee.LoadByID();
+				}
+				return m_Employee;
+			}
 		}
 	}
 }

@@ -73,6 +73,44 @@ namespace Welririx.UI.Web
 		{
 			return SetViewPage(url);
 		}
+
+		protected Result OpenModalWindow(string url, int width, int height, string title)
+		{
+			return SetViewPage(url);
+		}
+
+		/// <summary>The page now showing this applet, null outside a request.</summary>
+		public System.Web.UI.Page CurrentPage { get; internal set; }
+
+		/// <summary>The value of a control of the page: a grid's GridState, a box's text, a
+		/// check box's state; null when the page has no such control.</summary>
+		public object GetControlValue(string id)
+		{
+			System.Web.UI.Control control = CurrentPage == null ? null : Controls.Binding.Find(CurrentPage, id);
+			if (control is Controls.Grid)
+				return new Controls.GridState((Controls.Grid)control);
+			if (control is System.Web.UI.ICheckBoxControl)
+				return ((System.Web.UI.ICheckBoxControl)control).Checked;
+			if (control is System.Web.UI.ITextControl)
+				return ((System.Web.UI.ITextControl)control).Text;
+			return null;
+		}
+		#endregion
+
+		#region child applets
+		public VisualApplet ParentApplet { get; private set; }
+		EventDelegate m_OnClose;
+
+		/// <summary>Opens another applet; its close calls back with its values.</summary>
+		public Result CallChildApplet(string moniker, EventDelegate onClose, params object[] args)
+		{
+			VisualApplet child = AppletSession.Create(moniker);
+			if (child == null)
+				return new Result(1, ResultSeverity.Error, "No applet named " + moniker + ".");
+			child.ParentApplet = this;
+			child.m_OnClose = onClose;
+			return child.Open(args);
+		}
 		#endregion
 
 		#region engine: the calls the pages and the launcher make

@@ -46,6 +46,20 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
+		/// <summary>The control of that id anywhere below the root.</summary>
+		public static Control Find(Control root, string id)
+		{
+			foreach (Control control in root.Controls)
+			{
+				if (control.ID == id)
+					return control;
+				Control found = Find(control, id);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
 		static string BindPath(Control control)
 		{
 			IAttributeAccessor attributes = control as IAttributeAccessor;

@@ -25,6 +25,7 @@ namespace Welririx.UI.Web.Controls
 			Applet = AppletSession.Current.Get(Request["AppletID"]);
 			if (Applet == null)
 				throw new InvalidOperationException("This page has no applet: open it from Default.aspx.");
+			Applet.CurrentPage = this;
 			if (IsPostBack)
 				Binding.Write(this, Applet.CompList);
 			else

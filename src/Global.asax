@@ -1,0 +1,1 @@
+<%@ Application Inherits="Welririx.UI.Web.WebApplication" Language="C#" %>

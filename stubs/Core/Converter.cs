@@ -1,0 +1,20 @@
+// Stand-in for the platform's lenient conversions (Welririx.Core.Converter).
+using System;
+using System.Globalization;
+
+namespace Welririx.Core
+{
+	public static class Converter
+	{
+		/// <summary>The value as an integer; 0 when it is empty or no number.</summary>
+		public static int CastToInt(object value)
+		{
+			if (value == null || value is DBNull)
+				return 0;
+			if (value is IConvertible && !(value is string))
+				return Convert.ToInt32(value, CultureInfo.InvariantCulture);
+			double number;
+			return double.TryParse(value.ToString().Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out number) ? (int)number : 0;
+		}
+	}
+}

@@ -1,0 +1,129 @@
+// Stand-in for the CDR module's components: applications (APPLICATION), their links to service
+// requests (APPSERVREQ) and code-enforcement cases (APCASE).
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Data;
+using Welririx.Core.Data.Paging;
+using System.Collections.Generic;
+
+namespace Welririx.CDR
+{
+	public interface IApplication : IComponent
+	{
+		int ApplicationKey { get; set; }
+	}
+
+	[Table("APPLICATION")]
+	public class Application : Component, IApplication
+	{
+		[Column("APPKEY", Key = true)]
+		public int ApplicationKey { get; set; }
+	}
+
+	public interface IApplicationServiceRequest : IComponent
+	{
+		int ServiceRequestApplicationKey { get; set; }
+		IApplication Application { get; }
+		IComponent ServiceRequest { get; }
+		Result RemoveExistingLink(int serviceRequestApplicationKey);
+	}
+
+	[Table("APPSERVREQ")]
+	public class ApplicationServiceRequest : Component, IApplicationServiceRequest
+	{
+		readonly Application m_Application = new Application();
+		IComponent m_ServiceRequest;
+
+		[Column("ASRKEY", Key = true)]
+		public int ServiceRequestApplicationKey { get; set; }
+
+		[Column("APPKEY")]
+		public IApplication Application { get { return m_Application; } }
+
+		/// <summary>The CRM module's service request.</summary>
+		[Column("SERVNO")]
+		public IComponent ServiceRequest
+		{
+			get { return m_ServiceRequest ?? (m_ServiceRequest = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
+		}
+
+		public Result RemoveExistingLink(int serviceRequestApplicationKey)
+		{
+			ServiceRequestApplicationKey = serviceRequestApplicationKey;
+			return Delete();
+		}
+	}
+
+	public interface IApplicationServiceRequestCollection : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
+		Result Remove(IApplicationServiceRequest link);
+	}
+
+	/// <summary>The links of one service request.</summary>
+	public class ApplicationServiceRequestCollection : ComponentCollection<ApplicationServiceRequest>, IApplicationServiceRequestCollection
+	{
+		public int ServiceRequest { get; set; }
+
+		public override Result Load()
+		{
+			DBOperativeCollection criteria = new DBOperativeCollection();
+			criteria.Add(new IDOperativeByCommonID("CDR", "ApplicationServiceRequest.ServiceRequest", ComparisonOperator.Equal, ServiceRequest));
+			return Load(criteria);
+		}
+
+		public Result Remove(IApplicationServiceRequest link)
+		{
+			return base.Remove((ApplicationServiceRequest)link);
+		}
+	}
+}
+
+namespace Welririx.CDR.CodeEnforcement
+{
+	public interface ICase : IComponent
+	{
+		int CaseKey { get; set; }
+		IApplication Application { get; }
+		Result SearchCasesByAddress(int addressKey, ref DataTablePager cases);
+	}
+
+	[Table("APCASE")]
+	public class Case : Component, ICase
+	{
+		readonly Application m_Application = new Application();
+
+		[Column("APCASEKEY", Key = true)]
+		public int CaseKey { get; set; }
+
+		[Column("APPKEY")]
+		public IApplication Application { get { return m_Application; } }
+
+		/// <summary>The cases at an address, as rows of APCASE.</summary>
+		public Result SearchCasesByAddress(int addressKey, ref DataTablePager cases)
+		{
+			DataTablePager found = null;
+			Result result = Run(delegate
+			{
+				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				parameters["@a"] = addressKey;
+				found = new DataTablePager(Provider.Select("SELECT * FROM APCASE WHERE ADDRKEY = @a", parameters));
+				return found.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+			});
+			cases = found;
+			return result;
+		}
+	}
+
+	public interface ICaseCollection : IComponentCollection
+	{
+		Result Add(ICase item);
+		Result Remove(ICase item);
+	}
+
+	public class CaseCollection : ComponentCollection<Case>, ICaseCollection
+	{
+		public Result Add(ICase item) { return base.Add((Case)item); }
+		public Result Remove(ICase item) { return base.Remove((Case)item); }
+	}
+}
