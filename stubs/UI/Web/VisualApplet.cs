@@ -98,10 +98,16 @@ namespace Welririx.UI.Web
 		#endregion
 
 		#region child applets
-		public VisualApplet ParentApplet { get; private set; }
 		EventDelegate m_OnClose;
 
-		/// <summary>Opens another applet; its close calls back with its values.</summary>
+		public VisualApplet ParentApplet { get; private set; }
+
+		/// <summary>The child applet shown in this applet's place until it closes.</summary>
+		public VisualApplet ActiveChild { get; private set; }
+
+		public bool IsClosed { get; private set; }
+
+		/// <summary>Opens another applet in this one's place; its close calls back with its values.</summary>
 		public Result CallChildApplet(string moniker, EventDelegate onClose, params object[] args)
 		{
 			VisualApplet child = AppletSession.Create(moniker);
@@ -109,7 +115,25 @@ namespace Welririx.UI.Web
 				return new Result(1, ResultSeverity.Error, "No applet named " + moniker + ".");
 			child.ParentApplet = this;
 			child.m_OnClose = onClose;
-			return child.Open(args);
+			Result result = child.Open(args);
+			if (result.IsSuccess && child.ViewPage != null && !child.IsClosed)
+				ActiveChild = child;
+			return result;
+		}
+
+		/// <summary>Closes the applet and hands its values to the parent's callback.</summary>
+		public Result CloseView(params object[] values)
+		{
+			CleanUpStateSettings();
+			IsClosed = true;
+			if (ParentApplet != null)
+				ParentApplet.ActiveChild = null;
+			return m_OnClose == null ? Result.Success : m_OnClose(values);
+		}
+
+		public Result CloseModalView(params object[] values)
+		{
+			return CloseView(values);
 		}
 		#endregion
 

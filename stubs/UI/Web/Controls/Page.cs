@@ -1,7 +1,8 @@
 // Stand-in for the platform's page base (Welririx.UI.Web.Controls.Page). A page shows one applet,
 // found by the AppletID in its URL: on its first load it runs the applet's InitialLoad, on a
 // post-back it writes the posted values into the bound components, and before rendering it fills
-// the bound controls from the components, or goes to the page the applet turned to.
+// the bound controls from the components, or goes to the page the applet turned to (its open
+// child's, or its parent's once it closed).
 using System;
 
 namespace Welririx.UI.Web.Controls
@@ -36,10 +37,15 @@ namespace Welririx.UI.Web.Controls
 		protected override void OnPreRender(EventArgs e)
 		{
 			base.OnPreRender(e);
-			string page = Applet.ViewPage == null ? null : Applet.ViewPage.Split('?')[0];
-			if (page != null && !string.Equals(page, ViewPage, StringComparison.OrdinalIgnoreCase))
+			VisualApplet shown = Applet;
+			while (shown != null && shown.ActiveChild != null)
+				shown = shown.ActiveChild;
+			while (shown != null && shown.IsClosed)
+				shown = shown.ParentApplet;
+			string page = shown == null || shown.ViewPage == null ? null : shown.ViewPage.Split('?')[0];
+			if (shown != Applet || (page != null && !string.Equals(page, ViewPage, StringComparison.OrdinalIgnoreCase)))
 			{
-				Response.Redirect(AppletUrl(Applet), false);
+				Response.Redirect(shown == null ? "~/Default.aspx" : AppletUrl(shown), false);
 				Context.ApplicationInstance.CompleteRequest();
 				return;
 			}
