@@ -31,7 +31,7 @@ namespace Welririx.Core.Data
 			{
 				new SqlQuery().Include(prefix, commonID);
 			}
-			catch (ArgumentException e)
+			catch (Exception e)
 			{
 				return new Result(31010, ResultSeverity.Error, e.Message, e);
 			}
