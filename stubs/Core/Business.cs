@@ -77,7 +77,7 @@ namespace Welririx.Core.Business
 			return Run(delegate
 			{
 				Dictionary<string, object> parameters = new Dictionary<string, object>();
-				parameters["@v"] = CDBProvider.DbValue(column.Read(this));
+				parameters["@v"] = column.Read(this);
 				DataTable rows = Provider.Select("SELECT * FROM " + Map.Table + " WHERE " + column.Column + " = @v", parameters);
 				if (rows.Rows.Count == 0)
 					return Result.NoDataFound;
@@ -92,7 +92,7 @@ namespace Welririx.Core.Business
 			return Run(delegate
 			{
 				ComponentMap map = Map.Checked();
-				bool newKey = IsEmptyKey(map.Key.Read(this)) && map.Key.Property.PropertyType == typeof(int);
+				bool newKey = ColumnMap.IsEmptyKey(map.Key.Read(this)) && map.Key.Property.PropertyType == typeof(int);
 				List<string> columns = new List<string>();
 				Dictionary<string, object> parameters = new Dictionary<string, object>();
 				foreach (ColumnMap column in map.Columns)
@@ -133,7 +133,7 @@ namespace Welririx.Core.Business
 		/// <summary>Updates the component's row, or adds it when it has none.</summary>
 		public virtual Result Save()
 		{
-			if (IsEmptyKey(Map.Checked().Key.Read(this)))
+			if (ColumnMap.IsEmptyKey(Map.Checked().Key.Read(this)))
 				return Add();
 			Result result = Update();
 			return result.IsNoDataFound ? Add() : result;
@@ -153,11 +153,6 @@ namespace Welririx.Core.Business
 		public Result BeginTransaction(string name) { return Provider.BeginTransaction(name); }
 		public Result CommitTransaction(string name) { return Provider.CommitTransaction(name); }
 		public Result RollBackTransaction(string name) { return Provider.RollBackTransaction(name); }
-
-		static bool IsEmptyKey(object key)
-		{
-			return key == null || key.Equals(0) || key.Equals("");
-		}
 
 		internal DataTable Select(ComponentMap map, DBOperativeCollection criteria)
 		{

@@ -52,7 +52,13 @@ namespace Welririx.Core.Data
 			if (sub == null)
 				return null;
 			object key = sub.Map.Key.Property.GetValue(sub, null);
-			return key == null || key.Equals("") || (key is int && (int)key == 0) ? null : key;
+			return IsEmptyKey(key) ? null : key;
+		}
+
+		/// <summary>A key that names no row: null, "" or 0.</summary>
+		public static bool IsEmptyKey(object key)
+		{
+			return key == null || key.Equals(0) || key.Equals("");
 		}
 	}
 
