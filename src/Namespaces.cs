@@ -12,3 +12,14 @@ namespace Welririx.CRM.Common { }
 namespace Welririx.Core.Security { }
 namespace Welririx.Core.GIS { }
 namespace Welririx.Security.Authentication { }
+namespace Welririx.Core.Collections { }
+namespace Welririx.Core.UStatistics { }
+namespace Welririx.Core.UserProfile { }
+namespace Welririx.Core.IO { }
+namespace Welririx.Core.Security.Encryption { }
+namespace Welririx.UI.Web.DataServices { }
+namespace Welririx.UI.Web.Utility { }
+namespace Welririx.WorkManagement { }
+namespace Welririx.Core.Correspondence { }
+namespace Welririx.Billing { }
+namespace Welririx.AssetManagement { }

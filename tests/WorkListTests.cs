@@ -39,7 +39,7 @@ namespace Welririx.CRM.Tests
 			Grid grid = new Grid();
 			Assert.True(list.InitializeToDoListGrid(grid, session.User, null).IsSuccess);
 
-			DataColumn number = grid.DataColumn(grid.Columns[0]);
+			DataColumn number = grid.State.DataColumn(grid.Columns[0]);
 			List<int> shown = new List<int>();
 			foreach (DataRow row in grid.Data.Rows)
 				shown.Add(System.Convert.ToInt32(row[number]));

@@ -56,3 +56,22 @@ namespace Welririx.CRM
 		public bool IsResolved { get; set; }
 	}
 }
+
+namespace Welririx.CRM
+{
+	public interface IServiceRequestCollection : IComponentCollection
+	{
+		int RequestType { get; set; }
+	}
+
+	public class ServiceRequestCollection : ComponentCollection<ServiceRequest>, IServiceRequestCollection
+	{
+		/// <summary>When set, Load finds the requests of this request type.</summary>
+		public int RequestType { get; set; }
+
+		public override Welririx.Core.Result Load()
+		{
+			return LoadWhere("ServiceRequest.RequestType", RequestType);
+		}
+	}
+}

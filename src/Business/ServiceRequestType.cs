@@ -1,30 +1,201 @@
+using System;
+using System.Data;
+using Welririx.AssetManagement;
+using Welririx.Billing;
+using Welririx.Core;
 using Welririx.Core.Business;
+using Welririx.Core.Correspondence;
 using Welririx.Core.Data;
+using Welririx.Core.Users;
 
 namespace Welririx.CRM
 {
-	/// <summary>A kind of service request, with the instructions a call taker follows for it.</summary>
-	public interface IServiceRequestType : IComponent
+	/// <summary>A kind of service request: its code and description, its category, when it is in
+	/// force, the instructions a call taker follows, the outputs it makes, and its detail pages.</summary>
+	public interface IServiceRequestType : IServiceRequestTypeBase
 	{
-		int RequestTypeKey { get; set; }
-		string RequestType { get; set; }
-		string RequestDescription { get; set; }
 		string IntakeInstructions { get; set; }
+		IRequestTypeCategory Category { get; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		bool IsEffective { get; }
+		bool ValidOnWeekday { get; set; }
+		bool ValidOnWeekend { get; set; }
+		bool OverrideGlobalSetting { get; set; }
+		bool CheckDuplicateRequest { get; set; }
+		bool NotifyCustomerForSRProgress { get; set; }
+		ICorrespondenceProcessSetup CorrespondenceProcessSetup { get; set; }
+		int ServiceRequestAssetType { get; set; }
+		bool AllowWorkOrder { get; set; }
+		bool AllowCase { get; set; }
+		bool AllowAssetInsp { get; set; }
+		bool AllowOOC { get; set; }
+		HowToCreateBusObj HowToCreateWO { get; set; }
+		HowToCreateBusObj HowToCreateCase { get; set; }
+		HowToCreateBusObj HowToCreateInsp { get; set; }
+		HowToCreateBusObj HowToCreateOOC { get; set; }
+		WhenToCreateBusObj WhenToCreateWO { get; set; }
+		WhenToCreateBusObj WhenToCreateCase { get; set; }
+		WhenToCreateBusObj WhenToCreateInsp { get; set; }
+		WhenToCreateBusObj WhenToCreateOOC { get; set; }
+		IAssetType AssetType { get; }
+		int AssetInspType { get; set; }
+		ILineItemSetup OOCType { get; }
+		bool IsAccountRequired { get; set; }
+		string DetailPage { get; set; }
+		/// <summary>The links to the type's detail pages, queued until a new type is added.</summary>
+		IServiceRequestTypeDetailPageCollection ServiceRequestType { get; }
+		bool ProcessCollectionsRecursively { get; set; }
+		User UserInfo { get; }
+		Result Clear();
+		Result SearchByDescription(string keyword, out DataSet rows);
+		Result SearchByType(string keyword, out DataSet rows);
 	}
 
 	[Table("PROBLEM")]
 	public class ServiceRequestType : Component, IServiceRequestType
 	{
+		RequestTypeCategory m_Category = new RequestTypeCategory();
+		CorrespondenceProcessSetup m_Correspondence;
+		AssetTypeDefinition m_AssetType = new AssetTypeDefinition();
+		LineItemSetup m_OOCType = new LineItemSetup();
+		ServiceRequestTypeDetailPageCollection m_DetailPages = new ServiceRequestTypeDetailPageCollection();
+
 		[Column("PROBKEY", Key = true)]
 		public int RequestTypeKey { get; set; }
-
 		[Column("PROBCODE", ID = true)]
 		public string RequestType { get; set; }
-
 		[Column("PROBDESC")]
 		public string RequestDescription { get; set; }
-
 		[Column("INTAKEINSTR")]
 		public string IntakeInstructions { get; set; }
+		[Column("CATEGORY")]
+		public IRequestTypeCategory Category { get { return m_Category; } }
+		[Column("EFFDATE")]
+		public DateTime EffectiveDate { get; set; }
+		[Column("EXPDATE")]
+		public DateTime ExpireDate { get; set; }
+		[Column("WEEKDAY")]
+		public bool ValidOnWeekday { get; set; }
+		[Column("WEEKEND")]
+		public bool ValidOnWeekend { get; set; }
+		[Column("PRIORITY")]
+		public string Priority { get; set; }
+		[Column("RESP")]
+		public string Responsibility { get; set; }
+		[Column("OVERRIDEGLOBAL")]
+		public bool OverrideGlobalSetting { get; set; }
+		[Column("CHKDUP")]
+		public bool CheckDuplicateRequest { get; set; }
+		[Column("NOTIFYCUST")]
+		public bool NotifyCustomerForSRProgress { get; set; }
+		[Column("CORRSETUP")]
+		public ICorrespondenceProcessSetup CorrespondenceProcessSetup
+		{
+			get { return m_Correspondence ?? (m_Correspondence = new CorrespondenceProcessSetup()); }
+			set { m_Correspondence = value as CorrespondenceProcessSetup; }
+		}
+		[Column("SRASSETTYPE")]
+		public int ServiceRequestAssetType { get; set; }
+		[Column("ALLOWWO")]
+		public bool AllowWorkOrder { get; set; }
+		[Column("ALLOWCASE")]
+		public bool AllowCase { get; set; }
+		[Column("ALLOWINSP")]
+		public bool AllowAssetInsp { get; set; }
+		[Column("ALLOWOOC")]
+		public bool AllowOOC { get; set; }
+		[Column("HOWWO")]
+		public HowToCreateBusObj HowToCreateWO { get; set; }
+		[Column("HOWCASE")]
+		public HowToCreateBusObj HowToCreateCase { get; set; }
+		[Column("HOWINSP")]
+		public HowToCreateBusObj HowToCreateInsp { get; set; }
+		[Column("HOWOOC")]
+		public HowToCreateBusObj HowToCreateOOC { get; set; }
+		[Column("WHENWO")]
+		public WhenToCreateBusObj WhenToCreateWO { get; set; }
+		[Column("WHENCASE")]
+		public WhenToCreateBusObj WhenToCreateCase { get; set; }
+		[Column("WHENINSP")]
+		public WhenToCreateBusObj WhenToCreateInsp { get; set; }
+		[Column("WHENOOC")]
+		public WhenToCreateBusObj WhenToCreateOOC { get; set; }
+		[Column("ASSETTYPE")]
+		public IAssetType AssetType { get { return m_AssetType; } }
+		[Column("ASSETINSPTYPE")]
+		public int AssetInspType { get; set; }
+		[Column("OOCTYPE")]
+		public ILineItemSetup OOCType { get { return m_OOCType; } }
+		[Column("ACCTREQ")]
+		public bool IsAccountRequired { get; set; }
+		[Column("DETAILPAGE")]
+		public string DetailPage { get; set; }
+
+		IServiceRequestTypeDetailPageCollection IServiceRequestType.ServiceRequestType { get { return m_DetailPages; } }
+		public bool ProcessCollectionsRecursively { get; set; }
+		public User UserInfo { get { return CurrentUser; } }
+
+		/// <summary>In force today: effective (or no date) and not expired.</summary>
+		public bool IsEffective
+		{
+			get
+			{
+				return EffectiveDate <= ServerApplication.GetDateNow() && (ExpireDate == DateTime.MinValue || ExpireDate >= DateTime.Today);
+			}
+		}
+
+		/// <summary>Adds the type, and with ProcessCollectionsRecursively the detail page links queued on it.</summary>
+		public override Result Add()
+		{
+			Result result = base.Add();
+			if (result.IsSuccess && ProcessCollectionsRecursively)
+			{
+				foreach (ServiceRequestTypeDetailPage link in m_DetailPages)
+				{
+					link.CurrentUser = CurrentUser;
+					link.ServiceRequestType = this;
+					result += link.Add();
+				}
+				m_DetailPages.Clear();
+			}
+			return result;
+		}
+
+		public override Result Clear()
+		{
+			Result result = base.Clear();
+			m_Category = new RequestTypeCategory();
+			m_AssetType = new AssetTypeDefinition();
+			m_OOCType = new LineItemSetup();
+			m_DetailPages = new ServiceRequestTypeDetailPageCollection();
+			return result;
+		}
+
+		/// <summary>The types whose description holds the keyword: PROBCODE, CATEGORY.</summary>
+		public Result SearchByDescription(string keyword, out DataSet rows)
+		{
+			return Search("SELECT PROBCODE, CATEGORY FROM PROBLEM WHERE PROBDESC LIKE @kw", keyword, out rows);
+		}
+
+		/// <summary>The types whose code holds the keyword: PROBCODE, CATEGORY.</summary>
+		public Result SearchByType(string keyword, out DataSet rows)
+		{
+			return Search("SELECT PROBCODE, CATEGORY FROM PROBLEM WHERE PROBCODE LIKE @kw", keyword, out rows);
+		}
+	}
+
+	/// <summary>The module's access rights that its screens check (ACCESSRIGHT.ACCESSID).</summary>
+	public static class Constants
+	{
+		public enum AccessTokens
+		{
+			USER_REQTYPE_CREATECATEGORY = 17101,
+			USER_REQTYPE_UPDATECATEGORY = 17102,
+			USER_REQTYPE_DELETECATEGORY = 17103,
+			USER_REQTYPE_CREATE = 17104,
+			USER_REQTYPE_UPDATE = 17105,
+			USER_REQTYPE_DELETE = 17106
+		}
 	}
 }

@@ -25,12 +25,26 @@ namespace Welririx.Core.Business
 		Result BeginTransaction(string name);
 		Result CommitTransaction(string name);
 		Result RollBackTransaction(string name);
+		Result BeginTransaction();
+		Result CommitTransaction();
+		Result RollBackTransaction();
+		CDBProvider GetProvider();
+		bool IsLoaded { get; }
+		/// <summary>The value of the component's key.</summary>
+		object PrimaryKey { get; set; }
 	}
 
 	public interface IComponentCollection : IComponent, IEnumerable
 	{
 		int Count { get; }
 		Result Clear();
+		int MaxRecords { get; set; }
+		bool AutoPage { get; set; }
+		Result SetProperty(string name, object value);
+		/// <summary>A new item, added to the collection.</summary>
+		IComponent NewItem();
+		IList Items { get; }
+		Result Remove(IComponent item);
 	}
 
 	public abstract class Component : IComponent
@@ -57,7 +71,11 @@ namespace Welririx.Core.Business
 
 		public virtual Result LoadByKey() { return LoadBy(Map.Checked().Key); }
 		public virtual Result LoadByID() { return LoadBy(Map.Checked().ID ?? Map.Key); }
-		public virtual Result Load() { return LoadByKey(); }
+		/// <summary>Loads by key, or by ID when the key is empty.</summary>
+		public virtual Result Load()
+		{
+			return ColumnMap.IsEmptyKey(Map.Checked().Key.Read(this)) && Map.ID != null ? LoadByID() : LoadByKey();
+		}
 
 		/// <summary>Loads the first row the criteria find.</summary>
 		public virtual Result Load(DBOperativeCollection criteria)
@@ -150,6 +168,59 @@ namespace Welririx.Core.Business
 			});
 		}
 
+		/// <summary>True once a load found the component's row.</summary>
+		public bool IsLoaded { get; private set; }
+
+		public CDBProvider GetProvider() { return Provider; }
+
+		public object PrimaryKey
+		{
+			get { return Map.Checked().Key.Property.GetValue(this, null); }
+			set { Map.Key.Property.SetValue(this, ComponentMap.Convert(value, Map.Key.Property.PropertyType), null); }
+		}
+
+		/// <summary>Sets a property by name.</summary>
+		public Result SetProperty(string name, object value)
+		{
+			return Run(delegate
+			{
+				System.Reflection.PropertyInfo property = GetType().GetProperty(name);
+				property.SetValue(this, ComponentMap.Convert(value, property.PropertyType), null);
+				return Result.Success;
+			});
+		}
+
+		/// <summary>Sets every mapped property back to its value in a new component.</summary>
+		public virtual Result Clear()
+		{
+			object fresh = Activator.CreateInstance(GetType());
+			foreach (ColumnMap column in Map.Columns)
+			{
+				if (column.Property.CanWrite)
+					column.Property.SetValue(this, column.Property.GetValue(fresh, null), null);
+			}
+			IsLoaded = false;
+			return Result.Success;
+		}
+
+		/// <summary>Runs a search whose SQL compares with @kw: the keyword, found anywhere in the text.</summary>
+		protected Result Search(string sql, string keyword, out DataSet rows)
+		{
+			Dictionary<string, object> parameters = new Dictionary<string, object>();
+			parameters["@kw"] = "%" + keyword + "%";
+			DataSet found = new DataSet();
+			Result result = Run(delegate
+			{
+				found.Tables.Add(Provider.Select(sql, parameters));
+				return found.Tables[0].Rows.Count == 0 ? Result.NoDataFound : Result.Success;
+			});
+			rows = found;
+			return result;
+		}
+
+		public Result BeginTransaction() { return Provider.BeginTransaction(null); }
+		public Result CommitTransaction() { return Provider.CommitTransaction(null); }
+		public Result RollBackTransaction() { return Provider.RollBackTransaction(null); }
 		public Result BeginTransaction(string name) { return Provider.BeginTransaction(name); }
 		public Result CommitTransaction(string name) { return Provider.CommitTransaction(name); }
 		public Result RollBackTransaction(string name) { return Provider.RollBackTransaction(name); }
@@ -166,6 +237,7 @@ namespace Welririx.Core.Business
 		/// gets its key, and loads by it when its AutoLoad is on.</summary>
 		internal void Fill(DataRow row)
 		{
+			IsLoaded = true;
 			foreach (ColumnMap column in Map.Columns)
 			{
 				if (!row.Table.Columns.Contains(column.Column))
@@ -225,10 +297,47 @@ namespace Welririx.Core.Business
 			return Result.Success;
 		}
 
-		public Result Clear()
+		public IComponent NewItem()
+		{
+			T item = new T();
+			item.CurrentUser = CurrentUser;
+			m_Items.Add(item);
+			return item;
+		}
+
+		public IList Items { get { return m_Items; } }
+
+		Result IComponentCollection.Remove(IComponent item)
+		{
+			return Remove((T)item);
+		}
+
+		public override Result Clear()
 		{
 			m_Items.Clear();
 			return Result.Success;
+		}
+
+		/// <summary>At most this many rows are loaded; 0 loads them all.</summary>
+		public int MaxRecords { get; set; }
+		public bool AutoPage { get; set; }
+
+		/// <summary>Loads the rows whose column at the path holds the value; all rows when it is 0.</summary>
+		protected Result LoadWhere(string path, int value)
+		{
+			DBOperativeCollection criteria = new DBOperativeCollection();
+			if (value != 0)
+				criteria.Add(new IDOperativeByCommonID(typeof(T).Namespace.Substring("Welririx.".Length), path, ComparisonOperator.Equal, value));
+			return Load(criteria);
+		}
+
+		/// <summary>Deletes every item's row.</summary>
+		public override Result Delete()
+		{
+			Result result = Result.Success;
+			foreach (T item in m_Items)
+				result += item.Delete();
+			return result;
 		}
 
 		public IEnumerator GetEnumerator()
@@ -267,6 +376,12 @@ namespace Welririx.Core.Business
 		{
 			m_Items[id] = component;
 			return Result.Success;
+		}
+
+		/// <summary>Adds a new component of the moniker under the id.</summary>
+		public Result Add(string moniker, string id)
+		{
+			return Add((IComponent)Monikers.Create(moniker), id);
 		}
 
 		public IComponent GetByID(string id)

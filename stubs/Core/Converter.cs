@@ -16,5 +16,19 @@ namespace Welririx.Core
 			double number;
 			return double.TryParse(value.ToString().Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out number) ? (int)number : 0;
 		}
+
+		public static string CastToString(object value)
+		{
+			return value == null || value is DBNull ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+		}
+	}
+
+	/// <summary>The values that stand for "not set".</summary>
+	public static class NullDefault
+	{
+		public const string StringDefault = "";
+		public const bool BoolDefault = false;
+		public const int IntDefault = 0;
+		public static readonly DateTime DateTimeDefault = DateTime.MinValue;
 	}
 }

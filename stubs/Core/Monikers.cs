@@ -37,6 +37,17 @@ namespace Welririx.Core
 			return type == null || type.IsAbstract ? null : Activator.CreateInstance(type);
 		}
 
+		/// <summary>Makes the first class of the interface's assembly that implements it.</summary>
+		public static object CreateImplementation(Type contract)
+		{
+			foreach (Type type in contract.Assembly.GetTypes())
+			{
+				if (contract.IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface)
+					return Activator.CreateInstance(type);
+			}
+			return null;
+		}
+
 		static Type Search(string name)
 		{
 			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())

@@ -18,6 +18,24 @@ namespace Welririx.Core
 			return new SchemaLoader(provider);
 		}
 
+		public static readonly LocalStrings Strings = new LocalStrings();
+
+		public static System.DateTime GetDateNow()
+		{
+			return System.DateTime.Now;
+		}
+
+		public static IComponent NewComponent(string moniker, User user)
+		{
+			return NewComponent(moniker, null, user);
+		}
+
+		/// <summary>The component class that implements an interface.</summary>
+		public static T NewComponent<T>() where T : class
+		{
+			return Monikers.CreateImplementation(typeof(T)) as T;
+		}
+
 		/// <summary>Makes the component a moniker names, for a user. The callers pass no context.</summary>
 		public static IComponent NewComponent(string moniker, object context, User user)
 		{
@@ -25,6 +43,36 @@ namespace Welririx.Core
 			if (component != null)
 				component.CurrentUser = user;
 			return component;
+		}
+	}
+
+	/// <summary>The module's localizable texts: Strings.txt beside the application, "key=text" a line.</summary>
+	public class LocalStrings
+	{
+		static System.Collections.Generic.Dictionary<string, string> s_Texts;
+
+		public static string Get(string key)
+		{
+			if (s_Texts == null)
+			{
+				System.Collections.Generic.Dictionary<string, string> texts = new System.Collections.Generic.Dictionary<string, string>();
+				string path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Strings.txt");
+				foreach (string line in System.IO.File.Exists(path) ? System.IO.File.ReadAllLines(path) : new string[0])
+				{
+					int i = line.IndexOf('=');
+					if (i > 0)
+						texts[line.Substring(0, i).Trim()] = line.Substring(i + 1).Trim().Replace("\\n", "\n");
+				}
+				s_Texts = texts;
+			}
+			string text;
+			return s_Texts.TryGetValue(key, out text) ? text : key;
+		}
+
+		public Result LoadLocalString(out string text, object owner, string key)
+		{
+			text = Get(key);
+			return Result.Success;
 		}
 	}
 }

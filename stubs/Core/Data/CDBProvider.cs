@@ -7,7 +7,7 @@ using Mono.Data.Sqlite;
 
 namespace Welririx.Core.Data
 {
-	public enum PlatformVendor { SqlServer, Oracle, SQLite }
+	public enum PlatformVendor { SqlServer, Oracle, SQLite, MySql }
 
 	public class CDBProvider
 	{
@@ -39,6 +39,10 @@ namespace Welririx.Core.Data
 		{
 			get { return m_Connection ?? (m_Connection = Database.Open()); }
 		}
+
+		public Result BeginTransaction() { return BeginTransaction(null); }
+		public Result CommitTransaction() { return CommitTransaction(null); }
+		public Result RollBackTransaction() { return RollBackTransaction(null); }
 
 		public Result BeginTransaction(string name)
 		{
@@ -103,7 +107,7 @@ namespace Welririx.Core.Data
 			}
 		}
 
-		internal object Scalar(string sql, IDictionary<string, object> parameters)
+		public object Scalar(string sql, IDictionary<string, object> parameters)
 		{
 			using (SqliteCommand command = Command(sql, parameters))
 			{

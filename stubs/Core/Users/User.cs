@@ -33,6 +33,22 @@ namespace Welririx.Core.Users
 			return new User(ConfigurationManager.AppSettings["Welririx.User"] ?? "admin");
 		}
 
+		public CDBProvider UsersDefaultProvider { get { return GetProvider(); } }
+
+		/// <summary>True when the user holds the access right: a row of ACCESSRIGHT.</summary>
+		public bool HasAccess(int accessId)
+		{
+			System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
+			parameters["@user"] = Name;
+			parameters["@id"] = accessId;
+			return System.Convert.ToInt32(GetProvider().Scalar("SELECT COUNT(*) FROM ACCESSRIGHT WHERE EMPID = @user AND ACCESSID = @id", parameters)) > 0;
+		}
+
+		/// <summary>Licences stand in for a licence server that always refuses.</summary>
+		public bool HasLicense(string product) { return false; }
+		public bool HasAssignedServerLicense(string product) { return false; }
+		public bool HasPurchasedServerLicense(string product) { return false; }
+
 		public CDBProvider GetProvider()
 		{
 			return m_Provider ?? (m_Provider = new CDBProvider());

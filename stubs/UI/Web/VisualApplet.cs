@@ -12,7 +12,7 @@ namespace Welririx.UI.Web
 {
 	public delegate Result EventDelegate(params object[] args);
 
-	public abstract class VisualApplet
+	public abstract partial class VisualApplet
 	{
 		readonly Hashtable m_State = new Hashtable();
 		readonly ComponentList m_CompList = new ComponentList();
@@ -52,6 +52,14 @@ namespace Welririx.UI.Web
 			return component;
 		}
 
+		public T NewComponent<T>() where T : class
+		{
+			T component = Monikers.CreateImplementation(typeof(T)) as T;
+			if (component is IComponent)
+				((IComponent)component).CurrentUser = CurrentUser;
+			return component;
+		}
+
 		public IComponent NewComponent(string moniker, User user)
 		{
 			IComponent component = NewComponent(moniker);
@@ -74,26 +82,25 @@ namespace Welririx.UI.Web
 			return SetViewPage(url);
 		}
 
+		/// <summary>A window over the applet's page: CloseModalView returns to the page below.</summary>
 		protected Result OpenModalWindow(string url, int width, int height, string title)
 		{
+			if (ViewPage != null)
+				m_Windows.Push(ViewPage);
 			return SetViewPage(url);
 		}
 
 		/// <summary>The page now showing this applet, null outside a request.</summary>
 		public System.Web.UI.Page CurrentPage { get; internal set; }
 
-		/// <summary>The value of a control of the page: a grid's GridState, a box's text, a
-		/// check box's state; null when the page has no such control.</summary>
+		/// <summary>The value of a control as the client holds it: a grid's GridState, a tree's
+		/// TreeSelectionState, a box's text, a check box's state; a grid of the page shown gets
+		/// its state here; null for an unknown control.</summary>
 		public object GetControlValue(string id)
 		{
-			System.Web.UI.Control control = CurrentPage == null ? null : Controls.Binding.Find(CurrentPage, id);
-			if (control is Controls.Grid)
-				return new Controls.GridState((Controls.Grid)control);
-			if (control is System.Web.UI.ICheckBoxControl)
-				return ((System.Web.UI.ICheckBoxControl)control).Checked;
-			if (control is System.Web.UI.ITextControl)
-				return ((System.Web.UI.ITextControl)control).Text;
-			return null;
+			object value = Page.GetValue(id);
+			Controls.Grid grid = value == null && CurrentPage != null ? Controls.Binding.Find(CurrentPage, id) as Controls.Grid : null;
+			return grid != null ? grid.State : value;
 		}
 		#endregion
 
@@ -131,10 +138,6 @@ namespace Welririx.UI.Web
 			return m_OnClose == null ? Result.Success : m_OnClose(values);
 		}
 
-		public Result CloseModalView(params object[] values)
-		{
-			return CloseView(values);
-		}
 		#endregion
 
 		#region engine: the calls the pages and the launcher make

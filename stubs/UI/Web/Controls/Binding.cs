@@ -70,11 +70,17 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>The value at a path, null where a link of it is missing.</summary>
 		public static object GetValue(ComponentList components, string path)
 		{
-			string[] names = path.Split('.');
-			object target = components.GetByID(names[0]);
-			for (int i = 1; i < names.Length && target != null; i++)
+			int first = path.IndexOf('.');
+			object root = components.GetByID(first < 0 ? path : path.Substring(0, first));
+			return first < 0 ? root : GetPath(root, path.Substring(first + 1));
+		}
+
+		/// <summary>The value of a property path of an object.</summary>
+		public static object GetPath(object target, string path)
+		{
+			foreach (string name in path.Split('.'))
 			{
-				PropertyInfo property = target.GetType().GetProperty(names[i]);
+				PropertyInfo property = target == null ? null : target.GetType().GetProperty(name);
 				target = property == null ? null : property.GetValue(target, null);
 			}
 			return target;
@@ -83,8 +89,15 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Sets the property at a path, converting text to its type; an empty text clears it.</summary>
 		public static void SetValue(ComponentList components, string path, object value)
 		{
+			int first = path.IndexOf('.');
+			if (first > 0)
+				SetPath(components.GetByID(path.Substring(0, first)), path.Substring(first + 1), value);
+		}
+
+		public static void SetPath(object root, string path, object value)
+		{
 			int last = path.LastIndexOf('.');
-			object target = last < 0 ? null : GetValue(components, path.Substring(0, last));
+			object target = last < 0 ? root : GetPath(root, path.Substring(0, last));
 			PropertyInfo property = target == null ? null : target.GetType().GetProperty(path.Substring(last + 1));
 			if (property == null || !property.CanWrite)
 				return;

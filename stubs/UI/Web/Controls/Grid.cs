@@ -40,9 +40,13 @@ namespace Welririx.UI.Web.Controls
 	{
 	}
 
+	/// <summary>A grid: it shows its GridState, kept in its applet's ClientPage, with a box to tick
+	/// each row (selected), a box to delete it, and a row of empty cells to add one. Its Rule
+	/// attribute names the rule its Apply button runs.</summary>
 	public class Grid : WebControl
 	{
 		readonly GridColumnCollection m_Columns = new GridColumnCollection();
+		GridState m_Own;
 
 		public Grid() : base(HtmlTextWriterTag.Table) { }
 
@@ -52,8 +56,24 @@ namespace Welririx.UI.Web.Controls
 		public bool SortAscending { get; set; }
 		public string KeyColumn { get; set; }
 
+		/// <summary>The grid's state: its applet's, or its own outside a page.</summary>
+		public GridState State
+		{
+			get
+			{
+				Page page = Page as Page;
+				if (page == null || page.Applet == null)
+					return m_Own ?? (m_Own = new GridState(this));
+				GridState state = page.Applet.Page.GetValue(ID) as GridState;
+				if (state == null)
+					page.Applet.Page.Values[ID] = state = new GridState(this);
+				state.Grid = this;
+				return state;
+			}
+		}
+
 		/// <summary>The rows shown.</summary>
-		public DataTable Data { get; private set; }
+		public DataTable Data { get { return State.Data; } }
 
 		public Result AddData(DataTable table)
 		{
@@ -63,11 +83,141 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Shows the table's rows, after the rows already shown when append is true.</summary>
 		public Result AddData(DataTable table, bool append)
 		{
-			if (append && Data != null)
-				Data.Merge(table);
-			else
-				Data = table;
-			return Result.Success;
+			return State.AddData(table, append);
+		}
+
+		protected override void OnLoad(System.EventArgs e)
+		{
+			base.OnLoad(e);
+			if (!Page.IsPostBack)
+				return;
+			GridState state = State;
+			state.SelectedRows.Clear();
+			state.AddedRows.Clear();
+			state.DeletedKeys.Clear();
+			string[] selected = Page.Request.Form.GetValues(UniqueID + "$sel") ?? new string[0];
+			string[] deleted = Page.Request.Form.GetValues(UniqueID + "$del") ?? new string[0];
+			for (int i = 0; state.Data != null && i < state.Data.Rows.Count; i++)
+			{
+				if (System.Array.IndexOf(selected, i.ToString()) >= 0)
+					state.SelectedRows.Add(state.Row(i));
+				if (System.Array.IndexOf(deleted, i.ToString()) >= 0)
+					state.DeletedKeys.Add(state.Row(i).Key);
+			}
+			GridState.GridRow added = new GridState.GridRow(null);
+			foreach (GridColumn column in m_Columns)
+			{
+				string value = Page.Request.Form[UniqueID + "$new$" + column.ID];
+				if (!string.IsNullOrEmpty(value))
+					added.Cells.Set(column.ID, value);
+			}
+			if (added.Cells.Count > 0)
+				state.AddedRows.Add(added);
+		}
+
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			GridState state = State;
+			writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+			writer.RenderBeginTag(HtmlTextWriterTag.Th);
+			writer.RenderEndTag();
+			foreach (GridColumn column in m_Columns)
+			{
+				writer.RenderBeginTag(HtmlTextWriterTag.Th);
+				writer.WriteEncodedText(column.Caption ?? column.ID);
+				writer.RenderEndTag();
+			}
+			writer.RenderEndTag();
+			for (int i = 0; state.Data != null && i < state.Data.Rows.Count; i++)
+			{
+				writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+				writer.RenderBeginTag(HtmlTextWriterTag.Td);
+				writer.Write("<input type=\"checkbox\" name=\"" + UniqueID + "$sel\" value=\"" + i + "\"/>");
+				writer.Write("<input type=\"checkbox\" title=\"delete\" name=\"" + UniqueID + "$del\" value=\"" + i + "\"/>");
+				writer.RenderEndTag();
+				foreach (GridColumn column in m_Columns)
+				{
+					DataColumn data = state.DataColumn(column);
+					writer.RenderBeginTag(HtmlTextWriterTag.Td);
+					writer.WriteEncodedText(data == null ? "" : state.Data.Rows[i][data].ToString());
+					writer.RenderEndTag();
+				}
+				writer.RenderEndTag();
+			}
+			if (Attributes["AllowAdd"] == "true")
+			{
+				writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+				writer.Write("<td>new</td>");
+				foreach (GridColumn column in m_Columns)
+					writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\"/></td>");
+				writer.RenderEndTag();
+			}
+		}
+	}
+
+	/// <summary>What a grid shows and posts back: its rows, and the rows ticked, added or marked for
+	/// deletion. A grid bound to a collection has it as its DataSource.</summary>
+	public class GridState
+	{
+		readonly ArrayList m_DeletedKeys = new ArrayList();
+		readonly List<GridRow> m_SelectedRows = new List<GridRow>();
+		readonly List<GridRow> m_AddedRows = new List<GridRow>();
+		readonly List<GridRow> m_UpdatedRows = new List<GridRow>();
+		readonly GridColumnCollection m_Columns;
+
+		public GridState(Grid grid)
+		{
+			Grid = grid;
+			ID = grid.ID;
+			m_Columns = grid.Columns;
+			KeyColumn = grid.KeyColumn;
+			Bind = grid.Attributes["Bind"];
+		}
+
+		public GridState(string id, DataTable data)
+		{
+			ID = id;
+			m_Columns = new GridColumnCollection();
+			Data = data;
+		}
+
+		public string ID { get; private set; }
+		public Grid Grid { get; internal set; }
+		public DataTable Data { get; private set; }
+		public object DataSource { get; set; }
+		/// <summary>The path of the component collection the grid shows, from its Bind attribute.</summary>
+		public string Bind { get; set; }
+		public string KeyColumn { get; set; }
+		public GridColumnCollection Columns { get { return Grid == null ? m_Columns : Grid.Columns; } }
+		public ArrayList DeletedKeys { get { return m_DeletedKeys; } }
+		public List<GridRow> SelectedRows { get { return m_SelectedRows; } }
+		public List<GridRow> AddedRows { get { return m_AddedRows; } }
+		public List<GridRow> UpdatedRows { get { return m_UpdatedRows; } }
+
+		/// <summary>The key of the first selected row, null when none is.</summary>
+		public object SelectedKey { get { return m_SelectedRows.Count == 0 ? null : m_SelectedRows[0].Key; } }
+
+		/// <summary>A row of the data, its cells named by column name and by grid column id.</summary>
+		public GridRow Row(int index)
+		{
+			DataRow row = Data.Rows[index];
+			string key = KeyColumn ?? (Data.PrimaryKey.Length > 0 ? Data.PrimaryKey[0].ColumnName : Data.Columns[0].ColumnName);
+			GridRow gridRow = new GridRow(row[key]);
+			foreach (DataColumn column in Data.Columns)
+				gridRow.Cells.Set(column.ColumnName, row[column]);
+			foreach (GridColumn column in Columns)
+			{
+				DataColumn data = DataColumn(column);
+				if (data != null && gridRow.Cells.IndexOf(column.ID) < 0)
+					gridRow.Cells.Set(column.ID, row[data]);
+			}
+			return gridRow;
+		}
+
+		/// <summary>Ticks a row, as the user does.</summary>
+		public void Select(int index)
+		{
+			m_SelectedRows.Add(Row(index));
 		}
 
 		/// <summary>The data column a grid column shows.</summary>
@@ -78,50 +228,10 @@ namespace Welririx.UI.Web.Controls
 			string name = column.Bind ?? column.ID;
 			foreach (DataColumn data in Data.Columns)
 			{
-				if (UseBindForId ? name == data.ExtendedProperties["CommonID"] as string : name == data.ColumnName)
+				if (Grid != null && Grid.UseBindForId ? name == data.ExtendedProperties["CommonID"] as string : name == data.ColumnName)
 					return data;
 			}
 			return Data.Columns[name];
-		}
-
-		protected override void RenderContents(HtmlTextWriter writer)
-		{
-			writer.RenderBeginTag(HtmlTextWriterTag.Tr);
-			foreach (GridColumn column in m_Columns)
-			{
-				writer.RenderBeginTag(HtmlTextWriterTag.Th);
-				writer.WriteEncodedText(column.Caption ?? column.ID);
-				writer.RenderEndTag();
-			}
-			writer.RenderEndTag();
-			if (Data == null)
-				return;
-			foreach (DataRow row in Data.Rows)
-			{
-				writer.RenderBeginTag(HtmlTextWriterTag.Tr);
-				foreach (GridColumn column in m_Columns)
-				{
-					DataColumn data = DataColumn(column);
-					writer.RenderBeginTag(HtmlTextWriterTag.Td);
-					writer.WriteEncodedText(data == null ? "" : row[data].ToString());
-					writer.RenderEndTag();
-				}
-				writer.RenderEndTag();
-			}
-		}
-	}
-
-	/// <summary>What a grid posts back: its selected and deleted row keys. It refills its grid.</summary>
-	public class GridState
-	{
-		readonly ArrayList m_DeletedKeys = new ArrayList();
-
-		public Grid Grid { get; private set; }
-		public ArrayList DeletedKeys { get { return m_DeletedKeys; } }
-
-		public GridState(Grid grid)
-		{
-			Grid = grid;
 		}
 
 		public Result AddData(DataTable table)
@@ -131,7 +241,18 @@ namespace Welririx.UI.Web.Controls
 
 		public Result AddData(DataTable table, bool append)
 		{
-			return Grid.AddData(table, append);
+			if (append && Data != null)
+				Data.Merge(table);
+			else
+				Data = table;
+			return Result.Success;
+		}
+
+		public Result ClearData()
+		{
+			Data = null;
+			m_SelectedRows.Clear();
+			return Result.Success;
 		}
 
 		/// <summary>Shows the grid again from its data.</summary>
@@ -139,9 +260,45 @@ namespace Welririx.UI.Web.Controls
 		{
 			return Result.Success;
 		}
+
+		public class GridRow
+		{
+			readonly GridCellCollection m_Cells = new GridCellCollection();
+
+			public GridRow(object key) { Key = key; }
+
+			public object Key { get; set; }
+			public GridCellCollection Cells { get { return m_Cells; } }
+		}
 	}
 
-	public class MenuCommandCollection : List<object>
+	public class GridCell
+	{
+		public string Name { get; set; }
+		public object Value { get; set; }
+	}
+
+	/// <summary>The cells of a row, by name or by position.</summary>
+	public class GridCellCollection : List<GridCell>
+	{
+		public GridCell this[string name] { get { int i = IndexOf(name); return i < 0 ? new GridCell { Name = name } : this[i]; } }
+
+		public int IndexOf(string name)
+		{
+			return FindIndex(delegate(GridCell cell) { return cell.Name == name; });
+		}
+
+		public void Set(string name, object value)
+		{
+			int i = IndexOf(name);
+			if (i < 0)
+				Add(new GridCell { Name = name, Value = value });
+			else
+				this[i].Value = value;
+		}
+	}
+
+	public class MenuCommandCollection : List<MenuCommand>
 	{
 	}
 

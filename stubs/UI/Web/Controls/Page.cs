@@ -1,14 +1,23 @@
 // Stand-in for the platform's page base (Welririx.UI.Web.Controls.Page). A page shows one applet,
-// found by the AppletID in its URL: on its first load it runs the applet's InitialLoad, on a
-// post-back it writes the posted values into the bound components, and before rendering it fills
-// the bound controls from the components, or goes to the page the applet turned to (its open
-// child's, or its parent's once it closed).
+// found by the AppletID in its URL: on its first load it runs the applet's InitialLoad; on a
+// post-back it writes the posted values into the bound components and the applet's ClientPage and
+// runs the rule of the control that posted. Before rendering it fills the controls from the
+// components and the ClientPage, or goes to the page the applet turned to (its open child's, its
+// modal window, or its parent's once it closed).
 using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
 
 namespace Welririx.UI.Web.Controls
 {
 	public class Page : System.Web.UI.Page
 	{
+		string m_SourceId, m_Rule;
+		object[] m_RuleArgs;
+		bool m_Close;
+
 		public string HeaderTitle { get; set; }
 		public VisualApplet Applet { get; private set; }
 
@@ -21,17 +30,74 @@ namespace Welririx.UI.Web.Controls
 			return applet.ViewPage + (applet.ViewPage.Contains("?") ? "&" : "?") + "AppletID=" + applet.AppletID;
 		}
 
-		protected override void OnLoad(EventArgs e)
+		/// <summary>Called by a control that posted: its applet rule runs once the posted values are in.</summary>
+		public void RaiseRule(Control source)
+		{
+			string rule = source is IAttributeAccessor ? ((IAttributeAccessor)source).GetAttribute("Rule") : null;
+			if (source is IButtonControl && ((IAttributeAccessor)source).GetAttribute("Close") == "true")
+				m_Close = true;
+			if (source is IButtonControl || Request.Form["__EVENTTARGET"] == source.UniqueID)
+				RaiseRule(source.ID, rule);
+		}
+
+		public void RaiseRule(string sourceId, string rule, params object[] args)
+		{
+			if (m_SourceId == null && !string.IsNullOrEmpty(rule))
+			{
+				m_SourceId = sourceId;
+				m_Rule = rule;
+				m_RuleArgs = args;
+			}
+		}
+
+		protected override void OnPreLoad(EventArgs e)
 		{
 			Applet = AppletSession.Current.Get(Request["AppletID"]);
 			if (Applet == null)
 				throw new InvalidOperationException("This page has no applet: open it from Default.aspx.");
 			Applet.CurrentPage = this;
-			if (IsPostBack)
-				Binding.Write(this, Applet.CompList);
-			else
+			foreach (TabPage tab in All<TabPage>(this))
+				tab.Reload();
+			base.OnPreLoad(e);
+		}
+
+		protected override void OnLoad(EventArgs e)
+		{
+			if (!IsPostBack)
 				Applet.LoadPage();
 			base.OnLoad(e);
+		}
+
+		protected override void OnLoadComplete(EventArgs e)
+		{
+			base.OnLoadComplete(e);
+			if (!IsPostBack)
+				return;
+			Binding.Write(this, Applet.CompList);
+			foreach (Control control in All<Control>(this))
+			{
+				object value = PostedValue(control);
+				if (value != null && control.ID != null)
+					Applet.Page.Values[control.ID] = value;
+			}
+			Applet.VContext.Page = this;
+			if (m_Rule != null)
+				Applet.RunRule(m_SourceId, m_Rule, m_RuleArgs);
+			if (m_Close)
+				Applet.CloseWindow();
+		}
+
+		static object PostedValue(Control control)
+		{
+			if (control is Grid)
+				return ((Grid)control).State;
+			if (control is ICheckBoxControl)
+				return ((ICheckBoxControl)control).Checked;
+			if (control is ListControl)
+				return ((ListControl)control).SelectedValue;
+			if (control is IEditableTextControl)
+				return ((ITextControl)control).Text;
+			return null;
 		}
 
 		protected override void OnPreRender(EventArgs e)
@@ -50,8 +116,86 @@ namespace Welririx.UI.Web.Controls
 				return;
 			}
 			Binding.Read(this, Applet.CompList);
+			ShowClientPage();
 			if (Header != null && !string.IsNullOrEmpty(HeaderTitle))
 				Title = HeaderTitle;
+		}
+
+		/// <summary>Shows the values, items and attributes that the applet's commands set, and its messages.</summary>
+		void ShowClientPage()
+		{
+			ClientPage client = Applet.Page;
+			foreach (Control control in All<Control>(this))
+			{
+				string id = control.ID;
+				if (id == null)
+					continue;
+				if (client.HasDropDown(id) && control is ListControl)
+				{
+					ListControl list = (ListControl)control;
+					list.Items.Clear();
+					foreach (DropDownSelection item in client.DropDown(id))
+						list.Items.Add(new ListItem(item.Text, item.Value));
+				}
+				if (client.Changed.Contains(id))
+					SetValue(control, client.GetValue(id));
+				if (client.HasAttributes(id))
+					SetAttributes(control, client.Attributes(id));
+				if (client.ValidationMessages.ContainsKey(id))
+					client.Messages.Add(Convert.ToString(client.ValidationMessages[id]));
+			}
+			if (client.Messages.Count > 0 && Form != null)
+			{
+				Form.Controls.AddAt(0, new LiteralControl("<div class=\"messages\"><p>" +
+					string.Join("</p><p>", client.Messages.ConvertAll(HttpUtility.HtmlEncode).ToArray()).Replace("\n", "<br/>") + "</p></div>"));
+			}
+			client.Changed.Clear();
+			client.Messages.Clear();
+			client.ValidationMessages.Clear();
+		}
+
+		static void SetValue(Control control, object value)
+		{
+			if (control is ICheckBoxControl)
+				((ICheckBoxControl)control).Checked = value is bool ? (bool)value : Convert.ToString(value) == "True";
+			else if (control is ListControl)
+			{
+				ListItem item = ((ListControl)control).Items.FindByValue(Convert.ToString(value));
+				if (item != null)
+					((ListControl)control).SelectedValue = item.Value;
+			}
+			else if (control is ITextControl)
+				((ITextControl)control).Text = Convert.ToString(value);
+		}
+
+		static void SetAttributes(Control control, System.Collections.Hashtable attributes)
+		{
+			foreach (System.Collections.DictionaryEntry attribute in attributes)
+			{
+				string name = (string)attribute.Key;
+				bool on = attribute.Value is bool ? (bool)attribute.Value : Convert.ToString(attribute.Value).ToLowerInvariant() == "true";
+				if (name == "visible")
+					control.Visible = on;
+				else if (name == "enabled" && control is WebControl)
+					((WebControl)control).Enabled = on;
+				else if (name == "disabled" && control is WebControl)
+					((WebControl)control).Enabled = !on;
+				else if (control is IAttributeAccessor)
+					((IAttributeAccessor)control).SetAttribute(name, Convert.ToString(attribute.Value));
+			}
+		}
+
+		/// <summary>Every control of a kind below the root.</summary>
+		public static List<T> All<T>(Control root) where T : Control
+		{
+			List<T> found = new List<T>();
+			foreach (Control control in root.Controls)
+			{
+				if (control is T)
+					found.Add((T)control);
+				found.AddRange(All<T>(control));
+			}
+			return found;
 		}
 	}
 }

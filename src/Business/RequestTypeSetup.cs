@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Welririx.Core;
+using Welririx.Core.AccessControl;
+using Welririx.Core.Business;
+using Welririx.Core.Data;
+using Welririx.Resources;
+
+namespace Welririx.CRM
+{
+	/// <summary>How an output (work order, case, inspection, one-off charge) is made from a request.</summary>
+	public enum HowToCreateBusObj { Nothing = 0, None = 1, Prompt = 2, Auto = 3, Ask = 4, Default = 5, DoOverride = 6 }
+
+	/// <summary>When an output is made: on the request's first save, its inspection or its resolution.</summary>
+	public enum WhenToCreateBusObj { InitialSave = 0, Inspection = 1, Resolution = 2 }
+
+	#region categories
+	public interface IRequestTypeCategoryBase : IComponent
+	{
+		int CategoryKey { get; set; }
+		string CategoryName { get; set; }
+	}
+
+	public interface IRequestTypeCategory : IRequestTypeCategoryBase
+	{
+		IRequestTypeCategory ParentCategory { get; set; }
+		Result Clear();
+		bool IsCategoryNameUnique();
+		Result SearchByName(string keyword, out DataSet rows);
+	}
+
+	/// <summary>A folder of the request type tree; the root category has the key 1.</summary>
+	[Table("PROBCAT")]
+	public class RequestTypeCategory : Component, IRequestTypeCategory
+	{
+		RequestTypeCategory m_Parent;
+
+		[Column("CATKEY", Key = true)]
+		public int CategoryKey { get; set; }
+
+		[Column("CATEGORY", ID = true)]
+		public string CategoryName { get; set; }
+
+		[Column("PARENT")]
+		public IRequestTypeCategory ParentCategory
+		{
+			get { return m_Parent ?? (m_Parent = new RequestTypeCategory { AutoLoad = false }); }
+			set { m_Parent = value as RequestTypeCategory; }
+		}
+
+		/// <summary>False when another category has this name, whatever its case.</summary>
+		public bool IsCategoryNameUnique()
+		{
+			Dictionary<string, object> parameters = new Dictionary<string, object>();
+			parameters["@name"] = (CategoryName ?? "").Trim();
+			parameters["@key"] = CategoryKey;
+			return Convert.ToInt32(Provider.Scalar("SELECT COUNT(*) FROM PROBCAT WHERE UPPER(TRIM(CATEGORY)) = UPPER(@name) AND CATKEY <> @key", parameters)) == 0;
+		}
+
+		/// <summary>The categories whose name holds the keyword: CATKEY, PARENT.</summary>
+		public Result SearchByName(string keyword, out DataSet rows)
+		{
+			return Search("SELECT CATKEY, PARENT FROM PROBCAT WHERE CATEGORY LIKE @kw AND CATKEY <> 1", keyword, out rows);
+		}
+	}
+
+	public interface IRequestTypeCategoryCollectionBase : IComponentCollection
+	{
+		int ParentCategory { get; set; }
+	}
+
+	public interface IRequestTypeCategoryCollection : IRequestTypeCategoryCollectionBase
+	{
+	}
+
+	public class RequestTypeCategoryCollection : ComponentCollection<RequestTypeCategory>, IRequestTypeCategoryCollection
+	{
+		/// <summary>When set, Load finds the categories directly under this one.</summary>
+		public int ParentCategory { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("RequestTypeCategory.ParentCategory", ParentCategory);
+		}
+	}
+	#endregion
+
+	#region request types
+	public interface IServiceRequestTypeBase : IComponent
+	{
+		int RequestTypeKey { get; set; }
+		string RequestType { get; set; }
+		string RequestDescription { get; set; }
+	}
+
+	public interface IServiceRequestTypeCollectionBase : IComponentCollection
+	{
+		int Category { get; set; }
+	}
+
+	public interface IServiceRequestTypeCollection : IServiceRequestTypeCollectionBase
+	{
+	}
+
+	public class ServiceRequestTypeCollection : ComponentCollection<ServiceRequestType>, IServiceRequestTypeCollection
+	{
+		/// <summary>When set, Load finds the types of this category.</summary>
+		public int Category { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("ServiceRequestType.Category", Category);
+		}
+	}
+
+	/// <summary>The request-type parameters that every type not overriding them follows: one row, key 1.</summary>
+	public interface IServiceRequestTypeGlobalSetting : IComponent
+	{
+		bool CheckDuplicateRequest { get; set; }
+		bool SameRequestType { get; set; }
+		bool CheckDuplicateLocalOnly { get; set; }
+		int CreatedInLastXMin { get; set; }
+		double SearchRadius { get; set; }
+		bool NotifyCustomerForSRProgress { get; set; }
+		Welririx.Core.Correspondence.ICorrespondenceProcessSetup CorrespondenceProcessSetup { get; set; }
+		Result LoadGlobalSettingsInstance();
+	}
+
+	[Table("PROBGLOBAL")]
+	public class ServiceRequestTypeGlobalSetting : Component, IServiceRequestTypeGlobalSetting
+	{
+		Welririx.Core.Correspondence.CorrespondenceProcessSetup m_Setup;
+
+		[Column("GLOBALKEY", Key = true)]
+		public int GlobalSettingKey { get; set; }
+		[Column("CHKDUP")]
+		public bool CheckDuplicateRequest { get; set; }
+		[Column("SAMETYPE")]
+		public bool SameRequestType { get; set; }
+		[Column("LOCALONLY")]
+		public bool CheckDuplicateLocalOnly { get; set; }
+		[Column("LASTXMIN")]
+		public int CreatedInLastXMin { get; set; }
+		[Column("RADIUS")]
+		public double SearchRadius { get; set; }
+		[Column("NOTIFYCUST")]
+		public bool NotifyCustomerForSRProgress { get; set; }
+		[Column("CORRSETUP")]
+		public Welririx.Core.Correspondence.ICorrespondenceProcessSetup CorrespondenceProcessSetup
+		{
+			get { return m_Setup ?? (m_Setup = new Welririx.Core.Correspondence.CorrespondenceProcessSetup()); }
+			set { m_Setup = value as Welririx.Core.Correspondence.CorrespondenceProcessSetup; }
+		}
+
+		public Result LoadGlobalSettingsInstance()
+		{
+			GlobalSettingKey = 1;
+			return LoadByKey();
+		}
+	}
+	#endregion
+
+	#region detail pages
+	/// <summary>A page of extra fields shown for a request (its ClassName is the page's file).</summary>
+	public interface IDetailPage : IComponent
+	{
+		int DetailPageKey { get; set; }
+		string ClassName { get; set; }
+		string ClassDescription { get; set; }
+		DateTime EffectiveDate { get; set; }
+		DateTime ExpireDate { get; set; }
+		string DisplayOrder { get; set; }
+		string TabPaneID { get; set; }
+		IAccessItem AccessIDView { get; set; }
+		Result Clear();
+	}
+
+	[Table("DETAILPAGE")]
+	public class DetailPage : Component, IDetailPage
+	{
+		AccessItem m_Access;
+		string m_TabPaneID = "";
+
+		[Column("DPKEY", Key = true)]
+		public int DetailPageKey { get; set; }
+		[Column("CLASSNAME", ID = true)]
+		public string ClassName { get; set; }
+		[Column("CLASSDESC")]
+		public string ClassDescription { get; set; }
+		[Column("EFFDATE")]
+		public DateTime EffectiveDate { get; set; }
+		[Column("EXPDATE")]
+		public DateTime ExpireDate { get; set; }
+		[Column("DISPORDER")]
+		public string DisplayOrder { get; set; }
+		[Column("TABPANE")]
+		public string TabPaneID { get { return m_TabPaneID; } set { m_TabPaneID = value ?? ""; } }
+		[Column("ACCESSVIEW")]
+		public IAccessItem AccessIDView
+		{
+			get { return m_Access ?? (m_Access = new AccessItem()); }
+			set { m_Access = value as AccessItem; }
+		}
+	}
+
+	public interface IDetailPageCollection : IComponentCollection
+	{
+	}
+
+	public class DetailPageCollection : ComponentCollection<DetailPage>, IDetailPageCollection
+	{
+	}
+
+	/// <summary>The link of a request type to one of its detail pages.</summary>
+	public interface IServiceRequestTypeDetailPage : IComponent
+	{
+		IServiceRequestType ServiceRequestType { get; set; }
+		IDetailPage DetailPageKey { get; set; }
+	}
+
+	[Table("PROBDETAILPAGE")]
+	public class ServiceRequestTypeDetailPage : Component, IServiceRequestTypeDetailPage
+	{
+		ServiceRequestType m_Type;
+		DetailPage m_Page;
+
+		[Column("PDPKEY", Key = true)]
+		public int ServiceRequestTypeDetailPageKey { get; set; }
+		[Column("PROBKEY")]
+		public IServiceRequestType ServiceRequestType
+		{
+			get { return m_Type ?? (m_Type = new ServiceRequestType { AutoLoad = false }); }
+			set { m_Type = value as ServiceRequestType; }
+		}
+		[Column("DPKEY")]
+		public IDetailPage DetailPageKey
+		{
+			get { return m_Page ?? (m_Page = new DetailPage()); }
+			set { m_Page = value as DetailPage; }
+		}
+	}
+
+	public interface IServiceRequestTypeDetailPageCollection : IComponentCollection
+	{
+		int ServiceRequestType { get; set; }
+		Result Add(IServiceRequestTypeDetailPage link);
+	}
+
+	public class ServiceRequestTypeDetailPageCollection : ComponentCollection<ServiceRequestTypeDetailPage>, IServiceRequestTypeDetailPageCollection
+	{
+		/// <summary>When set, Load finds the links of this request type.</summary>
+		public int ServiceRequestType { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("ServiceRequestTypeDetailPage.ServiceRequestType", ServiceRequestType);
+		}
+
+		public Result Add(IServiceRequestTypeDetailPage link)
+		{
+			return Add((ServiceRequestTypeDetailPage)link);
+		}
+	}
+	#endregion
+
+	#region mailing list, impacts and severities
+	/// <summary>An employee who gets the e-mail notices of a request type.</summary>
+	public interface IServiceRequestTypeMailingList : IComponent
+	{
+		int ServiceRequestTypeMailingListKey { get; set; }
+		IEmployee Employee { get; }
+	}
+
+	[Table("PROBMAIL")]
+	public class ServiceRequestTypeMailingList : Component, IServiceRequestTypeMailingList
+	{
+		readonly Employee m_Employee = new Employee();
+
+		[Column("MAILKEY", Key = true)]
+		public int ServiceRequestTypeMailingListKey { get; set; }
+		[Column("PROBKEY")]
+		public int RequestTypeKey { get; set; }
+		[Column("EMPID")]
+		public IEmployee Employee { get { return m_Employee; } }
+	}
+
+	public interface IServiceRequestTypeMailingListCollection : IComponentCollection
+	{
+	}
+
+	public class ServiceRequestTypeMailingListCollection : ComponentCollection<ServiceRequestTypeMailingList>, IServiceRequestTypeMailingListCollection
+	{
+	}
+
+	public interface IServiceRequestImpact : IComponent
+	{
+		string Code { get; set; }
+	}
+
+	/// <summary>An impact a request of a type can have, by code.</summary>
+	[Table("PROBIMPACT")]
+	public class ServiceRequestImpact : Component, IServiceRequestImpact
+	{
+		[Column("IMPACTKEY", Key = true)]
+		public int ImpactKey { get; set; }
+		[Column("PROBKEY")]
+		public int RequestTypeKey { get; set; }
+		[Column("CODE")]
+		public string Code { get; set; }
+		[Column("DESCRIPTION")]
+		public string Description { get; set; }
+	}
+
+	public interface IServiceRequestImpactCollection : IComponentCollection
+	{
+	}
+
+	public class ServiceRequestImpactCollection : ComponentCollection<ServiceRequestImpact>, IServiceRequestImpactCollection
+	{
+	}
+
+	public interface IServiceRequestSeverity : IComponent
+	{
+		string Code { get; set; }
+	}
+
+	/// <summary>A severity a request of a type can have, by code.</summary>
+	[Table("PROBSEVERITY")]
+	public class ServiceRequestSeverity : Component, IServiceRequestSeverity
+	{
+		[Column("SEVERITYKEY", Key = true)]
+		public int SeverityKey { get; set; }
+		[Column("PROBKEY")]
+		public int RequestTypeKey { get; set; }
+		[Column("CODE")]
+		public string Code { get; set; }
+		[Column("DESCRIPTION")]
+		public string Description { get; set; }
+	}
+
+	public interface IServiceRequestSeverityCollection : IComponentCollection
+	{
+	}
+
+	public class ServiceRequestSeverityCollection : ComponentCollection<ServiceRequestSeverity>, IServiceRequestSeverityCollection
+	{
+	}
+	#endregion
+}

@@ -1,0 +1,191 @@
+// Stand-in for the platform's client commands (Welririx.UI.Web.Controls.Cmd…): what an applet asks
+// the browser to do to its controls. Each one changes the applet's ClientPage, which the web page
+// then shows.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Welririx.UI.Web.Controls
+{
+	public abstract class Command
+	{
+		internal abstract void Apply(ClientPage page);
+	}
+
+	public class CmdSetControlValue : Command
+	{
+		readonly string m_Id; readonly object m_Value;
+		public CmdSetControlValue(string id, object value) { m_Id = id; m_Value = value; }
+		internal override void Apply(ClientPage page) { page.SetValue(m_Id, m_Value); }
+	}
+
+	/// <summary>Sets an attribute of a control: "visible", "enabled", "disabled", "Required", …</summary>
+	public class CmdSetControlAttribute : Command
+	{
+		readonly string m_Id; readonly string m_Name; readonly object m_Value;
+		public CmdSetControlAttribute(string id, string name, object value) { m_Id = id; m_Name = name; m_Value = value; }
+		internal override void Apply(ClientPage page) { page.Attributes(m_Id)[m_Name.ToLowerInvariant()] = m_Value; }
+	}
+
+	public class CmdSetValidationMsg : Command
+	{
+		readonly string m_Id; readonly string m_Message;
+		public CmdSetValidationMsg(string id, string message) { m_Id = id; m_Message = message; }
+		internal override void Apply(ClientPage page) { page.ValidationMessages[m_Id] = m_Message; }
+	}
+
+	public class CmdAddDropDownSelection : Command
+	{
+		readonly string m_Id; readonly string m_Text; readonly string m_Value;
+		public CmdAddDropDownSelection(string id, string text, string value) { m_Id = id; m_Text = text; m_Value = value; }
+		internal override void Apply(ClientPage page) { page.DropDown(m_Id).Add(new DropDownSelection { Text = m_Text, Value = m_Value }); }
+	}
+
+	public class CmdClearDropDownBox : Command
+	{
+		readonly string m_Id;
+		public CmdClearDropDownBox(string id) { m_Id = id; }
+		internal override void Apply(ClientPage page) { page.DropDown(m_Id).Clear(); }
+	}
+
+	#region tree
+	/// <summary>Adds a node under a parent node, replacing one of the same id.</summary>
+	public class CmdAddTreeNode : Command
+	{
+		readonly string m_Tree; readonly string m_Parent; readonly TreeNodeWeb m_Node;
+		public CmdAddTreeNode(string treeId, string parentId, TreeNodeWeb node) { m_Tree = treeId; m_Parent = parentId; m_Node = node; }
+		internal override void Apply(ClientPage page)
+		{
+			TreeNodeWeb parent = page.Tree(m_Tree, m_Parent).Find(m_Parent);
+			if (parent == null)
+				return;
+			parent.Remove(m_Node.ID);
+			parent.Children.Add(m_Node);
+			parent.Expanded = true;
+			parent.HasNoMoreNodes = false;
+		}
+	}
+
+	/// <summary>Replaces a node by another, keeping its children.</summary>
+	public class CmdTreeReplaceNode : Command
+	{
+		readonly string m_Tree; readonly string m_Id; readonly TreeNodeWeb m_Node;
+		public CmdTreeReplaceNode(string treeId, string nodeId, TreeNodeWeb node) { m_Tree = treeId; m_Id = nodeId; m_Node = node; }
+		internal override void Apply(ClientPage page)
+		{
+			TreeNodeWeb old = page.Tree(m_Tree, m_Id).Find(m_Id);
+			if (old == null)
+				return;
+			old.ID = m_Node.ID;
+			old.Text = m_Node.Text;
+			old.IconUrl = m_Node.IconUrl;
+			old.ContextMenu.Clear();
+			old.ContextMenu.AddRange(m_Node.ContextMenu);
+		}
+	}
+
+	/// <summary>Removes a node's children, so that it can be filled again.</summary>
+	public class CmdResetNode : Command
+	{
+		readonly string m_Tree; readonly string m_Id;
+		public CmdResetNode(string treeId, string nodeId) { m_Tree = treeId; m_Id = nodeId; }
+		internal override void Apply(ClientPage page)
+		{
+			TreeNodeWeb node = page.Tree(m_Tree, m_Id).Find(m_Id);
+			if (node != null)
+				node.Children.Clear();
+		}
+	}
+
+	/// <summary>Marks a node as a leaf: it shows no expander.</summary>
+	public class CmdNoMoreTreeNodes : Command
+	{
+		readonly string m_Tree; readonly string m_Id;
+		public CmdNoMoreTreeNodes(string treeId, string nodeId) { m_Tree = treeId; m_Id = nodeId; }
+		internal override void Apply(ClientPage page)
+		{
+			TreeNodeWeb node = page.Tree(m_Tree, m_Id).Find(m_Id);
+			if (node != null)
+				node.HasNoMoreNodes = true;
+		}
+	}
+
+	public class CmdTreeExpandNode : Command
+	{
+		readonly string m_Tree; readonly string m_Id;
+		public CmdTreeExpandNode(string treeId, string nodeId) { m_Tree = treeId; m_Id = nodeId; }
+		internal override void Apply(ClientPage page)
+		{
+			TreeNodeWeb node = page.Tree(m_Tree, m_Id).Find(m_Id);
+			if (node != null)
+				node.Expanded = true;
+		}
+	}
+
+	public class CmdAddTreeContextMenuCommands : Command
+	{
+		readonly string m_Tree; readonly string m_Id; readonly bool m_Append; readonly MenuCommandCollection m_Commands;
+		public CmdAddTreeContextMenuCommands(string treeId, string nodeId, bool append, MenuCommandCollection commands) { m_Tree = treeId; m_Id = nodeId; m_Append = append; m_Commands = commands; }
+		internal override void Apply(ClientPage page)
+		{
+			TreeNodeWeb node = page.Tree(m_Tree, m_Id).Find(m_Id);
+			if (node == null)
+				return;
+			if (!m_Append)
+				node.ContextMenu.Clear();
+			node.ContextMenu.AddRange(m_Commands);
+		}
+	}
+	#endregion
+
+	/// <summary>A node of a tree: its id, text, icon, menu of applet rules and children.</summary>
+	public class TreeNodeWeb
+	{
+		readonly MenuCommandCollection m_ContextMenu = new MenuCommandCollection();
+		readonly List<TreeNodeWeb> m_Children = new List<TreeNodeWeb>();
+
+		public TreeNodeWeb(string id, string text) { ID = id; Text = text; }
+
+		public string ID { get; set; }
+		public string Text { get; set; }
+		public string IconUrl { get; set; }
+		public bool IsSortedByText { get; set; }
+		public bool Expanded { get; set; }
+		public bool HasNoMoreNodes { get; set; }
+		public MenuCommandCollection ContextMenu { get { return m_ContextMenu; } }
+		public List<TreeNodeWeb> Children { get { return m_Children; } }
+
+		/// <summary>This node or the node of that id below it.</summary>
+		public TreeNodeWeb Find(string id)
+		{
+			if (ID == id)
+				return this;
+			foreach (TreeNodeWeb child in m_Children)
+			{
+				TreeNodeWeb found = child.Find(id);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		internal void Remove(string id)
+		{
+			m_Children.RemoveAll(delegate(TreeNodeWeb child) { return child.ID == id; });
+		}
+	}
+
+	/// <summary>What a tree posts: the node the user acted on (expanded, or opened its menu).</summary>
+	public class TreeSelectionState
+	{
+		public TreeSelectionState(string actionNodeId) { ActionNodeId = actionNodeId; }
+		public string ActionNodeId { get; private set; }
+	}
+
+	/// <summary>An entry of a menu: its text and the applet rule it runs.</summary>
+	public class MenuCommand
+	{
+		public MenuCommand(string text, string rule) { Text = text; Rule = rule; }
+		public string Text { get; set; }
+		public string Rule { get; set; }
+	}
+}

@@ -1,0 +1,124 @@
+// Stand-ins for the platform's tree and tab controls (Welririx.UI.Web.Controls). The tree shows the
+// nodes its applet's commands put in the applet's ClientPage: a node's text selects it, "+" expands
+// it (the tree's Rule, e.g. GetChildNodes) and each entry of its menu runs that applet rule. A tab
+// page shows the user control its applet loaded into it; its header runs its Method.
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Welririx.Core;
+
+namespace Welririx.UI.Web.Controls
+{
+	public class Tree : WebControl, IPostBackEventHandler
+	{
+		public Tree() : base(HtmlTextWriterTag.Div) { }
+
+		/// <summary>The id of the root node.</summary>
+		public string RootId { get; set; }
+		public string RootText { get; set; }
+
+		TreeNodeWeb Root
+		{
+			get
+			{
+				TreeNodeWeb root = ((Page)Page).Applet.Page.Tree(ID, RootId ?? "Root");
+				if (RootText != null)
+					root.Text = RootText;
+				return root;
+			}
+		}
+
+		/// <summary>Arguments: "select|node", "expand|node" or "rule|node|Method".</summary>
+		public void RaisePostBackEvent(string argument)
+		{
+			string[] parts = argument.Split('|');
+			Page page = (Page)Page;
+			page.Applet.Page.SetValue(ID, new TreeSelectionState(parts[1]));
+			if (parts[0] == "expand")
+				page.RaiseRule(ID, Attributes["Rule"]);
+			else if (parts[0] == "rule")
+				page.RaiseRule(ID, parts[2]);
+		}
+
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			TreeSelectionState selected = ((Page)Page).Applet.Page.GetValue(ID) as TreeSelectionState;
+			RenderNode(writer, Root, selected == null ? null : selected.ActionNodeId);
+		}
+
+		void RenderNode(HtmlTextWriter writer, TreeNodeWeb node, string selectedId)
+		{
+			writer.RenderBeginTag(HtmlTextWriterTag.Ul);
+			writer.RenderBeginTag(HtmlTextWriterTag.Li);
+			if (!node.HasNoMoreNodes && node.Children.Count == 0)
+				Link(writer, "expand|" + node.ID, "+");
+			writer.Write(node.ID == selectedId ? "<b>" : "");
+			Link(writer, "select|" + node.ID, node.Text);
+			writer.Write(node.ID == selectedId ? "</b>" : "");
+			foreach (MenuCommand command in node.ContextMenu)
+				Link(writer, "rule|" + node.ID + "|" + command.Rule, "[" + command.Text + "]");
+			System.Collections.Generic.List<TreeNodeWeb> children = new System.Collections.Generic.List<TreeNodeWeb>(node.Children);
+			if (node.IsSortedByText || children.Exists(delegate(TreeNodeWeb child) { return child.IsSortedByText; }))
+				children.Sort(delegate(TreeNodeWeb a, TreeNodeWeb b) { return string.Compare(a.Text, b.Text, System.StringComparison.OrdinalIgnoreCase); });
+			foreach (TreeNodeWeb child in children)
+				RenderNode(writer, child, selectedId);
+			writer.RenderEndTag();
+			writer.RenderEndTag();
+		}
+
+		void Link(HtmlTextWriter writer, string argument, string text)
+		{
+			writer.AddAttribute(HtmlTextWriterAttribute.Href, Page.ClientScript.GetPostBackClientHyperlink(this, argument, true));
+			writer.RenderBeginTag(HtmlTextWriterTag.A);
+			writer.WriteEncodedText(text);
+			writer.RenderEndTag();
+			writer.Write(" ");
+		}
+	}
+
+	/// <summary>A set of tab pages, drawn one under another.</summary>
+	public class TabPane : Panel
+	{
+	}
+
+	/// <summary>A tab: its Moniker and Method name the applet rule that fills it when opened.</summary>
+	public class TabPage : Panel, IPostBackEventHandler
+	{
+		public string Moniker { get; set; }
+		public string Method { get; set; }
+		public string AppletId { get; set; }
+		public string Caption { get; set; }
+
+		/// <summary>Shows a user control in the tab, on this request and the ones after it.</summary>
+		public Result LoadContent(string url)
+		{
+			((Page)Page).Applet.Page.Tabs[ID] = url;
+			Controls.Clear();
+			Controls.Add(Page.LoadControl(url));
+			return Result.Success;
+		}
+
+		/// <summary>Loads again what was loaded into the tab before.</summary>
+		internal void Reload()
+		{
+			string url;
+			if (((Page)Page).Applet.Page.Tabs.TryGetValue(ID, out url) && Controls.Count == 0)
+				Controls.Add(Page.LoadControl(url));
+		}
+
+		public void RaisePostBackEvent(string argument)
+		{
+			((Page)Page).RaiseRule(Parent.ID, Method, ID);
+		}
+
+		protected override void Render(HtmlTextWriter writer)
+		{
+			writer.RenderBeginTag(HtmlTextWriterTag.H3);
+			writer.AddAttribute(HtmlTextWriterAttribute.Href, Page.ClientScript.GetPostBackClientHyperlink(this, "", true));
+			writer.RenderBeginTag(HtmlTextWriterTag.A);
+			writer.WriteEncodedText(Caption ?? ID);
+			writer.RenderEndTag();
+			writer.RenderEndTag();
+			base.Render(writer);
+		}
+	}
+}

@@ -1,0 +1,302 @@
+// Stand-in for the platform's applets, continued: the applet's side of its pages. Its ClientPage
+// (Page) holds what the browser shows; VContext tells which control raised the rule that runs;
+// messages, validation, local strings, tab contents and grids bound to component collections.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Web.UI;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.UI.Web.Controls;
+
+namespace Welririx.UI.Web
+{
+	/// <summary>The context of the rule that runs: the control that raised it and the page.</summary>
+	public class VisualContext
+	{
+		public string SourceID { get; set; }
+		public string InstanceId { get; set; }
+		public System.Web.UI.Page Page { get; set; }
+		public Hashtable ControlValues { get; set; }
+	}
+
+	public abstract partial class VisualApplet
+	{
+		readonly ClientPage m_Page = new ClientPage();
+		readonly VisualContext m_Context = new VisualContext();
+		readonly Stack<string> m_Windows = new Stack<string>();
+
+		/// <summary>What the client shows of this applet's controls.</summary>
+		public ClientPage Page { get { return m_Page; } }
+
+		public VisualContext VContext
+		{
+			get
+			{
+				m_Context.InstanceId = AppletID;
+				m_Context.ControlValues = m_Page.Values;
+				return m_Context;
+			}
+		}
+
+		public bool IsClean { get; set; }
+
+		/// <summary>Runs the public method a control names as its rule, as a post from that control does.</summary>
+		public Result RunRule(string sourceId, string rule, params object[] args)
+		{
+			VContext.SourceID = sourceId;
+			foreach (MethodInfo method in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+			{
+				ParameterInfo[] parameters = method.GetParameters();
+				if (method.Name != rule || method.ReturnType != typeof(Result))
+					continue;
+				if (parameters.Length == 0)
+					return (Result)method.Invoke(this, null);
+				if (parameters.Length == 1 && parameters[0].ParameterType == typeof(object[]))
+					return (Result)method.Invoke(this, new object[] { args ?? new object[0] });
+				if (parameters.Length == 1)
+					return (Result)method.Invoke(this, new object[] { args != null && args.Length > 0 ? args[0] : null });
+			}
+			return new Result(1, ResultSeverity.Error, GetType().FullName + " has no rule " + rule + ".");
+		}
+
+		#region controls
+		public Control FindControl(string id)
+		{
+			return CurrentPage == null ? null : Binding.Find(CurrentPage, id);
+		}
+
+		public T FindControl<T>(string id) where T : Control
+		{
+			return FindControl(id) as T;
+		}
+
+		/// <summary>Control ids are plain: one page holds one control of an id.</summary>
+		public string GetDecoratedName(string id)
+		{
+			return id;
+		}
+
+		/// <summary>The value of the first control whose id contains the text; null when none has one.</summary>
+		public object GetControlValueContaining(string part)
+		{
+			foreach (DictionaryEntry entry in m_Page.Values)
+			{
+				if (((string)entry.Key).Contains(part))
+					return entry.Value;
+			}
+			return null;
+		}
+
+		public object GetControlValContaining(string part)
+		{
+			return GetControlValueContaining(part);
+		}
+
+		public Result SetControlValue(string id, object value)
+		{
+			return m_Page.AddCommand(new CmdSetControlValue(id, value));
+		}
+
+		/// <summary>Sets the value of the control whose id contains the text.</summary>
+		public Result SetControlValueContaining(string part, object value)
+		{
+			foreach (string id in m_Page.Values.Keys)
+			{
+				if (id.Contains(part))
+					return SetControlValue(id, value);
+			}
+			return SetControlValue(part, value);
+		}
+
+		public Result SetControlAttribute(string id, string name, object value)
+		{
+			return m_Page.AddCommand(new CmdSetControlAttribute(id, name, value));
+		}
+
+		/// <summary>Shows a user control in a container of the page (a tab page or other holder).</summary>
+		public Result SwapView(string containerId, string url)
+		{
+			return FillTab(null, containerId, url);
+		}
+
+		/// <summary>Opens the lookup of another module's field; its pick is set at the bound path.</summary>
+		public Result SystemPopupSearch(string moniker, string path)
+		{
+			SaveStateValue("SystemPopupPath", path);
+			return CallChildApplet(moniker + "LookupApplet", new EventDelegate(SystemPopupClosed), path);
+		}
+
+		public Result SystemPopupClosed(params object[] values)
+		{
+			string path = GetStateValue("SystemPopupPath") as string;
+			if (path != null && values != null && values.Length > 0)
+				Binding.SetValue(CompList, path, values[0]);
+			return Result.Success;
+		}
+
+		/// <summary>Loads a user control into a tab page of the page shown, and on its later requests.</summary>
+		public Result FillTab(string tabPaneId, string tabPageId, string url)
+		{
+			TabPage tab = FindControl(tabPageId) as TabPage;
+			if (tab != null)
+				return tab.LoadContent(url);
+			m_Page.Tabs[tabPageId] = url;
+			return Result.Success;
+		}
+		#endregion
+
+		#region windows and messages
+		/// <summary>Closes the window the applet opened over its page; a rule name given runs on the
+		/// page below. When no window is open, the applet itself closes.</summary>
+		public Result CloseModalView(params object[] values)
+		{
+			if (m_Windows.Count == 0)
+				return CloseView(values);
+			ViewPage = m_Windows.Pop();
+			string rule = values != null && values.Length == 1 ? values[0] as string : null;
+			return rule == null ? Result.Success : RunRule(null, rule);
+		}
+
+		/// <summary>Closes the window over the applet's page without a rule: its Cancel.</summary>
+		public Result CloseWindow()
+		{
+			if (m_Windows.Count > 0)
+				ViewPage = m_Windows.Pop();
+			return Result.Success;
+		}
+
+		public Result OpenMessageBox(string text)
+		{
+			m_Page.Messages.Add(text);
+			return Result.Success;
+		}
+
+		public Result OpenErrorBox(Exception e)
+		{
+			return OpenMessageBox(e.Message);
+		}
+
+		public void SetValidationMessage(string id, string message)
+		{
+			m_Page.AddCommand(new CmdSetValidationMsg(id, message));
+		}
+
+		/// <summary>False when a control that the markup marks Required="true" is empty.</summary>
+		public bool ValidatePageControls()
+		{
+			bool valid = true;
+			foreach (Control control in CurrentPage == null ? new List<Control>() : Controls.Page.All<Control>(CurrentPage))
+			{
+				IAttributeAccessor attributes = control as IAttributeAccessor;
+				if (attributes != null && attributes.GetAttribute("Required") == "true" && control is ITextControl && ((ITextControl)control).Text.Trim() == "")
+				{
+					valid = false;
+					SetValidationMessage(control.ID, control.ID + " is required.");
+				}
+			}
+			return valid;
+		}
+
+		/// <summary>A text of the module's strings file, with {0}… filled.</summary>
+		public string LoadLocalString(string key, params object[] args)
+		{
+			string text = LocalStrings.Get(key);
+			return args == null || args.Length == 0 ? text : string.Format(text, args);
+		}
+		#endregion
+
+		#region grids bound to component collections
+		/// <summary>Adds a grid's new rows to the collection it shows, then shows it again.</summary>
+		protected virtual Result AddGridRows(GridState grid)
+		{
+			IComponentCollection collection = grid.DataSource as IComponentCollection;
+			if (collection == null)
+				return Result.Success;
+			foreach (GridState.GridRow row in grid.AddedRows)
+			{
+				IComponent item = collection.NewItem();
+				foreach (GridColumn column in grid.Columns)
+				{
+					if (column.Bind != null && row.Cells.IndexOf(column.ID) >= 0)
+						Binding.SetPath(item, column.Bind, row.Cells[column.ID].Value);
+				}
+			}
+			grid.AddedRows.Clear();
+			return UpdateGridStates();
+		}
+
+		/// <summary>Deletes the rows marked for deletion from the collection a grid shows, and their records.</summary>
+		protected Result DeleteGridRows(GridState grid)
+		{
+			Result result = Result.Success;
+			IComponentCollection collection = grid.DataSource as IComponentCollection;
+			if (collection == null)
+				return result;
+			foreach (object key in grid.DeletedKeys)
+			{
+				foreach (IComponent item in new ArrayList(collection.Items))
+				{
+					if (Convert.ToString(Binding.GetPath(item, grid.KeyColumn)) == Convert.ToString(key))
+					{
+						result += item.Delete();
+						collection.Remove(item);
+					}
+				}
+			}
+			grid.DeletedKeys.Clear();
+			return result + UpdateGridStates();
+		}
+
+		/// <summary>Applies the rows added to and deleted from each bound grid.</summary>
+		protected Result SaveGridData()
+		{
+			Result result = Result.Success;
+			foreach (GridState grid in BoundGrids())
+			{
+				if (grid.AddedRows.Count > 0)
+					result += AddGridRows(grid);
+				if (grid.DeletedKeys.Count > 0)
+					result += DeleteGridRows(grid);
+			}
+			return result;
+		}
+
+		/// <summary>Shows every bound grid again from its collection.</summary>
+		protected Result UpdateGridStates()
+		{
+			foreach (GridState grid in BoundGrids())
+			{
+				grid.DataSource = Binding.GetValue(CompList, grid.Bind);
+				System.Data.DataTable table = new System.Data.DataTable();
+				table.Columns.Add(grid.KeyColumn ?? "Key");
+				foreach (GridColumn column in grid.Columns)
+					table.Columns.Add(column.ID);
+				foreach (object item in grid.DataSource as IEnumerable ?? new object[0])
+				{
+					System.Data.DataRow row = table.NewRow();
+					row[0] = grid.KeyColumn == null ? null : Binding.GetPath(item, grid.KeyColumn);
+					foreach (GridColumn column in grid.Columns)
+						row[column.ID] = column.Bind == null ? null : Binding.GetPath(item, column.Bind);
+					table.Rows.Add(row);
+				}
+				grid.AddData(table, false);
+			}
+			return Result.Success;
+		}
+
+		List<GridState> BoundGrids()
+		{
+			List<GridState> grids = new List<GridState>();
+			foreach (object value in m_Page.Values.Values)
+			{
+				GridState grid = value as GridState;
+				if (grid != null && grid.Bind != null)
+					grids.Add(grid);
+			}
+			return grids;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,154 @@
+using System.Linq;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Welririx.CRM.Tests
+{
+	/// <summary>The request type tree: categories and types made, renamed, deleted and picked.</summary>
+	public class RequestTypeTests : IClassFixture<FreshDatabase>
+	{
+		readonly FreshDatabase m_Database;
+
+		public RequestTypeTests(FreshDatabase database)
+		{
+			m_Database = database;
+		}
+
+		VisualApplet OpenTree()
+		{
+			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.RequestTypeApplet");
+			Assert.True(applet.Open().IsSuccess);
+			Assert.True(applet.LoadPage().IsSuccess);
+			return applet;
+		}
+
+		/// <summary>Runs a node's menu entry, as the tree does.</summary>
+		static Core.Result OnNode(VisualApplet applet, string nodeId, string rule)
+		{
+			applet.Page.Values["trReqTypes"] = new TreeSelectionState(nodeId);
+			return applet.RunRule("trReqTypes", rule);
+		}
+
+		static TreeNodeWeb Node(VisualApplet applet, string text)
+		{
+			return Flatten(applet.Page.Tree("trReqTypes")).FirstOrDefault(node => node.Text == text);
+		}
+
+		static System.Collections.Generic.IEnumerable<TreeNodeWeb> Flatten(TreeNodeWeb node)
+		{
+			return new[] { node }.Concat(node.Children.SelectMany(Flatten));
+		}
+
+		static string AddCategory(VisualApplet applet, string parentId, string name)
+		{
+			Assert.True(OnNode(applet, parentId, "OnAddCategory").IsSuccess);
+			Assert.Equal("~/RequestTypeCategoryDef.aspx", applet.ViewPage);
+			((IRequestTypeCategory)applet.CompList.GetByID("RequestTypeCategory")).CategoryName = name;
+			Assert.True(applet.RunRule("button1", "OnSaveCategory").IsSuccess);
+			Assert.Equal("~/RequestTypes.aspx", applet.ViewPage);
+			TreeNodeWeb node = Node(applet, name);
+			return node == null ? null : node.ID;
+		}
+
+		static Core.Result AddType(VisualApplet applet, string categoryId, string code, string description, bool weekdays)
+		{
+			Assert.True(OnNode(applet, categoryId, "OnCreateRequestType").IsSuccess);
+			Assert.Equal("~/RequestTypeDefinition.aspx?Mode=Add&ResPool=", applet.ViewPage);
+			IServiceRequestType type = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
+			type.RequestType = code;
+			type.RequestDescription = description;
+			type.ValidOnWeekday = weekdays;
+			return applet.RunRule("button1", "OnSaveRequestType");
+		}
+
+		[Fact]
+		public void CategoriesAreMadeRenamedAndDeletedOnTheTree()
+		{
+			VisualApplet applet = OpenTree();
+			string roads = AddCategory(applet, "Root", "Roads");
+			Assert.NotNull(roads);
+			Assert.Contains(Node(applet, "Roads").ContextMenu, command => command.Rule == "OnDeleteCategory");
+
+			Assert.Null(AddCategory(applet, "Root", "ROADS "));
+			Assert.Equal("Category Name already exists.", applet.Page.Messages.Last());
+
+			string potholes = AddCategory(applet, roads, "Potholes");
+			Assert.True(OnNode(applet, roads, "OnDeleteCategory").IsSuccess);
+			Assert.StartsWith("You cannot delete a Service Request Type Category", applet.Page.Messages.Last());
+
+			Assert.True(OnNode(applet, potholes, "OnUpdateCategory").IsSuccess);
+			((IRequestTypeCategory)applet.CompList.GetByID("RequestTypeCategory")).CategoryName = "Pot holes";
+			Assert.True(applet.RunRule("button1", "OnSaveCategory").IsSuccess);
+			Assert.NotNull(Node(applet, "Pot holes"));
+
+			Assert.True(OnNode(applet, potholes, "OnDeleteCategory").IsSuccess);
+			Assert.Null(Node(applet, "Pot holes"));
+			Assert.True(OnNode(applet, roads, "OnDeleteCategory").IsSuccess);
+			Assert.Null(Node(applet, "Roads"));
+		}
+
+		[Fact]
+		public void ARequestTypeIsDefinedFoundAndPickedThroughTheLookup()
+		{
+			VisualApplet applet = OpenTree();
+			string water = AddCategory(applet, "Root", "Water");
+			Assert.True(AddType(applet, water, "LEAK", "Water main leak", true).IsSuccess);
+			Assert.NotNull(Node(applet, "LEAK - Water main leak"));
+
+			Assert.True(AddType(applet, water, "LEAK", "Another leak", true).IsSuccess);
+			Assert.Equal("Request type already exists.", applet.Page.Messages.Last());
+			applet.CloseWindow();
+			Assert.True(AddType(applet, water, "HYD", "Hydrant", false).IsSuccess);
+			Assert.Equal("Specify weekdays or weekends.", applet.Page.Messages.Last());
+			Assert.Equal("~/RequestTypeDefinition.aspx?Mode=Add&ResPool=", applet.ViewPage);
+			applet.CloseWindow();
+
+			Assert.True(OnNode(applet, "TYPE_LEAK", "OnOpenRequestType").IsSuccess);
+			IServiceRequestType leak = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
+			Assert.Equal("Water", leak.Category.CategoryName);
+			leak.RequestDescription = "Leaking main";
+			Assert.True(applet.RunRule("button1", "OnSaveRequestType").IsSuccess);
+			Assert.NotNull(Node(applet, "LEAK - Leaking main"));
+
+			VisualApplet search = OpenTree();
+			search.Page.Values["ebSearchContent"] = "main";
+			Assert.True(search.RunRule("button1", "OnSearch").IsSuccess);
+			Assert.NotNull(Node(search, "LEAK - Leaking main"));
+
+			string picked = null;
+			VisualApplet lookup = null;
+			Assert.True(search.CallChildApplet("Welririx.CRM.RequestTypeLookupApplet", delegate(object[] values) { picked = values.Length > 1 ? (string)values[1] : null; return Core.Result.Success; }, "leak").IsSuccess);
+			lookup = search.ActiveChild;
+			Assert.True(lookup.LoadPage().IsSuccess);
+			lookup.Page.Values["trReqTypes"] = new TreeSelectionState(water);
+			Assert.True(lookup.RunRule("button1", "OnSelect").IsSuccess);
+			Assert.Equal("The selection is not valid. Select a request type from the tree.", lookup.Page.Messages.Last());
+			lookup.Page.Values["trReqTypes"] = new TreeSelectionState("TYPE_LEAK");
+			Assert.True(lookup.RunRule("button1", "OnSelect").IsSuccess);
+			Assert.Equal("LEAK", picked);
+		}
+
+		[Fact]
+		public void ARequestTypeInUseIsNotDeleted()
+		{
+			VisualApplet applet = OpenTree();
+			string parks = AddCategory(applet, "Root", "Parks");
+			Assert.True(AddType(applet, parks, "TREE", "Fallen tree", true).IsSuccess);
+			Assert.True(AddType(applet, parks, "GRASS", "Long grass", true).IsSuccess);
+			IServiceRequestType tree = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
+			tree.RequestType = "TREE";
+			Assert.True(tree.LoadByID().IsSuccess);
+			ServiceRequest request = new ServiceRequest { CurrentUser = applet.CurrentUser };
+			((ServiceRequestType)request.RequestType).RequestTypeKey = tree.RequestTypeKey;
+			Assert.True(request.Add().IsSuccess);
+
+			Assert.True(OnNode(applet, "TYPE_TREE", "OnDeleteRequestType").IsSuccess);
+			Assert.Equal("Cannot delete the selected request type. It is being used by the service requests.", applet.Page.Messages.Last());
+			Assert.NotNull(Node(applet, "TREE - Fallen tree"));
+
+			Assert.True(OnNode(applet, "TYPE_GRASS", "OnDeleteRequestType").IsSuccess);
+			Assert.Null(Node(applet, "GRASS - Long grass"));
+		}
+	}
+}
