@@ -291,6 +291,25 @@ namespace Welririx.CRM
 
 	public class ServiceRequestTypeMailingListCollection : ComponentCollection<ServiceRequestTypeMailingList>, IServiceRequestTypeMailingListCollection
 	{
+		/// <summary>When set, Load finds the list of this request type.</summary>
+		public int RequestTypeKey { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("ServiceRequestTypeMailingList.RequestTypeKey", RequestTypeKey);
+		}
+
+		/// <summary>Saves every row as a row of the request type.</summary>
+		public Result Save(int requestTypeKey)
+		{
+			Result result = Result.Success;
+			foreach (ServiceRequestTypeMailingList row in this)
+			{
+				row.RequestTypeKey = requestTypeKey;
+				result += row.Save();
+			}
+			return result;
+		}
 	}
 
 	public interface IServiceRequestImpact : IComponent

@@ -60,6 +60,7 @@ namespace Welririx.CRM
 		AssetTypeDefinition m_AssetType = new AssetTypeDefinition();
 		LineItemSetup m_OOCType = new LineItemSetup();
 		ServiceRequestTypeDetailPageCollection m_DetailPages = new ServiceRequestTypeDetailPageCollection();
+		ServiceRequestTypeMailingListCollection m_MailingList;
 
 		[Column("PROBKEY", Key = true)]
 		public int RequestTypeKey { get; set; }
@@ -130,10 +131,25 @@ namespace Welririx.CRM
 		[Column("ACCTREQ")]
 		public bool IsAccountRequired { get; set; }
 		[Column("DETAILPAGE")]
-		public string DetailPage { get; set; }
+		public string DetailPage { get; set; } = "";
 
 		IServiceRequestTypeDetailPageCollection IServiceRequestType.ServiceRequestType { get { return m_DetailPages; } }
 		public bool ProcessCollectionsRecursively { get; set; }
+
+		/// <summary>The employees e-mailed about requests of the type, saved with it.</summary>
+		public IServiceRequestTypeMailingListCollection MailingList
+		{
+			get
+			{
+				if (m_MailingList == null || m_MailingList.RequestTypeKey != RequestTypeKey)
+				{
+					m_MailingList = new ServiceRequestTypeMailingListCollection { CurrentUser = CurrentUser, RequestTypeKey = RequestTypeKey };
+					if (RequestTypeKey > 0)
+						m_MailingList.Load();
+				}
+				return m_MailingList;
+			}
+		}
 		public User UserInfo { get { return CurrentUser; } }
 
 		/// <summary>In force today: effective (or no date) and not expired.</summary>
@@ -148,7 +164,13 @@ namespace Welririx.CRM
 		/// <summary>Adds the type, and with ProcessCollectionsRecursively the detail page links queued on it.</summary>
 		public override Result Add()
 		{
+			ServiceRequestTypeMailingListCollection mailingList = (ServiceRequestTypeMailingListCollection)MailingList;
 			Result result = base.Add();
+			if (result.IsSuccess)
+			{
+				result += mailingList.Save(RequestTypeKey);
+				mailingList.RequestTypeKey = RequestTypeKey;
+			}
 			if (result.IsSuccess && ProcessCollectionsRecursively)
 			{
 				foreach (ServiceRequestTypeDetailPage link in m_DetailPages)
@@ -162,6 +184,12 @@ namespace Welririx.CRM
 			return result;
 		}
 
+		public override Result Update()
+		{
+			Result result = base.Update();
+			return result.IsSuccess ? result + ((ServiceRequestTypeMailingListCollection)MailingList).Save(RequestTypeKey) : result;
+		}
+
 		public override Result Clear()
 		{
 			Result result = base.Clear();
@@ -169,6 +197,7 @@ namespace Welririx.CRM
 			m_AssetType = new AssetTypeDefinition();
 			m_OOCType = new LineItemSetup();
 			m_DetailPages = new ServiceRequestTypeDetailPageCollection();
+			m_MailingList = null;
 			return result;
 		}
 

@@ -134,7 +134,7 @@ namespace Welririx.Core.Data
 		{
 			Type target = Nullable.GetUnderlyingType(type) ?? type;
 			if (value == null || value is DBNull)
-				return target == typeof(DateTime) ? DateTime.MinValue : type.IsValueType && target == type ? Activator.CreateInstance(type) : null;
+				return target == typeof(DateTime) ? DateTime.MinValue : target == typeof(string) ? NullDefault.StringDefault : type.IsValueType && target == type ? Activator.CreateInstance(type) : null;
 			if (target.IsInstanceOfType(value))
 				return value;
 			if (target == typeof(bool))

@@ -155,6 +155,7 @@ namespace Welririx.UI.Web
 			if (m_Windows.Count == 0)
 				return CloseView(values);
 			ViewPage = m_Windows.Pop();
+			PageNeedsLoad = false;
 			string rule = values != null && values.Length == 1 ? values[0] as string : null;
 			return rule == null ? Result.Success : RunRule(null, rule);
 		}
@@ -164,6 +165,7 @@ namespace Welririx.UI.Web
 		{
 			if (m_Windows.Count > 0)
 				ViewPage = m_Windows.Pop();
+			PageNeedsLoad = false;
 			return Result.Success;
 		}
 
@@ -284,6 +286,17 @@ namespace Welririx.UI.Web
 				grid.AddData(table, false);
 			}
 			return Result.Success;
+		}
+
+		/// <summary>The page engine's calls: the rows a grid posted, and the bound grids shown again.</summary>
+		internal Result AddRows(GridState grid)
+		{
+			return AddGridRows(grid);
+		}
+
+		internal Result ShowGrids()
+		{
+			return UpdateGridStates();
 		}
 
 		List<GridState> BoundGrids()

@@ -70,9 +70,14 @@ namespace Welririx.UI.Web
 		#endregion
 
 		#region pages
+		/// <summary>True from the time a page is set until the page's first load: a page shown
+		/// again when a window over it closes is not loaded again.</summary>
+		public bool PageNeedsLoad { get; internal set; }
+
 		protected Result SetViewPage(string url)
 		{
 			ViewPage = url;
+			PageNeedsLoad = true;
 			return Result.Success;
 		}
 

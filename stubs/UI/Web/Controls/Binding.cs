@@ -22,6 +22,8 @@ namespace Welririx.UI.Web.Controls
 					object value = GetValue(components, path);
 					if (control is ICheckBoxControl)
 						((ICheckBoxControl)control).Checked = value is bool && (bool)value;
+					else if (value is DateTime)
+						((ITextControl)control).Text = (DateTime)value == DateTime.MinValue ? "" : ((DateTime)value).ToString(((DateTime)value).TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm");
 					else if (control is ITextControl)
 						((ITextControl)control).Text = Convert.ToString(value);
 				}

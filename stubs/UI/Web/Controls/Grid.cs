@@ -41,8 +41,10 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>A grid: it shows its GridState, kept in its applet's ClientPage, with a box to tick
-	/// each row (selected), a box to delete it, and a row of empty cells to add one. Its Rule
-	/// attribute names the rule its Apply button runs.</summary>
+	/// each row (selected), a box to mark it for deletion with a button that runs the rule its
+	/// DeleteRule attribute names, and (AllowAdd="true") a row of empty cells with an Add button. A
+	/// grid whose Bind attribute names a component collection shows it and adds rows to it.</summary>
+	[ParseChildren(true), PersistChildren(false)]
 	public class Grid : WebControl
 	{
 		readonly GridColumnCollection m_Columns = new GridColumnCollection();
@@ -50,6 +52,7 @@ namespace Welririx.UI.Web.Controls
 
 		public Grid() : base(HtmlTextWriterTag.Table) { }
 
+		[PersistenceMode(PersistenceMode.InnerProperty)]
 		public GridColumnCollection Columns { get { return m_Columns; } }
 		public bool UseBindForId { get; set; }
 		public string SortColumn { get; set; }
@@ -111,8 +114,10 @@ namespace Welririx.UI.Web.Controls
 				if (!string.IsNullOrEmpty(value))
 					added.Cells.Set(column.ID, value);
 			}
-			if (added.Cells.Count > 0)
+			if (added.Cells.Count > 0 && Page.Request.Form[UniqueID + "$add"] != null)
 				state.AddedRows.Add(added);
+			if (Page.Request.Form[UniqueID + "$delete"] != null)
+				((Page)Page).RaiseRule(ID, Attributes["DeleteRule"]);
 		}
 
 		protected override void RenderContents(HtmlTextWriter writer)
@@ -150,8 +155,11 @@ namespace Welririx.UI.Web.Controls
 				writer.Write("<td>new</td>");
 				foreach (GridColumn column in m_Columns)
 					writer.Write("<td><input name=\"" + UniqueID + "$new$" + column.ID + "\"/></td>");
+				writer.Write("<td><input type=\"submit\" name=\"" + UniqueID + "$add\" value=\"Add\"/></td>");
 				writer.RenderEndTag();
 			}
+			if (Attributes["DeleteRule"] != null)
+				writer.Write("<tr><td colspan=\"" + (m_Columns.Count + 1) + "\"><input type=\"submit\" name=\"" + UniqueID + "$delete\" value=\"Delete the marked rows\"/></td></tr>");
 		}
 	}
 
@@ -231,7 +239,7 @@ namespace Welririx.UI.Web.Controls
 				if (Grid != null && Grid.UseBindForId ? name == data.ExtendedProperties["CommonID"] as string : name == data.ColumnName)
 					return data;
 			}
-			return Data.Columns[name];
+			return Data.Columns[name] ?? Data.Columns[column.ID];
 		}
 
 		public Result AddData(DataTable table)

@@ -17,6 +17,7 @@ namespace Welririx.UI.Web.Controls
 		string m_SourceId, m_Rule;
 		object[] m_RuleArgs;
 		bool m_Close;
+		string m_Messages;
 
 		public string HeaderTitle { get; set; }
 		public VisualApplet Applet { get; private set; }
@@ -56,6 +57,7 @@ namespace Welririx.UI.Web.Controls
 			if (Applet == null)
 				throw new InvalidOperationException("This page has no applet: open it from Default.aspx.");
 			Applet.CurrentPage = this;
+			Applet.VContext.Page = this;
 			foreach (TabPage tab in All<TabPage>(this))
 				tab.Reload();
 			base.OnPreLoad(e);
@@ -63,8 +65,11 @@ namespace Welririx.UI.Web.Controls
 
 		protected override void OnLoad(EventArgs e)
 		{
-			if (!IsPostBack)
+			if (!IsPostBack && Applet.PageNeedsLoad)
+			{
+				Applet.PageNeedsLoad = false;
 				Applet.LoadPage();
+			}
 			base.OnLoad(e);
 		}
 
@@ -80,7 +85,12 @@ namespace Welririx.UI.Web.Controls
 				if (value != null && control.ID != null)
 					Applet.Page.Values[control.ID] = value;
 			}
-			Applet.VContext.Page = this;
+			Applet.ShowGrids();
+			foreach (Grid grid in All<Grid>(this))
+			{
+				if (grid.State.AddedRows.Count > 0)
+					Applet.AddRows(grid.State);
+			}
 			if (m_Rule != null)
 				Applet.RunRule(m_SourceId, m_Rule, m_RuleArgs);
 			if (m_Close)
@@ -115,6 +125,9 @@ namespace Welririx.UI.Web.Controls
 				Context.ApplicationInstance.CompleteRequest();
 				return;
 			}
+			foreach (Grid grid in All<Grid>(this))
+				grid.State.Grid = grid;
+			Applet.ShowGrids();
 			Binding.Read(this, Applet.CompList);
 			ShowClientPage();
 			if (Header != null && !string.IsNullOrEmpty(HeaderTitle))
@@ -141,14 +154,11 @@ namespace Welririx.UI.Web.Controls
 					SetValue(control, client.GetValue(id));
 				if (client.HasAttributes(id))
 					SetAttributes(control, client.Attributes(id));
-				if (client.ValidationMessages.ContainsKey(id))
-					client.Messages.Add(Convert.ToString(client.ValidationMessages[id]));
 			}
-			if (client.Messages.Count > 0 && Form != null)
-			{
-				Form.Controls.AddAt(0, new LiteralControl("<div class=\"messages\"><p>" +
-					string.Join("</p><p>", client.Messages.ConvertAll(HttpUtility.HtmlEncode).ToArray()).Replace("\n", "<br/>") + "</p></div>"));
-			}
+			foreach (object message in client.ValidationMessages.Values)
+				client.Messages.Add(Convert.ToString(message));
+			if (client.Messages.Count > 0)
+				m_Messages = "<div class=\"messages\"><p>" + string.Join("</p><p>", client.Messages.ConvertAll(HttpUtility.HtmlEncode).ToArray()).Replace("\n", "<br/>") + "</p></div>";
 			client.Changed.Clear();
 			client.Messages.Clear();
 			client.ValidationMessages.Clear();
@@ -183,6 +193,22 @@ namespace Welririx.UI.Web.Controls
 				else if (control is IAttributeAccessor)
 					((IAttributeAccessor)control).SetAttribute(name, Convert.ToString(attribute.Value));
 			}
+		}
+
+		/// <summary>Renders the page with its messages at the top of its form.</summary>
+		protected override void Render(HtmlTextWriter writer)
+		{
+			if (m_Messages == null)
+			{
+				base.Render(writer);
+				return;
+			}
+			System.IO.StringWriter page = new System.IO.StringWriter();
+			base.Render(new HtmlTextWriter(page));
+			string text = page.ToString();
+			int form = text.IndexOf("<form", StringComparison.OrdinalIgnoreCase);
+			int at = form < 0 ? 0 : text.IndexOf('>', form) + 1;
+			writer.Write(text.Substring(0, at) + m_Messages + text.Substring(at));
 		}
 
 		/// <summary>Every control of a kind below the root.</summary>

@@ -75,9 +75,14 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
-	/// <summary>A set of tab pages, drawn one under another.</summary>
+	/// <summary>A set of tab pages, drawn one under another; it holds nothing but its tab pages.</summary>
 	public class TabPane : Panel
 	{
+		protected override void AddParsedSubObject(object obj)
+		{
+			if (obj is TabPage)
+				base.AddParsedSubObject(obj);
+		}
 	}
 
 	/// <summary>A tab: its Moniker and Method name the applet rule that fills it when opened.</summary>
