@@ -14,6 +14,8 @@
 			<li><a href="Applet.aspx?name=Welririx.CRM.ServiceRequestCalendarApplet">Service request calendar</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.ServiceRequestAssignedCalendarApplet">Assigned requests calendar</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeApplet">Request types</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeLookupApplet&amp;arg=">Pick a request type</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeDetailPagePopupApplet">Request types with a detail page</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.KnowledgeBaseApplet">Knowledge base</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.SearchKnowledgeBaseApplet">Search the knowledge base</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.IntakeInstructionsApplet&amp;arg=Ask+the+caller+for+the+address.">Intake instructions (example)</a></li>

@@ -664,7 +664,7 @@ namespace Welririx.CRM
             if (oServiceRequestType.RequestTypeKey > 0)
             {
               oSRDP.ServiceRequestType = oServiceRequestType;
-              oServiceRequestType.DetailPage = oDetailPage.ClassName.Substring(oDetailPage.ClassName.LastIndexOf('.') + 1);
+              oServiceRequestType.DetailPage = oDetailPage.ClassName;
 
               oSRDP.Add();
             }

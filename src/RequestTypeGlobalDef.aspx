@@ -20,7 +20,7 @@
 				<Welririx:Button id="btnCorrespondence" runat="server" Text="..." Rule="OnGlobalCorrespondenceProcessSetupPopup" />
 			</div>
 			<Welririx:Label id="lblGlobalDetailPages" runat="server" Text="Global detail pages" />
-			<Welririx:Grid id="detailListGridGlobal" runat="server" KeyColumn="gridDetailKey" DeleteRule="OnDeleteGlobalDetailPage">
+			<Welririx:Grid id="detailListGridGlobal" runat="server" KeyColumn="gridDetailKey" DeleteRule="OnDeleteGlobalDetailPage" EditRule="OnUpdateGlobalDetailPage">
 				<Columns>
 					<Welririx:GridColumn ID="gridClassName" Caption="Page" />
 					<Welririx:GridColumn ID="gridClassDesc" Caption="Description" />

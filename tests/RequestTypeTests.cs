@@ -150,5 +150,77 @@ namespace Welririx.CRM.Tests
 			Assert.True(OnNode(applet, "TYPE_GRASS", "OnDeleteRequestType").IsSuccess);
 			Assert.Null(Node(applet, "GRASS - Long grass"));
 		}
+		[Fact]
+		public void GlobalParametersAreSavedAndClearedWithTheDuplicateSearch()
+		{
+			VisualApplet applet = OpenTree();
+			Assert.True(applet.RunRule("button2", "OnEditGlobalSetting").IsSuccess);
+			Assert.Equal("~/RequestTypeGlobalDef.aspx", applet.ViewPage);
+			Assert.True(applet.LoadPage().IsSuccess);
+			applet.Page.Values["cbSearchDuplicateRequest"] = true;
+			applet.Page.Values["cbSameRequestType"] = true;
+			applet.Page.Values["cbLocalSearch"] = false;
+			applet.Page.Values["ebCreatedInLastXMin"] = "30";
+			applet.Page.Values["ebSearchRadius"] = "150";
+			applet.Page.Values["cbNotifyCustomer"] = true;
+			applet.Page.Values["ebGlobalCorrespondenceSetup"] = "Standard letters";
+			Assert.True(applet.RunRule("btnSave", "OnSaveGlobalSetting").IsSuccess);
+			Assert.Equal("~/RequestTypes.aspx", applet.ViewPage);
+
+			ServiceRequestTypeGlobalSetting saved = new ServiceRequestTypeGlobalSetting { CurrentUser = applet.CurrentUser };
+			Assert.True(saved.LoadGlobalSettingsInstance().IsSuccess);
+			Assert.True(saved.SameRequestType && saved.NotifyCustomerForSRProgress);
+			Assert.Equal(30, saved.CreatedInLastXMin);
+			Assert.Equal(2, saved.CorrespondenceProcessSetup.CorrespondenceProcessSetupKey);
+
+			Assert.True(applet.RunRule("button2", "OnEditGlobalSetting").IsSuccess);
+			applet.Page.Values["cbSearchDuplicateRequest"] = false;
+			applet.Page.Values["ebGlobalCorrespondenceSetup"] = "";
+			Assert.True(applet.RunRule("btnSave", "OnSaveGlobalSetting").IsSuccess);
+			Assert.True(saved.LoadGlobalSettingsInstance().IsSuccess);
+			Assert.False(saved.SameRequestType);
+			Assert.Equal(0, saved.CreatedInLastXMin);
+			Assert.Equal(0, saved.CorrespondenceProcessSetup.CorrespondenceProcessSetupKey);
+		}
+
+		[Fact]
+		public void TheWizardMakesADetailPageThatThePopupReturns()
+		{
+			VisualApplet applet = OpenTree();
+			string signs = AddCategory(applet, "Root", "Signs");
+			Assert.True(AddType(applet, signs, "SIGN", "Sign down", true).IsSuccess);
+			Assert.True(OnNode(applet, "TYPE_SIGN", "OnOpenRequestType").IsSuccess);
+			IServiceRequestType sign = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
+
+			sign.ExpireDate = System.DateTime.Today.AddDays(-1);
+			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
+			Assert.Equal("Detail pages cannot be set up for a request type that is not in force.", applet.Page.Messages.Last());
+			sign.ExpireDate = System.DateTime.MinValue;
+
+			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
+			VisualApplet wizard = applet.ActiveChild;
+			wizard.Page.Values["rbaCreateDetailPageOption"] = "1";
+			Assert.True(wizard.RunRule("btnNext", "OnNext").IsSuccess);
+			VisualApplet create = wizard.ActiveChild;
+			create.Page.Values["ebValue"] = "SignDetail";
+			Assert.True(create.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.Null(applet.ActiveChild);
+			Assert.Equal("CRM/SignDetail.ascx", sign.DetailPage);
+			ServiceRequestTypeDetailPageCollection links = new ServiceRequestTypeDetailPageCollection { CurrentUser = applet.CurrentUser, ServiceRequestType = sign.RequestTypeKey };
+			Assert.True(links.Load().IsSuccess);
+			Assert.Equal("CRM/SignDetail.ascx", links[0].DetailPageKey.ClassName);
+			Assert.True(links[0].DetailPageKey.AccessIDView.AccessId > 1);
+			Assert.True(applet.RunRule("btnOK", "OnSaveRequestType").IsSuccess);
+
+			object[] picked = null;
+			Assert.True(applet.CallChildApplet("Welririx.CRM.RequestTypeDetailPagePopupApplet", delegate(object[] values) { picked = values; return Core.Result.Success; }).IsSuccess);
+			VisualApplet popup = applet.ActiveChild;
+			popup.Page.Values["DetailTypeGrid"] = new GridState("DetailTypeGrid", null);
+			Assert.True(popup.LoadPage().IsSuccess);
+			((GridState)popup.Page.Values["DetailTypeGrid"]).Select(0);
+			Assert.True(popup.RunRule("btnSelect", "OnSelect").IsSuccess);
+			Assert.Equal(new object[] { "CRM/SignDetail", "ascx" }, picked.Take(2));
+			Assert.Equal(sign.RequestTypeKey, System.Convert.ToInt32(picked[2]));
+		}
 	}
 }

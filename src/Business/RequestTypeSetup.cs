@@ -233,7 +233,7 @@ namespace Welririx.CRM
 			get { return m_Type ?? (m_Type = new ServiceRequestType { AutoLoad = false }); }
 			set { m_Type = value as ServiceRequestType; }
 		}
-		[Column("DPKEY")]
+		[Column("DPKEY", ID = true)]
 		public IDetailPage DetailPageKey
 		{
 			get { return m_Page ?? (m_Page = new DetailPage()); }

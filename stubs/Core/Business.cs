@@ -372,6 +372,9 @@ namespace Welririx.Core.Business
 	{
 		readonly Hashtable m_Items = new Hashtable();
 
+		/// <summary>The user the components made by moniker belong to.</summary>
+		public User User { get; set; }
+
 		public Result Add(IComponent component, string id)
 		{
 			m_Items[id] = component;
@@ -381,7 +384,9 @@ namespace Welririx.Core.Business
 		/// <summary>Adds a new component of the moniker under the id.</summary>
 		public Result Add(string moniker, string id)
 		{
-			return Add((IComponent)Monikers.Create(moniker), id);
+			IComponent component = (IComponent)Monikers.Create(moniker);
+			component.CurrentUser = User;
+			return Add(component, id);
 		}
 
 		public IComponent GetByID(string id)

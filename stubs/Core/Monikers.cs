@@ -34,7 +34,9 @@ namespace Welririx.Core
 		public static object Create(string moniker)
 		{
 			Type type = Find(moniker);
-			return type == null || type.IsAbstract ? null : Activator.CreateInstance(type);
+			if (type == null)
+				return Welririx.UI.Web.StandIns.StandInApplet.Create(moniker);
+			return type.IsAbstract ? null : Activator.CreateInstance(type);
 		}
 
 		/// <summary>Makes the first class of the interface's assembly that implements it.</summary>

@@ -118,7 +118,7 @@ namespace Welririx.Core.Data
 		/// <summary>How a value is stored: flags as Y/N, dates as text, no date as null.</summary>
 		internal static object DbValue(object value)
 		{
-			if (value == null)
+			if (value == null || NullDefault.StringDefault.Equals(value))
 				return DBNull.Value;
 			if (value is bool)
 				return (bool)value ? "Y" : "N";

@@ -43,6 +43,7 @@ namespace Welririx.UI.Web
 				return null;
 			applet.AppletID = (++m_NextId).ToString();
 			applet.AppletSession = this;
+			applet.CompList.User = User;
 			m_Applets[applet.AppletID] = applet;
 			applet.Start();
 			return applet;

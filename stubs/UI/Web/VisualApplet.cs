@@ -158,6 +158,12 @@ namespace Welririx.UI.Web
 			args = args ?? new object[0];
 			foreach (MethodInfo method in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
 			{
+				ParameterInfo[] parameters = method.GetParameters();
+				if (method.Name == "InitView" && parameters.Length == 1 && parameters[0].ParameterType == typeof(object[]))
+					return (Result)method.Invoke(this, new object[] { args });
+			}
+			foreach (MethodInfo method in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+			{
 				object[] converted;
 				if (method.Name == "InitView" && TryConvert(method.GetParameters(), args, out converted))
 					return (Result)method.Invoke(this, converted);

@@ -22,10 +22,8 @@ namespace Welririx.UI.Web.Controls
 					object value = GetValue(components, path);
 					if (control is ICheckBoxControl)
 						((ICheckBoxControl)control).Checked = value is bool && (bool)value;
-					else if (value is DateTime)
-						((ITextControl)control).Text = (DateTime)value == DateTime.MinValue ? "" : ((DateTime)value).ToString(((DateTime)value).TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm");
 					else if (control is ITextControl)
-						((ITextControl)control).Text = Convert.ToString(value);
+						((ITextControl)control).Text = Text(value);
 				}
 				Read(control, components);
 			}
@@ -46,6 +44,15 @@ namespace Welririx.UI.Web.Controls
 				}
 				Write(control, components);
 			}
+		}
+
+		/// <summary>A value as a control shows it: a date as yyyy-MM-dd, no date as nothing.</summary>
+		public static string Text(object value)
+		{
+			if (!(value is DateTime))
+				return Convert.ToString(value);
+			DateTime date = (DateTime)value;
+			return date == DateTime.MinValue ? "" : date.ToString(date.TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm");
 		}
 
 		/// <summary>The control of that id anywhere below the root.</summary>

@@ -45,7 +45,7 @@ namespace Welririx.UI.Web.Controls
 	/// DeleteRule attribute names, and (AllowAdd="true") a row of empty cells with an Add button. A
 	/// grid whose Bind attribute names a component collection shows it and adds rows to it.</summary>
 	[ParseChildren(true), PersistChildren(false)]
-	public class Grid : WebControl
+	public class Grid : WebControl, IPostBackEventHandler
 	{
 		readonly GridColumnCollection m_Columns = new GridColumnCollection();
 		GridState m_Own;
@@ -120,6 +120,12 @@ namespace Welririx.UI.Web.Controls
 				((Page)Page).RaiseRule(ID, Attributes["DeleteRule"]);
 		}
 
+		/// <summary>"edit|row": runs the rule of the EditRule attribute with the row's key.</summary>
+		public void RaisePostBackEvent(string argument)
+		{
+			((Page)Page).RaiseRule(ID, Attributes["EditRule"], State.Row(int.Parse(argument.Split('|')[1])).Key);
+		}
+
 		protected override void RenderContents(HtmlTextWriter writer)
 		{
 			GridState state = State;
@@ -139,12 +145,14 @@ namespace Welririx.UI.Web.Controls
 				writer.RenderBeginTag(HtmlTextWriterTag.Td);
 				writer.Write("<input type=\"checkbox\" name=\"" + UniqueID + "$sel\" value=\"" + i + "\"/>");
 				writer.Write("<input type=\"checkbox\" title=\"delete\" name=\"" + UniqueID + "$del\" value=\"" + i + "\"/>");
+				if (Attributes["EditRule"] != null)
+					writer.Write(" <a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "edit|" + i, true) + "\">edit</a>");
 				writer.RenderEndTag();
 				foreach (GridColumn column in m_Columns)
 				{
 					DataColumn data = state.DataColumn(column);
 					writer.RenderBeginTag(HtmlTextWriterTag.Td);
-					writer.WriteEncodedText(data == null ? "" : state.Data.Rows[i][data].ToString());
+					writer.WriteEncodedText(data == null ? "" : Binding.Text(state.Data.Rows[i][data]));
 					writer.RenderEndTag();
 				}
 				writer.RenderEndTag();
@@ -212,7 +220,11 @@ namespace Welririx.UI.Web.Controls
 			string key = KeyColumn ?? (Data.PrimaryKey.Length > 0 ? Data.PrimaryKey[0].ColumnName : Data.Columns[0].ColumnName);
 			GridRow gridRow = new GridRow(row[key]);
 			foreach (DataColumn column in Data.Columns)
+			{
 				gridRow.Cells.Set(column.ColumnName, row[column]);
+				if (column.ExtendedProperties["CommonID"] != null)
+					gridRow.Cells.Set((string)column.ExtendedProperties["CommonID"], row[column]);
+			}
 			foreach (GridColumn column in Columns)
 			{
 				DataColumn data = DataColumn(column);
