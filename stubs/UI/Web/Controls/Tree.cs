@@ -98,8 +98,16 @@ namespace Welririx.UI.Web.Controls
 		{
 			((Page)Page).Applet.Page.Tabs[ID] = url;
 			Controls.Clear();
-			Controls.Add(Page.LoadControl(url));
+			Add(url);
 			return Result.Success;
+		}
+
+		/// <summary>The content keeps one id, so that its controls post back under the names they showed.</summary>
+		void Add(string url)
+		{
+			Control content = Page.LoadControl(url);
+			content.ID = ID + "Content";
+			Controls.Add(content);
 		}
 
 		/// <summary>Loads again what was loaded into the tab before.</summary>
@@ -107,7 +115,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			string url;
 			if (((Page)Page).Applet.Page.Tabs.TryGetValue(ID, out url) && Controls.Count == 0)
-				Controls.Add(Page.LoadControl(url));
+				Add(url);
 		}
 
 		public void RaisePostBackEvent(string argument)
