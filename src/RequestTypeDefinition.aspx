@@ -9,7 +9,6 @@
 				Code <Welririx:EditBox id="ebRequestType" runat="server" Bind="ServiceRequestType.RequestType" Required="true" />
 				Description <Welririx:EditBox id="ebRequestDescription" runat="server" Bind="ServiceRequestType.RequestDescription" Required="true" Columns="50" />
 				Category <Welririx:EditBox id="ebCategory" runat="server" Bind="ServiceRequestType.Category.CategoryName" ReadOnly="true" />
-				Intake instructions <Welririx:HTMLComments id="htmIntakeInstructions" runat="server" Rows="3" Bind="ServiceRequestType.IntakeInstructions" />
 			</Welririx:GroupBox>
 			<Welririx:TabPane id="tpRequestTypeDefinition" runat="server">
 				<Welririx:TabPage id="tabPage1" runat="server" Caption="Associated" Moniker="Welririx.CRM.RequestTypeApplet" Method="SwapAssociated" />

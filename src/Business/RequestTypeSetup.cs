@@ -273,7 +273,7 @@ namespace Welririx.CRM
 	}
 
 	[Table("PROBMAIL")]
-	public class ServiceRequestTypeMailingList : Component, IServiceRequestTypeMailingList
+	public class ServiceRequestTypeMailingList : Component, IServiceRequestTypeMailingList, IRequestTypeRow
 	{
 		readonly Employee m_Employee = new Employee();
 
@@ -289,21 +289,39 @@ namespace Welririx.CRM
 	{
 	}
 
-	public class ServiceRequestTypeMailingListCollection : ComponentCollection<ServiceRequestTypeMailingList>, IServiceRequestTypeMailingListCollection
+	public class ServiceRequestTypeMailingListCollection : RequestTypeRows<ServiceRequestTypeMailingList>, IServiceRequestTypeMailingListCollection
 	{
-		/// <summary>When set, Load finds the list of this request type.</summary>
+	}
+
+	/// <summary>A row that belongs to a request type (PROBKEY).</summary>
+	public interface IRequestTypeRow
+	{
+		int RequestTypeKey { get; set; }
+	}
+
+	public interface IRequestTypeRows : IComponentCollection
+	{
+		int RequestTypeKey { get; set; }
+		Result Save(int requestTypeKey);
+	}
+
+	/// <summary>The rows of one request type, saved with it.</summary>
+	public abstract class RequestTypeRows<T> : ComponentCollection<T>, IRequestTypeRows where T : Component, IRequestTypeRow, new()
+	{
+		/// <summary>When set, Load finds the rows of this request type.</summary>
 		public int RequestTypeKey { get; set; }
 
 		public override Result Load()
 		{
-			return LoadWhere("ServiceRequestTypeMailingList.RequestTypeKey", RequestTypeKey);
+			return LoadWhere(typeof(T).Name + ".RequestTypeKey", RequestTypeKey);
 		}
 
 		/// <summary>Saves every row as a row of the request type.</summary>
 		public Result Save(int requestTypeKey)
 		{
 			Result result = Result.Success;
-			foreach (ServiceRequestTypeMailingList row in this)
+			RequestTypeKey = requestTypeKey;
+			foreach (T row in this)
 			{
 				row.RequestTypeKey = requestTypeKey;
 				result += row.Save();
@@ -319,7 +337,7 @@ namespace Welririx.CRM
 
 	/// <summary>An impact a request of a type can have, by code.</summary>
 	[Table("PROBIMPACT")]
-	public class ServiceRequestImpact : Component, IServiceRequestImpact
+	public class ServiceRequestImpact : Component, IServiceRequestImpact, IRequestTypeRow
 	{
 		[Column("IMPACTKEY", Key = true)]
 		public int ImpactKey { get; set; }
@@ -335,7 +353,7 @@ namespace Welririx.CRM
 	{
 	}
 
-	public class ServiceRequestImpactCollection : ComponentCollection<ServiceRequestImpact>, IServiceRequestImpactCollection
+	public class ServiceRequestImpactCollection : RequestTypeRows<ServiceRequestImpact>, IServiceRequestImpactCollection
 	{
 	}
 
@@ -346,7 +364,7 @@ namespace Welririx.CRM
 
 	/// <summary>A severity a request of a type can have, by code.</summary>
 	[Table("PROBSEVERITY")]
-	public class ServiceRequestSeverity : Component, IServiceRequestSeverity
+	public class ServiceRequestSeverity : Component, IServiceRequestSeverity, IRequestTypeRow
 	{
 		[Column("SEVERITYKEY", Key = true)]
 		public int SeverityKey { get; set; }
@@ -362,7 +380,7 @@ namespace Welririx.CRM
 	{
 	}
 
-	public class ServiceRequestSeverityCollection : ComponentCollection<ServiceRequestSeverity>, IServiceRequestSeverityCollection
+	public class ServiceRequestSeverityCollection : RequestTypeRows<ServiceRequestSeverity>, IServiceRequestSeverityCollection
 	{
 	}
 	#endregion

@@ -61,6 +61,8 @@ namespace Welririx.CRM
 		LineItemSetup m_OOCType = new LineItemSetup();
 		ServiceRequestTypeDetailPageCollection m_DetailPages = new ServiceRequestTypeDetailPageCollection();
 		ServiceRequestTypeMailingListCollection m_MailingList;
+		ServiceRequestImpactCollection m_Impacts;
+		ServiceRequestSeverityCollection m_Severities;
 
 		[Column("PROBKEY", Key = true)]
 		public int RequestTypeKey { get; set; }
@@ -137,19 +139,36 @@ namespace Welririx.CRM
 		public bool ProcessCollectionsRecursively { get; set; }
 
 		/// <summary>The employees e-mailed about requests of the type, saved with it.</summary>
-		public IServiceRequestTypeMailingListCollection MailingList
+		public IServiceRequestTypeMailingListCollection MailingList { get { return Rows(ref m_MailingList); } }
+
+		/// <summary>The impacts and severities a request of the type can have, saved with it.</summary>
+		public IServiceRequestImpactCollection Impacts { get { return Rows(ref m_Impacts); } }
+		public IServiceRequestSeverityCollection Severities { get { return Rows(ref m_Severities); } }
+
+		/// <summary>The rows of this type, loaded when first asked for or when the type's key changed.</summary>
+		T Rows<T>(ref T rows) where T : Component, IRequestTypeRows, new()
 		{
-			get
+			if (rows == null || rows.RequestTypeKey != RequestTypeKey)
 			{
-				if (m_MailingList == null || m_MailingList.RequestTypeKey != RequestTypeKey)
-				{
-					m_MailingList = new ServiceRequestTypeMailingListCollection { CurrentUser = CurrentUser, RequestTypeKey = RequestTypeKey };
-					if (RequestTypeKey > 0)
-						m_MailingList.Load();
-				}
-				return m_MailingList;
+				rows = new T { CurrentUser = CurrentUser, RequestTypeKey = RequestTypeKey };
+				if (RequestTypeKey > 0)
+					rows.Load();
 			}
+			return rows;
 		}
+
+		/// <summary>Saves the rows of the type that were asked for.</summary>
+		Result SaveRows()
+		{
+			Result result = Result.Success;
+			foreach (IRequestTypeRows rows in new IRequestTypeRows[] { m_MailingList, m_Impacts, m_Severities })
+			{
+				if (rows != null)
+					result += rows.Save(RequestTypeKey);
+			}
+			return result;
+		}
+
 		public User UserInfo { get { return CurrentUser; } }
 
 		/// <summary>In force today: effective (or no date) and not expired.</summary>
@@ -164,13 +183,9 @@ namespace Welririx.CRM
 		/// <summary>Adds the type, and with ProcessCollectionsRecursively the detail page links queued on it.</summary>
 		public override Result Add()
 		{
-			ServiceRequestTypeMailingListCollection mailingList = (ServiceRequestTypeMailingListCollection)MailingList;
 			Result result = base.Add();
 			if (result.IsSuccess)
-			{
-				result += mailingList.Save(RequestTypeKey);
-				mailingList.RequestTypeKey = RequestTypeKey;
-			}
+				result += SaveRows();
 			if (result.IsSuccess && ProcessCollectionsRecursively)
 			{
 				foreach (ServiceRequestTypeDetailPage link in m_DetailPages)
@@ -187,7 +202,7 @@ namespace Welririx.CRM
 		public override Result Update()
 		{
 			Result result = base.Update();
-			return result.IsSuccess ? result + ((ServiceRequestTypeMailingListCollection)MailingList).Save(RequestTypeKey) : result;
+			return result.IsSuccess ? result + SaveRows() : result;
 		}
 
 		public override Result Clear()
@@ -198,6 +213,8 @@ namespace Welririx.CRM
 			m_OOCType = new LineItemSetup();
 			m_DetailPages = new ServiceRequestTypeDetailPageCollection();
 			m_MailingList = null;
+			m_Impacts = null;
+			m_Severities = null;
 			return result;
 		}
 

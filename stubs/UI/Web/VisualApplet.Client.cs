@@ -252,7 +252,7 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>Applies the rows added to and deleted from each bound grid.</summary>
-		protected Result SaveGridData()
+		public Result SaveGridData()
 		{
 			Result result = Result.Success;
 			foreach (GridState grid in BoundGrids())
