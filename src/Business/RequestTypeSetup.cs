@@ -335,48 +335,45 @@ namespace Welririx.CRM
 		string Code { get; set; }
 	}
 
-	/// <summary>An impact a request of a type can have, by code.</summary>
-	[Table("PROBIMPACT")]
-	public class ServiceRequestImpact : Component, IServiceRequestImpact, IRequestTypeRow
+	public interface IServiceRequestSeverity : IComponent
 	{
-		[Column("IMPACTKEY", Key = true)]
-		public int ImpactKey { get; set; }
+		string Code { get; set; }
+	}
+
+	/// <summary>A coded value a request of a type can have: its code and description.</summary>
+	public abstract class RequestTypeCode : Component, IRequestTypeRow
+	{
 		[Column("PROBKEY")]
 		public int RequestTypeKey { get; set; }
 		[Column("CODE")]
 		public string Code { get; set; }
 		[Column("DESCRIPTION")]
 		public string Description { get; set; }
+	}
+
+	[Table("PROBIMPACT")]
+	public class ServiceRequestImpact : RequestTypeCode, IServiceRequestImpact
+	{
+		[Column("IMPACTKEY", Key = true)]
+		public int ImpactKey { get; set; }
+	}
+
+	[Table("PROBSEVERITY")]
+	public class ServiceRequestSeverity : RequestTypeCode, IServiceRequestSeverity
+	{
+		[Column("SEVERITYKEY", Key = true)]
+		public int SeverityKey { get; set; }
 	}
 
 	public interface IServiceRequestImpactCollection : IComponentCollection
 	{
 	}
 
-	public class ServiceRequestImpactCollection : RequestTypeRows<ServiceRequestImpact>, IServiceRequestImpactCollection
-	{
-	}
-
-	public interface IServiceRequestSeverity : IComponent
-	{
-		string Code { get; set; }
-	}
-
-	/// <summary>A severity a request of a type can have, by code.</summary>
-	[Table("PROBSEVERITY")]
-	public class ServiceRequestSeverity : Component, IServiceRequestSeverity, IRequestTypeRow
-	{
-		[Column("SEVERITYKEY", Key = true)]
-		public int SeverityKey { get; set; }
-		[Column("PROBKEY")]
-		public int RequestTypeKey { get; set; }
-		[Column("CODE")]
-		public string Code { get; set; }
-		[Column("DESCRIPTION")]
-		public string Description { get; set; }
-	}
-
 	public interface IServiceRequestSeverityCollection : IComponentCollection
+	{
+	}
+
+	public class ServiceRequestImpactCollection : RequestTypeRows<ServiceRequestImpact>, IServiceRequestImpactCollection
 	{
 	}
 

@@ -49,15 +49,12 @@ namespace Welririx.UI.Web.Controls
 
 	#region tree
 	/// <summary>Adds a node under a parent node, replacing one of the same id.</summary>
-	public class CmdAddTreeNode : Command
+	public class CmdAddTreeNode : TreeNodeCommand
 	{
-		readonly string m_Tree; readonly string m_Parent; readonly TreeNodeWeb m_Node;
-		public CmdAddTreeNode(string treeId, string parentId, TreeNodeWeb node) { m_Tree = treeId; m_Parent = parentId; m_Node = node; }
-		internal override void Apply(ClientPage page)
+		readonly TreeNodeWeb m_Node;
+		public CmdAddTreeNode(string treeId, string parentId, TreeNodeWeb node) : base(treeId, parentId) { m_Node = node; }
+		protected override void Apply(TreeNodeWeb parent)
 		{
-			TreeNodeWeb parent = page.Tree(m_Tree, m_Parent).Find(m_Parent);
-			if (parent == null)
-				return;
 			parent.Remove(m_Node.ID);
 			parent.Children.Add(m_Node);
 			parent.Expanded = true;
@@ -66,15 +63,12 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>Replaces a node by another, keeping its children.</summary>
-	public class CmdTreeReplaceNode : Command
+	public class CmdTreeReplaceNode : TreeNodeCommand
 	{
-		readonly string m_Tree; readonly string m_Id; readonly TreeNodeWeb m_Node;
-		public CmdTreeReplaceNode(string treeId, string nodeId, TreeNodeWeb node) { m_Tree = treeId; m_Id = nodeId; m_Node = node; }
-		internal override void Apply(ClientPage page)
+		readonly TreeNodeWeb m_Node;
+		public CmdTreeReplaceNode(string treeId, string nodeId, TreeNodeWeb node) : base(treeId, nodeId) { m_Node = node; }
+		protected override void Apply(TreeNodeWeb old)
 		{
-			TreeNodeWeb old = page.Tree(m_Tree, m_Id).Find(m_Id);
-			if (old == null)
-				return;
 			old.ID = m_Node.ID;
 			old.Text = m_Node.Text;
 			old.IconUrl = m_Node.IconUrl;
@@ -83,53 +77,46 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
-	/// <summary>Removes a node's children, so that it can be filled again.</summary>
-	public class CmdResetNode : Command
+	/// <summary>A command on one node of a tree; nothing happens when the node is not there.</summary>
+	public abstract class TreeNodeCommand : Command
 	{
 		readonly string m_Tree; readonly string m_Id;
-		public CmdResetNode(string treeId, string nodeId) { m_Tree = treeId; m_Id = nodeId; }
+		protected TreeNodeCommand(string treeId, string nodeId) { m_Tree = treeId; m_Id = nodeId; }
+		protected abstract void Apply(TreeNodeWeb node);
 		internal override void Apply(ClientPage page)
 		{
 			TreeNodeWeb node = page.Tree(m_Tree, m_Id).Find(m_Id);
 			if (node != null)
-				node.Children.Clear();
+				Apply(node);
 		}
+	}
+
+	/// <summary>Removes a node's children, so that it can be filled again.</summary>
+	public class CmdResetNode : TreeNodeCommand
+	{
+		public CmdResetNode(string treeId, string nodeId) : base(treeId, nodeId) { }
+		protected override void Apply(TreeNodeWeb node) { node.Children.Clear(); }
 	}
 
 	/// <summary>Marks a node as a leaf: it shows no expander.</summary>
-	public class CmdNoMoreTreeNodes : Command
+	public class CmdNoMoreTreeNodes : TreeNodeCommand
 	{
-		readonly string m_Tree; readonly string m_Id;
-		public CmdNoMoreTreeNodes(string treeId, string nodeId) { m_Tree = treeId; m_Id = nodeId; }
-		internal override void Apply(ClientPage page)
-		{
-			TreeNodeWeb node = page.Tree(m_Tree, m_Id).Find(m_Id);
-			if (node != null)
-				node.HasNoMoreNodes = true;
-		}
+		public CmdNoMoreTreeNodes(string treeId, string nodeId) : base(treeId, nodeId) { }
+		protected override void Apply(TreeNodeWeb node) { node.HasNoMoreNodes = true; }
 	}
 
-	public class CmdTreeExpandNode : Command
+	public class CmdTreeExpandNode : TreeNodeCommand
 	{
-		readonly string m_Tree; readonly string m_Id;
-		public CmdTreeExpandNode(string treeId, string nodeId) { m_Tree = treeId; m_Id = nodeId; }
-		internal override void Apply(ClientPage page)
-		{
-			TreeNodeWeb node = page.Tree(m_Tree, m_Id).Find(m_Id);
-			if (node != null)
-				node.Expanded = true;
-		}
+		public CmdTreeExpandNode(string treeId, string nodeId) : base(treeId, nodeId) { }
+		protected override void Apply(TreeNodeWeb node) { node.Expanded = true; }
 	}
 
-	public class CmdAddTreeContextMenuCommands : Command
+	public class CmdAddTreeContextMenuCommands : TreeNodeCommand
 	{
-		readonly string m_Tree; readonly string m_Id; readonly bool m_Append; readonly MenuCommandCollection m_Commands;
-		public CmdAddTreeContextMenuCommands(string treeId, string nodeId, bool append, MenuCommandCollection commands) { m_Tree = treeId; m_Id = nodeId; m_Append = append; m_Commands = commands; }
-		internal override void Apply(ClientPage page)
+		readonly bool m_Append; readonly MenuCommandCollection m_Commands;
+		public CmdAddTreeContextMenuCommands(string treeId, string nodeId, bool append, MenuCommandCollection commands) : base(treeId, nodeId) { m_Append = append; m_Commands = commands; }
+		protected override void Apply(TreeNodeWeb node)
 		{
-			TreeNodeWeb node = page.Tree(m_Tree, m_Id).Find(m_Id);
-			if (node == null)
-				return;
 			if (!m_Append)
 				node.ContextMenu.Clear();
 			node.ContextMenu.AddRange(m_Commands);
