@@ -9,7 +9,7 @@ namespace Welririx.CRM
     using System.Web.UI.WebControls.WebParts;
     using Welririx.UI.Web.Controls;
     using Welririx.UI.Web;
-    using Welririx.Core.ServerApplication;
+    using static Welririx.Core.ServerApplication;
     using System.Xml.XPath;
     using Welririx.Core;
     using Welririx.Core.Net.Server;

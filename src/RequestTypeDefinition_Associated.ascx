@@ -1,9 +1,9 @@
 <%@ Control Language="c#" AutoEventWireup="false" Inherits="Welririx.CRM.RequestTypeDefinition_Associated" %>
 <%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
 <Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Request type">
-	Priority <Welririx:EditBox id="ebPriority" runat="server" Bind="ServiceRequestType.Priority" />
+	Priority <Welririx:EditBox id="ebPriority" runat="server" Bind="ServiceRequestType.Priority.Code" />
 	Group <Welririx:EditBox id="ebRequestTypeGroup" runat="server" />
-	Responsibility <Welririx:EditBox id="ebResponsibility" runat="server" Bind="ServiceRequestType.Responsibility" />
+	Responsibility <Welririx:EditBox id="ebResponsibility" runat="server" Bind="ServiceRequestType.Responsibility.Code" />
 	Standard resolution <Welririx:EditBox id="ebStandardResolution" runat="server" />
 	Project <Welririx:EditBox id="ebProject" runat="server" />
 	Effective <Welririx:EditBox id="ebEffectiveDate" runat="server" Bind="ServiceRequestType.EffectiveDate" />

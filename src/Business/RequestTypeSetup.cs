@@ -206,10 +206,15 @@ namespace Welririx.CRM
 
 	public interface IDetailPageCollection : IComponentCollection
 	{
+		void Sort(Comparison<IComponent> comparison);
 	}
 
 	public class DetailPageCollection : ComponentCollection<DetailPage>, IDetailPageCollection
 	{
+		public void Sort(Comparison<IComponent> comparison)
+		{
+			((System.Collections.Generic.List<DetailPage>)Items).Sort(delegate(DetailPage x, DetailPage y) { return comparison(x, y); });
+		}
 	}
 
 	/// <summary>The link of a request type to one of its detail pages.</summary>

@@ -1,67 +1,343 @@
 using System;
+using System.Collections.Generic;
+using Welririx.AssetManagement;
+using Welririx.Billing;
+using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
+using Welririx.GISLib;
 using Welririx.Property;
 using Welririx.Resources;
 
 namespace Welririx.CRM
 {
-	/// <summary>A service request recorded for a caller.</summary>
+	/// <summary>A service request recorded for a caller: what, where, who took it and who works on
+	/// it, its dates and due dates, and its calls.</summary>
 	public interface IServiceRequest : IComponent
 	{
 		int ServiceRequestNumber { get; set; }
 		IServiceRequestType RequestType { get; }
-		IPriority Priority { get; }
-		IResponsibility Responsibility { get; }
+		IPriority Priority { get; set; }
+		IResponsibility Responsibility { get; set; }
+		IProject Project { get; set; }
 		IAddress Address { get; }
+		string Location { get; set; }
+		double XCoordinate { get; set; }
+		double YCoordinate { get; set; }
+		IAccount Account { get; }
+		IBaseAsset Asset { get; }
+		IParcel Parcel { get; set; }
+		IPropertyInformation PropertyKey { get; set; }
+		IEmployee TakenBy { get; set; }
+		IEmployee Inspector { get; set; }
+		IResolution Resolution { get; set; }
+		string Comments { get; set; }
+		int NumberOfCallsReceived { get; set; }
+		bool IsContactRequested { get; set; }
+		bool EmailNotice { get; set; }
 		DateTime InitiatedDateTime { get; set; }
+		DateTime IncidentDateTime { get; set; }
+		DateTime ScheduledStartDateTime { get; set; }
+		DateTime ScheduledDueDateTime { get; set; }
+		DateTime StartDateTime { get; set; }
 		DateTime InspectedDateTime { get; set; }
+		DateTime InspStartDueDateTime { get; set; }
+		DateTime InspCompDueDateTime { get; set; }
 		DateTime ResolutionDueDateTime { get; set; }
+		DateTime ResolvedDateTime { get; set; }
 		bool IsResolved { get; set; }
+		bool WasInspected { get; set; }
+		bool HasCase { get; set; }
+		bool HasAssetInsp { get; set; }
+		bool HasOOC { get; set; }
+		bool HasWO { get; set; }
+		bool HasIncompleteWork { get; set; }
+		Result Clear();
+		Result ClearAgencyChildren();
+		Result DuplicateFrom(IServiceRequest source);
+		Result GetPrimaryCall(ref ICustomerCall call);
+		Result GetAllDetailPageRecords(ref IDetailPageCollection pages);
+		bool LocationValidForRequestType();
+		Result CalculateDueDates();
+		string CreateScheduleMessage();
+		string CreateInspectMessage();
+		string CreateResolveMessage();
+		Result SaveSubmittedRequestAndCustCall(ICustomerCall call, ref List<AssociatedItems> items);
+		Result ChangeScheduleStartDateTime(System.Collections.IEnumerable requestNumbers, DateTime start);
+		Result ProcessesDataMiners(string name, string kind);
+		bool CheckEmpSchedule(DateTime start, DateTime end);
+		bool CheckFleetSchedule(DateTime start, DateTime end);
+		bool CheckPlantEquipSchedule(DateTime start, DateTime end);
+		bool CheckVehicleSchedule(DateTime start, DateTime end);
 	}
 
 	[Table("CUSTPROB")]
 	public class ServiceRequest : Component, IServiceRequest
 	{
-		readonly ServiceRequestType m_RequestType = new ServiceRequestType();
-		readonly Priority m_Priority = new Priority();
-		readonly Responsibility m_Responsibility = new Responsibility();
-		readonly Address m_Address = new Address();
+		ServiceRequestType m_RequestType = new ServiceRequestType();
+		Priority m_Priority;
+		Responsibility m_Responsibility;
+		Project m_Project;
+		Address m_Address = new Address();
+		Account m_Account = new Account();
+		Asset m_Asset = new Asset();
+		Welririx.Property.Parcel m_Parcel;
+		PropertyInformation m_Property;
+		Employee m_TakenBy;
+		Employee m_Inspector;
+		Resolution m_Resolution;
 
 		[Column("SERVNO", Key = true)]
 		public int ServiceRequestNumber { get; set; }
-
 		[Column("PROBKEY")]
 		public IServiceRequestType RequestType { get { return m_RequestType; } }
-
 		[Column("PRIORITY")]
-		public IPriority Priority { get { return m_Priority; } }
-
+		public IPriority Priority { get { return m_Priority ?? (m_Priority = new Priority()); } set { m_Priority = value as Priority; } }
 		[Column("RESP")]
-		public IResponsibility Responsibility { get { return m_Responsibility; } }
-
+		public IResponsibility Responsibility { get { return m_Responsibility ?? (m_Responsibility = new Responsibility()); } set { m_Responsibility = value as Responsibility; } }
+		[Column("PROJECT")]
+		public IProject Project { get { return m_Project ?? (m_Project = new Project()); } set { m_Project = value as Project; } }
 		[Column("ADDRKEY")]
 		public IAddress Address { get { return m_Address; } }
-
+		[Column("LOCATION")]
+		public string Location { get; set; }
+		[Column("XCOORD")]
+		public double XCoordinate { get; set; }
+		[Column("YCOORD")]
+		public double YCoordinate { get; set; }
+		[Column("ACCTKEY")]
+		public IAccount Account { get { return m_Account; } }
+		[Column("ASSETKEY")]
+		public IBaseAsset Asset { get { return m_Asset; } }
+		[Column("PARCELKEY")]
+		public IParcel Parcel { get { return m_Parcel ?? (m_Parcel = new Welririx.Property.Parcel()); } set { m_Parcel = value as Welririx.Property.Parcel; } }
+		[Column("PROPKEY")]
+		public IPropertyInformation PropertyKey { get { return m_Property ?? (m_Property = new PropertyInformation()); } set { m_Property = value as PropertyInformation; } }
+		[Column("TAKENBY")]
+		public IEmployee TakenBy { get { return m_TakenBy ?? (m_TakenBy = new Employee()); } set { m_TakenBy = value as Employee; } }
+		[Column("INSPECTOR")]
+		public IEmployee Inspector { get { return m_Inspector ?? (m_Inspector = new Employee()); } set { m_Inspector = value as Employee; } }
+		[Column("RESOLUTION")]
+		public IResolution Resolution { get { return m_Resolution ?? (m_Resolution = new Resolution()); } set { m_Resolution = value as Resolution; } }
+		[Column("COMMENTS")]
+		public string Comments { get; set; }
+		[Column("NUMCALLS")]
+		public int NumberOfCallsReceived { get; set; }
+		[Column("CONTACTREQ")]
+		public bool IsContactRequested { get; set; }
+		[Column("EMAILNOTICE")]
+		public bool EmailNotice { get; set; }
+		[Column("SOURCE")]
+		public string Source { get; set; }
+		[Column("AREA")]
+		public string Area { get; set; }
+		[Column("SUBAREA")]
+		public string SubArea { get; set; }
+		[Column("DISTRICT")]
+		public string District { get; set; }
+		[Column("MAPNO")]
+		public string MapNumber { get; set; }
 		[Column("INITDATE")]
 		public DateTime InitiatedDateTime { get; set; }
-
+		[Column("INCDATE")]
+		public DateTime IncidentDateTime { get; set; }
+		[Column("SCHSTART")]
+		public DateTime ScheduledStartDateTime { get; set; }
+		[Column("SCHDUE")]
+		public DateTime ScheduledDueDateTime { get; set; }
+		[Column("STARTDATE")]
+		public DateTime StartDateTime { get; set; }
 		[Column("INSPDATE")]
 		public DateTime InspectedDateTime { get; set; }
-
+		[Column("INSPSTARTDUE")]
+		public DateTime InspStartDueDateTime { get; set; }
+		[Column("INSPCOMPDUE")]
+		public DateTime InspCompDueDateTime { get; set; }
 		[Column("RESDUEDATE")]
 		public DateTime ResolutionDueDateTime { get; set; }
-
+		[Column("RESOLVEDDATE")]
+		public DateTime ResolvedDateTime { get; set; }
 		[Column("ISRESOLVED")]
 		public bool IsResolved { get; set; }
-	}
-}
+		[Column("WASINSPECTED")]
+		public bool WasInspected { get; set; }
+		[Column("HASCASE")]
+		public bool HasCase { get; set; }
+		[Column("HASASSETINSP")]
+		public bool HasAssetInsp { get; set; }
+		[Column("HASOOC")]
+		public bool HasOOC { get; set; }
+		[Column("HASWO")]
+		public bool HasWO { get; set; }
+		[Column("INCOMPLETEWORK")]
+		public bool HasIncompleteWork { get; set; }
 
-namespace Welririx.CRM
-{
+		public override Result Clear()
+		{
+			Result result = base.Clear();
+			m_RequestType = new ServiceRequestType { AutoLoad = m_RequestType.AutoLoad };
+			m_Address = new Address();
+			m_Account = new Account();
+			m_Asset = new Asset();
+			return result;
+		}
+
+		/// <summary>Drops the agency's detail page values; the stand-in keeps none.</summary>
+		public Result ClearAgencyChildren()
+		{
+			return Result.Success;
+		}
+
+		/// <summary>Copies what a new request repeats of another: what, where, who and its texts.</summary>
+		public Result DuplicateFrom(IServiceRequest source)
+		{
+			ServiceRequest from = (ServiceRequest)source;
+			CopyColumns(from);
+			m_RequestType = from.m_RequestType;
+			m_Address = from.m_Address;
+			m_Account = from.m_Account;
+			m_Asset = from.m_Asset;
+			ServiceRequestNumber = 0;
+			NumberOfCallsReceived = 1;
+			return Result.Success;
+		}
+
+		/// <summary>The request's primary call; NoDataFound when it has none.</summary>
+		public Result GetPrimaryCall(ref ICustomerCall call)
+		{
+			CustomerCallCollection calls = new CustomerCallCollection { CurrentUser = CurrentUser, ServiceRequest = ServiceRequestNumber };
+			Result result = calls.Load();
+			foreach (CustomerCall found in calls)
+			{
+				if (found.IsPrimaryCaller)
+				{
+					call = found;
+					return Result.Success;
+				}
+			}
+			return result.IsSuccess ? Result.NoDataFound : result;
+		}
+
+		/// <summary>The detail pages of the request's type.</summary>
+		public Result GetAllDetailPageRecords(ref IDetailPageCollection pages)
+		{
+			DetailPageCollection found = new DetailPageCollection { CurrentUser = CurrentUser };
+			ServiceRequestTypeDetailPageCollection links = new ServiceRequestTypeDetailPageCollection { CurrentUser = CurrentUser, ServiceRequestType = RequestType.RequestTypeKey };
+			Result result = RequestType.RequestTypeKey > 0 ? links.Load() : Result.NoDataFound;
+			foreach (ServiceRequestTypeDetailPage link in links)
+			{
+				if (link.DetailPageKey.DetailPageKey > 0)
+					found.Add((DetailPage)link.DetailPageKey);
+			}
+			pages = found;
+			return result.IsSuccess ? Result.Success : result;
+		}
+
+		/// <summary>False when the type needs a location and the request has no address, asset,
+		/// parcel, property or map point.</summary>
+		public bool LocationValidForRequestType()
+		{
+			return !RequestType.IsAddressRequired || Address.AddressKey > 1 || Asset.AssetKey > 1 || Parcel.ParcelKey > 1
+				|| PropertyKey.PropertyKey > 1 || XCoordinate != 0 || YCoordinate != 0 || !string.IsNullOrEmpty(Location);
+		}
+
+		/// <summary>Works out the due dates from the request's start and its type's targets.</summary>
+		public Result CalculateDueDates()
+		{
+			Result result = RequestType.RequestTypeKey > 0 ? Result.Success : RequestType.LoadByID();
+			if (!result.IsSuccess)
+				return result;
+			DateTime start = InitiatedDateTime == DateTime.MinValue ? ServerApplication.GetDateNow() : InitiatedDateTime;
+			DateTime due;
+			RequestType.CalculateScheduleDueDate(start, out due);
+			ScheduledDueDateTime = due;
+			RequestType.CalculateInspStartDueDate(start, out due);
+			InspStartDueDateTime = due;
+			RequestType.CalculateInspCompDueDate(start, out due);
+			InspCompDueDateTime = due;
+			RequestType.CalculateResolveDueDate(start, out due);
+			ResolutionDueDateTime = due;
+			return Result.Success;
+		}
+
+		public string CreateScheduleMessage() { return DueMessage("Schedule", ScheduledDueDateTime); }
+		public string CreateInspectMessage() { return DueMessage("Inspect", InspCompDueDateTime); }
+		public string CreateResolveMessage() { return DueMessage("Resolve", ResolutionDueDateTime); }
+
+		static string DueMessage(string what, DateTime due)
+		{
+			return due == DateTime.MinValue ? what + " by: no target" : what + " by " + due.ToString("yyyy-MM-dd HH:mm");
+		}
+
+		/// <summary>Saves the request (a new one when its number is 0) and its call, in one
+		/// transaction. The outputs a type makes (work orders, cases, inspections, charges) belong
+		/// to licensed modules, so no associated items are made here.</summary>
+		public Result SaveSubmittedRequestAndCustCall(ICustomerCall call, ref List<AssociatedItems> items)
+		{
+			Result result = BeginTransaction("SaveSubmittedRequest");
+			if (!result.IsSuccess)
+				return result;
+			result = ServiceRequestNumber > 1 ? Update() : Add();
+			if (result.IsSuccess)
+			{
+				call.ServiceRequest.ServiceRequestNumber = ServiceRequestNumber;
+				result = ((CustomerCall)call).CustomerCallKey > 0 ? call.Update() : call.Add();
+			}
+			if (result.IsSuccess)
+				return CommitTransaction("SaveSubmittedRequest");
+			RollBackTransaction("SaveSubmittedRequest");
+			return result;
+		}
+
+		/// <summary>Sets the scheduled start of each request and saves it.</summary>
+		public Result ChangeScheduleStartDateTime(System.Collections.IEnumerable requestNumbers, DateTime start)
+		{
+			Result result = Result.Success;
+			foreach (object number in requestNumbers)
+			{
+				ServiceRequest request = new ServiceRequest { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(number) };
+				result += request.LoadByKey();
+				if (result.IsSuccess && !result.IsNoDataFound)
+				{
+					request.ScheduledStartDateTime = start;
+					result += request.Update();
+				}
+			}
+			return result;
+		}
+
+		/// <summary>The GIS data miners fill request fields from the map; there is no map here.</summary>
+		public Result ProcessesDataMiners(string name, string kind)
+		{
+			return Result.Success;
+		}
+
+		/// <summary>The resource schedules belong to the resources modules; with none booked here,
+		/// no booking falls outside the request's range.</summary>
+		public bool CheckEmpSchedule(DateTime start, DateTime end) { return false; }
+		public bool CheckFleetSchedule(DateTime start, DateTime end) { return false; }
+		public bool CheckPlantEquipSchedule(DateTime start, DateTime end) { return false; }
+		public bool CheckVehicleSchedule(DateTime start, DateTime end) { return false; }
+	}
+
+	/// <summary>The outputs made for a saved request and the results of making them.</summary>
+	public class AssociatedItems
+	{
+		public IServiceRequest oServiceRequest;
+		public Welririx.WorkManagement.IWorkOrder oWorkOrder;
+		public Result oResWorkOrder;
+		public Welririx.CDR.CodeEnforcement.ICase oCase;
+		public Result oResCase;
+		public IAssetInspection oAssetInsp;
+		public Result oResAssetInsp;
+		public IOneoffCharge oOneoffCharge;
+		public Result oResOneoffCharge;
+	}
+
 	public interface IServiceRequestCollection : IComponentCollection
 	{
 		int RequestType { get; set; }
+		Result GetPossibleDuplicateServiceRequests(out Result searchResult, IGISMapApplication map, IServiceRequest request);
 	}
 
 	public class ServiceRequestCollection : ComponentCollection<ServiceRequest>, IServiceRequestCollection
@@ -69,9 +345,80 @@ namespace Welririx.CRM
 		/// <summary>When set, Load finds the requests of this request type.</summary>
 		public int RequestType { get; set; }
 
-		public override Welririx.Core.Result Load()
+		public override Result Load()
 		{
 			return LoadWhere("ServiceRequest.RequestType", RequestType);
 		}
+
+		/// <summary>The unresolved requests at the same address (of the same type when the settings
+		/// ask for it, made in the last minutes when they give a number). A search by radius needs
+		/// the map, which is not there: searchResult says so when a radius is set.</summary>
+		public Result GetPossibleDuplicateServiceRequests(out Result searchResult, IGISMapApplication map, IServiceRequest request)
+		{
+			ServiceRequestTypeGlobalSetting global = new ServiceRequestTypeGlobalSetting { CurrentUser = CurrentUser };
+			global.LoadGlobalSettingsInstance();
+			ServiceRequestType type = (ServiceRequestType)request.RequestType;
+			bool sameType = type.OverrideGlobalSetting ? type.SameRequestType : global.SameRequestType;
+			int lastMinutes = type.OverrideGlobalSetting ? type.CreatedInLastXMin : global.CreatedInLastXMin;
+			double radius = type.OverrideGlobalSetting ? type.SearchRadius : global.SearchRadius;
+			searchResult = radius > 0 && (map == null || !map.IsAvailable) ? new Result(1, ResultSeverity.Warning, "The map is not available for the search by radius.") : Result.Success;
+
+			DBOperativeCollection criteria = new DBOperativeCollection();
+			criteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.Address", ComparisonOperator.Equal, request.Address.AddressKey));
+			criteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.IsResolved", ComparisonOperator.NotEqual, true));
+			if (sameType)
+				criteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.RequestType", ComparisonOperator.Equal, type.RequestTypeKey));
+			if (lastMinutes > 0)
+				criteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.InitiatedDateTime", ComparisonOperator.GreaterThanEqual, ServerApplication.GetDateNow().AddMinutes(-lastMinutes)));
+			Result result = request.Address.AddressKey > 1 ? Load(criteria) : Result.NoDataFound;
+			return result.IsSuccess ? Result.Success : result;
+		}
+	}
+
+	/// <summary>A resolution code of a request (RESOLUTION).</summary>
+	public interface IResolution : IComponent
+	{
+		string Code { get; set; }
+	}
+
+	[Table("RESOLUTION")]
+	public class Resolution : Component, IResolution
+	{
+		[Column("CODE", Key = true)]
+		public string Code { get; set; }
+	}
+
+	/// <summary>The project a request's work is charged to (PROJECT).</summary>
+	public interface IProject : IComponent
+	{
+		string Code { get; set; }
+	}
+
+	[Table("PROJECT")]
+	public class Project : Component, IProject
+	{
+		[Column("CODE", Key = true)]
+		public string Code { get; set; }
+	}
+
+	/// <summary>The link of an incident to a service request raised for it.</summary>
+	public interface IIncidentServiceRequest : IComponent
+	{
+		IServiceRequest ServiceRequest { get; }
+		Welririx.Incident.IIncident Incident { get; }
+	}
+
+	[Table("INCSERVREQ")]
+	public class IncidentServiceRequest : Component, IIncidentServiceRequest
+	{
+		readonly ServiceRequest m_Request = new ServiceRequest { AutoLoad = false };
+		readonly Welririx.Incident.Incident m_Incident = new Welririx.Incident.Incident { AutoLoad = false };
+
+		[Column("ISRKEY", Key = true)]
+		public int IncidentServiceRequestKey { get; set; }
+		[Column("SERVNO")]
+		public IServiceRequest ServiceRequest { get { return m_Request; } }
+		[Column("INCKEY")]
+		public Welririx.Incident.IIncident Incident { get { return m_Incident; } }
 	}
 }

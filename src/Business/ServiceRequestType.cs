@@ -7,6 +7,7 @@ using Welririx.Core.Business;
 using Welririx.Core.Correspondence;
 using Welririx.Core.Data;
 using Welririx.Core.Users;
+using Welririx.Resources;
 
 namespace Welririx.CRM
 {
@@ -43,6 +44,20 @@ namespace Welririx.CRM
 		ILineItemSetup OOCType { get; }
 		bool IsAccountRequired { get; set; }
 		string DetailPage { get; set; }
+		IPriority Priority { get; set; }
+		IResponsibility Responsibility { get; set; }
+		IProject Project { get; set; }
+		IResolution StandardResolutionCode { get; }
+		bool IsAddressRequired { get; set; }
+		bool IsCallerInfoRequired { get; set; }
+		bool IsContactRequested { get; set; }
+		bool IsAssetRequired { get; set; }
+		bool IsAutoResolve();
+		bool IsAutoResolveAfterConfirmation();
+		Result CalculateScheduleDueDate(DateTime start, out DateTime due);
+		Result CalculateInspStartDueDate(DateTime start, out DateTime due);
+		Result CalculateInspCompDueDate(DateTime start, out DateTime due);
+		Result CalculateResolveDueDate(DateTime start, out DateTime due);
 		/// <summary>The links to the type's detail pages, queued until a new type is added.</summary>
 		IServiceRequestTypeDetailPageCollection ServiceRequestType { get; }
 		bool ProcessCollectionsRecursively { get; set; }
@@ -61,6 +76,10 @@ namespace Welririx.CRM
 		LineItemSetup m_OOCType = new LineItemSetup();
 		ServiceRequestTypeDetailPageCollection m_DetailPages = new ServiceRequestTypeDetailPageCollection();
 		ServiceRequestTypeMailingListCollection m_MailingList;
+		Priority m_Priority;
+		Responsibility m_Responsibility;
+		Project m_Project;
+		Resolution m_Resolution = new Resolution();
 		ServiceRequestImpactCollection m_Impacts;
 		ServiceRequestSeverityCollection m_Severities;
 
@@ -83,9 +102,52 @@ namespace Welririx.CRM
 		[Column("WEEKEND")]
 		public bool ValidOnWeekend { get; set; }
 		[Column("PRIORITY")]
-		public string Priority { get; set; }
+		public IPriority Priority { get { return m_Priority ?? (m_Priority = new Priority()); } set { m_Priority = value as Priority; } }
 		[Column("RESP")]
-		public string Responsibility { get; set; }
+		public IResponsibility Responsibility { get { return m_Responsibility ?? (m_Responsibility = new Responsibility()); } set { m_Responsibility = value as Responsibility; } }
+		[Column("PROJECT")]
+		public IProject Project { get { return m_Project ?? (m_Project = new Project()); } set { m_Project = value as Project; } }
+		[Column("STDRESOLUTION")]
+		public IResolution StandardResolutionCode { get { return m_Resolution; } }
+		[Column("ADDRREQ")]
+		public bool IsAddressRequired { get; set; }
+		[Column("CALLERREQ")]
+		public bool IsCallerInfoRequired { get; set; }
+		[Column("CONTACTREQ")]
+		public bool IsContactRequested { get; set; }
+		[Column("ASSETREQ")]
+		public bool IsAssetRequired { get; set; }
+		[Column("AUTORES")]
+		public bool AutoResolve { get; set; }
+		[Column("AUTORESCONFIRM")]
+		public bool AutoResolveAfterConfirmation { get; set; }
+
+		/// <summary>Requests of the type are resolved as they are taken.</summary>
+		public bool IsAutoResolve() { return AutoResolve; }
+		/// <summary>Requests of the type are resolved as they are taken, once the call taker confirms.</summary>
+		public bool IsAutoResolveAfterConfirmation() { return AutoResolveAfterConfirmation; }
+		[Column("SAMETYPE")]
+		public bool SameRequestType { get; set; }
+		[Column("LASTXMIN")]
+		public int CreatedInLastXMin { get; set; }
+		[Column("RADIUS")]
+		public double SearchRadius { get; set; }
+		[Column("SCHDAYS")]
+		public int ScheduleByDays { get; set; }
+		[Column("SCHHOURS")]
+		public int ScheduleByHours { get; set; }
+		[Column("STARTDAYS")]
+		public int StartByDays { get; set; }
+		[Column("STARTHOURS")]
+		public int StartByHours { get; set; }
+		[Column("COMPDAYS")]
+		public int CompleteByDays { get; set; }
+		[Column("COMPHOURS")]
+		public int CompleteByHours { get; set; }
+		[Column("RESDAYS")]
+		public int ResolveByDays { get; set; }
+		[Column("RESHOURS")]
+		public int ResolveByHours { get; set; }
 		[Column("OVERRIDEGLOBAL")]
 		public bool OverrideGlobalSetting { get; set; }
 		[Column("CHKDUP")]
@@ -180,6 +242,29 @@ namespace Welririx.CRM
 			}
 		}
 
+		public Result CalculateScheduleDueDate(DateTime start, out DateTime due) { return Due(start, ScheduleByDays, ScheduleByHours, out due); }
+		public Result CalculateInspStartDueDate(DateTime start, out DateTime due) { return Due(start, StartByDays, StartByHours, out due); }
+		public Result CalculateInspCompDueDate(DateTime start, out DateTime due) { return Due(start, CompleteByDays, CompleteByHours, out due); }
+		public Result CalculateResolveDueDate(DateTime start, out DateTime due) { return Due(start, ResolveByDays, ResolveByHours, out due); }
+
+		/// <summary>The start plus a target of days and hours; no target gives no date. Days the
+		/// type is not valid on (weekdays or weekends) are not counted.</summary>
+		Result Due(DateTime start, int days, int hours, out DateTime due)
+		{
+			due = DateTime.MinValue;
+			if (days <= 0 && hours <= 0)
+				return Result.Success;
+			due = start.AddHours(hours);
+			for (int counted = 0; counted < days; )
+			{
+				due = due.AddDays(1);
+				bool weekend = due.DayOfWeek == DayOfWeek.Saturday || due.DayOfWeek == DayOfWeek.Sunday;
+				if (weekend ? ValidOnWeekend || !ValidOnWeekday : ValidOnWeekday)
+					counted++;
+			}
+			return Result.Success;
+		}
+
 		/// <summary>Adds the type, and with ProcessCollectionsRecursively the detail page links queued on it.</summary>
 		public override Result Add()
 		{
@@ -213,6 +298,10 @@ namespace Welririx.CRM
 			m_OOCType = new LineItemSetup();
 			m_DetailPages = new ServiceRequestTypeDetailPageCollection();
 			m_MailingList = null;
+			m_Priority = null;
+			m_Responsibility = null;
+			m_Project = null;
+			m_Resolution = new Resolution();
 			m_Impacts = null;
 			m_Severities = null;
 			return result;

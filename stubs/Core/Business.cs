@@ -190,6 +190,17 @@ namespace Welririx.Core.Business
 			});
 		}
 
+		/// <summary>Copies every mapped property but the key from another component of the kind;
+		/// a settable sub-component is shared.</summary>
+		protected void CopyColumns(Component source)
+		{
+			foreach (ColumnMap column in Map.Checked().Columns)
+			{
+				if (column != Map.Key && column.Property.CanWrite)
+					column.Property.SetValue(this, column.Property.GetValue(source, null), null);
+			}
+		}
+
 		/// <summary>Sets every mapped property back to its value in a new component.</summary>
 		public virtual Result Clear()
 		{
@@ -387,6 +398,13 @@ namespace Welririx.Core.Business
 			IComponent component = (IComponent)Monikers.Create(moniker);
 			component.CurrentUser = User;
 			return Add(component, id);
+		}
+
+		public Result Remove(IComponent component, string id)
+		{
+			if (m_Items[id] == component)
+				m_Items.Remove(id);
+			return Result.Success;
 		}
 
 		public IComponent GetByID(string id)

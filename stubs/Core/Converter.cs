@@ -17,12 +17,20 @@ namespace Welririx.Core
 			return double.TryParse(value.ToString().Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out number) ? (int)number : 0;
 		}
 
+		public static short CastToShort(object value)
+		{
+			return (short)CastToInt(value);
+		}
+
 		public static string CastToString(object value)
 		{
 			return value == null || value is DBNull ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
 	}
+}
 
+namespace Welririx.Core.Business
+{
 	/// <summary>The values that stand for "not set".</summary>
 	public static class NullDefault
 	{

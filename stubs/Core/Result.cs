@@ -25,6 +25,11 @@ namespace Welririx.Core
 			Exception = exception;
 		}
 
+		public Result(long code, ResultSeverity severity, Exception exception)
+			: this(code, severity, exception.Message, exception)
+		{
+		}
+
 		public Result(object source, long code, ResultSeverity severity, string description, Exception exception = null)
 			: this(code, severity, description, exception)
 		{

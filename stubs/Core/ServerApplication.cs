@@ -20,6 +20,15 @@ namespace Welririx.Core
 
 		public static readonly LocalStrings Strings = new LocalStrings();
 
+		/// <summary>The page extensions of these classes (pages): one each.</summary>
+		public static Result GetPageExtensionCollection(System.Collections.ArrayList classNames, out Welririx.UI.Web.AgencyPageExtensionColl coll)
+		{
+			coll = new Welririx.UI.Web.AgencyPageExtensionColl();
+			foreach (string name in classNames)
+				coll.Add(new Welririx.UI.Web.AgencyPageExtension { AppletName = name });
+			return Result.Success;
+		}
+
 		public static System.DateTime GetDateNow()
 		{
 			return System.DateTime.Now;
@@ -72,6 +81,18 @@ namespace Welririx.Core
 		public Result LoadLocalString(out string text, object owner, string key)
 		{
 			text = Get(key);
+			return Result.Success;
+		}
+
+		public string LoadLocalString(string key, object owner, params object[] args)
+		{
+			string text = Get(key);
+			return args == null || args.Length == 0 ? text : string.Format(text, args);
+		}
+
+		public Result LoadLocalString(ref string text, object owner, string key, params string[] args)
+		{
+			text = LoadLocalString(key, owner, args);
 			return Result.Success;
 		}
 	}

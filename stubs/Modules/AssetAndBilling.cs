@@ -1,6 +1,8 @@
-// Stand-ins for the Asset Management and Billing modules' components that request types name:
+// Stand-ins for the other modules' components that request types and service requests name:
 // asset types (ASSETTYPE; none is purchased without the Asset Management licence, which the
-// licence stand-in refuses) and one-off-charge line items (LINEITEM).
+// licence stand-in refuses) and assets (ASSET); one-off-charge line items (LINEITEM), billing
+// accounts (ACCOUNT) and their contacts (ACCTCONTACT); incidents (INCIDENT); the map application;
+// and the interfaces of the work orders, inspections and charges those licensed modules make.
 using System.Collections.Generic;
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -42,6 +44,11 @@ namespace Welririx.AssetManagement
 		{
 			return "Welririx.AssetManagement.AssetInspectionType";
 		}
+
+		public static string GetAssetCreateInspectionAppletMoniker(int assetType, string kind)
+		{
+			return "Welririx.AssetManagement.AssetCreateInspectionApplet";
+		}
 	}
 }
 
@@ -72,5 +79,191 @@ namespace Welririx.Core.Business
 	public interface IReadOnlyComponent
 	{
 		Result Load();
+	}
+}
+
+namespace Welririx.AssetManagement
+{
+	/// <summary>An asset (ASSET) of an asset type.</summary>
+	public interface IBaseAsset : IComponent
+	{
+		int AssetKey { get; set; }
+		IAssetType AssetType { get; set; }
+		Welririx.Property.IAddress Address { get; }
+	}
+
+	public interface IAsset : IBaseAsset
+	{
+	}
+
+	[Table("ASSET")]
+	public class Asset : Component, IAsset
+	{
+		AssetTypeDefinition m_Type = new AssetTypeDefinition();
+		readonly Welririx.Property.Address m_Address = new Welririx.Property.Address();
+
+		[Column("ASSETKEY", Key = true)]
+		public int AssetKey { get; set; }
+		[Column("ASSETTYPE")]
+		public IAssetType AssetType { get { return m_Type; } set { m_Type = value as AssetTypeDefinition ?? new AssetTypeDefinition(); } }
+		[Column("ADDRKEY")]
+		public Welririx.Property.IAddress Address { get { return m_Address; } }
+	}
+
+	/// <summary>An inspection of an asset; made by the Asset Management module, which is licensed separately.</summary>
+	public interface IAssetInspection : IComponent
+	{
+		int CommonInspectionKey { get; set; }
+	}
+
+	public enum AssetInspectionType { Service = 'S' }
+
+}
+
+namespace Welririx.Billing
+{
+	/// <summary>A billing account (ACCOUNT), found by its number, with its contacts (ACCTCONTACT).</summary>
+	public interface IAccount : IComponent
+	{
+		int AccountKey { get; set; }
+		string Number { get; set; }
+		System.Collections.IEnumerable Contacts { get; }
+		Welririx.Property.IAddress Address { get; }
+	}
+
+	[Table("ACCOUNT")]
+	public class Account : Component, IAccount
+	{
+		AccountContactCollection m_Contacts;
+
+		[Column("ACCTKEY", Key = true)]
+		public int AccountKey { get; set; }
+		[Column("ACCTNO", ID = true)]
+		public string Number { get; set; }
+		[Column("ADDRKEY")]
+		public Welririx.Property.IAddress Address { get { return m_Address; } }
+		readonly Welririx.Property.Address m_Address = new Welririx.Property.Address();
+
+		public System.Collections.IEnumerable Contacts
+		{
+			get
+			{
+				if (m_Contacts == null)
+				{
+					m_Contacts = new AccountContactCollection { CurrentUser = CurrentUser };
+					if (AccountKey > 1)
+						m_Contacts.Load(new DBOperativeCollection { new IDOperativeByCommonID("Billing", "AccountContact.AccountKey", ComparisonOperator.Equal, AccountKey) });
+				}
+				return m_Contacts;
+			}
+		}
+	}
+
+	/// <summary>The capacity a contact holds on an account ("BILLTO" …) and when.</summary>
+	public class Capacity
+	{
+		public string Code { get; set; }
+	}
+
+	public interface IAccountContact : IComponent
+	{
+		Capacity Capacity { get; }
+		System.DateTime CapacityFromDateTime { get; set; }
+		System.DateTime CapacityToDateTime { get; set; }
+		Welririx.Resources.IContact Contact { get; }
+	}
+
+	[Table("ACCTCONTACT")]
+	public class AccountContact : Component, IAccountContact
+	{
+		readonly Welririx.Resources.Contact m_Contact = new Welririx.Resources.Contact();
+
+		public AccountContact() { Capacity = new Capacity(); }
+
+		[Column("ACKEY", Key = true)]
+		public int AccountContactKey { get; set; }
+		[Column("ACCTKEY")]
+		public int AccountKey { get; set; }
+		[Column("CAPACITY")]
+		public string CapacityCode { get { return Capacity.Code; } set { Capacity.Code = value; } }
+		public Capacity Capacity { get; private set; }
+		[Column("FROMDATE")]
+		public System.DateTime CapacityFromDateTime { get; set; }
+		[Column("TODATE")]
+		public System.DateTime CapacityToDateTime { get; set; }
+		[Column("CONTACTKEY")]
+		public Welririx.Resources.IContact Contact { get { return m_Contact; } }
+	}
+
+	public class AccountContactCollection : ComponentCollection<AccountContact>
+	{
+	}
+
+	/// <summary>A one-off charge; made by the Billing module, which is licensed separately.</summary>
+	public interface IOneoffCharge : IComponent
+	{
+		int OneoffChargeKey { get; set; }
+	}
+}
+
+namespace Welririx.Workflow.WorkFlowTransactions
+{
+	/// <summary>The kinds of output a saved request can prompt for, by slot.</summary>
+	public enum WorkFlowPromptType { WorkOrder = 0, Case = 1, Inspection = 2, BillingOneOff = 3 }
+}
+
+namespace Welririx.WorkManagement
+{
+	/// <summary>A work order; made by the Work Management module, which is licensed separately.</summary>
+	public interface IWorkOrder : IComponent
+	{
+		int WorkOrderNumber { get; set; }
+	}
+}
+
+namespace Welririx.Incident
+{
+	/// <summary>An incident (INCIDENT) that service requests can be raised for.</summary>
+	public interface IIncident : IComponent
+	{
+		int IncidentKey { get; set; }
+		Welririx.Property.IAddress Address { get; }
+		string Location { get; set; }
+		string Comments { get; set; }
+	}
+
+	[Table("INCIDENT")]
+	public class Incident : Component, IIncident
+	{
+		readonly Welririx.Property.Address m_Address = new Welririx.Property.Address();
+
+		[Column("INCKEY", Key = true)]
+		public int IncidentKey { get; set; }
+		[Column("ADDRKEY")]
+		public Welririx.Property.IAddress Address { get { return m_Address; } }
+		[Column("LOCATION")]
+		public string Location { get; set; }
+		[Column("COMMENTS")]
+		public string Comments { get; set; }
+	}
+}
+
+namespace Welririx.GISLib
+{
+	/// <summary>The map application a spatial search runs in.</summary>
+	public interface IGISMapApplication
+	{
+		bool IsAvailable { get; }
+	}
+}
+
+namespace Welririx.GIS
+{
+	/// <summary>The map is not part of this module: a map application with no map, so spatial
+	/// searches find nothing.</summary>
+	public class MapApplication : Welririx.GISLib.IGISMapApplication
+	{
+		public MapApplication(Welririx.Core.Users.User user) { }
+		public bool IsAvailable { get { return false; } }
 	}
 }

@@ -9,6 +9,9 @@ namespace Welririx.Property
 	public interface IAddress : IComponent
 	{
 		int AddressKey { get; set; }
+		bool IsEffective { get; }
+		/// <summary>The address on one line: "100 Main Street, Springfield IL 62701".</summary>
+		Result AsString(out string text);
 		Result GetSearchParams(string prefix, string commonID, DBOperativeCollection columns, DBOperativeCollection criteria, IAddress values, bool exact, bool required);
 		Result AddTablesToSchema(SchemaLoader loader, string prefix, string commonID, ref CDBSchema schema);
 	}
@@ -36,6 +39,21 @@ namespace Welririx.Property
 		[Column("ZIP")]
 		public string Zip { get; set; }
 
+		[Column("EXPDATE")]
+		public System.DateTime ExpireDate { get; set; }
+
+		/// <summary>Not expired.</summary>
+		public bool IsEffective
+		{
+			get { return ExpireDate == System.DateTime.MinValue || ExpireDate >= System.DateTime.Today; }
+		}
+
+		public Result AsString(out string text)
+		{
+			text = ((StreetNumber + " " + StreetName).Trim() + ", " + (City + " " + State + " " + Zip).Trim()).Trim(' ', ',');
+			return Result.Success;
+		}
+
 		/// <summary>Adds the address parts under the address's common id to the selected columns.
 		/// The callers pass no criteria or values.</summary>
 		public Result GetSearchParams(string prefix, string commonID, DBOperativeCollection columns, DBOperativeCollection criteria, IAddress values, bool exact, bool required)
@@ -49,5 +67,140 @@ namespace Welririx.Property
 		{
 			return loader.AddToSchemaByCommonID(prefix, commonID, ref schema);
 		}
+	}
+}
+
+namespace Welririx.Property
+{
+	/// <summary>The address control of a page: it hosts the address applet.</summary>
+	public class AddressControl : Welririx.UI.Web.Controls.UserControlContainer
+	{
+		public AddressControl()
+		{
+			Moniker = "Welririx.Property.AddressFullApplet";
+		}
+	}
+}
+
+namespace Welririx.Property
+{
+	/// <summary>A parcel of land (PARCEL) and the addresses on it (PARCELADDR).</summary>
+	public interface IParcel : IComponent
+	{
+		int ParcelKey { get; set; }
+		string ParcelID { get; set; }
+		IAddressParcelLinkCollection AddressParcelLinks { get; }
+	}
+
+	[Table("PARCEL")]
+	public class Parcel : Component, IParcel
+	{
+		AddressParcelLinkCollection m_Links;
+
+		[Column("PARCELKEY", Key = true)]
+		public int ParcelKey { get; set; }
+		[Column("PARCELID", ID = true)]
+		public string ParcelID { get; set; }
+
+		/// <summary>The addresses on the parcel, loaded when first asked for.</summary>
+		public IAddressParcelLinkCollection AddressParcelLinks
+		{
+			get
+			{
+				if (m_Links == null)
+				{
+					m_Links = new AddressParcelLinkCollection { CurrentUser = CurrentUser };
+					if (ParcelKey > 1)
+						m_Links.Load(new DBOperativeCollection { new IDOperativeByCommonID("Property", "AddressParcelLink.ParcelKey", ComparisonOperator.Equal, ParcelKey) });
+				}
+				return m_Links;
+			}
+		}
+	}
+
+	public interface IAddressParcelLink : IComponent
+	{
+		IAddress Address { get; }
+	}
+
+	[Table("PARCELADDR")]
+	public class AddressParcelLink : Component, IAddressParcelLink
+	{
+		readonly Address m_Address = new Address();
+
+		[Column("LINKKEY", Key = true)]
+		public int LinkKey { get; set; }
+		[Column("PARCELKEY")]
+		public int ParcelKey { get; set; }
+		[Column("ADDRKEY")]
+		public IAddress Address { get { return m_Address; } }
+	}
+
+	public interface IAddressParcelLinkCollection : IComponentCollection
+	{
+		IComponent this[int index] { get; }
+	}
+
+	public class AddressParcelLinkCollection : ComponentCollection<AddressParcelLink>, IAddressParcelLinkCollection
+	{
+		IComponent IAddressParcelLinkCollection.this[int index] { get { return this[index]; } }
+	}
+
+	/// <summary>A property (PROPERTY) and its addresses (PROPADDR).</summary>
+	public interface IPropertyInformation : IComponent
+	{
+		int PropertyKey { get; set; }
+		IPropertyAddressLinkCollection PropertyAddressLinks { get; }
+	}
+
+	[Table("PROPERTY")]
+	public class PropertyInformation : Component, IPropertyInformation
+	{
+		PropertyAddressLinkCollection m_Links;
+
+		[Column("PROPKEY", Key = true)]
+		public int PropertyKey { get; set; }
+
+		public IPropertyAddressLinkCollection PropertyAddressLinks
+		{
+			get
+			{
+				if (m_Links == null)
+				{
+					m_Links = new PropertyAddressLinkCollection { CurrentUser = CurrentUser };
+					if (PropertyKey > 1)
+						m_Links.Load(new DBOperativeCollection { new IDOperativeByCommonID("Property", "PropertyAddressLink.PropertyKey", ComparisonOperator.Equal, PropertyKey) });
+				}
+				return m_Links;
+			}
+		}
+	}
+
+	public interface IPropertyAddressLink : IComponent
+	{
+		IAddress AddressKey { get; }
+	}
+
+	[Table("PROPADDR")]
+	public class PropertyAddressLink : Component, IPropertyAddressLink
+	{
+		readonly Address m_Address = new Address();
+
+		[Column("LINKKEY", Key = true)]
+		public int LinkKey { get; set; }
+		[Column("PROPKEY")]
+		public int PropertyKey { get; set; }
+		[Column("ADDRKEY")]
+		public IAddress AddressKey { get { return m_Address; } }
+	}
+
+	public interface IPropertyAddressLinkCollection : IComponentCollection
+	{
+		IComponent this[int index] { get; }
+	}
+
+	public class PropertyAddressLinkCollection : ComponentCollection<PropertyAddressLink>, IPropertyAddressLinkCollection
+	{
+		IComponent IPropertyAddressLinkCollection.this[int index] { get { return this[index]; } }
 	}
 }

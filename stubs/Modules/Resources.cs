@@ -1,5 +1,6 @@
 // Stand-in for the Resources module's components: employees (EMPLOYEE), responsibilities (RESP)
-// and the responsibilities each employee holds (EMPRESP).
+// the responsibilities each employee holds (EMPRESP), and contacts (CONTACT).
+using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
 
@@ -43,5 +44,84 @@ namespace Welririx.Resources
 
 		[Column("RESP")]
 		public IResponsibility Responsibility { get { return m_Responsibility; } }
+	}
+}
+
+namespace Welririx.Resources
+{
+	/// <summary>A person's name parts, kept on their contact.</summary>
+	public class ContactIdentity
+	{
+		readonly Contact m_Contact;
+		internal ContactIdentity(Contact contact) { m_Contact = contact; }
+		public string Title { get { return m_Contact.Title; } set { m_Contact.Title = value; } }
+		public string FirstName { get { return m_Contact.FirstName; } set { m_Contact.FirstName = value; } }
+		public string MiddleName { get { return m_Contact.MiddleName; } set { m_Contact.MiddleName = value; } }
+		public string LastName { get { return m_Contact.LastName; } set { m_Contact.LastName = value; } }
+	}
+
+	public interface IContact : IComponent
+	{
+		int ContactKey { get; set; }
+		ContactIdentity Identity { get; }
+		string AddressLine1 { get; set; }
+		string AddressLine2 { get; set; }
+		string City { get; set; }
+		string State { get; set; }
+		string PostalCode { get; set; }
+		string Country { get; set; }
+		string DayPhone { get; set; }
+		string EveningPhone { get; set; }
+		string MobileNumber { get; set; }
+		string FaxNumber { get; set; }
+		string PagerNumber { get; set; }
+		string PagerPIN { get; set; }
+		string EMailAddress { get; set; }
+		Result Clear();
+	}
+
+	/// <summary>A person the agency deals with: a caller, an account holder (CONTACT).</summary>
+	[Table("CONTACT")]
+	public class Contact : Component, IContact
+	{
+		public Contact() { Identity = new ContactIdentity(this); }
+
+		[Column("CONTACTKEY", Key = true)]
+		public int ContactKey { get; set; }
+		public ContactIdentity Identity { get; private set; }
+		[Column("TITLE")]
+		public string Title { get; set; }
+		[Column("FIRSTNAME")]
+		public string FirstName { get; set; }
+		[Column("MIDDLENAME")]
+		public string MiddleName { get; set; }
+		[Column("LASTNAME")]
+		public string LastName { get; set; }
+		[Column("ADDR1")]
+		public string AddressLine1 { get; set; }
+		[Column("ADDR2")]
+		public string AddressLine2 { get; set; }
+		[Column("CITY")]
+		public string City { get; set; }
+		[Column("STATE")]
+		public string State { get; set; }
+		[Column("ZIP")]
+		public string PostalCode { get; set; }
+		[Column("COUNTRY")]
+		public string Country { get; set; }
+		[Column("DAYPHONE")]
+		public string DayPhone { get; set; }
+		[Column("EVEPHONE")]
+		public string EveningPhone { get; set; }
+		[Column("MOBILE")]
+		public string MobileNumber { get; set; }
+		[Column("FAX")]
+		public string FaxNumber { get; set; }
+		[Column("PAGER")]
+		public string PagerNumber { get; set; }
+		[Column("PAGERPIN")]
+		public string PagerPIN { get; set; }
+		[Column("EMAIL")]
+		public string EMailAddress { get; set; }
 	}
 }

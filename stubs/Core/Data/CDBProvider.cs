@@ -1,6 +1,7 @@
 // Stand-in for the platform's database provider: a user's connection to the database, with the
 // named transactions the code begins, commits and rolls back.
 using System;
+using Welririx.Core.Business;
 using System.Collections.Generic;
 using System.Data;
 using Mono.Data.Sqlite;

@@ -1,4 +1,5 @@
 // Stand-in for the platform's applet host: the applets of one user's session, found by id.
+using System;
 using System.Collections.Generic;
 using System.Web;
 using Welririx.Core;
@@ -11,7 +12,13 @@ namespace Welririx.UI.Web
 		readonly Dictionary<string, VisualApplet> m_Applets = new Dictionary<string, VisualApplet>();
 		int m_NextId;
 
+		[ThreadStatic] static AppletSession t_Current;
+		readonly System.Collections.Hashtable m_Values = new System.Collections.Hashtable();
+
 		public User User { get; private set; }
+
+		/// <summary>Values the applets of the session share.</summary>
+		public System.Collections.Hashtable Values { get { return m_Values; } }
 
 		public AppletSession(User user)
 		{
@@ -23,6 +30,8 @@ namespace Welririx.UI.Web
 		{
 			get
 			{
+				if (HttpContext.Current == null)
+					return t_Current;
 				HttpSessionStateBase session = new HttpSessionStateWrapper(HttpContext.Current.Session);
 				AppletSession applets = session["Welririx.Applets"] as AppletSession;
 				if (applets == null)
@@ -41,6 +50,7 @@ namespace Welririx.UI.Web
 			VisualApplet applet = Monikers.Create(moniker) as VisualApplet;
 			if (applet == null)
 				return null;
+			t_Current = this;
 			applet.AppletID = (++m_NextId).ToString();
 			applet.AppletSession = this;
 			applet.CompList.User = User;

@@ -30,6 +30,25 @@ namespace Welririx.UI.Web
 		/// <summary>The content loaded into each tab page, by tab page id.</summary>
 		public Dictionary<string, string> Tabs { get { return m_Tabs; } }
 
+		/// <summary>The question the page asks, null when none is open.</summary>
+		public ClientQuestion Question { get; set; }
+
+		/// <summary>Answers the open question, as its button does.</summary>
+		public Result Answer(string answer)
+		{
+			ClientQuestion question = Question;
+			Question = null;
+			return question == null || question.OnAnswer == null ? Result.Success : question.OnAnswer(answer);
+		}
+
+		internal VisualApplet Applet { get; set; }
+
+		/// <summary>The web page now showing the applet (null outside a request).</summary>
+		public static explicit operator Controls.Page(ClientPage page)
+		{
+			return page.Applet.CurrentPage as Controls.Page;
+		}
+
 		public Result AddCommand(Command command)
 		{
 			command.Apply(this);

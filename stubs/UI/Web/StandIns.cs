@@ -20,13 +20,19 @@ namespace Welririx.UI.Web.StandIns
 			{ "Welririx.WorkManagement.StandardWorkOrderPopupApplet", new[] { "Lookup", "SWO", "SWOKEY", "NAME" } },
 			{ "Welririx.Core.AgencyUtils.CreateDetailPageWizard", new[] { "Create" } },
 			{ "Welririx.Content.Editor.PageEditorApplet", new[] { "Editor" } },
+			{ "Welririx.Resources.ContactControlApplet", new[] { "Contact" } },
+			{ "Welririx.Property.AddressFullApplet", new[] { "Address" } },
 		};
 
-		internal static StandInApplet Create(string moniker)
+		internal static VisualApplet Create(string moniker)
 		{
 			string[] kind;
 			if (!Kinds.TryGetValue(moniker, out kind))
 				return null;
+			if (kind[0] == "Contact")
+				return new ContactControlStandIn();
+			if (kind[0] == "Address")
+				return new AddressControlStandIn();
 			StandInApplet applet = kind[0] == "Lookup" ? new LookupStandIn() : kind[0] == "Create" ? (StandInApplet)new CreateStandIn() : new EditorStandIn();
 			applet.Kind = kind;
 			return applet;
@@ -106,5 +112,132 @@ namespace Welririx.UI.Web.StandIns
 	/// <summary>The page of the stand-ins.</summary>
 	public class StandInPage : Controls.Page
 	{
+	}
+}
+
+namespace Welririx.UI.Web.StandIns
+{
+	/// <summary>A field of a control stand-in: its label, the record's property path, and the
+	/// choices (key, text) when it is picked from a table.</summary>
+	public class StandInField
+	{
+		public string Name { get; set; }
+		public string Label { get; set; }
+		public string Path { get; set; }
+		public DataTable Choices { get; set; }
+	}
+
+	/// <summary>A control applet that edits one record inside its parent's page.</summary>
+	public abstract class ControlStandIn : ChildVisualApplet
+	{
+		public abstract StandInField[] Fields { get; }
+		public abstract Welririx.Core.Business.IComponent Record { get; }
+		public bool Required { get; set; }
+
+		public string GetField(StandInField field)
+		{
+			return Binding.Text(Binding.GetPath(Record, field.Path));
+		}
+
+		public void SetField(StandInField field, string value)
+		{
+			Binding.SetPath(Record, field.Path, value);
+		}
+
+		protected DataTable Choices(string sql)
+		{
+			return CurrentUser.GetProvider().Select(sql, null);
+		}
+
+		public Result OnValidate(params object[] args)
+		{
+			return Result.Success;
+		}
+	}
+
+	/// <summary>The caller: an existing contact picked from CONTACT, or a new caller's details,
+	/// which the parent keeps with the call (key -99).</summary>
+	public class ContactControlStandIn : ControlStandIn
+	{
+		Welririx.Resources.Contact m_Contact = new Welririx.Resources.Contact();
+
+		public override Welririx.Core.Business.IComponent Record { get { return m_Contact; } }
+
+		public override StandInField[] Fields
+		{
+			get
+			{
+				return new[]
+				{
+					new StandInField { Name = "key", Label = "Caller", Path = "ContactKey", Choices = Choices("SELECT 1 AS KEY, '(new caller)' AS TEXT UNION ALL SELECT CONTACTKEY, FIRSTNAME || ' ' || LASTNAME FROM CONTACT WHERE CONTACTKEY > 1") },
+					new StandInField { Name = "first", Label = "First name", Path = "Identity.FirstName" },
+					new StandInField { Name = "last", Label = "Last name", Path = "Identity.LastName" },
+					new StandInField { Name = "phone", Label = "Day phone", Path = "DayPhone" },
+					new StandInField { Name = "email", Label = "E-mail", Path = "EMailAddress" },
+				};
+			}
+		}
+
+		/// <summary>The picked contact's key; a new caller's details as a contact of key -99; 1 for none.</summary>
+		public object PrimaryKey
+		{
+			get
+			{
+				if (m_Contact.ContactKey > 1)
+					return m_Contact.ContactKey;
+				if (string.IsNullOrEmpty(m_Contact.Identity.LastName) && string.IsNullOrEmpty(m_Contact.Identity.FirstName))
+					return 1;
+				m_Contact.ContactKey = -99;
+				return m_Contact;
+			}
+		}
+
+		public Result LoadContact(Welririx.Resources.IContact contact)
+		{
+			m_Contact = new Welririx.Resources.Contact { CurrentUser = CurrentUser, ContactKey = contact.ContactKey };
+			return contact.ContactKey > 1 ? m_Contact.LoadByKey() : Result.Success;
+		}
+
+		public Result SetRequired(bool required)
+		{
+			Required = required;
+			return Result.Success;
+		}
+	}
+
+	/// <summary>The location: an address picked from ADDRESS (1 is none).</summary>
+	public class AddressControlStandIn : ControlStandIn
+	{
+		readonly Welririx.Property.Address m_Address = new Welririx.Property.Address { AddressKey = 1 };
+
+		public override Welririx.Core.Business.IComponent Record { get { return m_Address; } }
+
+		public override StandInField[] Fields
+		{
+			get
+			{
+				return new[] { new StandInField { Name = "key", Label = "Address", Path = "AddressKey", Choices = Choices("SELECT ADDRKEY, TRIM(IFNULL(STNO, '') || ' ' || IFNULL(STNAME, '') || ', ' || IFNULL(CITY, ''), ' ,') FROM ADDRESS ORDER BY ADDRKEY") } };
+			}
+		}
+
+		public object PrimaryKey { get { return m_Address.AddressKey; } }
+
+		public Result ClearAddress()
+		{
+			m_Address.AddressKey = 1;
+			return Result.Success;
+		}
+
+		public Result LoadPrimaryKey(object key)
+		{
+			m_Address.AddressKey = Converter.CastToInt(key);
+			return Result.Success;
+		}
+
+		public Result SetRequiredAppearance(bool required)
+		{
+			Required = required;
+			return Result.Success;
+		}
 	}
 }

@@ -17,13 +17,18 @@ namespace Welririx.UI.Web
 	{
 		public string SourceID { get; set; }
 		public string InstanceId { get; set; }
-		public System.Web.UI.Page Page { get; set; }
+		public Controls.Page Page { get; set; }
 		public Hashtable ControlValues { get; set; }
+		/// <summary>Values shared by the applets of the user's session.</summary>
+		public Hashtable Session { get; set; }
+		public object Data { get; set; }
+		public VisualApplet Instance { get; set; }
+		public Welririx.Core.Users.User CurrentUser { get; set; }
 	}
 
 	public abstract partial class VisualApplet
 	{
-		readonly ClientPage m_Page = new ClientPage();
+		readonly ClientPage m_Page;
 		readonly VisualContext m_Context = new VisualContext();
 		readonly Stack<string> m_Windows = new Stack<string>();
 
@@ -36,11 +41,67 @@ namespace Welririx.UI.Web
 			{
 				m_Context.InstanceId = AppletID;
 				m_Context.ControlValues = m_Page.Values;
+				m_Context.Session = AppletSession.Values;
+				m_Context.Instance = this;
+				m_Context.CurrentUser = CurrentUser;
 				return m_Context;
 			}
 		}
 
+		protected VisualApplet()
+		{
+			m_Page = new ClientPage { Applet = this };
+		}
+
 		public bool IsClean { get; set; }
+
+		/// <summary>Runs on each post before its rule: an applet with a step left pending takes it up.</summary>
+		protected virtual Result CheckContinue()
+		{
+			return Result.Success;
+		}
+
+		internal Result Continue()
+		{
+			return CheckContinue();
+		}
+
+		/// <summary>The rule of a page's Clear button.</summary>
+		public virtual Result DefaultClearRule()
+		{
+			return Result.Success;
+		}
+
+		/// <summary>The page extensions configured for the applet's pages: none are configured here.</summary>
+		protected virtual Result GetAgencyPageExtension(out AgencyPageExtensionColl coll, out string linkedPageName)
+		{
+			coll = new AgencyPageExtensionColl();
+			linkedPageName = null;
+			return Result.Success;
+		}
+
+		public T GetStateValue<T>(string key)
+		{
+			object value = GetStateValue(key);
+			return value is T ? (T)value : default(T);
+		}
+
+		protected Result SetViewPage(string url, bool newWindow)
+		{
+			return SetViewPage(url);
+		}
+
+		public Result OpenErrorBox(Result result)
+		{
+			return OpenMessageBox(result.Description);
+		}
+
+		/// <summary>A local string by key into text, with {0}… filled.</summary>
+		public Result LoadLocalString(ref string text, string key, params object[] args)
+		{
+			text = LoadLocalString(key, args);
+			return Result.Success;
+		}
 
 		/// <summary>Runs the public method a control names as its rule, as a post from that control does.</summary>
 		public Result RunRule(string sourceId, string rule, params object[] args)
@@ -139,7 +200,7 @@ namespace Welririx.UI.Web
 		/// <summary>Loads a user control into a tab page of the page shown, and on its later requests.</summary>
 		public Result FillTab(string tabPaneId, string tabPageId, string url)
 		{
-			TabPage tab = FindControl(tabPageId) as TabPage;
+			ContentPanel tab = FindControl(tabPageId) as ContentPanel;
 			if (tab != null)
 				return tab.LoadContent(url);
 			m_Page.Tabs[tabPageId] = url;

@@ -87,6 +87,11 @@ namespace Welririx.UI.Web
 			return SetViewPage(url);
 		}
 
+		protected Result OpenWindow(string url)
+		{
+			return SetViewPage(url);
+		}
+
 		/// <summary>A window over the applet's page: CloseModalView returns to the page below.</summary>
 		protected Result OpenModalWindow(string url, int width, int height, string title)
 		{

@@ -26,6 +26,23 @@ namespace Welririx.UI.Web.Controls
 		internal override void Apply(ClientPage page) { page.Attributes(m_Id)[m_Name.ToLowerInvariant()] = m_Value; }
 	}
 
+	/// <summary>A message box: its text is shown on the next page.</summary>
+	public class CmdShowMessageBox : Command
+	{
+		public enum MessageBoxType { Show, mbOKOnly, Question, UserInformation, Warning }
+		public enum MessageBoxButton { OK, Cancel, Yes, No, YesNo }
+
+		readonly string m_Text;
+		public CmdShowMessageBox(MessageBoxType type, string title, string text, object icon, int width, int height, bool modal, object onAnswer, object tag) { m_Text = text; }
+		internal override void Apply(ClientPage page) { page.Messages.Add(m_Text); }
+	}
+
+	/// <summary>Disables (or enables) a button of the page.</summary>
+	public class CmdSetInternalButtonDisabled : CmdSetControlAttribute
+	{
+		public CmdSetInternalButtonDisabled(string id, bool disabled) : base(id, "disabled", disabled) { }
+	}
+
 	public class CmdSetValidationMsg : Command
 	{
 		readonly string m_Id; readonly string m_Message;

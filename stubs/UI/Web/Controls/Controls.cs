@@ -71,8 +71,35 @@ namespace Welririx.UI.Web.Controls
 		new Page Page { get { return (Page)base.Page; } }
 	}
 
+	/// <summary>A label; with InfoViewer set and enabled it links to that page.</summary>
 	public class Label : System.Web.UI.WebControls.Label
 	{
+		public string InfoViewer { get; set; }
+		public bool InfoViewerEnabled { get; set; }
+
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			if (InfoViewerEnabled && !string.IsNullOrEmpty(InfoViewer))
+				writer.Write("<a href=\"" + System.Web.HttpUtility.HtmlAttributeEncode(InfoViewer) + "\">");
+			base.RenderContents(writer);
+			if (InfoViewerEnabled && !string.IsNullOrEmpty(InfoViewer))
+				writer.Write("</a>");
+		}
+	}
+
+	/// <summary>Picks an asset of a type: assets belong to Asset Management, which is licensed
+	/// separately and refused here, so it offers none.</summary>
+	public class AssetControl : WebControl
+	{
+		public int AssetTypeValue { get; set; }
+		public bool AssetRequired { get; set; }
+		public string AssetTypeList { get; set; }
+		public string AssetListID { get; set; }
+
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			writer.Write("(no assets)");
+		}
 	}
 
 	public class DropDownBox : DropDownList
@@ -115,5 +142,110 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		new Page Page { get { return (Page)base.Page; } }
+	}
+}
+
+namespace Welririx.UI.Web.Controls
+{
+	/// <summary>Hosts a child applet (its Moniker attribute) or a user control its applet loads.
+	/// A hosted stand-in child shows its fields here, and the post writes them back to it.</summary>
+	public class UserControlContainer : ContentPanel
+	{
+		public string Moniker { get; set; }
+
+		StandIns.ControlStandIn Child
+		{
+			get
+			{
+				Page page = Page as Page;
+				VisualDelegate child = Moniker == null || page == null || page.Applet == null ? null : page.Applet.FindChild(Moniker);
+				return child == null ? null : child.Applet as StandIns.ControlStandIn;
+			}
+		}
+
+		protected override void OnLoad(System.EventArgs e)
+		{
+			base.OnLoad(e);
+			StandIns.ControlStandIn child = Child;
+			if (child == null || !Page.IsPostBack)
+				return;
+			foreach (StandIns.StandInField field in child.Fields)
+			{
+				string value = Page.Request.Form[UniqueID + "$" + field.Name];
+				if (value != null)
+					child.SetField(field, value);
+			}
+		}
+
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			base.RenderContents(writer);
+			StandIns.ControlStandIn child = Child;
+			if (child == null)
+				return;
+			foreach (StandIns.StandInField field in child.Fields)
+			{
+				writer.Write("<label>" + System.Web.HttpUtility.HtmlEncode(field.Label) + " ");
+				string value = System.Web.HttpUtility.HtmlAttributeEncode(child.GetField(field));
+				if (field.Choices == null)
+					writer.Write("<input name=\"" + UniqueID + "$" + field.Name + "\" value=\"" + value + "\"/>");
+				else
+				{
+					writer.Write("<select name=\"" + UniqueID + "$" + field.Name + "\">");
+					foreach (System.Data.DataRow row in field.Choices.Rows)
+					{
+						string key = System.Convert.ToString(row[0]);
+						writer.Write("<option value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(key) + "\"" + (key == child.GetField(field) ? " selected=\"selected\"" : "") + ">" +
+							System.Web.HttpUtility.HtmlEncode(System.Convert.ToString(row[1])) + "</option>");
+					}
+					writer.Write("</select>");
+				}
+				writer.Write("</label> ");
+			}
+		}
+	}
+
+	public class RadioButton : System.Web.UI.WebControls.RadioButton
+	{
+	}
+
+	/// <summary>Overrides the bindings of a hosted control; the stand-in binds nothing more.</summary>
+	public class UCCBindOverride : Control
+	{
+	}
+
+	/// <summary>A box whose inner HTML the applet writes.</summary>
+	public class SubProcessBox : Panel
+	{
+		public string Inner { get; set; }
+
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			writer.Write(Inner);
+			base.RenderContents(writer);
+		}
+	}
+
+	/// <summary>The map is not part of this module: the stand-in draws a note in its place.</summary>
+	public class MapDrawer : WebControl
+	{
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			writer.Write("(map)");
+		}
+	}
+
+	/// <summary>Attachments are not part of this module: the stand-in draws nothing.</summary>
+	public class AttachmentsCtl : WebControl
+	{
+	}
+
+	public class GroupArea : Panel
+	{
+	}
+
+	/// <summary>A page shown inside the service request info viewer.</summary>
+	public class InfoViewerPage : Page
+	{
 	}
 }

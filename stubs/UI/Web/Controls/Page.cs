@@ -31,6 +31,11 @@ namespace Welririx.UI.Web.Controls
 			return applet.ViewPage + (applet.ViewPage.Contains("?") ? "&" : "?") + "AppletID=" + applet.AppletID;
 		}
 
+		public Welririx.Core.Result AddCommand(Command command)
+		{
+			return Applet.Page.AddCommand(command);
+		}
+
 		/// <summary>Called by a control that posted: its applet rule runs once the posted values are in.</summary>
 		public void RaiseRule(Control source)
 		{
@@ -58,7 +63,7 @@ namespace Welririx.UI.Web.Controls
 				throw new InvalidOperationException("This page has no applet: open it from Default.aspx.");
 			Applet.CurrentPage = this;
 			Applet.VContext.Page = this;
-			foreach (TabPage tab in All<TabPage>(this))
+			foreach (ContentPanel tab in All<ContentPanel>(this))
 				tab.Reload();
 			base.OnPreLoad(e);
 		}
@@ -85,7 +90,10 @@ namespace Welririx.UI.Web.Controls
 				if (value != null && control.ID != null)
 					Applet.Page.Values[control.ID] = value;
 			}
+			if (Request.Form["__answer"] != null)
+				Applet.Page.Answer(Request.Form["__answer"]);
 			Applet.ShowGrids();
+			Applet.Continue();
 			foreach (Grid grid in All<Grid>(this))
 			{
 				if (grid.State.AddedRows.Count > 0)
@@ -159,6 +167,13 @@ namespace Welririx.UI.Web.Controls
 				client.Messages.Add(Convert.ToString(message));
 			if (client.Messages.Count > 0)
 				m_Messages = "<div class=\"messages\"><p>" + string.Join("</p><p>", client.Messages.ConvertAll(HttpUtility.HtmlEncode).ToArray()).Replace("\n", "<br/>") + "</p></div>";
+			if (client.Question != null)
+			{
+				m_Messages += "<div class=\"question\"><p>" + HttpUtility.HtmlEncode(client.Question.Text) + "</p>";
+				foreach (string answer in client.Question.Answers)
+					m_Messages += "<input type=\"submit\" name=\"__answer\" value=\"" + HttpUtility.HtmlEncode(answer) + "\"/> ";
+				m_Messages += "</div>";
+			}
 			client.Changed.Clear();
 			client.Messages.Clear();
 			client.ValidationMessages.Clear();

@@ -86,13 +86,33 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>A tab: its Moniker and Method name the applet rule that fills it when opened.</summary>
-	public class TabPage : Panel, IPostBackEventHandler
+	public class TabPage : ContentPanel, IPostBackEventHandler
 	{
 		public string Moniker { get; set; }
 		public string Method { get; set; }
 		public string AppletId { get; set; }
 		public string Caption { get; set; }
 
+		public void RaisePostBackEvent(string argument)
+		{
+			((Page)Page).RaiseRule(Parent.ID, Method, ID);
+		}
+
+		protected override void Render(HtmlTextWriter writer)
+		{
+			writer.RenderBeginTag(HtmlTextWriterTag.H3);
+			writer.AddAttribute(HtmlTextWriterAttribute.Href, Page.ClientScript.GetPostBackClientHyperlink(this, "", true));
+			writer.RenderBeginTag(HtmlTextWriterTag.A);
+			writer.WriteEncodedText(Caption ?? ID);
+			writer.RenderEndTag();
+			writer.RenderEndTag();
+			base.Render(writer);
+		}
+	}
+
+	/// <summary>A panel that shows the user control its applet loaded into it (SwapView, FillTab).</summary>
+	public class ContentPanel : Panel
+	{
 		/// <summary>Shows a user control in the tab, on this request and the ones after it.</summary>
 		public Result LoadContent(string url)
 		{
@@ -118,20 +138,5 @@ namespace Welririx.UI.Web.Controls
 				Add(url);
 		}
 
-		public void RaisePostBackEvent(string argument)
-		{
-			((Page)Page).RaiseRule(Parent.ID, Method, ID);
-		}
-
-		protected override void Render(HtmlTextWriter writer)
-		{
-			writer.RenderBeginTag(HtmlTextWriterTag.H3);
-			writer.AddAttribute(HtmlTextWriterAttribute.Href, Page.ClientScript.GetPostBackClientHyperlink(this, "", true));
-			writer.RenderBeginTag(HtmlTextWriterTag.A);
-			writer.WriteEncodedText(Caption ?? ID);
-			writer.RenderEndTag();
-			writer.RenderEndTag();
-			base.Render(writer);
-		}
 	}
 }

@@ -1,0 +1,88 @@
+using System;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Data;
+using Welririx.Resources;
+
+namespace Welririx.CRM
+{
+	/// <summary>A call received about a service request: the caller, who took it, when, for how
+	/// long, and whether it was the first or is the primary call.</summary>
+	public interface ICustomerCall : IComponent
+	{
+		int CustomerCallKey { get; set; }
+		IServiceRequest ServiceRequest { get; set; }
+		IContact Contact { get; set; }
+		IEmployee TakenBy { get; set; }
+		DateTime CallDateTime { get; set; }
+		int CallDuration { get; set; }
+		string Comments { get; set; }
+		bool IsInitialCaller { get; set; }
+		bool IsPrimaryCaller { get; set; }
+		Result Clear();
+		/// <summary>Copies the caller and comments of another call; the flags say whether its
+		/// request and its initial/primary marks are copied too.</summary>
+		Result CopyFrom(ICustomerCall source, bool copyRequest, bool copyFlags);
+	}
+
+	[Table("CUSTCALL")]
+	public class CustomerCall : Component, ICustomerCall
+	{
+		ServiceRequest m_Request;
+		Contact m_Contact;
+		Employee m_TakenBy;
+
+		[Column("CALLKEY", Key = true)]
+		public int CustomerCallKey { get; set; }
+		[Column("SERVNO")]
+		public IServiceRequest ServiceRequest
+		{
+			get { return m_Request ?? (m_Request = new ServiceRequest { AutoLoad = false }); }
+			set { m_Request = value as ServiceRequest; }
+		}
+		[Column("CONTACTKEY")]
+		public IContact Contact { get { return m_Contact ?? (m_Contact = new Contact()); } set { m_Contact = value as Contact; } }
+		[Column("TAKENBY")]
+		public IEmployee TakenBy { get { return m_TakenBy ?? (m_TakenBy = new Employee()); } set { m_TakenBy = value as Employee; } }
+		[Column("CALLDATE")]
+		public DateTime CallDateTime { get; set; }
+		[Column("DURATION")]
+		public int CallDuration { get; set; }
+		[Column("COMMENTS")]
+		public string Comments { get; set; }
+		[Column("INITIAL")]
+		public bool IsInitialCaller { get; set; }
+		[Column("PRIMARYCALL")]
+		public bool IsPrimaryCaller { get; set; }
+
+		public Result CopyFrom(ICustomerCall source, bool copyRequest, bool copyFlags)
+		{
+			Contact = source.Contact;
+			Comments = source.Comments;
+			if (copyRequest)
+				ServiceRequest = source.ServiceRequest;
+			if (copyFlags)
+			{
+				IsInitialCaller = source.IsInitialCaller;
+				IsPrimaryCaller = source.IsPrimaryCaller;
+			}
+			return Result.Success;
+		}
+	}
+
+	public interface ICustomerCallCollection : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
+	}
+
+	public class CustomerCallCollection : ComponentCollection<CustomerCall>, ICustomerCallCollection
+	{
+		/// <summary>When set, Load finds the calls of this request.</summary>
+		public int ServiceRequest { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("CustomerCall.ServiceRequest", ServiceRequest);
+		}
+	}
+}

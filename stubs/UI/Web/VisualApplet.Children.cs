@@ -1,0 +1,176 @@
+// Stand-in for the platform's applets, continued: the child applets a page hosts in its controls
+// (a contact or address control: each a VisualDelegate of the page's applet), calls into them by
+// method name, the session values shared by a user's applets, and message boxes that ask a
+// question and hand the answer to a delegate.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Welririx.Core;
+using Welririx.UI.Web.Controls;
+
+namespace Welririx.UI.Web
+{
+	/// <summary>A child applet hosted in a control of its parent's page.</summary>
+	public class VisualDelegate
+	{
+		public string Moniker { get; set; }
+		public string AppletID { get; set; }
+		/// <summary>The component path of the parent that the child's PrimaryKey fills.</summary>
+		public string Bind { get; set; }
+		public VisualApplet Applet { get; set; }
+	}
+
+	public class EnhancedVisualDelegate : VisualDelegate
+	{
+	}
+
+	public enum PageValidationMode { Page, SubProcessBox }
+
+	public abstract partial class VisualApplet
+	{
+		readonly List<VisualDelegate> m_ChildDelegates = new List<VisualDelegate>();
+
+		public List<VisualDelegate> ChildDelegates { get { return m_ChildDelegates; } }
+		public bool InChildEnum { get; set; }
+		public PageValidationMode PageValidationMode { get; set; }
+
+		/// <summary>The hosted child of that moniker, made on first use.</summary>
+		public VisualDelegate FindChild(string moniker)
+		{
+			VisualDelegate found = m_ChildDelegates.Find(delegate(VisualDelegate d) { return d.Moniker == moniker; });
+			if (found != null)
+				return found;
+			VisualApplet child = AppletSession.Create(moniker);
+			if (child == null)
+				return null;
+			child.ParentApplet = this;
+			child.Open();
+			found = new VisualDelegate { Moniker = moniker, AppletID = child.AppletID, Applet = child };
+			m_ChildDelegates.Add(found);
+			return found;
+		}
+
+		public Result CancelChildApplets()
+		{
+			m_ChildDelegates.Clear();
+			ActiveChild = null;
+			return Result.Success;
+		}
+
+		public object GetDelegateProperty(VisualDelegate child, string name)
+		{
+			PropertyInfo property = child.Applet.GetType().GetProperty(name);
+			return property == null ? null : property.GetValue(child.Applet, null);
+		}
+
+		/// <summary>Runs a public method of a hosted child.</summary>
+		public Result CallChildApplet(VisualDelegate child, string method, params object[] args)
+		{
+			return child.Applet.Call(method, args);
+		}
+
+		/// <summary>Runs a method of the applet of that id, or opens the applet of that moniker when
+		/// no id is given (its close calls the delegate).</summary>
+		public static Result CallEventProc(string appletId, string moniker, string method, object data, string sourceId, System.Web.UI.Page page, EventDelegate onClose, params object[] args)
+		{
+			AppletSession session = AppletSession.Current;
+			VisualApplet applet = appletId == null ? null : session.Get(appletId);
+			if (applet != null)
+				return applet.Call(method, args);
+			Controls.Page shown = page as Controls.Page;
+			if (shown == null || shown.Applet == null)
+				return new Result(1, ResultSeverity.Error, "No applet to open " + moniker + " from.");
+			return shown.Applet.CallChildApplet(moniker, onClose, args);
+		}
+
+		Result Call(string method, object[] args)
+		{
+			args = args ?? new object[0];
+			foreach (MethodInfo info in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+			{
+				ParameterInfo[] parameters = info.GetParameters();
+				if (info.Name != method)
+					continue;
+				if (parameters.Length == 1 && parameters[0].ParameterType == typeof(object[]))
+					return (Result)info.Invoke(this, new object[] { args });
+				if (parameters.Length == args.Length)
+					return (Result)info.Invoke(this, args);
+			}
+			return new Result(1, ResultSeverity.Error, GetType().FullName + " has no method " + method + ".");
+		}
+
+		public Result SetComponentProperty(string path, object value)
+		{
+			Binding.SetValue(CompList, path, value);
+			return Result.Success;
+		}
+
+		public Result SetComponentProperty(string id, string path, object value)
+		{
+			return SetComponentProperty(id + "." + path, value);
+		}
+
+		#region message boxes
+		public Result OpenMessageBox(string text, CmdShowMessageBox.MessageBoxType type)
+		{
+			return OpenMessageBox(text);
+		}
+
+		/// <summary>Asks a question; the answer ("Yes", "No", …) goes to the delegate.</summary>
+		public Result OpenMessageBox(string text, CmdShowMessageBox.MessageBoxType type, EventDelegate onAnswer, CmdShowMessageBox.MessageBoxButton buttons)
+		{
+			return Ask(text, onAnswer, buttons == CmdShowMessageBox.MessageBoxButton.YesNo ? new[] { "Yes", "No" } : new[] { buttons.ToString() });
+		}
+
+		public Result OpenMessageBox(string text, EventDelegate onAnswer, params CmdShowMessageBox.MessageBoxButton[] buttons)
+		{
+			return Ask(text, onAnswer, Array.ConvertAll(buttons, delegate(CmdShowMessageBox.MessageBoxButton b) { return b.ToString(); }));
+		}
+
+		Result Ask(string text, EventDelegate onAnswer, string[] answers)
+		{
+			Page.Question = new ClientQuestion { Text = text, OnAnswer = onAnswer, Answers = answers };
+			return Result.Success;
+		}
+		#endregion
+	}
+
+	/// <summary>A question shown on the next page, with a button per answer.</summary>
+	public class ClientQuestion
+	{
+		public string Text { get; set; }
+		public string[] Answers { get; set; }
+		public EventDelegate OnAnswer { get; set; }
+	}
+}
+
+namespace Welririx.UI.Web
+{
+	/// <summary>A page extension: a user control (AppletName, its path) an agency adds to a page.</summary>
+	public class AgencyPageExtension
+	{
+		public string AppletName { get; set; }
+	}
+
+	public class AgencyPageExtensionColl : List<AgencyPageExtension>
+	{
+	}
+
+	public static class ServerControlUtils
+	{
+		/// <summary>Adds each extension's user control to the form; one whose file is missing is named instead.</summary>
+		public static Result AddPageExtensionCollection(AgencyPageExtensionColl coll, string pageName, System.Web.UI.HtmlControls.HtmlForm form)
+		{
+			foreach (AgencyPageExtension extension in coll)
+			{
+				string path = "~/" + extension.AppletName;
+				if (System.IO.File.Exists(form.Page.Server.MapPath(path)))
+					form.Controls.Add(form.Page.LoadControl(path));
+				else
+					form.Controls.Add(new System.Web.UI.LiteralControl("<p>Detail page " + System.Web.HttpUtility.HtmlEncode(extension.AppletName) + " (not made yet).</p>"));
+			}
+			return Result.Success;
+		}
+	}
+}
