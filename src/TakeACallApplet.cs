@@ -775,7 +775,6 @@ namespace Welririx.CRM
         private Result DuplicateRequestsInitialLoad()
         {
             Welririx.Core.Result res = Result.Success;
-            this.SaveStateValue(_duplicatingSR, true);
             DataTable dataTable = (DataTable)GetStateValue(m_STATE_DuplicateRequestDataTable);
             res = LoadGridData(m_DuplicateRequestGird_ID, dataTable);
             return res;

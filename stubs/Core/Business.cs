@@ -51,9 +51,28 @@ namespace Welririx.Core.Business
 	{
 		[ThreadStatic] static HashSet<string> s_Loading;
 
+		static readonly Dictionary<Type, List<System.Reflection.PropertyInfo>> s_TextColumns = new Dictionary<Type, List<System.Reflection.PropertyInfo>>();
+
+		/// <summary>A new component's text columns hold "" (NullDefault.StringDefault), not null.</summary>
 		protected Component()
 		{
 			AutoLoad = true;
+			List<System.Reflection.PropertyInfo> texts;
+			lock (s_TextColumns)
+			{
+				if (!s_TextColumns.TryGetValue(GetType(), out texts))
+				{
+					texts = new List<System.Reflection.PropertyInfo>();
+					foreach (System.Reflection.PropertyInfo property in GetType().GetProperties())
+					{
+						if (property.PropertyType == typeof(string) && property.CanWrite && property.IsDefined(typeof(ColumnAttribute), true))
+							texts.Add(property);
+					}
+					s_TextColumns[GetType()] = texts;
+				}
+			}
+			foreach (System.Reflection.PropertyInfo property in texts)
+				property.SetValue(this, NullDefault.StringDefault, null);
 		}
 
 		public User CurrentUser { get; set; }

@@ -1,0 +1,124 @@
+using System.Linq;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.StandIns;
+using Xunit;
+
+namespace Welririx.CRM.Tests
+{
+	/// <summary>Taking a call: a new request saved with its call, and a call added to a request.</summary>
+	public class TakeACallTests : IClassFixture<FreshDatabase>
+	{
+		readonly FreshDatabase m_Database;
+
+		public TakeACallTests(FreshDatabase database)
+		{
+			m_Database = database;
+		}
+
+		ServiceRequestType NewType(VisualApplet applet, string code, bool checkDuplicates)
+		{
+			ServiceRequestType type = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = code, RequestDescription = code + " request", ValidOnWeekday = true, OverrideGlobalSetting = true, CheckDuplicateRequest = checkDuplicates, ResolveByDays = 2 };
+			type.Category.CategoryKey = 1;
+			Assert.True(type.Add().IsSuccess);
+			return type;
+		}
+
+		/// <summary>Fills the request page: the caller's name, an address, the type code.</summary>
+		static VisualApplet StartCall(FreshDatabase database, string lastName, int addressKey, string typeCode)
+		{
+			VisualApplet applet = database.NewSession().Create("Welririx.CRM.TakeACallApplet");
+			Assert.True(applet.Open().IsSuccess);
+			Assert.Equal("~/RequestInfo.aspx", applet.ViewPage);
+			Assert.True(applet.LoadPage().IsSuccess);
+			ContactControlStandIn caller = (ContactControlStandIn)applet.FindChild("Welririx.Resources.ContactControlApplet").Applet;
+			((Resources.Contact)caller.Record).LastName = lastName;
+			((AddressControlStandIn)applet.FindChild("Welririx.Property.AddressFullApplet").Applet).LoadPrimaryKey(addressKey);
+			((IServiceRequest)applet.CompList.GetByID("ServiceRequest")).RequestType.RequestType = typeCode;
+			applet.Page.Values["ebAccountNumber"] = "";
+			Assert.True(applet.RunRule("ebRequestType", "OnRequestTypeChange").IsSuccess);
+			return applet;
+		}
+
+		static IServiceRequest Request(VisualApplet applet)
+		{
+			return (IServiceRequest)applet.CompList.GetByID("ServiceRequest");
+		}
+
+		static void SubmitFromAdditionalInfo(VisualApplet applet)
+		{
+			Assert.Equal("~/AdditionalInfo.aspx", applet.ViewPage);
+			Assert.True(applet.RunRule("btnAddInfoNext", "ProcessServiceRequestStep6").IsSuccess);
+			Assert.Equal("~/ScheduleInspection.aspx", applet.ViewPage);
+			Assert.True(applet.LoadPage().IsSuccess);
+			Assert.True(applet.RunRule("btnSubmit", "ProcessServiceRequestStep7").IsSuccess);
+			Assert.Equal("~/PostSubmitSR.aspx", applet.ViewPage);
+		}
+
+		[Fact]
+		public void ACallIsSavedAsANewRequestWithItsCall()
+		{
+			VisualApplet applet = StartCall(m_Database, "Jones", 2, NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "POTHOLE", false).RequestType);
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			SubmitFromAdditionalInfo(applet);
+
+			ServiceRequest saved = new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = Request(applet).ServiceRequestNumber };
+			Assert.True(saved.LoadByKey().IsSuccess);
+			Assert.Equal("POTHOLE", saved.RequestType.RequestType);
+			Assert.Equal(2, saved.Address.AddressKey);
+			Assert.True(saved.ResolutionDueDateTime > saved.InitiatedDateTime);
+			CustomerCallCollection calls = new CustomerCallCollection { CurrentUser = applet.CurrentUser, ServiceRequest = saved.ServiceRequestNumber };
+			Assert.True(calls.Load().IsSuccess);
+			Assert.Contains("Jones", calls[0].Comments);
+		}
+
+		[Fact]
+		public void TheChecksOfTheRequestPageStopTheCall()
+		{
+			VisualApplet applet = StartCall(m_Database, "Brown", 2, "NOSUCH");
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			Assert.Equal("The request type was not found.", applet.Page.Messages.Last());
+
+			ServiceRequestType type = NewType(applet, "ACCOUNT", false);
+			type.IsAccountRequired = true;
+			type.IsAddressRequired = true;
+			Assert.True(type.Update().IsSuccess);
+			applet = StartCall(m_Database, "Brown", 1, "ACCOUNT");
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			Assert.Equal("Enter the location of the request: an address, an asset or a point on the map.", applet.Page.Messages.Last());
+			((AddressControlStandIn)applet.FindChild("Welririx.Property.AddressFullApplet").Applet).LoadPrimaryKey(2);
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			Assert.Equal("Account Number is required for the selected service request type.", applet.Page.Messages.Last());
+			Assert.Equal("~/RequestInfo.aspx", applet.ViewPage);
+		}
+
+		[Fact]
+		public void ASecondCallIsAddedToTheRequestFromTheDuplicatesList()
+		{
+			string code = NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "LEAK", true).RequestType;
+			VisualApplet first = StartCall(m_Database, "Green", 3, code);
+			Assert.True(first.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			SubmitFromAdditionalInfo(first);
+			int number = Request(first).ServiceRequestNumber;
+
+			VisualApplet second = StartCall(m_Database, "White", 3, code);
+			Assert.True(second.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			Assert.Equal("~/DuplicateRequests.aspx", second.ViewPage);
+			second.Page.Values["gdDuplication"] = new GridState("gdDuplication", null);
+			Assert.True(second.LoadPage().IsSuccess);
+			Assert.True(second.RunRule("button1", "OnAddANewCall").IsSuccess);
+			Assert.Equal("An existing request has to be selected in order to add a new call to it.", second.Page.Messages.Last());
+			((GridState)second.Page.Values["gdDuplication"]).Select(0);
+			Assert.True(second.RunRule("button1", "OnAddANewCall").IsSuccess);
+			SubmitFromAdditionalInfo(second);
+
+			Assert.Equal(number, Request(second).ServiceRequestNumber);
+			ServiceRequest saved = new ServiceRequest { CurrentUser = second.CurrentUser, ServiceRequestNumber = number };
+			Assert.True(saved.LoadByKey().IsSuccess);
+			Assert.Equal(2, saved.NumberOfCallsReceived);
+			CustomerCallCollection calls = new CustomerCallCollection { CurrentUser = second.CurrentUser, ServiceRequest = number };
+			Assert.True(calls.Load().IsSuccess);
+			Assert.Equal(2, calls.Count);
+		}
+	}
+}
