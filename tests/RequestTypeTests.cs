@@ -118,7 +118,7 @@ namespace Welririx.CRM.Tests
 
 			string picked = null;
 			VisualApplet lookup = null;
-			Assert.True(search.CallChildApplet("Welririx.CRM.RequestTypeLookupApplet", delegate(object[] values) { picked = values.Length > 1 ? (string)values[1] : null; return Core.Result.Success; }, "leak").IsSuccess);
+			Assert.True(search.CallChildApplet("Welririx.CRM.RequestTypeLookupApplet", delegate(object[] values) { picked = values.Length > 0 ? (string)values[0] : null; return Core.Result.Success; }, "leak").IsSuccess);
 			lookup = search.ActiveChild;
 			Assert.True(lookup.LoadPage().IsSuccess);
 			lookup.Page.Values["trReqTypes"] = new TreeSelectionState(water);

@@ -213,12 +213,22 @@ namespace Welririx.UI.Web
 		/// page below. When no window is open, the applet itself closes.</summary>
 		public Result CloseModalView(params object[] values)
 		{
+			return CloseModalView(true, values);
+		}
+
+		/// <summary>As CloseModalView; when notify is false the caller's callback is not run.</summary>
+		public Result CloseModalView(bool notify, params object[] values)
+		{
 			if (m_Windows.Count == 0)
-				return CloseView(values);
+				return CloseView(notify, values);
 			ViewPage = m_Windows.Pop();
 			PageNeedsLoad = false;
-			string rule = values != null && values.Length == 1 ? values[0] as string : null;
-			return rule == null ? Result.Success : RunRule(null, rule);
+			string rule = values != null && values.Length > 0 ? values[0] as string : null;
+			if (rule == null || !Array.Exists(GetType().GetMethods(), delegate(MethodInfo m) { return m.Name == rule; }))
+				return Result.Success;
+			object[] args = new object[values.Length - 1];
+			Array.Copy(values, 1, args, 0, args.Length);
+			return RunRule(null, rule, args);
 		}
 
 		/// <summary>Closes the window over the applet's page without a rule: its Cancel.</summary>

@@ -141,11 +141,17 @@ namespace Welririx.UI.Web
 		/// <summary>Closes the applet and hands its values to the parent's callback.</summary>
 		public Result CloseView(params object[] values)
 		{
+			return CloseView(true, values);
+		}
+
+		/// <summary>Closes the applet; the parent's callback gets the values when notify is true.</summary>
+		public Result CloseView(bool notify, params object[] values)
+		{
 			CleanUpStateSettings();
 			IsClosed = true;
 			if (ParentApplet != null)
 				ParentApplet.ActiveChild = null;
-			return m_OnClose == null ? Result.Success : m_OnClose(values);
+			return m_OnClose == null || !notify ? Result.Success : m_OnClose(values);
 		}
 
 		#endregion
