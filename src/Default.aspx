@@ -4,7 +4,11 @@
 	<body>
 		<h1>Customer Relationship Management</h1>
 		<ul>
-			<li><a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet">Take a call</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet">Take a call</a>
+				(for <a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet&amp;arg=IAddress:2">an address</a>,
+				<a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet&amp;arg=2">an account</a>,
+				<a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet&amp;arg=IBaseAsset:2">an asset</a>,
+				<a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet&amp;arg=IIncident:2">an incident</a>)</li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.SRLookupApplet">Look up service requests</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.DispatchApplet">Dispatch requests</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.ReassignApplet">Reassign inspectors</a></li>

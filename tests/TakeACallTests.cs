@@ -120,5 +120,88 @@ namespace Welririx.CRM.Tests
 			Assert.True(calls.Load().IsSuccess);
 			Assert.Equal(2, calls.Count);
 		}
+		/// <summary>Takes a call to the end and returns its applet on PostSubmitSR.</summary>
+		VisualApplet SavedCall(string lastName, string code)
+		{
+			VisualApplet applet = StartCall(m_Database, lastName, 2, code);
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			SubmitFromAdditionalInfo(applet);
+			return applet;
+		}
+
+		[Fact]
+		public void AfterTheSaveTheInspectionIsScheduledAndTheNextCallKeepsTheCaller()
+		{
+			ServiceRequestType type = NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "SIGN", false);
+			type.IntakeInstructions = "Ask which sign.";
+			Assert.True(type.Update().IsSuccess);
+			VisualApplet applet = SavedCall("Black", "SIGN");
+			int number = Request(applet).ServiceRequestNumber;
+
+			Assert.True(applet.RunRule("btnAction", "OpenScheduleInspectionWindow").IsSuccess);
+			Assert.Equal("~/SchedulePopup.aspx", applet.ViewPage);
+			applet.Page.Values["ebScheduleOn"] = "2027-01-04 09:00";
+			Assert.True(applet.RunRule("btnOK", "OnSchedule").IsSuccess);
+			ServiceRequest saved = new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = number };
+			Assert.True(saved.LoadByKey().IsSuccess);
+			Assert.Equal(new System.DateTime(2027, 1, 4, 9, 0, 0), saved.ScheduledStartDateTime);
+
+			Assert.True(applet.RunRule("btnNewCallerAddress", "RestartProcessCallerAndAddress").IsSuccess);
+			Assert.Equal("~/RequestInfo.aspx", applet.ViewPage);
+			Assert.Equal(0, Request(applet).ServiceRequestNumber);
+			Assert.Equal(2, ((AddressControlStandIn)applet.FindChild("Welririx.Property.AddressFullApplet").Applet).PrimaryKey);
+
+			Request(applet).RequestType.RequestType = "SIGN";
+			Assert.True(applet.RunRule("ebRequestType", "OnRequestTypeChange").IsSuccess);
+			Assert.True(applet.RunRule("btnIntakeInfo", "OpenIntakeInstructions").IsSuccess);
+			Assert.Equal("~/IntakeInstructions.aspx", applet.ActiveChild.ViewPage);
+		}
+
+		[Fact]
+		public void ARequestIsCopiedWithTheChosenParts()
+		{
+			VisualApplet source = SavedCall("Gray", NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "COPY", false).RequestType);
+			ServiceRequest original = new ServiceRequest { CurrentUser = source.CurrentUser, ServiceRequestNumber = Request(source).ServiceRequestNumber };
+			Assert.True(original.LoadByKey().IsSuccess);
+
+			VisualApplet copy = m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet");
+			Assert.True(copy.Open(original).IsSuccess);
+			Assert.Equal("~/DuplicateServiceRequestCopyProgressOptions.aspx", copy.ViewPage);
+			foreach (string box in new[] { "cbInitiatedInformation", "cbAssignmentInformation", "cbInspectionInformation", "cbResolutionInformation" })
+				copy.Page.Values[box] = false;
+			copy.Page.Values["ebAccountNumber"] = "";
+			Assert.True(copy.RunRule("btnContinue", "ProcessServiceRequestCopyOptions").IsSuccess);
+			Assert.Equal("~/RequestInfo.aspx", copy.ViewPage);
+			Assert.True(copy.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			SubmitFromAdditionalInfo(copy);
+			Assert.NotEqual(original.ServiceRequestNumber, Request(copy).ServiceRequestNumber);
+			Assert.Equal("COPY", Request(copy).RequestType.RequestType);
+		}
+
+		[Fact]
+		public void ThePopupsOfARequestAddACallWidenItsScheduleAndLinkIt()
+		{
+			VisualApplet viewer = SavedCall("Reed", NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "POP", false).RequestType);
+			int number = Request(viewer).ServiceRequestNumber;
+			object[] back = null;
+			EventDelegate keep = delegate(object[] values) { back = values; return Core.Result.Success; };
+
+			Assert.True(viewer.CallChildApplet("Welririx.CRM.CustomerCallPopupApplet", keep, new System.Collections.ArrayList { number, 0 }).IsSuccess);
+			((ContactControlStandIn)viewer.ActiveChild.FindChild("Welririx.Resources.ContactControlApplet").Applet).LoadContact(new Resources.Contact { ContactKey = 1 });
+			Assert.True(viewer.ActiveChild.RunRule("btnSave", "SaveCustomerCall").IsSuccess);
+			CustomerCallCollection calls = new CustomerCallCollection { CurrentUser = viewer.CurrentUser, ServiceRequest = number };
+			Assert.True(calls.Load().IsSuccess);
+			Assert.Equal(2, calls.Count);
+
+			System.DateTime start = System.DateTime.Today.AddDays(3);
+			Assert.True(viewer.CallChildApplet("Welririx.CRM.SRSchedulePopApplet", keep, number, start, start.AddDays(2)).IsSuccess);
+			Assert.True(viewer.ActiveChild.RunRule("btnUpdate", "UpdateSRSchedule").IsSuccess);
+			Assert.Equal(start.AddDays(2), ((IServiceRequest)back[0]).ScheduledDueDateTime);
+
+			Assert.True(viewer.CallChildApplet("Welririx.CRM.LinkSRPopupApplet", keep).IsSuccess);
+			viewer.ActiveChild.Page.Values["ebLinkTo"] = "7";
+			Assert.True(viewer.ActiveChild.RunRule("button1", "OnLinkSR").IsSuccess);
+			Assert.Equal("7", back[0]);
+		}
 	}
 }

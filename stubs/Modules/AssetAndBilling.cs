@@ -177,8 +177,7 @@ namespace Welririx.Billing
 	public class AccountContact : Component, IAccountContact
 	{
 		readonly Welririx.Resources.Contact m_Contact = new Welririx.Resources.Contact();
-
-		public AccountContact() { Capacity = new Capacity(); }
+		readonly Capacity m_Capacity = new Capacity();
 
 		[Column("ACKEY", Key = true)]
 		public int AccountContactKey { get; set; }
@@ -186,7 +185,7 @@ namespace Welririx.Billing
 		public int AccountKey { get; set; }
 		[Column("CAPACITY")]
 		public string CapacityCode { get { return Capacity.Code; } set { Capacity.Code = value; } }
-		public Capacity Capacity { get; private set; }
+		public Capacity Capacity { get { return m_Capacity; } }
 		[Column("FROMDATE")]
 		public System.DateTime CapacityFromDateTime { get; set; }
 		[Column("TODATE")]

@@ -19,13 +19,38 @@ namespace Welririx.UI.Web
 				return;
 			}
 			string[] values = Request.QueryString.GetValues("arg") ?? new string[0];
-			Result result = applet.Open((object[])values);
+			Result result = applet.Open(Array.ConvertAll(values, delegate(string value) { return Argument(applet, value); }));
 			if (result.HasFailed)
 				Fail(result.Description);
 			else if (applet.ViewPage == null)
 				Fail(name + " opened no page.");
 			else
 				Response.Redirect(Welririx.UI.Web.Controls.Page.AppletUrl(applet), false);
+		}
+
+		/// <summary>"IAddress:2" is the component of that interface with the key 2; other values are text.</summary>
+		static object Argument(VisualApplet applet, string value)
+		{
+			int colon = value.IndexOf(':');
+			if (colon < 2 || value[0] != 'I')
+				return value;
+			foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				if (assembly.IsDynamic || !assembly.GetName().Name.StartsWith("Welririx"))
+					continue;
+				foreach (Type type in assembly.GetTypes())
+				{
+					if (type.IsInterface && type.Name == value.Substring(0, colon) && typeof(Welririx.Core.Business.IComponent).IsAssignableFrom(type))
+					{
+						Welririx.Core.Business.IComponent component = (Welririx.Core.Business.IComponent)Monikers.CreateImplementation(type);
+						component.CurrentUser = applet.CurrentUser;
+						component.PrimaryKey = value.Substring(colon + 1);
+						component.LoadByKey();
+						return component;
+					}
+				}
+			}
+			return value;
 		}
 
 		void Fail(string message)

@@ -2,6 +2,7 @@
 // per kind, mapped from their monikers (Monikers.Create): a lookup lists a table and returns the
 // key and text of the row the user ticks; a create wizard asks for a name and returns it; an
 // editor shows what it would edit and returns nothing. They show the page StandIn.aspx.
+using System;
 using System.Collections.Generic;
 using System.Data;
 using Welririx.Core;
@@ -153,6 +154,12 @@ namespace Welririx.UI.Web.StandIns
 		{
 			return Result.Success;
 		}
+
+		/// <summary>The component path of the host that holds this control's key.</summary>
+		public abstract string Bind { get; }
+
+		/// <summary>Shows the record whose key the host holds.</summary>
+		internal abstract void LoadKey(object key);
 	}
 
 	/// <summary>The caller: an existing contact picked from CONTACT, or a new caller's details,
@@ -192,6 +199,15 @@ namespace Welririx.UI.Web.StandIns
 			}
 		}
 
+		public override string Bind { get { return "CustomerCall.Contact.ContactKey"; } }
+
+		internal override void LoadKey(object key)
+		{
+			m_Contact = new Welririx.Resources.Contact { CurrentUser = CurrentUser, ContactKey = Converter.CastToInt(key) };
+			if (m_Contact.ContactKey > 1)
+				m_Contact.LoadByKey();
+		}
+
 		public Result LoadContact(Welririx.Resources.IContact contact)
 		{
 			m_Contact = new Welririx.Resources.Contact { CurrentUser = CurrentUser, ContactKey = contact.ContactKey };
@@ -221,6 +237,13 @@ namespace Welririx.UI.Web.StandIns
 		}
 
 		public object PrimaryKey { get { return m_Address.AddressKey; } }
+
+		public override string Bind { get { return "ServiceRequest.Address.AddressKey"; } }
+
+		internal override void LoadKey(object key)
+		{
+			m_Address.AddressKey = Math.Max(1, Converter.CastToInt(key));
+		}
 
 		public Result ClearAddress()
 		{

@@ -47,6 +47,9 @@ namespace Welririx.UI.Web
 			child.ParentApplet = this;
 			child.Open();
 			found = new VisualDelegate { Moniker = moniker, AppletID = child.AppletID, Applet = child };
+			StandIns.ControlStandIn control = child as StandIns.ControlStandIn;
+			if (control != null)
+				control.LoadKey(Binding.GetValue(CompList, control.Bind));
 			m_ChildDelegates.Add(found);
 			return found;
 		}

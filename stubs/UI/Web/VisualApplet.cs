@@ -173,12 +173,19 @@ namespace Welririx.UI.Web
 				if (method.Name == "InitView" && parameters.Length == 1 && parameters[0].ParameterType == typeof(object[]))
 					return (Result)method.Invoke(this, new object[] { args });
 			}
+			MethodInfo best = null;
+			object[] bestArgs = null;
 			foreach (MethodInfo method in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
 			{
 				object[] converted;
-				if (method.Name == "InitView" && TryConvert(method.GetParameters(), args, out converted))
-					return (Result)method.Invoke(this, converted);
+				if (method.Name == "InitView" && TryConvert(method.GetParameters(), args, out converted) && (best == null || Loose(method) < Loose(best)))
+				{
+					best = method;
+					bestArgs = converted;
+				}
 			}
+			if (best != null)
+				return (Result)best.Invoke(this, bestArgs);
 			return new Result(1, ResultSeverity.Error, GetType().FullName + " has no InitView for " + args.Length + " argument(s).");
 		}
 
@@ -186,6 +193,12 @@ namespace Welririx.UI.Web
 		public Result LoadPage()
 		{
 			return InitialLoad();
+		}
+
+		/// <summary>How many parameters take any object: the overload with fewer fits better.</summary>
+		static int Loose(MethodInfo method)
+		{
+			return Array.FindAll(method.GetParameters(), delegate(ParameterInfo p) { return p.ParameterType == typeof(object); }).Length;
 		}
 
 		static bool TryConvert(ParameterInfo[] parameters, object[] args, out object[] converted)
