@@ -26,6 +26,8 @@
 				<Welririx:Label id="lbRequestDesc" runat="server" />
 				<Welririx:Button id="btnIntakeInfo" runat="server" Text="Intake instructions" Rule="OpenIntakeInstructions" />
 				Account <Welririx:EditBox id="ebAccountNumber" runat="server" Bind="ServiceRequest.Account.Number" Rule="OnAccountNumberChange" />
+				<Welririx:Button id="btnAccountLookup" runat="server" Text="..." Rule="OnAccountNumberPopup" />
+				<Welririx:Button id="btnOpenAccount" runat="server" Text="Open account" Rule="OnClickOpenAccount" />
 			</Welririx:GroupBox>
 			<Welririx:GroupBox id="GroupBox4" runat="server" GroupingText="Comments">
 				<Welririx:HTMLComments id="htmCallerComments" runat="server" Rows="4" Bind="CustomerCall.Comments" />

@@ -1,5 +1,6 @@
-// Stand-in for the Property module's address component (Welririx.Property.Address): one row of
-// ADDRESS, and the address columns and tables it adds to a search.
+// Stand-in for the Property module's components: addresses (ADDRESS) and the address columns and
+// tables they add to a search; parcels and properties with the addresses on them; the address
+// control of a page.
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -48,8 +49,11 @@ namespace Welririx.Property
 			get { return ExpireDate == System.DateTime.MinValue || ExpireDate >= System.DateTime.Today; }
 		}
 
+		/// <summary>Reads the address's row first when only its key is set.</summary>
 		public Result AsString(out string text)
 		{
+			if (AddressKey > 1 && !IsLoaded)
+				LoadByKey();
 			text = ((StreetNumber + " " + StreetName).Trim() + ", " + (City + " " + State + " " + Zip).Trim()).Trim(' ', ',');
 			return Result.Success;
 		}

@@ -19,6 +19,7 @@ namespace Welririx.UI.Web.StandIns
 			{ "Welririx.Resources.EmployeeEmailLookupApplet", new[] { "Lookup", "EMPLOYEE", "EMPID", "EMPLAST" } },
 			{ "Welririx.WorkManagement.ActivityDefnPopupApplet", new[] { "Lookup", "ACTIVITY", "CODE", "CODE" } },
 			{ "Welririx.WorkManagement.StandardWorkOrderPopupApplet", new[] { "Lookup", "SWO", "SWOKEY", "NAME" } },
+			{ "Welririx.Billing.AccountNumberPopupApplet", new[] { "LookupGrid", "ACCOUNT", "ACCTKEY", "ACCTNO" } },
 			{ "Welririx.Core.AgencyUtils.CreateDetailPageWizard", new[] { "Create" } },
 			{ "Welririx.Content.Editor.PageEditorApplet", new[] { "Editor" } },
 			{ "Welririx.Resources.ContactControlApplet", new[] { "Contact" } },
@@ -34,7 +35,7 @@ namespace Welririx.UI.Web.StandIns
 				return new ContactControlStandIn();
 			if (kind[0] == "Address")
 				return new AddressControlStandIn();
-			StandInApplet applet = kind[0] == "Lookup" ? new LookupStandIn() : kind[0] == "Create" ? (StandInApplet)new CreateStandIn() : new EditorStandIn();
+			StandInApplet applet = kind[0].StartsWith("Lookup") ? new LookupStandIn() : kind[0] == "Create" ? (StandInApplet)new CreateStandIn() : new EditorStandIn();
 			applet.Kind = kind;
 			return applet;
 		}
@@ -75,12 +76,15 @@ namespace Welririx.UI.Web.StandIns
 			return base.InitialLoad();
 		}
 
-		/// <summary>Returns the key and text of the ticked row.</summary>
+		/// <summary>Returns the key and text of the ticked row, or the grid itself for the lookups
+		/// whose callers read it (kind LookupGrid).</summary>
 		public Result OnOK()
 		{
 			GridState grid = GetControlValue("gdRows") as GridState;
 			if (grid == null || grid.SelectedRows.Count == 0)
 				return OpenMessageBox("Tick a row.");
+			if (Kind[0] == "LookupGrid")
+				return CloseModalView(grid);
 			return CloseModalView(grid.SelectedRows[0].Key, grid.SelectedRows[0].Cells["Text"].Value);
 		}
 	}
