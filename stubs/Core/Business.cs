@@ -233,6 +233,19 @@ namespace Welririx.Core.Business
 			return Result.Success;
 		}
 
+		/// <summary>The rows of another table that point at this component, loaded when first asked
+		/// for: those whose column at the path holds the key (none for a key of 1 or less).</summary>
+		protected T Children<T>(ref T rows, string prefix, string path, int key) where T : Component, IComponentCollection, new()
+		{
+			if (rows == null)
+			{
+				rows = new T { CurrentUser = CurrentUser };
+				if (key > 1)
+					rows.Load(new DBOperativeCollection { new IDOperativeByCommonID(prefix, path, ComparisonOperator.Equal, key) });
+			}
+			return rows;
+		}
+
 		/// <summary>Runs a search whose SQL compares with @kw: the keyword, found anywhere in the text.</summary>
 		protected Result Search(string sql, string keyword, out DataSet rows)
 		{

@@ -109,16 +109,7 @@ namespace Welririx.Property
 		/// <summary>The addresses on the parcel, loaded when first asked for.</summary>
 		public IAddressParcelLinkCollection AddressParcelLinks
 		{
-			get
-			{
-				if (m_Links == null)
-				{
-					m_Links = new AddressParcelLinkCollection { CurrentUser = CurrentUser };
-					if (ParcelKey > 1)
-						m_Links.Load(new DBOperativeCollection { new IDOperativeByCommonID("Property", "AddressParcelLink.ParcelKey", ComparisonOperator.Equal, ParcelKey) });
-				}
-				return m_Links;
-			}
+			get { return Children(ref m_Links, "Property", "AddressParcelLink.ParcelKey", ParcelKey); }
 		}
 	}
 
@@ -167,16 +158,7 @@ namespace Welririx.Property
 
 		public IPropertyAddressLinkCollection PropertyAddressLinks
 		{
-			get
-			{
-				if (m_Links == null)
-				{
-					m_Links = new PropertyAddressLinkCollection { CurrentUser = CurrentUser };
-					if (PropertyKey > 1)
-						m_Links.Load(new DBOperativeCollection { new IDOperativeByCommonID("Property", "PropertyAddressLink.PropertyKey", ComparisonOperator.Equal, PropertyKey) });
-				}
-				return m_Links;
-			}
+			get { return Children(ref m_Links, "Property", "PropertyAddressLink.PropertyKey", PropertyKey); }
 		}
 	}
 

@@ -146,16 +146,7 @@ namespace Welririx.Billing
 
 		public System.Collections.IEnumerable Contacts
 		{
-			get
-			{
-				if (m_Contacts == null)
-				{
-					m_Contacts = new AccountContactCollection { CurrentUser = CurrentUser };
-					if (AccountKey > 1)
-						m_Contacts.Load(new DBOperativeCollection { new IDOperativeByCommonID("Billing", "AccountContact.AccountKey", ComparisonOperator.Equal, AccountKey) });
-				}
-				return m_Contacts;
-			}
+			get { return Children(ref m_Contacts, "Billing", "AccountContact.AccountKey", AccountKey); }
 		}
 	}
 
