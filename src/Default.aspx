@@ -3,6 +3,7 @@
 	<head><title>Customer Relationship Management</title></head>
 	<body>
 		<h1>Customer Relationship Management</h1>
+		<p><%= HttpUtility.HtmlEncode(Request["message"]) %></p>
 		<ul>
 			<li><a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet">Take a call</a>
 				(for <a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet&amp;arg=IAddress:2">an address</a>,

@@ -129,7 +129,7 @@ namespace Welririx.UI.Web.Controls
 			string page = shown == null || shown.ViewPage == null ? null : shown.ViewPage.Split('?')[0];
 			if (shown != Applet || (page != null && !string.Equals(page, ViewPage, StringComparison.OrdinalIgnoreCase)))
 			{
-				Response.Redirect(shown == null ? "~/Default.aspx" : AppletUrl(shown), false);
+				Response.Redirect(shown == null ? "~/Default.aspx?message=" + HttpUtility.UrlEncode(string.Join(" ", Applet.Page.Messages.ToArray())) : AppletUrl(shown), false);
 				Context.ApplicationInstance.CompleteRequest();
 				return;
 			}
