@@ -858,7 +858,7 @@ namespace Welririx.CRM
         /// Returns true at the first resource type (employee, fleet, plant equipment, vehicle) with
         /// bookings in the range, in that order. A missing request returns false.
         /// </summary>
-        private bool CheckSchedule(DateTime dtStartDate, DateTime dtEndDate)
+        private bool CheckSchedule(System.DateTime dtStartDate, System.DateTime dtEndDate)
         {
             IServiceRequest sr = (IServiceRequest)CompList.GetByID(m_ServiceRequest);
 

@@ -66,6 +66,18 @@ namespace Welririx.UI.Web
 			return CheckContinue();
 		}
 
+		/// <summary>Keeps or restores what the applet saves across its pages; nothing by default.</summary>
+		protected virtual void SaveStateSettings() { }
+		protected virtual void SaveStateSettings(bool final) { }
+		protected virtual Result RetrieveStateSettings() { return Result.Success; }
+
+		/// <summary>Checks the applet's entries before its host goes on.</summary>
+		public virtual Result OnValidate() { return Result.Success; }
+
+		/// <summary>Opens the applet inside a control of its host's page.</summary>
+		public virtual Result InitViewEx(object key, string id) { return InitView(key); }
+		public virtual Result InitViewEx(object key, UserControlContainer container) { return InitView(key); }
+
 		/// <summary>The rule of a page's Clear button.</summary>
 		public virtual Result DefaultClearRule()
 		{
