@@ -26,13 +26,13 @@ namespace Welririx.CRM.Tests
 		/// <summary>Runs a node's menu entry, as the tree does.</summary>
 		static Core.Result OnNode(VisualApplet applet, string nodeId, string rule)
 		{
-			applet.Page.Values["trReqTypes"] = new TreeSelectionState(nodeId);
+			applet.Client.Values["trReqTypes"] = new TreeSelectionState(nodeId);
 			return applet.RunRule("trReqTypes", rule);
 		}
 
 		static TreeNodeWeb Node(VisualApplet applet, string text)
 		{
-			return Flatten(applet.Page.Tree("trReqTypes")).FirstOrDefault(node => node.Text == text);
+			return Flatten(applet.Client.Tree("trReqTypes")).FirstOrDefault(node => node.Text == text);
 		}
 
 		static System.Collections.Generic.IEnumerable<TreeNodeWeb> Flatten(TreeNodeWeb node)
@@ -71,11 +71,11 @@ namespace Welririx.CRM.Tests
 			Assert.Contains(Node(applet, "Roads").ContextMenu, command => command.Rule == "OnDeleteCategory");
 
 			Assert.Null(AddCategory(applet, "Root", "ROADS "));
-			Assert.Equal("Category Name already exists.", applet.Page.Messages.Last());
+			Assert.Equal("Category Name already exists.", applet.Client.Messages.Last());
 
 			string potholes = AddCategory(applet, roads, "Potholes");
 			Assert.True(OnNode(applet, roads, "OnDeleteCategory").IsSuccess);
-			Assert.StartsWith("You cannot delete a Service Request Type Category", applet.Page.Messages.Last());
+			Assert.StartsWith("You cannot delete a Service Request Type Category", applet.Client.Messages.Last());
 
 			Assert.True(OnNode(applet, potholes, "OnUpdateCategory").IsSuccess);
 			((IRequestTypeCategory)applet.CompList.GetByID("RequestTypeCategory")).CategoryName = "Pot holes";
@@ -97,10 +97,10 @@ namespace Welririx.CRM.Tests
 			Assert.NotNull(Node(applet, "LEAK - Water main leak"));
 
 			Assert.True(AddType(applet, water, "LEAK", "Another leak", true).IsSuccess);
-			Assert.Equal("Request type already exists.", applet.Page.Messages.Last());
+			Assert.Equal("Request type already exists.", applet.Client.Messages.Last());
 			applet.CloseWindow();
 			Assert.True(AddType(applet, water, "HYD", "Hydrant", false).IsSuccess);
-			Assert.Equal("Specify weekdays or weekends.", applet.Page.Messages.Last());
+			Assert.Equal("Specify weekdays or weekends.", applet.Client.Messages.Last());
 			Assert.Equal("~/RequestTypeDefinition.aspx?Mode=Add&ResPool=", applet.ViewPage);
 			applet.CloseWindow();
 
@@ -112,7 +112,7 @@ namespace Welririx.CRM.Tests
 			Assert.NotNull(Node(applet, "LEAK - Leaking main"));
 
 			VisualApplet search = OpenTree();
-			search.Page.Values["ebSearchContent"] = "main";
+			search.Client.Values["ebSearchContent"] = "main";
 			Assert.True(search.RunRule("button1", "OnSearch").IsSuccess);
 			Assert.NotNull(Node(search, "LEAK - Leaking main"));
 
@@ -121,10 +121,10 @@ namespace Welririx.CRM.Tests
 			Assert.True(search.CallChildApplet("Welririx.CRM.RequestTypeLookupApplet", delegate(object[] values) { picked = values.Length > 0 ? (string)values[0] : null; return Core.Result.Success; }, "leak").IsSuccess);
 			lookup = search.ActiveChild;
 			Assert.True(lookup.LoadPage().IsSuccess);
-			lookup.Page.Values["trReqTypes"] = new TreeSelectionState(water);
+			lookup.Client.Values["trReqTypes"] = new TreeSelectionState(water);
 			Assert.True(lookup.RunRule("button1", "OnSelect").IsSuccess);
-			Assert.Equal("The selection is not valid. Select a request type from the tree.", lookup.Page.Messages.Last());
-			lookup.Page.Values["trReqTypes"] = new TreeSelectionState("TYPE_LEAK");
+			Assert.Equal("The selection is not valid. Select a request type from the tree.", lookup.Client.Messages.Last());
+			lookup.Client.Values["trReqTypes"] = new TreeSelectionState("TYPE_LEAK");
 			Assert.True(lookup.RunRule("button1", "OnSelect").IsSuccess);
 			Assert.Equal("LEAK", picked);
 		}
@@ -144,7 +144,7 @@ namespace Welririx.CRM.Tests
 			Assert.True(request.Add().IsSuccess);
 
 			Assert.True(OnNode(applet, "TYPE_TREE", "OnDeleteRequestType").IsSuccess);
-			Assert.Equal("Cannot delete the selected request type. It is being used by the service requests.", applet.Page.Messages.Last());
+			Assert.Equal("Cannot delete the selected request type. It is being used by the service requests.", applet.Client.Messages.Last());
 			Assert.NotNull(Node(applet, "TREE - Fallen tree"));
 
 			Assert.True(OnNode(applet, "TYPE_GRASS", "OnDeleteRequestType").IsSuccess);
@@ -157,13 +157,13 @@ namespace Welririx.CRM.Tests
 			Assert.True(applet.RunRule("button2", "OnEditGlobalSetting").IsSuccess);
 			Assert.Equal("~/RequestTypeGlobalDef.aspx", applet.ViewPage);
 			Assert.True(applet.LoadPage().IsSuccess);
-			applet.Page.Values["cbSearchDuplicateRequest"] = true;
-			applet.Page.Values["cbSameRequestType"] = true;
-			applet.Page.Values["cbLocalSearch"] = false;
-			applet.Page.Values["ebCreatedInLastXMin"] = "30";
-			applet.Page.Values["ebSearchRadius"] = "150";
-			applet.Page.Values["cbNotifyCustomer"] = true;
-			applet.Page.Values["ebGlobalCorrespondenceSetup"] = "Standard letters";
+			applet.Client.Values["cbSearchDuplicateRequest"] = true;
+			applet.Client.Values["cbSameRequestType"] = true;
+			applet.Client.Values["cbLocalSearch"] = false;
+			applet.Client.Values["ebCreatedInLastXMin"] = "30";
+			applet.Client.Values["ebSearchRadius"] = "150";
+			applet.Client.Values["cbNotifyCustomer"] = true;
+			applet.Client.Values["ebGlobalCorrespondenceSetup"] = "Standard letters";
 			Assert.True(applet.RunRule("btnSave", "OnSaveGlobalSetting").IsSuccess);
 			Assert.Equal("~/RequestTypes.aspx", applet.ViewPage);
 
@@ -174,8 +174,8 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(2, saved.CorrespondenceProcessSetup.CorrespondenceProcessSetupKey);
 
 			Assert.True(applet.RunRule("button2", "OnEditGlobalSetting").IsSuccess);
-			applet.Page.Values["cbSearchDuplicateRequest"] = false;
-			applet.Page.Values["ebGlobalCorrespondenceSetup"] = "";
+			applet.Client.Values["cbSearchDuplicateRequest"] = false;
+			applet.Client.Values["ebGlobalCorrespondenceSetup"] = "";
 			Assert.True(applet.RunRule("btnSave", "OnSaveGlobalSetting").IsSuccess);
 			Assert.True(saved.LoadGlobalSettingsInstance().IsSuccess);
 			Assert.False(saved.SameRequestType);
@@ -194,15 +194,15 @@ namespace Welririx.CRM.Tests
 
 			sign.ExpireDate = System.DateTime.Today.AddDays(-1);
 			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
-			Assert.Equal("Detail pages cannot be set up for a request type that is not in force.", applet.Page.Messages.Last());
+			Assert.Equal("Detail pages cannot be set up for a request type that is not in force.", applet.Client.Messages.Last());
 			sign.ExpireDate = System.DateTime.MinValue;
 
 			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
 			VisualApplet wizard = applet.ActiveChild;
-			wizard.Page.Values["rbaCreateDetailPageOption"] = "1";
+			wizard.Client.Values["rbaCreateDetailPageOption"] = "1";
 			Assert.True(wizard.RunRule("btnNext", "OnNext").IsSuccess);
 			VisualApplet create = wizard.ActiveChild;
-			create.Page.Values["ebValue"] = "SignDetail";
+			create.Client.Values["ebValue"] = "SignDetail";
 			Assert.True(create.RunRule("btnOK", "OnOK").IsSuccess);
 			Assert.Null(applet.ActiveChild);
 			Assert.Equal("CRM/SignDetail.ascx", sign.DetailPage);
@@ -215,9 +215,9 @@ namespace Welririx.CRM.Tests
 			object[] picked = null;
 			Assert.True(applet.CallChildApplet("Welririx.CRM.RequestTypeDetailPagePopupApplet", delegate(object[] values) { picked = values; return Core.Result.Success; }).IsSuccess);
 			VisualApplet popup = applet.ActiveChild;
-			popup.Page.Values["DetailTypeGrid"] = new GridState("DetailTypeGrid", null);
+			popup.Client.Values["DetailTypeGrid"] = new GridState("DetailTypeGrid", null);
 			Assert.True(popup.LoadPage().IsSuccess);
-			((GridState)popup.Page.Values["DetailTypeGrid"]).Select(0);
+			((GridState)popup.Client.Values["DetailTypeGrid"]).Select(0);
 			Assert.True(popup.RunRule("btnSelect", "OnSelect").IsSuccess);
 			Assert.Equal(new object[] { "CRM/SignDetail", "ascx" }, picked.Take(2));
 			Assert.Equal(sign.RequestTypeKey, System.Convert.ToInt32(picked[2]));

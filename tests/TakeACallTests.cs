@@ -35,7 +35,7 @@ namespace Welririx.CRM.Tests
 			((Resources.Contact)caller.Record).LastName = lastName;
 			((AddressControlStandIn)applet.FindChild("Welririx.Property.AddressFullApplet").Applet).LoadPrimaryKey(addressKey);
 			((IServiceRequest)applet.CompList.GetByID("ServiceRequest")).RequestType.RequestType = typeCode;
-			applet.Page.Values["ebAccountNumber"] = "";
+			applet.Client.Values["ebAccountNumber"] = "";
 			Assert.True(applet.RunRule("ebRequestType", "OnRequestTypeChange").IsSuccess);
 			return applet;
 		}
@@ -77,7 +77,7 @@ namespace Welririx.CRM.Tests
 		{
 			VisualApplet applet = StartCall(m_Database, "Brown", 2, "NOSUCH");
 			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
-			Assert.Equal("The request type was not found.", applet.Page.Messages.Last());
+			Assert.Equal("The request type was not found.", applet.Client.Messages.Last());
 
 			ServiceRequestType type = NewType(applet, "ACCOUNT", false);
 			type.IsAccountRequired = true;
@@ -85,10 +85,10 @@ namespace Welririx.CRM.Tests
 			Assert.True(type.Update().IsSuccess);
 			applet = StartCall(m_Database, "Brown", 1, "ACCOUNT");
 			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
-			Assert.Equal("Enter the location of the request: an address, an asset or a point on the map.", applet.Page.Messages.Last());
+			Assert.Equal("Enter the location of the request: an address, an asset or a point on the map.", applet.Client.Messages.Last());
 			((AddressControlStandIn)applet.FindChild("Welririx.Property.AddressFullApplet").Applet).LoadPrimaryKey(2);
 			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
-			Assert.Equal("Account Number is required for the selected service request type.", applet.Page.Messages.Last());
+			Assert.Equal("Account Number is required for the selected service request type.", applet.Client.Messages.Last());
 			Assert.Equal("~/RequestInfo.aspx", applet.ViewPage);
 		}
 
@@ -104,11 +104,11 @@ namespace Welririx.CRM.Tests
 			VisualApplet second = StartCall(m_Database, "White", 3, code);
 			Assert.True(second.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
 			Assert.Equal("~/DuplicateRequests.aspx", second.ViewPage);
-			second.Page.Values["gdDuplication"] = new GridState("gdDuplication", null);
+			second.Client.Values["gdDuplication"] = new GridState("gdDuplication", null);
 			Assert.True(second.LoadPage().IsSuccess);
 			Assert.True(second.RunRule("button1", "OnAddANewCall").IsSuccess);
-			Assert.Equal("An existing request has to be selected in order to add a new call to it.", second.Page.Messages.Last());
-			((GridState)second.Page.Values["gdDuplication"]).Select(0);
+			Assert.Equal("An existing request has to be selected in order to add a new call to it.", second.Client.Messages.Last());
+			((GridState)second.Client.Values["gdDuplication"]).Select(0);
 			Assert.True(second.RunRule("button1", "OnAddANewCall").IsSuccess);
 			SubmitFromAdditionalInfo(second);
 
@@ -140,7 +140,7 @@ namespace Welririx.CRM.Tests
 
 			Assert.True(applet.RunRule("btnAction", "OpenScheduleInspectionWindow").IsSuccess);
 			Assert.Equal("~/SchedulePopup.aspx", applet.ViewPage);
-			applet.Page.Values["ebScheduleOn"] = "2027-01-04 09:00";
+			applet.Client.Values["ebScheduleOn"] = "2027-01-04 09:00";
 			Assert.True(applet.RunRule("btnOK", "OnSchedule").IsSuccess);
 			ServiceRequest saved = new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = number };
 			Assert.True(saved.LoadByKey().IsSuccess);
@@ -168,8 +168,8 @@ namespace Welririx.CRM.Tests
 			Assert.True(copy.Open(original).IsSuccess);
 			Assert.Equal("~/DuplicateServiceRequestCopyProgressOptions.aspx", copy.ViewPage);
 			foreach (string box in new[] { "cbInitiatedInformation", "cbAssignmentInformation", "cbInspectionInformation", "cbResolutionInformation" })
-				copy.Page.Values[box] = false;
-			copy.Page.Values["ebAccountNumber"] = "";
+				copy.Client.Values[box] = false;
+			copy.Client.Values["ebAccountNumber"] = "";
 			Assert.True(copy.RunRule("btnContinue", "ProcessServiceRequestCopyOptions").IsSuccess);
 			Assert.Equal("~/RequestInfo.aspx", copy.ViewPage);
 			Assert.True(copy.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
@@ -199,7 +199,7 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(start.AddDays(2), ((IServiceRequest)back[0]).ScheduledDueDateTime);
 
 			Assert.True(viewer.CallChildApplet("Welririx.CRM.LinkSRPopupApplet", keep).IsSuccess);
-			viewer.ActiveChild.Page.Values["ebLinkTo"] = "7";
+			viewer.ActiveChild.Client.Values["ebLinkTo"] = "7";
 			Assert.True(viewer.ActiveChild.RunRule("button1", "OnLinkSR").IsSuccess);
 			Assert.Equal("7", back[0]);
 		}

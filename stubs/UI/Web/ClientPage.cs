@@ -41,14 +41,6 @@ namespace Welririx.UI.Web
 			return question == null || question.OnAnswer == null ? Result.Success : question.OnAnswer(answer);
 		}
 
-		internal VisualApplet Applet { get; set; }
-
-		/// <summary>The web page now showing the applet (null outside a request).</summary>
-		public static explicit operator Controls.Page(ClientPage page)
-		{
-			return page.Applet.CurrentPage as Controls.Page;
-		}
-
 		public Result AddCommand(Command command)
 		{
 			command.Apply(this);

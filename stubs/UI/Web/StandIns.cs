@@ -70,7 +70,7 @@ namespace Welririx.UI.Web.StandIns
 		{
 			DataTable rows = CurrentUser.GetProvider().Select("SELECT " + Kind[2] + " AS \"Key\", " + Kind[3] + " AS \"Text\" FROM " + Kind[1], null);
 			GridState grid = GetControlValue("gdRows") as GridState ?? new GridState("gdRows", null);
-			Page.Values["gdRows"] = grid;
+			Client.Values["gdRows"] = grid;
 			grid.KeyColumn = "Key";
 			grid.AddData(rows);
 			return base.InitialLoad();

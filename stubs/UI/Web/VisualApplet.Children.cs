@@ -133,7 +133,7 @@ namespace Welririx.UI.Web
 
 		Result Ask(string text, EventDelegate onAnswer, string[] answers)
 		{
-			Page.Question = new ClientQuestion { Text = text, OnAnswer = onAnswer, Answers = answers };
+			Client.Question = new ClientQuestion { Text = text, OnAnswer = onAnswer, Answers = answers };
 			return Result.Success;
 		}
 		#endregion

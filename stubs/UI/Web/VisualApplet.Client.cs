@@ -28,19 +28,36 @@ namespace Welririx.UI.Web
 
 	public abstract partial class VisualApplet
 	{
-		readonly ClientPage m_Page;
+		readonly ClientPage m_Client;
 		readonly VisualContext m_Context = new VisualContext();
 		readonly Stack<string> m_Windows = new Stack<string>();
 
 		/// <summary>What the client shows of this applet's controls.</summary>
-		public ClientPage Page { get { return m_Page; } }
+		public ClientPage Client { get { return m_Client; } }
+
+		Controls.Page m_Headless;
+
+		/// <summary>The web page showing the applet; outside a request, a page with no controls
+		/// whose commands still reach the Client.</summary>
+		public Controls.Page Page
+		{
+			get
+			{
+				Controls.Page shown = CurrentPage as Controls.Page;
+				if (shown != null)
+					return shown;
+				if (m_Headless == null)
+					m_Headless = new Controls.Page { Applet = this };
+				return m_Headless;
+			}
+		}
 
 		public VisualContext VContext
 		{
 			get
 			{
 				m_Context.InstanceId = AppletID;
-				m_Context.ControlValues = m_Page.Values;
+				m_Context.ControlValues = m_Client.Values;
 				m_Context.Session = AppletSession.Values;
 				m_Context.Instance = this;
 				m_Context.CurrentUser = CurrentUser;
@@ -50,7 +67,7 @@ namespace Welririx.UI.Web
 
 		protected VisualApplet()
 		{
-			m_Page = new ClientPage { Applet = this };
+			m_Client = new ClientPage();
 		}
 
 		public bool IsClean { get; set; }
@@ -154,7 +171,7 @@ namespace Welririx.UI.Web
 		/// <summary>The value of the first control whose id contains the text; null when none has one.</summary>
 		public object GetControlValueContaining(string part)
 		{
-			foreach (DictionaryEntry entry in m_Page.Values)
+			foreach (DictionaryEntry entry in m_Client.Values)
 			{
 				if (((string)entry.Key).Contains(part))
 					return entry.Value;
@@ -169,13 +186,13 @@ namespace Welririx.UI.Web
 
 		public Result SetControlValue(string id, object value)
 		{
-			return m_Page.AddCommand(new CmdSetControlValue(id, value));
+			return m_Client.AddCommand(new CmdSetControlValue(id, value));
 		}
 
 		/// <summary>Sets the value of the control whose id contains the text.</summary>
 		public Result SetControlValueContaining(string part, object value)
 		{
-			foreach (string id in m_Page.Values.Keys)
+			foreach (string id in m_Client.Values.Keys)
 			{
 				if (id.Contains(part))
 					return SetControlValue(id, value);
@@ -185,7 +202,7 @@ namespace Welririx.UI.Web
 
 		public Result SetControlAttribute(string id, string name, object value)
 		{
-			return m_Page.AddCommand(new CmdSetControlAttribute(id, name, value));
+			return m_Client.AddCommand(new CmdSetControlAttribute(id, name, value));
 		}
 
 		/// <summary>Shows a user control in a container of the page (a tab page or other holder).</summary>
@@ -215,7 +232,7 @@ namespace Welririx.UI.Web
 			ContentPanel tab = FindControl(tabPageId) as ContentPanel;
 			if (tab != null)
 				return tab.LoadContent(url);
-			m_Page.Tabs[tabPageId] = url;
+			m_Client.Tabs[tabPageId] = url;
 			return Result.Success;
 		}
 		#endregion
@@ -254,7 +271,7 @@ namespace Welririx.UI.Web
 
 		public Result OpenMessageBox(string text)
 		{
-			m_Page.Messages.Add(text);
+			m_Client.Messages.Add(text);
 			return Result.Success;
 		}
 
@@ -265,7 +282,7 @@ namespace Welririx.UI.Web
 
 		public void SetValidationMessage(string id, string message)
 		{
-			m_Page.AddCommand(new CmdSetValidationMsg(id, message));
+			m_Client.AddCommand(new CmdSetValidationMsg(id, message));
 		}
 
 		/// <summary>False when a control that the markup marks Required="true" is empty.</summary>
@@ -385,7 +402,7 @@ namespace Welririx.UI.Web
 		List<GridState> BoundGrids()
 		{
 			List<GridState> grids = new List<GridState>();
-			foreach (object value in m_Page.Values.Values)
+			foreach (object value in m_Client.Values.Values)
 			{
 				GridState grid = value as GridState;
 				if (grid != null && grid.Bind != null)

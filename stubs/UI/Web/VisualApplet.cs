@@ -108,7 +108,7 @@ namespace Welririx.UI.Web
 		/// its state here; null for an unknown control.</summary>
 		public object GetControlValue(string id)
 		{
-			object value = Page.GetValue(id);
+			object value = Client.GetValue(id);
 			Controls.Grid grid = value == null && CurrentPage != null ? Controls.Binding.Find(CurrentPage, id) as Controls.Grid : null;
 			return grid != null ? grid.State : value;
 		}

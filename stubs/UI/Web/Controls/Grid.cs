@@ -67,9 +67,9 @@ namespace Welririx.UI.Web.Controls
 				Page page = Page as Page;
 				if (page == null || page.Applet == null)
 					return m_Own ?? (m_Own = new GridState(this));
-				GridState state = page.Applet.Page.GetValue(ID) as GridState;
+				GridState state = page.Applet.Client.GetValue(ID) as GridState;
 				if (state == null)
-					page.Applet.Page.Values[ID] = state = new GridState(this);
+					page.Applet.Client.Values[ID] = state = new GridState(this);
 				state.Grid = this;
 				return state;
 			}

@@ -20,7 +20,7 @@ namespace Welririx.UI.Web.Controls
 		string m_Messages;
 
 		public string HeaderTitle { get; set; }
-		public VisualApplet Applet { get; private set; }
+		public VisualApplet Applet { get; internal set; }
 
 		/// <summary>This page's path, as "~/Name.aspx".</summary>
 		public string ViewPage { get { return AppRelativeVirtualPath; } }
@@ -31,9 +31,10 @@ namespace Welririx.UI.Web.Controls
 			return applet.ViewPage + (applet.ViewPage.Contains("?") ? "&" : "?") + "AppletID=" + applet.AppletID;
 		}
 
+		/// <summary>Sends a command to the client: it changes the applet's ClientPage.</summary>
 		public Welririx.Core.Result AddCommand(Command command)
 		{
-			return Applet.Page.AddCommand(command);
+			return Applet.Client.AddCommand(command);
 		}
 
 		/// <summary>Called by a control that posted: its applet rule runs once the posted values are in.</summary>
@@ -88,10 +89,10 @@ namespace Welririx.UI.Web.Controls
 			{
 				object value = PostedValue(control);
 				if (value != null && control.ID != null)
-					Applet.Page.Values[control.ID] = value;
+					Applet.Client.Values[control.ID] = value;
 			}
 			if (Request.Form["__answer"] != null)
-				Applet.Page.Answer(Request.Form["__answer"]);
+				Applet.Client.Answer(Request.Form["__answer"]);
 			Applet.ShowGrids();
 			Applet.Continue();
 			foreach (Grid grid in All<Grid>(this))
@@ -129,7 +130,7 @@ namespace Welririx.UI.Web.Controls
 			string page = shown == null || shown.ViewPage == null ? null : shown.ViewPage.Split('?')[0];
 			if (shown != Applet || (page != null && !string.Equals(page, ViewPage, StringComparison.OrdinalIgnoreCase)))
 			{
-				Response.Redirect(shown == null ? "~/Default.aspx?message=" + HttpUtility.UrlEncode(string.Join(" ", Applet.Page.Messages.ToArray())) : AppletUrl(shown), false);
+				Response.Redirect(shown == null ? "~/Default.aspx?message=" + HttpUtility.UrlEncode(string.Join(" ", Applet.Client.Messages.ToArray())) : AppletUrl(shown), false);
 				Context.ApplicationInstance.CompleteRequest();
 				return;
 			}
@@ -145,7 +146,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Shows the values, items and attributes that the applet's commands set, and its messages.</summary>
 		void ShowClientPage()
 		{
-			ClientPage client = Applet.Page;
+			ClientPage client = Applet.Client;
 			foreach (Control control in All<Control>(this))
 			{
 				string id = control.ID;

@@ -20,7 +20,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			get
 			{
-				TreeNodeWeb root = ((Page)Page).Applet.Page.Tree(ID, RootId ?? "Root");
+				TreeNodeWeb root = ((Page)Page).Applet.Client.Tree(ID, RootId ?? "Root");
 				if (RootText != null)
 					root.Text = RootText;
 				return root;
@@ -32,7 +32,7 @@ namespace Welririx.UI.Web.Controls
 		{
 			string[] parts = argument.Split('|');
 			Page page = (Page)Page;
-			page.Applet.Page.SetValue(ID, new TreeSelectionState(parts[1]));
+			page.Applet.Client.SetValue(ID, new TreeSelectionState(parts[1]));
 			if (parts[0] == "expand")
 				page.RaiseRule(ID, Attributes["Rule"]);
 			else if (parts[0] == "rule")
@@ -41,7 +41,7 @@ namespace Welririx.UI.Web.Controls
 
 		protected override void RenderContents(HtmlTextWriter writer)
 		{
-			TreeSelectionState selected = ((Page)Page).Applet.Page.GetValue(ID) as TreeSelectionState;
+			TreeSelectionState selected = ((Page)Page).Applet.Client.GetValue(ID) as TreeSelectionState;
 			RenderNode(writer, Root, selected == null ? null : selected.ActionNodeId);
 		}
 
@@ -116,7 +116,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Shows a user control in the tab, on this request and the ones after it.</summary>
 		public Result LoadContent(string url)
 		{
-			((Page)Page).Applet.Page.Tabs[ID] = url;
+			((Page)Page).Applet.Client.Tabs[ID] = url;
 			Controls.Clear();
 			Add(url);
 			return Result.Success;
@@ -134,7 +134,7 @@ namespace Welririx.UI.Web.Controls
 		internal void Reload()
 		{
 			string url;
-			if (((Page)Page).Applet.Page.Tabs.TryGetValue(ID, out url) && Controls.Count == 0)
+			if (((Page)Page).Applet.Client.Tabs.TryGetValue(ID, out url) && Controls.Count == 0)
 				Add(url);
 		}
 
