@@ -52,6 +52,12 @@ namespace Welririx.CRM
 		bool HasOOC { get; set; }
 		bool HasWO { get; set; }
 		bool HasIncompleteWork { get; set; }
+		bool IsMobile { get; set; }
+		bool IsAssigned { get; set; }
+		DateTime DueDateTime { get; set; }
+		IServiceRequest LinkedServiceRequest { get; }
+		Result SetServiceRequestNotMobile();
+		bool HasResourceUsage();
 		Result Clear();
 		Result ClearAgencyChildren();
 		Result DuplicateFrom(IServiceRequest source);
@@ -171,6 +177,29 @@ namespace Welririx.CRM
 		public bool HasWO { get; set; }
 		[Column("INCOMPLETEWORK")]
 		public bool HasIncompleteWork { get; set; }
+		[Column("ISMOBILE")]
+		public bool IsMobile { get; set; }
+		[Column("ISASSIGNED")]
+		public bool IsAssigned { get; set; }
+		[Column("DUEDATE")]
+		public DateTime DueDateTime { get; set; }
+		[Column("LINKEDSERVNO")]
+		public IServiceRequest LinkedServiceRequest { get { return m_Linked ?? (m_Linked = new ServiceRequest { AutoLoad = false, ServiceRequestNumber = 1 }); } }
+		ServiceRequest m_Linked;
+
+		/// <summary>Checks a request in from the mobile inspectors: it is no longer mobile.</summary>
+		public Result SetServiceRequestNotMobile()
+		{
+			IsMobile = false;
+			return Update();
+		}
+
+		/// <summary>True when resources (labour, equipment, materials …) are recorded against the
+		/// request. This build records none yet: the costs of a request are a later job.</summary>
+		public bool HasResourceUsage()
+		{
+			return false;
+		}
 
 		public override Result Clear()
 		{
@@ -257,6 +286,7 @@ namespace Welririx.CRM
 			InspCompDueDateTime = due;
 			RequestType.CalculateResolveDueDate(start, out due);
 			ResolutionDueDateTime = due;
+			DueDateTime = due;
 			return Result.Success;
 		}
 
@@ -406,6 +436,7 @@ namespace Welririx.CRM
 	{
 		IServiceRequest ServiceRequest { get; }
 		Welririx.Incident.IIncident Incident { get; }
+		bool LinkExists(int incidentKey, int serviceRequestNumber);
 	}
 
 	[Table("INCSERVREQ")]
@@ -420,5 +451,17 @@ namespace Welririx.CRM
 		public IServiceRequest ServiceRequest { get { return m_Request; } }
 		[Column("INCKEY")]
 		public Welririx.Incident.IIncident Incident { get { return m_Incident; } }
+
+		/// <summary>True when the request is already linked to the incident.</summary>
+		public bool LinkExists(int incidentKey, int serviceRequestNumber)
+		{
+			DBOperativeCollection link = new DBOperativeCollection
+			{
+				new IDOperativeByCommonID("CRM", "IncidentServiceRequest.Incident", ComparisonOperator.Equal, incidentKey),
+				new IDOperativeByCommonID("CRM", "IncidentServiceRequest.ServiceRequest", ComparisonOperator.Equal, serviceRequestNumber)
+			};
+			IncidentServiceRequest found = new IncidentServiceRequest { CurrentUser = CurrentUser };
+			return found.Load(link).IsSuccess && found.IsLoaded;
+		}
 	}
 }

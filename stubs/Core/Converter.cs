@@ -17,6 +17,13 @@ namespace Welririx.Core
 			return double.TryParse(value.ToString().Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out number) ? (int)number : 0;
 		}
 
+		/// <summary>The value as a number; 0 when it is empty or no number.</summary>
+		public static double CastToDouble(object value)
+		{
+			double number;
+			return value != null && !(value is DBNull) && double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture).Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out number) ? number : 0;
+		}
+
 		public static short CastToShort(object value)
 		{
 			return (short)CastToInt(value);

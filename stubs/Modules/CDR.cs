@@ -26,6 +26,8 @@ namespace Welririx.CDR
 		IApplication Application { get; }
 		IComponent ServiceRequest { get; }
 		Result RemoveExistingLink(int serviceRequestApplicationKey);
+		bool IsExisting(int serviceRequestNumber, int applicationKey);
+		Result AddNew(int serviceRequestNumber, int applicationKey);
 	}
 
 	[Table("APPSERVREQ")]
@@ -51,6 +53,30 @@ namespace Welririx.CDR
 		{
 			ServiceRequestApplicationKey = serviceRequestApplicationKey;
 			return Delete();
+		}
+
+		/// <summary>True when the request is already linked to the application.</summary>
+		public bool IsExisting(int serviceRequestNumber, int applicationKey)
+		{
+			return Load(Link(serviceRequestNumber, applicationKey)).IsSuccess && IsLoaded;
+		}
+
+		/// <summary>Links the request to the application.</summary>
+		public Result AddNew(int serviceRequestNumber, int applicationKey)
+		{
+			ServiceRequestApplicationKey = 0;
+			m_Application.ApplicationKey = applicationKey;
+			ServiceRequest.PrimaryKey = serviceRequestNumber;
+			return Add();
+		}
+
+		static DBOperativeCollection Link(int serviceRequestNumber, int applicationKey)
+		{
+			return new DBOperativeCollection
+			{
+				new IDOperativeByCommonID("CDR", "ApplicationServiceRequest.ServiceRequest", ComparisonOperator.Equal, serviceRequestNumber),
+				new IDOperativeByCommonID("CDR", "ApplicationServiceRequest.Application", ComparisonOperator.Equal, applicationKey)
+			};
 		}
 	}
 

@@ -14,6 +14,8 @@ namespace Welririx.AssetManagement
 	{
 		int AssetType { get; set; }
 		string FullDisplayName { get; }
+		/// <summary>The applet that picks assets of the type.</summary>
+		string AppletMoniker { get; }
 		bool IsSystemType();
 	}
 
@@ -25,6 +27,7 @@ namespace Welririx.AssetManagement
 		[Column("NAME")]
 		public string FullDisplayName { get; set; }
 		public bool IsSystemType() { return AssetType <= 1; }
+		public string AppletMoniker { get { return "Welririx.AssetManagement.AssetLookupApplet"; } }
 	}
 
 	public interface IAssetTypeCollection : IComponentCollection

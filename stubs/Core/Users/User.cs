@@ -13,6 +13,26 @@ namespace Welririx.Core.AccessControl
 	}
 }
 
+namespace Welririx.Core.Prefs
+{
+	/// <summary>A user's preferences by a path of names; kept for the session.</summary>
+	public class ObjectPreferences
+	{
+		readonly System.Collections.Generic.Dictionary<string, object> m_Values = new System.Collections.Generic.Dictionary<string, object>();
+
+		public object this[string[] path]
+		{
+			get { object value; return m_Values.TryGetValue(string.Join("/", path), out value) ? value : null; }
+			set { m_Values[string.Join("/", path)] = value; }
+		}
+
+		public Result Save()
+		{
+			return Result.Success;
+		}
+	}
+}
+
 namespace Welririx.Core.Users
 {
 	public class User : Welririx.Core.AccessControl.IAccessUser
@@ -43,6 +63,16 @@ namespace Welririx.Core.Users
 			parameters["@id"] = accessId;
 			return System.Convert.ToInt32(GetProvider().Scalar("SELECT COUNT(*) FROM ACCESSRIGHT WHERE EMPID = @user AND ACCESSID = @id", parameters)) > 0;
 		}
+
+		readonly Welririx.Core.Prefs.ObjectPreferences m_Preferences = new Welririx.Core.Prefs.ObjectPreferences();
+
+		/// <summary>The user's preferences, by a path of names.</summary>
+		public object Preferences { get { return m_Preferences; } }
+
+		/// <summary>A transaction on the user's provider, for work on several components.</summary>
+		public Result BeginTransaction(string name) { return GetProvider().BeginTransaction(name); }
+		public Result CommitTransaction(string name) { return GetProvider().CommitTransaction(name); }
+		public Result RollBackTransaction(string name) { return GetProvider().RollBackTransaction(name); }
 
 		/// <summary>Licences stand in for a licence server that always refuses.</summary>
 		public bool HasLicense(string product) { return false; }

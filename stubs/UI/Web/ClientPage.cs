@@ -20,6 +20,11 @@ namespace Welririx.UI.Web
 		readonly Hashtable m_ValidationMessages = new Hashtable();
 		readonly List<string> m_Changed = new List<string>();
 
+		readonly Dictionary<string, SearchField> m_SearchFields = new Dictionary<string, SearchField>();
+
+		/// <summary>The search fields of a search page by control id.</summary>
+		public Dictionary<string, SearchField> SearchFields { get { return m_SearchFields; } }
+
 		/// <summary>Control values by control id.</summary>
 		public Hashtable Values { get { return m_Values; } }
 		/// <summary>The ids whose value a command set since the page was last shown.</summary>

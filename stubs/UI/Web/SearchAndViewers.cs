@@ -1,30 +1,122 @@
 // Stand-in for the platform's search and viewer applets: a search applet shows a search page (its
 // search fields and a result grid), an info viewer shows one record in tabs, a browser detail
 // applet shows one record in a pane.
+using System.Collections.Generic;
 using Welririx.Core;
+using Welririx.Core.Data;
+using Welririx.Core.Data.Paging;
 using Welririx.UI.Web.Controls;
 
 namespace Welririx.UI.Web
 {
+	/// <summary>A search: its search control (an .ascx) shown on CustomSearch.aspx, whose fields
+	/// with a Search attribute (a common id under the grid's Prefix) filter the result grid gdSearch.
+	/// Text is found anywhere in a field, a number exactly; a Compare attribute gives another test.</summary>
 	public abstract class SearchApplet : ChildVisualApplet
 	{
+		public const string SearchGridId = "gdSearch";
+
+		/// <summary>The session key that says whether the search was opened as a window.</summary>
+		public string SessionModal { get { return "SearchApplet.Modal." + AppletID; } }
+
+		/// <summary>The search control shown on the search page.</summary>
+		public string SearchControl { get { return GetStateValue("SearchApplet.Control") as string; } }
+
+		public Result InitView(bool modal, string control)
+		{
+			return InitView(modal, false, control);
+		}
+
+		public Result InitView(bool modal, bool initialSearch, string control)
+		{
+			SaveStateValue("SearchApplet.Control", control);
+			SaveStateValue("SearchApplet.InitialSearch", initialSearch);
+			VContext.Session[SessionModal] = modal;
+			return modal ? OpenModalWindow(PagePath + "/CustomSearch.aspx", 800, 600, null) : SetViewPage(PagePath + "/CustomSearch.aspx");
+		}
+
+		public Result InitView(bool modal, bool initialSearch, string control, Welririx.Core.Data.Paging.DataTablePager rows)
+		{
+			SaveStateValue("SearchApplet.Rows", rows);
+			return InitView(modal, initialSearch, control);
+		}
+
+		protected override Result InitialLoad()
+		{
+			Result result = base.InitialLoad();
+			GridState grid = GetControlValue(SearchGridId) as GridState;
+			System.Data.DataTable rows = GetStateValue("SearchApplet.Rows") as System.Data.DataTable;
+			if (grid != null && rows != null)
+				result += grid.AddData(rows);
+			if (result.IsSuccess && GetStateValue("SearchApplet.InitialSearch") is bool && (bool)GetStateValue("SearchApplet.InitialSearch"))
+				result += PerformSearch();
+			return result;
+		}
+
 		/// <summary>Runs the search of the page's search fields.</summary>
 		public virtual Result PerformSearch()
 		{
-			return PerformSearch(new Welririx.Core.Data.DBOperativeCollection(), false);
+			return PerformSearch(new DBOperativeCollection(), false);
 		}
 
-		/// <summary>Runs the search with these conditions added.</summary>
-		protected virtual Result PerformSearch(Welririx.Core.Data.DBOperativeCollection criteria, bool append)
+		protected Result PerformSearchAddingWhereOps(DBOperativeCollection criteria)
 		{
-			return Result.Success;
+			return PerformSearch(criteria, false);
+		}
+
+		/// <summary>Runs the search with these conditions added; the rows replace the grid's, or
+		/// follow them when append is true.</summary>
+		protected virtual Result PerformSearch(DBOperativeCollection criteria, bool append)
+		{
+			GridState grid = GetControlValue(SearchGridId) as GridState;
+			if (grid == null)
+				return new Result(1, ResultSeverity.Error, "The search page has no result grid.");
+			string prefix = grid.Prefix ?? "CRM";
+			DBOperativeCollection where = new DBOperativeCollection();
+			foreach (KeyValuePair<string, SearchField> field in Client.SearchFields)
+			{
+				string value = Converter.CastToString(GetControlValue(field.Key));
+				if (string.IsNullOrEmpty(value) || value.Trim() == "")
+					continue;
+				value = value.Trim();
+				double number;
+				ComparisonOperator test = field.Value.Compare ?? (double.TryParse(value, out number) ? ComparisonOperator.Equal : ComparisonOperator.Like);
+				where.Add(new IDOperativeByCommonID(prefix, field.Value.CommonID, test, test == ComparisonOperator.Like ? "%" + value + "%" : (object)value));
+			}
+			where.AddRange(criteria);
+			DBOperativeCollection select = new DBOperativeCollection();
+			CDBSchema schema = null;
+			SchemaLoader loader = new SchemaLoader(CurrentUser.GetProvider());
+			foreach (GridColumn column in grid.Columns)
+			{
+				if (string.IsNullOrEmpty(column.Bind))
+					continue;
+				select.Add(new IDOperativeByCommonID(prefix, column.Bind));
+				loader.AddToSchemaByCommonID(prefix, column.Bind, ref schema);
+			}
+			if (grid.KeyColumn != null && !grid.Columns.Exists(delegate(GridColumn c) { return c.Bind == grid.KeyColumn; }))
+				select.Insert(0, new IDOperativeByCommonID(prefix, grid.KeyColumn));
+			DataSource source = new DataSource();
+			source.Init(schema, CurrentUser.GetProvider());
+			DataSetPager pager;
+			Result result = source.Select_AsSingleTable(select, where, new DBOperativeCollection(), out pager);
+			if (result.IsSuccess && pager != null && pager.Tables.Count > 0)
+				result = grid.AddData(pager.Tables[0], append);
+			return result;
 		}
 
 		/// <summary>Returns the ticked rows to the caller.</summary>
 		public virtual Result SelectRecord()
 		{
-			return CloseModalView(GetControlValue("gdSearch"));
+			return CloseModalView(GetControlValue(SearchGridId));
 		}
+	}
+
+	/// <summary>A search field: the common id it filters and, when not the default, how.</summary>
+	public class SearchField
+	{
+		public string CommonID { get; set; }
+		public ComparisonOperator? Compare { get; set; }
 	}
 
 	public abstract class InfoViewerApplet : ChildVisualApplet
@@ -53,6 +145,36 @@ namespace Welririx.UI.Web
 
 	public abstract class BrowserDetailApplet : ChildVisualApplet
 	{
+	}
+}
+
+namespace Welririx.Search
+{
+	/// <summary>The page of a search applet: it shows the applet's search control, and tells the
+	/// applet which of its fields search which common id.</summary>
+	public class CustomSearch : Welririx.UI.Web.Controls.Page
+	{
+		protected override void OnPreLoad(System.EventArgs e)
+		{
+			base.OnPreLoad(e);
+			Welririx.UI.Web.SearchApplet applet = Applet as Welririx.UI.Web.SearchApplet;
+			System.Web.UI.Control holder = FindControl("searchControl");
+			if (applet == null || holder == null || applet.SearchControl == null)
+				return;
+			System.Web.UI.Control control = LoadControl(applet.SearchControl);
+			control.ID = "search";
+			holder.Controls.Add(control);
+			foreach (System.Web.UI.Control field in All<System.Web.UI.Control>(control))
+			{
+				System.Web.UI.IAttributeAccessor attributes = field as System.Web.UI.IAttributeAccessor;
+				string commonId = attributes == null ? null : attributes.GetAttribute("Search");
+				if (!string.IsNullOrEmpty(commonId))
+				{
+					string compare = attributes.GetAttribute("Compare");
+					applet.Client.SearchFields[field.ID] = new Welririx.UI.Web.SearchField { CommonID = commonId, Compare = string.IsNullOrEmpty(compare) ? (ComparisonOperator?)null : (ComparisonOperator)System.Enum.Parse(typeof(ComparisonOperator), compare) };
+				}
+			}
+		}
 	}
 }
 

@@ -103,6 +103,25 @@ namespace Welririx.UI.Web
 			return new Result(1, ResultSeverity.Error, GetType().FullName + " has no method " + method + ".");
 		}
 
+		/// <summary>The delegate by which the applet's host holds it, null for an applet not hosted.</summary>
+		public VisualDelegate ParentDelegate
+		{
+			get { return ParentApplet == null ? null : ParentApplet.m_ChildDelegates.Find(delegate(VisualDelegate d) { return d.Applet == this; }); }
+		}
+
+		/// <summary>The applet a context names by its applet id.</summary>
+		public static Result GetAppletInstance(out VisualApplet applet, VisualContext context)
+		{
+			applet = AppletSession.Current.Get(context.AppletID);
+			return applet == null ? new Result(1, ResultSeverity.Error, "No applet " + context.AppletID + ".") : Result.Success;
+		}
+
+		/// <summary>Runs a public method of the applet by name.</summary>
+		public Result Execute(string method, params object[] args)
+		{
+			return Call(method, args);
+		}
+
 		public Result SetComponentProperty(string path, object value)
 		{
 			Binding.SetValue(CompList, path, value);
@@ -121,9 +140,11 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>Asks a question; the answer ("Yes", "No", …) goes to the delegate.</summary>
+		/// <summary>Asks a question; a Yes/No question (by its type or its buttons) offers both answers.</summary>
 		public Result OpenMessageBox(string text, CmdShowMessageBox.MessageBoxType type, EventDelegate onAnswer, CmdShowMessageBox.MessageBoxButton buttons)
 		{
-			return Ask(text, onAnswer, buttons == CmdShowMessageBox.MessageBoxButton.YesNo ? new[] { "Yes", "No" } : new[] { buttons.ToString() });
+			bool yesNo = buttons == CmdShowMessageBox.MessageBoxButton.YesNo || type == CmdShowMessageBox.MessageBoxType.YesNo || type == CmdShowMessageBox.MessageBoxType.Question;
+			return Ask(text, onAnswer, yesNo ? new[] { "Yes", "No" } : new[] { buttons.ToString() });
 		}
 
 		public Result OpenMessageBox(string text, EventDelegate onAnswer, params CmdShowMessageBox.MessageBoxButton[] buttons)

@@ -15,6 +15,20 @@ namespace Welririx.UI.Web
 	/// <summary>The context of the rule that runs: the control that raised it and the page.</summary>
 	public class VisualContext
 	{
+		public VisualContext() { }
+
+		public VisualContext(string instanceId, Controls.Page page, string sourceId, string appletId, string moniker, object data, object instance = null)
+		{
+			InstanceId = instanceId;
+			Page = page;
+			SourceID = sourceId;
+			AppletID = appletId;
+			Moniker = moniker;
+			Data = data;
+		}
+
+		public string AppletID { get; set; }
+		public string Moniker { get; set; }
 		public string SourceID { get; set; }
 		public string InstanceId { get; set; }
 		public Controls.Page Page { get; set; }
@@ -169,14 +183,37 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>The value of the first control whose id contains the text; null when none has one.</summary>
+		/// <summary>The value of the control of that id, or else of one whose (decorated) id ends
+		/// with it, or else contains it.</summary>
 		public object GetControlValueContaining(string part)
 		{
+			if (m_Client.Values.ContainsKey(part))
+				return m_Client.Values[part];
+			object contained = null;
 			foreach (DictionaryEntry entry in m_Client.Values)
 			{
-				if (((string)entry.Key).Contains(part))
+				if (((string)entry.Key).EndsWith(part))
 					return entry.Value;
+				if (contained == null && ((string)entry.Key).Contains(part))
+					contained = entry.Value;
 			}
-			return null;
+			return contained;
+		}
+
+		public T GetControlValueContaining<T>(string part)
+		{
+			object value = GetControlValueContaining(part);
+			return value is T ? (T)value : default(T);
+		}
+
+		public T GetControlValContaining<T>(string part)
+		{
+			return GetControlValueContaining<T>(part);
+		}
+
+		public System.Web.UI.Control GetByID(string id)
+		{
+			return FindControl(id);
 		}
 
 		public object GetControlValContaining(string part)

@@ -29,12 +29,18 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>A message box: its text is shown on the next page.</summary>
 	public class CmdShowMessageBox : Command
 	{
-		public enum MessageBoxType { Show, mbOKOnly, Question, UserInformation, Warning }
-		public enum MessageBoxButton { OK, Cancel, Yes, No, YesNo }
+		public enum MessageBoxType { Show, mbOKOnly, Question, UserInformation, Warning, YesNo, YESNO = YesNo }
+		public enum MessageBoxButton { OK, Cancel, Yes, No, YesNo, YES = Yes, NO = No }
 
 		readonly string m_Text;
 		public CmdShowMessageBox(MessageBoxType type, string title, string text, object icon, int width, int height, bool modal, object onAnswer, object tag) { m_Text = text; }
 		internal override void Apply(ClientPage page) { page.Messages.Add(m_Text); }
+	}
+
+	/// <summary>Shows a tab of a tab pane.</summary>
+	public class CmdSetCurrentTab : CmdSetControlValue
+	{
+		public CmdSetCurrentTab(string tabPaneId, string tabId) : base(tabPaneId, tabId) { }
 	}
 
 	/// <summary>Disables (or enables) a button of the page.</summary>
@@ -188,8 +194,13 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>An entry of a menu: its text and the applet rule it runs.</summary>
 	public class MenuCommand
 	{
-		public MenuCommand(string text, string rule) { Text = text; Rule = rule; }
+		public MenuCommand() { IsInitiallyVisible = true; }
+		public MenuCommand(string text, string rule) : this() { Text = text; Rule = rule; }
+		public string ID { get; set; }
 		public string Text { get; set; }
 		public string Rule { get; set; }
+		public string DisplayText { get { return Text; } set { Text = value; } }
+		public string ServerRule { get { return Rule; } set { Rule = value; } }
+		public bool IsInitiallyVisible { get; set; }
 	}
 }

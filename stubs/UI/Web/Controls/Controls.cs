@@ -16,15 +16,25 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
-	/// <summary>The bar at the top of a page: it shows the page's header title.</summary>
+	/// <summary>The bar at the top of a page: it shows the page's header title, then its buttons.</summary>
+	[ParseChildren(false), PersistChildren(true)]
 	public class NavigationBar : WebControl
 	{
-		public NavigationBar() : base(HtmlTextWriterTag.H2) { }
+		public NavigationBar() : base(HtmlTextWriterTag.Div) { }
+
+		/// <summary>The buttons in the bar.</summary>
+		public System.Collections.Generic.List<Button> Items
+		{
+			get { return Welririx.UI.Web.Controls.Page.All<Button>(this); }
+		}
 
 		protected override void RenderContents(HtmlTextWriter writer)
 		{
 			Page page = Page as Page;
+			writer.RenderBeginTag(HtmlTextWriterTag.H2);
 			writer.WriteEncodedText(page == null ? "" : page.HeaderTitle ?? "");
+			writer.RenderEndTag();
+			base.RenderContents(writer);
 		}
 	}
 
@@ -62,6 +72,16 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>A button: its Rule attribute names the applet rule it runs.</summary>
 	public class Button : System.Web.UI.WebControls.Button
 	{
+		public enum PredefinedButtons { None, New, Save, Delete, Select, Search, Clear, Close, Help, Action }
+
+		readonly MenuCommandCollection m_ContextMenu = new MenuCommandCollection();
+
+		/// <summary>The standard role of the button on a bar.</summary>
+		public PredefinedButtons PredefinedType { get; set; }
+
+		/// <summary>The menu the button opens.</summary>
+		public MenuCommandCollection ContextMenu { get { return m_ContextMenu; } }
+
 		protected override void OnClick(System.EventArgs e)
 		{
 			base.OnClick(e);
@@ -92,6 +112,7 @@ namespace Welririx.UI.Web.Controls
 	public class AssetControl : WebControl
 	{
 		public int AssetTypeValue { get; set; }
+		public bool EnableInfoViewer { get; set; }
 		public bool AssetRequired { get; set; }
 		public string AssetTypeList { get; set; }
 		public string AssetListID { get; set; }

@@ -21,6 +21,7 @@ namespace Welririx.UI.Web.Controls
 		public int DecimalPlaces { get; set; }
 		public Unit Width { get; set; }
 		public string ZoomColumn { get; set; }
+		public bool Visible { get; set; } = true;
 		public string Zoom { get; set; }
 		public string Moniker { get; set; }
 		public string SourceMoniker { get; set; }
@@ -58,6 +59,12 @@ namespace Welririx.UI.Web.Controls
 		public string SortColumn { get; set; }
 		public bool SortAscending { get; set; }
 		public string KeyColumn { get; set; }
+		public bool MultiSelect { get; set; }
+
+		public GridColumn FindColById(string id)
+		{
+			return m_Columns.Find(delegate(GridColumn column) { return column.ID == id; });
+		}
 
 		/// <summary>The grid's state: its applet's, or its own outside a page.</summary>
 		public GridState State
@@ -132,7 +139,7 @@ namespace Welririx.UI.Web.Controls
 			writer.RenderBeginTag(HtmlTextWriterTag.Tr);
 			writer.RenderBeginTag(HtmlTextWriterTag.Th);
 			writer.RenderEndTag();
-			foreach (GridColumn column in m_Columns)
+			foreach (GridColumn column in state.Columns.FindAll(delegate(GridColumn c) { return c.Visible; }))
 			{
 				writer.RenderBeginTag(HtmlTextWriterTag.Th);
 				writer.WriteEncodedText(column.Caption ?? column.ID);
@@ -148,7 +155,7 @@ namespace Welririx.UI.Web.Controls
 				if (Attributes["EditRule"] != null)
 					writer.Write(" <a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "edit|" + i, true) + "\">edit</a>");
 				writer.RenderEndTag();
-				foreach (GridColumn column in m_Columns)
+				foreach (GridColumn column in state.Columns.FindAll(delegate(GridColumn c) { return c.Visible; }))
 				{
 					DataColumn data = state.DataColumn(column);
 					writer.RenderBeginTag(HtmlTextWriterTag.Td);
@@ -188,6 +195,7 @@ namespace Welririx.UI.Web.Controls
 			m_Columns = grid.Columns;
 			KeyColumn = grid.KeyColumn;
 			Bind = grid.Attributes["Bind"];
+			Prefix = grid.Attributes["Prefix"];
 		}
 
 		public GridState(string id, DataTable data)
@@ -203,6 +211,8 @@ namespace Welririx.UI.Web.Controls
 		public object DataSource { get; set; }
 		/// <summary>The path of the component collection the grid shows, from its Bind attribute.</summary>
 		public string Bind { get; set; }
+		/// <summary>The module prefix of the common ids its columns bind (Prefix attribute).</summary>
+		public string Prefix { get; set; }
 		public string KeyColumn { get; set; }
 		public GridColumnCollection Columns { get { return Grid == null ? m_Columns : Grid.Columns; } }
 		public ArrayList DeletedKeys { get { return m_DeletedKeys; } }
@@ -217,8 +227,13 @@ namespace Welririx.UI.Web.Controls
 		public GridRow Row(int index)
 		{
 			DataRow row = Data.Rows[index];
-			string key = KeyColumn ?? (Data.PrimaryKey.Length > 0 ? Data.PrimaryKey[0].ColumnName : Data.Columns[0].ColumnName);
-			GridRow gridRow = new GridRow(row[key]);
+			DataColumn keyColumn = KeyColumn == null ? (Data.PrimaryKey.Length > 0 ? Data.PrimaryKey[0] : Data.Columns[0]) : Data.Columns[KeyColumn];
+			foreach (DataColumn column in Data.Columns)
+			{
+				if (keyColumn == null && KeyColumn == column.ExtendedProperties["CommonID"] as string)
+					keyColumn = column;
+			}
+			GridRow gridRow = new GridRow(row[keyColumn ?? Data.Columns[0]]);
 			foreach (DataColumn column in Data.Columns)
 			{
 				gridRow.Cells.Set(column.ColumnName, row[column]);
@@ -232,6 +247,25 @@ namespace Welririx.UI.Web.Controls
 					gridRow.Cells.Set(column.ID, row[data]);
 			}
 			return gridRow;
+		}
+
+		public void ClearColumns()
+		{
+			Columns.Clear();
+		}
+
+		public void AddColumn(GridColumn column)
+		{
+			Columns.Add(column);
+		}
+
+		/// <summary>The ticked rows by key.</summary>
+		public Hashtable GetSelectedList()
+		{
+			Hashtable selected = new Hashtable();
+			foreach (GridRow row in m_SelectedRows)
+				selected[row.Key] = row;
+			return selected;
 		}
 
 		/// <summary>Ticks a row, as the user does.</summary>

@@ -101,7 +101,11 @@ namespace Welririx.UI.Web.Controls
 					Applet.AddRows(grid.State);
 			}
 			if (m_Rule != null)
-				Applet.RunRule(m_SourceId, m_Rule, m_RuleArgs);
+			{
+				Welririx.Core.Result result = Applet.RunRule(m_SourceId, m_Rule, m_RuleArgs);
+				if (result.HasFailed)
+					Applet.Client.Messages.Add(result.Description);
+			}
 			if (m_Close)
 				Applet.CloseWindow();
 		}
