@@ -65,5 +65,65 @@ namespace Welririx.CRM.Tests
 			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
 			Assert.Equal(1, grid.Data.Rows.Count);
 		}
+		[Fact]
+		public void TickedRequestsAreDeletedOnceConfirmedAndCheckedIn()
+		{
+			SearchApplet applet = OpenSearch(m_Database);
+			int mobile = NewRequest(applet, "DEL");
+			int gone = NewRequest(applet, "DEL");
+			ServiceRequest request = new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = mobile };
+			Assert.True(request.LoadByKey().IsSuccess);
+			request.IsMobile = true;
+			Assert.True(request.Update().IsSuccess);
+			applet.Client.Values["ebReqType"] = "DEL";
+			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			GridState grid = (GridState)applet.Client.Values["gdSearch"];
+
+			Assert.True(applet.RunRule("btnDelete", "OnDeleteServiceRequest").IsSuccess);
+			Assert.Equal("Tick a row first.", applet.Client.Messages.Last());
+
+			grid.SelectedRows.Add(grid.Row(Enumerable.Range(0, 2).First(i => System.Convert.ToInt32(grid.Row(i).Key) == gone)));
+			Assert.True(applet.RunRule("btnDelete", "OnDeleteServiceRequest").IsSuccess);
+			Assert.Equal("Delete the 1 ticked request(s)?", applet.Client.Question.Text);
+			Assert.True(applet.Client.Answer("Yes").IsSuccess);
+			Assert.Equal(1, grid.Data.Rows.Count);
+			Assert.True(new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = gone }.LoadByKey().IsNoDataFound);
+
+			grid.SelectedRows.Clear();
+			grid.Select(0);
+			Assert.True(applet.RunRule("btnCheckIn", "CheckInSR").IsSuccess);
+			Assert.True(request.LoadByKey().IsSuccess);
+			Assert.False(request.IsMobile);
+		}
+
+		[Fact]
+		public void SavedStatusFiltersAreAddedPickedAndKeptUnique()
+		{
+			SearchApplet search = OpenSearch(m_Database);
+			Assert.True(search.RunRule("btnStatus", "RequestStatusPopup").IsSuccess);
+			VisualApplet statuses = search.ActiveChild;
+			Assert.True(statuses.RunRule("button2", "OnAddNewStatus").IsSuccess);
+			IServiceRequestQueryOptions status = (IServiceRequestQueryOptions)statuses.CompList.GetByID("RequestStatus");
+			status.OptionsName = "Open and assigned";
+			status.Assigned = YesNoBoth.Yes;
+			status.Resolved = YesNoBoth.No;
+			Assert.True(statuses.RunRule("button1", "SaveRequestStatus").IsSuccess);
+			Assert.Equal("~/RequestStatusPopup.aspx", statuses.ViewPage);
+
+			Assert.True(statuses.RunRule("button2", "OnAddNewStatus").IsSuccess);
+			status.OptionsName = "Open and assigned";
+			Assert.True(statuses.RunRule("button1", "SaveRequestStatus").IsSuccess);
+			Assert.Equal("A status of this name already exists.", statuses.Client.ValidationMessages["ebRequestStatus"]);
+			statuses.CloseWindow();
+
+			IServiceRequestQueryOptionsCollection saved = (IServiceRequestQueryOptionsCollection)statuses.CompList.GetByID("RequestStatuses");
+			Assert.True(saved.Load().IsSuccess);
+			GridState grid = new GridState("gRequestStatus", null);
+			grid.SelectedRows.Add(new GridState.GridRow(((ServiceRequestQueryOptions)saved.Items[0]).ServiceRequestOptionsKey));
+			statuses.Client.Values["gRequestStatus"] = grid;
+			Assert.True(statuses.RunRule("button1", "SelectRecord").IsSuccess);
+			Assert.Equal("YES", search.Client.Values["ddbAssigned"]);
+			Assert.Equal("NO", search.Client.Values["ddbResolved"]);
+		}
 	}
 }

@@ -123,26 +123,23 @@ namespace Welririx.Core.Business
 			});
 		}
 
-		/// <summary>Inserts the component; an integer key of 0 is made by the database.</summary>
+		/// <summary>Inserts the component. An integer key of 0 gets the next key, never below 2:
+		/// keys of 1 and below mean "none".</summary>
 		public virtual Result Add()
 		{
 			return Run(delegate
 			{
 				ComponentMap map = Map.Checked();
-				bool newKey = ColumnMap.IsEmptyKey(map.Key.Read(this)) && map.Key.Property.PropertyType == typeof(int);
+				if (ColumnMap.IsEmptyKey(map.Key.Read(this)) && map.Key.Property.PropertyType == typeof(int))
+					map.Key.Property.SetValue(this, Convert.ToInt32(Provider.Scalar("SELECT IFNULL(MAX(" + map.Key.Column + "), 1) + 1 FROM " + map.Table, null)), null);
 				List<string> columns = new List<string>();
 				Dictionary<string, object> parameters = new Dictionary<string, object>();
 				foreach (ColumnMap column in map.Columns)
 				{
-					if (newKey && column == map.Key)
-						continue;
 					columns.Add(column.Column);
 					parameters["@" + column.Column] = column.Read(this);
 				}
-				Provider.Execute("INSERT INTO " + map.Table + (columns.Count == 0 ? " DEFAULT VALUES" : " (" + string.Join(", ", columns.ToArray()) +
-					") VALUES (@" + string.Join(", @", columns.ToArray()) + ")"), parameters);
-				if (newKey)
-					map.Key.Property.SetValue(this, Convert.ToInt32(Provider.Scalar("SELECT last_insert_rowid()", null)), null);
+				Provider.Execute("INSERT INTO " + map.Table + " (" + string.Join(", ", columns.ToArray()) + ") VALUES (@" + string.Join(", @", columns.ToArray()) + ")", parameters);
 				return Result.Success;
 			});
 		}
@@ -393,12 +390,13 @@ namespace Welririx.Core.Business
 			return Load(new DBOperativeCollection());
 		}
 
-		/// <summary>Adds every row the criteria find.</summary>
+		/// <summary>Holds every row the criteria find, in place of what it held.</summary>
 		public override Result Load(DBOperativeCollection criteria)
 		{
 			return Run(delegate
 			{
 				DataTable rows = Select(ComponentMap.For(typeof(T)).Checked(), criteria);
+				m_Items.Clear();
 				foreach (DataRow row in rows.Rows)
 				{
 					T item = new T();

@@ -160,7 +160,13 @@ namespace Welririx.UI.Web
 				if (parameters.Length == 1 && parameters[0].ParameterType == typeof(object[]))
 					return (Result)method.Invoke(this, new object[] { args ?? new object[0] });
 				if (parameters.Length == 1)
-					return (Result)method.Invoke(this, new object[] { args != null && args.Length > 0 ? args[0] : null });
+				{
+					object arg = args != null && args.Length > 0 ? args[0] : null;
+					Type type = parameters[0].ParameterType;
+					if (arg != null && !type.IsInstanceOfType(arg) && arg is IConvertible)
+						arg = Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture);
+					return (Result)method.Invoke(this, new object[] { arg });
+				}
 			}
 			return new Result(1, ResultSeverity.Error, GetType().FullName + " has no rule " + rule + ".");
 		}

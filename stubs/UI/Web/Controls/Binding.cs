@@ -111,7 +111,9 @@ namespace Welririx.UI.Web.Controls
 			if (property == null || !property.CanWrite)
 				return;
 			Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-			if (value is string && type != typeof(string))
+			if (value is string && type.IsEnum)
+				value = (string)value == "" ? null : Enum.Parse(type, (string)value, true);
+			else if (value is string && type != typeof(string))
 				value = (string)value == "" ? null : Convert.ChangeType(value, type);
 			if (value == null && type.IsValueType && property.PropertyType == type)
 				value = Activator.CreateInstance(type);
