@@ -10,7 +10,8 @@
 				<a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet&amp;arg=2">an account</a>,
 				<a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet&amp;arg=IBaseAsset:2">an asset</a>,
 				<a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet&amp;arg=IIncident:2">an incident</a>)</li>
-			<li><a href="Applet.aspx?name=Welririx.CRM.SRLookupApplet">Look up service requests</a></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.SRLookupApplet">Look up service requests</a>
+				(<a href="Applet.aspx?name=Welririx.CRM.SRLookupLiteApplet">quick lookup</a>)</li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.DispatchApplet">Dispatch requests</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.ReassignApplet">Reassign inspectors</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.CheckToDoListApplet">Inspection to-do list</a></li>

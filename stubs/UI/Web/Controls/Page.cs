@@ -89,7 +89,11 @@ namespace Welririx.UI.Web.Controls
 			{
 				object value = PostedValue(control);
 				if (value != null && control.ID != null)
+				{
 					Applet.Client.Values[control.ID] = value;
+					if (control.ClientID != control.ID)
+						Applet.Client.Values[control.ClientID] = value;
+				}
 			}
 			if (Request.Form["__answer"] != null)
 				Applet.Client.Answer(Request.Form["__answer"]);
