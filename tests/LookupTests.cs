@@ -125,5 +125,41 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("YES", search.Client.Values["ddbAssigned"]);
 			Assert.Equal("NO", search.Client.Values["ddbResolved"]);
 		}
+		[Fact]
+		public void APickedRequestIsLinkedToTheCaseThatAskedAndCasesNeedOneRowOfAType()
+		{
+			SearchApplet search = OpenSearch(m_Database);
+			int number = NewRequest(search, "CASE");
+			CDR.Application application = new CDR.Application { CurrentUser = search.CurrentUser };
+			Assert.True(application.Add().IsSuccess);
+			CDR.CodeEnforcement.Case caseRow = new CDR.CodeEnforcement.Case { CurrentUser = search.CurrentUser };
+			caseRow.Application.PrimaryKey = application.ApplicationKey;
+			Assert.True(caseRow.Add().IsSuccess);
+
+			bool closed = false;
+			VisualApplet caseViewer = m_Database.NewSession().Create("Welririx.CRM.IntakeInstructionsApplet");
+			Assert.True(caseViewer.CallChildApplet("Welririx.CRM.SRLookupApplet", delegate(object[] values) { closed = true; return Core.Result.Success; }, caseRow.CaseKey, true, false).IsSuccess);
+			SearchApplet picker = (SearchApplet)caseViewer.ActiveChild;
+			picker.Client.Values["gdSearch"] = search.Client.Values["gdSearch"];
+			GridState grid = (GridState)picker.Client.Values["gdSearch"];
+			grid.AddData(new System.Data.DataTable { Columns = { "SERVNO" } });
+			grid.Data.Rows.Add(number);
+			grid.KeyColumn = "SERVNO";
+			grid.Select(0);
+			Assert.True(picker.RunRule("btnSelect", "OnSelect").IsSuccess);
+			Assert.True(closed);
+			CDR.ApplicationServiceRequestCollection links = new CDR.ApplicationServiceRequestCollection { CurrentUser = search.CurrentUser, ServiceRequest = number };
+			Assert.True(links.Load().IsSuccess);
+			Assert.Equal(1, links.Count);
+
+			grid.SelectedRows.Clear();
+			search.Client.Values["gdSearch"] = grid;
+			Assert.True(search.RunRule("button1", "AssociateCase").IsSuccess);
+			Assert.Equal("Tick exactly one request.", search.Client.Messages.Last());
+			grid.SelectedRows.Add(new GridState.GridRow(number));
+			grid.SelectedRows[0].Cells.Set("ServiceRequest.ServiceRequestNumber", number);
+			Assert.True(search.RunRule("button1", "AssociateCase").IsSuccess);
+			Assert.Equal("This Service Request Type does not Allow cases.", search.Client.Messages.Last());
+		}
 	}
 }

@@ -103,10 +103,13 @@ namespace Welririx.UI.Web
 			return new Result(1, ResultSeverity.Error, GetType().FullName + " has no method " + method + ".");
 		}
 
-		/// <summary>The delegate by which the applet's host holds it, null for an applet not hosted.</summary>
+		VisualDelegate m_ParentDelegate;
+
+		/// <summary>The delegate by which the applet's parent holds it (a hosted control or an
+		/// opened child), null for an applet opened from the start page.</summary>
 		public VisualDelegate ParentDelegate
 		{
-			get { return ParentApplet == null ? null : ParentApplet.m_ChildDelegates.Find(delegate(VisualDelegate d) { return d.Applet == this; }); }
+			get { return ParentApplet == null ? null : m_ParentDelegate ?? ParentApplet.m_ChildDelegates.Find(delegate(VisualDelegate d) { return d.Applet == this; }); }
 		}
 
 		/// <summary>The applet a context names by its applet id.</summary>

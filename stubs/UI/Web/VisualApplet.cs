@@ -132,6 +132,7 @@ namespace Welririx.UI.Web
 				return new Result(1, ResultSeverity.Error, "No applet named " + moniker + ".");
 			child.ParentApplet = this;
 			child.m_OnClose = onClose;
+			child.m_ParentDelegate = new VisualDelegate { Moniker = moniker, AppletID = child.AppletID, Applet = child };
 			Result result = child.Open(args);
 			if (result.IsSuccess && child.ViewPage != null && !child.IsClosed)
 				ActiveChild = child;
