@@ -1,4 +1,4 @@
-// Stand-in for the platform's client side of an applet (the applet's Page): what the browser holds
+// Stand-in for the platform's client side of an applet (the applet's Client): what the browser holds
 // of the applet's controls, kept with the applet so that it lasts across pages and windows. A post
 // writes the control values into it; the applet's commands (Page.AddCommand) change it; the web
 // page shows it. Tests read and set it directly.

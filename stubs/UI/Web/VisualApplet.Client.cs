@@ -1,5 +1,5 @@
-// Stand-in for the platform's applets, continued: the applet's side of its pages. Its ClientPage
-// (Page) holds what the browser shows; VContext tells which control raised the rule that runs;
+// Stand-in for the platform's applets, continued: the applet's side of its pages. Its Client
+// holds what the browser shows and its Page is the web page showing it; VContext tells which control raised the rule that runs;
 // messages, validation, local strings, tab contents and grids bound to component collections.
 using System;
 using System.Collections;
