@@ -1,6 +1,7 @@
-// Stand-in for the platform's applets, continued: the applet's side of its pages. Its Client
-// holds what the browser shows and its Page is the web page showing it; VContext tells which control raised the rule that runs;
-// messages, validation, local strings, tab contents and grids bound to component collections.
+// Stand-in for the platform's applets, continued: the applet's side of its pages. Its Client holds
+// what the browser shows and its Page is the web page showing it; VContext tells which control
+// raised the rule that runs; messages, validation, local strings, tab contents and grids bound to
+// component collections.
 using System;
 using System.Collections;
 using System.Collections.Generic;
