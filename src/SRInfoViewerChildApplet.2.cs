@@ -1,5 +1,6 @@
 #region Using Directives
 
+using System;
 using Welririx.UI.Web;
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -858,7 +859,7 @@ namespace Welririx.CRM
         /// Returns true at the first resource type (employee, fleet, plant equipment, vehicle) with
         /// bookings in the range, in that order. A missing request returns false.
         /// </summary>
-        private bool CheckSchedule(System.DateTime dtStartDate, System.DateTime dtEndDate)
+        private bool CheckSchedule(DateTime dtStartDate, DateTime dtEndDate)
         {
             IServiceRequest sr = (IServiceRequest)CompList.GetByID(m_ServiceRequest);
 

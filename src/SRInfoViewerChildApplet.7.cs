@@ -170,7 +170,7 @@ namespace Welririx.CRM
         #region Public methods
         public Result OnAddressPopupClosed(Int32 key)
         {
-            Base.VContext.Session[SessionAddressKey] = key;
+            base.VContext.Session[SessionAddressKey] = key;
             return Result.Success;
         }
 

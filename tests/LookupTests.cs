@@ -73,7 +73,7 @@ namespace Welririx.CRM.Tests
 			int gone = NewRequest(applet, "DEL");
 			ServiceRequest request = new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = mobile };
 			Assert.True(request.LoadByKey().IsSuccess);
-			request.IsMobile = true;
+			request.IsMobile = "Y";
 			Assert.True(request.Update().IsSuccess);
 			applet.Client.Values["ebReqType"] = "DEL";
 			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
@@ -93,7 +93,7 @@ namespace Welririx.CRM.Tests
 			grid.Select(0);
 			Assert.True(applet.RunRule("btnCheckIn", "CheckInSR").IsSuccess);
 			Assert.True(request.LoadByKey().IsSuccess);
-			Assert.False(request.IsMobile);
+			Assert.Equal("N", request.IsMobile);
 		}
 
 		[Fact]

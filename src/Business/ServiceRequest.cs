@@ -52,7 +52,8 @@ namespace Welririx.CRM
 		bool HasOOC { get; set; }
 		bool HasWO { get; set; }
 		bool HasIncompleteWork { get; set; }
-		bool IsMobile { get; set; }
+		/// <summary>"Y" while the request is out with the mobile inspectors.</summary>
+		string IsMobile { get; set; }
 		bool IsAssigned { get; set; }
 		DateTime DueDateTime { get; set; }
 		IServiceRequest LinkedServiceRequest { get; }
@@ -178,7 +179,7 @@ namespace Welririx.CRM
 		[Column("INCOMPLETEWORK")]
 		public bool HasIncompleteWork { get; set; }
 		[Column("ISMOBILE")]
-		public bool IsMobile { get; set; }
+		public string IsMobile { get; set; }
 		[Column("ISASSIGNED")]
 		public bool IsAssigned { get; set; }
 		[Column("DUEDATE")]
@@ -190,7 +191,7 @@ namespace Welririx.CRM
 		/// <summary>Checks a request in from the mobile inspectors: it is no longer mobile.</summary>
 		public Result SetServiceRequestNotMobile()
 		{
-			IsMobile = false;
+			IsMobile = "N";
 			return Update();
 		}
 
