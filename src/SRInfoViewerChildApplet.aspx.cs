@@ -702,7 +702,7 @@ namespace Welririx.CRM
 					}
 
 					//gets the agency page extensions for the detail monikers
-					res += ServerApplication.GetPageExtensionCollection(detailPageMonikers, ref detailPageExtensionCol);
+					res += ServerApplication.GetPageExtensionCollection(detailPageMonikers, out detailPageExtensionCol);
 				}
 			}
 

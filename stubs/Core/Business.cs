@@ -184,6 +184,11 @@ namespace Welririx.Core.Business
 			});
 		}
 
+		readonly ArrayList m_Children = new ArrayList();
+
+		/// <summary>The agency's child components attached to this one (detail page values).</summary>
+		public ComponentChildren Children { get { return new ComponentChildren(m_Children); } }
+
 		/// <summary>True once a load found the component's row.</summary>
 		public bool IsLoaded { get; private set; }
 
@@ -232,7 +237,7 @@ namespace Welririx.Core.Business
 
 		/// <summary>The rows of another table that point at this component, loaded when first asked
 		/// for: those whose column at the path holds the key (none for a key of 1 or less).</summary>
-		protected T Children<T>(ref T rows, string prefix, string path, int key) where T : Component, IComponentCollection, new()
+		protected T LoadChildren<T>(ref T rows, string prefix, string path, int key) where T : Component, IComponentCollection, new()
 		{
 			if (rows == null)
 			{
@@ -406,6 +411,29 @@ namespace Welririx.Core.Business
 				}
 				return rows.Rows.Count == 0 ? Result.NoDataFound : Result.Success;
 			});
+		}
+	}
+
+	/// <summary>The child components attached to a component.</summary>
+	public class ComponentChildren
+	{
+		readonly ArrayList m_Items;
+		internal ComponentChildren(ArrayList items) { m_Items = items; }
+		public int Count { get { return m_Items.Count; } }
+		public void Add(object child) { m_Items.Add(child); }
+
+		/// <summary>Takes off the child that is this very object.</summary>
+		public Result RemoveByRef(object child)
+		{
+			for (int i = 0; i < m_Items.Count; i++)
+			{
+				if (ReferenceEquals(m_Items[i], child))
+				{
+					m_Items.RemoveAt(i);
+					break;
+				}
+			}
+			return Result.Success;
 		}
 	}
 

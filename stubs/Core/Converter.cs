@@ -24,6 +24,11 @@ namespace Welririx.Core
 			return value != null && !(value is DBNull) && double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture).Trim(), NumberStyles.Any, CultureInfo.InvariantCulture, out number) ? number : 0;
 		}
 
+		public static int ConvertToInt32(object value)
+		{
+			return CastToInt(value);
+		}
+
 		public static short CastToShort(object value)
 		{
 			return (short)CastToInt(value);

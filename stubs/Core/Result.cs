@@ -30,6 +30,12 @@ namespace Welririx.Core
 		{
 		}
 
+		/// <summary>Succeeded and found something.</summary>
+		public bool IsNotNoDataFoundOrEmpty { get { return IsSuccess && !IsNoDataFound; } }
+
+		/// <summary>Succeeded with a warning.</summary>
+		public bool IsOneOrMoreWarnings { get { return Severity == ResultSeverity.Warning; } }
+
 		public Result(object source, long code, ResultSeverity severity, string description, Exception exception = null)
 			: this(code, severity, description, exception)
 		{

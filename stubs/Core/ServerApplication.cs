@@ -20,6 +20,11 @@ namespace Welririx.Core
 
 		public static readonly LocalStrings Strings = new LocalStrings();
 
+		public static readonly Welririx.Core.Configuration.UnitsOfMeasureConfig UnitsOfMeasureConfig = new Welririx.Core.Configuration.UnitsOfMeasureConfig();
+
+		/// <summary>The folder of the application.</summary>
+		public static string Path { get { return System.AppDomain.CurrentDomain.BaseDirectory; } }
+
 		/// <summary>The page extensions of these classes (pages): one each.</summary>
 		public static Result GetPageExtensionCollection(System.Collections.ArrayList classNames, out Welririx.UI.Web.AgencyPageExtensionColl coll)
 		{

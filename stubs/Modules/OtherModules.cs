@@ -82,6 +82,7 @@ namespace Welririx.Core.Business
 	public interface IReadOnlyComponent
 	{
 		Result Load();
+		Result Clear();
 	}
 }
 
@@ -149,7 +150,7 @@ namespace Welririx.Billing
 
 		public System.Collections.IEnumerable Contacts
 		{
-			get { return Children(ref m_Contacts, "Billing", "AccountContact.AccountKey", AccountKey); }
+			get { return LoadChildren(ref m_Contacts, "Billing", "AccountContact.AccountKey", AccountKey); }
 		}
 	}
 

@@ -109,7 +109,7 @@ namespace Welririx.Property
 		/// <summary>The addresses on the parcel, loaded when first asked for.</summary>
 		public IAddressParcelLinkCollection AddressParcelLinks
 		{
-			get { return Children(ref m_Links, "Property", "AddressParcelLink.ParcelKey", ParcelKey); }
+			get { return LoadChildren(ref m_Links, "Property", "AddressParcelLink.ParcelKey", ParcelKey); }
 		}
 	}
 
@@ -158,7 +158,7 @@ namespace Welririx.Property
 
 		public IPropertyAddressLinkCollection PropertyAddressLinks
 		{
-			get { return Children(ref m_Links, "Property", "PropertyAddressLink.PropertyKey", PropertyKey); }
+			get { return LoadChildren(ref m_Links, "Property", "PropertyAddressLink.PropertyKey", PropertyKey); }
 		}
 	}
 

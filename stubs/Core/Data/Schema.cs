@@ -44,6 +44,9 @@ namespace Welririx.Core.Data
 
 	public class DataSource
 	{
+		/// <summary>At most this many rows are selected; 0 selects them all.</summary>
+		public int MaxRecords { get; set; }
+
 		CDBSchema m_Schema;
 		CDBProvider m_Provider;
 

@@ -20,6 +20,11 @@ namespace Welririx.Core.Prefs
 	{
 		readonly System.Collections.Generic.Dictionary<string, object> m_Values = new System.Collections.Generic.Dictionary<string, object>();
 
+		public object Get(params string[] path)
+		{
+			return this[path];
+		}
+
 		public object this[string[] path]
 		{
 			get { object value; return m_Values.TryGetValue(string.Join("/", path), out value) ? value : null; }
@@ -67,7 +72,7 @@ namespace Welririx.Core.Users
 		readonly Welririx.Core.Prefs.ObjectPreferences m_Preferences = new Welririx.Core.Prefs.ObjectPreferences();
 
 		/// <summary>The user's preferences, by a path of names.</summary>
-		public object Preferences { get { return m_Preferences; } }
+		public Welririx.Core.Prefs.ObjectPreferences Preferences { get { return m_Preferences; } }
 
 		/// <summary>A transaction on the user's provider, for work on several components.</summary>
 		public Result BeginTransaction(string name) { return GetProvider().BeginTransaction(name); }

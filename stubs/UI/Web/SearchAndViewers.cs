@@ -119,8 +119,47 @@ namespace Welririx.UI.Web
 		public ComparisonOperator? Compare { get; set; }
 	}
 
+	/// <summary>A viewer of one record (its primary component), read-only until it is edited.</summary>
 	public abstract class InfoViewerApplet : ChildVisualApplet
 	{
+		string m_PrimaryId;
+
+		/// <summary>True while the record is being edited.</summary>
+		public bool EditMode { get; set; }
+
+		/// <summary>True while the viewer shows its read-only page.</summary>
+		public bool InViewPage { get { return !EditMode; } }
+
+		/// <summary>True when the viewer was opened in a window of its own.</summary>
+		public bool PerformToWindow { get; set; }
+
+		/// <summary>Sets the key of the primary component the viewer shows.</summary>
+		protected Result InitInfoViewer(object key, string primaryId)
+		{
+			m_PrimaryId = primaryId;
+			Welririx.Core.Business.IComponent primary = CompList.GetByID(primaryId);
+			if (primary != null)
+				primary.PrimaryKey = key;
+			return Result.Success;
+		}
+
+		/// <summary>True when the primary component has no key: a record not saved yet.</summary>
+		protected bool IsNewData()
+		{
+			Welririx.Core.Business.IComponent primary = m_PrimaryId == null ? null : CompList.GetByID(m_PrimaryId);
+			return primary == null || Converter.CastToInt(primary.PrimaryKey) <= 1;
+		}
+
+		public Result InfoNextButtonClicked(object key)
+		{
+			return InfoNextButtonClicked(key, false);
+		}
+
+		public Result InfoPreviousButtonClicked(object key)
+		{
+			return InfoPreviousButtonClicked(key, false);
+		}
+
 		/// <summary>Loads the record the viewer shows.</summary>
 		protected virtual Result LoadPrimaryComponent()
 		{

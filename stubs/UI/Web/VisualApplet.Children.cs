@@ -61,6 +61,77 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
+		/// <summary>Lets go of the hosted children the test picks.</summary>
+		public Result CancelChildApplets(Func<VisualDelegate, bool> which)
+		{
+			m_ChildDelegates.RemoveAll(delegate(VisualDelegate d) { return which(d); });
+			return Result.Success;
+		}
+
+		/// <summary>Lets go of the hosted child of that applet id.</summary>
+		public Result RemoveChild(string appletId)
+		{
+			m_ChildDelegates.RemoveAll(delegate(VisualDelegate d) { return d.AppletID == appletId; });
+			return Result.Success;
+		}
+
+		/// <summary>Lets go of the hosted child of a page extension.</summary>
+		public Result RemoveExtensionChild(AgencyPageExtension extension)
+		{
+			m_ChildDelegates.RemoveAll(delegate(VisualDelegate d) { return d.Moniker == extension.ChildMoniker; });
+			return Result.Success;
+		}
+
+		/// <summary>Hosts a child applet in a container of the page and opens it on the arguments.</summary>
+		public Result AddChildAppletEx(object context, string moniker, string containerId, object data, params object[] args)
+		{
+			VisualDelegate child = FindChild(moniker);
+			if (child == null)
+				return new Result(1, ResultSeverity.Error, "No applet named " + moniker + ".");
+			child.Bind = containerId;
+			return child.Applet.InitViewEx(args != null && args.Length > 0 ? args[0] : null, containerId);
+		}
+
+		/// <summary>Opens another applet in this one's place, with no callback.</summary>
+		public Result OpenApplet(string moniker, params object[] args)
+		{
+			return CallChildApplet(moniker, null, args);
+		}
+
+		/// <summary>True when the user holds the access right.</summary>
+		public bool HasRight(long accessId)
+		{
+			return CurrentUser.HasAccess((int)accessId);
+		}
+
+		/// <summary>Shows a tab of a tab pane.</summary>
+		public Result SetCurrentTab(string tabPaneId, string tabId)
+		{
+			return SetControlValue(tabPaneId, tabId);
+		}
+
+		/// <summary>Disables every control below the one given.</summary>
+		public void DisableAllControls(System.Web.UI.Control root)
+		{
+			foreach (System.Web.UI.WebControls.WebControl control in Controls.Page.All<System.Web.UI.WebControls.WebControl>(root))
+				control.Enabled = false;
+		}
+
+		/// <summary>The single value a one-element array holds; anything else as it is.</summary>
+		public static object UnwrapArray(object value)
+		{
+			object[] array = value as object[];
+			return array != null && array.Length == 1 ? array[0] : value;
+		}
+
+		/// <summary>Runs a method of the applet a context names.</summary>
+		public static Result CallEventProc(VisualContext context, string method, object data = null, bool refresh = false)
+		{
+			VisualApplet applet;
+			Result result = GetAppletInstance(out applet, context);
+			return result.IsSuccess ? applet.Call(method, new object[0]) : result;
+		}
+
 		public object GetDelegateProperty(VisualDelegate child, string name)
 		{
 			PropertyInfo property = child.Applet.GetType().GetProperty(name);
@@ -174,26 +245,61 @@ namespace Welririx.UI.Web
 
 namespace Welririx.UI.Web
 {
-	/// <summary>A page extension: a user control (AppletName, its path) an agency adds to a page.</summary>
+	/// <summary>A page extension: a user control (AppletName, its path) an agency adds to a page,
+	/// and the child applet (ChildMoniker) it hosts.</summary>
 	public class AgencyPageExtension
 	{
 		public string AppletName { get; set; }
+		public string AppletMoniker { get { return AppletName; } }
+		public string ChildMoniker { get; set; }
 	}
 
 	public class AgencyPageExtensionColl : List<AgencyPageExtension>
+	{
+		public List<AgencyPageExtension> List { get { return this; } }
+	}
+
+	/// <summary>The container an extension's user control is loaded into.</summary>
+	public class AgencyExtensionContainer : System.Web.UI.WebControls.Panel
+	{
+		public AgencyExtensionContainer(string containerClientId, AgencyPageExtension extension)
+		{
+			Extension = extension;
+		}
+
+		public AgencyPageExtension Extension { get; private set; }
+	}
+
+	/// <summary>The extensions swapped into a container: a control holding their containers.</summary>
+	public class CmdSwapAgencyView : System.Web.UI.Control
 	{
 	}
 
 	public static class ServerControlUtils
 	{
+		/// <summary>Loads each extension's user control into its container, and hands back a control
+		/// holding the containers.</summary>
+		public static Result SwapPageExtensionColl(List<AgencyPageExtension> extensions, VisualContext context, string containerClientId, System.Collections.ArrayList containers, out CmdSwapAgencyView swap)
+		{
+			swap = new CmdSwapAgencyView();
+			foreach (AgencyExtensionContainer container in containers)
+			{
+				AgencyPageExtensionColl one = new AgencyPageExtensionColl { container.Extension };
+				if (context.Page != null)
+					AddPageExtensionCollection(one, null, container);
+				swap.Controls.Add(container);
+			}
+			return Result.Success;
+		}
+
 		/// <summary>Adds each extension's user control to the form; one whose file is missing is named instead.</summary>
-		public static Result AddPageExtensionCollection(AgencyPageExtensionColl coll, string pageName, System.Web.UI.HtmlControls.HtmlForm form)
+		public static Result AddPageExtensionCollection(AgencyPageExtensionColl coll, string pageName, System.Web.UI.Control form)
 		{
 			foreach (AgencyPageExtension extension in coll)
 			{
 				string path = "~/" + extension.AppletName;
-				if (System.IO.File.Exists(form.Page.Server.MapPath(path)))
-					form.Controls.Add(form.Page.LoadControl(path));
+				if (System.IO.File.Exists(System.Web.Hosting.HostingEnvironment.MapPath(path) ?? path))
+					form.Controls.Add(((System.Web.UI.TemplateControl)form.Page).LoadControl(path));
 				else
 					form.Controls.Add(new System.Web.UI.LiteralControl("<p>Detail page " + System.Web.HttpUtility.HtmlEncode(extension.AppletName) + " (not made yet).</p>"));
 			}

@@ -14,7 +14,7 @@ using Welririx.UI.Web.Controls;
 namespace Welririx.UI.Web
 {
 	/// <summary>The context of the rule that runs: the control that raised it and the page.</summary>
-	public class VisualContext
+	public class VisualContext : Welririx.Core.Context
 	{
 		public VisualContext() { }
 
@@ -24,14 +24,13 @@ namespace Welririx.UI.Web
 			Page = page;
 			SourceID = sourceId;
 			AppletID = appletId;
-			Moniker = moniker;
+			Moniker = moniker == null ? null : new Welririx.Core.Business.Moniker(moniker);
 			Data = data;
 		}
 
 		public string AppletID { get; set; }
-		public string Moniker { get; set; }
+		public Welririx.Core.Business.Moniker Moniker { get; set; }
 		public string SourceID { get; set; }
-		public string InstanceId { get; set; }
 		public Controls.Page Page { get; set; }
 		public Hashtable ControlValues { get; set; }
 		/// <summary>Values shared by the applets of the user's session.</summary>
@@ -75,6 +74,8 @@ namespace Welririx.UI.Web
 				m_Context.ControlValues = m_Client.Values;
 				m_Context.Session = AppletSession.Values;
 				m_Context.Instance = this;
+				if (m_Context.Moniker == null)
+					m_Context.Moniker = new Welririx.Core.Business.Moniker(GetType().FullName);
 				m_Context.CurrentUser = CurrentUser;
 				return m_Context;
 			}

@@ -29,12 +29,59 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>A message box: its text is shown on the next page.</summary>
 	public class CmdShowMessageBox : Command
 	{
-		public enum MessageBoxType { Show, mbOKOnly, Question, UserInformation, Warning, YesNo, YESNO = YesNo }
+		public enum MessageBoxType { Show, mbOKOnly, Question, UserInformation, Warning, YesNo, YESNO = YesNo, ERROR }
 		public enum MessageBoxButton { OK, Cancel, Yes, No, YesNo, YES = Yes, NO = No }
 
 		readonly string m_Text;
 		public CmdShowMessageBox(MessageBoxType type, string title, string text, object icon, int width, int height, bool modal, object onAnswer, object tag) { m_Text = text; }
 		internal override void Apply(ClientPage page) { page.Messages.Add(m_Text); }
+	}
+
+	/// <summary>Shows or hides a tab of a tab pane.</summary>
+	public class CmdShowTab : CmdSetControlAttribute
+	{
+		public CmdShowTab(string tabPaneId, string tabId, bool show) : base(tabId, "visible", show) { }
+	}
+
+	/// <summary>Takes a tab off its tab pane.</summary>
+	public class CmdRemoveTab : CmdSetControlAttribute
+	{
+		public CmdRemoveTab(string tabPaneId, string tabId) : base(tabId, "visible", false) { }
+	}
+
+	/// <summary>Puts a tab (one the markup holds) on its tab pane.</summary>
+	public class CmdAddTab : CmdSetControlAttribute
+	{
+		public CmdAddTab(string tabPaneId, string caption, string tabId, string icon, int index, string appletId, string moniker, string method)
+			: base(tabId, "visible", true) { }
+	}
+
+	/// <summary>Fills a tab with a user control.</summary>
+	public class CmdFillTab : Command
+	{
+		readonly string m_Tab; readonly string m_Url;
+		public CmdFillTab(string tabPaneId, string tabId, string url, bool reload, string data) { m_Tab = tabId; m_Url = url; }
+		internal override void Apply(ClientPage page) { page.Tabs[m_Tab] = m_Url; }
+	}
+
+	/// <summary>Empties a container of what was loaded into it.</summary>
+	public class CmdClearContainerControl : Command
+	{
+		readonly string m_Id;
+		public CmdClearContainerControl(string id) { m_Id = id; }
+		internal override void Apply(ClientPage page) { if (m_Id != null) page.Tabs.Remove(m_Id); }
+	}
+
+	/// <summary>Shows or hides a command of an action button's menu.</summary>
+	public class CmdSetActionButtonCommandsVisibility : CmdSetControlAttribute
+	{
+		public CmdSetActionButtonCommandsVisibility(string buttonId, bool visible, string commandId, bool value) : base(buttonId + "." + commandId, "visible", visible && value) { }
+	}
+
+	/// <summary>Tells the user the record was saved.</summary>
+	public class CmdUpdateRecordSuccess : Command
+	{
+		internal override void Apply(ClientPage page) { page.Messages.Add("The record was saved."); }
 	}
 
 	/// <summary>Shows a tab of a tab pane.</summary>
@@ -194,7 +241,10 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>An entry of a menu: its text and the applet rule it runs.</summary>
 	public class MenuCommand
 	{
-		public MenuCommand() { IsInitiallyVisible = true; }
+		public MenuCommand() { IsInitiallyVisible = true; Visible = true; Enabled = true; }
+		public bool Visible { get; set; }
+		public bool Enabled { get; set; }
+		public string CommandId { get { return ID; } set { ID = value; } }
 		public MenuCommand(string text, string rule) : this() { Text = text; Rule = rule; }
 		public string ID { get; set; }
 		public string Text { get; set; }

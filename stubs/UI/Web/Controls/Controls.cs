@@ -72,7 +72,10 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>A button: its Rule attribute names the applet rule it runs.</summary>
 	public class Button : System.Web.UI.WebControls.Button
 	{
-		public enum PredefinedButtons { None, New, Save, Delete, Select, Search, Clear, Close, Help, Action }
+		public enum PredefinedButtons { None, New, Save, Delete, Select, Search, Clear, Close, Help, Action, RelatedInformation }
+
+		/// <summary>The image the button shows.</summary>
+		public string UpImageUrl { get; set; }
 
 		readonly MenuCommandCollection m_ContextMenu = new MenuCommandCollection();
 
@@ -173,6 +176,8 @@ namespace Welririx.UI.Web.Controls
 	public class UserControlContainer : ContentPanel
 	{
 		public string Moniker { get; set; }
+		public string AppletId { get; set; }
+		public string AppletMoniker { get; set; }
 
 		StandIns.ControlStandIn Child
 		{
@@ -262,6 +267,11 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	public class GroupArea : Panel
+	{
+	}
+
+	/// <summary>A button with a menu of actions.</summary>
+	public class ActionButton : Button
 	{
 	}
 

@@ -209,6 +209,9 @@ namespace Welririx.UI.Web.Controls
 		public Grid Grid { get; internal set; }
 		public DataTable Data { get; private set; }
 		public object DataSource { get; set; }
+		/// <summary>Whether the user may add or delete rows.</summary>
+		public bool CanAdd { get; set; }
+		public bool CanDelete { get; set; }
 		/// <summary>The path of the component collection the grid shows, from its Bind attribute.</summary>
 		public string Bind { get; set; }
 		/// <summary>The module prefix of the common ids its columns bind (Prefix attribute).</summary>

@@ -31,6 +31,13 @@ namespace Welririx.UI.Web.Controls
 			return applet.ViewPage + (applet.ViewPage.Contains("?") ? "&" : "?") + "AppletID=" + applet.AppletID;
 		}
 
+		/// <summary>The page's first navigation bar.</summary>
+		public NavigationBar FindNaviBar()
+		{
+			List<NavigationBar> bars = All<NavigationBar>(this);
+			return bars.Count == 0 ? null : bars[0];
+		}
+
 		/// <summary>Sends a command to the client: it changes the applet's ClientPage.</summary>
 		public Welririx.Core.Result AddCommand(Command command)
 		{

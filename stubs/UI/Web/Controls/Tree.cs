@@ -78,6 +78,11 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>A set of tab pages, drawn one under another; it holds nothing but its tab pages.</summary>
 	public class TabPane : Panel
 	{
+		/// <summary>The key of the record the tabs show.</summary>
+		public object ReferenceValue { get; set; }
+
+		public ControlCollection Pages { get { return Controls; } }
+
 		protected override void AddParsedSubObject(object obj)
 		{
 			if (obj is TabPage)
@@ -88,6 +93,11 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>A tab: its Moniker and Method name the applet rule that fills it when opened.</summary>
 	public class TabPage : ContentPanel, IPostBackEventHandler
 	{
+		public TabPage() { }
+		public TabPage(string id) { ID = id; }
+
+		public string Title { get { return Caption; } set { Caption = value; } }
+		public string Icon { get; set; }
 		public string Moniker { get; set; }
 		public string Method { get; set; }
 		public string AppletId { get; set; }
