@@ -15,7 +15,7 @@
 	<Welririx:CheckBox id="cbContactInfoRequired" runat="server" Text="Contact information required" Bind="ServiceRequestType.IsCallerInfoRequired" />
 	<Welririx:CheckBox id="cbAddressLocationRequired" runat="server" Text="Address or location required" Bind="ServiceRequestType.IsAddressRequired" />
 	<Welririx:CheckBox id="cbCustomerContactRequested" runat="server" Text="Customer contact requested" Bind="ServiceRequestType.IsContactRequested" />
-	<Welririx:CheckBox id="cbPrintUsageHistory" runat="server" Text="Print usage history" />
+	<Welririx:CheckBox id="cbPrintUsageHistory" runat="server" Text="Print usage history" Bind="ServiceRequestType.ShowUsageDetails" />
 	<Welririx:CheckBox id="cbAssetRequired" runat="server" Text="Asset required" Bind="ServiceRequestType.IsAssetRequired" />
 	<Welririx:CheckBox id="cbAccountRequired" runat="server" Text="Account required" Bind="ServiceRequestType.IsAccountRequired" />
 	<Welririx:DropDownBox id="DropDownBox1" runat="server" />

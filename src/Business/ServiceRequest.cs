@@ -25,7 +25,7 @@ namespace Welririx.CRM
 		double XCoordinate { get; set; }
 		double YCoordinate { get; set; }
 		IAccount Account { get; }
-		IBaseAsset Asset { get; }
+		IAsset Asset { get; }
 		IParcel Parcel { get; set; }
 		IPropertyInformation PropertyKey { get; set; }
 		IEmployee TakenBy { get; set; }
@@ -57,6 +57,13 @@ namespace Welririx.CRM
 		bool IsAssigned { get; set; }
 		DateTime DueDateTime { get; set; }
 		IServiceRequest LinkedServiceRequest { get; }
+		/// <summary>The calls received about the request, loaded when first read.</summary>
+		ICustomerCallCollection CustomerCalls { get; }
+		/// <summary>The request's inspection log, loaded when first read.</summary>
+		IServiceRequestLogCollection Logs { get; }
+		/// <summary>Links each request of the list to the request linkTo (1 unlinks them); a
+		/// link that cannot be made is told in message.</summary>
+		Result LinkServiceRequest(System.Collections.IEnumerable requestNumbers, int linkTo, ref string message);
 		Result SetServiceRequestNotMobile();
 		bool HasResourceUsage();
 		Result Clear();
@@ -115,7 +122,7 @@ namespace Welririx.CRM
 		[Column("ACCTKEY")]
 		public IAccount Account { get { return m_Account; } }
 		[Column("ASSETKEY")]
-		public IBaseAsset Asset { get { return m_Asset; } }
+		public IAsset Asset { get { return m_Asset; } }
 		[Column("PARCELKEY")]
 		public IParcel Parcel { get { return m_Parcel ?? (m_Parcel = new Welririx.Property.Parcel()); } set { m_Parcel = value as Welririx.Property.Parcel; } }
 		[Column("PROPKEY")]
@@ -187,6 +194,51 @@ namespace Welririx.CRM
 		[Column("LINKEDSERVNO")]
 		public IServiceRequest LinkedServiceRequest { get { return m_Linked ?? (m_Linked = new ServiceRequest { AutoLoad = false, ServiceRequestNumber = 1 }); } }
 		ServiceRequest m_Linked;
+
+		CustomerCallCollection m_Calls;
+		public ICustomerCallCollection CustomerCalls
+		{
+			get { return m_Calls ?? (m_Calls = LoadRecords(new CustomerCallCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+
+		ServiceRequestLogCollection m_Logs;
+		public IServiceRequestLogCollection Logs
+		{
+			get { return m_Logs ?? (m_Logs = LoadRecords(new ServiceRequestLogCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+
+		T LoadRecords<T>(T records) where T : Component
+		{
+			records.CurrentUser = CurrentUser;
+			if (ServiceRequestNumber > 1)
+				records.Load();
+			return records;
+		}
+
+		public Result LinkServiceRequest(System.Collections.IEnumerable requestNumbers, int linkTo, ref string message)
+		{
+			ServiceRequest target = new ServiceRequest { CurrentUser = CurrentUser, AutoLoad = false, ServiceRequestNumber = linkTo };
+			if (linkTo > 1 && !target.LoadByKey().IsSuccess || linkTo > 1 && !target.IsLoaded)
+			{
+				message = "Service request " + linkTo + " does not exist.";
+				return Result.Success;
+			}
+			Result result = Result.Success;
+			foreach (object number in requestNumbers)
+			{
+				ServiceRequest request = new ServiceRequest { CurrentUser = CurrentUser, AutoLoad = false, ServiceRequestNumber = Converter.CastToInt(number) };
+				if (request.ServiceRequestNumber == linkTo)
+				{
+					message = "A service request cannot be linked to itself.";
+					continue;
+				}
+				result += request.LoadByKey();
+				request.LinkedServiceRequest.ServiceRequestNumber = linkTo;
+				if (result.IsSuccess)
+					result += request.Update();
+			}
+			return result;
+		}
 
 		/// <summary>Checks a request in from the mobile inspectors: it is no longer mobile.</summary>
 		public Result SetServiceRequestNotMobile()
@@ -437,6 +489,7 @@ namespace Welririx.CRM
 	{
 		IServiceRequest ServiceRequest { get; }
 		Welririx.Incident.IIncident Incident { get; }
+		int IncidentSRKey { get; set; }
 		bool LinkExists(int incidentKey, int serviceRequestNumber);
 	}
 
@@ -447,7 +500,7 @@ namespace Welririx.CRM
 		readonly Welririx.Incident.Incident m_Incident = new Welririx.Incident.Incident { AutoLoad = false };
 
 		[Column("ISRKEY", Key = true)]
-		public int IncidentServiceRequestKey { get; set; }
+		public int IncidentSRKey { get; set; }
 		[Column("SERVNO")]
 		public IServiceRequest ServiceRequest { get { return m_Request; } }
 		[Column("INCKEY")]

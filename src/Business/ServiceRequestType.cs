@@ -43,6 +43,8 @@ namespace Welririx.CRM
 		int AssetInspType { get; set; }
 		ILineItemSetup OOCType { get; }
 		bool IsAccountRequired { get; set; }
+		/// <summary>True when the request shows its asset's usage history.</summary>
+		bool ShowUsageDetails { get; set; }
 		string DetailPage { get; set; }
 		IPriority Priority { get; set; }
 		IResponsibility Responsibility { get; set; }
@@ -162,6 +164,8 @@ namespace Welririx.CRM
 		}
 		[Column("SRASSETTYPE")]
 		public int ServiceRequestAssetType { get; set; }
+		[Column("SHOWUSAGE")]
+		public bool ShowUsageDetails { get; set; }
 		[Column("ALLOWWO")]
 		public bool AllowWorkOrder { get; set; }
 		[Column("ALLOWCASE")]

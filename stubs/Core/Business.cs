@@ -30,6 +30,8 @@ namespace Welririx.Core.Business
 		Result RollBackTransaction();
 		CDBProvider GetProvider();
 		bool IsLoaded { get; }
+		/// <summary>True when the property differs from what was last loaded.</summary>
+		bool IsDataChanged(string propertyName);
 		/// <summary>The value of the component's key.</summary>
 		object PrimaryKey { get; set; }
 	}
@@ -44,6 +46,7 @@ namespace Welririx.Core.Business
 		/// <summary>A new item, added to the collection.</summary>
 		IComponent NewItem();
 		IList Items { get; }
+		Result Add(IComponent item);
 		Result Remove(IComponent item);
 	}
 
@@ -288,6 +291,7 @@ namespace Welririx.Core.Business
 				if (!row.Table.Columns.Contains(column.Column))
 					continue;
 				object value = row[column.Column];
+				m_Loaded[column.Property.Name] = value is DBNull ? null : value;
 				if (!column.IsComponent)
 				{
 					if (column.Property.CanWrite)
@@ -307,6 +311,17 @@ namespace Welririx.Core.Business
 					finally { s_Loading.Remove(loading); }
 				}
 			}
+		}
+
+		readonly Dictionary<string, object> m_Loaded = new Dictionary<string, object>();
+
+		public bool IsDataChanged(string propertyName)
+		{
+			ColumnMap column = Map.Columns.Find(c => c.Property.Name == propertyName);
+			Type type = column.IsComponent ? column.Target.Key.Property.PropertyType : column.Property.PropertyType;
+			object loaded;
+			m_Loaded.TryGetValue(propertyName, out loaded);
+			return !Equals(ComponentMap.Convert(loaded, type), ComponentMap.Convert(column.Read(this), type));
 		}
 
 		protected static Result Run(Func<Result> action)
@@ -351,6 +366,11 @@ namespace Welririx.Core.Business
 		}
 
 		public IList Items { get { return m_Items; } }
+
+		Result IComponentCollection.Add(IComponent item)
+		{
+			return Add((T)item);
+		}
 
 		Result IComponentCollection.Remove(IComponent item)
 		{
@@ -421,6 +441,20 @@ namespace Welririx.Core.Business
 		internal ComponentChildren(ArrayList items) { m_Items = items; }
 		public int Count { get { return m_Items.Count; } }
 		public void Add(object child) { m_Items.Add(child); }
+
+		/// <summary>The child component of that moniker key ("moniker:name"); null when none.</summary>
+		public object this[string key]
+		{
+			get
+			{
+				foreach (object child in m_Items)
+				{
+					if (child != null && key.StartsWith(child.GetType().FullName + ":"))
+						return child;
+				}
+				return null;
+			}
+		}
 
 		/// <summary>Takes off the child that is this very object.</summary>
 		public Result RemoveByRef(object child)

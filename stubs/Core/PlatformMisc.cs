@@ -113,5 +113,6 @@ namespace Welririx.AssetManagement
 	{
 		public const int Sewer_Meter_SWR = 201;
 		public const int Stormwater_Meter_STW = 202;
+		public const int Water_Meter_WTR = 203;
 	}
 }

@@ -11,6 +11,7 @@ namespace Welririx.CDR
 	public interface IApplication : IComponent
 	{
 		int ApplicationKey { get; set; }
+		string ApplicationNumber { get; set; }
 	}
 
 	[Table("APPLICATION")]
@@ -18,13 +19,16 @@ namespace Welririx.CDR
 	{
 		[Column("APPKEY", Key = true)]
 		public int ApplicationKey { get; set; }
+		[Column("APPNO")]
+		public string ApplicationNumber { get; set; }
 	}
 
 	public interface IApplicationServiceRequest : IComponent
 	{
 		int ServiceRequestApplicationKey { get; set; }
 		IApplication Application { get; }
-		IComponent ServiceRequest { get; }
+		/// <summary>The CRM module's IServiceRequest, which this assembly cannot name.</summary>
+		dynamic ServiceRequest { get; }
 		Result RemoveExistingLink(int serviceRequestApplicationKey);
 		bool IsExisting(int serviceRequestNumber, int applicationKey);
 		Result AddNew(int serviceRequestNumber, int applicationKey);
@@ -48,6 +52,7 @@ namespace Welririx.CDR
 		{
 			get { return m_ServiceRequest ?? (m_ServiceRequest = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
 		}
+		dynamic IApplicationServiceRequest.ServiceRequest { get { return ServiceRequest; } }
 
 		public Result RemoveExistingLink(int serviceRequestApplicationKey)
 		{
@@ -110,6 +115,8 @@ namespace Welririx.CDR.CodeEnforcement
 	public interface ICase : IComponent
 	{
 		int CaseKey { get; set; }
+		/// <summary>The case's number: its application's number.</summary>
+		string CaseNumber { get; set; }
 		IApplication Application { get; }
 		Result SearchCasesByAddress(int addressKey, ref DataTablePager cases);
 	}
@@ -121,6 +128,8 @@ namespace Welririx.CDR.CodeEnforcement
 
 		[Column("APCASEKEY", Key = true)]
 		public int CaseKey { get; set; }
+		[Column("CASENO", ID = true)]
+		public string CaseNumber { get; set; }
 
 		[Column("APPKEY")]
 		public IApplication Application { get { return m_Application; } }

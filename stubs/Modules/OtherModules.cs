@@ -16,7 +16,14 @@ namespace Welririx.AssetManagement
 		string FullDisplayName { get; }
 		/// <summary>The applet that picks assets of the type.</summary>
 		string AppletMoniker { get; }
+		/// <summary>The applet that creates an inspection of an asset of the type.</summary>
+		string InspectionCreateAppletMoniker { get; }
+		/// <summary>The right that lets a user edit assets of the type.</summary>
+		int EditAccessId { get; }
 		bool IsSystemType();
+		bool DoesSupportUsage();
+		/// <summary>True when the user holds the type's right of that kind ("View", "Edit").</summary>
+		bool HasAccess(string kind);
 	}
 
 	[Table("ASSETTYPE")]
@@ -28,6 +35,12 @@ namespace Welririx.AssetManagement
 		public string FullDisplayName { get; set; }
 		public bool IsSystemType() { return AssetType <= 1; }
 		public string AppletMoniker { get { return "Welririx.AssetManagement.AssetLookupApplet"; } }
+		public string InspectionCreateAppletMoniker { get { return "Welririx.AssetManagement.AssetCreateInspectionApplet"; } }
+		/// <summary>Asset types are the Asset Management module's, whose licence is refused: no
+		/// right opens them, and none of them records usage.</summary>
+		public int EditAccessId { get { return 0; } }
+		public bool DoesSupportUsage() { return false; }
+		public bool HasAccess(string kind) { return false; }
 	}
 
 	public interface IAssetTypeCollection : IComponentCollection
@@ -51,6 +64,16 @@ namespace Welririx.AssetManagement
 		public static string GetAssetCreateInspectionAppletMoniker(int assetType, string kind)
 		{
 			return "Welririx.AssetManagement.AssetCreateInspectionApplet";
+		}
+
+		public static string GetLookupAssetInspectionAppletMoniker(int assetType, string kind)
+		{
+			return "Welririx.AssetManagement.AssetInspectionLookupApplet";
+		}
+
+		public static string GetAssetInspectionAppletMoniker(int assetType, string kind)
+		{
+			return "Welririx.AssetManagement.AssetInspectionApplet";
 		}
 	}
 }
@@ -92,6 +115,8 @@ namespace Welririx.AssetManagement
 	public interface IBaseAsset : IComponent
 	{
 		int AssetKey { get; set; }
+		/// <summary>The asset's own id, as its module shows it.</summary>
+		string ID { get; set; }
 		IAssetType AssetType { get; set; }
 		Welririx.Property.IAddress Address { get; }
 	}
@@ -110,6 +135,8 @@ namespace Welririx.AssetManagement
 		public int AssetKey { get; set; }
 		[Column("ASSETTYPE")]
 		public IAssetType AssetType { get { return m_Type; } set { m_Type = value as AssetTypeDefinition ?? new AssetTypeDefinition(); } }
+		[Column("ASSETID")]
+		public string ID { get; set; }
 		[Column("ADDRKEY")]
 		public Welririx.Property.IAddress Address { get { return m_Address; } }
 	}
@@ -118,6 +145,23 @@ namespace Welririx.AssetManagement
 	public interface IAssetInspection : IComponent
 	{
 		int CommonInspectionKey { get; set; }
+		int InspectionNumber { get; set; }
+		IAssetType AssetType { get; }
+	}
+
+	public interface IAssetInspectionCollection : IComponentCollection { }
+
+	/// <summary>The link of an asset inspection to a service request.</summary>
+	public interface IAssetInspectionServiceRequest : IComponent
+	{
+		/// <summary>The CRM module's IServiceRequest, which this assembly cannot name.</summary>
+		dynamic ServiceRequest { get; }
+		IAssetInspection AssetInspection { get; }
+	}
+
+	public interface IAssetInspectionServiceRequestCollection : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
 	}
 
 	public enum AssetInspectionType { Service = 'S' }
@@ -198,6 +242,22 @@ namespace Welririx.Billing
 	{
 		int OneoffChargeKey { get; set; }
 	}
+
+	public interface IOneoffChargeCollection : IComponentCollection { }
+
+	/// <summary>The link of a one-off charge to a service request.</summary>
+	public interface IOOCServiceRequest : IComponent
+	{
+		/// <summary>The CRM module's IServiceRequest, which this assembly cannot name.</summary>
+		dynamic ServiceRequest { get; }
+		IOneoffCharge OneoffCharge { get; }
+		Result CreateOOCServiceRequest(int oneoffChargeKey, int serviceRequestNumber);
+	}
+
+	public interface IOOCServiceRequestCollection : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
+	}
 }
 
 namespace Welririx.Workflow.WorkFlowTransactions
@@ -212,6 +272,41 @@ namespace Welririx.WorkManagement
 	public interface IWorkOrder : IComponent
 	{
 		int WorkOrderNumber { get; set; }
+		/// <summary>The CRM module's IServiceRequest, which this assembly cannot name.</summary>
+		dynamic ServiceRequest { get; }
+	}
+
+	/// <summary>A work order (WORKORDER) and the request it was made for. Only the links are kept
+	/// here: work orders are made by the Work Management module, whose licence is refused.</summary>
+	[Table("WORKORDER")]
+	public class WorkOrder : Component, IWorkOrder
+	{
+		IComponent m_Request;
+
+		[Column("WONO", Key = true)]
+		public int WorkOrderNumber { get; set; }
+		[Column("SERVNO")]
+		public IComponent ServiceRequest
+		{
+			get { return m_Request ?? (m_Request = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
+		}
+		dynamic IWorkOrder.ServiceRequest { get { return ServiceRequest; } }
+	}
+
+	public interface IWorkOrderCollection : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
+	}
+
+	public class WorkOrderCollection : ComponentCollection<WorkOrder>, IWorkOrderCollection
+	{
+		/// <summary>When set, Load finds the work orders of this request.</summary>
+		public int ServiceRequest { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("WorkOrder.ServiceRequest", ServiceRequest);
+		}
 	}
 }
 
@@ -240,6 +335,8 @@ namespace Welririx.Incident
 		[Column("COMMENTS")]
 		public string Comments { get; set; }
 	}
+
+	public interface IIncidentCollection : IComponentCollection { }
 }
 
 namespace Welririx.GISLib

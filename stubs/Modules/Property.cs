@@ -93,6 +93,8 @@ namespace Welririx.Property
 	{
 		int ParcelKey { get; set; }
 		string ParcelID { get; set; }
+		/// <summary>The row version a load checks; 0 loads whatever is stored.</summary>
+		int Version { get; set; }
 		IAddressParcelLinkCollection AddressParcelLinks { get; }
 	}
 
@@ -105,6 +107,7 @@ namespace Welririx.Property
 		public int ParcelKey { get; set; }
 		[Column("PARCELID", ID = true)]
 		public string ParcelID { get; set; }
+		public int Version { get; set; }
 
 		/// <summary>The addresses on the parcel, loaded when first asked for.</summary>
 		public IAddressParcelLinkCollection AddressParcelLinks

@@ -9,6 +9,9 @@ namespace Welririx.Resources
 	public interface IEmployee : IComponent
 	{
 		string EmployeeID { get; set; }
+		/// <summary>The employee as a person: his names.</summary>
+		IContact Contact { get; }
+		bool IsInspector { get; set; }
 	}
 
 	[Table("EMPLOYEE")]
@@ -16,6 +19,13 @@ namespace Welririx.Resources
 	{
 		[Column("EMPID", Key = true, ID = true)]
 		public string EmployeeID { get; set; }
+		[Column("EMPFIRST")]
+		public string FirstName { get; set; }
+		[Column("EMPLAST")]
+		public string LastName { get; set; }
+		[Column("INSPECTOR")]
+		public bool IsInspector { get; set; }
+		public IContact Contact { get { return new Contact { FirstName = FirstName, LastName = LastName }; } }
 	}
 
 	public interface IResponsibility : IComponent

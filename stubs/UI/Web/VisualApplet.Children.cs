@@ -268,6 +268,9 @@ namespace Welririx.UI.Web
 		}
 
 		public AgencyPageExtension Extension { get; private set; }
+		/// <summary>Layout hints: the container stretches with the page.</summary>
+		public bool FollowsBottomEdge { get; set; }
+		public bool FollowsRightEdge { get; set; }
 	}
 
 	/// <summary>The extensions swapped into a container: a control holding their containers.</summary>

@@ -62,6 +62,13 @@ namespace Welririx.UI.Web.Controls
 		readonly string m_Tab; readonly string m_Url;
 		public CmdFillTab(string tabPaneId, string tabId, string url, bool reload, string data) { m_Tab = tabId; m_Url = url; }
 		internal override void Apply(ClientPage page) { page.Tabs[m_Tab] = m_Url; }
+		internal VisualApplet Applet;
+
+		/// <summary>Loads the user control into its tab now, so that the applet finds its controls.</summary>
+		public Welririx.Core.Result PreloadChildControls()
+		{
+			return Applet == null ? Welririx.Core.Result.Success : Applet.FillTab(null, m_Tab, m_Url);
+		}
 	}
 
 	/// <summary>Empties a container of what was loaded into it.</summary>

@@ -41,6 +41,8 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Sends a command to the client: it changes the applet's ClientPage.</summary>
 		public Welririx.Core.Result AddCommand(Command command)
 		{
+			if (command is CmdFillTab)
+				((CmdFillTab)command).Applet = Applet;
 			return Applet.Client.AddCommand(command);
 		}
 

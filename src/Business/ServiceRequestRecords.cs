@@ -1,0 +1,188 @@
+using System;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Data;
+using Welririx.Resources;
+
+namespace Welririx.CRM
+{
+	/// <summary>A kind of inspection log entry (SRLOGTYPE).</summary>
+	public interface IServiceRequestLogType : IComponent
+	{
+		string Code { get; set; }
+		/// <summary>The field's name as a message shows it.</summary>
+		string PrettyName { get; }
+	}
+
+	[Table("SRLOGTYPE")]
+	public class ServiceRequestLogType : Component, IServiceRequestLogType
+	{
+		[Column("CODE", Key = true)]
+		public string Code { get; set; }
+		[Column("DESCRIPTION")]
+		public string Description { get; set; }
+		public string PrettyName { get { return "Log Type"; } }
+	}
+
+	/// <summary>An entry of a request's inspection log: its type, who made it, the times it covers
+	/// and the comments.</summary>
+	public interface IServiceRequestLog : IComponent
+	{
+		int CustomerLogKey { get; set; }
+		IServiceRequest ServiceRequest { get; set; }
+		IEmployee LogBy { get; set; }
+		IServiceRequestLogType LogType { get; }
+		DateTime FromDateTime { get; set; }
+		DateTime ToDateTime { get; set; }
+		string Comments { get; set; }
+		Result Clear();
+		Result ClearAgencyChildren();
+		/// <summary>Copies the entry's type, author, times and comments (not its request).</summary>
+		Result CopyFrom(IServiceRequestLog source);
+	}
+
+	[Table("SRLOG")]
+	public class ServiceRequestLog : Component, IServiceRequestLog
+	{
+		ServiceRequest m_Request;
+		Employee m_LogBy;
+		ServiceRequestLogType m_LogType = new ServiceRequestLogType();
+
+		[Column("LOGKEY", Key = true)]
+		public int CustomerLogKey { get; set; }
+		[Column("SERVNO")]
+		public IServiceRequest ServiceRequest
+		{
+			get { return m_Request ?? (m_Request = new ServiceRequest { AutoLoad = false }); }
+			set { m_Request = value as ServiceRequest; }
+		}
+		[Column("LOGBY")]
+		public IEmployee LogBy { get { return m_LogBy ?? (m_LogBy = new Employee()); } set { m_LogBy = value as Employee; } }
+		[Column("LOGTYPE")]
+		public IServiceRequestLogType LogType { get { return m_LogType; } }
+		[Column("FROMDATE")]
+		public DateTime FromDateTime { get; set; }
+		[Column("TODATE")]
+		public DateTime ToDateTime { get; set; }
+		[Column("COMMENTS")]
+		public string Comments { get; set; }
+
+		public override Result Clear()
+		{
+			Result result = base.Clear();
+			m_LogType = new ServiceRequestLogType();
+			return result;
+		}
+
+		/// <summary>Drops the agency's own fields of the entry; the stand-in keeps none.</summary>
+		public Result ClearAgencyChildren()
+		{
+			return Result.Success;
+		}
+
+		public Result CopyFrom(IServiceRequestLog source)
+		{
+			ServiceRequestLog from = (ServiceRequestLog)source;
+			m_LogType = from.m_LogType;
+			LogBy = from.LogBy;
+			FromDateTime = from.FromDateTime;
+			ToDateTime = from.ToDateTime;
+			Comments = from.Comments;
+			return Result.Success;
+		}
+	}
+
+	public interface IServiceRequestLogCollection : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
+		/// <summary>Copies the entries of another collection as new entries.</summary>
+		Result CopyFrom(IServiceRequestLogCollection source);
+	}
+
+	public class ServiceRequestLogCollection : ComponentCollection<ServiceRequestLog>, IServiceRequestLogCollection
+	{
+		/// <summary>When set, Load finds the log of this request.</summary>
+		public int ServiceRequest { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("ServiceRequestLog.ServiceRequest", ServiceRequest);
+		}
+
+		public Result CopyFrom(IServiceRequestLogCollection source)
+		{
+			Clear();
+			foreach (ServiceRequestLog log in (ServiceRequestLogCollection)source)
+			{
+				ServiceRequestLog copy = (ServiceRequestLog)NewItem();
+				copy.CopyFrom(log);
+				copy.CustomerLogKey = log.CustomerLogKey;
+				copy.ServiceRequest.ServiceRequestNumber = log.ServiceRequest.ServiceRequestNumber;
+			}
+			return Result.Success;
+		}
+	}
+
+	/// <summary>An earlier inspection of a request, kept when it was sent back for re-inspection.</summary>
+	public interface IServiceRequestInspection : IComponent
+	{
+		IServiceRequest ServiceRequest { get; }
+		DateTime StartDateTime { get; set; }
+		DateTime CompleteDateTime { get; set; }
+		IEmployee Inspector { get; }
+		IResponsibility Responsibility { get; }
+	}
+
+	[Table("SRINSP")]
+	public class ServiceRequestInspection : Component, IServiceRequestInspection
+	{
+		readonly ServiceRequest m_Request = new ServiceRequest { AutoLoad = false };
+		readonly Employee m_Inspector = new Employee();
+		readonly Responsibility m_Responsibility = new Responsibility();
+
+		[Column("INSPKEY", Key = true)]
+		public int ServiceRequestInspectionKey { get; set; }
+		[Column("SERVNO")]
+		public IServiceRequest ServiceRequest { get { return m_Request; } }
+		[Column("STARTDATE")]
+		public DateTime StartDateTime { get; set; }
+		[Column("COMPDATE")]
+		public DateTime CompleteDateTime { get; set; }
+		[Column("INSPECTOR")]
+		public IEmployee Inspector { get { return m_Inspector; } }
+		[Column("RESP")]
+		public IResponsibility Responsibility { get { return m_Responsibility; } }
+	}
+
+	public interface IServiceRequestInspectionCollection : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
+	}
+
+	public class ServiceRequestInspectionCollection : ComponentCollection<ServiceRequestInspection>, IServiceRequestInspectionCollection
+	{
+		/// <summary>When set, Load finds the earlier inspections of this request.</summary>
+		public int ServiceRequest { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("ServiceRequestInspection.ServiceRequest", ServiceRequest);
+		}
+	}
+
+	public interface IIncidentServiceRequestCollection : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
+	}
+
+	public class IncidentServiceRequestCollection : ComponentCollection<IncidentServiceRequest>, IIncidentServiceRequestCollection, IReadOnlyComponent
+	{
+		/// <summary>When set, Load finds the incidents linked to this request.</summary>
+		public int ServiceRequest { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("IncidentServiceRequest.ServiceRequest", ServiceRequest);
+		}
+	}
+}
