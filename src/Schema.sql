@@ -126,7 +126,7 @@ INSERT INTO PROBCAT (CATKEY, CATEGORY, PARENT) VALUES (1, 'Service Request Types
 INSERT INTO PROBGLOBAL (GLOBALKEY, CHKDUP, SAMETYPE, LOCALONLY, LASTXMIN, RADIUS, NOTIFYCUST) VALUES (1, 'N', 'N', 'N', 0, 0, 'N');
 INSERT INTO ACCESSGROUP (GROUPKEY, GROUPNAME, PARENT) VALUES (1073, 'CRM', NULL), (1074, 'Detail Pages', 1073);
 INSERT INTO ACCESSITEM (ACCESSID, ACCESSNAME, GROUPKEY) VALUES (1, '', NULL);
-INSERT INTO ACCESSRIGHT (EMPID, ACCESSID) VALUES ('admin', 12330), ('admin', 17415), ('admin', 17101), ('admin', 17102), ('admin', 17103), ('admin', 17104), ('admin', 17105), ('admin', 17106);
+INSERT INTO ACCESSRIGHT (EMPID, ACCESSID) VALUES ('admin', 12330), ('admin', 12331), ('admin', 1143), ('admin', 36303), ('admin', 36304), ('admin', 36309), ('admin', 36310), ('admin', 36312), ('admin', 36313), ('admin', 36315), ('admin', 36316), ('admin', 36318), ('admin', 36319), ('admin', 17415), ('admin', 17101), ('admin', 17102), ('admin', 17103), ('admin', 17104), ('admin', 17105), ('admin', 17106);
 INSERT INTO CORRSETUP (SETUPKEY, NAME) VALUES (1, ''), (2, 'Standard letters');
 INSERT INTO CONTACT (CONTACTKEY, FIRSTNAME, LASTNAME) VALUES (1, '', '');
 INSERT INTO RESOLUTION (CODE, DESCRIPTION) VALUES ('FIXED', 'Fixed'), ('NOACTION', 'No action needed');

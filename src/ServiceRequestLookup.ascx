@@ -40,7 +40,7 @@
 	</div>
 	<Welririx:Grid id="gdSearch" runat="server" Prefix="CRM" UseBindForId="true" KeyColumn="ServiceRequest.ServiceRequestNumber">
 		<Columns>
-			<Welririx:GridColumn ID="gridColumn1" Caption="Number" Bind="ServiceRequest.ServiceRequestNumber" />
+			<Welririx:GridColumn ID="gridColumn1" Caption="Number" Bind="ServiceRequest.ServiceRequestNumber" Zoom="Welririx.CRM.SRInfoViewerChildApplet" />
 			<Welririx:GridColumn ID="gridColumn2" Caption="Type" Bind="ServiceRequest.RequestType.RequestType" />
 			<Welririx:GridColumn ID="gcDescription" Caption="Description" Bind="ServiceRequest.RequestType.RequestDescription" />
 			<Welririx:GridColumn ID="gcInitiated" Caption="Initiated" Bind="ServiceRequest.InitiatedDateTime" />

@@ -261,6 +261,8 @@ namespace Welririx.CRM
 			m_Address = new Address();
 			m_Account = new Account();
 			m_Asset = new Asset();
+			m_Calls = null;
+			m_Logs = null;
 			return result;
 		}
 

@@ -91,7 +91,13 @@ namespace Welririx.Core.Business
 			get { return CurrentUser != null ? CurrentUser.GetProvider() : CDBProvider.Default; }
 		}
 
-		public virtual Result LoadByKey() { return LoadBy(Map.Checked().Key); }
+		/// <summary>Loads by key. A key of CompositeDataKey marks data held only in the component
+		/// (a caller typed in, not saved): there is nothing to load.</summary>
+		public virtual Result LoadByKey()
+		{
+			object key = Map.Checked().Key.Read(this);
+			return Equals(key, Constants.App.CompositeDataKey) ? Result.Success : LoadBy(Map.Key);
+		}
 		public virtual Result LoadByID() { return LoadBy(Map.Checked().ID ?? Map.Key); }
 		/// <summary>Loads by key, or by ID when the key is empty.</summary>
 		public virtual Result Load()

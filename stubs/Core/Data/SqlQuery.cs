@@ -77,6 +77,13 @@ namespace Welririx.Core.Data
 			for (int i = 1; i < names.Length; i++)
 			{
 				column = map.Find(names[i]);
+				// A property that is no column (a contact's Identity) is a part of the same row:
+				// its fields are the component's own columns.
+				if (column == null && map.Type.GetProperty(names[i]) != null && (i < names.Length - 1 || joinToEnd))
+				{
+					column = map.Key;
+					continue;
+				}
 				if (column == null || (i < names.Length - 1 && !column.IsComponent))
 					throw new ArgumentException("No column for the common id " + prefix + ":" + commonID + ".");
 				bool last = i == names.Length - 1;

@@ -150,6 +150,33 @@ namespace Welririx.UI.Web
 			return primary == null || Converter.CastToInt(primary.PrimaryKey) <= 1;
 		}
 
+		/// <summary>The keys of the rows of the grid the viewer was opened from, in their order.</summary>
+		public System.Collections.IList RecordKeys { get; set; }
+
+		/// <summary>The key next to the one shown (step 1 or -1); null at either end.</summary>
+		object Neighbour(int step)
+		{
+			Welririx.Core.Business.IComponent primary = CompList.GetByID(m_PrimaryId);
+			int at = -1;
+			for (int i = 0; RecordKeys != null && primary != null && i < RecordKeys.Count; i++)
+			{
+				if (Converter.CastToString(RecordKeys[i]) == Converter.CastToString(primary.PrimaryKey))
+					at = i;
+			}
+			return at < 0 || at + step < 0 || at + step >= RecordKeys.Count ? null : RecordKeys[at + step];
+		}
+
+		/// <summary>The Next and Previous buttons of the viewer's page.</summary>
+		public Result InfoNext()
+		{
+			return InfoNextButtonClicked(Neighbour(1), false);
+		}
+
+		public Result InfoPrevious()
+		{
+			return InfoPreviousButtonClicked(Neighbour(-1), false);
+		}
+
 		public Result InfoNextButtonClicked(object key)
 		{
 			return InfoNextButtonClicked(key, false);

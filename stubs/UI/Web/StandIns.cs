@@ -23,6 +23,7 @@ namespace Welririx.UI.Web.StandIns
 			{ "Welririx.Core.AgencyUtils.CreateDetailPageWizard", new[] { "Create" } },
 			{ "Welririx.Content.Editor.PageEditorApplet", new[] { "Editor" } },
 			{ "Welririx.Resources.ContactControlApplet", new[] { "Contact" } },
+			{ "Welririx.Resources.ContactDisableCanEditApplet", new[] { "ContactView" } },
 			{ "Welririx.Property.AddressFullApplet", new[] { "Address" } },
 		};
 
@@ -33,6 +34,8 @@ namespace Welririx.UI.Web.StandIns
 				return null;
 			if (kind[0] == "Contact")
 				return new ContactControlStandIn();
+			if (kind[0] == "ContactView")
+				return new ContactViewStandIn();
 			if (kind[0] == "Address")
 				return new AddressControlStandIn();
 			StandInApplet applet = kind[0].StartsWith("Lookup") ? new LookupStandIn() : kind[0] == "Create" ? (StandInApplet)new CreateStandIn() : new EditorStandIn();
@@ -190,7 +193,7 @@ namespace Welririx.UI.Web.StandIns
 		}
 
 		/// <summary>The picked contact's key; a new caller's details as a contact of key -99; 1 for none.</summary>
-		public object PrimaryKey
+		public virtual object PrimaryKey
 		{
 			get
 			{
@@ -212,6 +215,13 @@ namespace Welririx.UI.Web.StandIns
 				m_Contact.LoadByKey();
 		}
 
+		/// <summary>Shows the contact of that key (the viewer's caller control).</summary>
+		public Result LoadContact(int contactKey)
+		{
+			LoadKey(contactKey);
+			return Result.Success;
+		}
+
 		public Result LoadContact(Welririx.Resources.IContact contact)
 		{
 			m_Contact = new Welririx.Resources.Contact { CurrentUser = CurrentUser, ContactKey = contact.ContactKey };
@@ -222,6 +232,20 @@ namespace Welririx.UI.Web.StandIns
 		{
 			Required = required;
 			return Result.Success;
+		}
+	}
+
+	/// <summary>The caller of a saved call, as a viewer shows it: the picked contact's key, or
+	/// CompositeDataKey (-99) when no saved contact is picked.</summary>
+	public class ContactViewStandIn : ContactControlStandIn
+	{
+		public override object PrimaryKey
+		{
+			get
+			{
+				object key = base.PrimaryKey;
+				return key is int && (int)key > 1 ? key : Constants.App.CompositeDataKey;
+			}
 		}
 	}
 
@@ -247,6 +271,13 @@ namespace Welririx.UI.Web.StandIns
 		internal override void LoadKey(object key)
 		{
 			m_Address.AddressKey = Math.Max(1, Converter.CastToInt(key));
+		}
+
+		/// <summary>Shows again the address the host holds (after the host moved to another record).</summary>
+		public Result Rule_AddrPanelDropdown()
+		{
+			LoadKey(Binding.GetValue(ParentApplet.CompList, Bind));
+			return Result.Success;
 		}
 
 		public Result ClearAddress()

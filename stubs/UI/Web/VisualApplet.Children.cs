@@ -92,6 +92,17 @@ namespace Welririx.UI.Web
 			return child.Applet.InitViewEx(args != null && args.Length > 0 ? args[0] : null, containerId);
 		}
 
+		/// <summary>Opens the viewer a grid column zooms to on a row's key; a viewer can then step
+		/// through the keys of the grid's other rows.</summary>
+		public Result Zoom(string moniker, object key, IList keys)
+		{
+			Result result = CallChildApplet(moniker, null, key);
+			InfoViewerApplet viewer = ActiveChild as InfoViewerApplet;
+			if (viewer != null)
+				viewer.RecordKeys = keys;
+			return result;
+		}
+
 		/// <summary>Opens another applet in this one's place, with no callback.</summary>
 		public Result OpenApplet(string moniker, params object[] args)
 		{
@@ -168,7 +179,7 @@ namespace Welririx.UI.Web
 					continue;
 				if (parameters.Length == 1 && parameters[0].ParameterType == typeof(object[]))
 					return (Result)info.Invoke(this, new object[] { args });
-				if (parameters.Length == args.Length)
+				if (parameters.Length == args.Length && Array.TrueForAll(parameters, p => args[p.Position] == null || p.ParameterType.IsInstanceOfType(args[p.Position])))
 					return (Result)info.Invoke(this, args);
 			}
 			return new Result(1, ResultSeverity.Error, GetType().FullName + " has no method " + method + ".");

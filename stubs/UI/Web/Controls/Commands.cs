@@ -248,7 +248,7 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>An entry of a menu: its text and the applet rule it runs.</summary>
 	public class MenuCommand
 	{
-		public MenuCommand() { IsInitiallyVisible = true; Visible = true; Enabled = true; }
+		public MenuCommand() { IsInitiallyVisible = true; Visible = true; Enabled = true; Text = ""; Rule = ""; }
 		public bool Visible { get; set; }
 		public bool Enabled { get; set; }
 		public string CommandId { get { return ID; } set { ID = value; } }

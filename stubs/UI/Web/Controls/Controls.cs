@@ -14,6 +14,15 @@ namespace Welririx.UI.Web.Controls
 			Rows = 10;
 			Columns = 70;
 		}
+
+		/// <summary>The text is written unindented, so that it posts back as it was.</summary>
+		protected override void Render(HtmlTextWriter writer)
+		{
+			int indent = writer.Indent;
+			writer.Indent = 0;
+			base.Render(writer);
+			writer.Indent = indent;
+		}
 	}
 
 	/// <summary>The bar at the top of a page: it shows the page's header title, then its buttons.</summary>
@@ -83,6 +92,7 @@ namespace Welririx.UI.Web.Controls
 		public PredefinedButtons PredefinedType { get; set; }
 
 		/// <summary>The menu the button opens.</summary>
+		[PersistenceMode(PersistenceMode.InnerProperty)]
 		public MenuCommandCollection ContextMenu { get { return m_ContextMenu; } }
 
 		protected override void OnClick(System.EventArgs e)
@@ -271,8 +281,40 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>A button with a menu of actions.</summary>
+	/// <summary>A button with a menu: each visible command of its menu is a button that runs the
+	/// command's rule. A command is hidden by its Visible, or by the client attribute
+	/// "visible" of "buttonId.commandId".</summary>
+	[ParseChildren(true), PersistChildren(false)]
 	public class ActionButton : Button
 	{
+		bool Shows(MenuCommand command)
+		{
+			ClientPage client = Page == null ? null : ((Page)Page).Applet.Client;
+			string id = ID + "." + command.CommandId;
+			if (client != null && client.HasAttributes(id) && client.Attributes(id).ContainsKey("visible"))
+				return (bool)client.Attributes(id)["visible"];
+			return command.Visible;
+		}
+
+		protected override void OnLoad(System.EventArgs e)
+		{
+			base.OnLoad(e);
+			for (int i = 0; Page.IsPostBack && i < ContextMenu.Count; i++)
+			{
+				if (Page.Request.Form[UniqueID + "$cmd" + i] != null)
+					((Page)Page).RaiseRule(ID, ContextMenu[i].Rule);
+			}
+		}
+
+		protected override void Render(HtmlTextWriter writer)
+		{
+			writer.WriteEncodedText(Text + ": ");
+			for (int i = 0; i < ContextMenu.Count; i++)
+			{
+				if (Shows(ContextMenu[i]) && Enabled)
+					writer.Write("<input type=\"submit\" name=\"" + UniqueID + "$cmd" + i + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(ContextMenu[i].Text) + "\"/> ");
+			}
+		}
 	}
 
 	/// <summary>A page shown inside the service request info viewer.</summary>

@@ -127,9 +127,21 @@ namespace Welririx.UI.Web.Controls
 				((Page)Page).RaiseRule(ID, Attributes["DeleteRule"]);
 		}
 
-		/// <summary>"edit|row": runs the rule of the EditRule attribute with the row's key.</summary>
+		/// <summary>"edit|row": runs the rule of the EditRule attribute with the row's key;
+		/// "zoom|row|column": opens the applet the column zooms to on the row's key.</summary>
 		public void RaisePostBackEvent(string argument)
 		{
+			string[] parts = argument.Split('|');
+			if (parts[0] == "zoom")
+			{
+				ArrayList keys = new ArrayList();
+				for (int i = 0; i < State.Data.Rows.Count; i++)
+					keys.Add(State.Row(i).Key);
+				Result result = ((Page)Page).Applet.Zoom(FindColById(parts[2]).Zoom, keys[int.Parse(parts[1])], keys);
+				if (result.HasFailed)
+					((Page)Page).Applet.Client.Messages.Add(result.Description);
+				return;
+			}
 			((Page)Page).RaiseRule(ID, Attributes["EditRule"], State.Row(int.Parse(argument.Split('|')[1])).Key);
 		}
 
@@ -159,7 +171,11 @@ namespace Welririx.UI.Web.Controls
 				{
 					DataColumn data = state.DataColumn(column);
 					writer.RenderBeginTag(HtmlTextWriterTag.Td);
+					if (!string.IsNullOrEmpty(column.Zoom))
+						writer.Write("<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "zoom|" + i + "|" + column.ID, true) + "\">");
 					writer.WriteEncodedText(data == null ? "" : Binding.Text(state.Data.Rows[i][data]));
+					if (!string.IsNullOrEmpty(column.Zoom))
+						writer.Write("</a>");
 					writer.RenderEndTag();
 				}
 				writer.RenderEndTag();

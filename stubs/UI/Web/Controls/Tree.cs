@@ -103,9 +103,11 @@ namespace Welririx.UI.Web.Controls
 		public string AppletId { get; set; }
 		public string Caption { get; set; }
 
+		/// <summary>Opening a tab runs its rule, unless its content is already shown.</summary>
 		public void RaisePostBackEvent(string argument)
 		{
-			((Page)Page).RaiseRule(Parent.ID, Method, ID);
+			if (!((Page)Page).Applet.Client.Tabs.ContainsKey(ID))
+				((Page)Page).RaiseRule(Parent.ID, Method, ID);
 		}
 
 		protected override void Render(HtmlTextWriter writer)

@@ -1,0 +1,3 @@
+<%@ Control Language="c#" AutoEventWireup="false" %>
+<%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
+<Welririx:UserControlContainer id="uccSubmittalQuestionnaire" runat="server" />
