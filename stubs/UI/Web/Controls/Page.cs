@@ -123,8 +123,12 @@ namespace Welririx.UI.Web.Controls
 				Applet.CloseWindow();
 		}
 
-		static object PostedValue(Control control)
+		/// <summary>What the browser sent for the control (a text box's posted text, even when the
+		/// page's own code set its Text again since).</summary>
+		object PostedValue(Control control)
 		{
+			if (control is IEditableTextControl && Request.Form[control.UniqueID] != null)
+				return Request.Form[control.UniqueID];
 			if (control is Grid)
 				return ((Grid)control).State;
 			if (control is ICheckBoxControl)
