@@ -25,6 +25,7 @@ namespace Welririx.UI.Web.StandIns
 			{ "Welririx.Resources.ContactControlApplet", new[] { "Contact" } },
 			{ "Welririx.Resources.ContactDisableCanEditApplet", new[] { "ContactView" } },
 			{ "Welririx.Property.AddressFullApplet", new[] { "Address" } },
+			{ "Welririx.ResourcesManager.Scheduling.ScheduleRequestApplet", new[] { "Schedule" } },
 		};
 
 		internal static VisualApplet Create(string moniker)
@@ -38,7 +39,7 @@ namespace Welririx.UI.Web.StandIns
 				return new ContactViewStandIn();
 			if (kind[0] == "Address")
 				return new AddressControlStandIn();
-			StandInApplet applet = kind[0].StartsWith("Lookup") ? new LookupStandIn() : kind[0] == "Create" ? (StandInApplet)new CreateStandIn() : new EditorStandIn();
+			StandInApplet applet = kind[0].StartsWith("Lookup") ? new LookupStandIn() : kind[0] == "Create" ? new CreateStandIn() : kind[0] == "Schedule" ? new ScheduleStandIn() : (StandInApplet)new EditorStandIn();
 			applet.Kind = kind;
 			return applet;
 		}
@@ -103,6 +104,25 @@ namespace Welririx.UI.Web.StandIns
 			if (name == "")
 				return OpenMessageBox("Enter a name.");
 			return CloseModalView((Arguments.Length > 3 ? Arguments[3] : "") + name, "ascx");
+		}
+	}
+
+	/// <summary>The resource scheduler: (request number) in; it books an employee for the request
+	/// and returns (start, completion, employee id).</summary>
+	public class ScheduleStandIn : StandInApplet
+	{
+		protected override string Prompt { get { return "Book an employee for request " + Arguments[0] + ": employee id, start, completion (yyyy-MM-dd HH:mm), separated by commas"; } }
+
+		public Result OnOK()
+		{
+			string[] parts = (GetControlValue("ebValue") as string ?? "").Split(',');
+			DateTime start, end;
+			if (parts.Length != 3 || !DateTime.TryParse(parts[1], out start) || !DateTime.TryParse(parts[2], out end))
+				return OpenMessageBox("Enter an employee id, a start and a completion.");
+			ResourcesManager.Scheduling.EmployeeSchedule booking = new ResourcesManager.Scheduling.EmployeeSchedule { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(Arguments[0]), ScheduledStartDateTime = start, ScheduledCompletionDateTime = end };
+			booking.Employee.EmployeeID = parts[0].Trim();
+			Result result = booking.Add();
+			return result.IsSuccess ? CloseModalView(start, end, parts[0].Trim()) : result;
 		}
 	}
 

@@ -417,7 +417,7 @@ namespace Welririx.UI.Web
 			{
 				grid.DataSource = Binding.GetValue(CompList, grid.Bind);
 				System.Data.DataTable table = new System.Data.DataTable();
-				table.Columns.Add(grid.KeyColumn ?? "Key");
+				table.Columns.Add(grid.KeyColumn ?? "Key", typeof(object));
 				foreach (GridColumn column in grid.Columns)
 					table.Columns.Add(column.ID);
 				foreach (object item in grid.DataSource as IEnumerable ?? new object[0])
