@@ -53,6 +53,70 @@ namespace Welririx.CRM.Tests
 		}
 
 		[Fact]
+		public void ViewerStepsThroughTheSearchResultsToTheirEnds()
+		{
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			int first = NewRequest(setup, "STEP");
+			int second = NewRequest(setup, "STEP");
+			InfoViewerApplet viewer = OpenViewer(first, first, second);
+			Assert.Equal(2, ((ICustomerCall)viewer.CompList.GetByID("CustomerCall")).Contact.ContactKey);
+
+			Assert.True(viewer.InfoNext().IsSuccess);
+			Assert.Equal(second, ((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).ServiceRequestNumber);
+			Assert.True(viewer.InfoNext().IsSuccess);
+			Assert.StartsWith("Last Record", viewer.Client.Messages.Last());
+			Assert.True(viewer.InfoPrevious().IsSuccess);
+			Assert.True(viewer.InfoPrevious().IsSuccess);
+			Assert.Equal(first, ((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).ServiceRequestNumber);
+			Assert.StartsWith("First Record", viewer.Client.Messages.Last());
+		}
+
+		[Fact]
+		public void AnEditIsSavedUnlessTheTypeNeedsACallerThatIsMissing()
+		{
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			int number = NewRequest(setup, "EDIT");
+			InfoViewerApplet viewer = OpenViewer(number, number);
+			Assert.True(viewer.InfoEditButtonClicked("btnEdit").IsSuccess);
+			((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).Priority.Code = "1";
+			Assert.True(viewer.RunRule("btnSave", "ProcessServiceRequest").IsSuccess);
+			Assert.Equal("1", Saved(viewer, number).Priority.Code);
+
+			ServiceRequestType type = new ServiceRequestType { CurrentUser = viewer.CurrentUser, RequestType = "EDIT" };
+			Assert.True(type.LoadByID().IsSuccess);
+			type.IsCallerInfoRequired = true;
+			Assert.True(type.Update().IsSuccess);
+			((ICustomerCall)viewer.CompList.GetByID("CustomerCall")).Contact.ContactKey = 1;
+			viewer.CancelChildApplets();
+			((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).Priority.Code = "2";
+			Assert.True(viewer.RunRule("btnSave", "ProcessServiceRequest").IsSuccess);
+			Assert.Equal(viewer.LoadLocalString("SRTypeCustomerContactReq"), viewer.Client.Messages.Last());
+			Assert.Equal("1", Saved(viewer, number).Priority.Code);
+		}
+
+		[Fact]
+		public void CallsAreAddedAndDeletedWithTheCount()
+		{
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			int number = NewRequest(setup, "CALL");
+			InfoViewerApplet viewer = OpenViewer(number, number);
+			GridState others = new GridState("gdOtherCalls", null) { KeyColumn = "CustomerCall.CustomerCallKey" };
+			viewer.Client.Values["gdOtherCalls"] = others;
+
+			Assert.True(viewer.RunRule("btnAddCall", "AddCustomerCall").IsSuccess);
+			VisualApplet popup = viewer.ActiveChild;
+			((ICustomerCall)popup.CompList.GetByID("CustomerCall")).Comments = "Called again";
+			Assert.True(popup.RunRule("btnSave", "SaveCustomerCall").IsSuccess);
+			Assert.Equal(2, Saved(viewer, number).NumberOfCallsReceived);
+			Assert.Equal(1, others.Data.Rows.Count);
+
+			others.DeletedKeys.Add(others.Row(0).Key);
+			Assert.True(viewer.RunRule(null, "DeleteCustomerCall").IsSuccess);
+			Assert.Equal(1, Saved(viewer, number).NumberOfCallsReceived);
+			Assert.Equal(0, others.Data.Rows.Count);
+		}
+
+		[Fact]
 		public void ALinkedRequestIsListedAndUnlinked()
 		{
 			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
