@@ -12,6 +12,10 @@
 				<a href="Applet.aspx?name=Welririx.CRM.TakeACallApplet&amp;arg=IIncident:2">an incident</a>)</li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.SRLookupApplet">Look up service requests</a>
 				(<a href="Applet.aspx?name=Welririx.CRM.SRLookupLiteApplet">quick lookup</a>)</li>
+			<li><form action="Applet.aspx">Request <input name="arg" size="6" />
+				<input type="hidden" name="name" value="Welririx.CRM.CRMInfoApplet" />
+				<button type="submit">Detail pane</button>
+				<button type="submit" name="page" value="ServiceRequestInfoviewer.aspx">Read-only page</button></form></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.DispatchApplet">Dispatch requests</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.ReassignApplet">Reassign inspectors</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.CheckToDoListApplet">Inspection to-do list</a></li>

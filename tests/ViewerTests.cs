@@ -117,6 +117,21 @@ namespace Welririx.CRM.Tests
 		}
 
 		[Fact]
+		public void DetailPaneShowsTheRequestAndItsPrimaryCallerAndRefusesOtherKeys()
+		{
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			int number = NewRequest(setup, "PANE");
+			VisualApplet pane = m_Database.NewSession().Create("Welririx.CRM.CRMInfoApplet");
+			Assert.True(pane.Open(number.ToString()).IsSuccess);
+			Assert.Equal("~/DetailPane.aspx", pane.ViewPage);
+			Assert.Equal(number, ((IServiceRequest)pane.CompList.GetByID("ServiceRequest")).ServiceRequestNumber);
+			Assert.Equal(2, ((ICustomerCall)pane.CompList.GetByID("CustomerCall")).Contact.ContactKey);
+
+			Assert.True(pane.InitViewEx(2.5, (string)null).IsNoDataFound);
+			Assert.Equal("Check the key's type.", pane.Client.Messages.Last());
+		}
+
+		[Fact]
 		public void ALinkedRequestIsListedAndUnlinked()
 		{
 			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");

@@ -24,8 +24,23 @@ namespace Welririx.UI.Web
 				Fail(result.Description);
 			else if (applet.ViewPage == null)
 				Fail(name + " opened no page.");
+			else if (Request.QueryString["page"] != null)
+				Response.Redirect(OtherPage(applet), false);
 			else
 				Response.Redirect(Welririx.UI.Web.Controls.Page.AppletUrl(applet), false);
+		}
+
+		/// <summary>"page=X.aspx": the applet's page X instead of its own, given the other query values.</summary>
+		string OtherPage(VisualApplet applet)
+		{
+			applet.ViewPage = "~/" + Request.QueryString["page"];
+			string url = Request.QueryString["page"] + "?AppletID=" + applet.AppletID;
+			foreach (string key in Request.QueryString.AllKeys)
+			{
+				if (key != "name" && key != "arg" && key != "page")
+					url += "&" + key + "=" + Server.UrlEncode(Request.QueryString[key]);
+			}
+			return url;
 		}
 
 		/// <summary>"IAddress:2" is the component of that interface with the key 2; other values are text.</summary>

@@ -21,7 +21,7 @@ namespace Welririx.UI.Web
 		public AppletSession AppletSession { get; internal set; }
 
 		/// <summary>The page the applet shows now, as its code named it.</summary>
-		public string ViewPage { get; private set; }
+		public string ViewPage { get; internal set; }
 
 		public ComponentList CompList { get { return m_CompList; } }
 		public User CurrentUser { get { return AppletSession.User; } }
