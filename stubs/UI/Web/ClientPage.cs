@@ -32,6 +32,10 @@ namespace Welririx.UI.Web
 		/// <summary>Messages to show on the next page.</summary>
 		public List<string> Messages { get { return m_Messages; } }
 		public Hashtable ValidationMessages { get { return m_ValidationMessages; } }
+		/// <summary>The tabs the applet added to a tab pane, by tab id: (pane, tab, caption, method, moniker).</summary>
+		public Dictionary<string, string[]> AddedTabs { get { return m_AddedTabs; } }
+		readonly Dictionary<string, string[]> m_AddedTabs = new Dictionary<string, string[]>();
+
 		/// <summary>The content loaded into each tab page, by tab page id.</summary>
 		public Dictionary<string, string> Tabs { get { return m_Tabs; } }
 

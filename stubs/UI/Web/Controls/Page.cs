@@ -73,6 +73,8 @@ namespace Welririx.UI.Web.Controls
 				throw new InvalidOperationException("This page has no applet: open it from Default.aspx.");
 			Applet.CurrentPage = this;
 			Applet.VContext.Page = this;
+			foreach (TabPane pane in All<TabPane>(this))
+				pane.Restore(Applet.Client);
 			foreach (ContentPanel tab in All<ContentPanel>(this))
 				tab.Reload();
 			base.OnPreLoad(e);
@@ -83,7 +85,9 @@ namespace Welririx.UI.Web.Controls
 			if (!IsPostBack && Applet.PageNeedsLoad)
 			{
 				Applet.PageNeedsLoad = false;
-				Applet.LoadPage();
+				Welririx.Core.Result result = Applet.LoadPage();
+				if (result.HasFailed)
+					Applet.Client.Messages.Add(result.Description);
 			}
 			base.OnLoad(e);
 		}

@@ -83,6 +83,26 @@ namespace Welririx.UI.Web.Controls
 
 		public ControlCollection Pages { get { return Controls; } }
 
+		/// <summary>A tab the applet adds is kept, so that it is there again on the next requests.</summary>
+		protected override void AddedControl(Control control, int index)
+		{
+			base.AddedControl(control, index);
+			TabPage tab = control as TabPage;
+			Page page = Page as Page;
+			if (tab != null && page != null && page.Applet != null && !page.Applet.Client.AddedTabs.ContainsKey(tab.ID))
+				page.Applet.Client.AddedTabs[tab.ID] = new[] { ID, tab.ID, tab.Caption, tab.Method, tab.Moniker };
+		}
+
+		/// <summary>Puts back the tabs the applet added on earlier requests.</summary>
+		internal void Restore(ClientPage client)
+		{
+			foreach (string[] tab in client.AddedTabs.Values)
+			{
+				if (tab[0] == ID && FindControl(tab[1]) == null)
+					Controls.Add(new TabPage(tab[1]) { Caption = tab[2], Method = tab[3], Moniker = tab[4] });
+			}
+		}
+
 		protected override void AddParsedSubObject(object obj)
 		{
 			if (obj is TabPage)
