@@ -17,7 +17,8 @@ namespace Welririx.Core.Data
 		IsNull = 7, IS = 7, Is = 7, wotIsNull = 7,
 		IsNot = 8,
 		InList = 9,
-		NotIn = 10
+		NotIn = 10,
+		NotContains = 11
 	}
 
 	public enum Concatinator

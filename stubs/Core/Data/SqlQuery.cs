@@ -177,6 +177,7 @@ namespace Welririx.Core.Data
 				case ComparisonOperator.LessThan: return name + " < " + Parameter(value);
 				case ComparisonOperator.LessThanOrEqual: return name + " <= " + Parameter(value);
 				case ComparisonOperator.Like: return name + " LIKE " + Parameter(value);
+				case ComparisonOperator.NotContains: return name + " NOT LIKE " + Parameter(value);
 				default:
 					List<string> items = new List<string>();
 					IEnumerable values = value is string ? ((string)value).Split(',') : value as IEnumerable ?? new object[] { value };

@@ -17,6 +17,7 @@ namespace Welririx.UI.Web
 		readonly Dictionary<string, List<DropDownSelection>> m_DropDowns = new Dictionary<string, List<DropDownSelection>>();
 		readonly Dictionary<string, string> m_Tabs = new Dictionary<string, string>();
 		readonly List<string> m_Messages = new List<string>();
+		readonly List<string> m_Browsers = new List<string>();
 		readonly Hashtable m_ValidationMessages = new Hashtable();
 		readonly List<string> m_Changed = new List<string>();
 
@@ -33,6 +34,8 @@ namespace Welririx.UI.Web
 		public List<string> Changed { get { return m_Changed; } }
 		/// <summary>Messages to show on the next page.</summary>
 		public List<string> Messages { get { return m_Messages; } }
+		/// <summary>Addresses to open in browser windows of their own: links on the next page.</summary>
+		public List<string> Browsers { get { return m_Browsers; } }
 		public Hashtable ValidationMessages { get { return m_ValidationMessages; } }
 		/// <summary>The content loaded into each tab page, by tab page id.</summary>
 		public Dictionary<string, string> Tabs { get { return m_Tabs; } }

@@ -100,6 +100,11 @@ namespace Welririx.UI.Web
 			return SetViewPage(url);
 		}
 
+		protected Result OpenModalWindow(string url, int width, int height)
+		{
+			return OpenModalWindow(url, width, height, null);
+		}
+
 		/// <summary>The page now showing this applet, null outside a request.</summary>
 		public System.Web.UI.Page CurrentPage { get; internal set; }
 

@@ -22,10 +22,22 @@ namespace Welririx.UI.Web.Controls
 					object value = GetValue(components, path);
 					if (control is ICheckBoxControl)
 						((ICheckBoxControl)control).Checked = value is bool && (bool)value;
+					else if (control is ListControl && value is Enum)
+						Select((ListControl)control, (Enum)value);
 					else if (control is ITextControl)
 						((ITextControl)control).Text = Text(value);
 				}
 				Read(control, components);
+			}
+		}
+
+		/// <summary>Selects the item that names the value, by any of the names the enum gives it.</summary>
+		static void Select(ListControl list, Enum value)
+		{
+			foreach (ListItem item in list.Items)
+			{
+				if (Enum.IsDefined(value.GetType(), item.Value) && Enum.Parse(value.GetType(), item.Value).Equals(value))
+					list.SelectedValue = item.Value;
 			}
 		}
 

@@ -78,6 +78,14 @@ namespace Welririx.UI.Web.Controls
 		public CmdSetActionButtonCommandsVisibility(string buttonId, bool visible, string commandId, bool value) : base(buttonId + "." + commandId, "visible", visible && value) { }
 	}
 
+	/// <summary>Opens an address in a browser window of its own: a link on the next page.</summary>
+	public class CmdOpenChildBrowser : Command
+	{
+		readonly string m_Url;
+		public CmdOpenChildBrowser(string url, int width, int height) { m_Url = url; }
+		internal override void Apply(ClientPage page) { page.Browsers.Add(m_Url); }
+	}
+
 	/// <summary>Tells the user the record was saved.</summary>
 	public class CmdUpdateRecordSuccess : Command
 	{
@@ -208,6 +216,8 @@ namespace Welririx.UI.Web.Controls
 		public bool IsSortedByText { get; set; }
 		public bool Expanded { get; set; }
 		public bool HasNoMoreNodes { get; set; }
+		/// <summary>False for a leaf: the node shows no expander.</summary>
+		public bool MightHaveChildren { get { return !HasNoMoreNodes; } set { HasNoMoreNodes = !value; } }
 		public MenuCommandCollection ContextMenu { get { return m_ContextMenu; } }
 		public List<TreeNodeWeb> Children { get { return m_Children; } }
 

@@ -96,6 +96,22 @@ namespace Welririx.UI.Web.Controls
 			return State.AddData(table, append);
 		}
 
+		DataTable m_Added;
+
+		/// <summary>Shows a row of these cells, in the order of the grid's columns, after the rows
+		/// added on this request; the first cell is its key.</summary>
+		public Result AddRow(params object[] cells)
+		{
+			if (m_Added == null)
+			{
+				m_Added = new DataTable();
+				foreach (GridColumn column in m_Columns)
+					m_Added.Columns.Add(column.Bind ?? column.ID);
+			}
+			m_Added.Rows.Add(cells);
+			return AddData(m_Added);
+		}
+
 		protected override void OnLoad(System.EventArgs e)
 		{
 			base.OnLoad(e);

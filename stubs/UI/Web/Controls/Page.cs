@@ -190,6 +190,9 @@ namespace Welririx.UI.Web.Controls
 					m_Messages += "<input type=\"submit\" name=\"__answer\" value=\"" + HttpUtility.HtmlEncode(answer) + "\"/> ";
 				m_Messages += "</div>";
 			}
+			foreach (string url in client.Browsers)
+				m_Messages += "<p><a href=\"" + HttpUtility.HtmlAttributeEncode(url) + "\" target=\"_blank\">" + HttpUtility.HtmlEncode(url) + "</a></p>";
+			client.Browsers.Clear();
 			client.Changed.Clear();
 			client.Messages.Clear();
 			client.ValidationMessages.Clear();

@@ -8,9 +8,16 @@ using Welririx.Core;
 
 namespace Welririx.UI.Web.Controls
 {
+	[ParseChildren(true), PersistChildren(false)]
 	public class Tree : WebControl, IPostBackEventHandler
 	{
+		readonly MenuCommandCollection m_RootMenu = new MenuCommandCollection();
+
 		public Tree() : base(HtmlTextWriterTag.Div) { }
+
+		/// <summary>The root node's menu as the markup lists it, when the applet gives it none.</summary>
+		[PersistenceMode(PersistenceMode.InnerProperty)]
+		public MenuCommandCollection RootMenu { get { return m_RootMenu; } }
 
 		/// <summary>The id of the root node.</summary>
 		public string RootId { get; set; }
@@ -23,6 +30,8 @@ namespace Welririx.UI.Web.Controls
 				TreeNodeWeb root = ((Page)Page).Applet.Client.Tree(ID, RootId ?? "Root");
 				if (RootText != null)
 					root.Text = RootText;
+				if (root.ContextMenu.Count == 0)
+					root.ContextMenu.AddRange(m_RootMenu);
 				return root;
 			}
 		}
