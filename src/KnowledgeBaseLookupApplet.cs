@@ -6,7 +6,6 @@ using Welririx.Core.Data.Paging;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using Welririx.Data;
 using System.Data;
 using Welririx.Core.Diagnostics;
 using Welririx.Search;

@@ -6,9 +6,13 @@ namespace Welririx.Core.Business.Statistics { }
 namespace Welririx.Core.Business.DualCalendarSupport { }
 namespace Welririx.Core.Business.DataProviders { }
 namespace Welririx.Core.Strings { }
+namespace Welririx.Core.Interfaces { }
 namespace Welririx.UI.Web.Events { }
+namespace Welririx.UI.Web.Modals { }
+namespace Welririx.UI.Web.ExtendedControls { }
 namespace Welririx.UI.Web.Controls.API { }
 namespace Welririx.CRM.Common { }
+namespace Welririx.CRM.ForwardUIControls { }
 namespace Welririx.Core.Security { }
 namespace Welririx.Core.GIS { }
 namespace Welririx.Security.Authentication { }

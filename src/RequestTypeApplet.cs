@@ -2881,7 +2881,7 @@ namespace Welririx.CRM
           }
 
           // Find the method that fills the inspection type list and invoke it.
-          Type oType = oCssis.GetType();
+          System.Type oType = oCssis.GetType();
           MethodInfo[] oMethods = oType.GetMethods();
           foreach (MethodInfo oMethodInfo in oMethods)
           {

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Text.RegularExpressions;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Data;
+using Welririx.Core.Data.Paging;
+
+namespace Welririx.CRM
+{
+	/// <summary>The kind of a knowledge-base entry (KBTYPE). The screens name the kinds each in
+	/// their own words: a document is a PDF, an HTML page a URL or web page, an image a file or
+	/// video, a text the article read in place.</summary>
+	public enum Type
+	{
+		None = 0,
+		Document = 1,
+		Html = 2,
+		Image = 3,
+		Text = 4,
+		PDF = Document,
+		URL = Html,
+		WEB = Html,
+		File = Image,
+		VIDEO = Image,
+		TEXT = Text
+	}
+
+	/// <summary>How keywords are matched: the whole phrase (ALL, ExactMatch), every word (AND), any
+	/// word (OR, AnyMatch), or none of the words (NotContain).</summary>
+	public enum SearchOptions { ALL, AND, OR, ExactMatch, AnyMatch, NotContain }
+
+	/// <summary>The knowledge base's access rights that its tree checks (ACCESSRIGHT.ACCESSID).</summary>
+	public static class SecureResource
+	{
+		public const int CREATE_CATEGORY = 17201;
+		public const int RENAME_CATEGORY = 17202;
+		public const int DELETE_CATEGORY = 17203;
+		public const int CREATE_KNOWLEDGE_BASE = 17204;
+		public const int OPEN_KNOWLEDGE_BASE = 17205;
+		public const int DELETE_KNOWLEDGE_BASE = 17206;
+	}
+
+	#region categories
+	public interface IKnowledgeBaseCategory : IComponent
+	{
+		int CategoryKey { get; set; }
+		string CategoryName { get; set; }
+		IKnowledgeBaseCategory ParentCategory { get; set; }
+		Result Clear();
+		Result SearchByName(string keyword, ref DataSet rows);
+	}
+
+	/// <summary>A folder of the knowledge base; the root category has the key 1.</summary>
+	[Table("KBCAT")]
+	public class KnowledgeBaseCategory : Component, IKnowledgeBaseCategory
+	{
+		KnowledgeBaseCategory m_Parent;
+
+		[Column("CATKEY", Key = true)]
+		public int CategoryKey { get; set; }
+
+		[Column("CATEGORY", ID = true)]
+		public string CategoryName { get; set; }
+
+		[Column("PARENT")]
+		public IKnowledgeBaseCategory ParentCategory
+		{
+			get { return m_Parent ?? (m_Parent = new KnowledgeBaseCategory { AutoLoad = false }); }
+			set { m_Parent = value as KnowledgeBaseCategory; }
+		}
+
+		/// <summary>The categories whose name holds the keyword: CATKEY, PARENT.</summary>
+		public Result SearchByName(string keyword, ref DataSet rows)
+		{
+			return Search("SELECT CATKEY, PARENT FROM KBCAT WHERE CATEGORY LIKE @kw AND CATKEY <> 1", keyword, out rows);
+		}
+	}
+
+	public interface IKnowledgeBaseCategoryCollection : IComponentCollection
+	{
+		int ParentCategory { get; set; }
+	}
+
+	public class KnowledgeBaseCategoryCollection : ComponentCollection<KnowledgeBaseCategory>, IKnowledgeBaseCategoryCollection
+	{
+		/// <summary>When set, Load finds the categories directly under this one.</summary>
+		public int ParentCategory { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("KnowledgeBaseCategory.ParentCategory", ParentCategory);
+		}
+	}
+	#endregion
+
+	#region entries
+	public interface IKnowledgeBase : IComponent
+	{
+		int KnowledgeBaseKey { get; set; }
+		string Description { get; set; }
+		Type Type { get; set; }
+		string Text { get; set; }
+		string AttachedData { get; set; }
+		IKnowledgeBaseCategory Category { get; set; }
+		Result Clear();
+		string GetFilteredDescription();
+		string GetFilteredText();
+		Result IncreaseViewCount();
+		Type GetKnowledgeBaseType(int key);
+		Result SearchKnowledgeBase(string option, string keywords, ref DataTablePager rows);
+	}
+
+	/// <summary>An entry of the knowledge base: a document, HTML page or image at a location
+	/// (AttachedData), or a text, in a category; with how often and when it was last read.</summary>
+	[Table("KB")]
+	public class KnowledgeBase : Component, IKnowledgeBase
+	{
+		KnowledgeBaseCategory m_Category;
+
+		[Column("KBKEY", Key = true)]
+		public int KnowledgeBaseKey { get; set; }
+		[Column("KBDESC")]
+		public string Description { get; set; }
+		[Column("KBTYPE")]
+		public Type Type { get; set; }
+		[Column("KBTEXT")]
+		public string Text { get; set; }
+		[Column("LOCATION")]
+		public string AttachedData { get; set; }
+		[Column("CATKEY")]
+		public IKnowledgeBaseCategory Category
+		{
+			get { return m_Category ?? (m_Category = new KnowledgeBaseCategory()); }
+			set { m_Category = value as KnowledgeBaseCategory; }
+		}
+		[Column("VIEWCOUNT")]
+		public int ViewCount { get; set; }
+		[Column("LASTVIEWED")]
+		public DateTime LastViewed { get; set; }
+
+		/// <summary>The description as it is shown: without script.</summary>
+		public string GetFilteredDescription()
+		{
+			return Filter(Description);
+		}
+
+		/// <summary>The text as it is shown: without script.</summary>
+		public string GetFilteredText()
+		{
+			return Filter(Text);
+		}
+
+		static string Filter(string html)
+		{
+			return Regex.Replace(html ?? "", @"<script\b.*?</script\s*>", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+		}
+
+		/// <summary>Counts one more reading of the entry, now.</summary>
+		public Result IncreaseViewCount()
+		{
+			ViewCount++;
+			LastViewed = DateTime.Now;
+			return Update();
+		}
+
+		/// <summary>The kind of the entry of that key; None when there is none.</summary>
+		public Type GetKnowledgeBaseType(int key)
+		{
+			Dictionary<string, object> parameters = new Dictionary<string, object>();
+			parameters["@key"] = key;
+			return (Type)Converter.CastToInt(Provider.Scalar("SELECT KBTYPE FROM KB WHERE KBKEY = @key", parameters));
+		}
+
+		/// <summary>The entries whose description matches the keywords as the option says (ALL: the
+		/// phrase, AND: every word, OR: any word), with their category: KBKEY, KBDESC, KBTYPE,
+		/// CATEGORY, VIEWCOUNT. No rows come back when none matches.</summary>
+		public Result SearchKnowledgeBase(string option, string keywords, ref DataTablePager rows)
+		{
+			rows = null;
+			SearchOptions match = (SearchOptions)Enum.Parse(typeof(SearchOptions), option, true);
+			string[] words = match == SearchOptions.ALL ? new[] { keywords } : keywords.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+			DBParameterCollection parameters = new DBParameterCollection();
+			List<string> conditions = new List<string>();
+			foreach (string word in words)
+			{
+				parameters["@w" + conditions.Count] = "%" + word + "%";
+				conditions.Add("KB.KBDESC LIKE @w" + conditions.Count);
+			}
+			string sql = "SELECT KB.KBKEY, KB.KBDESC, KB.KBTYPE, KBCAT.CATEGORY, KB.VIEWCOUNT FROM KB LEFT JOIN KBCAT ON KBCAT.CATKEY = KB.CATKEY" +
+				(conditions.Count > 0 ? " WHERE " + string.Join(match == SearchOptions.OR ? " OR " : " AND ", conditions.ToArray()) : "") + " ORDER BY KB.KBDESC";
+			DataSet found = null;
+			Result result = DataServices.ExecSQL(Provider, sql, parameters, ref found);
+			if (!result.IsSuccess || found.Tables[0].Rows.Count == 0)
+				return result.IsSuccess ? Result.NoDataFound : result;
+			rows = new DataTablePager(found.Tables[0]);
+			return result;
+		}
+	}
+
+	public interface IKnowledgeBaseCollection : IComponentCollection
+	{
+		int Category { get; set; }
+		Result GetCategoryMembers(string category);
+	}
+
+	public class KnowledgeBaseCollection : ComponentCollection<KnowledgeBase>, IKnowledgeBaseCollection
+	{
+		/// <summary>When set, Load finds the entries of this category.</summary>
+		public int Category { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("KnowledgeBase.Category", Category);
+		}
+
+		/// <summary>Loads the entries of the category of that key; of the root (1) for a key of 1
+		/// or less, or for none ("Root").</summary>
+		public Result GetCategoryMembers(string category)
+		{
+			Category = Math.Max(Converter.CastToInt(category), 1);
+			return Load();
+		}
+	}
+	#endregion
+}
