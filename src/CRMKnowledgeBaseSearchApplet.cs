@@ -61,9 +61,9 @@ public class CRMKnowledgeBaseSearchApplet : Welririx.Search.SearchApplet
 			*/
 			const string SeperatorChar = " ,";
 			char[] seperator = SeperatorChar.ToCharArray();
-			// A space or a comma separates keywords. Consecutive separators produce empty entries,
-			// so "a, b" gives "a", "", "b"; for Any, an empty entry becomes "%%".
-			string[] keyWords = Converter.CastToString(keywordValue).Split(seperator, 1000);
+			// A space or a comma separates keywords. The empty entries of consecutive separators are
+			// dropped, so "a, b" gives "a", "b".
+			string[] keyWords = Converter.CastToString(keywordValue).Split(seperator, 1000, StringSplitOptions.RemoveEmptyEntries);
 
 			if (options != null)
 			{
@@ -84,20 +84,20 @@ public class CRMKnowledgeBaseSearchApplet : Welririx.Search.SearchApplet
 					{
 						if (opt.Equals(SearchOptions.AnyMatch))
 						{
-							dbOpCollectionKeyWords.Add(new IDOperativeByCommonID(Module, Table + ".Description", ComparisonOperator.Contains, "%"+keyWord+"%"));
+							dbNotOpCollectionSearch.Add(new IDOperativeByCommonID(Module, Table + ".Description", ComparisonOperator.Contains, "%"+keyWord+"%"));
 						}
 						else if (opt.Equals(SearchOptions.NotContain))
 						{
-							dbNotOpCollectionSearch.Add(new IDOperativeByCommonID(Module, Table + ".Description", ComparisonOperator.Contains, "%"+keyWord+"%"));
+							dbNotOpCollectionSearch.Add(new IDOperativeByCommonID(Module, Table + ".Description", ComparisonOperator.NotContains, "%"+keyWord+"%"));
 						}
 					}
 
-					if (opt == SearchOptions.NotContain)
+					if (opt == SearchOptions.NotContain || opt == SearchOptions.AnyMatch)
 					{
-						// The excluded-word conditions are nested as a single group and added with
-						// the outer connector And. If no option is selected, no keyword conditions
-						// are added.
-						dbOpCollectionKeyWords.Add(new IDOpNestCollection(dbNotOpCollectionSearch, Concatinator.Or, Concatinator.And));
+						// The word conditions are nested as a single group, joined with Or for Any
+						// and with And for the excluded words, and added with the outer connector
+						// And. If no option is selected, no keyword conditions are added.
+						dbOpCollectionKeyWords.Add(new IDOpNestCollection(dbNotOpCollectionSearch, opt == SearchOptions.AnyMatch ? Concatinator.Or : Concatinator.And, Concatinator.And));
 					}
 				}
 			}

@@ -122,8 +122,8 @@ namespace Welririx.CRM
 				res = knowledgeBase.SearchKnowledgeBase(option, keywords.Trim(), ref pager);
 
 				// A pager means there are results, and they are paged into the grid state. Without
-				// a pager, LoadGridData is called with null, which leaves the grid unchanged and
-				// returns Success.
+				// a pager (no results), LoadGridData is given an empty table, so the grid shows no
+				// rows.
 				if (pager != null)
 				{
 					GridState gridState = GetControlValContaining<GridState>(m_KB_GRID_ID);
@@ -134,7 +134,7 @@ namespace Welririx.CRM
 					}
 				}
 				else{
-					res = LoadGridData(m_KB_GRID_ID, null);
+					res = LoadGridData(m_KB_GRID_ID, new System.Data.DataTable());
 				}
 			}
 			else

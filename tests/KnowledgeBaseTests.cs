@@ -1,0 +1,325 @@
+using System.Linq;
+using Welririx.Search;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Welririx.CRM.Tests
+{
+	/// <summary>The knowledge base: built on its tree, an entry edited by key, searched and read.</summary>
+	public class KnowledgeBaseTests : IClassFixture<FreshDatabase>
+	{
+		readonly FreshDatabase m_Database;
+
+		public KnowledgeBaseTests(FreshDatabase database)
+		{
+			m_Database = database;
+		}
+
+		VisualApplet OpenTree()
+		{
+			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.KnowledgeBaseApplet");
+			Assert.True(applet.Open().IsSuccess);
+			Assert.Equal("~/KnowledgeBaseTree.aspx", applet.ViewPage);
+			Assert.True(applet.LoadPage().IsSuccess);
+			return applet;
+		}
+
+		/// <summary>Runs a node's menu entry, as the tree does.</summary>
+		static Core.Result OnNode(VisualApplet applet, string nodeId, string rule)
+		{
+			applet.Client.Values["trKBGroups"] = new TreeSelectionState(nodeId);
+			return applet.RunRule("trKBGroups", rule);
+		}
+
+		static TreeNodeWeb Node(VisualApplet applet, string text)
+		{
+			return Flatten(applet.Client.Tree("trKBGroups")).FirstOrDefault(node => node.Text == text);
+		}
+
+		static System.Collections.Generic.IEnumerable<TreeNodeWeb> Flatten(TreeNodeWeb node)
+		{
+			return new[] { node }.Concat(node.Children.SelectMany(Flatten));
+		}
+
+		/// <summary>Saves a category made (or renamed) on a node through its dialog.</summary>
+		static string SaveCategory(VisualApplet applet, string nodeId, string rule, string name)
+		{
+			Assert.True(OnNode(applet, nodeId, rule).IsSuccess);
+			Assert.Equal("~/KnowledgeBaseCategoryDef.aspx", applet.ViewPage);
+			((IKnowledgeBaseCategory)applet.CompList.GetByID("KnowledgeBaseCategory")).CategoryName = name;
+			Assert.True(applet.RunRule("button1", "OnSaveCategory").IsSuccess);
+			TreeNodeWeb node = applet.ViewPage == "~/KnowledgeBaseTree.aspx" ? Node(applet, name) : null;
+			return node == null ? null : node.ID;
+		}
+
+		/// <summary>Makes an entry in a category through the entry dialog: a text, or a location.</summary>
+		static string AddEntry(VisualApplet applet, string categoryId, string description, Type type, string data)
+		{
+			Assert.True(OnNode(applet, categoryId, "OnCreateNewKB").IsSuccess);
+			Assert.Equal("~/KnowledgeBaseSetup.aspx", applet.ViewPage);
+			Assert.True(applet.LoadPage().IsSuccess);
+			Assert.Equal(Type.Document, System.Enum.Parse(typeof(Type), (string)applet.Client.Values["ddbKBType"]));
+			IKnowledgeBase entry = (IKnowledgeBase)applet.CompList.GetByID("KnowledgeBase");
+			entry.Description = description;
+			entry.Type = type;
+			Assert.True(applet.RunRule("ddbKBType", "OnTypeChange").IsSuccess);
+			if (type == Type.Text)
+				entry.Text = data;
+			else
+			{
+				applet.Client.Values["ebLocation"] = data;
+				Assert.True(applet.RunRule("ebLocation", "OnValidateLocation").IsSuccess);
+				entry.AttachedData = (string)applet.Client.Values["ebLocation"];
+			}
+			Assert.True(applet.RunRule("button1", "OnSaveKnowledgeBase").IsSuccess);
+			TreeNodeWeb node = applet.ViewPage == "~/KnowledgeBaseTree.aspx" ? Node(applet, description) : null;
+			return node == null ? null : node.ID;
+		}
+
+		static bool Shown(VisualApplet applet, string id)
+		{
+			object visible = applet.Client.Attributes(id)["visible"];
+			return visible is bool && (bool)visible;
+		}
+
+		/// <summary>An entry made straight in the table, in a category made on the tree.</summary>
+		int NewEntry(string category, string description, Type type, string data)
+		{
+			Core.Users.User user = m_Database.NewSession().User;
+			KnowledgeBaseCategory folder = new KnowledgeBaseCategory { CurrentUser = user, CategoryName = category };
+			if (!folder.LoadByID().IsSuccess || !folder.IsLoaded)
+			{
+				folder.ParentCategory.CategoryKey = 1;
+				Assert.True(folder.Add().IsSuccess);
+			}
+			KnowledgeBase entry = new KnowledgeBase { CurrentUser = user, Description = description, Type = type };
+			entry.Category.CategoryKey = folder.CategoryKey;
+			if (type == Type.Text)
+				entry.Text = data;
+			else
+				entry.AttachedData = data;
+			Assert.True(entry.Add().IsSuccess);
+			return entry.KnowledgeBaseKey;
+		}
+
+		static string[] Rows(VisualApplet applet, string gridId, string column)
+		{
+			GridState grid = (GridState)applet.Client.Values[gridId];
+			return grid.Data == null ? new string[0] : Enumerable.Range(0, grid.Data.Rows.Count).Select(i => System.Convert.ToString(grid.Row(i).Cells[column].Value)).OrderBy(t => t).ToArray();
+		}
+
+		[Fact]
+		public void TheKnowledgeBaseIsBuiltOnItsTree()
+		{
+			VisualApplet applet = OpenTree();
+			string roads = SaveCategory(applet, "Root", "OnAddCategory", "Roads");
+			Assert.NotNull(roads);
+			Assert.Contains(Node(applet, "Roads").ContextMenu, command => command.Rule == "OnCreateNewKB");
+			Assert.Null(SaveCategory(applet, "Root", "OnAddCategory", "Roads"));
+			Assert.Equal("Category name already exists.", applet.Client.Messages.Last());
+			applet.CloseWindow();
+			string potholes = SaveCategory(applet, roads, "OnAddCategory", "Potholes");
+			Assert.Equal(potholes, SaveCategory(applet, potholes, "OnUpdateCategory", "Pot holes"));
+
+			string manual = AddEntry(applet, potholes, "Pothole repair manual", Type.Document, @"\manuals\potholes.pdf");
+			Assert.StartsWith("TYPE_", manual);
+			Assert.True(Shown(applet, "btnOpenFile") && !Shown(applet, "htmText"));
+			string page = AddEntry(applet, potholes, "Pothole page", Type.Html, "http://roads.example/potholes");
+			Assert.True(Shown(applet, "btnOpenURL"));
+			Assert.NotNull(AddEntry(applet, potholes, "Pothole photo", Type.Image, "photos/pothole.jpg"));
+			string script = AddEntry(applet, potholes, "Pothole script", Type.Text, "Ask where the pothole is.");
+			Assert.True(Shown(applet, "htmText") && !Shown(applet, "ebLocation"));
+			Assert.Null(AddEntry(applet, roads, "POTHOLE PAGE", Type.Html, "x"));
+			Assert.Equal("The description already exists.", applet.Client.Messages.Last());
+			applet.CloseWindow();
+
+			KnowledgeBase saved = new KnowledgeBase { CurrentUser = applet.CurrentUser, KnowledgeBaseKey = int.Parse(manual.Substring(5)) };
+			Assert.True(saved.LoadByKey().IsSuccess);
+			Assert.Equal("KnowledgeBase/manuals/potholes.pdf", saved.AttachedData);
+			Assert.Equal("Pot holes", saved.Category.CategoryName);
+
+			Assert.True(OnNode(applet, script, "OnOpenKB").IsSuccess);
+			Assert.True(applet.LoadPage().IsSuccess);
+			IKnowledgeBase entry = (IKnowledgeBase)applet.CompList.GetByID("KnowledgeBase");
+			Assert.Equal("Ask where the pothole is.", entry.Text);
+			entry.Description = "Pothole call script";
+			Assert.True(applet.RunRule("button1", "OnSaveKnowledgeBase").IsSuccess);
+			Assert.NotNull(Node(applet, "Pothole call script"));
+
+			Assert.True(OnNode(applet, potholes, "OnDeleteCategory").IsSuccess);
+			Assert.Equal("Remove the children nodes before deleting this category.", applet.Client.Messages.Last());
+			Assert.True(OnNode(applet, page, "OnDeleteKB").IsSuccess);
+			Assert.Null(Node(applet, "Pothole page"));
+
+			VisualApplet search = OpenTree();
+			search.Client.Values["ebSearchContent"] = "script";
+			Assert.True(search.RunRule("button1", "OnSearch").IsSuccess);
+			Assert.NotNull(Node(search, "Pothole call script"));
+			Assert.Null(Node(search, "Pothole photo"));
+		}
+
+		[Fact]
+		public void AnEntryIsEditedByItsKey()
+		{
+			int key = NewEntry("Water", "Hydrant map", Type.Html, "http://water.example/hydrants");
+			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.KnowledgeBaseSetupApplet");
+			Assert.True(applet.Open(key.ToString()).IsSuccess);
+			applet.VContext.Page = applet.Page;
+			Assert.Equal("~/KnowledgeBaseSetup.aspx", applet.ViewPage);
+			Assert.True(applet.LoadPage().IsSuccess);
+			Assert.True(Shown(applet, "btnOpenURL") && !Shown(applet, "btnOpenFile"));
+			IKnowledgeBase entry = (IKnowledgeBase)applet.CompList.GetByID("KnowledgeBase");
+			Assert.Equal("Water", entry.Category.CategoryName);
+
+			entry.Type = Type.Document;
+			Assert.True(applet.RunRule("ddbKBType", "OnTypeChange").IsSuccess);
+			Assert.True(Shown(applet, "btnOpenFile") && !Shown(applet, "btnOpenURL"));
+			applet.Client.Values["ebLocation"] = @"/maps\hydrants.pdf";
+			Assert.True(applet.RunRule("ebLocation", "OnValidateLocation").IsSuccess);
+			entry.AttachedData = (string)applet.Client.Values["ebLocation"];
+			Assert.True(applet.RunRule("btnOpenFile", "OnOpenLocation").IsSuccess);
+			Assert.Equal("KnowledgeBase/maps/hydrants.pdf", applet.Client.Browsers.Last());
+			entry.Description = "Hydrant map (PDF)";
+			Assert.True(applet.RunRule("button1", "OnSaveKnowledgeBase").IsSuccess);
+			Assert.True(applet.IsClosed);
+
+			KnowledgeBase saved = new KnowledgeBase { CurrentUser = applet.CurrentUser, KnowledgeBaseKey = key };
+			Assert.True(saved.LoadByKey().IsSuccess);
+			Assert.Equal("Hydrant map (PDF)", saved.Description);
+			Assert.Equal(Type.Document, saved.Type);
+			Assert.Equal("KnowledgeBase/maps/hydrants.pdf", saved.AttachedData);
+		}
+
+		[Fact]
+		public void ArticlesAreSearchedAndReadWithTheirViewsCounted()
+		{
+			int outage = NewEntry("Lights", "Street light out", Type.Text, "Ask for the pole number.<script>alert(1)</script>");
+			int schedule = NewEntry("Lights", "Street light schedule", Type.Document, "KnowledgeBase/lights.pdf");
+			NewEntry("Lights", "Lamp post knocked down", Type.Image, "KnowledgeBase/lamp.jpg");
+			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.SearchKnowledgeBaseApplet");
+			Assert.True(applet.Open().IsSuccess);
+			applet.VContext.Page = applet.Page;
+			Assert.Equal("~/SearchKnowledgeBase.aspx", applet.ViewPage);
+			Assert.True(applet.LoadPage().IsSuccess);
+			applet.Client.Values["gdKnowledgeBase"] = new GridState("gdKnowledgeBase", null) { KeyColumn = "KBKEY" };
+
+			applet.Client.Values["ddbOptions"] = "AND";
+			applet.Client.Values["ebKeywords"] = "light street";
+			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
+			Assert.Equal(new[] { "Street light out", "Street light schedule" }, Rows(applet, "gdKnowledgeBase", "KBDESC"));
+			applet.Client.Values["ddbOptions"] = "OR";
+			applet.Client.Values["ebKeywords"] = "lamp, schedule";
+			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
+			Assert.Equal(new[] { "Lamp post knocked down", "Street light schedule" }, Rows(applet, "gdKnowledgeBase", "KBDESC"));
+			applet.Client.Values["ddbOptions"] = "ALL";
+			applet.Client.Values["ebKeywords"] = "light out";
+			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
+			Assert.Equal(new[] { "Street light out" }, Rows(applet, "gdKnowledgeBase", "KBDESC"));
+
+			((GridState)applet.Client.Values["gdKnowledgeBase"]).Select(0);
+			Assert.True(applet.RunRule("btnSelect", "OnKBSelection").IsSuccess);
+			Assert.Equal("~/KnowledgeBaseText.aspx", applet.ViewPage);
+			Assert.Equal("Ask for the pole number.", ((IKnowledgeBase)applet.CompList.GetByID("KnowledgeBase")).Text);
+			Assert.True(applet.CloseWindow().IsSuccess);
+			Assert.True(applet.RunRule("btnSelect", "OnKBSelection").IsSuccess);
+			KnowledgeBase read = new KnowledgeBase { CurrentUser = applet.CurrentUser, KnowledgeBaseKey = outage };
+			Assert.True(read.LoadByKey().IsSuccess);
+			Assert.Equal(2, read.ViewCount);
+			Assert.True(applet.CloseWindow().IsSuccess);
+
+			applet.Client.Values["ebKeywords"] = "schedule";
+			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
+			((GridState)applet.Client.Values["gdKnowledgeBase"]).SelectedRows.Clear();
+			((GridState)applet.Client.Values["gdKnowledgeBase"]).Select(0);
+			Assert.True(applet.RunRule("btnSelect", "OnKBSelection").IsSuccess);
+			Assert.Equal("KnowledgeBase/lights.pdf", applet.Client.Browsers.Last());
+			Assert.Equal("~/SearchKnowledgeBase.aspx", applet.ViewPage);
+
+			applet.Client.Values["ebKeywords"] = "snow";
+			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
+			Assert.Empty(Rows(applet, "gdKnowledgeBase", "KBDESC"));
+		}
+
+		/// <summary>A search applet's page as its markup sets it up: the search control's grid.</summary>
+		SearchApplet OpenSearch(string moniker, params GridColumn[] columns)
+		{
+			SearchApplet applet = (SearchApplet)m_Database.NewSession().Create(moniker);
+			Assert.True(applet.Open().IsSuccess);
+			Assert.Equal("~/CustomSearch.aspx", applet.ViewPage);
+			GridState grid = new GridState("gdKnowledgeBase", null) { KeyColumn = "KnowledgeBase.KnowledgeBaseKey", Prefix = "CRM" };
+			grid.Columns.Add(new GridColumn("gcDescription", "Description", "KnowledgeBase.Description"));
+			grid.Columns.AddRange(columns);
+			applet.Client.Values["gdKnowledgeBase"] = grid;
+			applet.Client.SearchGrid = "gdKnowledgeBase";
+			applet.Client.SearchFields["ebGroup"] = new SearchField { CommonID = "KnowledgeBase.Category.CategoryName" };
+			Assert.True(applet.LoadPage().IsSuccess);
+			return applet;
+		}
+
+		[Fact]
+		public void TheSearchGridFindsByTypePickedInItsPopupAndByKeywords()
+		{
+			NewEntry("Parks", "Tree fell on path", Type.Text, "Ask which path.");
+			NewEntry("Parks", "Tree planting guide", Type.Document, "KnowledgeBase/trees.pdf");
+			NewEntry("Parks", "Path closures", Type.Html, "http://parks.example/paths");
+			SearchApplet applet = OpenSearch("Welririx.CRM.KnowledgeBaseLookupApplet", new GridColumn("gcTypeText", "Type", null), new GridColumn("gcType", null, "KnowledgeBase.Type"));
+
+			applet.Client.Values["ebGroup"] = "Parks";
+			Assert.True(applet.RunRule("btnType", "OnOpenTypePopup").IsSuccess);
+			Assert.Equal("~/KnowledgeBaseLookupPopup.aspx", applet.ViewPage);
+			applet.Client.Values["gdType"] = new GridState("gdType", new System.Data.DataTable { Columns = { "gcType" }, Rows = { { "Document" }, { "HTML" }, { "Image" }, { "Text" } } });
+			((GridState)applet.Client.Values["gdType"]).Select(3);
+			Assert.True(applet.RunRule("btnSelect", "OnTypeSelect").IsSuccess);
+			Assert.Equal("~/CustomSearch.aspx", applet.ViewPage);
+			Assert.Equal("Text", applet.Client.Values["ebType"]);
+
+			applet.Client.Values["ddbOptions"] = "ALL";
+			applet.Client.Values["ebKeywords"] = "";
+			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			Assert.Equal(new[] { "Tree fell on path" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+			Assert.Equal("Text", Rows(applet, "gdKnowledgeBase", "gcTypeText").Single());
+
+			applet.Client.Values["ebType"] = "";
+			applet.Client.Values["ddbOptions"] = "AND";
+			applet.Client.Values["ebKeywords"] = "path tree";
+			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			Assert.Equal(new[] { "Tree fell on path" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+			applet.Client.Values["ddbOptions"] = "OR";
+			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			Assert.Equal(new[] { "Path closures", "Tree fell on path", "Tree planting guide" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+			applet.Client.Values["ddbOptions"] = "ALL";
+			applet.Client.Values["ebKeywords"] = "planting guide";
+			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			Assert.Equal(new[] { "Tree planting guide" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+		}
+
+		[Fact]
+		public void TheEmbeddedSearchMatchesExactlyAnyOrNone()
+		{
+			NewEntry("Snow", "Snow plow route", Type.Document, "KnowledgeBase/plow.pdf");
+			NewEntry("Snow", "Salt bins", Type.Html, "http://snow.example/salt");
+			NewEntry("Snow", "Icy sidewalk", Type.Text, "Ask for the address.");
+			SearchApplet applet = OpenSearch("Welririx.CRM.CRMKnowledgeBaseSearchApplet");
+			applet.Client.Values["ebGroup"] = "Snow";
+
+			applet.Client.Values["ddbOptions"] = "ExactMatch";
+			applet.Client.Values["ebKeywords"] = "salt bins";
+			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			Assert.Equal(new[] { "Salt bins" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+			applet.Client.Values["ebKeywords"] = "salt";
+			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			Assert.Empty(Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+
+			applet.Client.Values["ddbOptions"] = "AnyMatch";
+			applet.Client.Values["ebKeywords"] = "plow, salt";
+			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			Assert.Equal(new[] { "Salt bins", "Snow plow route" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+
+			applet.Client.Values["ddbOptions"] = "NotContain";
+			applet.Client.Values["ebKeywords"] = "plow, salt";
+			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			Assert.Equal(new[] { "Icy sidewalk" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+		}
+	}
+}
