@@ -24,6 +24,9 @@
 			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeDetailPagePopupApplet">Request types with a detail page</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.KnowledgeBaseApplet">Knowledge base</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.SearchKnowledgeBaseApplet">Search the knowledge base</a></li>
+			<li><form action="Applet.aspx" method="get"><input type="hidden" name="name" value="Welririx.CRM.KnowledgeBaseSetupApplet" />Edit the knowledge-base entry of key <input name="arg" size="4" /> <input type="submit" value="Open" /></form></li>
+			<li><a href="Applet.aspx?name=Welririx.CRM.KnowledgeBaseLookupApplet">Knowledge-base lookup</a>
+				(<a href="Applet.aspx?name=Welririx.CRM.CRMKnowledgeBaseSearchApplet">by exact, any or no words</a>)</li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.IntakeInstructionsApplet&amp;arg=Ask+the+caller+for+the+address.">Intake instructions (example)</a></li>
 		</ul>
 	</body>

@@ -109,6 +109,24 @@ namespace Welririx.CRM.Tests
 			return grid.Data == null ? new string[0] : Enumerable.Range(0, grid.Data.Rows.Count).Select(i => System.Convert.ToString(grid.Row(i).Cells[column].Value)).OrderBy(t => t).ToArray();
 		}
 
+		/// <summary>Searches with the option and keywords the page posts; the rows found, by a column.</summary>
+		static string[] Search(VisualApplet applet, string rule, string option, string keywords, string column)
+		{
+			applet.Client.Values["ddbOptions"] = option;
+			applet.Client.Values["ebKeywords"] = keywords;
+			Assert.True(applet.RunRule("btnSearch", rule).IsSuccess);
+			return Rows(applet, "gdKnowledgeBase", column);
+		}
+
+		/// <summary>Ticks a row of the result grid, alone, and opens it.</summary>
+		static void Open(VisualApplet applet, int row)
+		{
+			GridState grid = (GridState)applet.Client.Values["gdKnowledgeBase"];
+			grid.SelectedRows.Clear();
+			grid.Select(row);
+			Assert.True(applet.RunRule("btnSelect", "OnKBSelection").IsSuccess);
+		}
+
 		[Fact]
 		public void TheKnowledgeBaseIsBuiltOnItsTree()
 		{
@@ -151,6 +169,9 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("Remove the children nodes before deleting this category.", applet.Client.Messages.Last());
 			Assert.True(OnNode(applet, page, "OnDeleteKB").IsSuccess);
 			Assert.Null(Node(applet, "Pothole page"));
+			string bridges = SaveCategory(applet, roads, "OnAddCategory", "Bridges");
+			Assert.True(OnNode(applet, bridges, "OnDeleteCategory").IsSuccess);
+			Assert.Null(Node(applet, "Bridges"));
 
 			VisualApplet search = OpenTree();
 			search.Client.Values["ebSearchContent"] = "script";
@@ -204,41 +225,26 @@ namespace Welririx.CRM.Tests
 			Assert.True(applet.LoadPage().IsSuccess);
 			applet.Client.Values["gdKnowledgeBase"] = new GridState("gdKnowledgeBase", null) { KeyColumn = "KBKEY" };
 
-			applet.Client.Values["ddbOptions"] = "AND";
-			applet.Client.Values["ebKeywords"] = "light street";
-			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
-			Assert.Equal(new[] { "Street light out", "Street light schedule" }, Rows(applet, "gdKnowledgeBase", "KBDESC"));
-			applet.Client.Values["ddbOptions"] = "OR";
-			applet.Client.Values["ebKeywords"] = "lamp, schedule";
-			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
-			Assert.Equal(new[] { "Lamp post knocked down", "Street light schedule" }, Rows(applet, "gdKnowledgeBase", "KBDESC"));
-			applet.Client.Values["ddbOptions"] = "ALL";
-			applet.Client.Values["ebKeywords"] = "light out";
-			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
-			Assert.Equal(new[] { "Street light out" }, Rows(applet, "gdKnowledgeBase", "KBDESC"));
+			Assert.Equal(new[] { "Street light out", "Street light schedule" }, Search(applet, "OnSearchKB", "AND", "light street", "KBDESC"));
+			Assert.Equal(new[] { "Lamp post knocked down", "Street light schedule" }, Search(applet, "OnSearchKB", "OR", "lamp, schedule", "KBDESC"));
+			Assert.Equal(new[] { "Street light out" }, Search(applet, "OnSearchKB", "ALL", "light out", "KBDESC"));
 
-			((GridState)applet.Client.Values["gdKnowledgeBase"]).Select(0);
-			Assert.True(applet.RunRule("btnSelect", "OnKBSelection").IsSuccess);
+			Open(applet, 0);
 			Assert.Equal("~/KnowledgeBaseText.aspx", applet.ViewPage);
 			Assert.Equal("Ask for the pole number.", ((IKnowledgeBase)applet.CompList.GetByID("KnowledgeBase")).Text);
 			Assert.True(applet.CloseWindow().IsSuccess);
-			Assert.True(applet.RunRule("btnSelect", "OnKBSelection").IsSuccess);
+			Open(applet, 0);
 			KnowledgeBase read = new KnowledgeBase { CurrentUser = applet.CurrentUser, KnowledgeBaseKey = outage };
 			Assert.True(read.LoadByKey().IsSuccess);
 			Assert.Equal(2, read.ViewCount);
 			Assert.True(applet.CloseWindow().IsSuccess);
 
-			applet.Client.Values["ebKeywords"] = "schedule";
-			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
-			((GridState)applet.Client.Values["gdKnowledgeBase"]).SelectedRows.Clear();
-			((GridState)applet.Client.Values["gdKnowledgeBase"]).Select(0);
-			Assert.True(applet.RunRule("btnSelect", "OnKBSelection").IsSuccess);
+			Assert.Equal(new[] { "Street light schedule" }, Search(applet, "OnSearchKB", "ALL", "schedule", "KBDESC"));
+			Open(applet, 0);
 			Assert.Equal("KnowledgeBase/lights.pdf", applet.Client.Browsers.Last());
 			Assert.Equal("~/SearchKnowledgeBase.aspx", applet.ViewPage);
 
-			applet.Client.Values["ebKeywords"] = "snow";
-			Assert.True(applet.RunRule("btnSearch", "OnSearchKB").IsSuccess);
-			Assert.Empty(Rows(applet, "gdKnowledgeBase", "KBDESC"));
+			Assert.Empty(Search(applet, "OnSearchKB", "ALL", "snow", "KBDESC"));
 		}
 
 		/// <summary>A search applet's page as its markup sets it up: the search control's grid.</summary>
@@ -274,24 +280,13 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("~/CustomSearch.aspx", applet.ViewPage);
 			Assert.Equal("Text", applet.Client.Values["ebType"]);
 
-			applet.Client.Values["ddbOptions"] = "ALL";
-			applet.Client.Values["ebKeywords"] = "";
-			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
-			Assert.Equal(new[] { "Tree fell on path" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+			Assert.Equal(new[] { "Tree fell on path" }, Search(applet, "PerformSearch", "ALL", "", "KnowledgeBase.Description"));
 			Assert.Equal("Text", Rows(applet, "gdKnowledgeBase", "gcTypeText").Single());
 
 			applet.Client.Values["ebType"] = "";
-			applet.Client.Values["ddbOptions"] = "AND";
-			applet.Client.Values["ebKeywords"] = "path tree";
-			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
-			Assert.Equal(new[] { "Tree fell on path" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
-			applet.Client.Values["ddbOptions"] = "OR";
-			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
-			Assert.Equal(new[] { "Path closures", "Tree fell on path", "Tree planting guide" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
-			applet.Client.Values["ddbOptions"] = "ALL";
-			applet.Client.Values["ebKeywords"] = "planting guide";
-			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
-			Assert.Equal(new[] { "Tree planting guide" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+			Assert.Equal(new[] { "Tree fell on path" }, Search(applet, "PerformSearch", "AND", "path tree", "KnowledgeBase.Description"));
+			Assert.Equal(new[] { "Path closures", "Tree fell on path", "Tree planting guide" }, Search(applet, "PerformSearch", "OR", "path tree", "KnowledgeBase.Description"));
+			Assert.Equal(new[] { "Tree planting guide" }, Search(applet, "PerformSearch", "ALL", "planting guide", "KnowledgeBase.Description"));
 		}
 
 		[Fact]
@@ -303,23 +298,10 @@ namespace Welririx.CRM.Tests
 			SearchApplet applet = OpenSearch("Welririx.CRM.CRMKnowledgeBaseSearchApplet");
 			applet.Client.Values["ebGroup"] = "Snow";
 
-			applet.Client.Values["ddbOptions"] = "ExactMatch";
-			applet.Client.Values["ebKeywords"] = "salt bins";
-			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
-			Assert.Equal(new[] { "Salt bins" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
-			applet.Client.Values["ebKeywords"] = "salt";
-			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
-			Assert.Empty(Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
-
-			applet.Client.Values["ddbOptions"] = "AnyMatch";
-			applet.Client.Values["ebKeywords"] = "plow, salt";
-			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
-			Assert.Equal(new[] { "Salt bins", "Snow plow route" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
-
-			applet.Client.Values["ddbOptions"] = "NotContain";
-			applet.Client.Values["ebKeywords"] = "plow, salt";
-			Assert.True(applet.RunRule("btnSearch", "PerformSearch").IsSuccess);
-			Assert.Equal(new[] { "Icy sidewalk" }, Rows(applet, "gdKnowledgeBase", "KnowledgeBase.Description"));
+			Assert.Equal(new[] { "Salt bins" }, Search(applet, "PerformSearch", "ExactMatch", "salt bins", "KnowledgeBase.Description"));
+			Assert.Empty(Search(applet, "PerformSearch", "ExactMatch", "salt", "KnowledgeBase.Description"));
+			Assert.Equal(new[] { "Salt bins", "Snow plow route" }, Search(applet, "PerformSearch", "AnyMatch", "plow, salt", "KnowledgeBase.Description"));
+			Assert.Equal(new[] { "Icy sidewalk" }, Search(applet, "PerformSearch", "NotContain", "plow, salt", "KnowledgeBase.Description"));
 		}
 	}
 }
