@@ -1,5 +1,6 @@
 using System.Linq;
 using Welririx.UI.Web;
+using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.StandIns;
 using Xunit;

@@ -509,5 +509,11 @@ namespace Welririx.Core.Business
 			m_Items.Clear();
 			return Result.Success;
 		}
+
+		/// <summary>The components by id, as DictionaryEntry (id, component).</summary>
+		public IDictionaryEnumerator GetEnumerator()
+		{
+			return m_Items.GetEnumerator();
+		}
 	}
 }

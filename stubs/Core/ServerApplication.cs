@@ -20,6 +20,11 @@ namespace Welririx.Core
 
 		public static readonly LocalStrings Strings = new LocalStrings();
 
+		/// <summary>The platform's sample members, which a page imports and uses none of.</summary>
+		public static class Sample
+		{
+		}
+
 		public static readonly Welririx.Core.Configuration.UnitsOfMeasureConfig UnitsOfMeasureConfig = new Welririx.Core.Configuration.UnitsOfMeasureConfig();
 
 		/// <summary>The folder of the application.</summary>

@@ -26,6 +26,17 @@ namespace Welririx.Resources
 		[Column("INSPECTOR")]
 		public bool IsInspector { get; set; }
 		public IContact Contact { get { return new Contact { FirstName = FirstName, LastName = LastName }; } }
+
+		Employee m_Supervisor;
+		/// <summary>The employee who supervises this one.</summary>
+		[Column("SUPERVISOR")]
+		public IEmployee Supervisor { get { return m_Supervisor ?? (m_Supervisor = new Employee { AutoLoad = false }); } }
+
+		/// <summary>An employee reads as his id.</summary>
+		public override string ToString()
+		{
+			return EmployeeID;
+		}
 	}
 
 	public interface IResponsibility : IComponent

@@ -11,10 +11,16 @@ namespace Welririx.ResourcesManager.Scheduling
 	/// <summary>A resource booked for a request from a start to a completion time.</summary>
 	public abstract class Schedule : Component
 	{
+		IComponent m_Request;
+
 		[Column("SCHEDKEY", Key = true)]
 		public int ScheduleKey { get; set; }
+		/// <summary>The CRM module's service request the booking is for.</summary>
 		[Column("SERVNO")]
-		public int ServiceRequestNumber { get; set; }
+		public IComponent ServiceRequestNumber
+		{
+			get { return m_Request ?? (m_Request = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
+		}
 		[Column("STARTDATE")]
 		public DateTime ScheduledStartDateTime { get; set; }
 		[Column("COMPDATE")]
@@ -33,6 +39,10 @@ namespace Welririx.ResourcesManager.Scheduling
 	public interface IEmployeeSchedule : ISchedule
 	{
 		Welririx.Resources.IEmployee Employee { get; }
+		/// <summary>The CRM module's IServiceRequest, which this assembly cannot name.</summary>
+		dynamic ServiceRequestNumber { get; }
+		/// <summary>The work order the booking is for, if any.</summary>
+		Welririx.WorkManagement.IWorkOrder WorkOrder { get; }
 	}
 
 	public interface IFleetEquipmentSchedule : ISchedule { }
@@ -43,8 +53,12 @@ namespace Welririx.ResourcesManager.Scheduling
 	public class EmployeeSchedule : Schedule, IEmployeeSchedule
 	{
 		readonly Welririx.Resources.Employee m_Employee = new Welririx.Resources.Employee();
+		readonly Welririx.WorkManagement.WorkOrder m_WorkOrder = new Welririx.WorkManagement.WorkOrder();
 		[Column("EMPID")]
 		public Welririx.Resources.IEmployee Employee { get { return m_Employee; } }
+		dynamic IEmployeeSchedule.ServiceRequestNumber { get { return ServiceRequestNumber; } }
+		/// <summary>Bookings are made for requests here, none for a work order.</summary>
+		public Welririx.WorkManagement.IWorkOrder WorkOrder { get { return m_WorkOrder; } }
 	}
 
 	/// <summary>An equipment unit or vehicle booked by its id.</summary>

@@ -8,7 +8,7 @@ using Mono.Data.Sqlite;
 
 namespace Welririx.Core.Data
 {
-	public enum PlatformVendor { SqlServer, Oracle, SQLite, MySql }
+	public enum PlatformVendor { SqlServer, Oracle, SQLite, MySql, Sybase }
 
 	public class CDBProvider
 	{

@@ -15,25 +15,73 @@ namespace Welririx.Core.AccessControl
 
 namespace Welririx.Core.Prefs
 {
-	/// <summary>A user's preferences by a path of names; kept for the session.</summary>
+	/// <summary>A user's preferences by a path of names, kept in USERPREF: a value is read when
+	/// first asked for, and the values set are written by Save.</summary>
 	public class ObjectPreferences
 	{
 		readonly System.Collections.Generic.Dictionary<string, object> m_Values = new System.Collections.Generic.Dictionary<string, object>();
+		readonly System.Collections.Generic.List<string> m_Changed = new System.Collections.Generic.List<string>();
+		readonly Welririx.Core.Users.User m_User;
+
+		public ObjectPreferences(Welririx.Core.Users.User user)
+		{
+			m_User = user;
+		}
 
 		public object Get(params string[] path)
 		{
 			return this[path];
 		}
 
-		public object this[string[] path]
+		public object this[params string[] path]
 		{
-			get { object value; return m_Values.TryGetValue(string.Join("/", path), out value) ? value : null; }
-			set { m_Values[string.Join("/", path)] = value; }
+			get
+			{
+				string key = string.Join("/", path);
+				object value;
+				if (!m_Values.TryGetValue(key, out value))
+					m_Values[key] = value = Read(key);
+				return value;
+			}
+			set
+			{
+				string key = string.Join("/", path);
+				m_Values[key] = value;
+				if (!m_Changed.Contains(key))
+					m_Changed.Add(key);
+			}
+		}
+
+		/// <summary>The saved value of a path, of the type it was saved as; null when none is saved.</summary>
+		object Read(string key)
+		{
+			System.Data.DataTable rows = m_User.GetProvider().Select("SELECT PREFTYPE, PREFVALUE FROM USERPREF WHERE EMPID = @user AND PREFPATH = @path", Parameters(key, null));
+			if (rows.Rows.Count == 0 || rows.Rows[0][1] is System.DBNull)
+				return null;
+			return System.Convert.ChangeType(rows.Rows[0][1], System.Type.GetType((string)rows.Rows[0][0]), System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public Result Save()
 		{
+			foreach (string key in m_Changed)
+			{
+				object value = m_Values[key];
+				System.Collections.Generic.Dictionary<string, object> parameters = Parameters(key, value);
+				m_User.GetProvider().Execute("DELETE FROM USERPREF WHERE EMPID = @user AND PREFPATH = @path", parameters);
+				m_User.GetProvider().Execute("INSERT INTO USERPREF (EMPID, PREFPATH, PREFTYPE, PREFVALUE) VALUES (@user, @path, @type, @value)", parameters);
+			}
+			m_Changed.Clear();
 			return Result.Success;
+		}
+
+		System.Collections.Generic.Dictionary<string, object> Parameters(string key, object value)
+		{
+			System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
+			parameters["@user"] = m_User.Name;
+			parameters["@path"] = key;
+			parameters["@type"] = value == null ? null : value.GetType().FullName;
+			parameters["@value"] = value == null ? null : System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+			return parameters;
 		}
 	}
 }
@@ -69,10 +117,10 @@ namespace Welririx.Core.Users
 			return System.Convert.ToInt32(GetProvider().Scalar("SELECT COUNT(*) FROM ACCESSRIGHT WHERE EMPID = @user AND ACCESSID = @id", parameters)) > 0;
 		}
 
-		readonly Welririx.Core.Prefs.ObjectPreferences m_Preferences = new Welririx.Core.Prefs.ObjectPreferences();
+		Welririx.Core.Prefs.ObjectPreferences m_Preferences;
 
 		/// <summary>The user's preferences, by a path of names.</summary>
-		public Welririx.Core.Prefs.ObjectPreferences Preferences { get { return m_Preferences; } }
+		public Welririx.Core.Prefs.ObjectPreferences Preferences { get { return m_Preferences ?? (m_Preferences = new Welririx.Core.Prefs.ObjectPreferences(this)); } }
 
 		/// <summary>A transaction on the user's provider, for work on several components.</summary>
 		public Result BeginTransaction(string name) { return GetProvider().BeginTransaction(name); }

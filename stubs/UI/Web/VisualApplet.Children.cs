@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Welririx.Core;
+using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
 
 namespace Welririx.UI.Web

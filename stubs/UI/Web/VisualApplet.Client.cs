@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Web.UI;
 using Welririx.Core;
 using Welririx.Core.Business;
+using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
 
 namespace Welririx.UI.Web
@@ -325,9 +326,9 @@ namespace Welririx.UI.Web
 			return OpenMessageBox(e.Message);
 		}
 
-		public void SetValidationMessage(string id, string message)
+		public Result SetValidationMessage(string id, string message)
 		{
-			m_Client.AddCommand(new CmdSetValidationMsg(id, message));
+			return m_Client.AddCommand(new CmdSetValidationMsg(id, message));
 		}
 
 		/// <summary>False when a control that the markup marks Required="true" is empty.</summary>

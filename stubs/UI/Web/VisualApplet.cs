@@ -7,11 +7,15 @@ using System.Reflection;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Users;
+using Welririx.UI.Web.Events;
+
+namespace Welririx.UI.Web.Events
+{
+	public delegate Result EventDelegate(params object[] args);
+}
 
 namespace Welririx.UI.Web
 {
-	public delegate Result EventDelegate(params object[] args);
-
 	public abstract partial class VisualApplet
 	{
 		readonly Hashtable m_State = new Hashtable();
@@ -33,6 +37,8 @@ namespace Welririx.UI.Web
 		protected virtual Result SetDefaultValues() { return Result.Success; }
 		protected virtual Result InitialLoad() { return Result.Success; }
 		protected virtual void CleanUpStateSettings() { }
+		/// <summary>Lets go of what the applet holds; it holds nothing outside its state here.</summary>
+		public virtual Result CleanUp() { return Result.Success; }
 
 		public virtual Result InitView() { return SetViewPage(PageUrl); }
 		public virtual Result InitView(object arg) { return InitView(); }
@@ -58,6 +64,12 @@ namespace Welririx.UI.Web
 			if (component is IComponent)
 				((IComponent)component).CurrentUser = CurrentUser;
 			return component;
+		}
+
+		/// <summary>Adds a component to the list under an id, in place of one of that id.</summary>
+		public Result AddComponent(IComponent component, string id)
+		{
+			return CompList.Add(component, id);
 		}
 
 		public IComponent NewComponent(string moniker, User user)

@@ -10,7 +10,7 @@ using Welririx.Core;
 
 namespace Welririx.UI.Web.Controls
 {
-	public enum DataType { Text, Number, Date, DateTime, Money, Boolean }
+	public enum DataType { Text, Number, Date, DateTime, Money, Boolean, Int = Number, Integer = Number, Numeric = Number, Char = Text, s = Text }
 
 	public class GridColumn
 	{
@@ -26,6 +26,12 @@ namespace Welririx.UI.Web.Controls
 		public string Moniker { get; set; }
 		public string SourceMoniker { get; set; }
 		public string SourceMode { get; set; }
+		/// <summary>Hides the column for good.</summary>
+		public bool HideAlways { get { return !Visible; } set { Visible = !value; } }
+		/// <summary>Shows an empty cell for a null value; the grid does so anyway.</summary>
+		public bool ConvertNullRecs { get; set; }
+		/// <summary>Leaves the column out of the grid's unique row id; rows are told apart by key here.</summary>
+		public bool ExcludeFromUniqueId { get; set; }
 
 		public GridColumn() { }
 
@@ -39,6 +45,8 @@ namespace Welririx.UI.Web.Controls
 
 	public class GridColumnCollection : List<GridColumn>
 	{
+		/// <summary>The column of that id, null when there is none.</summary>
+		public GridColumn this[string id] { get { return Find(delegate(GridColumn column) { return column.ID == id; }); } }
 	}
 
 	/// <summary>A grid: it shows its GridState, kept in its applet's ClientPage, with a box to tick
@@ -252,9 +260,10 @@ namespace Welririx.UI.Web.Controls
 			return gridRow;
 		}
 
-		public void ClearColumns()
+		public Result ClearColumns()
 		{
 			Columns.Clear();
+			return Result.Success;
 		}
 
 		public void AddColumn(GridColumn column)
