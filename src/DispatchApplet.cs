@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using Welririx.Core;
 using Welririx.Core.Business;
-using Welririx.Core.Context;
+using static Welririx.Core.Context;
 using Welririx.Core.Data;
 using Welririx.Core.Data.Paging;
 using Welririx.Core.Prefs;

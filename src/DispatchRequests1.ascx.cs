@@ -7,14 +7,14 @@ namespace Welririx.CRM
     using System.Web.SessionState;
     using System.Web.Security;
     using Welririx.UI.Web.Controls;
-    using Welririx.Core.ServerApplication;
+    using static Welririx.Core.ServerApplication;
     using Welririx.Action;
     using Welririx.Util;
     using Welririx.Core.Business.BusinessObject;
     using Welririx.Core.Business.BusinessRule;
     using Welririx.Core;
     using Welririx.Workflow;
-    using Welririx.Core.ServerApplication.Sample;
+    using static Welririx.Core.ServerApplication.Sample;
 	using Welririx.Metadata.Business;
     using Welririx.Core.BusinessContract;
     using Welririx.Core.Metadata;

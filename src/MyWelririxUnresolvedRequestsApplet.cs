@@ -191,7 +191,7 @@ namespace Welririx.CRM
                 else if (action == "Link")
                 {
                     int iLinkSrv = Converter.CastToInt(objParams[1]);
-                    rslt = cptServReq.LinkServiceRequest(arrSRNum, iLinkSrv, out sRepair);
+                    rslt = cptServReq.LinkServiceRequest(arrSRNum, iLinkSrv, ref sRepair);
                 }
 
                 // A non-empty sRepair, which only the link action sets, is shown as a message even

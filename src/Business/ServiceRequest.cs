@@ -8,6 +8,7 @@ using Welririx.Core.Data;
 using Welririx.GISLib;
 using Welririx.Property;
 using Welririx.Resources;
+using Welririx.ResourcesManager.Scheduling;
 
 namespace Welririx.CRM
 {
@@ -41,7 +42,7 @@ namespace Welririx.CRM
 		DateTime ScheduledDueDateTime { get; set; }
 		DateTime StartDateTime { get; set; }
 		DateTime InspectedDateTime { get; set; }
-		DateTime InspStartDueDateTime { get; set; }
+		DateTime InspectionStartDueDateTime { get; set; }
 		DateTime InspCompDueDateTime { get; set; }
 		DateTime ResolutionDueDateTime { get; set; }
 		DateTime ResolvedDateTime { get; set; }
@@ -83,6 +84,11 @@ namespace Welririx.CRM
 		bool CheckFleetSchedule(DateTime start, DateTime end);
 		bool CheckPlantEquipSchedule(DateTime start, DateTime end);
 		bool CheckVehicleSchedule(DateTime start, DateTime end);
+		/// <summary>The scheduled end of the inspection: the end of the request's schedule.</summary>
+		DateTime ScheduledInspCompDateTime { get; }
+		Result AssignInspector(System.Collections.IEnumerable requestNumbers, string inspector, DateTime scheduledOn);
+		Result ChangeResponsibility(System.Collections.IEnumerable requestNumbers, string responsibility);
+		Result ChangePriority(System.Collections.IEnumerable requestNumbers, string priority);
 	}
 
 	[Table("CUSTPROB")]
@@ -164,7 +170,7 @@ namespace Welririx.CRM
 		[Column("INSPDATE")]
 		public DateTime InspectedDateTime { get; set; }
 		[Column("INSPSTARTDUE")]
-		public DateTime InspStartDueDateTime { get; set; }
+		public DateTime InspectionStartDueDateTime { get; set; }
 		[Column("INSPCOMPDUE")]
 		public DateTime InspCompDueDateTime { get; set; }
 		[Column("RESDUEDATE")]
@@ -334,7 +340,7 @@ namespace Welririx.CRM
 			RequestType.CalculateScheduleDueDate(start, out due);
 			ScheduledDueDateTime = due;
 			RequestType.CalculateInspStartDueDate(start, out due);
-			InspStartDueDateTime = due;
+			InspectionStartDueDateTime = due;
 			RequestType.CalculateInspCompDueDate(start, out due);
 			InspCompDueDateTime = due;
 			RequestType.CalculateResolveDueDate(start, out due);
@@ -401,6 +407,75 @@ namespace Welririx.CRM
 		public bool CheckFleetSchedule(DateTime start, DateTime end) { return false; }
 		public bool CheckPlantEquipSchedule(DateTime start, DateTime end) { return false; }
 		public bool CheckVehicleSchedule(DateTime start, DateTime end) { return false; }
+
+		#region dispatch: the changes the dispatch and to-do lists make to the ticked requests
+		public DateTime ScheduledInspCompDateTime { get { return ScheduledDueDateTime; } }
+
+		/// <summary>Hands each request to the inspector for the date (DateTime.MinValue: none); an
+		/// empty inspector unassigns it. The earlier inspector's bookings for the request give way
+		/// to a booking of the new inspector on that date.</summary>
+		public Result AssignInspector(System.Collections.IEnumerable requestNumbers, string inspector, DateTime scheduledOn)
+		{
+			return ChangeEach(requestNumbers, delegate(ServiceRequest request)
+			{
+				EmployeeScheduleCollection bookings = new EmployeeScheduleCollection { CurrentUser = CurrentUser, ServiceRequestNumber = request.ServiceRequestNumber, Employee = request.Inspector.EmployeeID };
+				Result result = string.IsNullOrEmpty(bookings.Employee) ? Result.Success : bookings.Load();
+				if (result.IsSuccess)
+					result = bookings.Delete();
+				request.Inspector.EmployeeID = inspector ?? "";
+				request.IsAssigned = !string.IsNullOrEmpty(inspector);
+				request.ScheduledStartDateTime = scheduledOn;
+				if (result.IsSuccess && request.IsAssigned && scheduledOn != DateTime.MinValue)
+				{
+					EmployeeSchedule booking = new EmployeeSchedule { CurrentUser = CurrentUser, ScheduledStartDateTime = scheduledOn, ScheduledCompletionDateTime = scheduledOn };
+					booking.Employee.EmployeeID = inspector;
+					booking.ServiceRequestNumber.PrimaryKey = request.ServiceRequestNumber;
+					result = booking.Add();
+				}
+				return result;
+			});
+		}
+
+		/// <summary>Gives each request to the responsibility of that code.</summary>
+		public Result ChangeResponsibility(System.Collections.IEnumerable requestNumbers, string responsibility)
+		{
+			return ChangeEach(requestNumbers, delegate(ServiceRequest request)
+			{
+				request.Responsibility.Code = responsibility;
+				return Result.Success;
+			});
+		}
+
+		/// <summary>Gives each request the priority of that code.</summary>
+		public Result ChangePriority(System.Collections.IEnumerable requestNumbers, string priority)
+		{
+			return ChangeEach(requestNumbers, delegate(ServiceRequest request)
+			{
+				request.Priority.Code = priority;
+				return Result.Success;
+			});
+		}
+
+		/// <summary>Loads each request of the list, changes it and saves it, all in one transaction.</summary>
+		Result ChangeEach(System.Collections.IEnumerable requestNumbers, Func<ServiceRequest, Result> change)
+		{
+			Result result = BeginTransaction("ChangeServiceRequests");
+			foreach (object number in requestNumbers)
+			{
+				ServiceRequest request = new ServiceRequest { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(number) };
+				if (result.IsSuccess)
+					result = request.LoadByKey();
+				if (result.IsSuccess && !result.IsNoDataFound)
+					result = change(request);
+				if (result.IsSuccess && !result.IsNoDataFound)
+					result = request.Update();
+			}
+			if (result.IsSuccess)
+				return CommitTransaction("ChangeServiceRequests");
+			RollBackTransaction("ChangeServiceRequests");
+			return result;
+		}
+		#endregion
 	}
 
 	/// <summary>The outputs made for a saved request and the results of making them.</summary>
