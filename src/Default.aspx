@@ -16,9 +16,15 @@
 			<li><a href="Applet.aspx?name=Welririx.CRM.ReassignApplet">Reassign inspectors</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.CheckToDoListApplet">Inspection to-do list</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.InspectorToDoListApplet">Inspector's to-do list</a></li>
+			<li>Dashboard: <a href="Applet.aspx?name=Welririx.UI.Web.StandIns.ToDoListHost&amp;arg=Welririx.CRM.MyWelririxCheckToDoListApplet">my requests to inspect</a>,
+				<a href="Applet.aspx?name=Welririx.UI.Web.StandIns.ToDoListHost&amp;arg=Welririx.CRM.MyWelririxUnresolvedRequestsApplet">my inspected, unresolved requests</a>,
+				<a href="Applet.aspx?name=Welririx.UI.Web.StandIns.ToDoListHost&amp;arg=Welririx.CRM.MyWelririxResolvedRequestsApplet">my resolved requests</a>,
+				<a href="Applet.aspx?name=Welririx.UI.Web.StandIns.ToDoListHost&amp;arg=Welririx.CRM.MyWelririxRespOpenRequestsApplet">open requests of my responsibilities</a>,
+				<a href="Applet.aspx?name=Welririx.UI.Web.StandIns.ToDoListHost&amp;arg=Welririx.CRM.MyWelririxRespResolvedRequestsApplet">resolved requests of my responsibilities</a>,
+				<a href="Applet.aspx?name=Welririx.UI.Web.StandIns.ToDoListHost&amp;arg=Welririx.CRM.MyWelririxSupervisorInspectorsRequestsApplet">my inspectors' requests</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.ResolutionApplet">Resolve inspected requests</a></li>
-			<li><a href="Applet.aspx?name=Welririx.CRM.ServiceRequestCalendarApplet">Service request calendar</a></li>
-			<li><a href="Applet.aspx?name=Welririx.CRM.ServiceRequestAssignedCalendarApplet">Assigned requests calendar</a></li>
+			<li><a href="Applet.aspx?name=Welririx.UI.Web.StandIns.CalendarHost&amp;arg=Welririx.CRM.ServiceRequestCalendarApplet">Inspectors' calendar</a></li>
+			<li><a href="Applet.aspx?name=Welririx.UI.Web.StandIns.CalendarHost&amp;arg=Welririx.CRM.ServiceRequestAssignedCalendarApplet">Assigned requests calendar</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeApplet">Request types</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeLookupApplet&amp;arg=">Pick a request type</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeDetailPagePopupApplet">Request types with a detail page</a></li>

@@ -59,7 +59,8 @@ namespace Welririx.Core.Data
 
 		/// <summary>Selects the columns by common id, from the schema's tables and any others the
 		/// columns and conditions name, into one table whose columns are named by their database
-		/// column (a repeated name by its common id), each holding its common id.</summary>
+		/// column (a repeated name by its common id), each holding its common id; a column of an
+		/// integer property holds integers.</summary>
 		public Result Select_AsSingleTable(DBOperativeCollection select, DBOperativeCollection where, DBOperativeCollection orderBy, out DataSetPager pager)
 		{
 			pager = null;
@@ -71,6 +72,7 @@ namespace Welririx.Core.Data
 				List<string> columns = new List<string>();
 				List<IDOperativeByCommonID> selected = new List<IDOperativeByCommonID>();
 				List<string> names = new List<string>();
+				List<Type> types = new List<Type>();
 				foreach (IDOperative operative in select)
 				{
 					IDOperativeByCommonID byId = operative as IDOperativeByCommonID;
@@ -80,6 +82,7 @@ namespace Welririx.Core.Data
 					columns.Add(query.Column(byId.Prefix, byId.CommonID, out column) + " AS c" + selected.Count);
 					selected.Add(byId);
 					names.Add(column.Column);
+					types.Add(column.IsComponent ? column.Target.Key.Property.PropertyType : column.Property.PropertyType);
 				}
 				string filter = query.Where(where, Concatinator.And);
 				List<string> order = new List<string>();
@@ -97,6 +100,15 @@ namespace Welririx.Core.Data
 					(filter.Length > 0 ? " WHERE " + filter : "") +
 					(order.Count > 0 ? " ORDER BY " + string.Join(", ", order.ToArray()) : "");
 				DataTable table = m_Provider.Select(sql, query.Parameters);
+				DataTable typed = table.Clone();
+				for (int i = 0; i < selected.Count; i++)
+				{
+					if (types[i] == typeof(int))
+						typed.Columns[i].DataType = typeof(int);
+				}
+				foreach (DataRow row in table.Rows)
+					typed.ImportRow(row);
+				table = typed;
 				for (int i = 0; i < selected.Count; i++)
 				{
 					DataColumn column = table.Columns[i];

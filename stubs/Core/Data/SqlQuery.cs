@@ -176,13 +176,23 @@ namespace Welririx.Core.Data
 				case ComparisonOperator.GreaterThanEqual: return name + " >= " + Parameter(value);
 				case ComparisonOperator.LessThan: return name + " < " + Parameter(value);
 				case ComparisonOperator.LessThanOrEqual: return name + " <= " + Parameter(value);
-				case ComparisonOperator.Like: return name + " LIKE " + Parameter(value);
+				case ComparisonOperator.Like:
+					// Contains with a list of values: in the list.
+					if (value is string || !(value is IEnumerable))
+						return name + " LIKE " + Parameter(value);
+					goto default;
 				default:
 					List<string> items = new List<string>();
+					bool blank = false;
 					IEnumerable values = value is string ? ((string)value).Split(',') : value as IEnumerable ?? new object[] { value };
 					foreach (object item in values)
+					{
 						items.Add(Parameter(item is string ? ((string)item).Trim() : item));
-					return name + (op.Operator == ComparisonOperator.NotIn ? " NOT IN (" : " IN (") + string.Join(", ", items.ToArray()) + ")";
+						blank |= item is string && ((string)item).Trim() == "";
+					}
+					string list = name + (op.Operator == ComparisonOperator.NotIn ? " NOT IN (" : " IN (") + string.Join(", ", items.ToArray()) + ")";
+					// A blank item of the list stands for no value, which is stored as null.
+					return blank && op.Operator != ComparisonOperator.NotIn ? "(" + list + " OR " + name + " IS NULL)" : list;
 			}
 		}
 	}

@@ -203,9 +203,21 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
+		/// <summary>Sets a property of the component of that id as its property rules do: a key set
+		/// on a sub-component must name a row of its table.</summary>
 		public Result SetComponentProperty(string id, string path, object value)
 		{
-			return SetComponentProperty(id + "." + path, value);
+			Result result = SetComponentProperty(id + "." + path, value);
+			int last = path.LastIndexOf('.');
+			Welririx.Core.Business.Component owner = (last < 0 ? null : Binding.GetValue(CompList, id + "." + path.Substring(0, last))) as Welririx.Core.Business.Component;
+			if (owner == null || owner.Map.Table == null || owner.Map.Key.Property.Name != path.Substring(last + 1) || string.IsNullOrEmpty(Convert.ToString(value)))
+				return result;
+			Welririx.Core.Business.Component found = (Welririx.Core.Business.Component)Activator.CreateInstance(owner.GetType());
+			found.CurrentUser = CurrentUser;
+			found.PrimaryKey = value;
+			found.LoadByKey();
+			string name = path.Substring(0, last);
+			return found.IsLoaded ? result : new Result(1, ResultSeverity.Error, value + " is not a valid " + name.Substring(name.LastIndexOf('.') + 1) + ".");
 		}
 
 		#region message boxes

@@ -303,6 +303,9 @@ namespace Welririx.UI.Web
 				return Result.Success;
 			object[] args = new object[values.Length - 1];
 			Array.Copy(values, 1, args, 0, args.Length);
+			// Values handed on as one array (CloseModalView(rule, args)) reach the rule as they are.
+			if (args.Length == 1 && args[0] is object[])
+				args = (object[])args[0];
 			return RunRule(null, rule, args);
 		}
 

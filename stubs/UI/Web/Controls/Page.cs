@@ -46,14 +46,16 @@ namespace Welririx.UI.Web.Controls
 			return Applet.Client.AddCommand(command);
 		}
 
-		/// <summary>Called by a control that posted: its applet rule runs once the posted values are in.</summary>
+		/// <summary>Called by a control that posted: its applet rule runs once the posted values are
+		/// in, with the control's Argument attribute as its argument when it has one.</summary>
 		public void RaiseRule(Control source)
 		{
 			string rule = source is IAttributeAccessor ? ((IAttributeAccessor)source).GetAttribute("Rule") : null;
+			string argument = source is IAttributeAccessor ? ((IAttributeAccessor)source).GetAttribute("Argument") : null;
 			if (source is IButtonControl && ((IAttributeAccessor)source).GetAttribute("Close") == "true")
 				m_Close = true;
 			if (source is IButtonControl || Request.Form["__EVENTTARGET"] == source.UniqueID)
-				RaiseRule(source.ID, rule);
+				RaiseRule(source.ID, rule, argument == null ? new object[0] : new object[] { argument });
 		}
 
 		public void RaiseRule(string sourceId, string rule, params object[] args)

@@ -1,0 +1,16 @@
+<%@ Page Language="c#" AutoEventWireup="false" Inherits="Welririx.CRM.ChangePriorityPopup" %>
+<%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
+<html>
+	<head runat="server"><title>Change Service Request Priority</title></head>
+	<body>
+		<form id="Form1" method="post" runat="server">
+			<Welririx:NavigationBar id="NavigationBar1" runat="server" />
+			<Welririx:GroupBox id="GroupBox1" runat="server">
+				New priority <Welririx:EditBox id="ebNewPriority" runat="server" />
+			</Welririx:GroupBox>
+			<Welririx:Button id="button2" runat="server" Text="Change" Rule="OnChangePri" />
+			<Welririx:Button id="button3" runat="server" Text="Cancel" Rule="ClosePopupNoAction" />
+			<Welririx:Button id="button4" runat="server" Text="Help" PredefinedType="Help" />
+		</form>
+	</body>
+</html>

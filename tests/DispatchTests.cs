@@ -1,0 +1,220 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Welririx.Search;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.StandIns;
+using Xunit;
+
+namespace Welririx.CRM.Tests
+{
+	/// <summary>Handing requests out: dispatch, reassign, the to-do lists, the dashboard lists and the calendars.</summary>
+	public class DispatchTests : IClassFixture<FreshDatabase>
+	{
+		readonly FreshDatabase m_Database;
+
+		public DispatchTests(FreshDatabase database)
+		{
+			m_Database = database;
+		}
+
+		/// <summary>Takes a call through the take-a-call job for a type of the ROADS responsibility.</summary>
+		int TakeCall()
+		{
+			VisualApplet call = m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet");
+			ServiceRequestType type = new ServiceRequestType { CurrentUser = call.CurrentUser, RequestType = "POTHOLE" };
+			if (!type.LoadByID().IsSuccess || !type.IsLoaded)
+			{
+				type.ValidOnWeekday = true;
+				type.Category.CategoryKey = 1;
+				type.Responsibility.Code = "ROADS";
+				type.Priority.Code = "3";
+				Assert.True(type.Add().IsSuccess);
+			}
+			Assert.True(call.Open().IsSuccess);
+			Assert.True(call.LoadPage().IsSuccess);
+			((AddressControlStandIn)call.FindChild("Welririx.Property.AddressFullApplet").Applet).LoadPrimaryKey(2);
+			((IServiceRequest)call.CompList.GetByID("ServiceRequest")).RequestType.RequestType = "POTHOLE";
+			call.Client.Values["ebAccountNumber"] = "";
+			Assert.True(call.RunRule("ebRequestType", "OnRequestTypeChange").IsSuccess);
+			foreach (string[] step in new[] { new[] { "btnReqInfoNext", "ProcessServiceRequest" }, new[] { "btnAddInfoNext", "ProcessServiceRequestStep6" }, new[] { "btnSubmit", "ProcessServiceRequestStep7" } })
+			{
+				call.LoadPage();
+				Assert.True(call.RunRule(step[0], step[1]).IsSuccess);
+			}
+			Assert.Equal("~/PostSubmitSR.aspx", call.ViewPage);
+			return ((IServiceRequest)call.CompList.GetByID("ServiceRequest")).ServiceRequestNumber;
+		}
+
+		static string MarkupPath(string name)
+		{
+			string dir = AppDomain.CurrentDomain.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "src", name)))
+				dir = Path.GetDirectoryName(dir);
+			return Path.Combine(dir, "src", name);
+		}
+
+		/// <summary>Opens a list as its search page sets it up from its markup: the grid's columns
+		/// and key, the fields that search, the linked requests hidden.</summary>
+		SearchApplet OpenList(string applet, string markup)
+		{
+			SearchApplet list = (SearchApplet)m_Database.NewSession().Create("Welririx.CRM." + applet);
+			Assert.True(list.Open().IsSuccess);
+			Assert.Equal("~/CustomSearch.aspx", list.ViewPage);
+			string text = File.ReadAllText(MarkupPath(markup));
+			Match grid = Regex.Match(text, "<Welririx:Grid id=\"(\\w+)\"[^>]*KeyColumn=\"([^\"]+)\"");
+			GridState state = new GridState(grid.Groups[1].Value, null) { KeyColumn = grid.Groups[2].Value, Prefix = "CRM" };
+			foreach (Match column in Regex.Matches(text, "<Welririx:GridColumn ID=\"([^\"]+)\"(?: Caption=\"[^\"]*\")? Bind=\"([^\"]+)\""))
+				state.Columns.Add(new GridColumn(column.Groups[1].Value, null, column.Groups[2].Value));
+			list.Client.SearchGrid = state.ID;
+			list.Client.Values[state.ID] = state;
+			foreach (Match field in Regex.Matches(text, "id=\"(\\w+)\" runat=\"server\"(?: Search=\"([^\"]+)\")?"))
+			{
+				if (field.Groups[2].Success)
+					list.Client.SearchFields[field.Groups[1].Value] = new SearchField { CommonID = field.Groups[2].Value };
+				if (field.Groups[1].Value.Contains("cbShow"))
+					list.Client.Values[field.Groups[1].Value] = false;
+				else if (field.Groups[1].Value.StartsWith("eb") || field.Groups[1].Value.StartsWith("SearchEdit"))
+					list.Client.Values[field.Groups[1].Value] = "";
+			}
+			list.SaveStateValue("ShowLinkedRequests", false);
+			Assert.True(list.LoadPage().IsSuccess);
+			return list;
+		}
+
+		static GridState Grid(VisualApplet list)
+		{
+			return (GridState)list.Client.Values[list.Client.SearchGrid];
+		}
+
+		static int[] Shown(GridState grid)
+		{
+			return Enumerable.Range(0, grid.Data == null ? 0 : grid.Data.Rows.Count).Select(i => Convert.ToInt32(grid.Row(i).Key)).ToArray();
+		}
+
+		/// <summary>Ticks the rows of the requests, as the user does.</summary>
+		static void Tick(GridState grid, params int[] numbers)
+		{
+			grid.SelectedRows.Clear();
+			foreach (int number in numbers)
+				grid.Select(Array.IndexOf(Shown(grid), number));
+		}
+
+		System.Collections.Generic.List<ResourcesManager.Scheduling.EmployeeSchedule> Bookings(int number, string inspector)
+		{
+			ResourcesManager.Scheduling.EmployeeScheduleCollection bookings = new ResourcesManager.Scheduling.EmployeeScheduleCollection { CurrentUser = m_Database.NewSession().User, ServiceRequestNumber = number, Employee = inspector };
+			bookings.Load();
+			return bookings.Items.Cast<ResourcesManager.Scheduling.EmployeeSchedule>().ToList();
+		}
+
+		ServiceRequest Saved(int number)
+		{
+			ServiceRequest request = new ServiceRequest { CurrentUser = m_Database.NewSession().User, ServiceRequestNumber = number };
+			Assert.True(request.LoadByKey().IsSuccess);
+			return request;
+		}
+
+		[Fact]
+		public void DispatchAssignsChangesSchedulesAndLinksTheTickedRequests()
+		{
+			int first = TakeCall(), second = TakeCall();
+			SearchApplet dispatch = OpenList("DispatchApplet", "DispatchRequests.ascx");
+			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
+			Assert.Contains(first, Shown(Grid(dispatch)));
+
+			Tick(Grid(dispatch), first);
+			Assert.True(dispatch.RunRule("btnAssign", "OpenAssignToWindow").IsSuccess);
+			Assert.Equal("~/AssignToPopup.aspx", dispatch.ViewPage);
+			dispatch.Client.Values["ebAssignTo"] = "jsmith";
+			dispatch.Client.Values["ebScheduleOn"] = "2027-03-01 09:00";
+			Assert.True(dispatch.RunRule("button1", "OnAssignTo").IsSuccess);
+			Assert.Equal("~/CustomSearch.aspx", dispatch.ViewPage);
+			Assert.Equal("jsmith", Saved(first).Inspector.EmployeeID);
+			Assert.Equal(new DateTime(2027, 3, 1, 9, 0, 0), Saved(first).ScheduledStartDateTime);
+			Assert.DoesNotContain(first, Shown(Grid(dispatch)));
+			Assert.Equal(new DateTime(2027, 3, 1, 9, 0, 0), Bookings(first, "jsmith").Single().ScheduledStartDateTime);
+
+			Tick(Grid(dispatch), second);
+			Assert.True(dispatch.RunRule("btnResp", "OpenChangeRespWindow").IsSuccess);
+			Assert.Equal("~/ChangeRespPopup.aspx", dispatch.ViewPage);
+			dispatch.Client.Values["ebNewResp"] = "WATER";
+			Assert.True(dispatch.RunRule("button1", "OnChangeResp").IsSuccess);
+			Tick(Grid(dispatch), second);
+			Assert.True(dispatch.RunRule("btnPriority", "OpenChangePriWindow").IsSuccess);
+			dispatch.Client.Values["ebNewPriority"] = "1";
+			Assert.True(dispatch.RunRule("button2", "OnChangePri").IsSuccess);
+			Tick(Grid(dispatch), second);
+			Assert.True(dispatch.RunRule("btnSchedule", "OpenSchdInspWindow").IsSuccess);
+			Assert.Equal("~/SchedulePopup.aspx", dispatch.ViewPage);
+			dispatch.Client.Values["ebScheduleOn"] = "2027-03-02 10:30";
+			Assert.True(dispatch.RunRule("btnOK", "OnSchedule").IsSuccess);
+			ServiceRequest changed = Saved(second);
+			Assert.Equal(new object[] { "WATER", "1", new DateTime(2027, 3, 2, 10, 30, 0) }, new object[] { changed.Responsibility.Code, changed.Priority.Code, changed.ScheduledStartDateTime });
+
+			Tick(Grid(dispatch), second);
+			Assert.True(dispatch.RunRule("btnLink", "OpenLinkWindow").IsSuccess);
+			Assert.StartsWith("~/LinkSRPopup.aspx", dispatch.ViewPage);
+			dispatch.Client.Values["ebLinkTo"] = first.ToString();
+			Assert.True(dispatch.RunRule("button1", "OnLinkSR").IsSuccess);
+			Assert.Equal(first, Saved(second).LinkedServiceRequest.ServiceRequestNumber);
+			Assert.DoesNotContain(second, Shown(Grid(dispatch)));
+
+			dispatch.Client.Values["SearchCheck_cbShowLinkedRequests"] = true;
+			Assert.True(dispatch.RunRule("SearchCheck_cbShowLinkedRequests", "OnLinkedRequestsChange").IsSuccess);
+			Tick(Grid(dispatch), second);
+			Assert.True(dispatch.RunRule("btnUnlink", "UnlinkServiceRequest").IsSuccess);
+			Assert.Equal(1, Saved(second).LinkedServiceRequest.ServiceRequestNumber);
+			dispatch.Client.Values["SearchCheck_cbShowLinkedRequests"] = false;
+			Assert.True(dispatch.RunRule("SearchCheck_cbShowLinkedRequests", "OnLinkedRequestsChange").IsSuccess);
+		}
+
+		[Fact]
+		public void DispatchAsksForATickedRowAndARequestToLinkTo()
+		{
+			int number = TakeCall();
+			SearchApplet dispatch = OpenList("DispatchApplet", "DispatchRequests.ascx");
+			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
+			Assert.True(dispatch.RunRule("btnAssign", "OpenAssignToWindow").IsSuccess);
+			Assert.Equal("Select at least one service request to action.", dispatch.Client.Messages.Last());
+			Assert.Equal("~/CustomSearch.aspx", dispatch.ViewPage);
+
+			Tick(Grid(dispatch), number);
+			Assert.True(dispatch.RunRule("btnLink", "OpenLinkWindow").IsSuccess);
+			dispatch.Client.Values["ebLinkTo"] = "99999";
+			dispatch.RunRule("button1", "OnLinkSR");
+			Assert.Equal("99999 is not a valid Service Request number", dispatch.Client.ValidationMessages["ebLinkTo"]);
+			Assert.StartsWith("~/LinkSRPopup.aspx", dispatch.ViewPage);
+			Assert.Equal(1, Saved(number).LinkedServiceRequest.ServiceRequestNumber);
+		}
+
+		[Fact]
+		public void ReassignHandsAssignedRequestsToAnotherInspectorOrNone()
+		{
+			int number = TakeCall();
+			Assert.True(Saved(number).AssignInspector(new[] { number }, "jsmith", new DateTime(2027, 4, 1, 8, 0, 0)).IsSuccess);
+			SearchApplet reassign = OpenList("ReassignApplet", "ReassignInspector.ascx");
+			Assert.True(reassign.RunRule("Button1", "OnSearch").IsSuccess);
+			Tick(Grid(reassign), number);
+			Assert.True(reassign.RunRule("btnAssign", "OpenAssignToWindow").IsSuccess);
+			Assert.Equal("~/AssignToPopup.aspx", reassign.ViewPage);
+			reassign.Client.Values["ebAssignTo"] = "nobody";
+			reassign.Client.Values["ebScheduleOn"] = "";
+			Assert.Equal("nobody is not a valid Inspector.", reassign.RunRule("button1", "OnAssignTo").Description);
+			Assert.Equal("~/AssignToPopup.aspx", reassign.ViewPage);
+
+			reassign.Client.Values["ebAssignTo"] = "admin";
+			reassign.Client.Values["ebScheduleOn"] = "2027-04-02 08:00";
+			Assert.True(reassign.RunRule("button1", "OnAssignTo").IsSuccess);
+			Assert.Equal("admin", Saved(number).Inspector.EmployeeID);
+			Assert.Empty(Bookings(number, "jsmith"));
+			Assert.Single(Bookings(number, "admin"));
+
+			Tick(Grid(reassign), number);
+			Assert.True(reassign.RunRule("btnUnassign", "UnassignInspector").IsSuccess);
+			Assert.False(Saved(number).IsAssigned);
+			Assert.DoesNotContain(number, Shown(Grid(reassign)));
+		}
+	}
+}
