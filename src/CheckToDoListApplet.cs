@@ -172,7 +172,7 @@ namespace Welririx.CRM
 					}
 					// For a single selection this holds the inspector object saved by
 					// OpenAssignToWindow, so its ToString text fills ebAssignTo.
-					result += SetControlValue("ebAssignTo", GetStateValue(_STATE_INSPECTOR_ID).ToString());
+					result += SetControlValue("ebAssignTo", GetStateValue("AssignToInspectorID").ToString());
 				}
 			}
 			return result;
@@ -195,7 +195,7 @@ namespace Welririx.CRM
 			
 			if (gd != null && gd.SelectedRows != null && gd.SelectedRows.Count > 0)
             {
-				this.SaveStateValue(_STATE_INSPECTOR_ID, "");
+				this.SaveStateValue("AssignToInspectorID", "");
 				this.SaveStateValue(_STATE_SCHEDULED_DATE, "");
 
 				// Inspector and date are prefilled only for a single selection. With several rows
@@ -213,7 +213,7 @@ namespace Welririx.CRM
 						
 						if (result.IsSuccess)
 						{
-							this.SaveStateValue(_STATE_INSPECTOR_ID, sr.Inspector);
+							this.SaveStateValue("AssignToInspectorID", sr.Inspector);
 							this.SaveStateValue(_STATE_SCHEDULED_DATE, sr.ScheduledStartDateTime);
 						}
 					}

@@ -424,12 +424,12 @@ namespace Welririx.CRM
 			DBOperativeCollection IsInspectedOps = new DBOperativeCollection ();
 			IsInspectedOps.Add (new IDOperativeByCommonID (sCommonID, sTableName + ".WasInspected", ComparisonOperator.Equals, "N"));
 			IsInspectedOps.Add (new IDOperativeByCommonID (sCommonID, sTableName + ".WasInspected", ComparisonOperator.IsNull, "null"));
-			SearchOpsCollection.Add (new IDOpNestCollection (IsInspectedOps, Concatinator.And, Concatinator.Null));
+			SearchOpsCollection.Add (new IDOpNestCollection (IsInspectedOps, Concatinator.Or, Concatinator.Null));
 
 			DBOperativeCollection IsResolvedOps = new DBOperativeCollection ();
 			IsResolvedOps.Add (new IDOperativeByCommonID (sCommonID, sTableName + ".IsResolved", ComparisonOperator.Equals, "N"));
 			IsResolvedOps.Add (new IDOperativeByCommonID (sCommonID, sTableName + ".IsResolved", ComparisonOperator.IsNull, "null"));
-			SearchOpsCollection.Add (new IDOpNestCollection (IsResolvedOps, Concatinator.And, Concatinator.Null));
+			SearchOpsCollection.Add (new IDOpNestCollection (IsResolvedOps, Concatinator.Or, Concatinator.Null));
 			// A whitespace-only inspector ID counts as no filter, so all inspectors' requests are
 			// shown.
 			if (inspector != null && inspector.Trim () != "")

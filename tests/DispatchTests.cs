@@ -216,5 +216,63 @@ namespace Welririx.CRM.Tests
 			Assert.False(Saved(number).IsAssigned);
 			Assert.DoesNotContain(number, Shown(Grid(reassign)));
 		}
+
+		/// <summary>Requests taken and handed to the inspectors: their numbers.</summary>
+		int[] Assigned(params string[] inspectors)
+		{
+			return inspectors.Select(inspector =>
+			{
+				int number = TakeCall();
+				Assert.True(Saved(number).AssignInspector(new[] { number }, inspector, DateTime.MinValue).IsSuccess);
+				return number;
+			}).ToArray();
+		}
+
+		[Fact]
+		public void TheInspectionToDoListActsOnTheUsersRequests()
+		{
+			int[] numbers = Assigned("admin", "admin", "jsmith");
+			SearchApplet list = OpenList("CheckToDoListApplet", "CheckToDoList.ascx");
+			Assert.Contains(numbers[0], Shown(Grid(list)));
+			Assert.DoesNotContain(numbers[2], Shown(Grid(list)));
+
+			Tick(Grid(list), numbers[0]);
+			Assert.True(list.RunRule("btnAssign", "OpenAssignToWindow", "gdCheckToDoList").IsSuccess);
+			Assert.True(list.LoadPage().IsSuccess);
+			Assert.Equal("admin", list.Client.Values["ebAssignTo"]);
+			list.Client.Values["ebAssignTo"] = "jsmith";
+			Assert.True(list.RunRule("button1", "OnAssignTo").IsSuccess);
+			Assert.Equal("jsmith", Saved(numbers[0]).Inspector.EmployeeID);
+			Assert.Contains(numbers[1], Shown(Grid(list)));
+			Assert.DoesNotContain(numbers[0], Shown(Grid(list)));
+			Assert.DoesNotContain(numbers[2], Shown(Grid(list)));
+
+			Tick(Grid(list), numbers[1]);
+			Assert.True(list.RunRule("btnResp", "OpenChangeRespWindow", "gdCheckToDoList").IsSuccess);
+			list.Client.Values["ebNewResp"] = "PARKS";
+			Assert.True(list.RunRule("button1", "OnChangeResp").IsSuccess);
+			Tick(Grid(list), numbers[1]);
+			Assert.True(list.RunRule("btnLink", "OpenLinkWindow", "gdCheckToDoList").IsSuccess);
+			list.Client.Values["ebLinkTo"] = numbers[2].ToString();
+			Assert.True(list.RunRule("button1", "OnLinkSR").IsSuccess);
+			Assert.Equal(new object[] { "PARKS", numbers[2] }, new object[] { Saved(numbers[1]).Responsibility.Code, Saved(numbers[1]).LinkedServiceRequest.ServiceRequestNumber });
+
+			Assert.True(list.RunRule("btnUnlink", "UnlinkServiceRequest", "gdCheckToDoList").IsSuccess);
+			Assert.Equal("Select at least one service request to action.", list.Client.Messages.Last());
+		}
+
+		[Fact]
+		public void TheInspectorsToDoListShowsHisUninspectedRequests()
+		{
+			int[] numbers = Assigned("admin", "jsmith");
+			SearchApplet list = OpenList("InspectorToDoListApplet", "InspectorToDoList.ascx");
+			Assert.Contains(numbers[0], Shown(Grid(list)));
+			Assert.DoesNotContain(numbers[1], Shown(Grid(list)));
+
+			list.Client.Values["SearchEdit_ebInspector"] = "jsmith";
+			Assert.True(list.RunRule("btnSearch", "OnSearch").IsSuccess);
+			Assert.Contains(numbers[1], Shown(Grid(list)));
+			Assert.DoesNotContain(numbers[0], Shown(Grid(list)));
+		}
 	}
 }
