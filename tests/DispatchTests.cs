@@ -274,5 +274,85 @@ namespace Welririx.CRM.Tests
 			Assert.Contains(numbers[1], Shown(Grid(list)));
 			Assert.DoesNotContain(numbers[0], Shown(Grid(list)));
 		}
+
+		/// <summary>Opens a work list on the dashboard as its page does: the list fills the grid and
+		/// names its commands.</summary>
+		VisualApplet Dashboard(string applet, out GridState grid, out MenuCommandCollection commands)
+		{
+			VisualApplet host = m_Database.NewSession().Create("Welririx.UI.Web.StandIns.ToDoListHost");
+			Assert.True(host.Open("Welririx.CRM." + applet).IsSuccess);
+			VisualApplet list = host.ActiveChild;
+			Assert.Equal("~/ToDoList.aspx", list.ViewPage);
+			Grid control = new Grid { ID = "gdToDoList" };
+			Assert.True(((IToDoList)list).InitializeToDoListGrid(control, list.CurrentUser, null).IsSuccess);
+			list.Client.Values[control.ID] = grid = control.State;
+			commands = new MenuCommandCollection();
+			Assert.True(((IToDoList)list).PopulateToDoListActionCommands(commands).IsSuccess);
+			return list;
+		}
+
+		static void Run(VisualApplet list, MenuCommandCollection commands, string command)
+		{
+			Assert.True(list.RunRule("gdToDoList", commands.Single(c => c.Text == command).Rule, "gdToDoList").IsSuccess);
+		}
+
+		[Fact]
+		public void TheDashboardsCheckListRunsItsCommands()
+		{
+			int[] numbers = Assigned("admin", "admin");
+			GridState grid;
+			MenuCommandCollection commands;
+			VisualApplet list = Dashboard("MyWelririxCheckToDoListApplet", out grid, out commands);
+			Assert.Subset(Shown(grid).ToHashSet(), numbers.ToHashSet());
+			Assert.Equal(new[] { "Change responsibility", "Link", "Schedule Inspection", "Unlink" }, commands.Select(c => c.Text));
+
+			Tick(grid, numbers[0]);
+			Run(list, commands, "Change responsibility");
+			Assert.Equal("~/ChangeRespPopup.aspx", list.ViewPage);
+			list.Client.Values["ebNewResp"] = "PARKS";
+			Assert.True(list.RunRule("button1", "OnChangeResp").IsSuccess);
+			Assert.Equal("~/ToDoList.aspx", list.ViewPage);
+			Tick(grid, numbers[0]);
+			Run(list, commands, "Schedule Inspection");
+			list.Client.Values["ebScheduleOn"] = "2027-06-01 13:00";
+			Assert.True(list.RunRule("btnOK", "OnSchedule").IsSuccess);
+			Tick(grid, numbers[0]);
+			Run(list, commands, "Link");
+			list.Client.Values["ebLinkTo"] = numbers[1].ToString();
+			Assert.True(list.RunRule("button1", "OnLinkSR").IsSuccess);
+			ServiceRequest changed = Saved(numbers[0]);
+			Assert.Equal(new object[] { "PARKS", new DateTime(2027, 6, 1, 13, 0, 0), numbers[1] }, new object[] { changed.Responsibility.Code, changed.ScheduledStartDateTime, changed.LinkedServiceRequest.ServiceRequestNumber });
+			Tick(grid, numbers[0]);
+			Run(list, commands, "Unlink");
+			Assert.Equal(1, Saved(numbers[0]).LinkedServiceRequest.ServiceRequestNumber);
+		}
+
+		[Fact]
+		public void TheDashboardsOtherListsShowTheirRequestsAndCheckThemIn()
+		{
+			int[] numbers = Assigned("admin", "admin", "jsmith");
+			ServiceRequest inspected = Saved(numbers[0]), resolved = Saved(numbers[1]);
+			inspected.WasInspected = true;
+			resolved.WasInspected = resolved.IsResolved = true;
+			resolved.IsMobile = "Y";
+			Assert.True(inspected.Update().IsSuccess && resolved.Update().IsSuccess);
+
+			GridState grid;
+			MenuCommandCollection commands;
+			Dashboard("MyWelririxUnresolvedRequestsApplet", out grid, out commands);
+			Assert.Equal(new[] { numbers[0] }, Shown(grid).Intersect(numbers));
+			Dashboard("MyWelririxRespOpenRequestsApplet", out grid, out commands);
+			Assert.Equal(new[] { numbers[0], numbers[2] }, Shown(grid).Intersect(numbers));
+			Dashboard("MyWelririxRespResolvedRequestsApplet", out grid, out commands);
+			Assert.Equal(new[] { numbers[1] }, Shown(grid).Intersect(numbers));
+			Dashboard("MyWelririxSupervisorInspectorsRequestsApplet", out grid, out commands);
+			Assert.Equal(new[] { numbers[2] }, Shown(grid).Intersect(numbers));
+
+			VisualApplet list = Dashboard("MyWelririxResolvedRequestsApplet", out grid, out commands);
+			Assert.Equal(new[] { numbers[1] }, Shown(grid).Intersect(numbers));
+			Tick(grid, numbers[1]);
+			Run(list, commands, "Check In Selected Items");
+			Assert.Equal(new object[] { "N", "admin" }, new object[] { Saved(numbers[1]).IsMobile, Saved(numbers[1]).Inspector.EmployeeID });
+		}
 	}
 }

@@ -246,11 +246,13 @@ namespace Welririx.CRM
 			return result;
 		}
 
-		/// <summary>Checks a request in from the mobile inspectors: it is no longer mobile.</summary>
+		/// <summary>Checks a request in from the mobile inspectors: it is no longer mobile. A request
+		/// known only by its number is read first.</summary>
 		public Result SetServiceRequestNotMobile()
 		{
+			Result result = IsLoaded ? Result.Success : LoadByKey();
 			IsMobile = "N";
-			return Update();
+			return result.IsSuccess ? Update() : result;
 		}
 
 		/// <summary>True when resources (labour, equipment, materials …) are recorded against the
