@@ -64,7 +64,7 @@ namespace Welririx.CRM
 				whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.Inspector.EmployeeID", ComparisonOperator.Contains, lst));
 				whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.ScheduledStartDateTime", ComparisonOperator.GreaterThanOrEqualTo, new DateTime(oItems.BeginRange.Year, oItems.BeginRange.Month, oItems.BeginRange.Day,0,0,0)));
 				whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.ScheduledStartDateTime", ComparisonOperator.LessThanOrEqualTo, new DateTime(oItems.EndRange.Year, oItems.EndRange.Month, oItems.EndRange.Day,23,59,59)));
-				if (!showCompleted) whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.IsResolved", ComparisonOperator.Equal, "Y"));
+				if (!showCompleted) whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.IsResolved", ComparisonOperator.Equal, "N"));
 			
 				rslt += col.Load(whr);
 				if (rslt.IsSuccess && col.Count > 0)
@@ -118,7 +118,7 @@ namespace Welririx.CRM
 					whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.ScheduledStartDateTime", ComparisonOperator.GreaterThanOrEqualTo, new DateTime(oItems.BeginRange.Year, oItems.BeginRange.Month, oItems.BeginRange.Day,0,0,0)));
 					whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.ScheduledStartDateTime", ComparisonOperator.LessThanOrEqualTo, new DateTime(oItems.EndRange.Year, oItems.EndRange.Month, oItems.EndRange.Day,23,59,59)));
 					whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.Inspector.EmployeeID", ComparisonOperator.Contains, lst));
-					if (!showCompleted) whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.IsResolved", ComparisonOperator.Equal, "Y"));
+					if (!showCompleted) whr.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.IsResolved", ComparisonOperator.Equal, "N"));
 					
 					rslt += col.Load(whr);
 					if (rslt.IsSuccess && col.Count > 0)
@@ -155,7 +155,7 @@ namespace Welririx.CRM
 		{
 			Result rslt = Result.Success;
 			
-			rslt += CallChildApplet(@"Welririx.CRM.SRInfoViewerChildApplet", new EventDelegate(this.ViewerClosed), Converter.CastToInt(sKey), true);
+			rslt += CallChildApplet(@"Welririx.CRM.SRInfoViewerChildApplet", new EventDelegate(this.ViewerClosed), Converter.CastToInt(sKey));
 			
 			return rslt;
 		}

@@ -55,7 +55,7 @@ namespace Welririx.CRM
 				dbOps.Add(new IDOperativeByCommonID("ResourcesManager.Scheduling", "EmployeeSchedule.Employee.EmployeeID", ComparisonOperator.InList, sIds));
 
 				if (showCompleted == false)
-					dbOps.Add(new IDOperativeByCommonID("ResourcesManager.Scheduling", "EmployeeSchedule.ServiceRequestNumber.IsResolved", ComparisonOperator.Equal, "Y"));
+					dbOps.Add(new IDOperativeByCommonID("ResourcesManager.Scheduling", "EmployeeSchedule.ServiceRequestNumber.IsResolved", ComparisonOperator.Equal, "N"));
 
 				// The result is added to with +=, so a failed load shows up in res. In that case
 				// no summary items are produced.
@@ -125,7 +125,7 @@ namespace Welririx.CRM
 					dbOps.Add(new IDOperativeByCommonID("ResourcesManager.Scheduling", "EmployeeSchedule.Employee.EmployeeID", ComparisonOperator.InList, sIds));
 					
 					if (showCompleted == false)
-						dbOps.Add(new IDOperativeByCommonID("ResourcesManager.Scheduling", "EmployeeSchedule.ServiceRequestNumber.IsResolved", ComparisonOperator.Equal, "Y"));
+						dbOps.Add(new IDOperativeByCommonID("ResourcesManager.Scheduling", "EmployeeSchedule.ServiceRequestNumber.IsResolved", ComparisonOperator.Equal, "N"));
 
 					res += empSchedules.Load(dbOps);
 					
@@ -174,9 +174,9 @@ namespace Welririx.CRM
 		{			
 			Result res = Result.Success;
 
-			// The key is converted to an int and passed with a flag of true to the child viewer.
+			// The key is converted to an int and passed to the child viewer, which takes the key alone.
 			// When the viewer closes, ViewerClosed tells the parent to refresh.
-			res += CallChildApplet("Welririx.CRM.SRInfoViewerChildApplet", new Welririx.UI.Web.Events.EventDelegate(ViewerClosed), new object[] {Converter.CastToInt(sKey), true});
+			res += CallChildApplet("Welririx.CRM.SRInfoViewerChildApplet", new Welririx.UI.Web.Events.EventDelegate(ViewerClosed), new object[] {Converter.CastToInt(sKey)});
 
 			return res;
 		}

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Welririx.Core.Calendar;
 using Welririx.Search;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
@@ -353,6 +354,42 @@ namespace Welririx.CRM.Tests
 			Tick(grid, numbers[1]);
 			Run(list, commands, "Check In Selected Items");
 			Assert.Equal(new object[] { "N", "admin" }, new object[] { Saved(numbers[1]).IsMobile, Saved(numbers[1]).Inspector.EmployeeID });
+		}
+
+		/// <summary>Asks a calendar for the month's and the days' items of May 2027.</summary>
+		static DetailCalendarItemCollection Items(ICalendarPopulator calendar, SummaryCalendarItemCollection month, params string[] employees)
+		{
+			DetailCalendarItemCollection days = new DetailCalendarItemCollection(month.BeginRange, month.EndRange);
+			Assert.True(calendar.GetSummaryCalendarItems(month, employees, false, false).IsSuccess);
+			Assert.True(calendar.GetDetailCalendarItems(days, employees, false, false).IsSuccess);
+			return days;
+		}
+
+		[Fact]
+		public void TheCalendarsShowTheInspectorsRequestsAndMoveThem()
+		{
+			int number = TakeCall();
+			Assert.True(Saved(number).AssignInspector(new[] { number }, "jsmith", new DateTime(2027, 5, 3, 9, 0, 0)).IsSuccess);
+			foreach (string moniker in new[] { "ServiceRequestCalendarApplet", "ServiceRequestAssignedCalendarApplet" })
+			{
+				VisualApplet host = m_Database.NewSession().Create("Welririx.UI.Web.StandIns.CalendarHost");
+				Assert.True(host.Open("Welririx.CRM." + moniker).IsSuccess);
+				ICalendarPopulator calendar = (ICalendarPopulator)host.ActiveChild;
+				SummaryCalendarItemCollection month = new SummaryCalendarItemCollection(new DateTime(2027, 5, 1), new DateTime(2027, 5, 31));
+				DetailCalendarItem item = Items(calendar, month, "jsmith").Single(i => i.Key == number.ToString());
+				Assert.Equal(new DateTime(2027, 5, 3), month.Single().Day);
+				Assert.Equal("jsmith", item.EmployeeID);
+				Assert.Empty(Items(calendar, new SummaryCalendarItemCollection(month.BeginRange, month.EndRange)));
+
+				Assert.True(calendar.OnZoom(item.Key).IsSuccess);
+				Assert.IsType<SRInfoViewerChildApplet>(host.ActiveChild.ActiveChild);
+			}
+
+			ICalendarPopulator assigned = (ICalendarPopulator)m_Database.NewSession().Create("Welririx.CRM.ServiceRequestAssignedCalendarApplet");
+			DetailCalendarItemCollection moved = new DetailCalendarItemCollection(new DateTime(2027, 5, 4), new DateTime(2027, 5, 4));
+			Assert.True(assigned.OnRescheduleItem(number.ToString(), "admin", new DateTime(2027, 5, 4, 14, 0, 0), moved).IsSuccess);
+			Assert.Equal(new object[] { "admin", new DateTime(2027, 5, 4, 14, 0, 0) }, new object[] { Saved(number).Inspector.EmployeeID, Saved(number).ScheduledStartDateTime });
+			Assert.Equal(number.ToString(), Items(assigned, new SummaryCalendarItemCollection(new DateTime(2027, 5, 1), new DateTime(2027, 5, 31)), "admin").Single().Key);
 		}
 	}
 }
