@@ -13,15 +13,15 @@
 	</Welririx:GroupBox>
 	<Welririx:Grid id="gdToDoInspReq" runat="server" Prefix="CRM" UseBindForId="true" KeyColumn="ServiceRequest.ServiceRequestNumber" MultiSelect="true">
 		<Columns>
-			<Welririx:GridColumn ID="ServiceRequest.ServiceRequestNumber" Caption="Request #" Bind="ServiceRequest.ServiceRequestNumber" Zoom="Welririx.CRM.SRInfoViewerChildApplet" />
-			<Welririx:GridColumn ID="ServiceRequest.RequestType.RequestType" Caption="Request Type" Bind="ServiceRequest.RequestType.RequestType" />
-			<Welririx:GridColumn ID="ServiceRequest.Address.AddressKey" Bind="ServiceRequest.Address.AddressKey" Visible="false" />
-			<Welririx:GridColumn ID="ServiceRequest.Address.StreetNumberSortAs" Bind="ServiceRequest.Address.StreetNumber" Visible="false" />
-			<Welririx:GridColumn ID="ServiceRequest.Address.StreetName" Caption="Street" Bind="ServiceRequest.Address.StreetName" />
-			<Welririx:GridColumn ID="ServiceRequest.Priority.Code" Caption="Priority" Bind="ServiceRequest.Priority.Code" />
-			<Welririx:GridColumn ID="ServiceRequest.Responsibility.Code" Caption="Responsibility" Bind="ServiceRequest.Responsibility.Code" />
-			<Welririx:GridColumn ID="ServiceRequest.ScheduledStartDateTime" Caption="Scheduled On" Bind="ServiceRequest.ScheduledStartDateTime" />
-			<Welririx:GridColumn ID="ServiceRequest.InspectionStartDueDateTime" Caption="Inspection Due" Bind="ServiceRequest.InspectionStartDueDateTime" />
+			<Welririx:GridColumn Caption="Request #" Bind="ServiceRequest.ServiceRequestNumber" Zoom="Welririx.CRM.SRInfoViewerChildApplet" />
+			<Welririx:GridColumn Caption="Request Type" Bind="ServiceRequest.RequestType.RequestType" />
+			<Welririx:GridColumn Bind="ServiceRequest.Address.AddressKey" Visible="false" />
+			<Welririx:GridColumn Bind="ServiceRequest.Address.StreetNumberSortAs" Visible="false" />
+			<Welririx:GridColumn Caption="Street" Bind="ServiceRequest.Address.StreetName" />
+			<Welririx:GridColumn Caption="Priority" Bind="ServiceRequest.Priority.Code" />
+			<Welririx:GridColumn Caption="Responsibility" Bind="ServiceRequest.Responsibility.Code" />
+			<Welririx:GridColumn Caption="Scheduled On" Bind="ServiceRequest.ScheduledStartDateTime" />
+			<Welririx:GridColumn Caption="Inspection Due" Bind="ServiceRequest.InspectionStartDueDateTime" />
 		</Columns>
 	</Welririx:Grid>
 </Welririx:SearchGridLayout>

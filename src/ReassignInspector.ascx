@@ -14,17 +14,17 @@
 	<Welririx:MapDrawer id="MapDrawer1" runat="server" />
 	<Welririx:Grid id="gdReassignList" runat="server" Prefix="CRM" UseBindForId="true" KeyColumn="ServiceRequest.ServiceRequestNumber" MultiSelect="true">
 		<Columns>
-			<Welririx:GridColumn ID="ServiceRequest.ServiceRequestNumber" Caption="Request #" Bind="ServiceRequest.ServiceRequestNumber" Zoom="Welririx.CRM.SRInfoViewerChildApplet" />
-			<Welririx:GridColumn ID="ServiceRequest.RequestType.RequestType" Caption="Request Type" Bind="ServiceRequest.RequestType.RequestType" />
-			<Welririx:GridColumn ID="ServiceRequest.Inspector.EmployeeID" Caption="Inspector" Bind="ServiceRequest.Inspector.EmployeeID" />
-			<Welririx:GridColumn ID="ServiceRequest.Address.AddressKey" Bind="ServiceRequest.Address.AddressKey" Visible="false" />
-			<Welririx:GridColumn ID="ServiceRequest.Address.StreetNumberSortAs" Bind="ServiceRequest.Address.StreetNumber" Visible="false" />
-			<Welririx:GridColumn ID="ServiceRequest.Address.StreetName" Caption="Street" Bind="ServiceRequest.Address.StreetName" />
-			<Welririx:GridColumn ID="ServiceRequest.Priority.Code" Caption="Priority" Bind="ServiceRequest.Priority.Code" />
-			<Welririx:GridColumn ID="ServiceRequest.ScheduledStartDateTime" Caption="Scheduled On" Bind="ServiceRequest.ScheduledStartDateTime" />
-			<Welririx:GridColumn ID="ServiceRequest.InitiatedDateTime" Caption="Request Date" Bind="ServiceRequest.InitiatedDateTime" />
-			<Welririx:GridColumn ID="ServiceRequest.InspectionStartDueDateTime" Caption="Inspection Due" Bind="ServiceRequest.InspectionStartDueDateTime" />
-			<Welririx:GridColumn ID="ServiceRequest.ResolutionDueDateTime" Caption="Resolution Due" Bind="ServiceRequest.ResolutionDueDateTime" />
+			<Welririx:GridColumn Caption="Request #" Bind="ServiceRequest.ServiceRequestNumber" Zoom="Welririx.CRM.SRInfoViewerChildApplet" />
+			<Welririx:GridColumn Caption="Request Type" Bind="ServiceRequest.RequestType.RequestType" />
+			<Welririx:GridColumn Caption="Inspector" Bind="ServiceRequest.Inspector.EmployeeID" />
+			<Welririx:GridColumn Bind="ServiceRequest.Address.AddressKey" Visible="false" />
+			<Welririx:GridColumn Bind="ServiceRequest.Address.StreetNumberSortAs" Visible="false" />
+			<Welririx:GridColumn Caption="Street" Bind="ServiceRequest.Address.StreetName" />
+			<Welririx:GridColumn Caption="Priority" Bind="ServiceRequest.Priority.Code" />
+			<Welririx:GridColumn Caption="Scheduled On" Bind="ServiceRequest.ScheduledStartDateTime" />
+			<Welririx:GridColumn Caption="Request Date" Bind="ServiceRequest.InitiatedDateTime" />
+			<Welririx:GridColumn Caption="Inspection Due" Bind="ServiceRequest.InspectionStartDueDateTime" />
+			<Welririx:GridColumn Caption="Resolution Due" Bind="ServiceRequest.ResolutionDueDateTime" />
 		</Columns>
 	</Welririx:Grid>
 </Welririx:SearchGridLayout>

@@ -67,8 +67,8 @@ namespace Welririx.CRM.Tests
 			string text = File.ReadAllText(MarkupPath(markup));
 			Match grid = Regex.Match(text, "<Welririx:Grid id=\"(\\w+)\"[^>]*KeyColumn=\"([^\"]+)\"");
 			GridState state = new GridState(grid.Groups[1].Value, null) { KeyColumn = grid.Groups[2].Value, Prefix = "CRM" };
-			foreach (Match column in Regex.Matches(text, "<Welririx:GridColumn ID=\"([^\"]+)\"(?: Caption=\"[^\"]*\")? Bind=\"([^\"]+)\""))
-				state.Columns.Add(new GridColumn(column.Groups[1].Value, null, column.Groups[2].Value));
+			foreach (Match column in Regex.Matches(text, "<Welririx:GridColumn[^>]* Bind=\"([^\"]+)\""))
+				state.Columns.Add(new GridColumn { Bind = column.Groups[1].Value });
 			list.Client.SearchGrid = state.ID;
 			list.Client.Values[state.ID] = state;
 			foreach (Match field in Regex.Matches(text, "id=\"(\\w+)\" runat=\"server\"(?: Search=\"([^\"]+)\")?"))

@@ -28,6 +28,10 @@ namespace Welririx.Property
 		[Column("STNO")]
 		public string StreetNumber { get; set; }
 
+		/// <summary>The street number as it sorts (a number).</summary>
+		[Column("STNOSORT")]
+		public int StreetNumberSortAs { get; set; }
+
 		[Column("STNAME")]
 		public string StreetName { get; set; }
 

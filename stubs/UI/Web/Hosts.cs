@@ -56,7 +56,8 @@ namespace Welririx.UI.Web.StandIns
 	}
 
 	/// <summary>The dashboard's page: the work list fills its grid gdToDoList on each request, and
-	/// each command of the list is a button that runs the command's rule with the grid's id.</summary>
+	/// each command of the list is a button that runs the command's rule with the grid's id. Shown
+	/// for the host itself, it goes on to the list.</summary>
 	public class ToDoListPage : Controls.Page
 	{
 		const string GridId = "gdToDoList";
@@ -64,7 +65,9 @@ namespace Welririx.UI.Web.StandIns
 		protected override void OnPreLoad(EventArgs e)
 		{
 			base.OnPreLoad(e);
-			IToDoList list = (IToDoList)Applet;
+			IToDoList list = Applet as IToDoList;
+			if (list == null)
+				return;
 			Result result = list.InitializeToDoListGrid((Grid)Binding.Find(this, GridId), Applet.CurrentUser, new StringDictionary());
 			MenuCommandCollection commands = new MenuCommandCollection();
 			result += list.PopulateToDoListActionCommands(commands);
@@ -126,13 +129,11 @@ namespace Welririx.UI.Web.StandIns
 		protected override void OnPreRender(EventArgs e)
 		{
 			base.OnPreRender(e);
-			if (Response.IsRequestBeingRedirected)
-				return;
+			ICalendarPopulator populator = Applet as ICalendarPopulator;
 			DateTime from, to;
-			if (!DateTime.TryParse(Box("ebFrom").Text, out from) || !DateTime.TryParse(Box("ebTo").Text, out to))
+			if (Response.IsRequestBeingRedirected || populator == null || !DateTime.TryParse(Box("ebFrom").Text, out from) || !DateTime.TryParse(Box("ebTo").Text, out to))
 				return;
 			string[] employees = Array.FindAll(Array.ConvertAll(Box("ebEmployees").Text.Split(','), s => s.Trim()), s => s != "");
-			ICalendarPopulator populator = (ICalendarPopulator)Applet;
 			SummaryCalendarItemCollection month = new SummaryCalendarItemCollection(from, to);
 			DetailCalendarItemCollection items = new DetailCalendarItemCollection(from, to);
 			Result result = populator.GetSummaryCalendarItems(month, employees, Ticked("cbShowCompleted"), Ticked("cbShowUnassigned"));

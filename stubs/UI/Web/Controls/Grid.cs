@@ -14,7 +14,11 @@ namespace Welririx.UI.Web.Controls
 
 	public class GridColumn
 	{
-		public string ID { get; set; }
+		string m_ID;
+
+		/// <summary>The column's id; a column given none goes by its binding (the markup cannot
+		/// give a dotted common id as an ID).</summary>
+		public string ID { get { return m_ID ?? Bind; } set { m_ID = value; } }
 		public string Caption { get; set; }
 		public string Bind { get; set; }
 		public DataType DataType { get; set; }

@@ -133,8 +133,9 @@ namespace Welririx.UI.Web.Controls
 				return ((ICheckBoxControl)control).Checked;
 			if (control is ListControl)
 				return ((ListControl)control).SelectedValue;
+			// The browser's text, as it posted it: a page's own Load may have set the box since.
 			if (control is IEditableTextControl)
-				return ((ITextControl)control).Text;
+				return control.Page.Request.Form[control.UniqueID] ?? ((ITextControl)control).Text;
 			return null;
 		}
 
