@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Welririx.Core.Calendar;
+using Welririx.ResourcesManager.Scheduling;
 using Welririx.Search;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
@@ -40,7 +41,7 @@ namespace Welririx.CRM.Tests
 			((IServiceRequest)call.CompList.GetByID("ServiceRequest")).RequestType.RequestType = "POTHOLE";
 			call.Client.Values["ebAccountNumber"] = "";
 			Assert.True(call.RunRule("ebRequestType", "OnRequestTypeChange").IsSuccess);
-			foreach (string[] step in new[] { new[] { "btnReqInfoNext", "ProcessServiceRequest" }, new[] { "btnAddInfoNext", "ProcessServiceRequestStep6" }, new[] { "btnSubmit", "ProcessServiceRequestStep7" } })
+			foreach (string[] step in new[] { new[] { "btnReqInfoNext", "ProcessServiceRequest" }, new[] { "btnAddInfoNext", "ProcessServiceRequestStep6" }, new[] { "btnScheduleSubmit", "ProcessServiceRequestStep7" } })
 			{
 				call.LoadPage();
 				Assert.True(call.RunRule(step[0], step[1]).IsSuccess);
@@ -103,11 +104,12 @@ namespace Welririx.CRM.Tests
 				grid.Select(Array.IndexOf(Shown(grid), number));
 		}
 
-		System.Collections.Generic.List<ResourcesManager.Scheduling.EmployeeSchedule> Bookings(int number, string inspector)
+		/// <summary>The inspector's bookings for the request.</summary>
+		EmployeeSchedule[] Bookings(int number, string inspector)
 		{
-			ResourcesManager.Scheduling.EmployeeScheduleCollection bookings = new ResourcesManager.Scheduling.EmployeeScheduleCollection { CurrentUser = m_Database.NewSession().User, ServiceRequestNumber = number, Employee = inspector };
+			EmployeeScheduleCollection bookings = new EmployeeScheduleCollection { CurrentUser = m_Database.NewSession().User, ServiceRequestNumber = number, Employee = inspector };
 			bookings.Load();
-			return bookings.Items.Cast<ResourcesManager.Scheduling.EmployeeSchedule>().ToList();
+			return bookings.Items.Cast<EmployeeSchedule>().ToArray();
 		}
 
 		ServiceRequest Saved(int number)

@@ -70,9 +70,10 @@ namespace Welririx.Core.Calendar
 		void SetCanReschedule(bool canReschedule, string type);
 	}
 
-	public class SummaryCalendarItemCollection : List<SummaryCalendarItem>, ISummaryCalendarItemCollection
+	/// <summary>The items of a date range.</summary>
+	public abstract class CalendarItemCollection<T> : List<T>
 	{
-		public SummaryCalendarItemCollection(DateTime begin, DateTime end)
+		protected CalendarItemCollection(DateTime begin, DateTime end)
 		{
 			BeginRange = begin;
 			EndRange = end;
@@ -82,16 +83,14 @@ namespace Welririx.Core.Calendar
 		public DateTime EndRange { get; private set; }
 	}
 
-	public class DetailCalendarItemCollection : List<DetailCalendarItem>, IDetailCalendarItemCollection
+	public class SummaryCalendarItemCollection : CalendarItemCollection<SummaryCalendarItem>, ISummaryCalendarItemCollection
 	{
-		public DetailCalendarItemCollection(DateTime begin, DateTime end)
-		{
-			BeginRange = begin;
-			EndRange = end;
-		}
+		public SummaryCalendarItemCollection(DateTime begin, DateTime end) : base(begin, end) { }
+	}
 
-		public DateTime BeginRange { get; private set; }
-		public DateTime EndRange { get; private set; }
+	public class DetailCalendarItemCollection : CalendarItemCollection<DetailCalendarItem>, IDetailCalendarItemCollection
+	{
+		public DetailCalendarItemCollection(DateTime begin, DateTime end) : base(begin, end) { }
 
 		public void SetCanReschedule(bool canReschedule, string type)
 		{
