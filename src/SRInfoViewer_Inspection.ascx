@@ -3,7 +3,7 @@
 <Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Inspection">
 	Scheduled <Welririx:EditBox id="ebScheduledDate" runat="server" Bind="ServiceRequest.ScheduledStartDateTime" /> due <Welririx:EditBox id="ebScheduledDueByDate" runat="server" Bind="ServiceRequest.ScheduledDueDateTime" />
 	<Welririx:Button id="btnSchedule" runat="server" Text="Schedule" Rule="OnAddAssignSchedules" />
-	Started <Welririx:EditBox id="ebStartedDate" runat="server" Bind="ServiceRequest.StartDateTime" /> due <Welririx:EditBox id="ebStartedDueByDate" runat="server" Bind="ServiceRequest.InspStartDueDateTime" />
+	Started <Welririx:EditBox id="ebStartedDate" runat="server" Bind="ServiceRequest.StartDateTime" /> due <Welririx:EditBox id="ebStartedDueByDate" runat="server" Bind="ServiceRequest.InspectionStartDueDateTime" />
 	Completed <Welririx:EditBox id="ebCompletedDate" runat="server" Bind="ServiceRequest.InspectedDateTime" /> due <Welririx:EditBox id="ebCompletedDueByDate" runat="server" Bind="ServiceRequest.InspCompDueDateTime" />
 	Resolved <Welririx:EditBox id="ebResolvedDate" runat="server" Bind="ServiceRequest.ResolvedDateTime" ReadOnly="true" /> due <Welririx:EditBox id="ebResolvedDueByDate" runat="server" Bind="ServiceRequest.ResolutionDueDateTime" />
 	Inspector <Welririx:EditBox id="ebInspector" runat="server" Bind="ServiceRequest.Inspector.EmployeeID" /> <Welririx:EditBox id="ebInspectorName" runat="server" ReadOnly="true" />

@@ -119,7 +119,8 @@ namespace Welririx.UI.Web.StandIns
 			DateTime start, end;
 			if (parts.Length != 3 || !DateTime.TryParse(parts[1], out start) || !DateTime.TryParse(parts[2], out end))
 				return OpenMessageBox("Enter an employee id, a start and a completion.");
-			ResourcesManager.Scheduling.EmployeeSchedule booking = new ResourcesManager.Scheduling.EmployeeSchedule { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(Arguments[0]), ScheduledStartDateTime = start, ScheduledCompletionDateTime = end };
+			ResourcesManager.Scheduling.EmployeeSchedule booking = new ResourcesManager.Scheduling.EmployeeSchedule { CurrentUser = CurrentUser, ScheduledStartDateTime = start, ScheduledCompletionDateTime = end };
+			booking.ServiceRequestNumber.PrimaryKey = Converter.CastToInt(Arguments[0]);
 			booking.Employee.EmployeeID = parts[0].Trim();
 			Result result = booking.Add();
 			return result.IsSuccess ? CloseModalView(start, end, parts[0].Trim()) : result;

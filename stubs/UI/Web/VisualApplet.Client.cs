@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Web.UI;
 using Welririx.Core;
 using Welririx.Core.Business;
+using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
 
 namespace Welririx.UI.Web
@@ -302,6 +303,9 @@ namespace Welririx.UI.Web
 				return Result.Success;
 			object[] args = new object[values.Length - 1];
 			Array.Copy(values, 1, args, 0, args.Length);
+			// Values handed on as one array (CloseModalView(rule, args)) reach the rule as they are.
+			if (args.Length == 1 && args[0] is object[])
+				args = (object[])args[0];
 			return RunRule(null, rule, args);
 		}
 
@@ -325,9 +329,9 @@ namespace Welririx.UI.Web
 			return OpenMessageBox(e.Message);
 		}
 
-		public void SetValidationMessage(string id, string message)
+		public Result SetValidationMessage(string id, string message)
 		{
-			m_Client.AddCommand(new CmdSetValidationMsg(id, message));
+			return m_Client.AddCommand(new CmdSetValidationMsg(id, message));
 		}
 
 		/// <summary>False when a control that the markup marks Required="true" is empty.</summary>

@@ -10,11 +10,15 @@ using Welririx.Core;
 
 namespace Welririx.UI.Web.Controls
 {
-	public enum DataType { Text, Number, Date, DateTime, Money, Boolean }
+	public enum DataType { Text, Number, Date, DateTime, Money, Boolean, Int = Number, Integer = Number, Numeric = Number, Char = Text, s = Text }
 
 	public class GridColumn
 	{
-		public string ID { get; set; }
+		string m_ID;
+
+		/// <summary>The column's id; a column given none goes by its binding (the markup cannot
+		/// give a dotted common id as an ID).</summary>
+		public string ID { get { return m_ID ?? Bind; } set { m_ID = value; } }
 		public string Caption { get; set; }
 		public string Bind { get; set; }
 		public DataType DataType { get; set; }
@@ -26,6 +30,12 @@ namespace Welririx.UI.Web.Controls
 		public string Moniker { get; set; }
 		public string SourceMoniker { get; set; }
 		public string SourceMode { get; set; }
+		/// <summary>Hides the column for good.</summary>
+		public bool HideAlways { get { return !Visible; } set { Visible = !value; } }
+		/// <summary>Shows an empty cell for a null value; the grid does so anyway.</summary>
+		public bool ConvertNullRecs { get; set; }
+		/// <summary>Leaves the column out of the grid's unique row id; rows are told apart by key here.</summary>
+		public bool ExcludeFromUniqueId { get; set; }
 
 		public GridColumn() { }
 
@@ -39,6 +49,8 @@ namespace Welririx.UI.Web.Controls
 
 	public class GridColumnCollection : List<GridColumn>
 	{
+		/// <summary>The column of that id, null when there is none.</summary>
+		public GridColumn this[string id] { get { return Find(delegate(GridColumn column) { return column.ID == id; }); } }
 	}
 
 	/// <summary>A grid: it shows its GridState, kept in its applet's ClientPage, with a box to tick
@@ -284,9 +296,10 @@ namespace Welririx.UI.Web.Controls
 			return gridRow;
 		}
 
-		public void ClearColumns()
+		public Result ClearColumns()
 		{
 			Columns.Clear();
+			return Result.Success;
 		}
 
 		public void AddColumn(GridColumn column)

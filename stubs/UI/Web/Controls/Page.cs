@@ -46,14 +46,16 @@ namespace Welririx.UI.Web.Controls
 			return Applet.Client.AddCommand(command);
 		}
 
-		/// <summary>Called by a control that posted: its applet rule runs once the posted values are in.</summary>
+		/// <summary>Called by a control that posted: its applet rule runs once the posted values are
+		/// in, with the control's Argument attribute as its argument when it has one.</summary>
 		public void RaiseRule(Control source)
 		{
 			string rule = source is IAttributeAccessor ? ((IAttributeAccessor)source).GetAttribute("Rule") : null;
+			string argument = source is IAttributeAccessor ? ((IAttributeAccessor)source).GetAttribute("Argument") : null;
 			if (source is IButtonControl && ((IAttributeAccessor)source).GetAttribute("Close") == "true")
 				m_Close = true;
 			if (source is IButtonControl || Request.Form["__EVENTTARGET"] == source.UniqueID)
-				RaiseRule(source.ID, rule);
+				RaiseRule(source.ID, rule, argument == null ? new object[0] : new object[] { argument });
 		}
 
 		public void RaiseRule(string sourceId, string rule, params object[] args)
@@ -139,8 +141,9 @@ namespace Welririx.UI.Web.Controls
 				return ((ICheckBoxControl)control).Checked;
 			if (control is ListControl)
 				return ((ListControl)control).SelectedValue;
+			// The browser's text, as it posted it: a page's own Load may have set the box since.
 			if (control is IEditableTextControl)
-				return ((ITextControl)control).Text;
+				return control.Page.Request.Form[control.UniqueID] ?? ((ITextControl)control).Text;
 			return null;
 		}
 
