@@ -1,4 +1,5 @@
 using System.Linq;
+using Welririx.Search;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;

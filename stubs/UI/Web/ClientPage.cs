@@ -24,6 +24,8 @@ namespace Welririx.UI.Web
 
 		/// <summary>The search fields of a search page by control id.</summary>
 		public Dictionary<string, SearchField> SearchFields { get { return m_SearchFields; } }
+		/// <summary>The id of a search page's result grid, null until the page names it.</summary>
+		public string SearchGrid { get; set; }
 
 		/// <summary>Control values by control id.</summary>
 		public Hashtable Values { get { return m_Values; } }

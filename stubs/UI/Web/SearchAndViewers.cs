@@ -5,16 +5,19 @@ using System.Collections.Generic;
 using Welririx.Core;
 using Welririx.Core.Data;
 using Welririx.Core.Data.Paging;
+using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 
-namespace Welririx.UI.Web
+namespace Welririx.Search
 {
 	/// <summary>A search: its search control (an .ascx) shown on CustomSearch.aspx, whose fields
-	/// with a Search attribute (a common id under the grid's Prefix) filter the result grid gdSearch.
-	/// Text is found anywhere in a field, a number exactly; a Compare attribute gives another test.</summary>
+	/// with a Search attribute (a common id under the grid's Prefix) filter its result grid (the
+	/// control's grid). Text is found anywhere in a field, a number exactly; a Compare attribute
+	/// gives another test.</summary>
 	public abstract class SearchApplet : ChildVisualApplet
 	{
-		public const string SearchGridId = "gdSearch";
+		/// <summary>The result grid: the search control's grid, gdSearch until the page tells.</summary>
+		public string SearchGridId { get { return Client.SearchGrid ?? "gdSearch"; } }
 
 		/// <summary>The session key that says whether the search was opened as a window.</summary>
 		public string SessionModal { get { return "SearchApplet.Modal." + AppletID; } }
@@ -101,8 +104,14 @@ namespace Welririx.UI.Web
 			DataSetPager pager;
 			Result result = source.Select_AsSingleTable(select, where, new DBOperativeCollection(), out pager);
 			if (result.IsSuccess && pager != null && pager.Tables.Count > 0)
-				result = grid.AddData(pager.Tables[0], append);
+				result = append ? grid.AddData(pager.Tables[0], true) : LoadGridData(pager.Tables[0], grid);
 			return result;
+		}
+
+		/// <summary>Shows the rows a search found in its grid.</summary>
+		protected virtual Result LoadGridData(DataTablePager table, GridState gridState)
+		{
+			return gridState.AddData(table);
 		}
 
 		/// <summary>Returns the ticked rows to the caller.</summary>
@@ -111,7 +120,10 @@ namespace Welririx.UI.Web
 			return CloseModalView(GetControlValue(SearchGridId));
 		}
 	}
+}
 
+namespace Welririx.UI.Web
+{
 	/// <summary>A search field: the common id it filters and, when not the default, how.</summary>
 	public class SearchField
 	{
@@ -196,13 +208,16 @@ namespace Welririx.Search
 		protected override void OnPreLoad(System.EventArgs e)
 		{
 			base.OnPreLoad(e);
-			Welririx.UI.Web.SearchApplet applet = Applet as Welririx.UI.Web.SearchApplet;
+			SearchApplet applet = Applet as SearchApplet;
 			System.Web.UI.Control holder = FindControl("searchControl");
 			if (applet == null || holder == null || applet.SearchControl == null)
 				return;
 			System.Web.UI.Control control = LoadControl(applet.SearchControl);
 			control.ID = "search";
 			holder.Controls.Add(control);
+			List<Welririx.UI.Web.Controls.Grid> grids = All<Welririx.UI.Web.Controls.Grid>(control);
+			if (grids.Count > 0)
+				applet.Client.SearchGrid = grids[0].ID;
 			foreach (System.Web.UI.Control field in All<System.Web.UI.Control>(control))
 			{
 				System.Web.UI.IAttributeAccessor attributes = field as System.Web.UI.IAttributeAccessor;
