@@ -1,6 +1,7 @@
 using System.Linq;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
 using Welririx.UI.Web.StandIns;
 using Xunit;
 
@@ -25,7 +26,7 @@ namespace Welririx.CRM.Tests
 		}
 
 		/// <summary>Fills the request page: the caller's name, an address, the type code.</summary>
-		static VisualApplet StartCall(FreshDatabase database, string lastName, int addressKey, string typeCode)
+		internal static VisualApplet StartCall(FreshDatabase database, string lastName, int addressKey, string typeCode)
 		{
 			VisualApplet applet = database.NewSession().Create("Welririx.CRM.TakeACallApplet");
 			Assert.True(applet.Open().IsSuccess);
@@ -45,7 +46,7 @@ namespace Welririx.CRM.Tests
 			return (IServiceRequest)applet.CompList.GetByID("ServiceRequest");
 		}
 
-		static void SubmitFromAdditionalInfo(VisualApplet applet)
+		internal static void SubmitFromAdditionalInfo(VisualApplet applet)
 		{
 			Assert.Equal("~/AdditionalInfo.aspx", applet.ViewPage);
 			Assert.True(applet.RunRule("btnAddInfoNext", "ProcessServiceRequestStep6").IsSuccess);

@@ -471,7 +471,8 @@ namespace Welririx.Core.Business
 		}
 	}
 
-	public class ComponentList
+	/// <summary>Components by id; enumerated as DictionaryEntry (id, component).</summary>
+	public class ComponentList : IEnumerable
 	{
 		readonly Hashtable m_Items = new Hashtable();
 
@@ -508,6 +509,11 @@ namespace Welririx.Core.Business
 		{
 			m_Items.Clear();
 			return Result.Success;
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return m_Items.GetEnumerator();
 		}
 	}
 }

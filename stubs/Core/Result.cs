@@ -61,4 +61,12 @@ namespace Welririx.Core
 			return Severity + " " + Code + ": " + Description;
 		}
 	}
+
+	/// <summary>A failed result thrown as an exception.</summary>
+	public class ResultException : Exception
+	{
+		public ResultException(Result result) : base(result.Description) { Result = result; }
+
+		public Result Result { get; private set; }
+	}
 }

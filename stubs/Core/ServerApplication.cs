@@ -20,6 +20,11 @@ namespace Welririx.Core
 
 		public static readonly LocalStrings Strings = new LocalStrings();
 
+		/// <summary>The platform's sample members, which a page imports and uses none of.</summary>
+		public static class Sample
+		{
+		}
+
 		public static readonly Welririx.Core.Configuration.UnitsOfMeasureConfig UnitsOfMeasureConfig = new Welririx.Core.Configuration.UnitsOfMeasureConfig();
 
 		/// <summary>The folder of the application.</summary>
@@ -83,15 +88,23 @@ namespace Welririx.Core
 			return s_Texts.TryGetValue(key, out text) ? text : key;
 		}
 
+		/// <summary>The owner's own text of a key ("InspectionApplet.WindowTitle"), else the key's.</summary>
+		public static string Get(object owner, string key)
+		{
+			System.Type type = owner as System.Type ?? (owner == null ? null : owner.GetType());
+			string text = type == null ? key : Get(type.Name + "." + key);
+			return type == null || text == type.Name + "." + key ? Get(key) : text;
+		}
+
 		public Result LoadLocalString(out string text, object owner, string key)
 		{
-			text = Get(key);
+			text = Get(owner, key);
 			return Result.Success;
 		}
 
 		public string LoadLocalString(string key, object owner, params object[] args)
 		{
-			string text = Get(key);
+			string text = Get(owner, key);
 			return args == null || args.Length == 0 ? text : string.Format(text, args);
 		}
 

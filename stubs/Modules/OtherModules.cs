@@ -249,8 +249,8 @@ namespace Welririx.Billing
 	public interface IOOCServiceRequest : IComponent
 	{
 		/// <summary>The CRM module's IServiceRequest, which this assembly cannot name.</summary>
-		dynamic ServiceRequest { get; }
-		IOneoffCharge OneoffCharge { get; }
+		dynamic ServiceRequest { get; set; }
+		IOneoffCharge OneoffCharge { get; set; }
 		Result CreateOOCServiceRequest(int oneoffChargeKey, int serviceRequestNumber);
 	}
 

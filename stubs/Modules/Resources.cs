@@ -6,9 +6,13 @@ using Welririx.Core.Data;
 
 namespace Welririx.Resources
 {
-	public interface IEmployee : IComponent
+	public interface IEmployeeBase : IComponent
 	{
 		string EmployeeID { get; set; }
+	}
+
+	public interface IEmployee : IEmployeeBase
+	{
 		/// <summary>The employee as a person: his names.</summary>
 		IContact Contact { get; }
 		bool IsInspector { get; set; }

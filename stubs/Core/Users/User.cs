@@ -25,7 +25,7 @@ namespace Welririx.Core.Prefs
 			return this[path];
 		}
 
-		public object this[string[] path]
+		public object this[params string[] path]
 		{
 			get { object value; return m_Values.TryGetValue(string.Join("/", path), out value) ? value : null; }
 			set { m_Values[string.Join("/", path)] = value; }
@@ -67,6 +67,28 @@ namespace Welririx.Core.Users
 			parameters["@user"] = Name;
 			parameters["@id"] = accessId;
 			return System.Convert.ToInt32(GetProvider().Scalar("SELECT COUNT(*) FROM ACCESSRIGHT WHERE EMPID = @user AND ACCESSID = @id", parameters)) > 0;
+		}
+
+		/// <summary>True when the user holds the right on the access item of that path: its groups
+		/// (ACCESSGROUP, from the top) and then the item's name (ACCESSITEM), "CRM/…/Log/Add".</summary>
+		public bool HaveAccRight(string path)
+		{
+			string[] names = path.Split('/');
+			object group = null;
+			System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
+			for (int i = 0; i < names.Length - 1; i++)
+			{
+				parameters["@name"] = names[i];
+				parameters["@parent"] = group ?? System.DBNull.Value;
+				group = GetProvider().Scalar("SELECT GROUPKEY FROM ACCESSGROUP WHERE GROUPNAME = @name AND (PARENT = @parent OR (PARENT IS NULL AND @parent IS NULL))", parameters);
+				if (group == null)
+					return false;
+			}
+			parameters.Remove("@parent");
+			parameters["@name"] = names[names.Length - 1];
+			parameters["@group"] = group;
+			object item = GetProvider().Scalar("SELECT ACCESSID FROM ACCESSITEM WHERE ACCESSNAME = @name AND GROUPKEY = @group", parameters);
+			return item != null && HasAccess(System.Convert.ToInt32(item));
 		}
 
 		readonly Welririx.Core.Prefs.ObjectPreferences m_Preferences = new Welririx.Core.Prefs.ObjectPreferences();

@@ -28,9 +28,17 @@ namespace Welririx.UI.Web
 				Response.Redirect(Welririx.UI.Web.Controls.Page.AppletUrl(applet), false);
 		}
 
-		/// <summary>"IAddress:2" is the component of that interface with the key 2; other values are text.</summary>
+		/// <summary>"IAddress:2" is the component of that interface with the key 2; "[2,3]" a list
+		/// of numbers; other values are text.</summary>
 		static object Argument(VisualApplet applet, string value)
 		{
+			if (value.StartsWith("[") && value.EndsWith("]"))
+			{
+				System.Collections.ArrayList list = new System.Collections.ArrayList();
+				foreach (string item in value.Trim('[', ']').Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+					list.Add(Converter.CastToInt(item));
+				return list;
+			}
 			int colon = value.IndexOf(':');
 			if (colon < 2 || value[0] != 'I')
 				return value;

@@ -1,7 +1,8 @@
 // Plain stand-ins for the other modules' applets that the CRM module opens as children, one class
 // per kind, mapped from their monikers (Monikers.Create): a lookup lists a table and returns the
-// key and text of the row the user ticks; a create wizard asks for a name and returns it; an
-// editor shows what it would edit and returns nothing. They show the page StandIn.aspx.
+// key and text of the row the user ticks; a create wizard asks for a name and returns it; a
+// create-applet adds a record for a service request and returns it; an editor shows what it would
+// edit and returns nothing. They show the page StandIn.aspx.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -24,6 +25,11 @@ namespace Welririx.UI.Web.StandIns
 			{ "Welririx.Content.Editor.PageEditorApplet", new[] { "Editor" } },
 			{ "Welririx.Resources.ContactControlApplet", new[] { "Contact" } },
 			{ "Welririx.Property.AddressFullApplet", new[] { "Address" } },
+			{ "Welririx.CRM.InspectionLogApplet.GenericLookup", new[] { "LookupGrid", "SRLOGTYPE", "CODE", "DESCRIPTION" } },
+			{ "Welririx.WorkManagement.CreateWorkOrderApplet", new[] { "CreateFor", "Welririx.WorkManagement.WorkOrder" } },
+			{ "Welririx.CDR.CodeEnforcement.CreateCodeEnforcementApplet", new[] { "CreateFor", "Welririx.CDR.CodeEnforcement.Case" } },
+			{ "Welririx.AssetManagement.AssetCreateInspectionApplet", new[] { "CreateFor", "Welririx.AssetManagement.AssetInspection" } },
+			{ "Welririx.Billing.AddOneoffChargeApplet", new[] { "CreateFor", "Welririx.Billing.OneoffCharge" } },
 		};
 
 		internal static VisualApplet Create(string moniker)
@@ -35,7 +41,7 @@ namespace Welririx.UI.Web.StandIns
 				return new ContactControlStandIn();
 			if (kind[0] == "Address")
 				return new AddressControlStandIn();
-			StandInApplet applet = kind[0].StartsWith("Lookup") ? new LookupStandIn() : kind[0] == "Create" ? (StandInApplet)new CreateStandIn() : new EditorStandIn();
+			StandInApplet applet = kind[0].StartsWith("Lookup") ? new LookupStandIn() : kind[0] == "Create" ? (StandInApplet)new CreateStandIn() : kind[0] == "CreateFor" ? (StandInApplet)new CreateForStandIn() : new EditorStandIn();
 			applet.Kind = kind;
 			return applet;
 		}
@@ -100,6 +106,56 @@ namespace Welririx.UI.Web.StandIns
 			if (name == "")
 				return OpenMessageBox("Enter a name.");
 			return CloseModalView((Arguments.Length > 3 ? Arguments[3] : "") + name, "ascx");
+		}
+	}
+
+	/// <summary>A create-applet of another module: (request or its number, …) in, or for a charge
+	/// (account key, request number, …); OK adds the record for the request and returns it with the
+	/// request (a charge returns its key).</summary>
+	public class CreateForStandIn : StandInApplet
+	{
+		bool IsCharge { get { return Kind[1] == "Welririx.Billing.OneoffCharge"; } }
+
+		Welririx.Core.Business.IComponent Request
+		{
+			get
+			{
+				Welririx.Core.Business.IComponent request = Arguments.Length > 0 ? Arguments[0] as Welririx.Core.Business.IComponent : null;
+				if (request != null)
+					return request;
+				request = (Welririx.Core.Business.IComponent)Monikers.Create("Welririx.CRM.ServiceRequest");
+				request.CurrentUser = CurrentUser;
+				request.PrimaryKey = Arguments[IsCharge ? 1 : 0];
+				return request;
+			}
+		}
+
+		protected override string Prompt { get { return "Create a " + Welririx.Core.Business.Moniker.GetCompName(Kind[1]) + " for service request " + Request.PrimaryKey + "?"; } }
+
+		public Result OnOK()
+		{
+			Welririx.Core.Business.IComponent request = Request;
+			Welririx.Core.Business.IComponent record = (Welririx.Core.Business.IComponent)Monikers.Create(Kind[1]);
+			record.CurrentUser = CurrentUser;
+			Result result = Result.Success;
+			Welririx.CDR.CodeEnforcement.Case found = record as Welririx.CDR.CodeEnforcement.Case;
+			if (found != null)
+			{
+				Welririx.CDR.Application application = new Welririx.CDR.Application { CurrentUser = CurrentUser };
+				result = application.Add();
+				if (result.IsSuccess)
+					result = new Welririx.CDR.ApplicationServiceRequest { CurrentUser = CurrentUser }.AddNew(Converter.CastToInt(request.PrimaryKey), application.ApplicationKey);
+				found.Application.ApplicationKey = application.ApplicationKey;
+			}
+			else
+				Binding.SetPath(record, "ServiceRequest.ServiceRequestNumber", request.PrimaryKey);
+			if (IsCharge)
+				Binding.SetPath(record, "Account.AccountKey", Arguments[0]);
+			if (result.IsSuccess)
+				result = record.Add();
+			if (!result.IsSuccess)
+				return OpenMessageBox(result.Description);
+			return IsCharge ? CloseModalView(record.PrimaryKey) : CloseModalView(record, request);
 		}
 	}
 

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Welririx.Core;
 using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
 
 namespace Welririx.UI.Web
 {

@@ -10,6 +10,7 @@ using System.Web.UI;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
 
 namespace Welririx.UI.Web
 {
@@ -26,6 +27,13 @@ namespace Welririx.UI.Web
 			AppletID = appletId;
 			Moniker = moniker == null ? null : new Welririx.Core.Business.Moniker(moniker);
 			Data = data;
+		}
+
+		/// <summary>A context of the applet of that id, with the control values its caller holds.</summary>
+		public VisualContext(string instanceId, Controls.Page page, Hashtable controlValues, string appletId, string moniker, object data)
+			: this(instanceId, page, (string)null, appletId, moniker, data)
+		{
+			ControlValues = controlValues;
 		}
 
 		public string AppletID { get; set; }
@@ -51,14 +59,15 @@ namespace Welririx.UI.Web
 
 		Controls.Page m_Headless;
 
-		/// <summary>The web page showing the applet; outside a request, a page with no controls
-		/// whose commands still reach the Client.</summary>
+		/// <summary>The web page showing the applet; outside a request, or for an applet hosted in
+		/// a container of its parent's page, a page with no controls whose commands still reach the
+		/// Client.</summary>
 		public Controls.Page Page
 		{
 			get
 			{
 				Controls.Page shown = CurrentPage as Controls.Page;
-				if (shown != null)
+				if (shown != null && shown.Applet == this)
 					return shown;
 				if (m_Headless == null)
 					m_Headless = new Controls.Page { Applet = this };
@@ -148,6 +157,29 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
+		/// <summary>A text of the owner's (InspectionApplet.WindowTitle), else of the key, with {0}… filled.</summary>
+		public string LoadLocalString(string key, Type owner, params object[] args)
+		{
+			string text = LocalStrings.Get(owner, key);
+			return args == null || args.Length == 0 ? text : string.Format(text, args);
+		}
+
+		/// <summary>Opens the generic lookup that the applet's definition names (the stand-in
+		/// lookup "&lt;applet&gt;.GenericLookup"); the delegate gets the lookup's grid.</summary>
+		public Result OpenGenericSearchWindow(EventDelegate onClose, bool modal, bool multiSelect)
+		{
+			return CallChildApplet(GetType().FullName + ".GenericLookup", onClose);
+		}
+
+		/// <summary>Checks the entries of the children the page hosts (their OnValidate).</summary>
+		public Result ValidateChildApplets()
+		{
+			Result result = Result.Success;
+			foreach (VisualDelegate child in ChildDelegates.ToArray())
+				result += child.Applet.OnValidate();
+			return result;
+		}
+
 		/// <summary>Runs the public method a control names as its rule, as a post from that control does.</summary>
 		public Result RunRule(string sourceId, string rule, params object[] args)
 		{
@@ -176,8 +208,15 @@ namespace Welririx.UI.Web
 		#region controls
 		public Control FindControl(string id)
 		{
-			return CurrentPage == null ? null : Binding.Find(CurrentPage, id);
+			return ViewRoot == null ? null : Binding.Find(ViewRoot, id);
 		}
+
+		/// <summary>The container of the parent's page that shows a hosted applet; null otherwise.</summary>
+		public Control HostControl { get; internal set; }
+
+		/// <summary>The controls the applet shows: its container's, its page's, or outside a
+		/// request those added to its page with no controls.</summary>
+		Control ViewRoot { get { return HostControl ?? CurrentPage ?? m_Headless; } }
 
 		public T FindControl<T>(string id) where T : Control
 		{
@@ -325,16 +364,16 @@ namespace Welririx.UI.Web
 			return OpenMessageBox(e.Message);
 		}
 
-		public void SetValidationMessage(string id, string message)
+		public Result SetValidationMessage(string id, string message)
 		{
-			m_Client.AddCommand(new CmdSetValidationMsg(id, message));
+			return m_Client.AddCommand(new CmdSetValidationMsg(id, message));
 		}
 
 		/// <summary>False when a control that the markup marks Required="true" is empty.</summary>
 		public bool ValidatePageControls()
 		{
 			bool valid = true;
-			foreach (Control control in CurrentPage == null ? new List<Control>() : Controls.Page.All<Control>(CurrentPage))
+			foreach (Control control in ViewRoot == null ? new List<Control>() : Controls.Page.All<Control>(ViewRoot))
 			{
 				IAttributeAccessor attributes = control as IAttributeAccessor;
 				if (attributes != null && attributes.GetAttribute("Required") == "true" && control is ITextControl && ((ITextControl)control).Text.Trim() == "")

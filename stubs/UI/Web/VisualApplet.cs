@@ -7,10 +7,16 @@ using System.Reflection;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Users;
+using Welririx.UI.Web.Events;
+
+namespace Welririx.UI.Web.Events
+{
+	/// <summary>The callback of a closing child applet or an answered question.</summary>
+	public delegate Result EventDelegate(params object[] args);
+}
 
 namespace Welririx.UI.Web
 {
-	public delegate Result EventDelegate(params object[] args);
 
 	public abstract partial class VisualApplet
 	{
@@ -33,6 +39,8 @@ namespace Welririx.UI.Web
 		protected virtual Result SetDefaultValues() { return Result.Success; }
 		protected virtual Result InitialLoad() { return Result.Success; }
 		protected virtual void CleanUpStateSettings() { }
+		/// <summary>Lets go of what the applet holds; it holds nothing outside its state here.</summary>
+		public virtual Result CleanUp() { return Result.Success; }
 
 		public virtual Result InitView() { return SetViewPage(PageUrl); }
 		public virtual Result InitView(object arg) { return InitView(); }
@@ -104,12 +112,12 @@ namespace Welririx.UI.Web
 		public System.Web.UI.Page CurrentPage { get; internal set; }
 
 		/// <summary>The value of a control as the client holds it: a grid's GridState, a tree's
-		/// TreeSelectionState, a box's text, a check box's state; a grid of the page shown gets
+		/// TreeSelectionState, a box's text, a check box's state; a grid the applet shows gets
 		/// its state here; null for an unknown control.</summary>
 		public object GetControlValue(string id)
 		{
 			object value = Client.GetValue(id);
-			Controls.Grid grid = value == null && CurrentPage != null ? Controls.Binding.Find(CurrentPage, id) as Controls.Grid : null;
+			Controls.Grid grid = value == null ? FindControl(id) as Controls.Grid : null;
 			return grid != null ? grid.State : value;
 		}
 		#endregion

@@ -27,6 +27,9 @@ namespace Welririx.Core.Data.Paging
 				ImportRow(row);
 		}
 
+		/// <summary>The table itself, as a grid's callers read its data (a view's Table).</summary>
+		public DataTable Table { get { return this; } }
+
 		public new DataTablePager Copy()
 		{
 			DataTablePager copy = new DataTablePager(this);

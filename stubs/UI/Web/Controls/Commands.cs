@@ -23,13 +23,34 @@ namespace Welririx.UI.Web.Controls
 	{
 		readonly string m_Id; readonly string m_Name; readonly object m_Value;
 		public CmdSetControlAttribute(string id, string name, object value) { m_Id = id; m_Name = name; m_Value = value; }
-		internal override void Apply(ClientPage page) { page.Attributes(m_Id)[m_Name.ToLowerInvariant()] = m_Value; }
+		/// <summary>A command for no control (a null id) changes nothing.</summary>
+		internal override void Apply(ClientPage page) { if (m_Id != null) page.Attributes(m_Id)[m_Name.ToLowerInvariant()] = m_Value; }
+	}
+
+	/// <summary>Sets an attribute of an action button (its "visible" …).</summary>
+	public class CmdSetActionButtonAttribute : CmdSetControlAttribute
+	{
+		public CmdSetActionButtonAttribute(string buttonId, bool isButton, string name, string value) : base(buttonId, name, value) { }
+	}
+
+	/// <summary>Moves the focus to a control: the plain page keeps no focus, so it changes nothing.</summary>
+	public class CmdSetFocus : Command
+	{
+		public CmdSetFocus(string id) { }
+		internal override void Apply(ClientPage page) { }
+	}
+
+	/// <summary>Runs a script in the browser: the platform's scripts are not on the plain page, so it changes nothing.</summary>
+	public class CmdRenderScript : Command
+	{
+		public CmdRenderScript(string script) { }
+		internal override void Apply(ClientPage page) { }
 	}
 
 	/// <summary>A message box: its text is shown on the next page.</summary>
 	public class CmdShowMessageBox : Command
 	{
-		public enum MessageBoxType { Show, mbOKOnly, Question, UserInformation, Warning, YesNo, YESNO = YesNo, ERROR }
+		public enum MessageBoxType { Show, mbOKOnly, Question, UserInformation, Warning, YesNo, YESNO = YesNo, ERROR, Error = ERROR }
 		public enum MessageBoxButton { OK, Cancel, Yes, No, YesNo, YES = Yes, NO = No }
 
 		readonly string m_Text;

@@ -49,6 +49,9 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>A text box. Its Rule attribute names the applet rule its change runs.</summary>
 	public class EditBox : TextBox
 	{
+		/// <summary>The box's label, as messages name the field.</summary>
+		public string LabelText { get; set; }
+
 		protected override void OnTextChanged(System.EventArgs e)
 		{
 			base.OnTextChanged(e);
@@ -84,6 +87,9 @@ namespace Welririx.UI.Web.Controls
 
 		/// <summary>The menu the button opens.</summary>
 		public MenuCommandCollection ContextMenu { get { return m_ContextMenu; } }
+
+		/// <summary>The rule the button's click runs.</summary>
+		public string ClickRuleId { get { return Attributes["Rule"]; } }
 
 		protected override void OnClick(System.EventArgs e)
 		{
@@ -172,12 +178,27 @@ namespace Welririx.UI.Web.Controls
 namespace Welririx.UI.Web.Controls
 {
 	/// <summary>Hosts a child applet (its Moniker attribute) or a user control its applet loads.
-	/// A hosted stand-in child shows its fields here, and the post writes them back to it.</summary>
+	/// A hosted stand-in child shows its fields here, and the post writes them back to it. A
+	/// hosted contained applet is opened on the value its Bind attribute names (InitViewEx) and
+	/// shows its own user control here.</summary>
 	public class UserControlContainer : ContentPanel
 	{
 		public string Moniker { get; set; }
 		public string AppletId { get; set; }
 		public string AppletMoniker { get; set; }
+		/// <summary>The component path of the page's applet whose value the hosted applet opens on.</summary>
+		public string Bind { get; set; }
+
+		/// <summary>The contained applet the container hosts; null for a stand-in or none.</summary>
+		public ContainedVisualApplet Hosted
+		{
+			get
+			{
+				Page page = Page as Page;
+				VisualDelegate child = Moniker == null || page == null || page.Applet == null ? null : page.Applet.FindChild(Moniker);
+				return child == null ? null : child.Applet as ContainedVisualApplet;
+			}
+		}
 
 		StandIns.ControlStandIn Child
 		{
@@ -192,6 +213,19 @@ namespace Welririx.UI.Web.Controls
 		protected override void OnLoad(System.EventArgs e)
 		{
 			base.OnLoad(e);
+			ContainedVisualApplet hosted = Hosted;
+			if (hosted != null)
+			{
+				hosted.CurrentPage = Page;
+				hosted.HostControl = this;
+				if (hosted.Container == null)
+					hosted.InitViewEx(string.IsNullOrEmpty(Bind) ? null : Binding.GetValue(((Page)Page).Applet.CompList, Bind), this);
+				if (hosted.PageNeedsLoad)
+				{
+					hosted.PageNeedsLoad = false;
+					hosted.LoadPage();
+				}
+			}
 			StandIns.ControlStandIn child = Child;
 			if (child == null || !Page.IsPostBack)
 				return;

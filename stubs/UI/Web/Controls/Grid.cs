@@ -10,7 +10,7 @@ using Welririx.Core;
 
 namespace Welririx.UI.Web.Controls
 {
-	public enum DataType { Text, Number, Date, DateTime, Money, Boolean }
+	public enum DataType { Text, Number, Date, DateTime, Money, Boolean, INT = Number }
 
 	public class GridColumn
 	{
@@ -26,6 +26,15 @@ namespace Welririx.UI.Web.Controls
 		public string Moniker { get; set; }
 		public string SourceMoniker { get; set; }
 		public string SourceMode { get; set; }
+		/// <summary>Shows an empty cell where the row has no value.</summary>
+		public bool ConvertNullRecs { get; set; }
+		/// <summary>The column is never shown.</summary>
+		public bool HideAlways { get { return !Visible; } set { Visible = !value; } }
+		/// <summary>The column takes no part in the row's key.</summary>
+		public bool ExcludeFromUniqueId { get; set; }
+		/// <summary>The applet rule that a cell of the column runs, with its row's key, when
+		/// clicked: the cell shows its text as a link.</summary>
+		public string Rule { get; set; }
 
 		public GridColumn() { }
 
@@ -39,12 +48,15 @@ namespace Welririx.UI.Web.Controls
 
 	public class GridColumnCollection : List<GridColumn>
 	{
+		/// <summary>The column of that id; null when none has it.</summary>
+		public GridColumn this[string id] { get { return Find(delegate(GridColumn column) { return column.ID == id; }); } }
 	}
 
 	/// <summary>A grid: it shows its GridState, kept in its applet's ClientPage, with a box to tick
 	/// each row (selected), a box to mark it for deletion with a button that runs the rule its
-	/// DeleteRule attribute names, and (AllowAdd="true") a row of empty cells with an Add button. A
-	/// grid whose Bind attribute names a component collection shows it and adds rows to it.</summary>
+	/// DeleteRule attribute names, an "add" link that runs the rule its AddRule attribute names, and
+	/// (AllowAdd="true") a row of empty cells with an Add button. A grid whose Bind attribute names
+	/// a component collection shows it and adds rows to it.</summary>
 	[ParseChildren(true), PersistChildren(false)]
 	public class Grid : WebControl, IPostBackEventHandler
 	{
@@ -60,13 +72,18 @@ namespace Welririx.UI.Web.Controls
 		public bool SortAscending { get; set; }
 		public string KeyColumn { get; set; }
 		public bool MultiSelect { get; set; }
+		/// <summary>Whether the user may add, edit and delete rows.</summary>
+		public bool CanAdd { get; set; }
+		public bool CanEdit { get; set; }
+		public bool CanDelete { get; set; }
 
 		public GridColumn FindColById(string id)
 		{
 			return m_Columns.Find(delegate(GridColumn column) { return column.ID == id; });
 		}
 
-		/// <summary>The grid's state: its applet's, or its own outside a page.</summary>
+		/// <summary>The grid's state: its applet's (the page's, or the applet hosted in the
+		/// container it sits in), or its own outside a page.</summary>
 		public GridState State
 		{
 			get
@@ -74,9 +91,10 @@ namespace Welririx.UI.Web.Controls
 				Page page = Page as Page;
 				if (page == null || page.Applet == null)
 					return m_Own ?? (m_Own = new GridState(this));
-				GridState state = page.Applet.Client.GetValue(ID) as GridState;
+				VisualApplet applet = Welririx.UI.Web.Controls.Page.AppletOf(this);
+				GridState state = applet.Client.GetValue(ID) as GridState;
 				if (state == null)
-					page.Applet.Client.Values[ID] = state = new GridState(this);
+					applet.Client.Values[ID] = state = new GridState(this);
 				state.Grid = this;
 				return state;
 			}
@@ -127,10 +145,23 @@ namespace Welririx.UI.Web.Controls
 				((Page)Page).RaiseRule(ID, Attributes["DeleteRule"]);
 		}
 
-		/// <summary>"edit|row": runs the rule of the EditRule attribute with the row's key.</summary>
+		/// <summary>"edit|row": runs the rule of the EditRule attribute with the row's key;
+		/// "cell|row|column": ticks the row and runs the column's rule with the row's key.</summary>
 		public void RaisePostBackEvent(string argument)
 		{
-			((Page)Page).RaiseRule(ID, Attributes["EditRule"], State.Row(int.Parse(argument.Split('|')[1])).Key);
+			string[] parts = argument.Split('|');
+			if (parts[0] == "add")
+			{
+				((Page)Page).RaiseRule(ID, Attributes["AddRule"]);
+				return;
+			}
+			GridState.GridRow row = State.Row(int.Parse(parts[1]));
+			if (parts[0] == "cell")
+			{
+				State.SelectedRows.Clear();
+				State.SelectedRows.Add(row);
+			}
+			((Page)Page).RaiseRule(ID, parts[0] == "cell" ? State.Columns[parts[2]].Rule : Attributes["EditRule"], row.Key);
 		}
 
 		protected override void RenderContents(HtmlTextWriter writer)
@@ -158,8 +189,13 @@ namespace Welririx.UI.Web.Controls
 				foreach (GridColumn column in state.Columns.FindAll(delegate(GridColumn c) { return c.Visible; }))
 				{
 					DataColumn data = state.DataColumn(column);
+					string text = data == null ? "" : Binding.Text(state.Data.Rows[i][data]);
 					writer.RenderBeginTag(HtmlTextWriterTag.Td);
-					writer.WriteEncodedText(data == null ? "" : Binding.Text(state.Data.Rows[i][data]));
+					if (column.Rule != null && text != "")
+						writer.Write("<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "cell|" + i + "|" + column.ID, true) + "\">");
+					writer.WriteEncodedText(text);
+					if (column.Rule != null && text != "")
+						writer.Write("</a>");
 					writer.RenderEndTag();
 				}
 				writer.RenderEndTag();
@@ -175,6 +211,8 @@ namespace Welririx.UI.Web.Controls
 			}
 			if (Attributes["DeleteRule"] != null)
 				writer.Write("<tr><td colspan=\"" + (m_Columns.Count + 1) + "\"><input type=\"submit\" name=\"" + UniqueID + "$delete\" value=\"Delete the marked rows\"/></td></tr>");
+			if (Attributes["AddRule"] != null)
+				writer.Write("<tr><td colspan=\"" + (m_Columns.Count + 1) + "\"><a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "add|", true) + "\">add</a></td></tr>");
 		}
 	}
 
@@ -202,12 +240,13 @@ namespace Welririx.UI.Web.Controls
 		{
 			ID = id;
 			m_Columns = new GridColumnCollection();
-			Data = data;
+			Data = data == null ? null : data as Welririx.Core.Data.Paging.DataTablePager ?? new Welririx.Core.Data.Paging.DataTablePager(data);
 		}
 
 		public string ID { get; private set; }
 		public Grid Grid { get; internal set; }
-		public DataTable Data { get; private set; }
+		/// <summary>The rows shown; a table given to the grid is kept as a paged table.</summary>
+		public Welririx.Core.Data.Paging.DataTablePager Data { get; private set; }
 		public object DataSource { get; set; }
 		/// <summary>Whether the user may add or delete rows.</summary>
 		public bool CanAdd { get; set; }
@@ -252,9 +291,10 @@ namespace Welririx.UI.Web.Controls
 			return gridRow;
 		}
 
-		public void ClearColumns()
+		public Result ClearColumns()
 		{
 			Columns.Clear();
+			return Result.Success;
 		}
 
 		public void AddColumn(GridColumn column)
@@ -301,7 +341,7 @@ namespace Welririx.UI.Web.Controls
 			if (append && Data != null)
 				Data.Merge(table);
 			else
-				Data = table;
+				Data = table as Welririx.Core.Data.Paging.DataTablePager ?? new Welririx.Core.Data.Paging.DataTablePager(table);
 			return Result.Success;
 		}
 

@@ -3,7 +3,8 @@
 // post-back it writes the posted values into the bound components and the applet's ClientPage and
 // runs the rule of the control that posted. Before rendering it fills the controls from the
 // components and the ClientPage, or goes to the page the applet turned to (its open child's, its
-// modal window, or its parent's once it closed).
+// modal window, or its parent's once it closed). The controls inside a container that hosts a
+// contained applet belong to that applet: its components, its ClientPage and its rules.
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -16,11 +17,50 @@ namespace Welririx.UI.Web.Controls
 	{
 		string m_SourceId, m_Rule;
 		object[] m_RuleArgs;
+		VisualApplet m_RuleApplet;
 		bool m_Close;
 		string m_Messages;
 
 		public string HeaderTitle { get; set; }
 		public VisualApplet Applet { get; internal set; }
+		/// <summary>True while the page holds no changes the user has not saved.</summary>
+		public bool IsClean { get; set; }
+
+		/// <summary>The applet a control belongs to: the one hosted by the container it sits in,
+		/// else the page's.</summary>
+		public static VisualApplet AppletOf(Control control)
+		{
+			for (Control parent = control.Parent; parent != null; parent = parent.Parent)
+			{
+				UserControlContainer container = parent as UserControlContainer;
+				if (container != null && container.Hosted != null)
+					return container.Hosted;
+			}
+			Page page = control.Page as Page;
+			return page == null ? null : page.Applet;
+		}
+
+		/// <summary>The applet shown over another: its open child, or the one that an applet
+		/// hosted in its page opened.</summary>
+		static VisualApplet Over(VisualApplet applet)
+		{
+			if (applet.ActiveChild != null)
+				return applet.ActiveChild;
+			VisualDelegate hosted = applet.ChildDelegates.Find(delegate(VisualDelegate d) { return d.Applet.ActiveChild != null; });
+			return hosted == null ? null : hosted.Applet.ActiveChild;
+		}
+
+		/// <summary>True for an applet shown in a container of its parent's page.</summary>
+		static bool IsHosted(VisualApplet applet)
+		{
+			return applet.ParentApplet != null && applet.ParentApplet.ChildDelegates.Exists(delegate(VisualDelegate d) { return d.Applet == applet; });
+		}
+
+		/// <summary>The containers of the page that host a contained applet.</summary>
+		List<UserControlContainer> Hosts()
+		{
+			return All<UserControlContainer>(this).FindAll(delegate(UserControlContainer c) { return c.Hosted != null; });
+		}
 
 		/// <summary>This page's path, as "~/Name.aspx".</summary>
 		public string ViewPage { get { return AppRelativeVirtualPath; } }
@@ -52,6 +92,8 @@ namespace Welririx.UI.Web.Controls
 			string rule = source is IAttributeAccessor ? ((IAttributeAccessor)source).GetAttribute("Rule") : null;
 			if (source is IButtonControl && ((IAttributeAccessor)source).GetAttribute("Close") == "true")
 				m_Close = true;
+			if ((source is IButtonControl || Request.Form["__EVENTTARGET"] == source.UniqueID) && m_SourceId == null && !string.IsNullOrEmpty(rule))
+				m_RuleApplet = AppletOf(source);
 			if (source is IButtonControl || Request.Form["__EVENTTARGET"] == source.UniqueID)
 				RaiseRule(source.ID, rule);
 		}
@@ -94,14 +136,17 @@ namespace Welririx.UI.Web.Controls
 			if (!IsPostBack)
 				return;
 			Binding.Write(this, Applet.CompList);
+			foreach (UserControlContainer host in Hosts())
+				Binding.Write(host, host.Hosted.CompList);
 			foreach (Control control in All<Control>(this))
 			{
 				object value = PostedValue(control);
 				if (value != null && control.ID != null)
 				{
-					Applet.Client.Values[control.ID] = value;
+					VisualApplet owner = AppletOf(control);
+					owner.Client.Values[control.ID] = value;
 					if (control.ClientID != control.ID)
-						Applet.Client.Values[control.ClientID] = value;
+						owner.Client.Values[control.ClientID] = value;
 				}
 			}
 			if (Request.Form["__answer"] != null)
@@ -115,7 +160,7 @@ namespace Welririx.UI.Web.Controls
 			}
 			if (m_Rule != null)
 			{
-				Welririx.Core.Result result = Applet.RunRule(m_SourceId, m_Rule, m_RuleArgs);
+				Welririx.Core.Result result = (m_RuleApplet ?? Applet).RunRule(m_SourceId, m_Rule, m_RuleArgs);
 				if (result.HasFailed)
 					Applet.Client.Messages.Add(result.Description);
 			}
@@ -140,9 +185,9 @@ namespace Welririx.UI.Web.Controls
 		{
 			base.OnPreRender(e);
 			VisualApplet shown = Applet;
-			while (shown != null && shown.ActiveChild != null)
-				shown = shown.ActiveChild;
-			while (shown != null && shown.IsClosed)
+			while (shown != null && Over(shown) != null)
+				shown = Over(shown);
+			while (shown != null && (shown.IsClosed || IsHosted(shown)))
 				shown = shown.ParentApplet;
 			string page = shown == null || shown.ViewPage == null ? null : shown.ViewPage.Split('?')[0];
 			if (shown != Applet || (page != null && !string.Equals(page, ViewPage, StringComparison.OrdinalIgnoreCase)))
@@ -155,6 +200,8 @@ namespace Welririx.UI.Web.Controls
 				grid.State.Grid = grid;
 			Applet.ShowGrids();
 			Binding.Read(this, Applet.CompList);
+			foreach (UserControlContainer host in Hosts())
+				Binding.Read(host, host.Hosted.CompList);
 			ShowClientPage();
 			if (Header != null && !string.IsNullOrEmpty(HeaderTitle))
 				Title = HeaderTitle;
@@ -164,7 +211,38 @@ namespace Welririx.UI.Web.Controls
 		void ShowClientPage()
 		{
 			ClientPage client = Applet.Client;
-			foreach (Control control in All<Control>(this))
+			ShowClient(client, this);
+			foreach (UserControlContainer host in Hosts())
+			{
+				ClientPage hosted = host.Hosted.Client;
+				ShowClient(hosted, host);
+				client.Messages.AddRange(hosted.Messages);
+				foreach (object message in hosted.ValidationMessages.Values)
+					client.Messages.Add(Convert.ToString(message));
+				hosted.Changed.Clear();
+				hosted.Messages.Clear();
+				hosted.ValidationMessages.Clear();
+			}
+			foreach (object message in client.ValidationMessages.Values)
+				client.Messages.Add(Convert.ToString(message));
+			if (client.Messages.Count > 0)
+				m_Messages = "<div class=\"messages\"><p>" + string.Join("</p><p>", client.Messages.ConvertAll(HttpUtility.HtmlEncode).ToArray()).Replace("\n", "<br/>") + "</p></div>";
+			if (client.Question != null)
+			{
+				m_Messages += "<div class=\"question\"><p>" + HttpUtility.HtmlEncode(client.Question.Text) + "</p>";
+				foreach (string answer in client.Question.Answers)
+					m_Messages += "<input type=\"submit\" name=\"__answer\" value=\"" + HttpUtility.HtmlEncode(answer) + "\"/> ";
+				m_Messages += "</div>";
+			}
+			client.Changed.Clear();
+			client.Messages.Clear();
+			client.ValidationMessages.Clear();
+		}
+
+		/// <summary>Shows what a client holds on the controls below the root.</summary>
+		static void ShowClient(ClientPage client, Control root)
+		{
+			foreach (Control control in All<Control>(root))
 			{
 				string id = control.ID;
 				if (id == null)
@@ -181,20 +259,6 @@ namespace Welririx.UI.Web.Controls
 				if (client.HasAttributes(id))
 					SetAttributes(control, client.Attributes(id));
 			}
-			foreach (object message in client.ValidationMessages.Values)
-				client.Messages.Add(Convert.ToString(message));
-			if (client.Messages.Count > 0)
-				m_Messages = "<div class=\"messages\"><p>" + string.Join("</p><p>", client.Messages.ConvertAll(HttpUtility.HtmlEncode).ToArray()).Replace("\n", "<br/>") + "</p></div>";
-			if (client.Question != null)
-			{
-				m_Messages += "<div class=\"question\"><p>" + HttpUtility.HtmlEncode(client.Question.Text) + "</p>";
-				foreach (string answer in client.Question.Answers)
-					m_Messages += "<input type=\"submit\" name=\"__answer\" value=\"" + HttpUtility.HtmlEncode(answer) + "\"/> ";
-				m_Messages += "</div>";
-			}
-			client.Changed.Clear();
-			client.Messages.Clear();
-			client.ValidationMessages.Clear();
 		}
 
 		static void SetValue(Control control, object value)
