@@ -83,6 +83,10 @@ namespace Welririx.CRM
 		bool CheckFleetSchedule(DateTime start, DateTime end);
 		bool CheckPlantEquipSchedule(DateTime start, DateTime end);
 		bool CheckVehicleSchedule(DateTime start, DateTime end);
+		/// <summary>The attachments linked to the request, loaded when first read.</summary>
+		IServiceRequestAttachmentsCollection LinkedAttachments { get; }
+		/// <summary>Saves the request and adds to items the outputs its type makes now.</summary>
+		Result Update(ref List<AssociatedItems> items);
 	}
 
 	[Table("CUSTPROB")]
@@ -401,6 +405,77 @@ namespace Welririx.CRM
 		public bool CheckFleetSchedule(DateTime start, DateTime end) { return false; }
 		public bool CheckPlantEquipSchedule(DateTime start, DateTime end) { return false; }
 		public bool CheckVehicleSchedule(DateTime start, DateTime end) { return false; }
+
+		ServiceRequestAttachmentsCollection m_Attachments;
+		public IServiceRequestAttachmentsCollection LinkedAttachments
+		{
+			get { return m_Attachments ?? (m_Attachments = LoadRecords(new ServiceRequestAttachmentsCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+
+		/// <summary>Saves the request, resolved once it has a resolution code (now, when it has no
+		/// resolved time), and adds to items the outputs its type allows and makes at the point
+		/// reached by this save: its inspection or its resolution. An output made on prompt is
+		/// listed not made, for the user to make; one made automatically belongs to its licensed
+		/// module and is listed with that module's answer.</summary>
+		public Result Update(ref List<AssociatedItems> items)
+		{
+			if (!IsResolved && Resolution.Code.Trim() != "")
+			{
+				IsResolved = true;
+				if (ResolvedDateTime == DateTime.MinValue)
+					ResolvedDateTime = ServerApplication.GetDateNow();
+			}
+			bool inspected = WasInspected && IsDataChanged("WasInspected");
+			bool resolved = IsResolved && IsDataChanged("IsResolved");
+			Result result = Update();
+			if (!result.IsSuccess || items == null)
+				return result;
+			IServiceRequestType type = RequestType;
+			AssociatedItems item = new AssociatedItems { oServiceRequest = this };
+			bool made = false;
+			if (Makes(type.AllowWorkOrder, type.HowToCreateWO, type.WhenToCreateWO, inspected, resolved))
+			{
+				item.oWorkOrder = new Welririx.WorkManagement.WorkOrder { CurrentUser = CurrentUser };
+				item.oResWorkOrder = Refusal(type.HowToCreateWO, "Work Management", "work order");
+				made = true;
+			}
+			if (Makes(type.AllowCase, type.HowToCreateCase, type.WhenToCreateCase, inspected, resolved))
+			{
+				item.oCase = new Welririx.CDR.CodeEnforcement.Case { CurrentUser = CurrentUser };
+				item.oResCase = Refusal(type.HowToCreateCase, "CDR Code Enforcement", "case");
+				made = true;
+			}
+			if (Makes(type.AllowAssetInsp, type.HowToCreateInsp, type.WhenToCreateInsp, inspected, resolved))
+			{
+				item.oAssetInsp = new AssetInspection { CurrentUser = CurrentUser };
+				item.oResAssetInsp = Refusal(type.HowToCreateInsp, "Asset Management", "asset inspection");
+				made = true;
+			}
+			if (Makes(type.AllowOOC, type.HowToCreateOOC, type.WhenToCreateOOC, inspected, resolved))
+			{
+				item.oOneoffCharge = new OneoffCharge { CurrentUser = CurrentUser };
+				item.oResOneoffCharge = Refusal(type.HowToCreateOOC, "Billing", "one-off charge");
+				made = true;
+			}
+			if (made)
+				items.Add(item);
+			return result;
+		}
+
+		static bool Makes(bool allowed, HowToCreateBusObj how, WhenToCreateBusObj when, bool inspected, bool resolved)
+		{
+			return allowed && (how == HowToCreateBusObj.Prompt || how == HowToCreateBusObj.Auto)
+				&& (when == WhenToCreateBusObj.Inspection && inspected || when == WhenToCreateBusObj.Resolution && resolved);
+		}
+
+		/// <summary>No result for an output made on prompt. One made automatically is made by its
+		/// module, which needs its licence: refused, the output is not made and the result says why.</summary>
+		Result Refusal(HowToCreateBusObj how, string licence, string what)
+		{
+			if (how != HowToCreateBusObj.Auto || CurrentUser.HasLicense(licence))
+				return null;
+			return new Result(1053001, ResultSeverity.Error, "The " + what + " of service request " + ServiceRequestNumber + " was not created: " + licence + " is not licensed.");
+		}
 	}
 
 	/// <summary>The outputs made for a saved request and the results of making them.</summary>
@@ -419,6 +494,9 @@ namespace Welririx.CRM
 
 	public interface IServiceRequestCollection : IComponentCollection
 	{
+		IServiceRequest this[int index] { get; }
+		/// <summary>Adds the requests a component list holds.</summary>
+		Result Add(ComponentList list);
 		int RequestType { get; set; }
 		Result GetPossibleDuplicateServiceRequests(out Result searchResult, IGISMapApplication map, IServiceRequest request);
 	}
@@ -455,6 +533,20 @@ namespace Welririx.CRM
 				criteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.InitiatedDateTime", ComparisonOperator.GreaterThanEqual, ServerApplication.GetDateNow().AddMinutes(-lastMinutes)));
 			Result result = request.Address.AddressKey > 1 ? Load(criteria) : Result.NoDataFound;
 			return result.IsSuccess ? Result.Success : result;
+		}
+
+		IServiceRequest IServiceRequestCollection.this[int index] { get { return this[index]; } }
+
+		public Result Add(ComponentList list)
+		{
+			Result result = Result.Success;
+			foreach (System.Collections.DictionaryEntry entry in list)
+			{
+				ServiceRequest request = entry.Value as ServiceRequest;
+				if (request != null)
+					result += Add(request);
+			}
+			return result;
 		}
 	}
 

@@ -1,0 +1,77 @@
+using Welririx.Core;
+using Welririx.Core.Attachments;
+using Welririx.Core.Business;
+using Welririx.Core.Data;
+
+namespace Welririx.CRM
+{
+	/// <summary>A document attached to a request (SRATTACH): the link of the request to the attachment.</summary>
+	public interface IServiceRequestAttachments : IComponent
+	{
+		IServiceRequest ServiceRequest { get; set; }
+		IAttachment Attachment { get; }
+		/// <summary>Links the same attachment (not the same request).</summary>
+		Result CopyFrom(IServiceRequestAttachments source);
+	}
+
+	[Table("SRATTACH")]
+	public class ServiceRequestAttachments : Component, IServiceRequestAttachments
+	{
+		ServiceRequest m_Request;
+		Attachment m_Attachment = new Attachment();
+
+		[Column("SRATTACHKEY", Key = true)]
+		public int ServiceRequestAttachmentKey { get; set; }
+		[Column("SERVNO")]
+		public IServiceRequest ServiceRequest
+		{
+			get { return m_Request ?? (m_Request = new ServiceRequest { AutoLoad = false }); }
+			set { m_Request = value as ServiceRequest; }
+		}
+		[Column("ATTACHKEY")]
+		public IAttachment Attachment { get { return m_Attachment; } }
+
+		public Result CopyFrom(IServiceRequestAttachments source)
+		{
+			m_Attachment = ((ServiceRequestAttachments)source).m_Attachment;
+			return Result.Success;
+		}
+	}
+
+	public interface IServiceRequestAttachmentsCollection : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
+		/// <summary>Copies the links of another collection, keys and all.</summary>
+		Result CopyFrom(IServiceRequestAttachmentsCollection source);
+	}
+
+	public class ServiceRequestAttachmentsCollection : ComponentCollection<ServiceRequestAttachments>, IServiceRequestAttachmentsCollection
+	{
+		/// <summary>When set, Load finds the attachments of this request.</summary>
+		public int ServiceRequest { get; set; }
+
+		public override Result Load()
+		{
+			return LoadWhere("ServiceRequestAttachments.ServiceRequest", ServiceRequest);
+		}
+
+		public Result CopyFrom(IServiceRequestAttachmentsCollection source)
+		{
+			Clear();
+			foreach (ServiceRequestAttachments link in (ServiceRequestAttachmentsCollection)source)
+			{
+				ServiceRequestAttachments copy = (ServiceRequestAttachments)NewItem();
+				copy.CopyFrom(link);
+				copy.ServiceRequestAttachmentKey = link.ServiceRequestAttachmentKey;
+				copy.ServiceRequest.ServiceRequestNumber = link.ServiceRequest.ServiceRequestNumber;
+			}
+			return Result.Success;
+		}
+	}
+
+	/// <summary>The result codes of the inspection log's checks.</summary>
+	public enum LogDataNumbers
+	{
+		USER_ERROR = 1054001
+	}
+}
