@@ -623,7 +623,7 @@ namespace Welririx.CRM
 								}
 								else if(sReq != null && sReq.IsLoaded)
 								{
-									foreach(IServiceRequestLog srLog in sr.Logs)
+									foreach(IServiceRequestLog srLog in (IServiceRequestLogCollection)this.CompList.GetByID(_SERVICE_REQUEST_LOG_COLLECTION))
 									{
 										bool exists = false;
 										foreach(IServiceRequestLog log in exemptLogs)

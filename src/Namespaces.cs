@@ -2,6 +2,7 @@
 // declared here so that the directives stand as written.
 namespace Welririx.Core.Data.Schema { }
 namespace Welririx.Core.Data.Conversion { }
+namespace Welririx.Core.Data.Dynamic { }
 namespace Welririx.Core.Business.Statistics { }
 namespace Welririx.Core.Business.DualCalendarSupport { }
 namespace Welririx.Core.Business.DataProviders { }

@@ -4,8 +4,8 @@ namespace Welririx.CRM {
     using Welririx.UI.Web;
     using Welririx.Core;
     using System.Xml.XPath;
-    using Welririx.Core.ServerApplication;
-    using Welririx.Core.ServerApplication.Sample;
+    using static Welririx.Core.ServerApplication;
+    using static Welririx.Core.ServerApplication.Sample;
 	using Welririx.Metadata.Business;
     using Welririx.Core.BusinessContract;
     using Welririx.Core.Framework;
