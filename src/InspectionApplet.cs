@@ -184,6 +184,7 @@ namespace Welririx.CRM
 			this.ClearStateValue(_STATE_LOAD_SEARCH_PAGE);
 
 			this.ClearStateValue(_STATE_REF_SERVICE_REQUEST_NUMBER);
+			this.ClearStateValue("ServiceRequestNumber");
 
 			this.ClearStateValue(m_STATE_CanCloseWindowAfterFinish);
 		}
@@ -258,8 +259,10 @@ namespace Welririx.CRM
 							SaveStateValue(_STATE_CURRENT_PAGE, "Inspection.aspx");
 							SaveStateValue(_STATE_LOAD_SEARCH_PAGE,false);
 							// The first request number in the input is kept in state. Log loading
-							// and log deletion both key off this value.
+							// and log deletion both key off this value, the resource tabs off its
+							// copy under the name they read.
 							SaveStateValue(_STATE_REF_SERVICE_REQUEST_NUMBER,ID);
+							SaveStateValue("ServiceRequestNumber",ID);
 					
 							// The snapshots are stored only once the window has opened
 							// successfully. OnFinish and LoadInspectionLogGrid read them back by
@@ -688,7 +691,7 @@ namespace Welririx.CRM
 									bool? bShow = GetControlValueContaining(m_CheckBoxSRReInsp) as bool?;
 									if(bShow.HasValue && bShow.Value)
 									{
-										result = PopulateDataForReinspection(sr);
+										result = PopulateDataForReinspection(sReq);
 									}
 									else
 									{

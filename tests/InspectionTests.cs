@@ -110,5 +110,55 @@ namespace Welririx.CRM.Tests
 				Assert.Equal(new[] { "VISIT" }, request.Logs.Items.Cast<IServiceRequestLog>().Select(log => log.LogType.Code));
 			}
 		}
+		[Fact]
+		public void ALogCommentWithoutATypeStopsTheInspection()
+		{
+			int number = TakeCall("INSPECT");
+			VisualApplet applet = OpenInspection(m_Database.NewSession(), number);
+			EnterInspection(applet, new DateTime(2027, 2, 2, 9, 0, 0));
+			TypeLog(InlineLog(applet, number), "", "No type given");
+			Assert.True(applet.RunRule("button1", "OnFinish").IsSuccess);
+			Assert.Equal("The log comments need a log type.", applet.Client.Messages.Last());
+			Assert.False(applet.IsClosed);
+			Assert.False(Load(number).WasInspected);
+		}
+
+		[Fact]
+		public void TheReinspectionTickKeepsARecordOfEachRequestAndClearsItsInspection()
+		{
+			int first = TakeCall("INSPECT"), second = TakeCall("INSPECT");
+			VisualApplet applet = OpenInspection(m_Database.NewSession(), first, second);
+			EnterInspection(applet, new DateTime(2027, 2, 3, 9, 0, 0));
+			applet.Client.Values["cbIsSubmitSRReInsp"] = true;
+			Assert.True(applet.RunRule("cbIsSubmitSRReInsp", "OnToggleSubmitSRReInsp").IsSuccess);
+			Assert.True(applet.RunRule("button1", "OnFinish").IsSuccess);
+
+			foreach (int number in new[] { first, second })
+			{
+				ServiceRequestInspectionCollection kept = new ServiceRequestInspectionCollection { CurrentUser = applet.CurrentUser, ServiceRequest = number };
+				Assert.True(kept.Load().IsSuccess);
+				Assert.Single(kept.Items);
+				ServiceRequest request = Load(number);
+				Assert.False(request.WasInspected);
+				Assert.Equal(DateTime.MinValue, request.InspectedDateTime);
+			}
+		}
+
+		[Fact]
+		public void AResourceTabShowsTheCostsOfTheRequest()
+		{
+			int number = TakeCall("INSPECT"), other = TakeCall("INSPECT");
+			foreach (int request in new[] { number, other })
+			{
+				LaborInspectionCost cost = new LaborInspectionCost { CurrentUser = m_Database.NewSession().User, QuantityUsed = 2, Rate = request == number ? 40 : 10 };
+				cost.ServiceRequest.ServiceRequestNumber = request;
+				Assert.True(cost.Add().IsSuccess);
+			}
+
+			VisualApplet applet = OpenInspection(m_Database.NewSession(), number);
+			Assert.True(applet.RunRule("tpResourceUsage", "LoadLaborUsage", "tabPage1").IsSuccess);
+			Assert.Equal("~/LaborUsage.ascx", applet.Client.Tabs["tabPage1"]);
+			Assert.Equal(new[] { 80.0 }, ((LaborInspectionCostCollection)applet.CompList.GetByID("LaborInspectionCost")).Items.Cast<LaborInspectionCost>().Select(c => c.TotalCost));
+		}
 	}
 }
