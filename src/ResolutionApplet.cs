@@ -362,7 +362,7 @@ namespace Welririx.CRM
             DBOperativeCollection DBOpsSubAndCol = new DBOperativeCollection();
             DBOpsSubAndCol.Add(new IDOperativeByCommonID(provider, serviceRequest + ".IsResolved", ComparisonOperator.EQ, "N"));
             DBOpsSubAndCol.Add(new IDOperativeByCommonID(provider, serviceRequest + ".IsResolved", ComparisonOperator.IS, "null"));
-            DBOpsAndCol.Add(new IDOpNestCollection(DBOpsSubAndCol, Concatinator.AND, Concatinator.OR));
+            DBOpsAndCol.Add(new IDOpNestCollection(DBOpsSubAndCol, Concatinator.OR, Concatinator.AND));
 
             if (responsibility != null && responsibility != "")
                 DBOpsAndCol.Add(new IDOperativeByCommonID(provider, serviceRequest + ".Responsibility.Code", ComparisonOperator.EQ, responsibility));
