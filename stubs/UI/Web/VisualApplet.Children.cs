@@ -214,12 +214,13 @@ namespace Welririx.UI.Web
 			return OpenMessageBox(text);
 		}
 
-		/// <summary>Asks a question; the answer ("Yes", "No", …) goes to the delegate.</summary>
-		/// <summary>Asks a question; a Yes/No question (by its type or its buttons) offers both answers.</summary>
+		/// <summary>Asks a question; the answer (the button's name as the code names it:
+		/// MessageBoxButton.Yes.ToString(), …) goes to the delegate. A Yes/No question (by its type
+		/// or its buttons) offers both answers.</summary>
 		public Result OpenMessageBox(string text, CmdShowMessageBox.MessageBoxType type, EventDelegate onAnswer, CmdShowMessageBox.MessageBoxButton buttons)
 		{
 			bool yesNo = buttons == CmdShowMessageBox.MessageBoxButton.YesNo || type == CmdShowMessageBox.MessageBoxType.YesNo || type == CmdShowMessageBox.MessageBoxType.Question;
-			return Ask(text, onAnswer, yesNo ? new[] { "Yes", "No" } : new[] { buttons.ToString() });
+			return Ask(text, onAnswer, yesNo ? new[] { CmdShowMessageBox.MessageBoxButton.Yes.ToString(), CmdShowMessageBox.MessageBoxButton.No.ToString() } : new[] { buttons.ToString() });
 		}
 
 		public Result OpenMessageBox(string text, EventDelegate onAnswer, params CmdShowMessageBox.MessageBoxButton[] buttons)
