@@ -965,13 +965,12 @@ namespace Welririx.CRM
 					{
 						IServiceRequest oServiceRequest = (IServiceRequest)NewComponent(m_MONIKER_SERVICE_REQUEST, CurrentUser);
 						oServiceRequest.ServiceRequestNumber = intSvcRequestNumber.Value;
-						// Unlike OnAddOOC, the request isn't loaded here, and only the account key
-						// is passed to the charge applet.
+						result = oServiceRequest.LoadByKey();
 						if(result.IsSuccess)
 						{
 							if(oServiceRequest.Account.AccountKey > 1)
 							{
-								result = CallChildApplet(m_OneOffChargeApplet, new EventDelegate(OnAddOOCClosed), oServiceRequest.Account.AccountKey, false);
+								result = CallChildApplet(m_OneOffChargeApplet, new EventDelegate(OnAddOOCClosed), oServiceRequest.Account.AccountKey, oServiceRequest.ServiceRequestNumber, "ServiceRequest", false);
 							}
 							else
 							{
