@@ -160,5 +160,182 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("~/LaborUsage.ascx", applet.Client.Tabs["tabPage1"]);
 			Assert.Equal(new[] { 80.0 }, ((LaborInspectionCostCollection)applet.CompList.GetByID("LaborInspectionCost")).Items.Cast<LaborInspectionCost>().Select(c => c.TotalCost));
 		}
+		[Fact]
+		public void ALogIsAddedAndEditedInItsPopupAndABlankTypeIsRefusedInline()
+		{
+			int number = TakeCall("INSPECT");
+			VisualApplet applet = OpenInspection(m_Database.NewSession(), number);
+			Assert.True(applet.RunRule("gdInspectionLog", "AddInspectionLog").IsSuccess);
+			VisualApplet popup = applet.ActiveChild;
+			Assert.Equal("~/InspectionLog.aspx", popup.ViewPage);
+			Assert.True(popup.RunRule("button3", "OnGenericPopupSelected").IsSuccess);
+			VisualApplet lookup = popup.ActiveChild;
+			Assert.True(lookup.LoadPage().IsSuccess);
+			((GridState)lookup.Client.Values["gdRows"]).Select(1);
+			Assert.True(lookup.RunRule("btnOK", "OnOK").IsSuccess);
+			IServiceRequestLog entry = (IServiceRequestLog)popup.CompList.GetByID("ServiceRequestLog");
+			Assert.Equal("VISIT", entry.LogType.Code);
+			entry.Comments = "First visit";
+			Assert.True(popup.RunRule("button1", "UpdateInspectionLog").IsSuccess);
+			Assert.True(popup.IsClosed);
+			ServiceRequestLogCollection shown = (ServiceRequestLogCollection)applet.CompList.GetByID("ServiceRequestLogCollection");
+			Assert.Equal(new[] { "First visit" }, shown.Items.Cast<ServiceRequestLog>().Select(log => log.Comments));
+
+			Assert.True(applet.RunRule("gdInspectionLog", "EditInspectionLog", shown[0].CustomerLogKey).IsSuccess);
+			popup = applet.ActiveChild;
+			((IServiceRequestLog)popup.CompList.GetByID("ServiceRequestLog")).Comments = "Second visit";
+			Assert.True(popup.RunRule("button1", "UpdateInspectionLog").IsSuccess);
+			Assert.Equal(new[] { "Second visit" }, Load(number).Logs.Items.Cast<IServiceRequestLog>().Select(log => log.Comments));
+
+			VisualApplet inline = InlineLog(applet, number);
+			TypeLog(inline, "", "No type given");
+			Assert.True(inline.RunRule("btnAddAnotherLog", "OnAddAnotherLog").IsSuccess);
+			Assert.Equal("Log type is required.", inline.Client.ValidationMessages["ebLogType"]);
+		}
+
+		[Fact]
+		public void ARequestIsSentBackForReinspectionWithAnotherType()
+		{
+			int number = TakeCall("INSPECT");
+			TakeCall("REINSPECT");
+			DateTime done = new DateTime(2027, 2, 4, 11, 0, 0);
+			Inspect(done, number);
+
+			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.ReinspectionApplet");
+			Assert.True(applet.Open(number.ToString()).IsSuccess);
+			Assert.Equal("~/Reinspection.aspx", applet.ViewPage);
+			Assert.True(applet.LoadPage().IsSuccess);
+			Assert.True(applet.RunRule("ebRequestTypeforReinsp", "OnSelectRequestType", "REINSPECT").IsSuccess);
+			Assert.True(applet.RunRule(null, "UpdateServiceRequest").IsSuccess);
+			Assert.True(applet.IsClosed);
+
+			ServiceRequest request = Load(number);
+			Assert.False(request.WasInspected);
+			Assert.Equal(DateTime.MinValue, request.InspectedDateTime);
+			Assert.Equal("", request.Inspector.EmployeeID);
+			Assert.Equal("REINSPECT", request.RequestType.RequestType);
+			ServiceRequestInspectionCollection kept = new ServiceRequestInspectionCollection { CurrentUser = applet.CurrentUser, ServiceRequest = number };
+			Assert.True(kept.Load().IsSuccess);
+			Assert.Equal(done, kept[0].CompleteDateTime);
+			Assert.Equal("admin", kept[0].Inspector.EmployeeID);
+		}
+
+		/// <summary>The to-be-resolved list, as its search page shows it.</summary>
+		static VisualApplet OpenResolutionList(AppletSession session)
+		{
+			VisualApplet applet = session.Create("Welririx.CRM.ResolutionApplet");
+			Assert.True(applet.Open().IsSuccess);
+			Assert.Equal("~/CustomSearch.aspx", applet.ViewPage);
+			Grid grid = new Grid { ID = "gdInspectedReq", KeyColumn = "ServiceRequest.ServiceRequestNumber", UseBindForId = true };
+			grid.Attributes["Prefix"] = "CRM";
+			grid.Columns.Add(new GridColumn("ServiceRequest.ServiceRequestNumber", "Number", "ServiceRequest.ServiceRequestNumber"));
+			grid.Columns.Add(new GridColumn("ServiceRequest.Inspector.EmployeeID", "Inspector", "ServiceRequest.Inspector.EmployeeID"));
+			applet.Page.Controls.Add(grid);
+			applet.Page.Controls.Add(new CheckBox { ID = "SearchCheck_cbShowLinkedRequests" });
+			applet.Client.SearchGrid = "gdInspectedReq";
+			Assert.True(applet.LoadPage().IsSuccess);
+			return applet;
+		}
+
+		static int[] Listed(VisualApplet list)
+		{
+			GridState grid = (GridState)list.GetControlValue("gdInspectedReq");
+			return Enumerable.Range(0, grid.Data.Rows.Count).Select(i => Convert.ToInt32(grid.Row(i).Key)).ToArray();
+		}
+
+		[Fact]
+		public void InspectedRequestsAreListedUntilTheyAreResolvedTogetherWithACode()
+		{
+			int first = TakeCall("RESOLVE"), second = TakeCall("RESOLVE"), waiting = TakeCall("RESOLVE");
+			Inspect(new DateTime(2027, 2, 5, 9, 0, 0), first, second);
+			AppletSession session = m_Database.NewSession();
+			VisualApplet list = OpenResolutionList(session);
+			Assert.Equal(new[] { first, second }, Listed(list).Where(n => n == first || n == second || n == waiting));
+			list.Client.Values["ebResResp"] = "WATER";
+			list.Client.Values["SearchEdit_ebInspector"] = "admin";
+			Assert.True(list.RunRule("btnSearch", "OnSearch").IsSuccess);
+			Assert.Empty(Listed(list));
+			list.Client.Values["ebResResp"] = "";
+			Assert.True(list.RunRule("btnSearch", "OnSearch").IsSuccess);
+
+			GridState grid = (GridState)list.GetControlValue("gdInspectedReq");
+			for (int i = 0; i < grid.Data.Rows.Count; i++)
+				if (new[] { first, second }.Contains(Convert.ToInt32(grid.Row(i).Key)))
+					grid.Select(i);
+			Assert.True(list.RunRule("btnResolve", "CallResolveRequestApplet").IsSuccess);
+			VisualApplet resolve = list.ActiveChild;
+			Assert.Equal("~/ResolveRequest.aspx", resolve.ViewPage);
+			resolve.Page.Controls.Add(new ActionButton { ID = "btnAction" });
+			Assert.True(resolve.LoadPage().IsSuccess);
+			IServiceRequest primary = (IServiceRequest)resolve.CompList.GetByID("ServiceRequest");
+			primary.Resolution.Code = "FIXED";
+			primary.ResolvedDateTime = new DateTime(2027, 2, 6, 15, 0, 0);
+			Assert.True(resolve.RunRule("button1", "UpdateServiceRequest").IsSuccess);
+			Assert.True(resolve.IsClosed);
+
+			Assert.DoesNotContain(first, Listed(list));
+			foreach (int number in new[] { first, second })
+			{
+				ServiceRequest request = Load(number);
+				Assert.True(request.IsResolved);
+				Assert.Equal("FIXED", request.Resolution.Code);
+				Assert.Equal(new DateTime(2027, 2, 6, 15, 0, 0), request.ResolvedDateTime);
+			}
+		}
+		[Fact]
+		public void AResolutionLogWithoutATypeStopsTheResolution()
+		{
+			int number = TakeCall("RESOLVE");
+			Inspect(new DateTime(2027, 2, 7, 9, 0, 0), number);
+			VisualApplet resolve = m_Database.NewSession().Create("Welririx.CRM.ResolveRequestApplet");
+			Assert.True(resolve.Open(new ArrayList { number, true }).IsSuccess);
+			resolve.Page.Controls.Add(new ActionButton { ID = "btnAction" });
+			Assert.True(resolve.LoadPage().IsSuccess);
+			((IServiceRequest)resolve.CompList.GetByID("ServiceRequest")).Resolution.Code = "FIXED";
+			TypeLog(InlineLog(resolve, number), "", "Closed without a type");
+			Assert.True(resolve.RunRule("button1", "UpdateServiceRequest").IsSuccess);
+			Assert.Equal("The log comments need a log type.", resolve.Client.Messages.Last());
+			Assert.False(Load(number).IsResolved);
+		}
+
+		[Fact]
+		public void FollowUpItemsThatWereNotMadeAreMadeOnRetry()
+		{
+			ServiceRequestType type = new ServiceRequestType { CurrentUser = m_Database.NewSession().User, RequestType = "FOLLOWUP", ValidOnWeekday = true,
+				AllowWorkOrder = true, HowToCreateWO = HowToCreateBusObj.Auto, WhenToCreateWO = WhenToCreateBusObj.Inspection,
+				AllowOOC = true, HowToCreateOOC = HowToCreateBusObj.Auto, WhenToCreateOOC = WhenToCreateBusObj.Inspection };
+			type.Category.CategoryKey = 1;
+			Assert.True(type.Add().IsSuccess);
+			int number = TakeCall("FOLLOWUP");
+			ServiceRequest request = Load(number);
+			request.Account.AccountKey = 2;
+			Assert.True(request.Update().IsSuccess);
+
+			VisualApplet applet = OpenInspection(m_Database.NewSession(), number);
+			Assert.Equal("false", applet.Client.Attributes("btnAction")["visible"]);
+			EnterInspection(applet, new DateTime(2027, 2, 8, 9, 0, 0));
+			Assert.True(applet.RunRule("button1", "OnFinish").IsSuccess);
+			VisualApplet followUps = applet.ActiveChild;
+			Assert.Equal("~/PostSRToDoList.aspx", followUps.ViewPage);
+			Grid grid = new Grid { ID = "gdPostSRToDoList", KeyColumn = "gcServiceRequestNumber" };
+			followUps.Page.Controls.Add(grid);
+			Assert.True(followUps.LoadPage().IsSuccess);
+			Assert.Equal(new object[] { number, "Error/Retry", "", "", "Error/Retry" }, new[] { "gcServiceRequestNumber", "gcCreateWO", "gcCreateCase", "gcCreateAssetInsp", "gcCreateOOC" }.Select(c => grid.Data.Rows[0][c]));
+
+			foreach (string rule in new[] { "OnAddWorkOrder", "OnAddOOC" })
+			{
+				grid.State.Select(0);
+				Assert.True(followUps.RunRule("gdPostSRToDoList", rule, number).IsSuccess);
+				Assert.EndsWith("Would you like to retry?", followUps.Client.Question.Text);
+				Assert.True(followUps.Client.Answer(CmdShowMessageBox.MessageBoxButton.Yes.ToString()).IsSuccess);
+				Assert.True(followUps.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			}
+			Assert.True(followUps.IsClosed);
+			Assert.True(applet.IsClosed);
+			Assert.True(new Welririx.WorkManagement.WorkOrderCollection { CurrentUser = applet.CurrentUser, ServiceRequest = number }.Load().IsNotNoDataFoundOrEmpty);
+			Welririx.Billing.OneoffCharge charge = new Welririx.Billing.OneoffCharge { CurrentUser = applet.CurrentUser };
+			Assert.True(charge.Load(new Core.Data.DBOperativeCollection { new Core.Data.IDOperativeByCommonID("Billing", "OneoffCharge.ServiceRequest", Core.Data.ComparisonOperator.Equal, number) }).IsNotNoDataFoundOrEmpty);
+			Assert.Equal(2, charge.Account.AccountKey);
+		}
 	}
 }
