@@ -16,6 +16,12 @@
 			<li><a href="Applet.aspx?name=Welririx.CRM.ReassignApplet">Reassign inspectors</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.CheckToDoListApplet">Inspection to-do list</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.InspectorToDoListApplet">Inspector's to-do list</a></li>
+			<li><form action="Applet.aspx" method="get">Record inspection results for the requests
+				<input type="hidden" name="name" value="Welririx.CRM.InspectionApplet" />
+				<input name="arg" value="[2,3]" /> (numbers in brackets) <input type="submit" value="Inspect" /></form></li>
+			<li><form action="Applet.aspx" method="get">Send request
+				<input type="hidden" name="name" value="Welririx.CRM.ReinspectionApplet" />
+				<input name="arg" value="2" /> back for re-inspection <input type="submit" value="Re-inspect" /></form></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.ResolutionApplet">Resolve inspected requests</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.ServiceRequestCalendarApplet">Service request calendar</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.ServiceRequestAssignedCalendarApplet">Assigned requests calendar</a></li>

@@ -363,12 +363,12 @@ namespace Welririx.CRM
 						// result gates the log grid load.
 						rslt = SetAccessActionButtonItems();
 
-						sr.CreateInspectMessage();
-						sr.CreateResolveMessage();
 						string srTrackingNumber = sr.ServiceRequestNumber.ToString();
 
 						EditBox ebInspection = this.FindControl("ebInspection") as EditBox;
 						EditBox ebResolution = this.FindControl("ebResolution") as EditBox;
+						ebInspection.Text = sr.CreateInspectMessage();
+						ebResolution.Text = sr.CreateResolveMessage();
 
 						UserControlContainer uccContainer = this.FindControl("uccCostsGrid") as UserControlContainer;
 						UserControlContainer uccAddInspectionLogApplet =

@@ -47,9 +47,12 @@ namespace Welririx.CRM.Tests
 		{
 			VisualApplet applet = session.Create("Welririx.CRM.InspectionApplet");
 			applet.Page.Controls.Add(new ActionButton { ID = "btnAction" });
+			applet.Page.Controls.Add(new EditBox { ID = "ebInspection" });
+			applet.Page.Controls.Add(new EditBox { ID = "ebResolution" });
 			Assert.True(applet.Open(new ArrayList(numbers)).IsSuccess);
 			Assert.Equal("~/Inspection.aspx", applet.ViewPage);
 			Assert.True(applet.LoadPage().IsSuccess);
+			Assert.StartsWith("Resolve by", applet.FindControl<EditBox>("ebResolution").Text);
 			return applet;
 		}
 
