@@ -14,6 +14,15 @@ namespace Welririx.UI.Web.Controls
 			Rows = 10;
 			Columns = 70;
 		}
+
+		/// <summary>Renders with no indentation: a text area holds its text as it is.</summary>
+		protected override void Render(HtmlTextWriter writer)
+		{
+			int indent = writer.Indent;
+			writer.Indent = 0;
+			base.Render(writer);
+			writer.Indent = indent;
+		}
 	}
 
 	/// <summary>The bar at the top of a page: it shows the page's header title, then its buttons.</summary>
