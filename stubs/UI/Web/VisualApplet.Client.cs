@@ -369,11 +369,13 @@ namespace Welririx.UI.Web
 			return m_Client.AddCommand(new CmdSetValidationMsg(id, message));
 		}
 
-		/// <summary>False when a control that the markup marks Required="true" is empty.</summary>
+		/// <summary>False when a control that the markup marks Required="true" is empty; only the
+		/// page being posted is checked (not the one below a window that closed).</summary>
 		public bool ValidatePageControls()
 		{
 			bool valid = true;
-			foreach (Control control in ViewRoot == null ? new List<Control>() : Controls.Page.All<Control>(ViewRoot))
+			bool posted = CurrentPage == null || System.Web.HttpContext.Current == null || System.Web.HttpContext.Current.Handler == CurrentPage;
+			foreach (Control control in ViewRoot == null || !posted ? new List<Control>() : Controls.Page.All<Control>(ViewRoot))
 			{
 				IAttributeAccessor attributes = control as IAttributeAccessor;
 				if (attributes != null && attributes.GetAttribute("Required") == "true" && control is ITextControl && ((ITextControl)control).Text.Trim() == "")
