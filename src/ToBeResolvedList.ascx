@@ -12,15 +12,15 @@
 	</Welririx:GroupBox>
 	<Welririx:Grid id="gdInspectedReq" runat="server" Prefix="CRM" UseBindForId="true" KeyColumn="ServiceRequest.ServiceRequestNumber">
 		<Columns>
-			<Welririx:GridColumn ID="ServiceRequest.ServiceRequestNumber" Caption="Request" Bind="ServiceRequest.ServiceRequestNumber" Rule="OnDoubleClickToDoList" />
-			<Welririx:GridColumn ID="ServiceRequest.RequestType.RequestType" Caption="Type" Bind="ServiceRequest.RequestType.RequestType" />
-			<Welririx:GridColumn ID="ServiceRequest.Address.AddressKey" Caption="Address" Bind="ServiceRequest.Address.AddressKey" Visible="false" />
-			<Welririx:GridColumn ID="ServiceRequest.Address.StreetNumber" Caption="Number" Bind="ServiceRequest.Address.StreetNumber" />
-			<Welririx:GridColumn ID="ServiceRequest.Address.StreetName" Caption="Street" Bind="ServiceRequest.Address.StreetName" />
-			<Welririx:GridColumn ID="ServiceRequest.Priority.Code" Caption="Priority" Bind="ServiceRequest.Priority.Code" />
-			<Welririx:GridColumn ID="ServiceRequest.Inspector.EmployeeID" Caption="Inspector" Bind="ServiceRequest.Inspector.EmployeeID" />
-			<Welririx:GridColumn ID="ServiceRequest.InspectedDateTime" Caption="Inspected" Bind="ServiceRequest.InspectedDateTime" />
-			<Welririx:GridColumn ID="ServiceRequest.ResolutionDueDateTime" Caption="Resolution due" Bind="ServiceRequest.ResolutionDueDateTime" />
+			<Welririx:GridColumn ID="gcNumber" Caption="Request" Bind="ServiceRequest.ServiceRequestNumber" Rule="OnDoubleClickToDoList" />
+			<Welririx:GridColumn ID="gcType" Caption="Type" Bind="ServiceRequest.RequestType.RequestType" />
+			<Welririx:GridColumn ID="gcAddress" Caption="Address" Bind="ServiceRequest.Address.AddressKey" Visible="false" />
+			<Welririx:GridColumn ID="gcStreetNumber" Caption="Number" Bind="ServiceRequest.Address.StreetNumber" />
+			<Welririx:GridColumn ID="gcStreet" Caption="Street" Bind="ServiceRequest.Address.StreetName" />
+			<Welririx:GridColumn ID="gcPriority" Caption="Priority" Bind="ServiceRequest.Priority.Code" />
+			<Welririx:GridColumn ID="gcInspector" Caption="Inspector" Bind="ServiceRequest.Inspector.EmployeeID" />
+			<Welririx:GridColumn ID="gcInspected" Caption="Inspected" Bind="ServiceRequest.InspectedDateTime" />
+			<Welririx:GridColumn ID="gcResolutionDue" Caption="Resolution due" Bind="ServiceRequest.ResolutionDueDateTime" />
 		</Columns>
 	</Welririx:Grid>
 </Welririx:SearchGridLayout>

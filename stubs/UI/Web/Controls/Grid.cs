@@ -48,8 +48,9 @@ namespace Welririx.UI.Web.Controls
 
 	public class GridColumnCollection : List<GridColumn>
 	{
-		/// <summary>The column of that id; null when none has it.</summary>
-		public GridColumn this[string id] { get { return Find(delegate(GridColumn column) { return column.ID == id; }); } }
+		/// <summary>The column of that id, or bound to that common id (the id a grid that uses
+		/// its binds for ids gives it); null when none has it.</summary>
+		public GridColumn this[string id] { get { return Find(delegate(GridColumn column) { return column.ID == id || column.Bind == id; }); } }
 	}
 
 	/// <summary>A grid: it shows its GridState, kept in its applet's ClientPage, with a box to tick
