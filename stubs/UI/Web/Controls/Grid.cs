@@ -182,7 +182,9 @@ namespace Welririx.UI.Web.Controls
 			{
 				writer.RenderBeginTag(HtmlTextWriterTag.Tr);
 				writer.RenderBeginTag(HtmlTextWriterTag.Td);
-				writer.Write("<input type=\"checkbox\" name=\"" + UniqueID + "$sel\" value=\"" + i + "\"/>");
+				object key = state.Row(i).Key;
+				bool ticked = state.SelectedRows.Exists(delegate(GridState.GridRow row) { return Equals(row.Key, key); });
+				writer.Write("<input type=\"checkbox\" name=\"" + UniqueID + "$sel\" value=\"" + i + "\"" + (ticked ? " checked=\"checked\"" : "") + "/>");
 				writer.Write("<input type=\"checkbox\" title=\"delete\" name=\"" + UniqueID + "$del\" value=\"" + i + "\"/>");
 				if (Attributes["EditRule"] != null)
 					writer.Write(" <a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "edit|" + i, true) + "\">edit</a>");
