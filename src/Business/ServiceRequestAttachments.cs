@@ -41,7 +41,7 @@ namespace Welririx.CRM
 	public interface IServiceRequestAttachmentsCollection : IComponentCollection
 	{
 		int ServiceRequest { get; set; }
-		/// <summary>Copies the links of another collection, keys and all.</summary>
+		/// <summary>Holds the links another collection holds now.</summary>
 		Result CopyFrom(IServiceRequestAttachmentsCollection source);
 	}
 
@@ -59,12 +59,7 @@ namespace Welririx.CRM
 		{
 			Clear();
 			foreach (ServiceRequestAttachments link in (ServiceRequestAttachmentsCollection)source)
-			{
-				ServiceRequestAttachments copy = (ServiceRequestAttachments)NewItem();
-				copy.CopyFrom(link);
-				copy.ServiceRequestAttachmentKey = link.ServiceRequestAttachmentKey;
-				copy.ServiceRequest.ServiceRequestNumber = link.ServiceRequest.ServiceRequestNumber;
-			}
+				Add(link);
 			return Result.Success;
 		}
 	}
