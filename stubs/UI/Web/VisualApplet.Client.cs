@@ -378,7 +378,7 @@ namespace Welririx.UI.Web
 			foreach (Control control in ViewRoot == null || !posted ? new List<Control>() : Controls.Page.All<Control>(ViewRoot))
 			{
 				IAttributeAccessor attributes = control as IAttributeAccessor;
-				if (attributes != null && attributes.GetAttribute("Required") == "true" && control is ITextControl && ((ITextControl)control).Text.Trim() == "")
+				if (attributes != null && string.Equals(attributes.GetAttribute("Required"), "true", StringComparison.OrdinalIgnoreCase) && control is ITextControl && ((ITextControl)control).Text.Trim() == "")
 				{
 					valid = false;
 					SetValidationMessage(control.ID, control.ID + " is required.");
@@ -466,7 +466,7 @@ namespace Welririx.UI.Web
 					System.Data.DataRow row = table.NewRow();
 					row[0] = grid.KeyColumn == null ? null : Binding.GetPath(item, grid.KeyColumn);
 					foreach (GridColumn column in grid.Columns)
-						row[column.ID] = column.Bind == null ? null : Binding.GetPath(item, column.Bind);
+						row[column.ID] = column.Bind == null ? null : Binding.Text(Binding.GetPath(item, column.Bind));
 					table.Rows.Add(row);
 				}
 				grid.AddData(table, false);
