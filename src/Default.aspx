@@ -26,6 +26,12 @@
 				<a href="Applet.aspx?name=Welririx.UI.Web.StandIns.ToDoListHost&amp;arg=Welririx.CRM.MyWelririxRespOpenRequestsApplet">open requests of my responsibilities</a>,
 				<a href="Applet.aspx?name=Welririx.UI.Web.StandIns.ToDoListHost&amp;arg=Welririx.CRM.MyWelririxRespResolvedRequestsApplet">resolved requests of my responsibilities</a>,
 				<a href="Applet.aspx?name=Welririx.UI.Web.StandIns.ToDoListHost&amp;arg=Welririx.CRM.MyWelririxSupervisorInspectorsRequestsApplet">my inspectors' requests</a></li>
+			<li><form action="Applet.aspx" method="get">Record inspection results for the requests
+				<input type="hidden" name="name" value="Welririx.CRM.InspectionApplet" />
+				<input name="arg" value="[2,3]" /> (numbers in brackets) <input type="submit" value="Inspect" /></form></li>
+			<li><form action="Applet.aspx" method="get">Send request
+				<input type="hidden" name="name" value="Welririx.CRM.ReinspectionApplet" />
+				<input name="arg" value="2" /> back for re-inspection <input type="submit" value="Re-inspect" /></form></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.ResolutionApplet">Resolve inspected requests</a></li>
 			<li><a href="Applet.aspx?name=Welririx.UI.Web.StandIns.CalendarHost&amp;arg=Welririx.CRM.ServiceRequestCalendarApplet">Inspectors' calendar</a></li>
 			<li><a href="Applet.aspx?name=Welririx.UI.Web.StandIns.CalendarHost&amp;arg=Welririx.CRM.ServiceRequestAssignedCalendarApplet">Assigned requests calendar</a></li>

@@ -477,7 +477,8 @@ namespace Welririx.Core.Business
 		}
 	}
 
-	public class ComponentList
+	/// <summary>Components by id; enumerated as DictionaryEntry (id, component).</summary>
+	public class ComponentList : IEnumerable
 	{
 		readonly Hashtable m_Items = new Hashtable();
 
@@ -516,8 +517,7 @@ namespace Welririx.Core.Business
 			return Result.Success;
 		}
 
-		/// <summary>The components by id, as DictionaryEntry (id, component).</summary>
-		public IDictionaryEnumerator GetEnumerator()
+		public IEnumerator GetEnumerator()
 		{
 			return m_Items.GetEnumerator();
 		}

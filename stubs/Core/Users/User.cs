@@ -119,6 +119,29 @@ namespace Welririx.Core.Users
 
 		Welririx.Core.Prefs.ObjectPreferences m_Preferences;
 
+		/// <summary>True when the user holds the right on the access item of that path: its groups
+		/// (ACCESSGROUP, from the top) and then the item's name (ACCESSITEM), "CRM/…/Log/Add".</summary>
+		public bool HaveAccRight(string path)
+		{
+			string[] names = path.Split('/');
+			object group = null;
+			System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
+			for (int i = 0; i < names.Length - 1; i++)
+			{
+				parameters["@name"] = names[i];
+				parameters["@parent"] = group ?? System.DBNull.Value;
+				group = GetProvider().Scalar("SELECT GROUPKEY FROM ACCESSGROUP WHERE GROUPNAME = @name AND (PARENT = @parent OR (PARENT IS NULL AND @parent IS NULL))", parameters);
+				if (group == null)
+					return false;
+			}
+			parameters.Remove("@parent");
+			parameters["@name"] = names[names.Length - 1];
+			parameters["@group"] = group;
+			object item = GetProvider().Scalar("SELECT ACCESSID FROM ACCESSITEM WHERE ACCESSNAME = @name AND GROUPKEY = @group", parameters);
+			return item != null && HasAccess(System.Convert.ToInt32(item));
+		}
+
+
 		/// <summary>The user's preferences, by a path of names.</summary>
 		public Welririx.Core.Prefs.ObjectPreferences Preferences { get { return m_Preferences ?? (m_Preferences = new Welririx.Core.Prefs.ObjectPreferences(this)); } }
 

@@ -11,6 +11,7 @@ using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
 
 namespace Welririx.UI.Web
 {
@@ -27,6 +28,13 @@ namespace Welririx.UI.Web
 			AppletID = appletId;
 			Moniker = moniker == null ? null : new Welririx.Core.Business.Moniker(moniker);
 			Data = data;
+		}
+
+		/// <summary>A context of the applet of that id, with the control values its caller holds.</summary>
+		public VisualContext(string instanceId, Controls.Page page, Hashtable controlValues, string appletId, string moniker, object data)
+			: this(instanceId, page, (string)null, appletId, moniker, data)
+		{
+			ControlValues = controlValues;
 		}
 
 		public string AppletID { get; set; }
@@ -52,14 +60,15 @@ namespace Welririx.UI.Web
 
 		Controls.Page m_Headless;
 
-		/// <summary>The web page showing the applet; outside a request, a page with no controls
-		/// whose commands still reach the Client.</summary>
+		/// <summary>The web page showing the applet; outside a request, or for an applet hosted in
+		/// a container of its parent's page, a page with no controls whose commands still reach the
+		/// Client.</summary>
 		public Controls.Page Page
 		{
 			get
 			{
 				Controls.Page shown = CurrentPage as Controls.Page;
-				if (shown != null)
+				if (shown != null && shown.Applet == this)
 					return shown;
 				if (m_Headless == null)
 					m_Headless = new Controls.Page { Applet = this };
@@ -149,6 +158,29 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
+		/// <summary>A text of the owner's (InspectionApplet.WindowTitle), else of the key, with {0}… filled.</summary>
+		public string LoadLocalString(string key, Type owner, params object[] args)
+		{
+			string text = LocalStrings.Get(owner, key);
+			return args == null || args.Length == 0 ? text : string.Format(text, args);
+		}
+
+		/// <summary>Opens the generic lookup that the applet's definition names (the stand-in
+		/// lookup "&lt;applet&gt;.GenericLookup"); the delegate gets the lookup's grid.</summary>
+		public Result OpenGenericSearchWindow(EventDelegate onClose, bool modal, bool multiSelect)
+		{
+			return CallChildApplet(GetType().FullName + ".GenericLookup", onClose);
+		}
+
+		/// <summary>Checks the entries of the children the page hosts (their OnValidate).</summary>
+		public Result ValidateChildApplets()
+		{
+			Result result = Result.Success;
+			foreach (VisualDelegate child in ChildDelegates.ToArray())
+				result += child.Applet.OnValidate();
+			return result;
+		}
+
 		/// <summary>Runs the public method a control names as its rule, as a post from that control does.</summary>
 		public Result RunRule(string sourceId, string rule, params object[] args)
 		{
@@ -177,8 +209,15 @@ namespace Welririx.UI.Web
 		#region controls
 		public Control FindControl(string id)
 		{
-			return CurrentPage == null ? null : Binding.Find(CurrentPage, id);
+			return ViewRoot == null ? null : Binding.Find(ViewRoot, id);
 		}
+
+		/// <summary>The container of the parent's page that shows a hosted applet; null otherwise.</summary>
+		public Control HostControl { get; internal set; }
+
+		/// <summary>The controls the applet shows: its container's, its page's, or outside a
+		/// request those added to its page with no controls.</summary>
+		Control ViewRoot { get { return HostControl ?? CurrentPage ?? m_Headless; } }
 
 		public T FindControl<T>(string id) where T : Control
 		{
@@ -334,14 +373,16 @@ namespace Welririx.UI.Web
 			return m_Client.AddCommand(new CmdSetValidationMsg(id, message));
 		}
 
-		/// <summary>False when a control that the markup marks Required="true" is empty.</summary>
+		/// <summary>False when a control that the markup marks Required="true" is empty; only the
+		/// page being posted is checked (not the one below a window that closed).</summary>
 		public bool ValidatePageControls()
 		{
 			bool valid = true;
-			foreach (Control control in CurrentPage == null ? new List<Control>() : Controls.Page.All<Control>(CurrentPage))
+			bool posted = CurrentPage == null || System.Web.HttpContext.Current == null || System.Web.HttpContext.Current.Handler == CurrentPage;
+			foreach (Control control in ViewRoot == null || !posted ? new List<Control>() : Controls.Page.All<Control>(ViewRoot))
 			{
 				IAttributeAccessor attributes = control as IAttributeAccessor;
-				if (attributes != null && attributes.GetAttribute("Required") == "true" && control is ITextControl && ((ITextControl)control).Text.Trim() == "")
+				if (attributes != null && string.Equals(attributes.GetAttribute("Required"), "true", StringComparison.OrdinalIgnoreCase) && control is ITextControl && ((ITextControl)control).Text.Trim() == "")
 				{
 					valid = false;
 					SetValidationMessage(control.ID, control.ID + " is required.");
@@ -429,7 +470,7 @@ namespace Welririx.UI.Web
 					System.Data.DataRow row = table.NewRow();
 					row[0] = grid.KeyColumn == null ? null : Binding.GetPath(item, grid.KeyColumn);
 					foreach (GridColumn column in grid.Columns)
-						row[column.ID] = column.Bind == null ? null : Binding.GetPath(item, column.Bind);
+						row[column.ID] = column.Bind == null ? null : Binding.Text(Binding.GetPath(item, column.Bind));
 					table.Rows.Add(row);
 				}
 				grid.AddData(table, false);

@@ -11,11 +11,13 @@ using Welririx.UI.Web.Events;
 
 namespace Welririx.UI.Web.Events
 {
+	/// <summary>The callback of a closing child applet or an answered question.</summary>
 	public delegate Result EventDelegate(params object[] args);
 }
 
 namespace Welririx.UI.Web
 {
+
 	public abstract partial class VisualApplet
 	{
 		readonly Hashtable m_State = new Hashtable();
@@ -121,12 +123,12 @@ namespace Welririx.UI.Web
 		public System.Web.UI.Page CurrentPage { get; internal set; }
 
 		/// <summary>The value of a control as the client holds it: a grid's GridState, a tree's
-		/// TreeSelectionState, a box's text, a check box's state; a grid of the page shown gets
+		/// TreeSelectionState, a box's text, a check box's state; a grid the applet shows gets
 		/// its state here; null for an unknown control.</summary>
 		public object GetControlValue(string id)
 		{
 			object value = Client.GetValue(id);
-			Controls.Grid grid = value == null && CurrentPage != null ? Controls.Binding.Find(CurrentPage, id) as Controls.Grid : null;
+			Controls.Grid grid = value == null ? FindControl(id) as Controls.Grid : null;
 			return grid != null ? grid.State : value;
 		}
 		#endregion

@@ -10,7 +10,7 @@ using Welririx.Core;
 
 namespace Welririx.UI.Web.Controls
 {
-	public enum DataType { Text, Number, Date, DateTime, Money, Boolean, Int = Number, Integer = Number, Numeric = Number, Char = Text, s = Text }
+	public enum DataType { Text, Number, Date, DateTime, Money, Boolean, Int = Number, INT = Number, Integer = Number, Numeric = Number, Char = Text, s = Text }
 
 	public class GridColumn
 	{
@@ -30,12 +30,15 @@ namespace Welririx.UI.Web.Controls
 		public string Moniker { get; set; }
 		public string SourceMoniker { get; set; }
 		public string SourceMode { get; set; }
-		/// <summary>Hides the column for good.</summary>
-		public bool HideAlways { get { return !Visible; } set { Visible = !value; } }
-		/// <summary>Shows an empty cell for a null value; the grid does so anyway.</summary>
+		/// <summary>Shows an empty cell where the row has no value.</summary>
 		public bool ConvertNullRecs { get; set; }
-		/// <summary>Leaves the column out of the grid's unique row id; rows are told apart by key here.</summary>
+		/// <summary>The column is never shown.</summary>
+		public bool HideAlways { get { return !Visible; } set { Visible = !value; } }
+		/// <summary>The column takes no part in the row's key.</summary>
 		public bool ExcludeFromUniqueId { get; set; }
+		/// <summary>The applet rule that a cell of the column runs, with its row's key, when
+		/// clicked: the cell shows its text as a link.</summary>
+		public string Rule { get; set; }
 
 		public GridColumn() { }
 
@@ -49,14 +52,16 @@ namespace Welririx.UI.Web.Controls
 
 	public class GridColumnCollection : List<GridColumn>
 	{
-		/// <summary>The column of that id, null when there is none.</summary>
-		public GridColumn this[string id] { get { return Find(delegate(GridColumn column) { return column.ID == id; }); } }
+		/// <summary>The column of that id, or bound to that common id (the id a grid that uses
+		/// its binds for ids gives it); null when none has it.</summary>
+		public GridColumn this[string id] { get { return Find(delegate(GridColumn column) { return column.ID == id || column.Bind == id; }); } }
 	}
 
 	/// <summary>A grid: it shows its GridState, kept in its applet's ClientPage, with a box to tick
 	/// each row (selected), a box to mark it for deletion with a button that runs the rule its
-	/// DeleteRule attribute names, and (AllowAdd="true") a row of empty cells with an Add button. A
-	/// grid whose Bind attribute names a component collection shows it and adds rows to it.</summary>
+	/// DeleteRule attribute names, an "add" link that runs the rule its AddRule attribute names, and
+	/// (AllowAdd="true") a row of empty cells with an Add button. A grid whose Bind attribute names
+	/// a component collection shows it and adds rows to it.</summary>
 	[ParseChildren(true), PersistChildren(false)]
 	public class Grid : WebControl, IPostBackEventHandler
 	{
@@ -72,13 +77,18 @@ namespace Welririx.UI.Web.Controls
 		public bool SortAscending { get; set; }
 		public string KeyColumn { get; set; }
 		public bool MultiSelect { get; set; }
+		/// <summary>Whether the user may add, edit and delete rows.</summary>
+		public bool CanAdd { get; set; }
+		public bool CanEdit { get; set; }
+		public bool CanDelete { get; set; }
 
 		public GridColumn FindColById(string id)
 		{
 			return m_Columns.Find(delegate(GridColumn column) { return column.ID == id; });
 		}
 
-		/// <summary>The grid's state: its applet's, or its own outside a page.</summary>
+		/// <summary>The grid's state: its applet's (the page's, or the applet hosted in the
+		/// container it sits in), or its own outside a page.</summary>
 		public GridState State
 		{
 			get
@@ -86,9 +96,10 @@ namespace Welririx.UI.Web.Controls
 				Page page = Page as Page;
 				if (page == null || page.Applet == null)
 					return m_Own ?? (m_Own = new GridState(this));
-				GridState state = page.Applet.Client.GetValue(ID) as GridState;
+				VisualApplet applet = Welririx.UI.Web.Controls.Page.AppletOf(this);
+				GridState state = applet.Client.GetValue(ID) as GridState;
 				if (state == null)
-					page.Applet.Client.Values[ID] = state = new GridState(this);
+					applet.Client.Values[ID] = state = new GridState(this);
 				state.Grid = this;
 				return state;
 			}
@@ -156,7 +167,8 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>"edit|row": runs the rule of the EditRule attribute with the row's key;
-		/// "zoom|row|column": opens the applet the column zooms to on the row's key.</summary>
+		/// "zoom|row|column": opens the applet the column zooms to on the row's key;
+		/// "cell|row|column": ticks the row and runs the column's rule with the row's key.</summary>
 		public void RaisePostBackEvent(string argument)
 		{
 			string[] parts = argument.Split('|');
@@ -170,7 +182,18 @@ namespace Welririx.UI.Web.Controls
 					((Page)Page).Applet.Client.Messages.Add(result.Description);
 				return;
 			}
-			((Page)Page).RaiseRule(ID, Attributes["EditRule"], State.Row(int.Parse(argument.Split('|')[1])).Key);
+			if (parts[0] == "add")
+			{
+				((Page)Page).RaiseRule(ID, Attributes["AddRule"]);
+				return;
+			}
+			GridState.GridRow row = State.Row(int.Parse(parts[1]));
+			if (parts[0] == "cell")
+			{
+				State.SelectedRows.Clear();
+				State.SelectedRows.Add(row);
+			}
+			((Page)Page).RaiseRule(ID, parts[0] == "cell" ? State.Columns[parts[2]].Rule : Attributes["EditRule"], row.Key);
 		}
 
 		protected override void RenderContents(HtmlTextWriter writer)
@@ -190,7 +213,9 @@ namespace Welririx.UI.Web.Controls
 			{
 				writer.RenderBeginTag(HtmlTextWriterTag.Tr);
 				writer.RenderBeginTag(HtmlTextWriterTag.Td);
-				writer.Write("<input type=\"checkbox\" name=\"" + UniqueID + "$sel\" value=\"" + i + "\"/>");
+				object key = state.Row(i).Key;
+				bool ticked = state.SelectedRows.Exists(delegate(GridState.GridRow row) { return Equals(row.Key, key); });
+				writer.Write("<input type=\"checkbox\" name=\"" + UniqueID + "$sel\" value=\"" + i + "\"" + (ticked ? " checked=\"checked\"" : "") + "/>");
 				writer.Write("<input type=\"checkbox\" title=\"delete\" name=\"" + UniqueID + "$del\" value=\"" + i + "\"/>");
 				if (Attributes["EditRule"] != null)
 					writer.Write(" <a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "edit|" + i, true) + "\">edit</a>");
@@ -198,11 +223,13 @@ namespace Welririx.UI.Web.Controls
 				foreach (GridColumn column in state.Columns.FindAll(delegate(GridColumn c) { return c.Visible; }))
 				{
 					DataColumn data = state.DataColumn(column);
+					string text = data == null ? "" : Binding.Text(state.Data.Rows[i][data]);
 					writer.RenderBeginTag(HtmlTextWriterTag.Td);
-					if (!string.IsNullOrEmpty(column.Zoom))
-						writer.Write("<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "zoom|" + i + "|" + column.ID, true) + "\">");
-					writer.WriteEncodedText(data == null ? "" : Binding.Text(state.Data.Rows[i][data]));
-					if (!string.IsNullOrEmpty(column.Zoom))
+					bool link = !string.IsNullOrEmpty(column.Zoom) || column.Rule != null && text != "";
+					if (link)
+						writer.Write("<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, (string.IsNullOrEmpty(column.Zoom) ? "cell|" : "zoom|") + i + "|" + column.ID, true) + "\">");
+					writer.WriteEncodedText(text);
+					if (link)
 						writer.Write("</a>");
 					writer.RenderEndTag();
 				}
@@ -219,6 +246,8 @@ namespace Welririx.UI.Web.Controls
 			}
 			if (Attributes["DeleteRule"] != null)
 				writer.Write("<tr><td colspan=\"" + (m_Columns.Count + 1) + "\"><input type=\"submit\" name=\"" + UniqueID + "$delete\" value=\"Delete the marked rows\"/></td></tr>");
+			if (Attributes["AddRule"] != null)
+				writer.Write("<tr><td colspan=\"" + (m_Columns.Count + 1) + "\"><a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "add|", true) + "\">add</a></td></tr>");
 		}
 	}
 
@@ -246,12 +275,13 @@ namespace Welririx.UI.Web.Controls
 		{
 			ID = id;
 			m_Columns = new GridColumnCollection();
-			Data = data;
+			Data = data == null ? null : data as Welririx.Core.Data.Paging.DataTablePager ?? new Welririx.Core.Data.Paging.DataTablePager(data);
 		}
 
 		public string ID { get; private set; }
 		public Grid Grid { get; internal set; }
-		public DataTable Data { get; private set; }
+		/// <summary>The rows shown; a table given to the grid is kept as a paged table.</summary>
+		public Welririx.Core.Data.Paging.DataTablePager Data { get; private set; }
 		public object DataSource { get; set; }
 		/// <summary>Whether the user may add or delete rows.</summary>
 		public bool CanAdd { get; set; }
@@ -346,7 +376,7 @@ namespace Welririx.UI.Web.Controls
 			if (append && Data != null)
 				Data.Merge(table);
 			else
-				Data = table;
+				Data = table as Welririx.Core.Data.Paging.DataTablePager ?? new Welririx.Core.Data.Paging.DataTablePager(table);
 			return Result.Success;
 		}
 
