@@ -132,6 +132,44 @@ namespace Welririx.CRM.Tests
 		}
 
 		[Fact]
+		public void ALogEntryIsAddedAndDeleted()
+		{
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			int number = NewRequest(setup, "LOG");
+			InfoViewerApplet viewer = OpenViewer(number, number);
+			viewer.Client.Values["gdInspectionLog"] = new GridState("gdInspectionLog", null) { KeyColumn = "CustomerLogKey" };
+
+			Assert.True(viewer.RunRule("btnAddLog", "AddInspectionLog").IsSuccess);
+			VisualApplet log = viewer.ActiveChild;
+			IServiceRequestLog entry = (IServiceRequestLog)log.CompList.GetByID("ServiceRequestLog");
+			entry.LogType.Code = "VISIT";
+			entry.Comments = "Cones placed";
+			Assert.True(log.RunRule("button1", "UpdateInspectionLog").IsSuccess);
+			IServiceRequestLogCollection logs = (IServiceRequestLogCollection)viewer.CompList.GetByID("ServiceRequestLogs");
+			Assert.Equal(1, logs.Count);
+
+			GridState grid = (GridState)viewer.Client.Values["gdInspectionLog"];
+			grid.DeletedKeys.Add(((ServiceRequestLog)logs.Items[0]).CustomerLogKey);
+			Assert.True(viewer.RunRule(null, "DeleteInspectionLog").IsSuccess);
+			Assert.Equal(0, logs.Count);
+		}
+
+		[Fact]
+		public void ResolvingFromTheViewerReloadsTheRequest()
+		{
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			int number = NewRequest(setup, "RES");
+			InfoViewerApplet viewer = OpenViewer(number, number);
+
+			Assert.True(viewer.RunRule("btnResolve", "CallResolveRequestApplet").IsSuccess);
+			VisualApplet resolve = viewer.ActiveChild;
+			Assert.Equal("Welririx.CRM.ResolveRequestApplet", resolve.GetType().FullName);
+			((IServiceRequest)resolve.CompList.GetByID("ServiceRequest")).Resolution.Code = "FIXED";
+			Assert.True(resolve.RunRule("button1", "UpdateServiceRequest").IsSuccess);
+			Assert.True(((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).IsResolved);
+		}
+
+		[Fact]
 		public void ALinkedRequestIsListedAndUnlinked()
 		{
 			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
