@@ -75,14 +75,7 @@ namespace Welririx.CRM
 		int ServiceRequest { get; set; }
 	}
 
-	public class CustomerCallCollection : ComponentCollection<CustomerCall>, ICustomerCallCollection
+	public class CustomerCallCollection : ServiceRequestRecords<CustomerCall>, ICustomerCallCollection
 	{
-		/// <summary>When set, Load finds the calls of this request.</summary>
-		public int ServiceRequest { get; set; }
-
-		public override Result Load()
-		{
-			return LoadWhere("CustomerCall.ServiceRequest", ServiceRequest);
-		}
 	}
 }

@@ -45,16 +45,8 @@ namespace Welririx.CRM
 		Result CopyFrom(IServiceRequestAttachmentsCollection source);
 	}
 
-	public class ServiceRequestAttachmentsCollection : ComponentCollection<ServiceRequestAttachments>, IServiceRequestAttachmentsCollection
+	public class ServiceRequestAttachmentsCollection : ServiceRequestRecords<ServiceRequestAttachments>, IServiceRequestAttachmentsCollection
 	{
-		/// <summary>When set, Load finds the attachments of this request.</summary>
-		public int ServiceRequest { get; set; }
-
-		public override Result Load()
-		{
-			return LoadWhere("ServiceRequestAttachments.ServiceRequest", ServiceRequest);
-		}
-
 		public Result CopyFrom(IServiceRequestAttachmentsCollection source)
 		{
 			Clear();

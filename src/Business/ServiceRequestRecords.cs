@@ -99,16 +99,8 @@ namespace Welririx.CRM
 		Result CopyFrom(IServiceRequestLogCollection source);
 	}
 
-	public class ServiceRequestLogCollection : ComponentCollection<ServiceRequestLog>, IServiceRequestLogCollection
+	public class ServiceRequestLogCollection : ServiceRequestRecords<ServiceRequestLog>, IServiceRequestLogCollection
 	{
-		/// <summary>When set, Load finds the log of this request.</summary>
-		public int ServiceRequest { get; set; }
-
-		public override Result Load()
-		{
-			return LoadWhere("ServiceRequestLog.ServiceRequest", ServiceRequest);
-		}
-
 		public Result CopyFrom(IServiceRequestLogCollection source)
 		{
 			Clear();
@@ -159,15 +151,8 @@ namespace Welririx.CRM
 		int ServiceRequest { get; set; }
 	}
 
-	public class ServiceRequestInspectionCollection : ComponentCollection<ServiceRequestInspection>, IServiceRequestInspectionCollection
+	public class ServiceRequestInspectionCollection : ServiceRequestRecords<ServiceRequestInspection>, IServiceRequestInspectionCollection
 	{
-		/// <summary>When set, Load finds the earlier inspections of this request.</summary>
-		public int ServiceRequest { get; set; }
-
-		public override Result Load()
-		{
-			return LoadWhere("ServiceRequestInspection.ServiceRequest", ServiceRequest);
-		}
 	}
 
 	public interface IIncidentServiceRequestCollection : IComponentCollection
@@ -175,14 +160,19 @@ namespace Welririx.CRM
 		int ServiceRequest { get; set; }
 	}
 
-	public class IncidentServiceRequestCollection : ComponentCollection<IncidentServiceRequest>, IIncidentServiceRequestCollection, IReadOnlyComponent
+	public class IncidentServiceRequestCollection : ServiceRequestRecords<IncidentServiceRequest>, IIncidentServiceRequestCollection, IReadOnlyComponent
 	{
-		/// <summary>When set, Load finds the incidents linked to this request.</summary>
+	}
+
+	/// <summary>The records of one kind kept for a request: its calls, log, inspections, links.</summary>
+	public abstract class ServiceRequestRecords<T> : ComponentCollection<T> where T : Component, new()
+	{
+		/// <summary>When set, Load finds the records of this request.</summary>
 		public int ServiceRequest { get; set; }
 
 		public override Result Load()
 		{
-			return LoadWhere("IncidentServiceRequest.ServiceRequest", ServiceRequest);
+			return LoadWhere(typeof(T).Name + ".ServiceRequest", ServiceRequest);
 		}
 	}
 }
