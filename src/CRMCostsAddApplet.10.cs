@@ -403,7 +403,7 @@ namespace Welririx.CRM
 			// usage keeps vehParams.Usage unchanged when days is zero or less.
 			if (days > 0)
 			{
-				oResult += ResourceUsageUtils.CalculateUsagePercentage(vehParams.Usage, days, percentageHours, out usage);
+				oResult += ResourceUsageUtils.CalculateUsagePercentage(vehParams.Usage, days, percentageHours, ref usage);
 			}
 
 			if (vehParams.EquipmentAssetID.Length > 0)

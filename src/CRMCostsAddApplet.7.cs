@@ -6,7 +6,6 @@ using Welririx.Common.Constants;
 using Welririx.Core;
 using Welririx.Packages.Constants;
 using Welririx.Core.Business;
-using Welririx.Resources.Employee;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Styles;
@@ -126,7 +125,7 @@ namespace Welririx.CRM
 			{
 				GridState gs = (GridState)GridState;
 
-				DataView dv = gs.Data;
+				DataView dv = gs.Data.DefaultView;
 
 				// This walks dv.Table.Rows, which is the underlying table and not the view. Rows
 				// hidden by the view's filter are still added, and they come in table order rather
@@ -501,7 +500,7 @@ namespace Welririx.CRM
 			{
 				GridState gs = (GridState)GridState;
 
-				DataView dv = gs.Data;
+				DataView dv = gs.Data.DefaultView;
 
 				foreach (DataRow row in dv.Table.Rows)
 				{

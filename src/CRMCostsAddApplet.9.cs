@@ -21,10 +21,8 @@ namespace Welririx.CRM
     /// rate, pay type, budgets and dates are read from the "persist" component, and the time window
     /// from "persist2".
     /// </summary>
-    public class CRMCostsAddApplet : VisualApplet
+    public partial class CRMCostsAddApplet : VisualApplet
     {
-        protected const string CostTransactionName = "AddSRCost";
-
         // Methods
         private Result AddNewLaborUsage(string employeeID, string jobClassification, double hoursWorked, string comments, int taskKey, DateTime ChargeDate, DateTime ChargeDateEnd, DateTime ChargeTime, DateTime ChargeTimeEnd)
         {

@@ -501,7 +501,7 @@ namespace Welririx.CRM
 		public Result FillCostSummaryTab(params object[] keys)
 		{
 			Result result = Result.Success;
-			CmdFillTab tab = new CmdFillTab((int)base.VContext.SourceID, (string)keys[0], base.PagePath + "/SRInfoViewer_ResourceUsage.ascx", false, "");
+			CmdFillTab tab = new CmdFillTab(base.VContext.SourceID, (string)keys[0], base.PagePath + "/SRInfoViewer_ResourceUsage.ascx", false, "");
 			// A fresh service request is registered, and it is loaded only when a number is passed
 			// as the second key. With only the tab ID, it stays unloaded.
 			base.CompList.Add(base.NewComponent(@"Welririx.CRM.ServiceRequest", base.CurrentUser), @"ServiceRequest");

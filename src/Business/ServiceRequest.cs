@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using Welririx.AssetManagement;
 using Welririx.Billing;
 using Welririx.Core;
@@ -83,6 +84,19 @@ namespace Welririx.CRM
 		bool CheckFleetSchedule(DateTime start, DateTime end);
 		bool CheckPlantEquipSchedule(DateTime start, DateTime end);
 		bool CheckVehicleSchedule(DateTime start, DateTime end);
+		/// <summary>The costs of each kind spent on the request, loaded when first read.</summary>
+		ILaborInspectionCostCollection LaborInspectionCosts { get; }
+		IContractorInspectionCostCollection ContractorInspectionCosts { get; }
+		IFleetEquipmentInspectionCostCollection FleetEquipmentInspectionCosts { get; }
+		IPlantEquipmentInspectionCostCollection PlantEquipmentInspectionCosts { get; }
+		IVehicleInspectionCostCollection VehicleInspectionCosts { get; }
+		IToolInspectionCostCollection ToolInspectionCosts { get; }
+		IExtraItemInspectionCostCollection ExtraItemInspectionCosts { get; }
+		IMaterialInspectionCostCollection MaterialInspectionCosts { get; }
+		/// <summary>One row a cost of the request, every kind: gcSummarySROrdinal (the kind's
+		/// letter and the cost key, "L42"), gcSummaryType, gcSummaryResource, gcSummaryQuantity,
+		/// gcSummaryRate, gcSummaryChargeFrom, gcSummaryChargeTo, gcSummaryCost.</summary>
+		Result SummarizeServiceRequestCosts(out System.Data.DataSet costs, string costingMethod);
 	}
 
 	[Table("CUSTPROB")]
@@ -248,10 +262,11 @@ namespace Welririx.CRM
 		}
 
 		/// <summary>True when resources (labour, equipment, materials …) are recorded against the
-		/// request. This build records none yet: the costs of a request are a later job.</summary>
+		/// request.</summary>
 		public bool HasResourceUsage()
 		{
-			return false;
+			DataSet costs;
+			return SummarizeServiceRequestCosts(out costs, null).IsSuccess && costs.Tables[0].Rows.Count > 0;
 		}
 
 		public override Result Clear()
@@ -401,6 +416,83 @@ namespace Welririx.CRM
 		public bool CheckFleetSchedule(DateTime start, DateTime end) { return false; }
 		public bool CheckPlantEquipSchedule(DateTime start, DateTime end) { return false; }
 		public bool CheckVehicleSchedule(DateTime start, DateTime end) { return false; }
+
+		#region costs
+		LaborInspectionCostCollection m_LaborCosts;
+		ContractorInspectionCostCollection m_ContractorCosts;
+		FleetEquipmentInspectionCostCollection m_FleetCosts;
+		PlantEquipmentInspectionCostCollection m_PlantCosts;
+		VehicleInspectionCostCollection m_VehicleCosts;
+		ToolInspectionCostCollection m_ToolCosts;
+		ExtraItemInspectionCostCollection m_ExtraItemCosts;
+		MaterialInspectionCostCollection m_MaterialCosts;
+
+		public ILaborInspectionCostCollection LaborInspectionCosts { get { return m_LaborCosts ?? (m_LaborCosts = LoadRecords(new LaborInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
+		public IContractorInspectionCostCollection ContractorInspectionCosts { get { return m_ContractorCosts ?? (m_ContractorCosts = LoadRecords(new ContractorInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
+		public IFleetEquipmentInspectionCostCollection FleetEquipmentInspectionCosts { get { return m_FleetCosts ?? (m_FleetCosts = LoadRecords(new FleetEquipmentInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
+		public IPlantEquipmentInspectionCostCollection PlantEquipmentInspectionCosts { get { return m_PlantCosts ?? (m_PlantCosts = LoadRecords(new PlantEquipmentInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
+		public IVehicleInspectionCostCollection VehicleInspectionCosts { get { return m_VehicleCosts ?? (m_VehicleCosts = LoadRecords(new VehicleInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
+		public IToolInspectionCostCollection ToolInspectionCosts { get { return m_ToolCosts ?? (m_ToolCosts = LoadRecords(new ToolInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
+		public IExtraItemInspectionCostCollection ExtraItemInspectionCosts { get { return m_ExtraItemCosts ?? (m_ExtraItemCosts = LoadRecords(new ExtraItemInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
+		public IMaterialInspectionCostCollection MaterialInspectionCosts { get { return m_MaterialCosts ?? (m_MaterialCosts = LoadRecords(new MaterialInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
+
+		/// <summary>The request's costs of every kind, read afresh. A labour cost with no employee is
+		/// a job class's, a contractor's cost with a contract a contracted service's, a unit cost
+		/// with no unit (key 1 or less) its type's. The costing method does not change the rows.</summary>
+		public Result SummarizeServiceRequestCosts(out DataSet costs, string costingMethod)
+		{
+			costs = new DataSet();
+			DataTable rows = costs.Tables.Add();
+			rows.Columns.Add("gcSummarySROrdinal", typeof(string));
+			rows.Columns.Add("gcSummaryType", typeof(string));
+			rows.Columns.Add("gcSummaryResource", typeof(string));
+			rows.Columns.Add("gcSummaryQuantity", typeof(double));
+			rows.Columns.Add("gcSummaryRate", typeof(decimal));
+			rows.Columns.Add("gcSummaryChargeFrom", typeof(DateTime));
+			rows.Columns.Add("gcSummaryChargeTo", typeof(DateTime));
+			rows.Columns.Add("gcSummaryCost", typeof(decimal));
+			Result result = Result.Success;
+			if (ServiceRequestNumber <= 1)
+				return result;
+			foreach (LaborInspectionCost cost in Costs(new LaborInspectionCostCollection(), ref result))
+			{
+				bool employee = cost.Employee.EmployeeID != "";
+				AddCostRow(rows, "L", employee ? "Labor" : "Job Class", employee ? cost.Employee.EmployeeID : cost.JobClassification.Code, cost);
+			}
+			foreach (ContractorInspectionCost cost in Costs(new ContractorInspectionCostCollection(), ref result))
+				AddCostRow(rows, "C", cost.Contract.ContractKey > 1 ? "Service Contract" : "Contractor", cost.ContractorContact.ContractorId, cost);
+			foreach (FleetEquipmentInspectionCost cost in Costs(new FleetEquipmentInspectionCostCollection(), ref result))
+				AddCostRow(rows, "F", cost.EquipmentUnit.AssetKey > 1 ? "Fleet Equipment" : "Fleet Equipment Type", cost.EquipmentUnit.AssetKey > 1 ? cost.EquipmentUnit.ID : cost.EquipmentType.Code, cost);
+			foreach (PlantEquipmentInspectionCost cost in Costs(new PlantEquipmentInspectionCostCollection(), ref result))
+				AddCostRow(rows, "P", cost.EquipmentUnit.AssetKey > 1 ? "Plant Equipment" : "Plant Equipment Type", cost.EquipmentUnit.AssetKey > 1 ? cost.EquipmentUnit.ID : cost.EquipmentType.Code, cost);
+			foreach (VehicleInspectionCost cost in Costs(new VehicleInspectionCostCollection(), ref result))
+				AddCostRow(rows, "V", cost.Vehicle.AssetKey > 1 ? "Vehicle" : "Vehicle Type", cost.Vehicle.AssetKey > 1 ? cost.Vehicle.ID : cost.VehicleType.Code, cost);
+			foreach (ToolInspectionCost cost in Costs(new ToolInspectionCostCollection(), ref result))
+				AddCostRow(rows, "T", "Tool", cost.Tool.Code, cost);
+			foreach (ExtraItemInspectionCost cost in Costs(new ExtraItemInspectionCostCollection(), ref result))
+				AddCostRow(rows, "X", "Extra Item", cost.ExtraItem.Code, cost);
+			foreach (MaterialInspectionCost cost in Costs(new MaterialInspectionCostCollection(), ref result))
+				AddCostRow(rows, "M", "Materials", cost.Part.PartNumber, cost);
+			return result;
+		}
+
+		T Costs<T>(T costs, ref Result result) where T : Component, IInspectionCostCollection
+		{
+			costs.CurrentUser = CurrentUser;
+			costs.ServiceRequest = ServiceRequestNumber;
+			Result loaded = costs.Load();
+			if (!loaded.IsSuccess)
+				result += loaded;
+			return costs;
+		}
+
+		static void AddCostRow(DataTable rows, string kind, string type, string resource, InspectionCost cost)
+		{
+			rows.Rows.Add(kind + cost.CostKey, type, resource, cost.QuantityUsed, cost.Rate,
+				cost.ChargeDateTimeStart == DateTime.MinValue ? (object)DBNull.Value : cost.ChargeDateTimeStart,
+				cost.ChargeDateTimeEnd == DateTime.MinValue ? (object)DBNull.Value : cost.ChargeDateTimeEnd, cost.TotalCost);
+		}
+		#endregion
 	}
 
 	/// <summary>The outputs made for a saved request and the results of making them.</summary>

@@ -324,6 +324,12 @@ namespace Welririx.Core.Business
 			return !Equals(ComponentMap.Convert(loaded, type), ComponentMap.Convert(column.Read(this), type));
 		}
 
+		/// <summary>True for a value that is not set: null, "", 0 or no date.</summary>
+		public static bool IsEmptyValue(object value)
+		{
+			return ColumnMap.IsEmptyKey(value) || value is DBNull || (value is DateTime && (DateTime)value == DateTime.MinValue);
+		}
+
 		protected static Result Run(Func<Result> action)
 		{
 			try
@@ -471,7 +477,13 @@ namespace Welririx.Core.Business
 		}
 	}
 
-	public class ComponentList
+	/// <summary>Components kept under fixed ids.</summary>
+	public abstract class FixedIDComponentCollection
+	{
+		public abstract IComponent GetByID(string id);
+	}
+
+	public class ComponentList : FixedIDComponentCollection
 	{
 		readonly Hashtable m_Items = new Hashtable();
 
@@ -499,9 +511,14 @@ namespace Welririx.Core.Business
 			return Result.Success;
 		}
 
-		public IComponent GetByID(string id)
+		public override IComponent GetByID(string id)
 		{
 			return (IComponent)m_Items[id];
+		}
+
+		public T GetById<T>(string id) where T : class
+		{
+			return m_Items[id] as T;
 		}
 
 		public Result Clear()

@@ -38,6 +38,21 @@ namespace Welririx.Core
 		{
 			return value == null || value is DBNull ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
+
+		public static decimal ConvertToDecimal(object value)
+		{
+			return (decimal)CastToDouble(value);
+		}
+
+		/// <summary>True for "true", "yes", "y" and "ok" (any case); false for anything else.</summary>
+		public static bool StringToBoolean(string value)
+		{
+			switch ((value ?? "").Trim().ToUpperInvariant())
+			{
+				case "TRUE": case "YES": case "Y": case "OK": return true;
+				default: return false;
+			}
+		}
 	}
 }
 

@@ -5,7 +5,7 @@ namespace Welririx.Core
 {
 	public enum ResultSeverity
 	{
-		Success, Info, Information, Warning, Error, Severity_Error, Severe, Exception, Fatal, Severity_Warning = Warning, Severity_Fatal = Fatal
+		Success, Info, Information = Info, Warning, Error, Severity_Error, Severe, Exception, Fatal, Severity_Warning = Warning, Severity_Fatal = Fatal
 	}
 
 	public class Result

@@ -39,6 +39,14 @@ namespace Welririx.Core
 			return System.DateTime.Now;
 		}
 
+		public static System.DateTime GetDateToday()
+		{
+			return System.DateTime.Today;
+		}
+
+		/// <summary>The application's settings files by name.</summary>
+		public static readonly Welririx.Core.ConfigurationNew.ConfigContext ConfigContext = new Welririx.Core.ConfigurationNew.ConfigContext();
+
 		public static IComponent NewComponent(string moniker, User user)
 		{
 			return NewComponent(moniker, null, user);

@@ -274,6 +274,16 @@ namespace Welririx.WorkManagement
 		int WorkOrderNumber { get; set; }
 		/// <summary>The CRM module's IServiceRequest, which this assembly cannot name.</summary>
 		dynamic ServiceRequest { get; }
+		/// <summary>The work order's costs, a row each; its actual costs of each kind.</summary>
+		Result SummarizeWorkManagementCosts(ref System.Data.DataSet costs, string costingMethod);
+		Result GetActualContractorCosts(ref double cost);
+		Result GetActualExtraItemCosts(ref double cost);
+		Result GetActualFleetEquipmentCosts(ref double cost);
+		Result GetActualLaborCosts(ref double cost);
+		Result GetActualMaterialCosts(ref double cost);
+		Result GetActualPlantEquipmentCosts(ref double cost);
+		Result GetActualToolCosts(ref double cost);
+		Result GetActualVehicleCosts(ref double cost);
 	}
 
 	/// <summary>A work order (WORKORDER) and the request it was made for. Only the links are kept
@@ -291,6 +301,23 @@ namespace Welririx.WorkManagement
 			get { return m_Request ?? (m_Request = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
 		}
 		dynamic IWorkOrder.ServiceRequest { get { return ServiceRequest; } }
+
+		/// <summary>Work orders' costs are kept by the Work Management module: none are kept here.</summary>
+		public Result SummarizeWorkManagementCosts(ref System.Data.DataSet costs, string costingMethod)
+		{
+			costs = new System.Data.DataSet();
+			costs.Tables.Add();
+			return Result.Success;
+		}
+
+		public Result GetActualContractorCosts(ref double cost) { cost = 0; return Result.Success; }
+		public Result GetActualExtraItemCosts(ref double cost) { cost = 0; return Result.Success; }
+		public Result GetActualFleetEquipmentCosts(ref double cost) { cost = 0; return Result.Success; }
+		public Result GetActualLaborCosts(ref double cost) { cost = 0; return Result.Success; }
+		public Result GetActualMaterialCosts(ref double cost) { cost = 0; return Result.Success; }
+		public Result GetActualPlantEquipmentCosts(ref double cost) { cost = 0; return Result.Success; }
+		public Result GetActualToolCosts(ref double cost) { cost = 0; return Result.Success; }
+		public Result GetActualVehicleCosts(ref double cost) { cost = 0; return Result.Success; }
 	}
 
 	public interface IWorkOrderCollection : IComponentCollection

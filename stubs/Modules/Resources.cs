@@ -1,5 +1,5 @@
 // Stand-in for the Resources module's components: employees (EMPLOYEE), responsibilities (RESP)
-// the responsibilities each employee holds (EMPRESP), and contacts (CONTACT).
+// the responsibilities each employee holds (EMPRESP), contacts (CONTACT) and contractors (CONTRACTOR).
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -12,6 +12,10 @@ namespace Welririx.Resources
 		/// <summary>The employee as a person: his names.</summary>
 		IContact Contact { get; }
 		bool IsInspector { get; set; }
+		/// <summary>The day the employee leaves; none when not set.</summary>
+		System.DateTime ExpireDate { get; set; }
+		/// <summary>The employee's first and last names.</summary>
+		string Name { get; }
 	}
 
 	[Table("EMPLOYEE")]
@@ -25,6 +29,9 @@ namespace Welririx.Resources
 		public string LastName { get; set; }
 		[Column("INSPECTOR")]
 		public bool IsInspector { get; set; }
+		[Column("EXPDATE")]
+		public System.DateTime ExpireDate { get; set; }
+		public string Name { get { return (FirstName + " " + LastName).Trim(); } }
 		public IContact Contact { get { return new Contact { FirstName = FirstName, LastName = LastName }; } }
 	}
 
@@ -59,11 +66,23 @@ namespace Welririx.Resources
 
 namespace Welririx.Resources
 {
-	/// <summary>A person's name parts, kept on their contact.</summary>
-	public class ContactIdentity
+	/// <summary>A person's name parts, kept on their contact. As a component it is the identity of
+	/// a contractor (CONTRACTOR): his contractor id, name and hourly rate.</summary>
+	[Table("CONTRACTOR")]
+	public class ContactIdentity : Component, IContactIdentity
 	{
 		readonly Contact m_Contact;
+		public ContactIdentity() { m_Contact = new Contact(); }
 		internal ContactIdentity(Contact contact) { m_Contact = contact; }
+		[Column("IDKEY", Key = true)]
+		public int IdentityKey { get; set; }
+		[Column("CONTRACTORID", ID = true)]
+		public string ContractorId { get; set; }
+		[Column("NAME")]
+		public string Name { get; set; }
+		[Column("RATE")]
+		public decimal ContractorRate { get; set; }
+		public Result LoadByContractorId() { return LoadByID(); }
 		public string Title { get { return m_Contact.Title; } set { m_Contact.Title = value; } }
 		public string FirstName { get { return m_Contact.FirstName; } set { m_Contact.FirstName = value; } }
 		public string MiddleName { get { return m_Contact.MiddleName; } set { m_Contact.MiddleName = value; } }

@@ -21,6 +21,12 @@ namespace Welririx.ResourcesManager.Scheduling
 		public DateTime ScheduledCompletionDateTime { get; set; }
 		[Column("COMMENTS")]
 		public string Comments { get; set; }
+		/// <summary>True once the booking was charged to the request as a cost.</summary>
+		[Column("ISCOSTED")]
+		public bool IsCosted { get; set; }
+		/// <summary>What the booking is, as a costing row: its kind's letter, resource id, type,
+		/// job class and meter.</summary>
+		internal abstract void FillCostingRow(System.Data.DataRow row);
 	}
 
 	public interface ISchedule : IComponent
@@ -28,6 +34,7 @@ namespace Welririx.ResourcesManager.Scheduling
 		int ScheduleKey { get; set; }
 		DateTime ScheduledStartDateTime { get; set; }
 		DateTime ScheduledCompletionDateTime { get; set; }
+		bool IsCosted { get; set; }
 	}
 
 	public interface IEmployeeSchedule : ISchedule
@@ -45,6 +52,17 @@ namespace Welririx.ResourcesManager.Scheduling
 		readonly Welririx.Resources.Employee m_Employee = new Welririx.Resources.Employee();
 		[Column("EMPID")]
 		public Welririx.Resources.IEmployee Employee { get { return m_Employee; } }
+
+		internal override void FillCostingRow(System.Data.DataRow row)
+		{
+			row["gcOrdinal"] = "E" + m_Employee.EmployeeID;
+			row["gcUsageType"] = "Labor";
+			row["gcID"] = m_Employee.EmployeeID;
+			row["gcDescription"] = m_Employee.Name;
+			row["gcUnitType"] = "";
+			row["gcJobClass"] = "";
+			row["gcTotalUsage"] = 0;
+		}
 	}
 
 	/// <summary>An equipment unit or vehicle booked by its id.</summary>
@@ -52,15 +70,53 @@ namespace Welririx.ResourcesManager.Scheduling
 	{
 		[Column("UNITID")]
 		public string UnitID { get; set; }
+
+		protected abstract Welririx.AssetManagement.IUnit NewUnit();
+		protected abstract string Kind { get; }
+
+		internal override void FillCostingRow(System.Data.DataRow row)
+		{
+			Welririx.AssetManagement.IUnit unit = NewUnit();
+			unit.CurrentUser = CurrentUser;
+			unit.ID = UnitID;
+			unit.LoadByID();
+			row["gcOrdinal"] = Kind.Substring(0, 1) + UnitID;
+			row["gcUsageType"] = Kind;
+			row["gcID"] = UnitID;
+			row["gcDescription"] = UnitID;
+			row["gcUnitType"] = unit.UnitType.Code;
+			row["gcJobClass"] = "";
+			row["gcTotalUsage"] = unit.TotalUsage;
+		}
 	}
 
-	[Table("FEQSCHED")] public class FleetEquipmentSchedule : UnitSchedule, IFleetEquipmentSchedule { }
-	[Table("PEQSCHED")] public class PlantEquipmentSchedule : UnitSchedule, IPlantEquipmentSchedule { }
-	[Table("VEHSCHED")] public class VehicleSchedule : UnitSchedule, IVehicleSchedule { }
+	[Table("FEQSCHED")]
+	public class FleetEquipmentSchedule : UnitSchedule, IFleetEquipmentSchedule
+	{
+		protected override Welririx.AssetManagement.IUnit NewUnit() { return new Welririx.AssetManagement.Fleet.FleetEquipment(); }
+		protected override string Kind { get { return "Fleet Equipment"; } }
+	}
+
+	[Table("PEQSCHED")]
+	public class PlantEquipmentSchedule : UnitSchedule, IPlantEquipmentSchedule
+	{
+		protected override Welririx.AssetManagement.IUnit NewUnit() { return new Welririx.AssetManagement.Plant.PlantEquipment(); }
+		protected override string Kind { get { return "Plant Equipment"; } }
+	}
+
+	[Table("VEHSCHED")]
+	public class VehicleSchedule : UnitSchedule, IVehicleSchedule
+	{
+		protected override Welririx.AssetManagement.IUnit NewUnit() { return new Welririx.AssetManagement.Fleet.Vehicle(); }
+		protected override string Kind { get { return "Vehicle"; } }
+	}
 
 	public interface IScheduleCollection : IComponentCollection
 	{
 		int ServiceRequestNumber { get; set; }
+		/// <summary>Adds a row to the costing table (its gc… columns) for each booking loaded that
+		/// is not costed yet.</summary>
+		Result GetCostingData(ref System.Data.DataSet costing);
 	}
 
 	public interface IEmployeeScheduleCollection : IScheduleCollection
@@ -86,6 +142,25 @@ namespace Welririx.ResourcesManager.Scheduling
 		public override Result Load()
 		{
 			return Load(Criteria());
+		}
+
+		public Result GetCostingData(ref System.Data.DataSet costing)
+		{
+			System.Data.DataTable rows = costing.Tables[0];
+			foreach (T schedule in this)
+			{
+				if (schedule.IsCosted)
+					continue;
+				System.Data.DataRow row = rows.NewRow();
+				schedule.FillCostingRow(row);
+				row["gcTaskKey"] = "1";
+				row["gcFromTime"] = schedule.ScheduledStartDateTime;
+				row["gcToTime"] = schedule.ScheduledCompletionDateTime;
+				row["gcIsCosted"] = false;
+				row["gcScheduleKey"] = schedule.ScheduleKey;
+				rows.Rows.Add(row);
+			}
+			return Result.Success;
 		}
 	}
 

@@ -69,6 +69,24 @@ namespace Welririx.Core.Users
 			return System.Convert.ToInt32(GetProvider().Scalar("SELECT COUNT(*) FROM ACCESSRIGHT WHERE EMPID = @user AND ACCESSID = @id", parameters)) > 0;
 		}
 
+		/// <summary>True when the user holds the access item at the path: groups (ACCESSGROUP) from the
+		/// top down by name, then the item's name (ACCESSITEM).</summary>
+		public bool HasAccess(string[] path)
+		{
+			object group = null;
+			System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
+			for (int i = 0; i < path.Length - 1 && (i == 0 || group != null); i++)
+			{
+				parameters["@name"] = path[i];
+				parameters["@parent"] = group;
+				group = GetProvider().Scalar("SELECT GROUPKEY FROM ACCESSGROUP WHERE GROUPNAME = @name AND PARENT IS @parent", parameters);
+			}
+			parameters["@name"] = path[path.Length - 1];
+			parameters["@parent"] = group;
+			object item = group == null ? null : GetProvider().Scalar("SELECT ACCESSID FROM ACCESSITEM WHERE ACCESSNAME = @name AND GROUPKEY = @parent", parameters);
+			return item != null && HasAccess(System.Convert.ToInt32(item));
+		}
+
 		readonly Welririx.Core.Prefs.ObjectPreferences m_Preferences = new Welririx.Core.Prefs.ObjectPreferences();
 
 		/// <summary>The user's preferences, by a path of names.</summary>

@@ -130,9 +130,6 @@ namespace Welririx.UI.Web
 		/// <summary>True while the viewer shows its read-only page.</summary>
 		public bool InViewPage { get { return !EditMode; } }
 
-		/// <summary>True when the viewer was opened in a window of its own.</summary>
-		public bool PerformToWindow { get; set; }
-
 		/// <summary>Sets the key of the primary component the viewer shows.</summary>
 		protected Result InitInfoViewer(object key, string primaryId)
 		{

@@ -89,8 +89,31 @@ namespace Welririx.UI.Web
 			if (child == null)
 				return new Result(1, ResultSeverity.Error, "No applet named " + moniker + ".");
 			child.Bind = containerId;
-			return child.Applet.InitViewEx(args != null && args.Length > 0 ? args[0] : null, containerId);
+			return child.Applet.OpenContained(data, containerId, args);
 		}
+
+		/// <summary>Opens the applet in a container on the arguments: InitViewEx(data, container,
+		/// argument) when it has one, else InitViewEx(argument, container).</summary>
+		internal Result OpenContained(object data, string containerId, object[] args)
+		{
+			MethodInfo withArgument = GetType().GetMethod("InitViewEx", new[] { typeof(object), typeof(string), typeof(object) });
+			if (withArgument != null && args != null && args.Length == 1)
+				return (Result)withArgument.Invoke(this, new object[] { data, containerId, args[0] });
+			return InitViewEx(args != null && args.Length > 0 ? args[0] : null, containerId);
+		}
+
+		/// <summary>Checks the entries of the hosted children: a success of severity Info when all
+		/// are valid.</summary>
+		public Result ValidateChildApplets()
+		{
+			Result result = new Result(0, ResultSeverity.Info, "");
+			foreach (VisualDelegate child in m_ChildDelegates)
+				result += child.Applet.OnValidate();
+			return result;
+		}
+
+		/// <summary>True while a lookup the applet opened shows in a window of its own.</summary>
+		public bool PerformToWindow { get; set; }
 
 		/// <summary>Opens another applet in this one's place, with no callback.</summary>
 		public Result OpenApplet(string moniker, params object[] args)
@@ -218,7 +241,8 @@ namespace Welririx.UI.Web
 		public Result OpenMessageBox(string text, CmdShowMessageBox.MessageBoxType type, EventDelegate onAnswer, CmdShowMessageBox.MessageBoxButton buttons)
 		{
 			bool yesNo = buttons == CmdShowMessageBox.MessageBoxButton.YesNo || type == CmdShowMessageBox.MessageBoxType.YesNo || type == CmdShowMessageBox.MessageBoxType.Question;
-			return Ask(text, onAnswer, yesNo ? new[] { "Yes", "No" } : new[] { buttons.ToString() });
+			bool okCancel = buttons == CmdShowMessageBox.MessageBoxButton.OKC || type == CmdShowMessageBox.MessageBoxType.EntryOkCancel;
+			return Ask(text, onAnswer, yesNo ? new[] { "Yes", "No" } : okCancel ? new[] { "OK", "Cancel" } : new[] { buttons.ToString() });
 		}
 
 		public Result OpenMessageBox(string text, EventDelegate onAnswer, params CmdShowMessageBox.MessageBoxButton[] buttons)

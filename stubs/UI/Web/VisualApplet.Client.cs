@@ -257,6 +257,13 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>Opens the lookup of another module's field; its pick is set at the bound path.</summary>
+		/// <summary>The lookup of the field whose control raised the rule: the platform's field
+		/// lookups are set up per field, and none is set up here.</summary>
+		public Result SystemPopupSearch()
+		{
+			return Result.Success;
+		}
+
 		public Result SystemPopupSearch(string moniker, string path)
 		{
 			SaveStateValue("SystemPopupPath", path);
@@ -325,9 +332,9 @@ namespace Welririx.UI.Web
 			return OpenMessageBox(e.Message);
 		}
 
-		public void SetValidationMessage(string id, string message)
+		public Result SetValidationMessage(string id, string message)
 		{
-			m_Client.AddCommand(new CmdSetValidationMsg(id, message));
+			return m_Client.AddCommand(new CmdSetValidationMsg(id, message));
 		}
 
 		/// <summary>False when a control that the markup marks Required="true" is empty.</summary>
@@ -351,6 +358,18 @@ namespace Welririx.UI.Web
 		{
 			string text = LocalStrings.Get(key);
 			return args == null || args.Length == 0 ? text : string.Format(text, args);
+		}
+
+		/// <summary>A text of the strings file of the owner's module, with {0}… filled.</summary>
+		public string LoadLocalString(string key, Type owner, params string[] args)
+		{
+			return LoadLocalString(key, (object[])args);
+		}
+
+		/// <summary>Enables or disables a control.</summary>
+		public Result EnableControl(string id, bool enabled)
+		{
+			return SetControlAttribute(id, "enabled", enabled);
 		}
 		#endregion
 
@@ -396,7 +415,8 @@ namespace Welririx.UI.Web
 			return result + UpdateGridStates();
 		}
 
-		/// <summary>Applies the rows added to and deleted from each bound grid.</summary>
+		/// <summary>Applies the rows added to and deleted from each bound grid, and the rows edited
+		/// in any grid.</summary>
 		public Result SaveGridData()
 		{
 			Result result = Result.Success;
@@ -407,6 +427,43 @@ namespace Welririx.UI.Web
 				if (grid.DeletedKeys.Count > 0)
 					result += DeleteGridRows(grid);
 			}
+			foreach (object value in new ArrayList(m_Client.Values.Values))
+			{
+				GridState grid = value as GridState;
+				if (grid != null && grid.UpdatedRows.Count > 0)
+					result += UpdateRows(grid);
+			}
+			return result;
+		}
+
+		/// <summary>Saves the rows edited in a grid: the cells of its bound columns go into the
+		/// item of the row's key in the collection it shows, which is updated.</summary>
+		protected virtual Result UpdateGridRows(GridState grid)
+		{
+			Result result = Result.Success;
+			IComponentCollection collection = grid.DataSource as IComponentCollection;
+			foreach (GridState.GridRow row in collection == null ? new List<GridState.GridRow>() : grid.UpdatedRows)
+			{
+				foreach (IComponent item in collection.Items)
+				{
+					if (Convert.ToString(Binding.GetPath(item, grid.KeyColumn)) != Convert.ToString(row.Key))
+						continue;
+					foreach (GridColumn column in grid.Columns)
+					{
+						if (column.Bind != null && row.Cells.IndexOf(column.ID) >= 0)
+							Binding.SetPath(item, column.Bind, Convert.ToString(row.Cells[column.ID].Value));
+					}
+					result += item.Update();
+				}
+			}
+			return result;
+		}
+
+		/// <summary>The page engine's call for a grid whose rows were edited.</summary>
+		internal Result UpdateRows(GridState grid)
+		{
+			Result result = UpdateGridRows(grid);
+			grid.UpdatedRows.Clear();
 			return result;
 		}
 

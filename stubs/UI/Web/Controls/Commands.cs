@@ -29,8 +29,8 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>A message box: its text is shown on the next page.</summary>
 	public class CmdShowMessageBox : Command
 	{
-		public enum MessageBoxType { Show, mbOKOnly, Question, UserInformation, Warning, YesNo, YESNO = YesNo, ERROR }
-		public enum MessageBoxButton { OK, Cancel, Yes, No, YesNo, YES = Yes, NO = No }
+		public enum MessageBoxType { Show, mbOKOnly, Question, UserInformation, Warning, YesNo, YESNO = YesNo, ERROR, Error = ERROR, EntryOkCancel, OK = mbOKOnly }
+		public enum MessageBoxButton { OK, Cancel, Yes, No, YesNo, YES = Yes, NO = No, OKC }
 
 		readonly string m_Text;
 		public CmdShowMessageBox(MessageBoxType type, string title, string text, object icon, int width, int height, bool modal, object onAnswer, object tag) { m_Text = text; }
@@ -95,6 +95,27 @@ namespace Welririx.UI.Web.Controls
 	public class CmdSetCurrentTab : CmdSetControlValue
 	{
 		public CmdSetCurrentTab(string tabPaneId, string tabId) : base(tabPaneId, tabId) { }
+	}
+
+	/// <summary>Shows or hides a button of the page.</summary>
+	public class CmdSetInternalButtonVisible : CmdSetControlAttribute
+	{
+		public CmdSetInternalButtonVisible(string id, bool visible) : base(id, "visible", visible) { }
+	}
+
+	/// <summary>A message at the top of the page.</summary>
+	public class CmdSetPageLevelMsg : Command
+	{
+		readonly string m_Text;
+		public CmdSetPageLevelMsg(string title, string text, bool isError) { m_Text = text; }
+		internal override void Apply(ClientPage page) { page.Messages.Add(m_Text); }
+	}
+
+	/// <summary>Puts the cursor in a control; the plain pages leave it where the browser puts it.</summary>
+	public class CmdSetFocus : Command
+	{
+		public CmdSetFocus(string id) { }
+		internal override void Apply(ClientPage page) { }
 	}
 
 	/// <summary>Disables (or enables) a button of the page.</summary>

@@ -94,6 +94,11 @@ namespace Welririx.UI.Web.Controls
 		new Page Page { get { return (Page)base.Page; } }
 	}
 
+	/// <summary>A button drawn as its text.</summary>
+	public class TextButton : Button
+	{
+	}
+
 	/// <summary>A label; with InfoViewer set and enabled it links to that page.</summary>
 	public class Label : System.Web.UI.WebControls.Label
 	{

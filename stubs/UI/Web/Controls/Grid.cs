@@ -1,6 +1,7 @@
 // Stand-in for the platform's grid (Welririx.UI.Web.Controls.Grid): a table of rows from a
 // DataTable, its columns bound by data column name or, with UseBindForId, by common id; and the
 // grid's posted state (GridState).
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -12,16 +13,15 @@ namespace Welririx.UI.Web.Controls
 {
 	public enum DataType { Text, Number, Date, DateTime, Money, Boolean }
 
-	public class GridColumn
+	/// <summary>A column of a grid: a control of the grid, known by its id.</summary>
+	public class GridColumn : Control
 	{
-		public string ID { get; set; }
 		public string Caption { get; set; }
 		public string Bind { get; set; }
 		public DataType DataType { get; set; }
 		public int DecimalPlaces { get; set; }
 		public Unit Width { get; set; }
 		public string ZoomColumn { get; set; }
-		public bool Visible { get; set; } = true;
 		public string Zoom { get; set; }
 		public string Moniker { get; set; }
 		public string SourceMoniker { get; set; }
@@ -39,6 +39,8 @@ namespace Welririx.UI.Web.Controls
 
 	public class GridColumnCollection : List<GridColumn>
 	{
+		/// <summary>The column of that id, null when none.</summary>
+		public GridColumn this[string id] { get { return Find(delegate(GridColumn column) { return column.ID == id; }); } }
 	}
 
 	/// <summary>A grid: it shows its GridState, kept in its applet's ClientPage, with a box to tick
@@ -60,6 +62,8 @@ namespace Welririx.UI.Web.Controls
 		public bool SortAscending { get; set; }
 		public string KeyColumn { get; set; }
 		public bool MultiSelect { get; set; }
+		/// <summary>Whether the user may add rows.</summary>
+		public bool CanAdd { get { return State.CanAdd; } set { State.CanAdd = value; } }
 
 		public GridColumn FindColById(string id)
 		{
@@ -223,6 +227,49 @@ namespace Welririx.UI.Web.Controls
 		public List<GridRow> AddedRows { get { return m_AddedRows; } }
 		public List<GridRow> UpdatedRows { get { return m_UpdatedRows; } }
 
+		/// <summary>The key of the row being edited.</summary>
+		public object EditorKey { get; set; }
+
+		/// <summary>Sets a cell of a row: "_EDITOR_RECORD_" is the row being edited.</summary>
+		public void SetCellValue(string rowId, GridColumn column, object value)
+		{
+			if (rowId == "_EDITOR_RECORD_" && m_UpdatedRows.Count > 0)
+				m_UpdatedRows[0].Cells.Set(column.ID, value);
+		}
+
+		public Result ClearSelections()
+		{
+			m_SelectedRows.Clear();
+			return Result.Success;
+		}
+
+		/// <summary>Writes the edited cells into the rows shown.</summary>
+		public Result SynchronizeDataView(string filter)
+		{
+			for (int i = 0; Data != null && i < Data.Rows.Count; i++)
+			{
+				GridRow shown = Row(i);
+				foreach (GridRow edited in m_UpdatedRows)
+				{
+					if (!Equals(Convert.ToString(edited.Key), Convert.ToString(shown.Key)))
+						continue;
+					foreach (GridCell cell in edited.Cells)
+					{
+						if (Data.Columns.Contains(cell.Name))
+							Data.Rows[i][cell.Name] = cell.Value ?? DBNull.Value;
+					}
+				}
+			}
+			return Result.Success;
+		}
+
+		/// <summary>Drops the edits: the rows show what they held.</summary>
+		public Result AcceptEdits()
+		{
+			m_UpdatedRows.Clear();
+			return Result.Success;
+		}
+
 		/// <summary>The key of the first selected row, null when none is.</summary>
 		public object SelectedKey { get { return m_SelectedRows.Count == 0 ? null : m_SelectedRows[0].Key; } }
 
@@ -239,15 +286,16 @@ namespace Welririx.UI.Web.Controls
 			GridRow gridRow = new GridRow(row[keyColumn ?? Data.Columns[0]]);
 			foreach (DataColumn column in Data.Columns)
 			{
-				gridRow.Cells.Set(column.ColumnName, row[column]);
+				GridColumn shown = Columns.Find(delegate(GridColumn c) { return DataColumn(c) == column; }) ?? new GridColumn(column.ColumnName, column.ColumnName, column.ColumnName);
+				gridRow.Cells.Set(column.ColumnName, row[column], shown);
 				if (column.ExtendedProperties["CommonID"] != null)
-					gridRow.Cells.Set((string)column.ExtendedProperties["CommonID"], row[column]);
+					gridRow.Cells.Set((string)column.ExtendedProperties["CommonID"], row[column], shown);
 			}
 			foreach (GridColumn column in Columns)
 			{
 				DataColumn data = DataColumn(column);
 				if (data != null && gridRow.Cells.IndexOf(column.ID) < 0)
-					gridRow.Cells.Set(column.ID, row[data]);
+					gridRow.Cells.Set(column.ID, row[data], column);
 			}
 			return gridRow;
 		}
@@ -318,6 +366,14 @@ namespace Welririx.UI.Web.Controls
 			return Result.Success;
 		}
 
+		public class GridCell
+		{
+			public string Name { get; set; }
+			public object Value { get; set; }
+			/// <summary>The grid column that shows the cell.</summary>
+			public GridColumn Column { get; set; }
+		}
+
 		public class GridRow
 		{
 			readonly GridCellCollection m_Cells = new GridCellCollection();
@@ -329,29 +385,31 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
-	public class GridCell
-	{
-		public string Name { get; set; }
-		public object Value { get; set; }
-	}
-
 	/// <summary>The cells of a row, by name or by position.</summary>
-	public class GridCellCollection : List<GridCell>
+	public class GridCellCollection : List<GridState.GridCell>
 	{
-		public GridCell this[string name] { get { int i = IndexOf(name); return i < 0 ? new GridCell { Name = name } : this[i]; } }
+		public GridState.GridCell this[string name] { get { int i = IndexOf(name); return i < 0 ? new GridState.GridCell { Name = name } : this[i]; } }
 
 		public int IndexOf(string name)
 		{
-			return FindIndex(delegate(GridCell cell) { return cell.Name == name; });
+			return FindIndex(delegate(GridState.GridCell cell) { return cell.Name == name; });
 		}
 
 		public void Set(string name, object value)
 		{
+			Set(name, value, null);
+		}
+
+		public void Set(string name, object value, GridColumn column)
+		{
 			int i = IndexOf(name);
 			if (i < 0)
-				Add(new GridCell { Name = name, Value = value });
+				Add(new GridState.GridCell { Name = name, Value = value, Column = column });
 			else
+			{
 				this[i].Value = value;
+				this[i].Column = column ?? this[i].Column;
+			}
 		}
 	}
 

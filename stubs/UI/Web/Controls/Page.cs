@@ -228,6 +228,14 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
+		/// <summary>Once the page is sent, the applet has no page until the next request.</summary>
+		protected override void OnUnload(EventArgs e)
+		{
+			base.OnUnload(e);
+			if (Applet != null && Applet.CurrentPage == this)
+				Applet.CurrentPage = null;
+		}
+
 		/// <summary>Renders the page with its messages at the top of its form.</summary>
 		protected override void Render(HtmlTextWriter writer)
 		{
