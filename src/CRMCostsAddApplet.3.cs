@@ -679,7 +679,7 @@ namespace Welririx.CRM
                                         {
                                             // This is reached only when a rate passed every check,
                                             // so rateToUse holds that rate's key.
-                                            result += AddNewContractedServicesUsage(ctrObj.ContractKey, contractorObj.ContractorId,
+                                            result += AddNewContractedServicesUsage(ctrObj.ContractKey, contractInspectionCost.ContractorContact.ContractorId,
                                             contractLineItem, rateToUse,
                                             contractInspectionCost.ContractLineItem.IsVariableRate,
                                             contractInspectionCost.HoursWorked, contractInspectionCost.Comments, 1);

@@ -25,7 +25,7 @@ namespace Welririx.CRM.Tests
 		}
 
 		/// <summary>Fills the request page: the caller's name, an address, the type code.</summary>
-		static VisualApplet StartCall(FreshDatabase database, string lastName, int addressKey, string typeCode)
+		internal static VisualApplet StartCall(FreshDatabase database, string lastName, int addressKey, string typeCode)
 		{
 			VisualApplet applet = database.NewSession().Create("Welririx.CRM.TakeACallApplet");
 			Assert.True(applet.Open().IsSuccess);
@@ -40,12 +40,12 @@ namespace Welririx.CRM.Tests
 			return applet;
 		}
 
-		static IServiceRequest Request(VisualApplet applet)
+		internal static IServiceRequest Request(VisualApplet applet)
 		{
 			return (IServiceRequest)applet.CompList.GetByID("ServiceRequest");
 		}
 
-		static void SubmitFromAdditionalInfo(VisualApplet applet)
+		internal static void SubmitFromAdditionalInfo(VisualApplet applet)
 		{
 			Assert.Equal("~/AdditionalInfo.aspx", applet.ViewPage);
 			Assert.True(applet.RunRule("btnAddInfoNext", "ProcessServiceRequestStep6").IsSuccess);

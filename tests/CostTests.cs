@@ -1,0 +1,231 @@
+using System;
+using System.Linq;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Welririx.CRM.Tests
+{
+	/// <summary>The costs of a request taken through the take-a-call job: its cost summary, and the
+	/// add window with a page for each kind of cost.</summary>
+	public class CostTests : IClassFixture<FreshDatabase>
+	{
+		static readonly DateTime Day = new DateTime(2027, 1, 4);
+		readonly FreshDatabase m_Database;
+
+		public CostTests(FreshDatabase database)
+		{
+			m_Database = database;
+		}
+
+		/// <summary>The number of a request taken through the take-a-call job.</summary>
+		int TakenRequest()
+		{
+			VisualApplet call = m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet");
+			ServiceRequestType type = new ServiceRequestType { CurrentUser = call.CurrentUser, RequestType = "COSTS" };
+			if (!type.LoadByID().IsSuccess || !type.IsLoaded)
+			{
+				type.ValidOnWeekday = true;
+				type.Category.CategoryKey = 1;
+				Assert.True(type.Add().IsSuccess);
+			}
+			call = TakeACallTests.StartCall(m_Database, "Costa", 2, "COSTS");
+			Assert.True(call.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			TakeACallTests.SubmitFromAdditionalInfo(call);
+			return TakeACallTests.Request(call).ServiceRequestNumber;
+		}
+
+		/// <summary>The cost summary of the request opened from the start page; its grid reads the
+		/// costing method from the settings as the page shows it.</summary>
+		static VisualApplet Summary(AppletSession session, int number)
+		{
+			ServiceRequest request = new ServiceRequest { CurrentUser = session.User, ServiceRequestNumber = number };
+			Assert.True(request.LoadByKey().IsSuccess);
+			VisualApplet costs = session.Create("Welririx.CRM.CRMCostsApplet");
+			Assert.True(costs.Open(request).IsSuccess);
+			Assert.Equal("~/ContainedApplet.aspx", costs.ViewPage);
+			costs.Client.Values["gdCostsGrid"] = new GridState("gdCostsGrid", null) { KeyColumn = "gcSummarySROrdinal" };
+			costs.SaveStateValue("CostingMethod", "No Checks");
+			Assert.True(costs.LoadPage().IsSuccess);
+			return costs;
+		}
+
+		/// <summary>The add window opened from the summary, showing a kind of cost.</summary>
+		static VisualApplet AddWindow(VisualApplet costs, string kind)
+		{
+			Assert.True(costs.RunRule("gdCostsGrid", "EventAddCost").IsSuccess);
+			VisualApplet add = costs.ActiveChild;
+			Assert.Equal("~/CRMCostsAdd.aspx", add.ViewPage);
+			Assert.True(add.LoadPage().IsSuccess);
+			Choose(add, kind);
+			return add;
+		}
+
+		static void Choose(VisualApplet add, string kind)
+		{
+			add.Client.Values["DropDownBoxCostType"] = kind;
+			Assert.True(add.RunRule("DropDownBoxCostType", "RuleDropdownSelect").IsSuccess);
+		}
+
+		/// <summary>The charge period and rate the window's fields hold.</summary>
+		static ILaborInspectionCost Charge(VisualApplet add, decimal rate)
+		{
+			ILaborInspectionCost persist = (ILaborInspectionCost)add.CompList.GetByID("persist");
+			persist.ChargeDateTimeStart = Day;
+			persist.Rate = rate;
+			return persist;
+		}
+
+		static T Form<T>(VisualApplet add, string id) where T : class
+		{
+			return add.CompList.GetByID(id) as T;
+		}
+
+		static string[] Rows(VisualApplet costs)
+		{
+			GridState grid = (GridState)costs.Client.Values["gdCostsGrid"];
+			return Enumerable.Range(0, grid.Data.Rows.Count).Select(i => grid.Data.Rows[i]["gcSummaryType"] + " " + grid.Data.Rows[i]["gcSummaryResource"] + " " + Convert.ToDecimal(grid.Data.Rows[i]["gcSummaryCost"]).ToString("0.00")).ToArray();
+		}
+
+		static string Total(VisualApplet costs)
+		{
+			return Convert.ToString(costs.Client.Values["ebRequestTotal"]);
+		}
+
+		[Fact]
+		public void LabourIsChargedByEmployeeOrJobClass()
+		{
+			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
+			VisualApplet add = AddWindow(costs, "Labor");
+			Assert.Equal("~/CRMCostNewLabor.ascx", add.Client.Tabs["UserControlContainer1"]);
+			ILaborInspectionCost labor = Form<ILaborInspectionCost>(add, "LaborInspectionCost");
+			Charge(add, 40);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("Enter an employee or a job class.", add.Client.Messages.Last());
+			labor.Employee.EmployeeID = "rlee";
+			labor.HoursWorked = 8;
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("The employee rlee has left before the end of the charge.", add.Client.Messages.Last());
+			labor.Employee.EmployeeID = "nobody";
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("The employee nobody does not exist.", add.Client.Messages.Last());
+			labor.Employee.EmployeeID = "jsmith";
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+
+			Choose(add, "LaborJobClass");
+			labor.Employee.EmployeeID = "";
+			labor.JobClassification.Code = "LABORER";
+			labor.HoursWorked = 4;
+			Charge(add, 30);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+
+			Assert.Equal(new[] { "Labor jsmith 320.00", "Job Class LABORER 120.00" }, Rows(costs));
+			Assert.Equal("440", Total(costs));
+		}
+
+		[Fact]
+		public void TheSummaryShowsTheCostsAndDeletesTheTickedOnesTheUserMayDelete()
+		{
+			int number = TakenRequest();
+			AppletSession session = m_Database.NewSession();
+			LaborInspectionCost labor = new LaborInspectionCost { CurrentUser = session.User, HoursWorked = 8, Rate = 40, ChargeDateTimeStart = Day };
+			labor.ServiceRequest.ServiceRequestNumber = number;
+			labor.Employee.EmployeeID = "jsmith";
+			Assert.True(labor.Add().IsSuccess);
+			ToolInspectionCost tool = new ToolInspectionCost { CurrentUser = session.User, QuantityUsed = 2, Rate = 15, ChargeDateTimeStart = Day };
+			tool.ServiceRequest.ServiceRequestNumber = number;
+			tool.Tool.Code = "JACKHAMMER";
+			Assert.True(tool.Add().IsSuccess);
+			VisualApplet costs = Summary(session, number);
+			Assert.Equal(new[] { "Labor jsmith 320.00", "Tool JACKHAMMER 30.00" }, Rows(costs));
+			Assert.Equal("350", Total(costs));
+
+			VisualApplet clerks = Summary(new AppletSession(new Core.Users.User("clerk")), number);
+			((GridState)clerks.Client.Values["gdCostsGrid"]).Select(0);
+			Assert.True(clerks.RunRule("btnDelete", "OnDeleteSelectedUsage").IsSuccess);
+			Assert.Equal("You may not delete these costs: Labor.", clerks.Client.Messages.Last());
+			Assert.Equal(2, Rows(clerks).Length);
+
+			((GridState)costs.Client.Values["gdCostsGrid"]).Select(0);
+			Assert.True(costs.RunRule("btnDelete", "OnDeleteSelectedUsage").IsSuccess);
+			Assert.Equal(new[] { "Tool JACKHAMMER 30.00" }, Rows(costs));
+		}
+
+		[Fact]
+		public void TheAddWindowOffersTheKindsTheUserMayAddAndChecksTheChargePeriod()
+		{
+			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
+			VisualApplet add = AddWindow(costs, "DirectDelivery");
+			Assert.Equal("~/CostNewDirectDelivery.ascx", add.Client.Tabs["UserControlContainer1"]);
+			Assert.Equal(true, add.Client.Attributes("AddButton")["disabled"]);
+			Choose(add, "Tool");
+			Assert.Equal(false, add.Client.Attributes("AddButton")["disabled"]);
+			Assert.Equal(false, add.Client.Attributes("AddAllButton")["visible"]);
+			Choose(add, "Schedules");
+			Assert.Equal(true, add.Client.Attributes("AddAllButton")["visible"]);
+			VisualApplet clerks = AddWindow(Summary(new AppletSession(new Core.Users.User("clerk")), TakenRequest()), "Tool");
+			Assert.Equal(true, clerks.Client.Attributes("AddButton")["disabled"]);
+
+			Choose(add, "Tool");
+			Form<IToolInspectionCost>(add, "ToolInspectionCost").Tool.Code = "JACKHAMMER";
+			Charge(add, 0).ChargeDateTimeEnd = Day.AddDays(-1);
+			Core.Result result = add.RunRule("AddButton", "RuleAddResource");
+			Assert.Equal("The charge end is before the charge start.", result.Description);
+		}
+
+		[Fact]
+		public void AContractorIsChargedAtHisRate()
+		{
+			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
+			VisualApplet add = AddWindow(costs, "Professional");
+			Form<IContractorInspectionCost>(add, "ContractorInspectionCost").HoursWorked = 3;
+			Charge(add, 0);
+			add.Client.Values["editboxContractor"] = "NOPE";
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("The contractor does not exist.", add.Client.ValidationMessages["editboxContractor"]);
+			add.Client.Values["editboxContractor"] = "ACME";
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			Assert.Equal(new[] { "Contractor ACME 195.00" }, Rows(costs));
+		}
+
+		[Fact]
+		public void AContractedServiceIsChargedAtTheRateOfItsLineItem()
+		{
+			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
+			VisualApplet add = AddWindow(costs, "ServiceContract");
+			IContractorInspectionCost service = Form<IContractorInspectionCost>(add, "ContractorInspectionCost");
+			service.Contract.ContractID = "C-2024-01";
+			Charge(add, 0);
+			add.Client.Values["ebContract"] = "C-2024-01";
+			add.Client.Values["ebContractor"] = "ACME";
+			add.Client.Values["ebSection"] = "A";
+			add.Client.Values["ebSubsection"] = "2";
+			add.Client.Values["ebReference"] = "SEAL";
+			Assert.True(add.RunRule("ebReference", "OnChangeServiceContractInfo").IsSuccess);
+			service.HoursWorked = 4;
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("The contract has no rates for this line item and contractor.", add.Client.Messages.Last());
+
+			add.Client.Values["ebSubsection"] = "1";
+			add.Client.Values["ebReference"] = "PAVE";
+			Assert.True(add.RunRule("ebReference", "OnChangeServiceContractInfo").IsSuccess);
+			service.HoursWorked = 10;
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("The quantity is outside the quantities the contract approves.", add.Client.Messages.Last());
+			service.HoursWorked = 8;
+			Charge(add, 70);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("The rate is outside the rates the line item allows.", add.Client.Messages.Last());
+			Charge(add, 60);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("The cost is outside the costs the contract approves.", add.Client.Messages.Last());
+			service.HoursWorked = 4;
+			Charge(add, 0);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			Assert.Equal(new[] { "Service Contract ACME 200.00" }, Rows(costs));
+		}
+	}
+}
