@@ -932,10 +932,10 @@ namespace Welririx.CRM
 			{
 				if (atLeastOneRowWasDeleted)
 				{
-					// The grid is reloaded only when something was deleted or the issue form was
-					// opened. Selections are cleared afterwards so stale keys are not sent again
-					// on the next delete.
-					LoadPrimaryComponent();
+					// The grid and its total are reloaded only when something was deleted or the
+					// issue form was opened. Selections are cleared afterwards so stale keys are not
+					// sent again on the next delete.
+					LoadResourceUsage();
 					ClearResourceUsageGridSelections();
 				}
 

@@ -150,6 +150,7 @@ namespace Welririx.CRM.Tests
 			((GridState)costs.Client.Values["gdCostsGrid"]).Select(0);
 			Assert.True(costs.RunRule("btnDelete", "OnDeleteSelectedUsage").IsSuccess);
 			Assert.Equal(new[] { "Tool JACKHAMMER 30.00" }, Rows(costs));
+			Assert.Equal("30", Total(costs));
 		}
 
 		[Fact]

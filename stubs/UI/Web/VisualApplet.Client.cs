@@ -482,7 +482,7 @@ namespace Welririx.UI.Web
 					System.Data.DataRow row = table.NewRow();
 					row[0] = grid.KeyColumn == null ? null : Binding.GetPath(item, grid.KeyColumn);
 					foreach (GridColumn column in grid.Columns)
-						row[column.ID] = column.Bind == null ? null : Binding.GetPath(item, column.Bind);
+						row[column.ID] = column.Bind == null ? null : Binding.Text(Binding.GetPath(item, column.Bind));
 					table.Rows.Add(row);
 				}
 				grid.AddData(table, false);

@@ -138,6 +138,24 @@ namespace Welririx.UI.Web.Controls
 			Items.Add(new ListItem(item.Text, item.Value));
 		}
 
+		/// <summary>The path of a component collection whose items the box lists after the items
+		/// of its markup, each by its ItemText and ItemValue properties.</summary>
+		public string ItemsBind { get; set; }
+		public string ItemText { get; set; }
+		public string ItemValue { get; set; }
+
+		protected override void OnPreRender(System.EventArgs e)
+		{
+			base.OnPreRender(e);
+			System.Collections.IEnumerable items = ItemsBind == null || Page.Applet == null ? null : Binding.GetValue(Page.Applet.CompList, ItemsBind) as System.Collections.IEnumerable;
+			foreach (object item in items ?? new object[0])
+			{
+				string value = System.Convert.ToString(Binding.GetPath(item, ItemValue));
+				if (Items.FindByValue(value) == null)
+					Items.Add(new ListItem(System.Convert.ToString(Binding.GetPath(item, ItemText)), value));
+			}
+		}
+
 		protected override void OnSelectedIndexChanged(System.EventArgs e)
 		{
 			base.OnSelectedIndexChanged(e);

@@ -1,0 +1,28 @@
+<%@ Control Language="c#" AutoEventWireup="false" Inherits="Welririx.CRM.CRMCostNewProfessional" %>
+<%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
+<Welririx:GroupBox id="GroupBoxProfessional1" runat="server" GroupingText="Contractor">
+	Contractor id <Welririx:EditBox id="editboxContractor" runat="server" />
+	Hours <Welririx:EditBox id="editboxUsage" runat="server" Bind="ContractorInspectionCost.HoursWorked" />
+	Comments <Welririx:EditBox id="editboxComments" runat="server" Bind="ContractorInspectionCost.Comments" />
+	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />
+	<Welririx:Label id="lblSourceBudgetNum" runat="server" Text="Source budget" /> <Welririx:UserControlContainer id="uccSourceBudgetNum" runat="server" />
+	<Welririx:Label id="lblDestBudgetNum" runat="server" Text="Destination budget" /> <Welririx:UserControlContainer id="uccDestBudgetNum" runat="server" />
+	<%-- The window's Add button adds the cost. --%>
+	<Welririx:Button id="buttonAddSelected" runat="server" Text="Add" Visible="false" /> <Welririx:Label id="textButtonAddSelected" runat="server" Visible="false" />
+</Welririx:GroupBox>
+<Welririx:GroupBox id="GroupBoxProfessional2" runat="server" GroupingText="Costs of this kind">
+	<Welririx:Grid id="gridProfessionalUsage" runat="server" Bind="ServiceRequest.ContractorInspectionCosts" KeyColumn="CostKey">
+		<Columns>
+			<Welririx:GridColumn ID="gcCostKey" Caption="Cost" Bind="CostKey" Visible="false" />
+			<Welririx:GridColumn ID="gcContractor" Caption="Contractor" Bind="ContractorContact.ContractorId" />
+			<Welririx:GridColumn ID="gcUsage" Caption="Hours" Bind="HoursWorked" />
+			<Welririx:GridColumn ID="gcRate" Caption="Rate" Bind="Rate" />
+			<Welririx:GridColumn ID="gcChargeFrom" Caption="From" Bind="ChargeDateTimeStart" />
+			<Welririx:GridColumn ID="gcChargeTo" Caption="To" Bind="ChargeDateTimeEnd" />
+			<Welririx:GridColumn ID="gcSourceBudgetNum" Caption="Source budget" Bind="SourceBudgetKey.Code" />
+			<Welririx:GridColumn ID="gcDestBudgetNum" Caption="Destination budget" Bind="DestinationBudgetKey.Code" />
+			<Welririx:GridColumn ID="gcComments" Caption="Comments" Bind="Comments" />
+			<Welririx:GridColumn ID="gcTotalCost" Caption="Total" Bind="TotalCost" />
+		</Columns>
+	</Welririx:Grid>
+</Welririx:GroupBox>

@@ -1,0 +1,34 @@
+<%@ Control Language="c#" AutoEventWireup="false" Inherits="Welririx.CRM.CRMCostNewSchedules" %>
+<%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
+<Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Bookings of the request not charged yet">
+	<Welririx:Grid id="gridSchedules" runat="server" KeyColumn="gcOrdinal" MultiSelect="true">
+		<Columns>
+			<Welririx:GridColumn ID="gcOrdinal" Caption="Resource" Bind="gcOrdinal" />
+			<Welririx:GridColumn ID="gcUsageType" Caption="Kind" Bind="gcUsageType" />
+			<Welririx:GridColumn ID="gcID" Caption="Id" Bind="gcID" />
+			<Welririx:GridColumn ID="gcUnitType" Caption="Type" Bind="gcUnitType" />
+			<Welririx:GridColumn ID="gcJobClass" Caption="Job class" Bind="gcJobClass" />
+			<Welririx:GridColumn ID="gcTotalUsage" Caption="Meter" Bind="gcTotalUsage" />
+			<Welririx:GridColumn ID="gcFromTime" Caption="From" Bind="gcFromTime" />
+			<Welririx:GridColumn ID="gcToTime" Caption="To" Bind="gcToTime" />
+		</Columns>
+	</Welririx:Grid>
+	<Welririx:DropDownItem id="dropDownItem1" runat="server" />
+</Welririx:GroupBox>
+<Welririx:GroupBox id="GroupBox2" runat="server" GroupingText="Charge">
+	Hours each <Welririx:EditBox id="ebUsage" runat="server" /> Pay type <Welririx:EditBox id="editboxPayType" runat="server" Bind="persist.PayType.Code" />
+	<%-- The window's Add and Add all buttons add the ticked or all bookings. --%>
+	<Welririx:Button id="ButtonAddSelected" runat="server" Text="Add selected" Visible="false" /> <Welririx:Button id="ButtonAddAll" runat="server" Text="Add all" Visible="false" />
+</Welririx:GroupBox>
+<Welririx:GroupBox id="GroupBox3" runat="server" GroupingText="Costs of the request">
+	<Welririx:Grid id="gridResourceUsage" runat="server" KeyColumn="gcSummarySROrdinal" DeleteRule="EventDeleteCost">
+		<Columns>
+			<Welririx:GridColumn ID="gridColumn18" Caption="Cost" Bind="gcSummarySROrdinal" />
+			<Welririx:GridColumn ID="gcType" Caption="Kind" Bind="gcSummaryType" />
+			<Welririx:GridColumn ID="gcResource" Caption="Resource" Bind="gcSummaryResource" />
+			<Welririx:GridColumn ID="gcQuantity" Caption="Quantity" Bind="gcSummaryQuantity" />
+			<Welririx:GridColumn ID="gcChargeFrom" Caption="From" Bind="gcSummaryChargeFrom" />
+			<Welririx:GridColumn ID="gcCost" Caption="Cost" Bind="gcSummaryCost" />
+		</Columns>
+	</Welririx:Grid>
+</Welririx:GroupBox>

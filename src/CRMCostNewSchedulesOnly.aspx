@@ -1,0 +1,41 @@
+<%@ Page Language="c#" AutoEventWireup="false" Inherits="Welririx.CRM.CRMCostNewSchedulesOnly" %>
+<%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
+<html>
+	<head runat="server"><title>Schedule Cost</title></head>
+	<body>
+		<form id="Form1" method="post" runat="server">
+			<Welririx:NavigationBar id="NavigationBar1" runat="server">
+				<Welririx:Button id="button1" runat="server" Text="Add selected" Rule="RuleAddSelectedSchedules" />
+				<Welririx:Button id="button2" runat="server" Text="Add all" Rule="RuleAddAllSchedules" />
+				<Welririx:Button id="btnClose" runat="server" Text="Close" Rule="CloseView" />
+			</Welririx:NavigationBar>
+			<Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Bookings of the request not charged yet">
+				<Welririx:Grid id="gridSchedules" runat="server" KeyColumn="gcOrdinal" MultiSelect="true">
+		<Columns>
+						<Welririx:GridColumn ID="gcOrdinal" Caption="Resource" Bind="gcOrdinal" />
+						<Welririx:GridColumn ID="gcUsageType" Caption="Kind" Bind="gcUsageType" />
+						<Welririx:GridColumn ID="gcID" Caption="Id" Bind="gcID" />
+						<Welririx:GridColumn ID="gcUnitType" Caption="Type" Bind="gcUnitType" />
+						<Welririx:GridColumn ID="gcJobClass" Caption="Job class" Bind="gcJobClass" />
+						<Welririx:GridColumn ID="gcTotalUsage" Caption="Meter" Bind="gcTotalUsage" />
+						<Welririx:GridColumn ID="gcFromTime" Caption="From" Bind="gcFromTime" />
+						<Welririx:GridColumn ID="gcToTime" Caption="To" Bind="gcToTime" />
+		</Columns>
+	</Welririx:Grid>
+				<asp:Label id="Label1" runat="server" Text="Hours each" /> <Welririx:EditBox id="ebUsage" runat="server" />
+			</Welririx:GroupBox>
+<Welririx:GroupBox id="gbUsages" runat="server" GroupingText="Costs of the request">
+	<Welririx:Grid id="gridResourceUsage" runat="server" KeyColumn="gcSummarySROrdinal" DeleteRule="EventDeleteCost">
+		<Columns>
+			<Welririx:GridColumn ID="gridColumn18" Caption="Cost" Bind="gcSummarySROrdinal" />
+			<Welririx:GridColumn ID="gcType" Caption="Kind" Bind="gcSummaryType" />
+			<Welririx:GridColumn ID="gcResource" Caption="Resource" Bind="gcSummaryResource" />
+			<Welririx:GridColumn ID="gcQuantity" Caption="Quantity" Bind="gcSummaryQuantity" />
+			<Welririx:GridColumn ID="gcChargeFrom" Caption="From" Bind="gcSummaryChargeFrom" />
+			<Welririx:GridColumn ID="gcCost" Caption="Cost" Bind="gcSummaryCost" />
+		</Columns>
+	</Welririx:Grid>
+</Welririx:GroupBox>
+		</form>
+	</body>
+</html>

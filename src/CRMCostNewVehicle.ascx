@@ -1,0 +1,35 @@
+<%@ Control Language="c#" AutoEventWireup="false" Inherits="Welririx.CRM.CRMCostNewVehicle" %>
+<%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
+<Welririx:GroupBox id="groupCostType1" runat="server" GroupingText="Vehicle">
+	Vehicle id <Welririx:EditBox id="AssetControl_VEH_SearchEdit_ebID" runat="server" Rule="OnVEHChange" AutoPostBack="true" />
+	Meter <Welririx:EditBox id="ebVEHCurrentUsage" runat="server" ReadOnly="true" />
+	<Welririx:EditBox id="ebVehicleID" runat="server" Visible="false" />
+	Operator <Welririx:EditBox id="editBoxOperator" runat="server" Bind="VehicleInspectionCost.Operator.EmployeeID" />
+	Hours <Welririx:EditBox id="editBoxQuantityUsed" runat="server" Bind="VehicleInspectionCost.QuantityUsed" />
+	<Welririx:EditBox id="editBoxTotalCost" runat="server" Visible="false" />
+	Comments <Welririx:EditBox id="editBoxComments" runat="server" Bind="VehicleInspectionCost.Comments" />
+	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />
+	<Welririx:Label id="lblSourceBudgetNum" runat="server" Text="Source budget" /> <Welririx:UserControlContainer id="uccSourceBudgetNum" runat="server" />
+	<Welririx:Label id="lblDestBudgetNum" runat="server" Text="Destination budget" /> <Welririx:UserControlContainer id="uccDestBudgetNum" runat="server" />
+	<%-- The window's Add button adds the cost. --%>
+	<Welririx:Button id="buttonAddSelected" runat="server" Text="Add" Visible="false" /> <Welririx:Label id="textButtonAddSelected" runat="server" Visible="false" />
+</Welririx:GroupBox>
+<Welririx:GroupBox id="groupCostVeh2" runat="server" GroupingText="Costs of this kind">
+	<Welririx:Grid id="gridVehicleUsage" runat="server" Bind="ServiceRequest.VehicleInspectionCosts" KeyColumn="CostKey" AllowEdit="true">
+		<Columns>
+			<Welririx:GridColumn ID="gcCostVehicleKey" Caption="Cost" Bind="CostKey" Visible="false" />
+			<Welririx:GridColumn ID="gcCompKey" Caption="Unit key" Bind="Vehicle.AssetKey" Visible="false" />
+			<Welririx:GridColumn ID="gcVehicle" Caption="Vehicle" Bind="Vehicle.ID" />
+			<Welririx:GridColumn ID="gcVehicleType" Caption="Type" Bind="VehicleType.Code" />
+			<Welririx:GridColumn ID="gcOperator" Caption="Operator" Bind="Operator.EmployeeID" />
+			<Welririx:GridColumn ID="gcQuantityUsed" Caption="Hours" Bind="QuantityUsed" />
+			<Welririx:GridColumn ID="gcRate" Caption="Rate" Bind="Rate" />
+			<Welririx:GridColumn ID="gcChargeFrom" Caption="From" Bind="ChargeDateTimeStart" />
+			<Welririx:GridColumn ID="gcChargeTo" Caption="To" Bind="ChargeDateTimeEnd" />
+			<Welririx:GridColumn ID="gcSourceBudgetNum" Caption="Source budget" Bind="SourceBudgetKey.Code" />
+			<Welririx:GridColumn ID="gcDestBudgetNum" Caption="Destination budget" Bind="DestinationBudgetKey.Code" />
+			<Welririx:GridColumn ID="gcComments" Caption="Comments" Bind="Comments" />
+			<Welririx:GridColumn ID="gcTotalCost" Caption="Total" Bind="TotalCost" />
+		</Columns>
+	</Welririx:Grid>
+</Welririx:GroupBox>
