@@ -655,7 +655,7 @@ namespace Welririx.CRM
 			{
 				result += this.ValidateChildApplets();
 				// A warning or other non-success severity also stops the add, not only failure.
-				bool childrenValid = result.IsSuccess && result.Severity == ResultSeverity.Success;
+				bool childrenValid = result.IsSuccess && result.Severity == ResultSeverity.Info;
 				if (childrenValid)
 				{
 					result = this.AddNewExtraItemUsage(extraItem.ExtraItem.Code, extraItem.QuantityUsed, extraItem.Comments, attemptKey);

@@ -228,5 +228,31 @@ namespace Welririx.CRM.Tests
 			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
 			Assert.Equal(new[] { "Service Contract ACME 200.00" }, Rows(costs));
 		}
+
+		[Fact]
+		public void ToolsAndExtraItemsAreChargedAtTheirRates()
+		{
+			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
+			VisualApplet add = AddWindow(costs, "Tool");
+			IToolInspectionCost tool = Form<IToolInspectionCost>(add, "ToolInspectionCost");
+			tool.Tool.Code = "JACKHAMMER";
+			tool.QuantityUsed = 2;
+			Charge(add, 0);
+			ILaborInspectionCost window = Form<ILaborInspectionCost>(add, "persist2");
+			window.ChargeDateTimeStart = Day.AddHours(22);
+			window.ChargeDateTimeEnd = Day.AddHours(6);
+			Assert.Equal("The work end time is before the work start time.", add.RunRule("AddButton", "RuleAddResource").Description);
+			window.ChargeDateTimeEnd = Day.AddHours(23);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+
+			Choose(add, "ExtraItem");
+			IExtraItemInspectionCost item = Form<IExtraItemInspectionCost>(add, "ExtraItemInspectionCost");
+			item.ExtraItem.Code = "CONES";
+			item.QuantityUsed = 10;
+			Charge(add, 0);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			Assert.Equal(new[] { "Tool JACKHAMMER 30.00", "Extra Item CONES 25.00" }, Rows(costs));
+		}
 	}
 }
