@@ -254,5 +254,50 @@ namespace Welririx.CRM.Tests
 			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
 			Assert.Equal(new[] { "Tool JACKHAMMER 30.00", "Extra Item CONES 25.00" }, Rows(costs));
 		}
+
+		[Fact]
+		public void EquipmentAndVehiclesAreChargedByUnitOrTypeAndAnUnknownUnitIsRefused()
+		{
+			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
+			VisualApplet add = AddWindow(costs, "Vehicle");
+			IVehicleInspectionCost vehicle = Form<IVehicleInspectionCost>(add, "VehicleInspectionCost");
+			add.Client.Values["AssetControl_VEH_SearchEdit_ebID"] = "TRK-101";
+			vehicle.QuantityUsed = 2;
+			Charge(add, 0);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal(1200.0, add.Client.Values["ebVEHCurrentUsage"]);
+			Choose(add, "VehicleType");
+			vehicle.VehicleType.Code = "DUMP";
+			vehicle.QuantityUsed = 1;
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+
+			Choose(add, "FleetEquipment");
+			IFleetEquipmentInspectionCost fleet = Form<IFleetEquipmentInspectionCost>(add, "FleetEquipmentInspectionCost");
+			add.Client.Values["AssetControl_FEQ_SearchEdit_ebID"] = "GEN-7";
+			fleet.QuantityUsed = 3;
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Choose(add, "PlantEquipmentType");
+			IPlantEquipmentInspectionCost plant = Form<IPlantEquipmentInspectionCost>(add, "PlantEquipmentInspectionCost");
+			plant.EquipmentType.Code = "EXCAVATOR";
+			plant.QuantityUsed = 1;
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+
+			GridState grid = new GridState("gridVehicleUsage", null);
+			GridState.GridRow edited = new GridState.GridRow(2);
+			edited.Cells.Set("gcVehicle", "TRK-999");
+			edited.Cells.Set("gcSourceBudgetNum", "B-999");
+			edited.Cells.Set("gcDestBudgetNum", "");
+			grid.UpdatedRows.Add(edited);
+			add.Client.Values["gridVehicleUsage"] = grid;
+			Assert.True(add.SaveGridData().IsSuccess);
+			Assert.Equal("The vehicle does not exist.", add.Client.ValidationMessages["gridVehicleUsage!gcVehicle"]);
+			Assert.Equal("The budget number does not exist.", add.Client.ValidationMessages["gridVehicleUsage!gcSourceBudgetNum"]);
+
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			Assert.Equal(new[] { "Fleet Equipment GEN-7 90.00", "Plant Equipment Type EXCAVATOR 120.00", "Vehicle TRK-101 90.00", "Vehicle Type DUMP 90.00" }, Rows(costs));
+			Welririx.AssetManagement.Fleet.Vehicle unit = new Welririx.AssetManagement.Fleet.Vehicle { CurrentUser = add.CurrentUser, ID = "TRK-101" };
+			Assert.True(unit.LoadByID().IsSuccess);
+			Assert.Equal(1200, unit.TotalUsage);
+		}
 	}
 }

@@ -129,12 +129,48 @@ namespace Welririx.UI.Web.Controls
 				state.AddedRows.Add(added);
 			if (Page.Request.Form[UniqueID + "$delete"] != null)
 				((Page)Page).RaiseRule(ID, Attributes["DeleteRule"]);
+			if (Page.Request.Form[UniqueID + "$save"] != null && state.EditorKey != null)
+				state.UpdatedRows.Add(EditedRow(state));
+		}
+
+		/// <summary>The row being edited with the values posted for its shown columns, each of the
+		/// type the row's item (or the row) holds.</summary>
+		GridState.GridRow EditedRow(GridState state)
+		{
+			int index = 0;
+			while (index < state.Data.Rows.Count && Convert.ToString(state.Row(index).Key) != Convert.ToString(state.EditorKey))
+				index++;
+			GridState.GridRow shown = state.Row(index);
+			object item = null;
+			foreach (object candidate in state.DataSource as IEnumerable ?? new object[0])
+			{
+				if (Convert.ToString(Binding.GetPath(candidate, state.KeyColumn)) == Convert.ToString(state.EditorKey))
+					item = candidate;
+			}
+			GridState.GridRow edited = new GridState.GridRow(state.EditorKey);
+			foreach (GridColumn column in m_Columns)
+			{
+				object value = item != null && column.Bind != null ? Binding.GetPath(item, column.Bind) : shown.Cells[column.ID].Value;
+				string posted = Page.Request.Form[UniqueID + "$cell$" + column.ID];
+				if (posted != null)
+				{
+					try { value = value == null || value is string ? posted : posted == "" ? Activator.CreateInstance(value.GetType()) : Convert.ChangeType(posted, value.GetType(), System.Globalization.CultureInfo.InvariantCulture); }
+					catch (FormatException) { value = posted; }
+				}
+				edited.Cells.Set(column.ID, value, column);
+			}
+			return edited;
 		}
 
 		/// <summary>"edit|row": runs the rule of the EditRule attribute with the row's key.</summary>
+		/// <summary>With AllowEdit="true" the row becomes the row being edited, shown in boxes with a
+		/// Save button; the save posts it as an updated row.</summary>
 		public void RaisePostBackEvent(string argument)
 		{
-			((Page)Page).RaiseRule(ID, Attributes["EditRule"], State.Row(int.Parse(argument.Split('|')[1])).Key);
+			object key = State.Row(int.Parse(argument.Split('|')[1])).Key;
+			if (Attributes["AllowEdit"] == "true")
+				State.EditorKey = key;
+			((Page)Page).RaiseRule(ID, Attributes["EditRule"], key);
 		}
 
 		protected override void RenderContents(HtmlTextWriter writer)
@@ -156,14 +192,20 @@ namespace Welririx.UI.Web.Controls
 				writer.RenderBeginTag(HtmlTextWriterTag.Td);
 				writer.Write("<input type=\"checkbox\" name=\"" + UniqueID + "$sel\" value=\"" + i + "\"/>");
 				writer.Write("<input type=\"checkbox\" title=\"delete\" name=\"" + UniqueID + "$del\" value=\"" + i + "\"/>");
-				if (Attributes["EditRule"] != null)
+				bool editing = Attributes["AllowEdit"] == "true" && state.EditorKey != null && Convert.ToString(state.EditorKey) == Convert.ToString(state.Row(i).Key);
+				if (Attributes["EditRule"] != null || Attributes["AllowEdit"] == "true")
 					writer.Write(" <a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "edit|" + i, true) + "\">edit</a>");
+				if (editing)
+					writer.Write(" <input type=\"submit\" name=\"" + UniqueID + "$save\" value=\"Save\"/>");
 				writer.RenderEndTag();
 				foreach (GridColumn column in state.Columns.FindAll(delegate(GridColumn c) { return c.Visible; }))
 				{
 					DataColumn data = state.DataColumn(column);
 					writer.RenderBeginTag(HtmlTextWriterTag.Td);
-					writer.WriteEncodedText(data == null ? "" : Binding.Text(state.Data.Rows[i][data]));
+					if (editing)
+						writer.Write("<input name=\"" + UniqueID + "$cell$" + column.ID + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(data == null ? "" : Binding.Text(state.Data.Rows[i][data])) + "\"/>");
+					else
+						writer.WriteEncodedText(data == null ? "" : Binding.Text(state.Data.Rows[i][data]));
 					writer.RenderEndTag();
 				}
 				writer.RenderEndTag();

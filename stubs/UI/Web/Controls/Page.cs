@@ -112,6 +112,13 @@ namespace Welririx.UI.Web.Controls
 			{
 				if (grid.State.AddedRows.Count > 0)
 					Applet.AddRows(grid.State);
+				if (grid.State.UpdatedRows.Count > 0)
+				{
+					Welririx.Core.Result saved = Applet.UpdateRows(grid.State);
+					grid.State.EditorKey = null;
+					if (saved.HasFailed)
+						Applet.Client.Messages.Add(saved.Description);
+				}
 			}
 			if (m_Rule != null)
 			{
