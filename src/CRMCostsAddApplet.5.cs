@@ -149,7 +149,7 @@ namespace Welririx.CRM
 							}
 							else
 							{
-								IMaterialInspectionCost l_NewMaterialUsage = (IMaterialInspectionCost)NewComponent("Welririx.CRM.MaterialInspectionCost");
+								IMaterialInspectionCost l_NewMaterialUsage = (IMaterialInspectionCost)CompList.GetByID("MaterialsInspectionCost");
 								l_Result += this.AddNewMaterialUsage(l_Transaction.StockArea.StockArea, l_Transaction.StockInformation.StockLocation.LocationName, l_Transaction.StockInformation.Part.PartNumber, l_quantityUsed, l_NewMaterialUsage.Comments, GetCurrentTaskKey());
 
 								l_Result += this.ReloadMaterialsUsageGrid();

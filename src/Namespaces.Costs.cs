@@ -45,4 +45,3 @@ namespace Welririx.UI.Web.Forms { }
 namespace Welririx.UI.Web.Server { }
 namespace Welririx.UI.Web.State { }
 namespace Welririx.UI.Web.Styles { }
-namespace Welririx.Inventory.Transactions { }

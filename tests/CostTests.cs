@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Welririx.Inventory;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
@@ -298,6 +299,103 @@ namespace Welririx.CRM.Tests
 			Welririx.AssetManagement.Fleet.Vehicle unit = new Welririx.AssetManagement.Fleet.Vehicle { CurrentUser = add.CurrentUser, ID = "TRK-101" };
 			Assert.True(unit.LoadByID().IsSuccess);
 			Assert.Equal(1200, unit.TotalUsage);
+		}
+
+		/// <summary>The add window showing the materials page of a costing method of the settings.</summary>
+		static VisualApplet MaterialsWindow(VisualApplet costs, string costingMethod)
+		{
+			VisualApplet add = AddWindow(costs, "Labor");
+			add.SaveStateValue("CostingMethod", costingMethod);
+			add.Client.Values["gridMaterialsUsage"] = new GridState("gridMaterialsUsage", null) { KeyColumn = "gcCostKey" };
+			add.Client.Values["rbIssue"] = "True";
+			Choose(add, "Materials");
+			Charge(add, 0);
+			return add;
+		}
+
+		static IIssueTransaction Issue(VisualApplet add, string area, string location, string part, double quantity)
+		{
+			IIssueTransaction issue = Form<IIssueTransaction>(add, "IssueTransaction");
+			issue.StockArea.StockArea = area;
+			issue.StockInformation.StockLocation.LocationName = location;
+			issue.Part.PartNumber = part;
+			issue.Quantity = quantity;
+			return issue;
+		}
+
+		[Fact]
+		public void MaterialsAreCostedUnderEachCostingMethod()
+		{
+			int number = TakenRequest();
+			VisualApplet costs = Summary(m_Database.NewSession(), number);
+			VisualApplet add = MaterialsWindow(costs, "No Checks");
+			Assert.Equal("~/CRMCostNewMaterials.ascx", add.Client.Tabs["UserControlContainer1"]);
+			IMaterialInspectionCost material = Form<IMaterialInspectionCost>(add, "MaterialsInspectionCost");
+			material.Part.PartNumber = "P-200";
+			material.QuantityUsed = 2;
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+
+			add = MaterialsWindow(costs, "Auto Record");
+			Assert.Equal("~/CRMCostNewMaterialsAutoRecord.ascx", add.Client.Tabs["UserControlContainer1"]);
+			Issue(add, "MAIN", "A1", "P-100", 4);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			System.Data.DataTable issues = ((GridState)add.Client.Values["gridMaterialsUsage"]).Data;
+			Assert.Equal("MAIN A1 P-100 4", string.Join(" ", issues.Rows[issues.Rows.Count - 1].ItemArray.Skip(2).Take(4)));
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+
+			IssueTransaction issued = new IssueTransaction { CurrentUser = add.CurrentUser, Quantity = 5 };
+			issued.StockInformation.StockInformationKey = 2;
+			Assert.True(issued.StockInformation.LoadByKey().IsSuccess);
+			issued.ServiceRequestNumber.PrimaryKey = number;
+			Assert.True(issued.AddIssue(false).IsSuccess);
+			add = MaterialsWindow(costs, "Check Issues");
+			Assert.Equal("~/CRMCostNewMaterialsCheckIssues.ascx", add.Client.Tabs["UserControlContainer1"]);
+			Issue(add, "MAIN", "A1", "P-100", 0);
+			add.Client.Values["ebQuantity"] = "2";
+			Form<IMaterialInspectionCost>(add, "MaterialsInspectionCost").Comments = "Patched the edge";
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			add.Client.Values["ebQuantity"] = "4";
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("The quantity used (4) is more than the parts issued and not costed yet (3). Issue 1 more?", add.Client.Question.Text);
+			Assert.True(add.Client.Answer("Yes").IsSuccess);
+			Assert.True(add.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+
+			Assert.Equal(new[] { "Materials P-200 16.00", "Materials P-100 40.00", "Materials P-100 20.00", "Materials P-100 40.00" }, Rows(costs));
+			MaterialInspectionCostCollection saved = new MaterialInspectionCostCollection { CurrentUser = add.CurrentUser, ServiceRequest = number };
+			Assert.True(saved.Load().IsSuccess);
+			Assert.Equal("Patched the edge", saved[2].Comments);
+			StockInformation stock = new StockInformation { CurrentUser = add.CurrentUser, StockInformationKey = 2 };
+			Assert.True(stock.LoadByKey().IsSuccess);
+			Assert.Equal(40 - 4 - 5 - 1, stock.QuantityOnHand);
+		}
+
+		[Fact]
+		public void MaterialsFromUnknownStockOrBeyondTheStockOnHandAreRefused()
+		{
+			VisualApplet add = MaterialsWindow(Summary(m_Database.NewSession(), TakenRequest()), "Auto Record");
+			string[][] mistakes =
+			{
+				new[] { "NOPE", "A1", "P-100", "ebStockArea", "The stock area does not exist." },
+				new[] { "YARD", "Y1", "P-100", "ebStockArea", "You may not take stock from this stock area." },
+				new[] { "MAIN", "Z9", "P-100", "ebLocationName", "The location does not exist in the stock area." },
+				new[] { "MAIN", "A1", "P-200", "ebPartNumber", "The part is not stocked at the location." },
+				new[] { "MAIN", "", "P-999", "ebPartNumber", "The part does not exist.", "False" },
+			};
+			foreach (string[] mistake in mistakes)
+			{
+				Issue(add, mistake[0], mistake[1], mistake[2], 1);
+				add.Client.Values["rbIssue"] = mistake.Length > 5 ? mistake[5] : "True";
+				add.Client.ValidationMessages.Clear();
+				Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+				Assert.Equal(mistake[4], add.Client.ValidationMessages[mistake[3]]);
+			}
+			Issue(add, "MAIN", "B2", "P-200", 6);
+			add.Client.Values["rbIssue"] = "True";
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("There is not enough of the part in stock.", add.Client.Messages.Last());
+			Assert.Equal(0, Form<IServiceRequest>(add, "ServiceRequest").MaterialInspectionCosts.Count);
 		}
 	}
 }

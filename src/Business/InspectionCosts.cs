@@ -316,10 +316,16 @@ namespace Welririx.CRM
 		public IReceiptTransaction DirectShipmentTransaction { get { return m_Receipt; } }
 		public DateTime ChargeDateTime { get { return ChargeDateTimeStart; } set { ChargeDateTimeStart = value; } }
 
-		/// <summary>Each add is a new row: the window adds the one material component it holds.</summary>
+		/// <summary>Each add is a new row: the window adds the one material component it holds. A part
+		/// known by its number only is saved as that part.</summary>
 		public override Result Add()
 		{
 			CostKey = 0;
+			if (m_Part.PartKey <= 1 && m_Part.PartNumber != "")
+			{
+				m_Part.CurrentUser = CurrentUser;
+				m_Part.LoadByID();
+			}
 			return base.Add();
 		}
 

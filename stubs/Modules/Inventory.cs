@@ -197,7 +197,7 @@ namespace Welririx.Inventory
 		[Column("AREAKEY")]
 		public IStockArea StockArea { get { return Own(m_Area ?? (m_Area = new StockAreaDefinition())); } set { m_Area = value as StockAreaDefinition; } }
 		[Column("PARTKEY")]
-		public IPartCatalog Part { get { return Own(m_Part ?? (m_Part = new PartCatalog())); } set { m_Part = value as PartCatalog; } }
+		public IPartCatalog Part { get { return Own(TransactionPart); } set { m_Part = value as PartCatalog; } }
 		[Column("QUANTITY")]
 		public double Quantity { get; set; }
 		[Column("UNITCOST")]
@@ -218,6 +218,8 @@ namespace Welririx.Inventory
 		public bool ProcessCollectionsRecursively { get; set; }
 
 		protected abstract string Kind { get; }
+
+		protected virtual PartCatalog TransactionPart { get { return m_Part ?? (m_Part = new PartCatalog()); } }
 
 		/// <summary>A part of the transaction works for its user, in the user's transaction.</summary>
 		protected T Own<T>(T part) where T : Component
@@ -304,6 +306,8 @@ namespace Welririx.Inventory
 		IComponent m_Request;
 
 		protected override string Kind { get { return "I"; } }
+		/// <summary>An issue's part is the part of its stock.</summary>
+		protected override PartCatalog TransactionPart { get { return (PartCatalog)m_Stock.Part; } }
 		[Column("STOCKKEY")]
 		public IStockInformation StockInformation { get { return Own(m_Stock); } }
 		[Column("ACTUALQTY")]
@@ -404,5 +408,54 @@ namespace Welririx.Inventory
 		public IStockInformation StockInformation { get { return m_Stock; } }
 		[Column("QUANTITY")]
 		public double Quantity { get; set; }
+	}
+}
+
+namespace Welririx.Inventory.Transactions
+{
+	/// <summary>The inventory transaction form: for a material cost (cost, instance) it returns
+	/// the cost's parts to their stock and deletes the cost; for a request and an issue (request,
+	/// issue, instance, quantity) it issues that many more of the issue's stock to the request and
+	/// hands back the stock's key.</summary>
+	public class TransactionsApplet : Welririx.UI.Web.StandIns.StandInApplet
+	{
+		IComponent Cost { get { return Arguments.Length == 2 ? Arguments[0] as IComponent : null; } }
+
+		protected override string Prompt
+		{
+			get
+			{
+				dynamic cost = Cost;
+				if (cost != null)
+					return "Return " + cost.QuantityUsed + " of part " + cost.Part.PartNumber + " to stock and delete the cost.";
+				IIssueTransaction issue = (IIssueTransaction)Arguments[1];
+				return "Issue " + Arguments[3] + " more of part " + issue.Part.PartNumber + " from " + issue.StockArea.StockArea + " to the request.";
+			}
+		}
+
+		public Result OnOK()
+		{
+			dynamic cost = Cost;
+			if (cost != null)
+			{
+				StockInformation stock = new StockInformation { CurrentUser = CurrentUser, StockInformationKey = cost.StockInformation.StockInformationKey };
+				Result returned = stock.StockInformationKey > 1 ? stock.LoadByKey() : Result.NoDataFound;
+				if (returned.IsSuccess && !returned.IsNoDataFound)
+				{
+					stock.QuantityOnHand += (double)cost.QuantityUsed;
+					returned = stock.Update();
+				}
+				Result deleted = Cost.Delete();
+				return deleted.IsSuccess ? CloseModalView() : deleted;
+			}
+			IIssueTransaction from = (IIssueTransaction)Arguments[1];
+			IssueTransaction issue = new IssueTransaction { CurrentUser = CurrentUser, Quantity = Converter.CastToDouble(Arguments[3]), Comments = from.Comments };
+			issue.StockArea = from.StockArea;
+			issue.StockInformation.StockInformationKey = from.StockInformation.StockInformationKey;
+			Result result = issue.StockInformation.LoadByKey();
+			issue.ServiceRequestNumber.PrimaryKey = ((IComponent)Arguments[0]).PrimaryKey;
+			result = result.IsSuccess ? issue.AddIssue(false) : result;
+			return result.IsSuccess ? CloseModalView(issue.StockInformation.StockInformationKey) : result;
+		}
 	}
 }
