@@ -397,5 +397,44 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("There is not enough of the part in stock.", add.Client.Messages.Last());
 			Assert.Equal(0, Form<IServiceRequest>(add, "ServiceRequest").MaterialInspectionCosts.Count);
 		}
+
+		/// <summary>Marks the window's newest material cost for deletion, as its grid's delete box does.</summary>
+		static void MarkLastMaterial(VisualApplet add)
+		{
+			IMaterialInspectionCostCollection materials = Form<IServiceRequest>(add, "ServiceRequest").MaterialInspectionCosts;
+			Assert.True(materials.Load().IsSuccess);
+			((GridState)add.Client.Values["gridMaterialsUsage"]).DeletedKeys.Add(((IMaterialInspectionCost)materials.Items[materials.Count - 1]).CostKey);
+		}
+
+		[Fact]
+		public void AMaterialCostIsDeletedOnceItsPartsAreReturned()
+		{
+			int number = TakenRequest();
+			VisualApplet costs = Summary(m_Database.NewSession(), number);
+			VisualApplet add = MaterialsWindow(costs, "Auto Record");
+			Issue(add, "MAIN", "A1", "P-100", 2);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Issue(add, "MAIN", "A1", "P-100", 3);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			MarkLastMaterial(add);
+			Assert.True(add.RunRule("gridMaterialsUsage", "DeleteMaterialUsageAutoRecord").IsSuccess);
+			Assert.True(add.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.Equal(1, ((GridState)add.Client.Values["gridMaterialsUsage"]).Data.Rows.Count);
+
+			VisualApplet clerks = MaterialsWindow(Summary(new AppletSession(new Core.Users.User("clerk")), number), "Check Issues");
+			MarkLastMaterial(clerks);
+			Assert.True(clerks.RunRule("gridMaterialsUsage", "DeleteMaterialUsageCheckIssues").IsSuccess);
+			Assert.Equal("The parts must be returned to stock before the cost is deleted.", clerks.Client.Messages.Last());
+			add = MaterialsWindow(costs, "Check Issues");
+			MarkLastMaterial(add);
+			Assert.True(add.RunRule("gridMaterialsUsage", "DeleteMaterialUsageCheckIssues").IsSuccess);
+			Assert.Equal("Return the parts of this cost to stock?", add.Client.Question.Text);
+			Assert.True(add.Client.Answer("OK").IsSuccess);
+			Assert.True(add.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.Equal(0, ((GridState)add.Client.Values["gridMaterialsUsage"]).Data.Rows.Count);
+			StockInformation stock = new StockInformation { CurrentUser = add.CurrentUser, StockInformationKey = 2 };
+			Assert.True(stock.LoadByKey().IsSuccess);
+			Assert.Equal(40, stock.QuantityOnHand);
+		}
 	}
 }

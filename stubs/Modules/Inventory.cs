@@ -229,9 +229,10 @@ namespace Welririx.Inventory
 			return part;
 		}
 
-		/// <summary>Dated now when no date is given.</summary>
+		/// <summary>A new transaction, dated now when no date is given.</summary>
 		protected Result AddDated()
 		{
+			TransactionNumber = 0;
 			if (TransactionDateTime == DateTime.MinValue)
 				TransactionDateTime = ServerApplication.GetDateNow();
 			return Add();
