@@ -19,6 +19,8 @@
 	Hours each <Welririx:EditBox id="ebUsage" runat="server" /> Pay type <Welririx:EditBox id="editboxPayType" runat="server" Bind="persist.PayType.Code" />
 	<%-- The window's Add and Add all buttons add the ticked or all bookings. --%>
 	<Welririx:Button id="ButtonAddSelected" runat="server" Text="Add selected" Visible="false" /> <Welririx:Button id="ButtonAddAll" runat="server" Text="Add all" Visible="false" />
+	<%-- The unit id boxes the window reads after it charges a unit: here the units come from the rows. --%>
+	<Welririx:EditBox id="AssetControl_VEH_SearchEdit_ebID" runat="server" Visible="false" /> <Welririx:EditBox id="AssetControl_FEQ_SearchEdit_ebID" runat="server" Visible="false" /> <Welririx:EditBox id="AssetControl_PEQ_SearchEdit_ebID" runat="server" Visible="false" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox3" runat="server" GroupingText="Costs of the request">
 	<Welririx:Grid id="gridResourceUsage" runat="server" KeyColumn="gcSummarySROrdinal" DeleteRule="EventDeleteCost">

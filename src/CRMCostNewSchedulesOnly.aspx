@@ -23,6 +23,8 @@
 		</Columns>
 	</Welririx:Grid>
 				<asp:Label id="Label1" runat="server" Text="Hours each" /> <Welririx:EditBox id="ebUsage" runat="server" />
+				<%-- The unit id boxes the window reads after it charges a unit: here the units come from the rows. --%>
+				<Welririx:EditBox id="AssetControl_VEH_SearchEdit_ebID" runat="server" Visible="false" /> <Welririx:EditBox id="AssetControl_FEQ_SearchEdit_ebID" runat="server" Visible="false" /> <Welririx:EditBox id="AssetControl_PEQ_SearchEdit_ebID" runat="server" Visible="false" />
 			</Welririx:GroupBox>
 <Welririx:GroupBox id="gbUsages" runat="server" GroupingText="Costs of the request">
 	<Welririx:Grid id="gridResourceUsage" runat="server" KeyColumn="gcSummarySROrdinal" DeleteRule="EventDeleteCost">

@@ -18,6 +18,8 @@
 	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" />
 	<%-- The window's Add and Add all buttons add the ticked or all resources. --%>
 	<Welririx:Button id="ButtonAddSelected" runat="server" Text="Add selected" Visible="false" /> <Welririx:Button id="ButtonAddAll" runat="server" Text="Add all" Visible="false" />
+	<%-- The unit id boxes the window reads after it charges a unit: here the units come from the rows. --%>
+	<Welririx:EditBox id="AssetControl_VEH_SearchEdit_ebID" runat="server" Visible="false" /> <Welririx:EditBox id="AssetControl_FEQ_SearchEdit_ebID" runat="server" Visible="false" /> <Welririx:EditBox id="AssetControl_PEQ_SearchEdit_ebID" runat="server" Visible="false" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox3" runat="server" GroupingText="Costs of the request">
 	<Welririx:Grid id="gridResourceUsage" runat="server" KeyColumn="gcSummarySROrdinal" DeleteRule="EventDeleteCost">

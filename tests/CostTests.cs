@@ -436,5 +436,83 @@ namespace Welririx.CRM.Tests
 			Assert.True(stock.LoadByKey().IsSuccess);
 			Assert.Equal(40, stock.QuantityOnHand);
 		}
+
+		/// <summary>The grids of a page of resources to charge, as the page makes them.</summary>
+		static void ResourceGrids(VisualApplet add, string resources)
+		{
+			add.Client.Values[resources] = new GridState(resources, null) { KeyColumn = "gcOrdinal" };
+			add.Client.Values["gridResourceUsage"] = new GridState("gridResourceUsage", null) { KeyColumn = "gcSummarySROrdinal" };
+			foreach (string unit in new[] { "VEH", "FEQ", "PEQ" })
+				add.Client.Values["AssetControl_" + unit + "_SearchEdit_ebID"] = "";
+		}
+
+		static string[] Usages(VisualApplet add)
+		{
+			System.Data.DataTable rows = ((GridState)add.Client.Values["gridResourceUsage"]).Data;
+			return rows.Rows.Cast<System.Data.DataRow>().Select(r => r["gcSummarySROrdinal"].ToString().Substring(0, 1) + " " + r["gcSummaryResource"] + " " + Convert.ToDecimal(r["gcSummaryCost"]).ToString("0.00")).ToArray();
+		}
+
+		[Fact]
+		public void UsageGroupsAndBookingsAreChargedTogether()
+		{
+			int number = TakenRequest();
+			AppletSession session = m_Database.NewSession();
+			Welririx.ResourcesManager.Scheduling.EmployeeSchedule booked = new Welririx.ResourcesManager.Scheduling.EmployeeSchedule { CurrentUser = session.User, ServiceRequestNumber = number, ScheduledStartDateTime = Day.AddHours(8), ScheduledCompletionDateTime = Day.AddHours(12) };
+			booked.Employee.EmployeeID = "jsmith";
+			Assert.True(booked.Add().IsSuccess);
+			Welririx.ResourcesManager.Scheduling.VehicleSchedule truck = new Welririx.ResourcesManager.Scheduling.VehicleSchedule { CurrentUser = session.User, ServiceRequestNumber = number, UnitID = "TRK-102", ScheduledStartDateTime = Day.AddHours(8), ScheduledCompletionDateTime = Day.AddHours(12) };
+			Assert.True(truck.Add().IsSuccess);
+			VisualApplet costs = Summary(session, number);
+			VisualApplet add = AddWindow(costs, "Labor");
+			ResourceGrids(add, "gridUsageGroups");
+			add.Client.Values["ddbUsageGroup"] = "2";
+			Choose(add, "UsageGroup");
+			Assert.Equal(true, add.Client.Attributes("AddAllButton")["visible"]);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal("Tick the resources to add.", add.Client.Messages.Last());
+			((GridState)add.Client.Values["gridUsageGroups"]).Select(1);
+			add.Client.Values["ebUsage"] = "4";
+			Charge(add, 0);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal(new[] { "V TRK-101 180.00" }, Usages(add));
+
+			ResourceGrids(add, "gridSchedules");
+			Choose(add, "Schedules");
+			Assert.Equal(new[] { "Ejsmith", "VTRK-102" }, ((GridState)add.Client.Values["gridSchedules"]).Data.Rows.Cast<System.Data.DataRow>().Select(r => r["gcOrdinal"]));
+			Charge(add, 30);
+			Assert.True(add.RunRule("AddAllButton", "RuleAddAll").IsSuccess);
+			Assert.Equal(new[] { "L jsmith 120.00", "V TRK-101 180.00", "V TRK-102 120.00" }, Usages(add));
+
+			VisualApplet only = session.Create("Welririx.CRM.CRMCostsAddApplet");
+			Assert.True(only.Open(number).IsSuccess);
+			Assert.Equal("~/CRMCostNewSchedulesOnly.aspx", only.ViewPage);
+			ResourceGrids(only, "gridSchedules");
+			Assert.True(only.LoadPage().IsSuccess);
+			Assert.Equal(0, ((GridState)only.Client.Values["gridSchedules"]).Data.Rows.Count);
+			Assert.Equal(3, Usages(only).Length);
+		}
+
+		[Fact]
+		public void ACostDeletedFromTheWindowsUsagesLeavesTheSummaryAndItsTotal()
+		{
+			int number = TakenRequest();
+			AppletSession session = m_Database.NewSession();
+			VisualApplet costs = Summary(session, number);
+			VisualApplet add = AddWindow(costs, "Labor");
+			ResourceGrids(add, "gridUsageGroups");
+			add.Client.Values["ddbUsageGroup"] = "2";
+			Choose(add, "UsageGroup");
+			add.Client.Values["ebUsage"] = "2";
+			Charge(add, 50);
+			Assert.True(add.RunRule("AddAllButton", "RuleAddAll").IsSuccess);
+			Assert.Equal(new[] { "L jsmith 100.00", "V TRK-101 100.00" }, Usages(add));
+			GridState usages = (GridState)add.Client.Values["gridResourceUsage"];
+			usages.DeletedKeys.Add(usages.Row(1).Key);
+			Assert.True(add.RunRule("gridResourceUsage", "EventDeleteCost").IsSuccess);
+			Assert.Equal(new[] { "L jsmith 100.00" }, Usages(add));
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			Assert.Equal(new[] { "Labor jsmith 100.00" }, Rows(costs));
+			Assert.Equal("100", Total(costs));
+		}
 	}
 }
