@@ -11,7 +11,7 @@
 			</Welririx:NavigationBar>
 			<Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Bookings of the request not charged yet">
 				<Welririx:Grid id="gridSchedules" runat="server" KeyColumn="gcOrdinal" MultiSelect="true">
-		<Columns>
+					<Columns>
 						<Welririx:GridColumn ID="gcOrdinal" Caption="Resource" Bind="gcOrdinal" />
 						<Welririx:GridColumn ID="gcUsageType" Caption="Kind" Bind="gcUsageType" />
 						<Welririx:GridColumn ID="gcID" Caption="Id" Bind="gcID" />
@@ -20,24 +20,24 @@
 						<Welririx:GridColumn ID="gcTotalUsage" Caption="Meter" Bind="gcTotalUsage" />
 						<Welririx:GridColumn ID="gcFromTime" Caption="From" Bind="gcFromTime" />
 						<Welririx:GridColumn ID="gcToTime" Caption="To" Bind="gcToTime" />
-		</Columns>
-	</Welririx:Grid>
+					</Columns>
+				</Welririx:Grid>
 				<asp:Label id="Label1" runat="server" Text="Hours each" /> <Welririx:EditBox id="ebUsage" runat="server" />
 				<%-- The unit id boxes the window reads after it charges a unit: here the units come from the rows. --%>
 				<Welririx:EditBox id="AssetControl_VEH_SearchEdit_ebID" runat="server" Visible="false" /> <Welririx:EditBox id="AssetControl_FEQ_SearchEdit_ebID" runat="server" Visible="false" /> <Welririx:EditBox id="AssetControl_PEQ_SearchEdit_ebID" runat="server" Visible="false" />
 			</Welririx:GroupBox>
-<Welririx:GroupBox id="gbUsages" runat="server" GroupingText="Costs of the request">
-	<Welririx:Grid id="gridResourceUsage" runat="server" KeyColumn="gcSummarySROrdinal" DeleteRule="EventDeleteCost">
-		<Columns>
-			<Welririx:GridColumn ID="gridColumn18" Caption="Cost" Bind="gcSummarySROrdinal" />
-			<Welririx:GridColumn ID="gcType" Caption="Kind" Bind="gcSummaryType" />
-			<Welririx:GridColumn ID="gcResource" Caption="Resource" Bind="gcSummaryResource" />
-			<Welririx:GridColumn ID="gcQuantity" Caption="Quantity" Bind="gcSummaryQuantity" />
-			<Welririx:GridColumn ID="gcChargeFrom" Caption="From" Bind="gcSummaryChargeFrom" />
-			<Welririx:GridColumn ID="gcCost" Caption="Cost" Bind="gcSummaryCost" />
-		</Columns>
-	</Welririx:Grid>
-</Welririx:GroupBox>
+			<Welririx:GroupBox id="gbUsages" runat="server" GroupingText="Costs of the request">
+				<Welririx:Grid id="gridResourceUsage" runat="server" KeyColumn="gcSummarySROrdinal" DeleteRule="EventDeleteCost">
+					<Columns>
+						<Welririx:GridColumn ID="gridColumn18" Caption="Cost" Bind="gcSummarySROrdinal" />
+						<Welririx:GridColumn ID="gcType" Caption="Kind" Bind="gcSummaryType" />
+						<Welririx:GridColumn ID="gcResource" Caption="Resource" Bind="gcSummaryResource" />
+						<Welririx:GridColumn ID="gcQuantity" Caption="Quantity" Bind="gcSummaryQuantity" />
+						<Welririx:GridColumn ID="gcChargeFrom" Caption="From" Bind="gcSummaryChargeFrom" />
+						<Welririx:GridColumn ID="gcCost" Caption="Cost" Bind="gcSummaryCost" />
+					</Columns>
+				</Welririx:Grid>
+			</Welririx:GroupBox>
 		</form>
 	</body>
 </html>

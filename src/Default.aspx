@@ -21,6 +21,8 @@
 			<li><a href="Applet.aspx?name=Welririx.CRM.ServiceRequestAssignedCalendarApplet">Assigned requests calendar</a></li>
 			<li><form action="Applet.aspx" onsubmit="location='Applet.aspx?name=Welririx.CRM.CRMCostsApplet&amp;arg=IServiceRequest:' + encodeURIComponent(this.number.value); return false;">
 				Costs of request <input name="number" size="6" /> <input type="submit" value="Open" /></form></li>
+			<li><form action="Applet.aspx" onsubmit="location='Applet.aspx?name=Welririx.CRM.CRMCostsAddApplet&amp;arg=' + encodeURIComponent(this.number.value); return false;">
+				Charge the bookings of request <input name="number" size="6" /> <input type="submit" value="Open" /></form></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeApplet">Request types</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeLookupApplet&amp;arg=">Pick a request type</a></li>
 			<li><a href="Applet.aspx?name=Welririx.CRM.RequestTypeDetailPagePopupApplet">Request types with a detail page</a></li>

@@ -415,7 +415,7 @@ namespace Welririx.Inventory
 namespace Welririx.Inventory.Transactions
 {
 	/// <summary>The inventory transaction form: for a material cost (cost, instance) it returns
-	/// the cost's parts to their stock and deletes the cost; for a request and an issue (request,
+	/// the cost's parts to their stock (an issue of the quantity taken back) and deletes the cost; for a request and an issue (request,
 	/// issue, instance, quantity) it issues that many more of the issue's stock to the request and
 	/// hands back the stock's key.</summary>
 	public class TransactionsApplet : Welririx.UI.Web.StandIns.StandInApplet
@@ -439,14 +439,16 @@ namespace Welririx.Inventory.Transactions
 			dynamic cost = Cost;
 			if (cost != null)
 			{
-				StockInformation stock = new StockInformation { CurrentUser = CurrentUser, StockInformationKey = cost.StockInformation.StockInformationKey };
-				Result returned = stock.StockInformationKey > 1 ? stock.LoadByKey() : Result.NoDataFound;
+				IssueTransaction giveBack = new IssueTransaction { CurrentUser = CurrentUser, Quantity = -(double)cost.QuantityUsed, Comments = "Returned" };
+				giveBack.StockInformation.StockInformationKey = cost.StockInformation.StockInformationKey;
+				Result returned = giveBack.StockInformation.StockInformationKey > 1 ? giveBack.StockInformation.LoadByKey() : Result.NoDataFound;
 				if (returned.IsSuccess && !returned.IsNoDataFound)
 				{
-					stock.QuantityOnHand += (double)cost.QuantityUsed;
-					returned = stock.Update();
+					giveBack.StockArea = giveBack.StockInformation.StockArea;
+					giveBack.ServiceRequestNumber.PrimaryKey = ((IComponent)cost.ServiceRequest).PrimaryKey;
+					returned = giveBack.AddIssue(false);
 				}
-				Result deleted = Cost.Delete();
+				Result deleted = returned.IsSuccess ? Cost.Delete() : returned;
 				return deleted.IsSuccess ? CloseModalView() : deleted;
 			}
 			IIssueTransaction from = (IIssueTransaction)Arguments[1];
