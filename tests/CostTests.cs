@@ -77,6 +77,13 @@ namespace Welririx.CRM.Tests
 			return persist;
 		}
 
+		/// <summary>Adds the cost of the window's fields; the message the window shows last.</summary>
+		static string Add(VisualApplet add)
+		{
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			return add.Client.Messages.LastOrDefault();
+		}
+
 		static T Form<T>(VisualApplet add, string id) where T : class
 		{
 			return add.CompList.GetByID(id) as T;
@@ -101,24 +108,21 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("~/CRMCostNewLabor.ascx", add.Client.Tabs["UserControlContainer1"]);
 			ILaborInspectionCost labor = Form<ILaborInspectionCost>(add, "LaborInspectionCost");
 			Charge(add, 40);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
-			Assert.Equal("Enter an employee or a job class.", add.Client.Messages.Last());
+			Assert.Equal("Enter an employee or a job class.", Add(add));
 			labor.Employee.EmployeeID = "rlee";
 			labor.HoursWorked = 8;
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
-			Assert.Equal("The employee rlee has left before the end of the charge.", add.Client.Messages.Last());
+			Assert.Equal("The employee rlee has left before the end of the charge.", Add(add));
 			labor.Employee.EmployeeID = "nobody";
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
-			Assert.Equal("The employee nobody does not exist.", add.Client.Messages.Last());
+			Assert.Equal("The employee nobody does not exist.", Add(add));
 			labor.Employee.EmployeeID = "jsmith";
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 
 			Choose(add, "LaborJobClass");
 			labor.Employee.EmployeeID = "";
 			labor.JobClassification.Code = "LABORER";
 			labor.HoursWorked = 4;
 			Charge(add, 30);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
 
 			Assert.Equal(new[] { "Labor jsmith 320.00", "Job Class LABORER 120.00" }, Rows(costs));
@@ -184,10 +188,10 @@ namespace Welririx.CRM.Tests
 			Form<IContractorInspectionCost>(add, "ContractorInspectionCost").HoursWorked = 3;
 			Charge(add, 0);
 			add.Client.Values["editboxContractor"] = "NOPE";
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Assert.Equal("The contractor does not exist.", add.Client.ValidationMessages["editboxContractor"]);
 			add.Client.Values["editboxContractor"] = "ACME";
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
 			Assert.Equal(new[] { "Contractor ACME 195.00" }, Rows(costs));
 		}
@@ -207,25 +211,21 @@ namespace Welririx.CRM.Tests
 			add.Client.Values["ebReference"] = "SEAL";
 			Assert.True(add.RunRule("ebReference", "OnChangeServiceContractInfo").IsSuccess);
 			service.HoursWorked = 4;
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
-			Assert.Equal("The contract has no rates for this line item and contractor.", add.Client.Messages.Last());
+			Assert.Equal("The contract has no rates for this line item and contractor.", Add(add));
 
 			add.Client.Values["ebSubsection"] = "1";
 			add.Client.Values["ebReference"] = "PAVE";
 			Assert.True(add.RunRule("ebReference", "OnChangeServiceContractInfo").IsSuccess);
 			service.HoursWorked = 10;
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
-			Assert.Equal("The quantity is outside the quantities the contract approves.", add.Client.Messages.Last());
+			Assert.Equal("The quantity is outside the quantities the contract approves.", Add(add));
 			service.HoursWorked = 8;
 			Charge(add, 70);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
-			Assert.Equal("The rate is outside the rates the line item allows.", add.Client.Messages.Last());
+			Assert.Equal("The rate is outside the rates the line item allows.", Add(add));
 			Charge(add, 60);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
-			Assert.Equal("The cost is outside the costs the contract approves.", add.Client.Messages.Last());
+			Assert.Equal("The cost is outside the costs the contract approves.", Add(add));
 			service.HoursWorked = 4;
 			Charge(add, 0);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
 			Assert.Equal(new[] { "Service Contract ACME 200.00" }, Rows(costs));
 		}
@@ -244,14 +244,14 @@ namespace Welririx.CRM.Tests
 			window.ChargeDateTimeEnd = Day.AddHours(6);
 			Assert.Equal("The work end time is before the work start time.", add.RunRule("AddButton", "RuleAddResource").Description);
 			window.ChargeDateTimeEnd = Day.AddHours(23);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 
 			Choose(add, "ExtraItem");
 			IExtraItemInspectionCost item = Form<IExtraItemInspectionCost>(add, "ExtraItemInspectionCost");
 			item.ExtraItem.Code = "CONES";
 			item.QuantityUsed = 10;
 			Charge(add, 0);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
 			Assert.Equal(new[] { "Tool JACKHAMMER 30.00", "Extra Item CONES 25.00" }, Rows(costs));
 		}
@@ -265,23 +265,23 @@ namespace Welririx.CRM.Tests
 			add.Client.Values["AssetControl_VEH_SearchEdit_ebID"] = "TRK-101";
 			vehicle.QuantityUsed = 2;
 			Charge(add, 0);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Assert.Equal(1200.0, add.Client.Values["ebVEHCurrentUsage"]);
 			Choose(add, "VehicleType");
 			vehicle.VehicleType.Code = "DUMP";
 			vehicle.QuantityUsed = 1;
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 
 			Choose(add, "FleetEquipment");
 			IFleetEquipmentInspectionCost fleet = Form<IFleetEquipmentInspectionCost>(add, "FleetEquipmentInspectionCost");
 			add.Client.Values["AssetControl_FEQ_SearchEdit_ebID"] = "GEN-7";
 			fleet.QuantityUsed = 3;
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Choose(add, "PlantEquipmentType");
 			IPlantEquipmentInspectionCost plant = Form<IPlantEquipmentInspectionCost>(add, "PlantEquipmentInspectionCost");
 			plant.EquipmentType.Code = "EXCAVATOR";
 			plant.QuantityUsed = 1;
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 
 			GridState grid = new GridState("gridVehicleUsage", null);
 			GridState.GridRow edited = new GridState.GridRow(2);
@@ -333,13 +333,13 @@ namespace Welririx.CRM.Tests
 			IMaterialInspectionCost material = Form<IMaterialInspectionCost>(add, "MaterialsInspectionCost");
 			material.Part.PartNumber = "P-200";
 			material.QuantityUsed = 2;
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
 
 			add = MaterialsWindow(costs, "Auto Record");
 			Assert.Equal("~/CRMCostNewMaterialsAutoRecord.ascx", add.Client.Tabs["UserControlContainer1"]);
 			Issue(add, "MAIN", "A1", "P-100", 4);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			System.Data.DataTable issues = ((GridState)add.Client.Values["gridMaterialsUsage"]).Data;
 			Assert.Equal("MAIN A1 P-100 4", string.Join(" ", issues.Rows[issues.Rows.Count - 1].ItemArray.Skip(2).Take(4)));
 			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
@@ -354,9 +354,9 @@ namespace Welririx.CRM.Tests
 			Issue(add, "MAIN", "A1", "P-100", 0);
 			add.Client.Values["ebQuantity"] = "2";
 			Form<IMaterialInspectionCost>(add, "MaterialsInspectionCost").Comments = "Patched the edge";
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			add.Client.Values["ebQuantity"] = "4";
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Assert.Equal("The quantity used (4) is more than the parts issued and not costed yet (3). Issue 1 more?", add.Client.Question.Text);
 			Assert.True(add.Client.Answer("Yes").IsSuccess);
 			Assert.True(add.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
@@ -388,13 +388,12 @@ namespace Welririx.CRM.Tests
 				Issue(add, mistake[0], mistake[1], mistake[2], 1);
 				add.Client.Values["rbIssue"] = mistake.Length > 5 ? mistake[5] : "True";
 				add.Client.ValidationMessages.Clear();
-				Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+				Add(add);
 				Assert.Equal(mistake[4], add.Client.ValidationMessages[mistake[3]]);
 			}
 			Issue(add, "MAIN", "B2", "P-200", 6);
 			add.Client.Values["rbIssue"] = "True";
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
-			Assert.Equal("There is not enough of the part in stock.", add.Client.Messages.Last());
+			Assert.Equal("There is not enough of the part in stock.", Add(add));
 			Assert.Equal(0, Form<IServiceRequest>(add, "ServiceRequest").MaterialInspectionCosts.Count);
 		}
 
@@ -413,9 +412,9 @@ namespace Welririx.CRM.Tests
 			VisualApplet costs = Summary(m_Database.NewSession(), number);
 			VisualApplet add = MaterialsWindow(costs, "Auto Record");
 			Issue(add, "MAIN", "A1", "P-100", 2);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Issue(add, "MAIN", "A1", "P-100", 3);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			MarkLastMaterial(add);
 			Assert.True(add.RunRule("gridMaterialsUsage", "DeleteMaterialUsageAutoRecord").IsSuccess);
 			Assert.True(add.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
@@ -468,12 +467,11 @@ namespace Welririx.CRM.Tests
 			add.Client.Values["ddbUsageGroup"] = "2";
 			Choose(add, "UsageGroup");
 			Assert.Equal(true, add.Client.Attributes("AddAllButton")["visible"]);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
-			Assert.Equal("Tick the resources to add.", add.Client.Messages.Last());
+			Assert.Equal("Tick the resources to add.", Add(add));
 			((GridState)add.Client.Values["gridUsageGroups"]).Select(1);
 			add.Client.Values["ebUsage"] = "4";
 			Charge(add, 0);
-			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Add(add);
 			Assert.Equal(new[] { "V TRK-101 180.00" }, Usages(add));
 
 			ResourceGrids(add, "gridSchedules");
