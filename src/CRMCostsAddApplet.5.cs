@@ -143,13 +143,13 @@ namespace Welririx.CRM
 									// OnCheckIssuesAddAdditionalPartsConfirmationClose.
 									l_Result += OpenMessageBox(l_message,
 										Welririx.UI.Web.Controls.CmdShowMessageBox.MessageBoxType.YesNo,
-										new Welririx.UI.Web.Events.EventDelegate(this.OnCheckIssuesAddAdditionalPartsConfirmationClose),
+										new EventDelegate(this.OnCheckIssuesAddAdditionalPartsConfirmationClose),
 										Welririx.UI.Web.Controls.CmdShowMessageBox.MessageBoxButton.Yes);
 								}
 							}
 							else
 							{
-								IMaterialInspectionCost l_NewMaterialUsage = (IMaterialInspectionCost)NewComponent("Welririx.CRM.MaterialInspectionCost");
+								IMaterialInspectionCost l_NewMaterialUsage = (IMaterialInspectionCost)CompList.GetByID("MaterialsInspectionCost");
 								l_Result += this.AddNewMaterialUsage(l_Transaction.StockArea.StockArea, l_Transaction.StockInformation.StockLocation.LocationName, l_Transaction.StockInformation.Part.PartNumber, l_quantityUsed, l_NewMaterialUsage.Comments, GetCurrentTaskKey());
 
 								l_Result += this.ReloadMaterialsUsageGrid();

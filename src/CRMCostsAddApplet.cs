@@ -379,18 +379,18 @@ namespace Welririx.CRM
 
             DataSet ds = new DataSet();
             ds.Tables.Add();
-            ds.Tables[0].Columns.Add("gcCostKey", Type.GetType("System.Int32"));
-            ds.Tables[0].Columns.Add("gcTransactionNum", Type.GetType("System.Int32"));
-            ds.Tables[0].Columns.Add("gcStockArea", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcLocation", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcPart", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcQuantityUsed", Type.GetType("System.Double"));
-            ds.Tables[0].Columns.Add("gcUOM", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcRate", Type.GetType("System.Decimal"));
-            ds.Tables[0].Columns.Add("gcChargeFrom", Type.GetType("System.DateTime"));
-            ds.Tables[0].Columns.Add("gcSourceBudgetNum", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcDestBudgetNum", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcComments", Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcCostKey", System.Type.GetType("System.Int32"));
+            ds.Tables[0].Columns.Add("gcTransactionNum", System.Type.GetType("System.Int32"));
+            ds.Tables[0].Columns.Add("gcStockArea", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcLocation", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcPart", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcQuantityUsed", System.Type.GetType("System.Double"));
+            ds.Tables[0].Columns.Add("gcUOM", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcRate", System.Type.GetType("System.Decimal"));
+            ds.Tables[0].Columns.Add("gcChargeFrom", System.Type.GetType("System.DateTime"));
+            ds.Tables[0].Columns.Add("gcSourceBudgetNum", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcDestBudgetNum", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcComments", System.Type.GetType("System.String"));
 
             DataRow row;
 
@@ -463,17 +463,17 @@ namespace Welririx.CRM
             Result result = Result.Success;
             DataSet ds = new DataSet();
             ds.Tables.Add();
-            ds.Tables[0].Columns.Add("gcCostKey", Type.GetType("System.Int32"));
-            ds.Tables[0].Columns.Add("gcStockArea", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcLocation", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcPart", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcQuantityUsed", Type.GetType("System.Double"));
-            ds.Tables[0].Columns.Add("gcUOM", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcRate", Type.GetType("System.Decimal"));
-            ds.Tables[0].Columns.Add("gcChargeFrom", Type.GetType("System.DateTime"));
-            ds.Tables[0].Columns.Add("gcSourceBudgetNum", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcDestBudgetNum", Type.GetType("System.String"));
-            ds.Tables[0].Columns.Add("gcComments", Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcCostKey", System.Type.GetType("System.Int32"));
+            ds.Tables[0].Columns.Add("gcStockArea", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcLocation", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcPart", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcQuantityUsed", System.Type.GetType("System.Double"));
+            ds.Tables[0].Columns.Add("gcUOM", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcRate", System.Type.GetType("System.Decimal"));
+            ds.Tables[0].Columns.Add("gcChargeFrom", System.Type.GetType("System.DateTime"));
+            ds.Tables[0].Columns.Add("gcSourceBudgetNum", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcDestBudgetNum", System.Type.GetType("System.String"));
+            ds.Tables[0].Columns.Add("gcComments", System.Type.GetType("System.String"));
 
             DataRow row;
 

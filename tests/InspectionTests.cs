@@ -161,7 +161,7 @@ namespace Welririx.CRM.Tests
 			VisualApplet applet = OpenInspection(m_Database.NewSession(), number);
 			Assert.True(applet.RunRule("tpResourceUsage", "LoadLaborUsage", "tabPage1").IsSuccess);
 			Assert.Equal("~/LaborUsage.ascx", applet.Client.Tabs["tabPage1"]);
-			Assert.Equal(new[] { 80.0 }, ((LaborInspectionCostCollection)applet.CompList.GetByID("LaborInspectionCost")).Items.Cast<LaborInspectionCost>().Select(c => c.TotalCost));
+			Assert.Equal(new[] { 80m }, ((LaborInspectionCostCollection)applet.CompList.GetByID("LaborInspectionCost")).Items.Cast<LaborInspectionCost>().Select(c => c.TotalCost));
 		}
 		[Fact]
 		public void ALogIsAddedAndEditedInItsPopupAndABlankTypeIsRefusedInline()

@@ -42,7 +42,7 @@ namespace Welririx.CRM.Tests
 			return applet;
 		}
 
-		static IServiceRequest Request(VisualApplet applet)
+		internal static IServiceRequest Request(VisualApplet applet)
 		{
 			return (IServiceRequest)applet.CompList.GetByID("ServiceRequest");
 		}

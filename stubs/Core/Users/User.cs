@@ -119,25 +119,27 @@ namespace Welririx.Core.Users
 
 		Welririx.Core.Prefs.ObjectPreferences m_Preferences;
 
-		/// <summary>True when the user holds the right on the access item of that path: its groups
-		/// (ACCESSGROUP, from the top) and then the item's name (ACCESSITEM), "CRM/…/Log/Add".</summary>
+		/// <summary>True when the user holds the right on the access item of that path, "CRM/…/Log/Add".</summary>
 		public bool HaveAccRight(string path)
 		{
-			string[] names = path.Split('/');
+			return HasAccess(path.Split('/'));
+		}
+
+		/// <summary>True when the user holds the access item at the path: groups (ACCESSGROUP) from the
+		/// top down by name, then the item's name (ACCESSITEM).</summary>
+		public bool HasAccess(string[] path)
+		{
 			object group = null;
 			System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
-			for (int i = 0; i < names.Length - 1; i++)
+			for (int i = 0; i < path.Length - 1 && (i == 0 || group != null); i++)
 			{
-				parameters["@name"] = names[i];
-				parameters["@parent"] = group ?? System.DBNull.Value;
-				group = GetProvider().Scalar("SELECT GROUPKEY FROM ACCESSGROUP WHERE GROUPNAME = @name AND (PARENT = @parent OR (PARENT IS NULL AND @parent IS NULL))", parameters);
-				if (group == null)
-					return false;
+				parameters["@name"] = path[i];
+				parameters["@parent"] = group;
+				group = GetProvider().Scalar("SELECT GROUPKEY FROM ACCESSGROUP WHERE GROUPNAME = @name AND PARENT IS @parent", parameters);
 			}
-			parameters.Remove("@parent");
-			parameters["@name"] = names[names.Length - 1];
-			parameters["@group"] = group;
-			object item = GetProvider().Scalar("SELECT ACCESSID FROM ACCESSITEM WHERE ACCESSNAME = @name AND GROUPKEY = @group", parameters);
+			parameters["@name"] = path[path.Length - 1];
+			parameters["@parent"] = group;
+			object item = group == null ? null : GetProvider().Scalar("SELECT ACCESSID FROM ACCESSITEM WHERE ACCESSNAME = @name AND GROUPKEY = @parent", parameters);
 			return item != null && HasAccess(System.Convert.ToInt32(item));
 		}
 

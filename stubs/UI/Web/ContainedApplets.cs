@@ -1,6 +1,7 @@
 // Stand-in for the platform's contained applets (Welririx.UI.Web.ContainedVisualApplet): an applet
 // that shows its user control inside a container of its parent's page (a UserControlContainer whose
-// Moniker names it), or as a window of its own.
+// Moniker names it), or as a window of its own. Opened on its own, from the start page, it shows
+// that control on ContainedApplet.aspx.
 using Welririx.Core;
 using Welririx.UI.Web.Controls;
 
@@ -16,6 +17,38 @@ namespace Welririx.UI.Web
 
 		/// <summary>The context of the applet's rules.</summary>
 		protected VisualContext Context { get { return VContext; } }
+
+		/// <summary>What the platform puts before the ids of the control's controls: nothing, ids
+		/// are plain here.</summary>
+		protected string ControlDecorator { get { return ""; } }
+
+		/// <summary>The user control the applet shows.</summary>
+		public string ContainedControl { get { return PageUrl; } }
+
+		/// <summary>Loads what the applet shows.</summary>
+		protected virtual Result LoadPrimaryComponent()
+		{
+			return Result.Success;
+		}
+
+		/// <summary>The host asks the applet to show its record again.</summary>
+		public Result LoadPrimaryKey(object key)
+		{
+			return LoadPrimaryComponent();
+		}
+
+		/// <summary>Hosted in a container of that id: the applet shows its control.</summary>
+		public override Result InitViewEx(object key, string id)
+		{
+			return InitView();
+		}
+
+		/// <summary>Opened on its own on the record: as when hosted, on its own page.</summary>
+		public override Result InitView(object key)
+		{
+			Result result = OpenContained(null, null, new[] { key });
+			return result.IsSuccess ? SetViewPage(PagePath + "/ContainedApplet.aspx") : result;
+		}
 
 		/// <summary>Opens the applet inside a container of its host's page, on the key the host
 		/// gives: its user control (PageUrl) shows there.</summary>
@@ -56,6 +89,23 @@ namespace Welririx.UI.Web
 		{
 			CleanUpStateSettings();
 			return CleanUp();
+		}
+	}
+
+	/// <summary>The page of a contained applet opened on its own: it shows the applet's control in
+	/// its holder.</summary>
+	public class ContainedPage : Controls.Page
+	{
+		protected override void OnPreLoad(System.EventArgs e)
+		{
+			base.OnPreLoad(e);
+			ContainedVisualApplet applet = Applet as ContainedVisualApplet;
+			System.Web.UI.Control holder = FindControl("holder");
+			if (applet == null || holder == null)
+				return;
+			System.Web.UI.Control control = LoadControl(applet.ContainedControl);
+			control.ID = "contained";
+			holder.Controls.Add(control);
 		}
 	}
 }

@@ -172,15 +172,6 @@ namespace Welririx.UI.Web
 			return CallChildApplet(GetType().FullName + ".GenericLookup", onClose);
 		}
 
-		/// <summary>Checks the entries of the children the page hosts (their OnValidate).</summary>
-		public Result ValidateChildApplets()
-		{
-			Result result = Result.Success;
-			foreach (VisualDelegate child in ChildDelegates.ToArray())
-				result += child.Applet.OnValidate();
-			return result;
-		}
-
 		/// <summary>Runs the public method a control names as its rule, as a post from that control does.</summary>
 		public Result RunRule(string sourceId, string rule, params object[] args)
 		{
@@ -297,6 +288,13 @@ namespace Welririx.UI.Web
 		}
 
 		/// <summary>Opens the lookup of another module's field; its pick is set at the bound path.</summary>
+		/// <summary>The lookup of the field whose control raised the rule: the platform's field
+		/// lookups are set up per field, and none is set up here.</summary>
+		public Result SystemPopupSearch()
+		{
+			return Result.Success;
+		}
+
 		public Result SystemPopupSearch(string moniker, string path)
 		{
 			SaveStateValue("SystemPopupPath", path);
@@ -397,6 +395,18 @@ namespace Welririx.UI.Web
 			string text = LocalStrings.Get(key);
 			return args == null || args.Length == 0 ? text : string.Format(text, args);
 		}
+
+		/// <summary>A text of the strings file of the owner's module, with {0}… filled.</summary>
+		public string LoadLocalString(string key, Type owner, params string[] args)
+		{
+			return LoadLocalString(key, (object[])args);
+		}
+
+		/// <summary>Enables or disables a control.</summary>
+		public Result EnableControl(string id, bool enabled)
+		{
+			return SetControlAttribute(id, "enabled", enabled);
+		}
 		#endregion
 
 		#region grids bound to component collections
@@ -441,7 +451,8 @@ namespace Welririx.UI.Web
 			return result + UpdateGridStates();
 		}
 
-		/// <summary>Applies the rows added to and deleted from each bound grid.</summary>
+		/// <summary>Applies the rows added to and deleted from each bound grid, and the rows edited
+		/// in any grid.</summary>
 		public Result SaveGridData()
 		{
 			Result result = Result.Success;
@@ -452,6 +463,43 @@ namespace Welririx.UI.Web
 				if (grid.DeletedKeys.Count > 0)
 					result += DeleteGridRows(grid);
 			}
+			foreach (object value in new ArrayList(m_Client.Values.Values))
+			{
+				GridState grid = value as GridState;
+				if (grid != null && grid.UpdatedRows.Count > 0)
+					result += UpdateRows(grid);
+			}
+			return result;
+		}
+
+		/// <summary>Saves the rows edited in a grid: the cells of its bound columns go into the
+		/// item of the row's key in the collection it shows, which is updated.</summary>
+		protected virtual Result UpdateGridRows(GridState grid)
+		{
+			Result result = Result.Success;
+			IComponentCollection collection = grid.DataSource as IComponentCollection;
+			foreach (GridState.GridRow row in collection == null ? new List<GridState.GridRow>() : grid.UpdatedRows)
+			{
+				foreach (IComponent item in collection.Items)
+				{
+					if (Convert.ToString(Binding.GetPath(item, grid.KeyColumn)) != Convert.ToString(row.Key))
+						continue;
+					foreach (GridColumn column in grid.Columns)
+					{
+						if (column.Bind != null && row.Cells.IndexOf(column.ID) >= 0)
+							Binding.SetPath(item, column.Bind, Convert.ToString(row.Cells[column.ID].Value));
+					}
+					result += item.Update();
+				}
+			}
+			return result;
+		}
+
+		/// <summary>The page engine's call for a grid whose rows were edited.</summary>
+		internal Result UpdateRows(GridState grid)
+		{
+			Result result = UpdateGridRows(grid);
+			grid.UpdatedRows.Clear();
 			return result;
 		}
 

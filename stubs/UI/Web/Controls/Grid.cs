@@ -1,6 +1,7 @@
 // Stand-in for the platform's grid (Welririx.UI.Web.Controls.Grid): a table of rows from a
 // DataTable, its columns bound by data column name or, with UseBindForId, by common id; and the
 // grid's posted state (GridState).
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -12,20 +13,18 @@ namespace Welririx.UI.Web.Controls
 {
 	public enum DataType { Text, Number, Date, DateTime, Money, Boolean, Int = Number, INT = Number, Integer = Number, Numeric = Number, Char = Text, s = Text }
 
-	public class GridColumn
+	/// <summary>A column of a grid: a control of the grid, known by its id.</summary>
+	public class GridColumn : Control
 	{
-		string m_ID;
-
 		/// <summary>The column's id; a column given none goes by its binding (the markup cannot
 		/// give a dotted common id as an ID).</summary>
-		public string ID { get { return m_ID ?? Bind; } set { m_ID = value; } }
+		public override string ID { get { return base.ID ?? Bind; } set { base.ID = value; } }
 		public string Caption { get; set; }
 		public string Bind { get; set; }
 		public DataType DataType { get; set; }
 		public int DecimalPlaces { get; set; }
 		public Unit Width { get; set; }
 		public string ZoomColumn { get; set; }
-		public bool Visible { get; set; } = true;
 		public string Zoom { get; set; }
 		public string Moniker { get; set; }
 		public string SourceMoniker { get; set; }
@@ -77,10 +76,10 @@ namespace Welririx.UI.Web.Controls
 		public bool SortAscending { get; set; }
 		public string KeyColumn { get; set; }
 		public bool MultiSelect { get; set; }
-		/// <summary>Whether the user may add, edit and delete rows.</summary>
-		public bool CanAdd { get; set; }
+		/// <summary>Whether the user may add, edit and delete rows (adding and deleting are the state's).</summary>
+		public bool CanAdd { get { return State.CanAdd; } set { State.CanAdd = value; } }
 		public bool CanEdit { get; set; }
-		public bool CanDelete { get; set; }
+		public bool CanDelete { get { return State.CanDelete; } set { State.CanDelete = value; } }
 
 		public GridColumn FindColById(string id)
 		{
@@ -164,11 +163,44 @@ namespace Welririx.UI.Web.Controls
 				state.AddedRows.Add(added);
 			if (Page.Request.Form[UniqueID + "$delete"] != null)
 				((Page)Page).RaiseRule(ID, Attributes["DeleteRule"]);
+			if (Page.Request.Form[UniqueID + "$save"] != null && state.EditorKey != null)
+				state.UpdatedRows.Add(EditedRow(state));
+		}
+
+		/// <summary>The row being edited with the values posted for its shown columns, each of the
+		/// type the row's item (or the row) holds.</summary>
+		GridState.GridRow EditedRow(GridState state)
+		{
+			int index = 0;
+			while (index < state.Data.Rows.Count && Convert.ToString(state.Row(index).Key) != Convert.ToString(state.EditorKey))
+				index++;
+			GridState.GridRow shown = state.Row(index);
+			object item = null;
+			foreach (object candidate in state.DataSource as IEnumerable ?? new object[0])
+			{
+				if (Convert.ToString(Binding.GetPath(candidate, state.KeyColumn)) == Convert.ToString(state.EditorKey))
+					item = candidate;
+			}
+			GridState.GridRow edited = new GridState.GridRow(state.EditorKey);
+			foreach (GridColumn column in m_Columns)
+			{
+				object value = item != null && column.Bind != null ? Binding.GetPath(item, column.Bind) : shown.Cells[column.ID].Value;
+				string posted = Page.Request.Form[UniqueID + "$cell$" + column.ID];
+				if (posted != null)
+				{
+					try { value = value == null || value is string ? posted : posted == "" ? Activator.CreateInstance(value.GetType()) : Convert.ChangeType(posted, value.GetType(), System.Globalization.CultureInfo.InvariantCulture); }
+					catch (FormatException) { value = posted; }
+				}
+				edited.Cells.Set(column.ID, value, column);
+			}
+			return edited;
 		}
 
 		/// <summary>"edit|row": runs the rule of the EditRule attribute with the row's key;
 		/// "zoom|row|column": opens the applet the column zooms to on the row's key;
-		/// "cell|row|column": ticks the row and runs the column's rule with the row's key.</summary>
+		/// "cell|row|column": ticks the row and runs the column's rule with the row's key. With
+		/// AllowEdit="true" an edited row is shown in boxes with a Save button; the save posts it as
+		/// an updated row.</summary>
 		public void RaisePostBackEvent(string argument)
 		{
 			string[] parts = argument.Split('|');
@@ -193,6 +225,8 @@ namespace Welririx.UI.Web.Controls
 				State.SelectedRows.Clear();
 				State.SelectedRows.Add(row);
 			}
+			else if (Attributes["AllowEdit"] == "true")
+				State.EditorKey = row.Key;
 			((Page)Page).RaiseRule(ID, parts[0] == "cell" ? State.Columns[parts[2]].Rule : Attributes["EditRule"], row.Key);
 		}
 
@@ -217,20 +251,28 @@ namespace Welririx.UI.Web.Controls
 				bool ticked = state.SelectedRows.Exists(delegate(GridState.GridRow row) { return Equals(row.Key, key); });
 				writer.Write("<input type=\"checkbox\" name=\"" + UniqueID + "$sel\" value=\"" + i + "\"" + (ticked ? " checked=\"checked\"" : "") + "/>");
 				writer.Write("<input type=\"checkbox\" title=\"delete\" name=\"" + UniqueID + "$del\" value=\"" + i + "\"/>");
-				if (Attributes["EditRule"] != null)
+				bool editing = Attributes["AllowEdit"] == "true" && state.EditorKey != null && Convert.ToString(state.EditorKey) == Convert.ToString(state.Row(i).Key);
+				if (Attributes["EditRule"] != null || Attributes["AllowEdit"] == "true")
 					writer.Write(" <a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "edit|" + i, true) + "\">edit</a>");
+				if (editing)
+					writer.Write(" <input type=\"submit\" name=\"" + UniqueID + "$save\" value=\"Save\"/>");
 				writer.RenderEndTag();
 				foreach (GridColumn column in state.Columns.FindAll(delegate(GridColumn c) { return c.Visible; }))
 				{
 					DataColumn data = state.DataColumn(column);
 					string text = data == null ? "" : Binding.Text(state.Data.Rows[i][data]);
 					writer.RenderBeginTag(HtmlTextWriterTag.Td);
-					bool link = !string.IsNullOrEmpty(column.Zoom) || column.Rule != null && text != "";
-					if (link)
-						writer.Write("<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, (string.IsNullOrEmpty(column.Zoom) ? "cell|" : "zoom|") + i + "|" + column.ID, true) + "\">");
-					writer.WriteEncodedText(text);
-					if (link)
-						writer.Write("</a>");
+					if (editing)
+						writer.Write("<input name=\"" + UniqueID + "$cell$" + column.ID + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(text) + "\"/>");
+					else
+					{
+						bool link = !string.IsNullOrEmpty(column.Zoom) || column.Rule != null && text != "";
+						if (link)
+							writer.Write("<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, (string.IsNullOrEmpty(column.Zoom) ? "cell|" : "zoom|") + i + "|" + column.ID, true) + "\">");
+						writer.WriteEncodedText(text);
+						if (link)
+							writer.Write("</a>");
+					}
 					writer.RenderEndTag();
 				}
 				writer.RenderEndTag();
@@ -297,6 +339,49 @@ namespace Welririx.UI.Web.Controls
 		public List<GridRow> AddedRows { get { return m_AddedRows; } }
 		public List<GridRow> UpdatedRows { get { return m_UpdatedRows; } }
 
+		/// <summary>The key of the row being edited.</summary>
+		public object EditorKey { get; set; }
+
+		/// <summary>Sets a cell of a row: "_EDITOR_RECORD_" is the row being edited.</summary>
+		public void SetCellValue(string rowId, GridColumn column, object value)
+		{
+			if (rowId == "_EDITOR_RECORD_" && m_UpdatedRows.Count > 0)
+				m_UpdatedRows[0].Cells.Set(column.ID, value);
+		}
+
+		public Result ClearSelections()
+		{
+			m_SelectedRows.Clear();
+			return Result.Success;
+		}
+
+		/// <summary>Writes the edited cells into the rows shown.</summary>
+		public Result SynchronizeDataView(string filter)
+		{
+			for (int i = 0; Data != null && i < Data.Rows.Count; i++)
+			{
+				GridRow shown = Row(i);
+				foreach (GridRow edited in m_UpdatedRows)
+				{
+					if (!Equals(Convert.ToString(edited.Key), Convert.ToString(shown.Key)))
+						continue;
+					foreach (GridCell cell in edited.Cells)
+					{
+						if (Data.Columns.Contains(cell.Name))
+							Data.Rows[i][cell.Name] = cell.Value ?? DBNull.Value;
+					}
+				}
+			}
+			return Result.Success;
+		}
+
+		/// <summary>Drops the edits: the rows show what they held.</summary>
+		public Result AcceptEdits()
+		{
+			m_UpdatedRows.Clear();
+			return Result.Success;
+		}
+
 		/// <summary>The key of the first selected row, null when none is.</summary>
 		public object SelectedKey { get { return m_SelectedRows.Count == 0 ? null : m_SelectedRows[0].Key; } }
 
@@ -313,15 +398,16 @@ namespace Welririx.UI.Web.Controls
 			GridRow gridRow = new GridRow(row[keyColumn ?? Data.Columns[0]]);
 			foreach (DataColumn column in Data.Columns)
 			{
-				gridRow.Cells.Set(column.ColumnName, row[column]);
+				GridColumn shown = Columns.Find(delegate(GridColumn c) { return DataColumn(c) == column; }) ?? new GridColumn(column.ColumnName, column.ColumnName, column.ColumnName);
+				gridRow.Cells.Set(column.ColumnName, row[column], shown);
 				if (column.ExtendedProperties["CommonID"] != null)
-					gridRow.Cells.Set((string)column.ExtendedProperties["CommonID"], row[column]);
+					gridRow.Cells.Set((string)column.ExtendedProperties["CommonID"], row[column], shown);
 			}
 			foreach (GridColumn column in Columns)
 			{
 				DataColumn data = DataColumn(column);
 				if (data != null && gridRow.Cells.IndexOf(column.ID) < 0)
-					gridRow.Cells.Set(column.ID, row[data]);
+					gridRow.Cells.Set(column.ID, row[data], column);
 			}
 			return gridRow;
 		}
@@ -393,6 +479,14 @@ namespace Welririx.UI.Web.Controls
 			return Result.Success;
 		}
 
+		public class GridCell
+		{
+			public string Name { get; set; }
+			public object Value { get; set; }
+			/// <summary>The grid column that shows the cell.</summary>
+			public GridColumn Column { get; set; }
+		}
+
 		public class GridRow
 		{
 			readonly GridCellCollection m_Cells = new GridCellCollection();
@@ -404,29 +498,31 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
-	public class GridCell
-	{
-		public string Name { get; set; }
-		public object Value { get; set; }
-	}
-
 	/// <summary>The cells of a row, by name or by position.</summary>
-	public class GridCellCollection : List<GridCell>
+	public class GridCellCollection : List<GridState.GridCell>
 	{
-		public GridCell this[string name] { get { int i = IndexOf(name); return i < 0 ? new GridCell { Name = name } : this[i]; } }
+		public GridState.GridCell this[string name] { get { int i = IndexOf(name); return i < 0 ? new GridState.GridCell { Name = name } : this[i]; } }
 
 		public int IndexOf(string name)
 		{
-			return FindIndex(delegate(GridCell cell) { return cell.Name == name; });
+			return FindIndex(delegate(GridState.GridCell cell) { return cell.Name == name; });
 		}
 
 		public void Set(string name, object value)
 		{
+			Set(name, value, null);
+		}
+
+		public void Set(string name, object value, GridColumn column)
+		{
 			int i = IndexOf(name);
 			if (i < 0)
-				Add(new GridCell { Name = name, Value = value });
+				Add(new GridState.GridCell { Name = name, Value = value, Column = column });
 			else
+			{
 				this[i].Value = value;
+				this[i].Column = column ?? this[i].Column;
+			}
 		}
 	}
 

@@ -163,6 +163,13 @@ namespace Welririx.UI.Web.Controls
 			{
 				if (grid.State.AddedRows.Count > 0)
 					Applet.AddRows(grid.State);
+				if (grid.State.UpdatedRows.Count > 0)
+				{
+					Welririx.Core.Result saved = Applet.UpdateRows(grid.State);
+					grid.State.EditorKey = null;
+					if (saved.HasFailed)
+						Applet.Client.Messages.Add(saved.Description);
+				}
 			}
 			if (m_Rule != null)
 			{
@@ -304,6 +311,14 @@ namespace Welririx.UI.Web.Controls
 				else if (control is IAttributeAccessor)
 					((IAttributeAccessor)control).SetAttribute(name, Convert.ToString(attribute.Value));
 			}
+		}
+
+		/// <summary>Once the page is sent, the applet has no page until the next request.</summary>
+		protected override void OnUnload(EventArgs e)
+		{
+			base.OnUnload(e);
+			if (Applet != null && Applet.CurrentPage == this)
+				Applet.CurrentPage = null;
 		}
 
 		/// <summary>Renders the page with its messages at the top of its form.</summary>
