@@ -119,8 +119,16 @@ namespace Welririx.UI.Web.Controls
 			Applet.VContext.Page = this;
 			foreach (TabPane pane in All<TabPane>(this))
 				pane.Restore(Applet.Client);
-			foreach (ContentPanel tab in All<ContentPanel>(this))
-				tab.Reload();
+			// A tab's content may hold panels of its own: they are filled again in turn.
+			List<ContentPanel> filled = new List<ContentPanel>();
+			for (List<ContentPanel> next; (next = All<ContentPanel>(this).FindAll(tab => !filled.Contains(tab))).Count > 0; )
+			{
+				foreach (ContentPanel tab in next)
+				{
+					filled.Add(tab);
+					tab.Reload();
+				}
+			}
 			base.OnPreLoad(e);
 		}
 
