@@ -7,7 +7,7 @@
 			<Welririx:NavigationBar id="NavigationBar1" runat="server" />
 			<Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Service request">
 				<Welririx:Label id="Label1" runat="server" Text="Service request" />
-				<Welririx:Label id="lbServiceRequestNumber" runat="server" />
+				<Welririx:Label id="lbServiceRequestNumber" runat="server" InfoViewer="Welririx.CRM.SRInfoViewerChildApplet" InfoViewerEnabled="true" Rule="OpenInfoViewer" />
 				<Welririx:Label id="lbStatusMessage" runat="server" />
 				<Welririx:SubProcessBox id="SummarySubProcessBox" runat="server" />
 			</Welririx:GroupBox>

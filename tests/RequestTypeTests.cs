@@ -222,5 +222,17 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(new object[] { "CRM/SignDetail", "ascx" }, picked.Take(2));
 			Assert.Equal(sign.RequestTypeKey, System.Convert.ToInt32(picked[2]));
 		}
+
+		/// <summary>The module's public check of a result: a failure is thrown with the message
+		/// before its description; a success passes.</summary>
+		[Fact]
+		public void CheckResultThrowsAFailureWithItsMessageAndPassesASuccess()
+		{
+			WelririxErrorHandler.CheckResult(Core.Result.Success, "Saving the type");
+			WelririxException thrown = Assert.Throws<WelririxException>(() =>
+				WelririxErrorHandler.CheckResult(new Core.Result(7, Core.ResultSeverity.Error, "The code exists."), "Saving the type"));
+			Assert.Equal("Saving the type\r\n\r\nThe code exists.", thrown.Message);
+			Assert.Equal(7, thrown.Res.Code);
+		}
 	}
 }

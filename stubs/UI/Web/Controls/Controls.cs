@@ -115,16 +115,22 @@ namespace Welririx.UI.Web.Controls
 	{
 	}
 
-	/// <summary>A label; with InfoViewer set and enabled it links to that page.</summary>
-	public class Label : System.Web.UI.WebControls.Label
+	/// <summary>A label; with InfoViewer set and enabled it links to that page, or runs the rule
+	/// its Rule attribute names (the applet opens the viewer).</summary>
+	public class Label : System.Web.UI.WebControls.Label, IPostBackEventHandler
 	{
 		public string InfoViewer { get; set; }
 		public bool InfoViewerEnabled { get; set; }
 
+		public void RaisePostBackEvent(string argument)
+		{
+			((Page)Page).RaiseRule(this);
+		}
+
 		protected override void RenderContents(HtmlTextWriter writer)
 		{
 			if (InfoViewerEnabled && !string.IsNullOrEmpty(InfoViewer))
-				writer.Write("<a href=\"" + System.Web.HttpUtility.HtmlAttributeEncode(InfoViewer) + "\">");
+				writer.Write("<a href=\"" + System.Web.HttpUtility.HtmlAttributeEncode(Attributes["Rule"] == null ? InfoViewer : Page.ClientScript.GetPostBackClientHyperlink(this, "", true)) + "\">");
 			base.RenderContents(writer);
 			if (InfoViewerEnabled && !string.IsNullOrEmpty(InfoViewer))
 				writer.Write("</a>");
