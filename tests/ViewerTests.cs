@@ -123,7 +123,7 @@ namespace Welririx.CRM.Tests
 			int number = NewRequest(setup, "PANE");
 			VisualApplet pane = m_Database.NewSession().Create("Welririx.CRM.CRMInfoApplet");
 			Assert.True(pane.Open(number.ToString()).IsSuccess);
-			Assert.Equal("~/DetailPane.aspx", pane.ViewPage);
+			Assert.Equal("~/ContainedApplet.aspx", pane.ViewPage);
 			Assert.Equal(number, ((IServiceRequest)pane.CompList.GetByID("ServiceRequest")).ServiceRequestNumber);
 			Assert.Equal(2, ((ICustomerCall)pane.CompList.GetByID("CustomerCall")).Contact.ContactKey);
 

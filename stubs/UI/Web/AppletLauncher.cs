@@ -76,10 +76,10 @@ namespace Welririx.UI.Web
 			return value;
 		}
 
+		/// <summary>Back to the start page, which tells why.</summary>
 		void Fail(string message)
 		{
-			Response.StatusCode = 404;
-			Response.Write("<html><body><p>" + HttpUtility.HtmlEncode(message) + "</p><p><a href=\"Default.aspx\">Back</a></p></body></html>");
+			Response.Redirect("Default.aspx?message=" + HttpUtility.UrlEncode(message), false);
 		}
 	}
 }

@@ -92,18 +92,19 @@ namespace Welririx.UI.Web
 		}
 	}
 
-	/// <summary>The page of a contained applet opened on its own: it shows the applet's control in
-	/// its holder.</summary>
+	/// <summary>The page of a contained applet, or of a record browser's detail applet, opened on
+	/// its own: it shows the applet's control in its holder.</summary>
 	public class ContainedPage : Controls.Page
 	{
 		protected override void OnPreLoad(System.EventArgs e)
 		{
 			base.OnPreLoad(e);
 			ContainedVisualApplet applet = Applet as ContainedVisualApplet;
+			BrowserDetailApplet detail = Applet as BrowserDetailApplet;
 			System.Web.UI.Control holder = FindControl("holder");
-			if (applet == null || holder == null)
+			if (applet == null && detail == null || holder == null)
 				return;
-			System.Web.UI.Control control = LoadControl(applet.ContainedControl);
+			System.Web.UI.Control control = LoadControl(applet != null ? applet.ContainedControl : detail.DetailUrl);
 			control.ID = "contained";
 			holder.Controls.Add(control);
 		}

@@ -219,35 +219,19 @@ namespace Welririx.UI.Web
 	}
 
 	/// <summary>The detail pane of the platform's record browser: the applet's user control
-	/// (PageUrl) for a record key. Opened on its own, it shows the control on DetailPane.aspx.</summary>
+	/// (PageUrl) for a record key. Opened on its own, it shows the control on ContainedApplet.aspx.</summary>
 	public abstract class BrowserDetailApplet : ChildVisualApplet
 	{
 		internal string DetailUrl { get { return PageUrl; } }
 
 		public override Result InitViewEx(object key, string id)
 		{
-			return id == null ? SetViewPage(PagePath + "/DetailPane.aspx") : Result.Success;
+			return id == null ? SetViewPage(PagePath + "/ContainedApplet.aspx") : Result.Success;
 		}
 
 		public override Result InitView(object key)
 		{
 			return InitViewEx(key, (string)null);
-		}
-	}
-
-	/// <summary>The page that shows a detail applet's user control.</summary>
-	public class DetailPanePage : Controls.Page
-	{
-		protected override void OnPreLoad(System.EventArgs e)
-		{
-			base.OnPreLoad(e);
-			BrowserDetailApplet applet = Applet as BrowserDetailApplet;
-			System.Web.UI.Control holder = FindControl("detail");
-			if (applet == null || holder == null)
-				return;
-			System.Web.UI.Control control = LoadControl(applet.DetailUrl);
-			control.ID = "detailContent";
-			holder.Controls.Add(control);
 		}
 	}
 }
