@@ -383,7 +383,8 @@ namespace Welririx.UI.Web
 				if (attributes != null && string.Equals(attributes.GetAttribute("Required"), "true", StringComparison.OrdinalIgnoreCase) && control is ITextControl && ((ITextControl)control).Text.Trim() == "")
 				{
 					valid = false;
-					SetValidationMessage(control.ID, control.ID + " is required.");
+					EditBox box = control as EditBox;
+					SetValidationMessage(control.ID, (box != null && !string.IsNullOrEmpty(box.LabelText) ? box.LabelText : control.ID) + " is required.");
 				}
 			}
 			return valid;
