@@ -94,16 +94,8 @@ namespace Welririx.CRM
 	}
 
 	/// <summary>The costs of one kind spent on a request.</summary>
-	public abstract class InspectionCostCollection<T> : ComponentCollection<T>, IInspectionCostCollection where T : InspectionCost, new()
+	public abstract class InspectionCostCollection<T> : ServiceRequestRecords<T>, IInspectionCostCollection where T : InspectionCost, new()
 	{
-		/// <summary>When set, Load finds the costs of this request.</summary>
-		public int ServiceRequest { get; set; }
-
-		public override Result Load()
-		{
-			return LoadWhere(typeof(T).Name + ".ServiceRequest", ServiceRequest);
-		}
-
 		public Result FindByKey(int key, ref IComponent found, ref int index)
 		{
 			Component item;
