@@ -1,5 +1,6 @@
 using System.Linq;
 using Welririx.UI.Web;
+using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;
 using Xunit;
 
@@ -167,6 +168,29 @@ namespace Welririx.CRM.Tests
 			((IServiceRequest)resolve.CompList.GetByID("ServiceRequest")).Resolution.Code = "FIXED";
 			Assert.True(resolve.RunRule("button1", "UpdateServiceRequest").IsSuccess);
 			Assert.True(((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).IsResolved);
+		}
+
+		[Fact]
+		public void AnEmployeeIsBookedThroughTheSchedulerAndTheBookingDeleted()
+		{
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			int number = NewRequest(setup, "BOOK");
+			InfoViewerApplet viewer = OpenViewer(number, number);
+
+			Assert.True(viewer.RunRule("btnAddSchedules", "OnAddSchedules").IsSuccess);
+			VisualApplet scheduler = viewer.ActiveChild;
+			scheduler.Client.Values["ebValue"] = "admin, 2026-12-20 09:00, 2026-12-20 11:00";
+			Assert.True(scheduler.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.Equal(new System.DateTime(2026, 12, 20, 9, 0, 0), Saved(viewer, number).ScheduledStartDateTime);
+			IComponentCollection bookings = (IComponentCollection)viewer.CompList.GetByID("EmployeeSchedules");
+			Assert.Equal(1, bookings.Count);
+
+			GridState grid = new GridState("gEmpSchedule", null);
+			grid.DeletedKeys.Add(((ResourcesManager.Scheduling.EmployeeSchedule)bookings.Items[0]).ScheduleKey);
+			viewer.Client.Values["gEmpSchedule"] = grid;
+			Assert.True(viewer.RunRule(null, "OnDeleteSchedules").IsSuccess);
+			Assert.True(viewer.RunRule("tabPage9", "SwapTab_Schedules", "tabPage9").IsSuccess);
+			Assert.Equal(0, bookings.Count);
 		}
 
 		[Fact]
