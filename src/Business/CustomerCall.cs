@@ -26,20 +26,13 @@ namespace Welririx.CRM
 	}
 
 	[Table("CUSTCALL")]
-	public class CustomerCall : Component, ICustomerCall
+	public class CustomerCall : ServiceRequestRecord, ICustomerCall
 	{
-		ServiceRequest m_Request;
 		Contact m_Contact;
 		Employee m_TakenBy;
 
 		[Column("CALLKEY", Key = true)]
 		public int CustomerCallKey { get; set; }
-		[Column("SERVNO")]
-		public IServiceRequest ServiceRequest
-		{
-			get { return m_Request ?? (m_Request = new ServiceRequest { AutoLoad = false }); }
-			set { m_Request = value as ServiceRequest; }
-		}
 		[Column("CONTACTKEY")]
 		public IContact Contact { get { return m_Contact ?? (m_Contact = new Contact()); } set { m_Contact = value as Contact; } }
 		[Column("TAKENBY")]

@@ -32,19 +32,12 @@ namespace Welririx.CRM
 	}
 
 	/// <summary>Each kind of resource keeps its costs in its own table.</summary>
-	public abstract class InspectionCost : Component, IInspectionCost
+	public abstract class InspectionCost : ServiceRequestRecord, IInspectionCost
 	{
-		ServiceRequest m_Request;
 		BudgetNumber m_Source, m_Destination;
 
 		[Column("COSTKEY", Key = true)]
 		public int CostKey { get; set; }
-		[Column("SERVNO")]
-		public IServiceRequest ServiceRequest
-		{
-			get { return m_Request ?? (m_Request = new ServiceRequest { AutoLoad = false }); }
-			set { m_Request = value as ServiceRequest; }
-		}
 		[Column("CHARGESTART")]
 		public DateTime ChargeDateTimeStart { get; set; }
 		[Column("CHARGEEND")]

@@ -15,19 +15,12 @@ namespace Welririx.CRM
 	}
 
 	[Table("SRATTACH")]
-	public class ServiceRequestAttachments : Component, IServiceRequestAttachments
+	public class ServiceRequestAttachments : ServiceRequestRecord, IServiceRequestAttachments
 	{
-		ServiceRequest m_Request;
 		Attachment m_Attachment = new Attachment();
 
 		[Column("SRATTACHKEY", Key = true)]
 		public int ServiceRequestAttachmentKey { get; set; }
-		[Column("SERVNO")]
-		public IServiceRequest ServiceRequest
-		{
-			get { return m_Request ?? (m_Request = new ServiceRequest { AutoLoad = false }); }
-			set { m_Request = value as ServiceRequest; }
-		}
 		[Column("ATTACHKEY")]
 		public IAttachment Attachment { get { return m_Attachment; } }
 

@@ -42,20 +42,13 @@ namespace Welririx.CRM
 	}
 
 	[Table("SRLOG")]
-	public class ServiceRequestLog : Component, IServiceRequestLog
+	public class ServiceRequestLog : ServiceRequestRecord, IServiceRequestLog
 	{
-		ServiceRequest m_Request;
 		Employee m_LogBy;
 		ServiceRequestLogType m_LogType = new ServiceRequestLogType();
 
 		[Column("LOGKEY", Key = true)]
 		public int CustomerLogKey { get; set; }
-		[Column("SERVNO")]
-		public IServiceRequest ServiceRequest
-		{
-			get { return m_Request ?? (m_Request = new ServiceRequest { AutoLoad = false }); }
-			set { m_Request = value as ServiceRequest; }
-		}
 		[Column("LOGBY")]
 		public IEmployee LogBy { get { return m_LogBy ?? (m_LogBy = new Employee()); } set { m_LogBy = value as Employee; } }
 		[Column("LOGTYPE")]
@@ -162,6 +155,20 @@ namespace Welririx.CRM
 
 	public class IncidentServiceRequestCollection : ServiceRequestRecords<IncidentServiceRequest>, IIncidentServiceRequestCollection, IReadOnlyComponent
 	{
+	}
+
+	/// <summary>A record kept for a request (a call, a log entry, a cost, an attachment link): its
+	/// request is stored as the request's number.</summary>
+	public abstract class ServiceRequestRecord : Component
+	{
+		ServiceRequest m_Request;
+
+		[Column("SERVNO")]
+		public IServiceRequest ServiceRequest
+		{
+			get { return m_Request ?? (m_Request = new ServiceRequest { AutoLoad = false }); }
+			set { m_Request = value as ServiceRequest; }
+		}
 	}
 
 	/// <summary>The records of one kind kept for a request: its calls, log, inspections, links.</summary>
