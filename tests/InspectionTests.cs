@@ -302,7 +302,7 @@ namespace Welririx.CRM.Tests
 		}
 
 		[Fact]
-		public void FollowUpItemsThatWereNotMadeAreMadeOnRetry()
+		public void FollowUpItemsRefusedByTheirLicencesAreRefusedAgainOnRetry()
 		{
 			ServiceRequestType type = new ServiceRequestType { CurrentUser = m_Database.NewSession().User, RequestType = "FOLLOWUP", ValidOnWeekday = true,
 				AllowWorkOrder = true, HowToCreateWO = HowToCreateBusObj.Auto, WhenToCreateWO = WhenToCreateBusObj.Inspection,
@@ -331,14 +331,18 @@ namespace Welririx.CRM.Tests
 				Assert.True(followUps.RunRule("gdPostSRToDoList", rule, number).IsSuccess);
 				Assert.EndsWith("Would you like to retry?", followUps.Client.Question.Text);
 				Assert.True(followUps.Client.Answer(CmdShowMessageBox.MessageBoxButton.Yes.ToString()).IsSuccess);
-				Assert.True(followUps.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+				VisualApplet create = followUps.ActiveChild;
+				Assert.True(create.RunRule("btnOK", "OnOK").IsSuccess);
+				Assert.EndsWith("of service request " + number + " was not created: " + (rule == "OnAddOOC" ? "Billing" : "Work Management") + " is not licensed.", create.Client.Messages.Last());
+				// The charge list's close handler answers an error for a close with no key.
+				create.RunRule("btnCancel", "OnCancel");
+				Assert.True(create.IsClosed);
 			}
-			Assert.True(followUps.IsClosed);
-			Assert.True(applet.IsClosed);
-			Assert.True(new Welririx.WorkManagement.WorkOrderCollection { CurrentUser = applet.CurrentUser, ServiceRequest = number }.Load().IsNotNoDataFoundOrEmpty);
+			Assert.False(followUps.IsClosed);
+			Assert.Equal(new object[] { "Error/Retry", "Error/Retry" }, new[] { "gcCreateWO", "gcCreateOOC" }.Select(c => grid.Data.Rows[0][c]));
+			Assert.False(new Welririx.WorkManagement.WorkOrderCollection { CurrentUser = applet.CurrentUser, ServiceRequest = number }.Load().IsNotNoDataFoundOrEmpty);
 			Welririx.Billing.OneoffCharge charge = new Welririx.Billing.OneoffCharge { CurrentUser = applet.CurrentUser };
-			Assert.True(charge.Load(new Core.Data.DBOperativeCollection { new Core.Data.IDOperativeByCommonID("Billing", "OneoffCharge.ServiceRequest", Core.Data.ComparisonOperator.Equal, number) }).IsNotNoDataFoundOrEmpty);
-			Assert.Equal(2, charge.Account.AccountKey);
+			Assert.False(charge.Load(new Core.Data.DBOperativeCollection { new Core.Data.IDOperativeByCommonID("Billing", "OneoffCharge.ServiceRequest", Core.Data.ComparisonOperator.Equal, number) }).IsNotNoDataFoundOrEmpty);
 		}
 	}
 }

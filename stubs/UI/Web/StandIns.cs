@@ -28,10 +28,10 @@ namespace Welririx.UI.Web.StandIns
 			{ "Welririx.Property.AddressFullApplet", new[] { "Address" } },
 			{ "Welririx.ResourcesManager.Scheduling.ScheduleRequestApplet", new[] { "Schedule" } },
 			{ "Welririx.CRM.InspectionLogApplet.GenericLookup", new[] { "LookupGrid", "SRLOGTYPE", "CODE", "DESCRIPTION" } },
-			{ "Welririx.WorkManagement.CreateWorkOrderApplet", new[] { "CreateFor", "Welririx.WorkManagement.WorkOrder" } },
-			{ "Welririx.CDR.CodeEnforcement.CreateCodeEnforcementApplet", new[] { "CreateFor", "Welririx.CDR.CodeEnforcement.Case" } },
-			{ "Welririx.AssetManagement.AssetCreateInspectionApplet", new[] { "CreateFor", "Welririx.AssetManagement.AssetInspection" } },
-			{ "Welririx.Billing.AddOneoffChargeApplet", new[] { "CreateFor", "Welririx.Billing.OneoffCharge" } },
+			{ "Welririx.WorkManagement.CreateWorkOrderApplet", new[] { "CreateFor", "Welririx.WorkManagement.WorkOrder", "Work Management", "work order" } },
+			{ "Welririx.CDR.CodeEnforcement.CreateCodeEnforcementApplet", new[] { "CreateFor", "Welririx.CDR.CodeEnforcement.Case", "CDR Code Enforcement", "case" } },
+			{ "Welririx.AssetManagement.AssetCreateInspectionApplet", new[] { "CreateFor", "Welririx.AssetManagement.AssetInspection", "Asset Management", "asset inspection" } },
+			{ "Welririx.Billing.AddOneoffChargeApplet", new[] { "CreateFor", "Welririx.Billing.OneoffCharge", "Billing", "one-off charge" } },
 		};
 
 		internal static VisualApplet Create(string moniker)
@@ -135,7 +135,8 @@ namespace Welririx.UI.Web.StandIns
 
 	/// <summary>A create-applet of another module: (request or its number, …) in, or for a charge
 	/// (account key, request number, …); OK adds the record for the request and returns it with the
-	/// request (a charge returns its key).</summary>
+	/// request (a charge returns its key). The module needs its licence (Kind[2]): refused, OK makes
+	/// nothing and shows the refusal that the request's automatic path gives.</summary>
 	public class CreateForStandIn : StandInApplet
 	{
 		bool IsCharge { get { return Kind[1] == "Welririx.Billing.OneoffCharge"; } }
@@ -159,6 +160,8 @@ namespace Welririx.UI.Web.StandIns
 		public Result OnOK()
 		{
 			Welririx.Core.Business.IComponent request = Request;
+			if (!CurrentUser.HasLicense(Kind[2]))
+				return OpenMessageBox("The " + Kind[3] + " of service request " + request.PrimaryKey + " was not created: " + Kind[2] + " is not licensed.");
 			Welririx.Core.Business.IComponent record = (Welririx.Core.Business.IComponent)Monikers.Create(Kind[1]);
 			record.CurrentUser = CurrentUser;
 			Result result = Result.Success;
