@@ -306,6 +306,7 @@ namespace Welririx.CRM.Tests
 		{
 			ServiceRequestType type = new ServiceRequestType { CurrentUser = m_Database.NewSession().User, RequestType = "FOLLOWUP", ValidOnWeekday = true,
 				AllowWorkOrder = true, HowToCreateWO = HowToCreateBusObj.Auto, WhenToCreateWO = WhenToCreateBusObj.Inspection,
+				AllowCase = true, HowToCreateCase = HowToCreateBusObj.Ask, WhenToCreateCase = WhenToCreateBusObj.Inspection,
 				AllowOOC = true, HowToCreateOOC = HowToCreateBusObj.Auto, WhenToCreateOOC = WhenToCreateBusObj.Inspection };
 			type.Category.CategoryKey = 1;
 			Assert.True(type.Add().IsSuccess);
@@ -323,7 +324,7 @@ namespace Welririx.CRM.Tests
 			Grid grid = new Grid { ID = "gdPostSRToDoList", KeyColumn = "gcServiceRequestNumber" };
 			followUps.Page.Controls.Add(grid);
 			Assert.True(followUps.LoadPage().IsSuccess);
-			Assert.Equal(new object[] { number, "Error/Retry", "", "", "Error/Retry" }, new[] { "gcServiceRequestNumber", "gcCreateWO", "gcCreateCase", "gcCreateAssetInsp", "gcCreateOOC" }.Select(c => grid.Data.Rows[0][c]));
+			Assert.Equal(new object[] { number, "Error/Retry", "Error/Retry", "", "Error/Retry" }, new[] { "gcServiceRequestNumber", "gcCreateWO", "gcCreateCase", "gcCreateAssetInsp", "gcCreateOOC" }.Select(c => grid.Data.Rows[0][c]));
 
 			foreach (string rule in new[] { "OnAddWorkOrder", "OnAddOOC" })
 			{

@@ -507,9 +507,8 @@ namespace Welririx.CRM
 
 		/// <summary>Saves the request, resolved once it has a resolution code (now, when it has no
 		/// resolved time), and adds to items the outputs its type allows and makes at the point
-		/// reached by this save: its inspection or its resolution. An output made on prompt is
-		/// listed not made, for the user to make; one made automatically belongs to its licensed
-		/// module and is listed with that module's answer.</summary>
+		/// reached by this save: its inspection or its resolution. An output made on prompt or
+		/// automatically belongs to its licensed module and is listed with that module's answer.</summary>
 		public Result Update(ref List<AssociatedItems> items)
 		{
 			if (!IsResolved && Resolution.Code.Trim() != "")
@@ -529,25 +528,25 @@ namespace Welririx.CRM
 			if (Makes(type.AllowWorkOrder, type.HowToCreateWO, type.WhenToCreateWO, inspected, resolved))
 			{
 				item.oWorkOrder = new Welririx.WorkManagement.WorkOrder { CurrentUser = CurrentUser };
-				item.oResWorkOrder = Refusal(type.HowToCreateWO, "Work Management", "work order");
+				item.oResWorkOrder = Refusal("Work Management", "work order");
 				made = true;
 			}
 			if (Makes(type.AllowCase, type.HowToCreateCase, type.WhenToCreateCase, inspected, resolved))
 			{
 				item.oCase = new Welririx.CDR.CodeEnforcement.Case { CurrentUser = CurrentUser };
-				item.oResCase = Refusal(type.HowToCreateCase, "CDR Code Enforcement", "case");
+				item.oResCase = Refusal("CDR Code Enforcement", "case");
 				made = true;
 			}
 			if (Makes(type.AllowAssetInsp, type.HowToCreateInsp, type.WhenToCreateInsp, inspected, resolved))
 			{
 				item.oAssetInsp = new AssetInspection { CurrentUser = CurrentUser };
-				item.oResAssetInsp = Refusal(type.HowToCreateInsp, "Asset Management", "asset inspection");
+				item.oResAssetInsp = Refusal("Asset Management", "asset inspection");
 				made = true;
 			}
 			if (Makes(type.AllowOOC, type.HowToCreateOOC, type.WhenToCreateOOC, inspected, resolved))
 			{
 				item.oOneoffCharge = new OneoffCharge { CurrentUser = CurrentUser };
-				item.oResOneoffCharge = Refusal(type.HowToCreateOOC, "Billing", "one-off charge");
+				item.oResOneoffCharge = Refusal("Billing", "one-off charge");
 				made = true;
 			}
 			if (made)
@@ -555,19 +554,30 @@ namespace Welririx.CRM
 			return result;
 		}
 
-		static bool Makes(bool allowed, HowToCreateBusObj how, WhenToCreateBusObj when, bool inspected, bool resolved)
+		/// <summary>Whether the type makes the output at the point this save reached: it is allowed,
+		/// made on prompt (Prompt, or Ask as the follow-up handler names it) or automatically
+		/// (Auto), and set for the inspection or the resolution that was just recorded.</summary>
+		static bool Makes(bool bAllowed, HowToCreateBusObj how, WhenToCreateBusObj when, bool bInspected, bool bResolved)
 		{
-			return allowed && (how == HowToCreateBusObj.Prompt || how == HowToCreateBusObj.Auto)
-				&& (when == WhenToCreateBusObj.Inspection && inspected || when == WhenToCreateBusObj.Resolution && resolved);
+			bool bMade = false;
+			if (how == HowToCreateBusObj.Prompt || how == HowToCreateBusObj.Ask || how == HowToCreateBusObj.Auto)
+			{
+				bMade = (when == WhenToCreateBusObj.Inspection && bInspected) || (when == WhenToCreateBusObj.Resolution && bResolved);
+			}
+			return bAllowed && bMade;
 		}
 
-		/// <summary>No result for an output made on prompt. One made automatically is made by its
-		/// module, which needs its licence: refused, the output is not made and the result says why.</summary>
-		Result Refusal(HowToCreateBusObj how, string licence, string what)
+		/// <summary>An output, on prompt or automatic, is made by its module, which needs its
+		/// licence: refused, the output is not made and the result says why (no result when the
+		/// licence is held).</summary>
+		Result Refusal(string sLicence, string sWhat)
 		{
-			if (how != HowToCreateBusObj.Auto || CurrentUser.HasLicense(licence))
-				return null;
-			return new Result(1053001, ResultSeverity.Error, "The " + what + " of service request " + ServiceRequestNumber + " was not created: " + licence + " is not licensed.");
+			Result res = null;
+			if (!CurrentUser.HasLicense(sLicence))
+			{
+				res = new Result(1053001, ResultSeverity.Error, "The " + sWhat + " of service request " + ServiceRequestNumber + " was not created: " + sLicence + " is not licensed.");
+			}
+			return res;
 		}
 		#region costs
 		LaborInspectionCostCollection m_LaborCosts;
