@@ -424,12 +424,50 @@ namespace Welririx.CRM
 			return Result.Success;
 		}
 
-		/// <summary>The resource schedules belong to the resources modules; with none booked here,
-		/// no booking falls outside the request's range.</summary>
-		public bool CheckEmpSchedule(DateTime start, DateTime end) { return false; }
-		public bool CheckFleetSchedule(DateTime start, DateTime end) { return false; }
-		public bool CheckPlantEquipSchedule(DateTime start, DateTime end) { return false; }
-		public bool CheckVehicleSchedule(DateTime start, DateTime end) { return false; }
+		/// <summary>True on a conflict: an employee booked for this request has a booking for
+		/// another request that overlaps the given times (EMPSCHED).</summary>
+		public bool CheckEmpSchedule(DateTime start, DateTime end)
+		{
+			return CheckSchedule("EMPSCHED", "EMPID", start, end);
+		}
+
+		/// <summary>True on a conflict: a fleet equipment unit booked for this request has a booking
+		/// for another request that overlaps the given times (FEQSCHED).</summary>
+		public bool CheckFleetSchedule(DateTime start, DateTime end)
+		{
+			return CheckSchedule("FEQSCHED", "UNITID", start, end);
+		}
+
+		/// <summary>True on a conflict: a plant equipment unit booked for this request has a booking
+		/// for another request that overlaps the given times (PEQSCHED).</summary>
+		public bool CheckPlantEquipSchedule(DateTime start, DateTime end)
+		{
+			return CheckSchedule("PEQSCHED", "UNITID", start, end);
+		}
+
+		/// <summary>True on a conflict: a vehicle booked for this request has a booking for another
+		/// request that overlaps the given times (VEHSCHED).</summary>
+		public bool CheckVehicleSchedule(DateTime start, DateTime end)
+		{
+			return CheckSchedule("VEHSCHED", "UNITID", start, end);
+		}
+
+		/// <summary>Counts the stored bookings of the table's resources (its column sResource) booked
+		/// for this request that are for another request and overlap the times: one starting before
+		/// the end and ending after the start. A booking that ends as the other starts does not
+		/// overlap.</summary>
+		bool CheckSchedule(string sTable, string sResource, DateTime dtStart, DateTime dtEnd)
+		{
+			DBParameterCollection oParameters = new DBParameterCollection();
+			oParameters["@servno"] = ServiceRequestNumber;
+			oParameters["@start"] = dtStart;
+			oParameters["@end"] = dtEnd;
+			// Dates are stored as sortable text (yyyy-MM-dd HH:mm:ss), so they compare as text.
+			string sSQL = "SELECT COUNT(*) FROM " + sTable + " WHERE SERVNO <> @servno AND STARTDATE < @end AND COMPDATE > @start AND "
+				+ sResource + " IN (SELECT " + sResource + " FROM " + sTable + " WHERE SERVNO = @servno)";
+			int nCount = Converter.CastToInt(Provider.Scalar(sSQL, oParameters));
+			return nCount > 0;
+		}
 
 		#region dispatch: the changes the dispatch and to-do lists make to the ticked requests
 		public DateTime ScheduledInspCompDateTime { get { return ScheduledDueDateTime; } }
