@@ -7,7 +7,7 @@
 	Initiated <Welririx:EditBox id="EditBox4" runat="server" Bind="ServiceRequest.InitiatedDateTime" ReadOnly="true" />
 	Priority <Welririx:EditBox id="EditBox5" runat="server" Bind="ServiceRequest.Priority.Code" ReadOnly="true" />
 	Responsibility <Welririx:EditBox id="EditBox6" runat="server" Bind="ServiceRequest.Responsibility.Code" ReadOnly="true" />
-	Address <Welririx:EditBox id="EditBox10" runat="server" Bind="ServiceRequest.Address.StreetName" ReadOnly="true" />
+	Address <Welririx:EditBox id="ebStreetNumber" runat="server" Bind="ServiceRequest.Address.StreetNumber" ReadOnly="true" Columns="6" /> <Welririx:EditBox id="EditBox10" runat="server" Bind="ServiceRequest.Address.StreetName" ReadOnly="true" />
 	Inspector <Welririx:EditBox id="EditBox11" runat="server" Bind="ServiceRequest.Inspector.EmployeeID" ReadOnly="true" />
 	Scheduled <Welririx:EditBox id="EditBox23" runat="server" Bind="ServiceRequest.ScheduledStartDateTime" ReadOnly="true" />
 	Inspected <Welririx:EditBox id="EditBox25" runat="server" Bind="ServiceRequest.InspectedDateTime" ReadOnly="true" />
@@ -17,7 +17,7 @@
 	Comments <Welririx:EditBox id="EditBox37" runat="server" Bind="ServiceRequest.Comments" ReadOnly="true" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox2" runat="server" GroupingText="Primary caller">
-	Name <Welririx:EditBox id="ebCallerName" runat="server" Bind="CustomerCall.Contact.LastName" ReadOnly="true" />
+	Name <Welririx:EditBox id="ebCallerFirstName" runat="server" Bind="CustomerCall.Contact.FirstName" ReadOnly="true" /> <Welririx:EditBox id="ebCallerName" runat="server" Bind="CustomerCall.Contact.LastName" ReadOnly="true" />
 	Address <Welririx:EditBox id="ebCallerAddr" runat="server" Bind="CustomerCall.Contact.AddressLine1" ReadOnly="true" />
 	City <Welririx:EditBox id="ebCallerCity" runat="server" Bind="CustomerCall.Contact.City" ReadOnly="true" />
 	State <Welririx:EditBox id="ebCallerState" runat="server" Bind="CustomerCall.Contact.State" ReadOnly="true" />

@@ -24,8 +24,8 @@
 			</Welririx:GroupBox>
 			<Welririx:GroupBox id="GroupBox2" runat="server" GroupingText="Resolution">
 				<Welririx:CheckBox id="cbIsResolveSR" runat="server" Text="Resolve" Rule="OnToggleResolveSR" AutoPostBack="true" />
-				Resolution code <Welririx:EditBox id="ebResolutionCode" runat="server" Bind="ServiceRequest.Resolution.Code" Enabled="false" />
-				Resolved <Welririx:EditBox id="ebResolvedDateTime" runat="server" Bind="ServiceRequest.ResolvedDateTime" Enabled="false" />
+				Resolution code <Welririx:EditBox id="ebResolutionCode" runat="server" LabelText="Resolution code" Bind="ServiceRequest.Resolution.Code" Enabled="false" />
+				Resolved <Welririx:EditBox id="ebResolvedDateTime" runat="server" LabelText="Resolved" Bind="ServiceRequest.ResolvedDateTime" Enabled="false" />
 			</Welririx:GroupBox>
 			<Welririx:GroupBox id="GroupBox4" runat="server" GroupingText="Due">
 				<Welririx:Label id="lbInspection" runat="server" Text="Inspection" /> <Welririx:EditBox id="ebInspection" runat="server" ReadOnly="true" />
@@ -44,7 +44,7 @@
 				<Welririx:UserControlContainer id="uccAddInspectionLog" runat="server" Moniker="Welririx.CRM.InspectionLogApplet" Bind="ServiceRequest.ServiceRequestNumber" OnAddLog="LoadInspectionLogGrid" SaveLogToDB="true" />
 				<Welririx:AttachmentsCtl id="acInspectionAttachments" runat="server" />
 			</Welririx:GroupBox>
-			<Welririx:UserControlContainer id="uccCostsGrid" runat="server" />
+			<Welririx:UserControlContainer id="uccCostsGrid" runat="server" Moniker="Welririx.CRM.CRMCostsApplet" />
 			<Welririx:TabPane id="tpResourceUsage" runat="server">
 				<Welririx:TabPage id="tabPage1" runat="server" Caption="Labour" Method="LoadLaborUsage" />
 				<Welririx:TabPage id="tabPage2" runat="server" Caption="Plant equipment" Method="LoadPlantEquipmentUsage" />

@@ -7,7 +7,7 @@
 			<Welririx:NavigationBar id="NavigationBar1" runat="server" />
 			<Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Knowledge base entry">
 				Category <Welririx:EditBox id="ebKBGroup" runat="server" Bind="KnowledgeBase.Category.CategoryName" Enabled="false" />
-				Description <Welririx:EditBox id="ebKBDesc" runat="server" Bind="KnowledgeBase.Description" Required="true" />
+				Description <Welririx:EditBox id="ebKBDesc" runat="server" LabelText="Description" Bind="KnowledgeBase.Description" Required="true" />
 				Type <Welririx:DropDownBox id="ddbKBType" runat="server" Bind="KnowledgeBase.Type" Rule="OnTypeChange" AutoPostBack="true">
 					<asp:ListItem Value="Document">Document</asp:ListItem>
 					<asp:ListItem Value="Html">HTML</asp:ListItem>

@@ -6,7 +6,7 @@
 		<form id="Form1" method="post" runat="server">
 			<Welririx:NavigationBar id="NavigationBar1" runat="server" />
 			<Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Category">
-				Name <Welririx:EditBox id="ebCatName" runat="server" Bind="RequestTypeCategory.CategoryName" Required="true" />
+				Name <Welririx:EditBox id="ebCatName" runat="server" LabelText="Name" Bind="RequestTypeCategory.CategoryName" Required="true" />
 			</Welririx:GroupBox>
 			<Welririx:Button id="button1" runat="server" Text="OK" Rule="OnSaveCategory" />
 			<Welririx:Button id="button2" runat="server" Text="Cancel" Rule="CancelPopupWindow" Close="true" />

@@ -6,8 +6,8 @@
 		<form id="Form1" method="post" runat="server">
 			<Welririx:NavigationBar id="NavigationBar1" runat="server" />
 			<Welririx:GroupBox id="gbRequestType" runat="server" GroupingText="Request type">
-				Code <Welririx:EditBox id="ebRequestType" runat="server" Bind="ServiceRequestType.RequestType" Required="true" />
-				Description <Welririx:EditBox id="ebRequestDescription" runat="server" Bind="ServiceRequestType.RequestDescription" Required="true" Columns="50" />
+				Code <Welririx:EditBox id="ebRequestType" runat="server" LabelText="Code" Bind="ServiceRequestType.RequestType" Required="true" />
+				Description <Welririx:EditBox id="ebRequestDescription" runat="server" LabelText="Description" Bind="ServiceRequestType.RequestDescription" Required="true" Columns="50" />
 				Category <Welririx:EditBox id="ebCategory" runat="server" Bind="ServiceRequestType.Category.CategoryName" ReadOnly="true" />
 			</Welririx:GroupBox>
 			<Welririx:TabPane id="tpRequestTypeDefinition" runat="server">

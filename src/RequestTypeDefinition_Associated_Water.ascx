@@ -23,7 +23,7 @@
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox3" runat="server" GroupingText="Duplicate search">
 	<Welririx:CheckBox id="cbOverrideGlobalSetting" runat="server" Text="Override the global parameters" Bind="ServiceRequestType.OverrideGlobalSetting" Rule="OnOverrideGlobalSettingChanged" AutoPostBack="true" />
-	<Welririx:CheckBox id="cbCheckForDuplicateRequest" runat="server" Text="Check for duplicate requests" Bind="ServiceRequestType.CheckDuplicateRequest" />
+	<Welririx:CheckBox id="cbCheckForDuplicateRequest" runat="server" Text="Check for duplicate requests" Bind="ServiceRequestType.CheckDuplicateRequest" Rule="OnOverrideGlobalSettingChanged" AutoPostBack="true" />
 	<Welririx:CheckBox id="cbSameRequestType" runat="server" Text="Same request type" Bind="ServiceRequestType.SameRequestType" />
 	Radius <Welririx:EditBox id="ebSearchRadius" runat="server" Bind="ServiceRequestType.SearchRadius" />
 	Created in the last (min) <Welririx:EditBox id="ebCreatedInTheLastMin" runat="server" Bind="ServiceRequestType.CreatedInLastXMin" />

@@ -16,8 +16,8 @@
 				</Columns>
 			</Welririx:Grid>
 			<Welririx:GroupBox id="gbResolveRequest" runat="server" GroupingText="Resolution">
-				Resolved <Welririx:EditBox id="ebResolvedDateTime" runat="server" Bind="ServiceRequest.ResolvedDateTime" />
-				Resolution code <Welririx:EditBox id="ebResolution" runat="server" Bind="ServiceRequest.Resolution.Code" Required="true" />
+				Resolved <Welririx:EditBox id="ebResolvedDateTime" runat="server" LabelText="Resolved" Bind="ServiceRequest.ResolvedDateTime" />
+				Resolution code <Welririx:EditBox id="ebResolution" runat="server" LabelText="Resolution code" Bind="ServiceRequest.Resolution.Code" Required="true" />
 			</Welririx:GroupBox>
 			<Welririx:Grid id="gdInspectionLog" runat="server" Bind="ServiceRequestLogCollection" KeyColumn="CustomerLogKey" EditRule="EditInspectionLog">
 				<Columns>

@@ -14,8 +14,8 @@
 		<Columns>
 			<Welririx:GridColumn ID="gcNumber" Caption="Request" Bind="ServiceRequest.ServiceRequestNumber" Rule="OnDoubleClickToDoList" />
 			<Welririx:GridColumn ID="gcType" Caption="Type" Bind="ServiceRequest.RequestType.RequestType" />
-			<Welririx:GridColumn ID="gcAddress" Caption="Address" Bind="ServiceRequest.Address.AddressKey" Visible="false" />
 			<Welririx:GridColumn ID="gcStreetNumber" Caption="Number" Bind="ServiceRequest.Address.StreetNumber" />
+			<Welririx:GridColumn ID="gcAddress" Caption="Address" Bind="ServiceRequest.Address.AddressKey" Visible="false" />
 			<Welririx:GridColumn ID="gcStreet" Caption="Street" Bind="ServiceRequest.Address.StreetName" />
 			<Welririx:GridColumn ID="gcPriority" Caption="Priority" Bind="ServiceRequest.Priority.Code" />
 			<Welririx:GridColumn ID="gcInspector" Caption="Inspector" Bind="ServiceRequest.Inspector.EmployeeID" />
