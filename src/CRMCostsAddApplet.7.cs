@@ -557,6 +557,7 @@ namespace Welririx.CRM
 				if (result.IsSuccess)
 				{
 					LoadCurrentUsagesGrid();
+					result = RuleSelectSchedules();
 				}
 			}
 
@@ -626,6 +627,7 @@ namespace Welririx.CRM
 				if (result.IsSuccess)
 				{
 					LoadCurrentUsagesGrid();
+					result = RuleSelectSchedules();
 				}
 			}
 

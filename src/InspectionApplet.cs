@@ -588,6 +588,10 @@ namespace Welririx.CRM
 						// three act on one transaction. Every request in the loop is saved inside
 						// it.
 						result = sr.BeginTransaction(sr.GetHashCode().ToString());
+						// What was entered, kept for the other requests: the primary request's
+						// re-inspection clears it before they are saved.
+						DateTime dtStart = sr.StartDateTime, dtInspected = sr.InspectedDateTime;
+						string sInspector = sr.Inspector.EmployeeID, sResp = sr.Responsibility.Code;
 
 						if(result.IsSuccess)
 						{
@@ -691,6 +695,10 @@ namespace Welririx.CRM
 									bool? bShow = GetControlValueContaining(m_CheckBoxSRReInsp) as bool?;
 									if(bShow.HasValue && bShow.Value)
 									{
+										sReq.StartDateTime = dtStart;
+										sReq.InspectedDateTime = dtInspected;
+										sReq.Inspector.EmployeeID = sInspector;
+										sReq.Responsibility.Code = sResp;
 										result = PopulateDataForReinspection(sReq);
 									}
 									else

@@ -157,9 +157,10 @@ namespace Welririx.CRM
 
 			if ( grdData != null  && grdData.SelectedRows != null && grdData.SelectedRows.Count > 0 )
 			{
-				IServiceRequest serviceRequest;
-
-				serviceRequest = (IServiceRequest)CompList.GetByID( m_ServiceRequestCompID );
+				IServiceRequest serviceRequest = NewComponent( "Welririx.CRM.ServiceRequest", CurrentUser ) as IServiceRequest;
+				serviceRequest.ServiceRequestNumber = (int)grdData.SelectedKey;
+				AddComponent( serviceRequest, m_ServiceRequestCompID );
+				result = serviceRequest.LoadByKey();
 
 				if ( serviceRequest != null )
 				{

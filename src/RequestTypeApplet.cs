@@ -632,8 +632,35 @@ namespace Welririx.CRM
           IDetailPageCollection oDPTS = (IDetailPageCollection)CompList.GetByID(BOUND_DETAILPAGES);
           if (oDPTS != null)
           {
+            IServiceRequestType oType = (IServiceRequestType)CompList.GetByID(m_ServiceRequestType);
+            // Remove returns the page kept, 4 when no other type uses the page, and the page to
+            // delete: the type's links to the page go, and the page too when it is deleted.
+            if (val.Length > 2)
+            {
+              string sPage = (string)(Converter.CastToInt(val[1]) == 4 ? val[2] : val[0]);
+              IServiceRequestTypeDetailPageCollection oLinks = oType.ServiceRequestType;
+              if (oType.RequestTypeKey > 0)
+              {
+                oLinks = (IServiceRequestTypeDetailPageCollection)this.NewComponent("Welririx.CRM.ServiceRequestTypeDetailPageCollection", CurrentUser);
+                oLinks.ServiceRequestType = oType.RequestTypeKey;
+                res = oLinks.Load();
+              }
+              foreach (IServiceRequestTypeDetailPage oLink in new ArrayList(oLinks.Items))
+              {
+                if (oLink.DetailPageKey.ClassName == sPage)
+                {
+                  res += oType.RequestTypeKey > 0 ? oLink.Delete() : oLinks.Remove(oLink);
+                  if (Converter.CastToInt(val[1]) == 4)
+                  {
+                    RemoveDetailPageAccessID(oLink.DetailPageKey);
+                    res += oLink.DetailPageKey.Delete();
+                  }
+                }
+              }
+              oType.DetailPage = "";
+            }
             //get the class name from the detail page poup
-            if (val[0].GetType() == typeof(string))
+            else if (val[0].GetType() == typeof(string))
             {
               oDetailPage.ClassName = (string)val[0];
               // Need to explcitly enter tab page id -- tab page id is not set from the search screen
@@ -651,7 +678,7 @@ namespace Welririx.CRM
             base.UpdateGridStates();
           }
           
-          if (res.IsSuccess)
+          if (res.IsSuccess && val.Length < 3)
           {
             //Note that the service request type detail page has been added just to the 
             // collection and not to the database yet, this will not be saved until the 

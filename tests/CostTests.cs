@@ -514,5 +514,28 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(new[] { "Labor jsmith 100.00" }, Rows(costs));
 			Assert.Equal("100", Total(costs));
 		}
+
+		[Fact]
+		public void AChargedBookingLeavesTheListAndIsNotChargedAgain()
+		{
+			int number = TakenRequest();
+			AppletSession session = m_Database.NewSession();
+			foreach (string unit in new[] { "TRK-101", "TRK-102" })
+			{
+				Welririx.ResourcesManager.Scheduling.VehicleSchedule truck = new Welririx.ResourcesManager.Scheduling.VehicleSchedule { CurrentUser = session.User, UnitID = unit, ScheduledStartDateTime = Day.AddHours(8), ScheduledCompletionDateTime = Day.AddHours(12) };
+				truck.ServiceRequestNumber.PrimaryKey = number;
+				Assert.True(truck.Add().IsSuccess);
+			}
+			VisualApplet only = session.Create("Welririx.CRM.CRMCostsAddApplet");
+			Assert.True(only.Open(number).IsSuccess);
+			ResourceGrids(only, "gridSchedules");
+			Assert.True(only.LoadPage().IsSuccess);
+			((GridState)only.Client.Values["gridSchedules"]).Select(0);
+			Assert.True(only.RunRule("button1", "RuleAddSelectedSchedules").IsSuccess);
+			Assert.Equal(new[] { "VTRK-102" }, ((GridState)only.Client.Values["gridSchedules"]).Data.Rows.Cast<System.Data.DataRow>().Select(r => r["gcOrdinal"]));
+			Assert.True(only.RunRule("button2", "RuleAddAllSchedules").IsSuccess);
+			Assert.Equal(0, ((GridState)only.Client.Values["gridSchedules"]).Data.Rows.Count);
+			Assert.Equal(new[] { "V TRK-101", "V TRK-102" }, Usages(only).Select(u => u.Substring(0, 9)));
+		}
 	}
 }

@@ -393,5 +393,20 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(new object[] { "admin", new DateTime(2027, 5, 4, 14, 0, 0) }, new object[] { Saved(number).Inspector.EmployeeID, Saved(number).ScheduledStartDateTime });
 			Assert.Equal(number.ToString(), Items(assigned, new SummaryCalendarItemCollection(new DateTime(2027, 5, 1), new DateTime(2027, 5, 31)), "admin").Single().Key);
 		}
+
+		[Fact]
+		public void TheDashboardsLinkWorksAsItsFirstCommand()
+		{
+			int[] numbers = Assigned("admin", "admin");
+			GridState grid;
+			MenuCommandCollection commands;
+			VisualApplet list = Dashboard("MyWelririxCheckToDoListApplet", out grid, out commands);
+			Tick(grid, numbers[0]);
+			Run(list, commands, "Link");
+			Assert.Equal("~/LinkSRPopup.aspx?link=", list.ViewPage);
+			list.Client.Values["ebLinkTo"] = numbers[1].ToString();
+			Assert.True(list.RunRule("button1", "OnLinkSR").IsSuccess);
+			Assert.Equal(numbers[1], Saved(numbers[0]).LinkedServiceRequest.ServiceRequestNumber);
+		}
 	}
 }

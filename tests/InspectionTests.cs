@@ -134,14 +134,17 @@ namespace Welririx.CRM.Tests
 			EnterInspection(applet, new DateTime(2027, 2, 3, 9, 0, 0));
 			applet.Client.Values["cbIsSubmitSRReInsp"] = true;
 			Assert.True(applet.RunRule("cbIsSubmitSRReInsp", "OnToggleSubmitSRReInsp").IsSuccess);
+			((IServiceRequest)applet.CompList.GetByID("ServiceRequest")).Responsibility.Code = "WATER";
 			Assert.True(applet.RunRule("button1", "OnFinish").IsSuccess);
 
 			foreach (int number in new[] { first, second })
 			{
 				ServiceRequestInspectionCollection kept = new ServiceRequestInspectionCollection { CurrentUser = applet.CurrentUser, ServiceRequest = number };
 				Assert.True(kept.Load().IsSuccess);
-				Assert.Single(kept.Items);
+				ServiceRequestInspection record = Assert.Single(kept.Items.Cast<ServiceRequestInspection>());
+				Assert.Equal(new object[] { new DateTime(2027, 2, 3, 9, 0, 0), "admin", "WATER" }, new object[] { record.CompleteDateTime, record.Inspector.EmployeeID, record.Responsibility.Code });
 				ServiceRequest request = Load(number);
+				Assert.Equal("WATER", request.Responsibility.Code);
 				Assert.False(request.WasInspected);
 				Assert.Equal(DateTime.MinValue, request.InspectedDateTime);
 			}

@@ -234,5 +234,34 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("Saving the type\r\n\r\nThe code exists.", thrown.Message);
 			Assert.Equal(7, thrown.Res.Code);
 		}
+
+		[Fact]
+		public void TheWizardRemovesTheTypesDetailPage()
+		{
+			VisualApplet applet = OpenTree();
+			Assert.True(AddType(applet, AddCategory(applet, "Root", "Kerbs"), "KERB", "Kerb broken", true).IsSuccess);
+			Assert.True(OnNode(applet, "TYPE_KERB", "OnOpenRequestType").IsSuccess);
+			IServiceRequestType kerb = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
+			foreach (string option in new[] { "1", "4" })
+			{
+				Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
+				VisualApplet wizard = applet.ActiveChild;
+				wizard.Client.Values["rbaCreateDetailPageOption"] = option;
+				Assert.True(wizard.RunRule("btnNext", "OnNext").IsSuccess);
+				if (option == "1")
+				{
+					wizard.ActiveChild.Client.Values["ebValue"] = "KerbDetail";
+					Assert.True(wizard.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+				}
+				Assert.Null(applet.ActiveChild);
+			}
+			Assert.Equal("", kerb.DetailPage);
+			ServiceRequestTypeDetailPageCollection links = new ServiceRequestTypeDetailPageCollection { CurrentUser = applet.CurrentUser, ServiceRequestType = kerb.RequestTypeKey };
+			links.Load();
+			Assert.Empty(links.Items);
+			DetailPageCollection pages = new DetailPageCollection { CurrentUser = applet.CurrentUser };
+			pages.Load();
+			Assert.DoesNotContain(pages.Items.Cast<DetailPage>(), page => page.ClassName == "CRM/KerbDetail.ascx");
+		}
 	}
 }
