@@ -234,5 +234,29 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("Saving the type\r\n\r\nThe code exists.", thrown.Message);
 			Assert.Equal(7, thrown.Res.Code);
 		}
+
+		[Fact]
+		public void ADetailPageMadeBeforeANewTypeIsSavedIsLinkedToIt()
+		{
+			VisualApplet applet = OpenTree();
+			string parks = AddCategory(applet, "Root", "Parks");
+			Assert.True(OnNode(applet, parks, "OnCreateRequestType").IsSuccess);
+			IServiceRequestType bench = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
+			bench.RequestType = "BENCH";
+			bench.RequestDescription = "Broken bench";
+			bench.ValidOnWeekday = true;
+			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
+			VisualApplet wizard = applet.ActiveChild;
+			wizard.Client.Values["rbaCreateDetailPageOption"] = "1";
+			Assert.True(wizard.RunRule("btnNext", "OnNext").IsSuccess);
+			wizard.ActiveChild.Client.Values["ebValue"] = "BenchDetail";
+			Assert.True(wizard.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.True(applet.RunRule("button1", "OnSaveRequestType").IsSuccess);
+
+			Assert.True(bench.RequestTypeKey > 1);
+			ServiceRequestTypeDetailPageCollection links = new ServiceRequestTypeDetailPageCollection { CurrentUser = applet.CurrentUser, ServiceRequestType = bench.RequestTypeKey };
+			Assert.True(links.Load().IsSuccess);
+			Assert.Equal("CRM/BenchDetail.ascx", links[0].DetailPageKey.ClassName);
+		}
 	}
 }

@@ -262,9 +262,10 @@ namespace Welririx.CRM
 			return LoadWhere("ServiceRequestTypeDetailPage.ServiceRequestType", ServiceRequestType);
 		}
 
+		/// <summary>Adds the link to the collection (the collection's own Add of its item).</summary>
 		public Result Add(IServiceRequestTypeDetailPage link)
 		{
-			return Add((ServiceRequestTypeDetailPage)link);
+			return base.Add((ServiceRequestTypeDetailPage)link);
 		}
 	}
 	#endregion
