@@ -162,5 +162,32 @@ namespace Welririx.CRM.Tests
 			Assert.True(search.RunRule("button1", "AssociateCase").IsSuccess);
 			Assert.Equal("This Service Request Type does not Allow cases.", search.Client.Messages.Last());
 		}
+
+		[Fact]
+		public void ADeletedRequestsNumberAndRowsDoNotComeBack()
+		{
+			SearchApplet search = OpenSearch(m_Database);
+			NewRequest(search, "GONE");
+			VisualApplet call = TakeACallTests.StartCall(m_Database, "Gone", 2, "GONE");
+			Assert.True(call.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			TakeACallTests.SubmitFromAdditionalInfo(call);
+			int deleted = TakeACallTests.Request(call).ServiceRequestNumber;
+			search.Client.Values["SearchEdit_ebSRNum"] = deleted.ToString();
+			Assert.True(search.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			GridState grid = (GridState)search.Client.Values["gdSearch"];
+			grid.SelectedRows.Add(grid.Row(0));
+			Assert.True(search.RunRule("btnDelete", "OnDeleteServiceRequest").IsSuccess);
+			Assert.True(search.Client.Answer("Yes").IsSuccess);
+			Assert.True(new CustomerCallCollection { CurrentUser = search.CurrentUser, ServiceRequest = deleted }.Load().IsNoDataFound);
+
+			call = TakeACallTests.StartCall(m_Database, "Next", 2, "GONE");
+			Assert.True(call.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			TakeACallTests.SubmitFromAdditionalInfo(call);
+			int number = TakeACallTests.Request(call).ServiceRequestNumber;
+			Assert.True(number > deleted);
+			CustomerCallCollection calls = new CustomerCallCollection { CurrentUser = search.CurrentUser, ServiceRequest = number };
+			Assert.True(calls.Load().IsSuccess);
+			Assert.Equal(1, calls.Count);
+		}
 	}
 }

@@ -205,5 +205,27 @@ namespace Welririx.CRM.Tests
 			Assert.True(viewer.ActiveChild.RunRule("button1", "OnLinkSR").IsSuccess);
 			Assert.Equal("7", back[0]);
 		}
+
+		[Fact]
+		public void ATypedAccountIsSavedAsItsAccountAndAnUnknownOneIsRefused()
+		{
+			string code = NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "BILL", false).RequestType;
+			VisualApplet applet = StartCall(m_Database, "Hill", 2, code);
+			Request(applet).Account.Number = "NO-SUCH";
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			Assert.True(applet.RunRule("btnAddInfoNext", "ProcessServiceRequestStep6").IsSuccess);
+			Assert.True(applet.LoadPage().IsSuccess);
+			applet.RunRule("btnSubmit", "ProcessServiceRequestStep7");
+			Assert.Equal("Failed to create a new service request due to invalid account.", applet.Client.Messages.Last());
+			Assert.Equal(0, Request(applet).ServiceRequestNumber);
+
+			applet = StartCall(m_Database, "Hill", 2, code);
+			Request(applet).Account.Number = "A-1001";
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			SubmitFromAdditionalInfo(applet);
+			ServiceRequest saved = new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = Request(applet).ServiceRequestNumber };
+			Assert.True(saved.LoadByKey().IsSuccess);
+			Assert.Equal(2, saved.Account.AccountKey);
+		}
 	}
 }

@@ -293,6 +293,28 @@ namespace Welririx.CRM
 			return result;
 		}
 
+		/// <summary>Deletes the request with the rows of its own that other tables keep: its calls,
+		/// log entries, inspections, attachment and incident links, costs and bookings.</summary>
+		public override Result Delete()
+		{
+			Dictionary<string, object> oParameters = new Dictionary<string, object>();
+			oParameters["@servno"] = ServiceRequestNumber;
+			Result res = Run(delegate
+			{
+				foreach (string sTable in new string[] { "CUSTCALL", "SRLOG", "SRINSP", "SRATTACH", "INCSERVREQ", "LABORCOST", "CONTRACTORCOST", "FLEETCOST",
+					"PLANTCOST", "VEHICLECOST", "TOOLCOST", "EXTRAITEMCOST", "MATERIALCOST", "EMPSCHED", "FEQSCHED", "PEQSCHED", "VEHSCHED" })
+				{
+					Provider.Scalar("DELETE FROM " + sTable + " WHERE SERVNO = @servno", oParameters);
+				}
+				return Result.Success;
+			});
+			if (res.IsSuccess)
+			{
+				res = base.Delete();
+			}
+			return res;
+		}
+
 		/// <summary>Drops the agency's detail page values; the stand-in keeps none.</summary>
 		public Result ClearAgencyChildren()
 		{
@@ -382,10 +404,24 @@ namespace Welririx.CRM
 		}
 
 		/// <summary>Saves the request (a new one when its number is 0) and its call, in one
-		/// transaction. The outputs a type makes (work orders, cases, inspections, charges) belong
-		/// to licensed modules, so no associated items are made here.</summary>
+		/// transaction. An account typed in by its number is saved as that account; an unknown
+		/// number saves nothing (1053000, the invalid account). The outputs a type makes (work
+		/// orders, cases, inspections, charges) belong to licensed modules, so no associated items
+		/// are made here.</summary>
 		public Result SaveSubmittedRequestAndCustCall(ICustomerCall call, ref List<AssociatedItems> items)
 		{
+			// The account number typed on the request page is turned into its account's key
+			string sAccountNumber = Account.Number.Trim();
+			if (sAccountNumber != "")
+			{
+				Account oAccount = new Account { CurrentUser = CurrentUser, Number = sAccountNumber };
+				Result res = oAccount.LoadByID();
+				if (!res.IsSuccess || !oAccount.IsLoaded)
+				{
+					return new Result(1053000, ResultSeverity.Error, "The account " + sAccountNumber + " does not exist.");
+				}
+				Account.AccountKey = oAccount.AccountKey;
+			}
 			Result result = BeginTransaction("SaveSubmittedRequest");
 			if (!result.IsSuccess)
 				return result;

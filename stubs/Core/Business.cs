@@ -133,14 +133,15 @@ namespace Welririx.Core.Business
 		}
 
 		/// <summary>Inserts the component. An integer key of 0 gets the next key, never below 2:
-		/// keys of 1 and below mean "none".</summary>
+		/// keys of 1 and below mean "none". A table whose key is AUTOINCREMENT (its sequence in
+		/// sqlite_sequence) never gives a deleted row's key again.</summary>
 		public virtual Result Add()
 		{
 			return Run(delegate
 			{
 				ComponentMap map = Map.Checked();
 				if (ColumnMap.IsEmptyKey(map.Key.Read(this)) && map.Key.Property.PropertyType == typeof(int))
-					map.Key.Property.SetValue(this, Convert.ToInt32(Provider.Scalar("SELECT IFNULL(MAX(" + map.Key.Column + "), 1) + 1 FROM " + map.Table, null)), null);
+					map.Key.Property.SetValue(this, Convert.ToInt32(Provider.Scalar("SELECT MAX(IFNULL(MAX(" + map.Key.Column + "), 1), IFNULL((SELECT seq FROM sqlite_sequence WHERE name = '" + map.Table + "'), 1)) + 1 FROM " + map.Table, null)), null);
 				List<string> columns = new List<string>();
 				Dictionary<string, object> parameters = new Dictionary<string, object>();
 				foreach (ColumnMap column in map.Columns)
