@@ -514,5 +514,74 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(new[] { "Labor jsmith 100.00" }, Rows(costs));
 			Assert.Equal("100", Total(costs));
 		}
+
+		[Fact]
+		public void AMaterialIsCostedUnderThePartIssued()
+		{
+			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
+			VisualApplet add = MaterialsWindow(costs, "Auto Record");
+			Issue(add, "MAIN", "A1", "P-100", 1);
+			Add(add);
+			Issue(add, "MAIN", "B2", "P-200", 2);
+			Add(add);
+			System.Data.DataTable issues = ((GridState)add.Client.Values["gridMaterialsUsage"]).Data;
+			Assert.Equal("MAIN B2 P-200 2", string.Join(" ", issues.Rows[1].ItemArray.Skip(2).Take(4)));
+			for (int returned = 0; returned < 2; returned++)
+			{
+				((GridState)add.Client.Values["gridMaterialsUsage"]).DeletedKeys.Clear();
+				MarkLastMaterial(add);
+				Assert.True(add.RunRule("gridMaterialsUsage", "DeleteMaterialUsageAutoRecord").IsSuccess);
+				Assert.True(add.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			}
+			StockInformation stock = new StockInformation { CurrentUser = add.CurrentUser, StockInformationKey = 3 };
+			Assert.True(stock.LoadByKey().IsSuccess);
+			Assert.Equal(5, stock.QuantityOnHand);
+		}
+
+		[Fact]
+		public void LabourWithNoRateTypedIsCostedAtTheRateOfItsEmployeeOrJobClass()
+		{
+			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
+			VisualApplet add = AddWindow(costs, "Labor");
+			ResourceGrids(add, "gridUsageGroups");
+			add.Client.Values["ddbUsageGroup"] = "2";
+			Choose(add, "UsageGroup");
+			((GridState)add.Client.Values["gridUsageGroups"]).Select(0);
+			add.Client.Values["ebUsage"] = "2";
+			Charge(add, 0);
+			Add(add);
+			Assert.Equal(new[] { "L jsmith 64.00" }, Usages(add));
+
+			Choose(add, "LaborJobClass");
+			ILaborInspectionCost labor = Form<ILaborInspectionCost>(add, "LaborInspectionCost");
+			labor.Employee.EmployeeID = "";
+			labor.JobClassification.Code = "LABORER";
+			labor.HoursWorked = 4;
+			Charge(add, 0);
+			Add(add);
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			Assert.Equal(new[] { "Labor jsmith 64.00", "Job Class LABORER 100.00" }, Rows(costs));
+		}
+
+		[Fact]
+		public void LabourChargedOverSeveralDaysIsSplitByDayAndAddsUpToTheHoursEntered()
+		{
+			int number = TakenRequest();
+			VisualApplet costs = Summary(m_Database.NewSession(), number);
+			VisualApplet add = AddWindow(costs, "Labor");
+			ILaborInspectionCost labor = Form<ILaborInspectionCost>(add, "LaborInspectionCost");
+			labor.Employee.EmployeeID = "jsmith";
+			labor.HoursWorked = 2;
+			Charge(add, 35).ChargeDateTimeEnd = Day.AddDays(2);
+			Add(add);
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			Assert.Equal(new[] { "Labor jsmith 23.45", "Labor jsmith 23.45", "Labor jsmith 23.10" }, Rows(costs));
+			Assert.Equal("70", Total(costs));
+			LaborInspectionCostCollection saved = new LaborInspectionCostCollection { CurrentUser = add.CurrentUser, ServiceRequest = number };
+			Assert.True(saved.Load().IsSuccess);
+			Assert.Equal(0.67, saved[0].QuantityUsed);
+			Assert.Equal(Day.AddDays(2), saved[2].ChargeDateTimeStart);
+			Assert.Equal(Day.AddDays(3).AddSeconds(-1), saved[2].ChargeDateTimeEnd);
+		}
 	}
 }

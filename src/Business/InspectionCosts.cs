@@ -118,8 +118,8 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>Labour: hours of an employee, or of a job class when no employee is named, at a
-	/// pay type's rate.</summary>
+	/// <summary>Labour: hours of an employee, or of a job class when no employee is named, at the
+	/// rate typed or else at the rate of its pay type, employee or job class.</summary>
 	public interface ILaborInspectionCost : IInspectionCost
 	{
 		IEmployee Employee { get; }
@@ -148,6 +148,41 @@ namespace Welririx.CRM
 		public Result CalculateHoursWorked(double hoursWorked, double days, double percentageHours, ref double hours)
 		{
 			return ResourceUsageUtils.CalculateUsagePercentage(hoursWorked, days, percentageHours, ref hours);
+		}
+
+		/// <summary>A cost with no rate typed is costed at the rate of its pay type, else of its
+		/// employee, else of its job class.</summary>
+		public override Result Add()
+		{
+			if (Rate == 0)
+			{
+				Rate = ReadRate();
+			}
+			return base.Add();
+		}
+
+		/// <summary>The rate of the cost's pay type, else of its employee, else of its job class;
+		/// 0 when none of them has one.</summary>
+		decimal ReadRate()
+		{
+			decimal dRate = 0;
+			if (!string.IsNullOrEmpty(m_PayType.Code))
+			{
+				m_PayType.CurrentUser = CurrentUser;
+				dRate = m_PayType.Rate;
+			}
+			if (dRate == 0 && !string.IsNullOrEmpty(m_Employee.EmployeeID))
+			{
+				m_Employee.CurrentUser = CurrentUser;
+				m_Employee.LoadByID();
+				dRate = m_Employee.Rate;
+			}
+			if (dRate == 0 && !string.IsNullOrEmpty(m_JobClass.Code))
+			{
+				m_JobClass.CurrentUser = CurrentUser;
+				dRate = m_JobClass.Rate;
+			}
+			return dRate;
 		}
 	}
 
@@ -301,12 +336,12 @@ namespace Welririx.CRM
 		public IReceiptTransaction DirectShipmentTransaction { get { return m_Receipt; } }
 		public DateTime ChargeDateTime { get { return ChargeDateTimeStart; } set { ChargeDateTimeStart = value; } }
 
-		/// <summary>Each add is a new row: the window adds the one material component it holds. A part
-		/// known by its number only is saved as that part.</summary>
+		/// <summary>Each add is a new row: the window adds the one material component it holds. The
+		/// cost is saved under the part whose number is set, whatever part the component held before.</summary>
 		public override Result Add()
 		{
 			CostKey = 0;
-			if (m_Part.PartKey <= 1 && m_Part.PartNumber != "")
+			if (m_Part.PartNumber != "")
 			{
 				m_Part.CurrentUser = CurrentUser;
 				m_Part.LoadByID();
@@ -320,7 +355,11 @@ namespace Welririx.CRM
 			Result result = issues.Load();
 			Rate = m_Stock.AverageCost;
 			foreach (IssueTransaction issue in issues)
+			{
+				// The cost is costed against the issue whose unit cost it takes, and keeps its number
 				Rate = issue.UnitCost;
+				m_Issue.TransactionNumber = issue.TransactionNumber;
+			}
 			return result.IsSuccess ? Result.Success : result;
 		}
 	}

@@ -63,12 +63,8 @@ namespace Welririx.Resources
 	}
 
 	[Table("JOBCLASS")]
-	public class JobClassification : Component, IJobClassification
+	public class JobClassification : RatedCode, IJobClassification
 	{
-		[Column("CODE", Key = true)]
-		public string Code { get; set; }
-		[Column("DESCRIPTION")]
-		public string Description { get; set; }
 	}
 
 	public interface IPayType : IComponent
@@ -77,12 +73,8 @@ namespace Welririx.Resources
 	}
 
 	[Table("PAYTYPE")]
-	public class PayType : Component, IPayType
+	public class PayType : RatedCode, IPayType
 	{
-		[Column("CODE", Key = true)]
-		public string Code { get; set; }
-		[Column("DESCRIPTION")]
-		public string Description { get; set; }
 	}
 
 	public interface ITool : IComponent

@@ -35,6 +35,9 @@ namespace Welririx.Resources
 		public bool IsInspector { get; set; }
 		[Column("EXPDATE")]
 		public System.DateTime ExpireDate { get; set; }
+		/// <summary>The employee's hourly rate.</summary>
+		[Column("RATE")]
+		public decimal Rate { get; set; }
 		public string Name { get { return (FirstName + " " + LastName).Trim(); } }
 		public IContact Contact { get { return new Contact { FirstName = FirstName, LastName = LastName }; } }
 

@@ -40,33 +40,45 @@ namespace Welririx.WorkManagement
 		/// <summary>Spreads the usage over the days from the charge date to the charge end date, a
 		/// record a day. A day's slice runs over the daily window from the charge time to the charge
 		/// end time (past midnight when it ends before it starts); with no window, from the charge
-		/// start to the end of the day, and on the last day to the charge end. One day takes the
-		/// whole usage; several days share it evenly.</summary>
+		/// start to the end of the day, and on the last day to the charge end (the whole day when it
+		/// has no time). One day takes the whole usage; several days share it by the hours of their
+		/// slices, each share rounded to two decimals and the last day taking what is left.</summary>
 		public static Result ResourceUsageDateAndTimeCosting(DateTime chargeDate, DateTime chargeDateEnd, DateTime chargeTime, DateTime chargeTimeEnd, ResourceUsageParams usage, AddUsageRecord add, User user)
 		{
 			DateTime first = chargeDate.Date;
 			DateTime last = chargeDateEnd == DateTime.MinValue ? first : chargeDateEnd.Date;
 			int days = Math.Max(1, (last - first).Days + 1);
 			bool window = chargeTime.TimeOfDay.Ticks != 0 || (chargeTimeEnd.TimeOfDay.Ticks != 0 && chargeTimeEnd.TimeOfDay < new TimeSpan(23, 59, 59));
-			Result result = Result.Success;
-			for (int i = 0; i < days && result.IsSuccess; i++)
+			DateTime[] starts = new DateTime[days];
+			DateTime[] ends = new DateTime[days];
+			double hours = 0;
+			for (int i = 0; i < days; i++)
 			{
 				DateTime day = first.AddDays(i);
-				DateTime start = window ? day + chargeTime.TimeOfDay : (i == 0 ? chargeDate : day);
-				DateTime end = window ? day + chargeTimeEnd.TimeOfDay : (i == days - 1 && chargeDateEnd != DateTime.MinValue ? chargeDateEnd : day.AddDays(1).AddSeconds(-1));
-				if (window && end <= start)
-					end = end.AddDays(1);
-				result += add(start, end, days > 1 ? days : 0, 1.0, usage);
+				starts[i] = window ? day + chargeTime.TimeOfDay : (i == 0 ? chargeDate : day);
+				ends[i] = window ? day + chargeTimeEnd.TimeOfDay : (i == days - 1 && chargeDateEnd.TimeOfDay.Ticks != 0 ? chargeDateEnd : day.AddDays(1));
+				if (window && ends[i] <= starts[i])
+					ends[i] = ends[i].AddDays(1);
+				hours += Math.Max(0, (ends[i] - starts[i]).TotalHours);
+			}
+			Result result = Result.Success;
+			double given = 0;
+			for (int i = 0; i < days && result.IsSuccess; i++)
+			{
+				double share = hours > 0 ? Math.Max(0, (ends[i] - starts[i]).TotalHours) / hours : 1.0 / days;
+				double slice = i == days - 1 ? usage.Usage - given : Math.Round(usage.Usage * share, 2);
+				given += slice;
+				// The record of a slice that runs to midnight ends a second before it.
+				DateTime end = !window && ends[i].TimeOfDay.Ticks == 0 ? ends[i].AddSeconds(-1) : ends[i];
+				result += add(starts[i], end, days > 1 ? days : 0, usage.Usage != 0 ? slice / usage.Usage * days : share * days, usage);
 			}
 			return result;
 		}
 
 		/// <summary>The share of a usage spread over days that one slice takes: the usage a day
-		/// times the slice's share of the day.</summary>
+		/// times the slice's share of the day (the days times the slice's share of the whole usage).</summary>
 		public static Result CalculateUsagePercentage(double usage, double days, double percentageHours, ref double sliceUsage)
 		{
-			if (days <= 0)
-				return new Result(1, ResultSeverity.Error, "A usage is spread over one day or more.");
 			sliceUsage = Math.Round(usage / days * percentageHours, 2);
 			return Result.Success;
 		}
