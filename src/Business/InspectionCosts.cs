@@ -53,12 +53,21 @@ namespace Welririx.CRM
 		public string Comments { get; set; }
 		/// <summary>No budget number (null) is kept as none.</summary>
 		[Column("SRCBUDGET")]
-		public IBudgetNumber SourceBudgetKey { get { return m_Source ?? (m_Source = new BudgetNumber()); } set { m_Source = value as BudgetNumber; } }
+		public IBudgetNumber SourceBudgetKey
+		{
+			get { return m_Source ?? (m_Source = new BudgetNumber()); }
+			set { m_Source = value as BudgetNumber; }
+		}
 		[Column("DESTBUDGET")]
-		public IBudgetNumber DestinationBudgetKey { get { return m_Destination ?? (m_Destination = new BudgetNumber()); } set { m_Destination = value as BudgetNumber; } }
+		public IBudgetNumber DestinationBudgetKey
+		{
+			get { return m_Destination ?? (m_Destination = new BudgetNumber()); }
+			set { m_Destination = value as BudgetNumber; }
+		}
 
 		public Result CopyFrom(IInspectionCost source)
 		{
+			// every column but the key, sub-components shared
 			CopyColumns((Component)source);
 			return Result.Success;
 		}
@@ -70,6 +79,7 @@ namespace Welririx.CRM
 			return base.Add();
 		}
 
+		/// <summary>A cost is saved again with its total worked out afresh.</summary>
 		public override Result Update()
 		{
 			TotalCost = Rate * (decimal)QuantityUsed;
@@ -91,14 +101,15 @@ namespace Welririx.CRM
 	{
 		public Result FindByKey(int key, ref IComponent found, ref int index)
 		{
-			Component item;
-			Result result = FindByKey(key, out item, out index);
-			found = item;
-			return result;
+			Component oFound;
+			Result res = FindByKey(key, out oFound, out index);
+			found = oFound;
+			return res;
 		}
 
 		public Result FindByKey(int key, out Component found, out int index)
 		{
+			// the first loaded cost of that key, and its place in the collection
 			for (index = 0; index < Count; index++)
 			{
 				if (this[index].CostKey == key)
@@ -113,8 +124,8 @@ namespace Welririx.CRM
 
 		public Result FindByKey(int key, out Component found)
 		{
-			int index;
-			return FindByKey(key, out found, out index);
+			int nIndex;
+			return FindByKey(key, out found, out nIndex);
 		}
 	}
 
@@ -138,15 +149,29 @@ namespace Welririx.CRM
 		readonly PayType m_PayType = new PayType();
 
 		[Column("EMPID")]
-		public IEmployee Employee { get { return m_Employee; } }
+		public IEmployee Employee
+		{
+			get { return m_Employee; }
+		}
 		[Column("JOBCLASS")]
-		public IJobClassification JobClassification { get { return m_JobClass; } }
+		public IJobClassification JobClassification
+		{
+			get { return m_JobClass; }
+		}
 		[Column("PAYTYPE")]
-		public IPayType PayType { get { return m_PayType; } }
-		public double HoursWorked { get { return QuantityUsed; } set { QuantityUsed = value; } }
+		public IPayType PayType
+		{
+			get { return m_PayType; }
+		}
+		public double HoursWorked
+		{
+			get { return QuantityUsed; }
+			set { QuantityUsed = value; }
+		}
 
 		public Result CalculateHoursWorked(double hoursWorked, double days, double percentageHours, ref double hours)
 		{
+			// the slice's share, as every usage spread over days is worked out
 			return ResourceUsageUtils.CalculateUsagePercentage(hoursWorked, days, percentageHours, ref hours);
 		}
 
@@ -207,15 +232,35 @@ namespace Welririx.CRM
 		readonly ServiceContractRate m_Rate = new ServiceContractRate();
 
 		[Column("IDKEY")]
-		public IContactIdentity ContractorContact { get { return m_Contractor; } }
+		public IContactIdentity ContractorContact
+		{
+			get { return m_Contractor; }
+		}
 		[Column("CONTRACTKEY")]
-		public IServiceContract Contract { get { return m_Contract; } }
+		public IServiceContract Contract
+		{
+			get { return m_Contract; }
+		}
 		[Column("LINEITEMKEY")]
-		public IServiceContractLineItem ContractLineItem { get { return m_LineItem; } }
+		public IServiceContractLineItem ContractLineItem
+		{
+			get { return m_LineItem; }
+		}
 		[Column("RATEKEY")]
-		public IServiceContractRate ContractRate { get { return m_Rate; } }
-		public double HoursWorked { get { return QuantityUsed; } set { QuantityUsed = value; } }
-		public decimal ChargeRate { get { return Rate; } set { Rate = value; } }
+		public IServiceContractRate ContractRate
+		{
+			get { return m_Rate; }
+		}
+		public double HoursWorked
+		{
+			get { return QuantityUsed; }
+			set { QuantityUsed = value; }
+		}
+		public decimal ChargeRate
+		{
+			get { return Rate; }
+			set { Rate = value; }
+		}
 	}
 
 	/// <summary>Equipment used by the hour: a unit, or only its type when no unit is named (unit
@@ -248,9 +293,15 @@ namespace Welririx.CRM
 		readonly Employee m_Operator = new Employee();
 
 		[Column("ASSETKEY")]
-		public IAssetBase EquipmentUnit { get { return m_Unit; } }
+		public IAssetBase EquipmentUnit
+		{
+			get { return m_Unit; }
+		}
 		[Column("OPERATOR")]
-		public IEmployee Operator { get { return m_Operator; } }
+		public IEmployee Operator
+		{
+			get { return m_Operator; }
+		}
 	}
 
 	[Table("FLEETCOST")]
@@ -258,7 +309,10 @@ namespace Welririx.CRM
 	{
 		readonly FleetEquipmentType m_Type = new FleetEquipmentType();
 		[Column("UNITTYPE")]
-		public IFleetEquipmentType EquipmentType { get { return m_Type; } }
+		public IFleetEquipmentType EquipmentType
+		{
+			get { return m_Type; }
+		}
 	}
 
 	[Table("PLANTCOST")]
@@ -266,16 +320,25 @@ namespace Welririx.CRM
 	{
 		readonly PlantEquipmentType m_Type = new PlantEquipmentType();
 		[Column("UNITTYPE")]
-		public IPlantEquipmentType EquipmentType { get { return m_Type; } }
+		public IPlantEquipmentType EquipmentType
+		{
+			get { return m_Type; }
+		}
 	}
 
 	[Table("VEHICLECOST")]
 	public class VehicleInspectionCost : UnitInspectionCost, IVehicleInspectionCost
 	{
 		readonly VehicleType m_Type = new VehicleType();
-		public IAssetBase Vehicle { get { return EquipmentUnit; } }
+		public IAssetBase Vehicle
+		{
+			get { return EquipmentUnit; }
+		}
 		[Column("UNITTYPE")]
-		public IVehicleType VehicleType { get { return m_Type; } }
+		public IVehicleType VehicleType
+		{
+			get { return m_Type; }
+		}
 	}
 
 	public interface IToolInspectionCost : IInspectionCost
@@ -288,7 +351,10 @@ namespace Welririx.CRM
 	{
 		readonly Tool m_Tool = new Tool();
 		[Column("TOOL")]
-		public ITool Tool { get { return m_Tool; } }
+		public ITool Tool
+		{
+			get { return m_Tool; }
+		}
 	}
 
 	public interface IExtraItemInspectionCost : IInspectionCost
@@ -301,7 +367,10 @@ namespace Welririx.CRM
 	{
 		readonly ExtraItem m_Item = new ExtraItem();
 		[Column("EXTRAITEM")]
-		public IExtraItem ExtraItem { get { return m_Item; } }
+		public IExtraItem ExtraItem
+		{
+			get { return m_Item; }
+		}
 	}
 
 	/// <summary>A part used on a request: from stock (its stock record and the issue that took it
@@ -327,14 +396,30 @@ namespace Welririx.CRM
 		readonly ReceiptTransaction m_Receipt = new ReceiptTransaction();
 
 		[Column("PARTKEY")]
-		public IPartCatalog Part { get { return m_Part; } }
+		public IPartCatalog Part
+		{
+			get { return m_Part; }
+		}
 		[Column("STOCKKEY")]
-		public IStockInformation StockInformation { get { return m_Stock; } }
+		public IStockInformation StockInformation
+		{
+			get { return m_Stock; }
+		}
 		[Column("TRANSNO")]
-		public IIssueTransaction TransactionNumber { get { return m_Issue; } }
+		public IIssueTransaction TransactionNumber
+		{
+			get { return m_Issue; }
+		}
 		[Column("SHIPNO")]
-		public IReceiptTransaction DirectShipmentTransaction { get { return m_Receipt; } }
-		public DateTime ChargeDateTime { get { return ChargeDateTimeStart; } set { ChargeDateTimeStart = value; } }
+		public IReceiptTransaction DirectShipmentTransaction
+		{
+			get { return m_Receipt; }
+		}
+		public DateTime ChargeDateTime
+		{
+			get { return ChargeDateTimeStart; }
+			set { ChargeDateTimeStart = value; }
+		}
 
 		/// <summary>Each add is a new row: the window adds the one material component it holds. The
 		/// cost is saved under the part whose number is set, whatever part the component held before.</summary>
@@ -351,26 +436,46 @@ namespace Welririx.CRM
 
 		public Result SetRateForCheckIssues()
 		{
-			IssueTransactionCollection issues = new IssueTransactionCollection { CurrentUser = CurrentUser, StockInformation = m_Stock.StockInformationKey, ServiceRequestNumber = ServiceRequest.ServiceRequestNumber };
-			Result result = issues.Load();
+			IssueTransactionCollection oIssues = new IssueTransactionCollection { CurrentUser = CurrentUser, StockInformation = m_Stock.StockInformationKey, ServiceRequestNumber = ServiceRequest.ServiceRequestNumber };
+			Result res = oIssues.Load();
+			// with no issue, the stock's average cost
 			Rate = m_Stock.AverageCost;
-			foreach (IssueTransaction issue in issues)
+			foreach (IssueTransaction oIssue in oIssues)
 			{
 				// The cost is costed against the issue whose unit cost it takes, and keeps its number
-				Rate = issue.UnitCost;
-				m_Issue.TransactionNumber = issue.TransactionNumber;
+				Rate = oIssue.UnitCost;
+				m_Issue.TransactionNumber = oIssue.TransactionNumber;
 			}
-			return result.IsSuccess ? Result.Success : result;
+			if (res.IsSuccess)
+			{
+				// no issue found is no failure
+				return Result.Success;
+			}
+			return res;
 		}
 	}
 
-	public interface ILaborInspectionCostCollection : IInspectionCostCollection { }
-	public interface IContractorInspectionCostCollection : IInspectionCostCollection { }
-	public interface IFleetEquipmentInspectionCostCollection : IInspectionCostCollection { }
-	public interface IPlantEquipmentInspectionCostCollection : IInspectionCostCollection { }
-	public interface IVehicleInspectionCostCollection : IInspectionCostCollection { }
-	public interface IToolInspectionCostCollection : IInspectionCostCollection { }
-	public interface IExtraItemInspectionCostCollection : IInspectionCostCollection { }
+	public interface ILaborInspectionCostCollection : IInspectionCostCollection
+	{
+	}
+	public interface IContractorInspectionCostCollection : IInspectionCostCollection
+	{
+	}
+	public interface IFleetEquipmentInspectionCostCollection : IInspectionCostCollection
+	{
+	}
+	public interface IPlantEquipmentInspectionCostCollection : IInspectionCostCollection
+	{
+	}
+	public interface IVehicleInspectionCostCollection : IInspectionCostCollection
+	{
+	}
+	public interface IToolInspectionCostCollection : IInspectionCostCollection
+	{
+	}
+	public interface IExtraItemInspectionCostCollection : IInspectionCostCollection
+	{
+	}
 
 	public interface IMaterialInspectionCostCollection : IInspectionCostCollection
 	{
@@ -381,13 +486,27 @@ namespace Welririx.CRM
 		int Part { get; set; }
 	}
 
-	public class LaborInspectionCostCollection : InspectionCostCollection<LaborInspectionCost>, ILaborInspectionCostCollection { }
-	public class ContractorInspectionCostCollection : InspectionCostCollection<ContractorInspectionCost>, IContractorInspectionCostCollection { }
-	public class FleetEquipmentInspectionCostCollection : InspectionCostCollection<FleetEquipmentInspectionCost>, IFleetEquipmentInspectionCostCollection { }
-	public class PlantEquipmentInspectionCostCollection : InspectionCostCollection<PlantEquipmentInspectionCost>, IPlantEquipmentInspectionCostCollection { }
-	public class VehicleInspectionCostCollection : InspectionCostCollection<VehicleInspectionCost>, IVehicleInspectionCostCollection { }
-	public class ToolInspectionCostCollection : InspectionCostCollection<ToolInspectionCost>, IToolInspectionCostCollection { }
-	public class ExtraItemInspectionCostCollection : InspectionCostCollection<ExtraItemInspectionCost>, IExtraItemInspectionCostCollection { }
+	public class LaborInspectionCostCollection : InspectionCostCollection<LaborInspectionCost>, ILaborInspectionCostCollection
+	{
+	}
+	public class ContractorInspectionCostCollection : InspectionCostCollection<ContractorInspectionCost>, IContractorInspectionCostCollection
+	{
+	}
+	public class FleetEquipmentInspectionCostCollection : InspectionCostCollection<FleetEquipmentInspectionCost>, IFleetEquipmentInspectionCostCollection
+	{
+	}
+	public class PlantEquipmentInspectionCostCollection : InspectionCostCollection<PlantEquipmentInspectionCost>, IPlantEquipmentInspectionCostCollection
+	{
+	}
+	public class VehicleInspectionCostCollection : InspectionCostCollection<VehicleInspectionCost>, IVehicleInspectionCostCollection
+	{
+	}
+	public class ToolInspectionCostCollection : InspectionCostCollection<ToolInspectionCost>, IToolInspectionCostCollection
+	{
+	}
+	public class ExtraItemInspectionCostCollection : InspectionCostCollection<ExtraItemInspectionCost>, IExtraItemInspectionCostCollection
+	{
+	}
 
 	public class MaterialInspectionCostCollection : InspectionCostCollection<MaterialInspectionCost>, IMaterialInspectionCostCollection
 	{
@@ -397,16 +516,25 @@ namespace Welririx.CRM
 
 		public override Result Load()
 		{
-			DBOperativeCollection criteria = new DBOperativeCollection();
+			// each key that is set narrows the costs found
+			DBOperativeCollection oCriteria = new DBOperativeCollection();
 			if (ServiceRequest != 0)
-				criteria.Add(new IDOperativeByCommonID("CRM", "MaterialInspectionCost.ServiceRequest", ComparisonOperator.Equal, ServiceRequest));
+			{
+				oCriteria.Add(new IDOperativeByCommonID("CRM", "MaterialInspectionCost.ServiceRequest", ComparisonOperator.Equal, ServiceRequest));
+			}
 			if (StockInformation > 0)
-				criteria.Add(new IDOperativeByCommonID("CRM", "MaterialInspectionCost.StockInformation", ComparisonOperator.Equal, StockInformation));
+			{
+				oCriteria.Add(new IDOperativeByCommonID("CRM", "MaterialInspectionCost.StockInformation", ComparisonOperator.Equal, StockInformation));
+			}
 			if (DirectShipmentTransaction > 0)
-				criteria.Add(new IDOperativeByCommonID("CRM", "MaterialInspectionCost.DirectShipmentTransaction", ComparisonOperator.Equal, DirectShipmentTransaction));
+			{
+				oCriteria.Add(new IDOperativeByCommonID("CRM", "MaterialInspectionCost.DirectShipmentTransaction", ComparisonOperator.Equal, DirectShipmentTransaction));
+			}
 			if (Part > 0)
-				criteria.Add(new IDOperativeByCommonID("CRM", "MaterialInspectionCost.Part", ComparisonOperator.Equal, Part));
-			return Load(criteria);
+			{
+				oCriteria.Add(new IDOperativeByCommonID("CRM", "MaterialInspectionCost.Part", ComparisonOperator.Equal, Part));
+			}
+			return Load(oCriteria);
 		}
 	}
 

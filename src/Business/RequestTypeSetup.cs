@@ -52,15 +52,18 @@ namespace Welririx.CRM
 		/// <summary>False when another category has this name, whatever its case.</summary>
 		public bool IsCategoryNameUnique()
 		{
-			Dictionary<string, object> parameters = new Dictionary<string, object>();
-			parameters["@name"] = (CategoryName ?? "").Trim();
-			parameters["@key"] = CategoryKey;
-			return Convert.ToInt32(Provider.Scalar("SELECT COUNT(*) FROM PROBCAT WHERE UPPER(TRIM(CATEGORY)) = UPPER(@name) AND CATKEY <> @key", parameters)) == 0;
+			// The name is compared trimmed and in upper case with every other category's
+			Dictionary<string, object> oParameters = new Dictionary<string, object>();
+			oParameters["@name"] = (CategoryName ?? "").Trim();
+			oParameters["@key"] = CategoryKey;
+			int nCount = Convert.ToInt32(Provider.Scalar("SELECT COUNT(*) FROM PROBCAT WHERE UPPER(TRIM(CATEGORY)) = UPPER(@name) AND CATKEY <> @key", oParameters));
+			return nCount == 0;
 		}
 
 		/// <summary>The categories whose name holds the keyword: CATKEY, PARENT.</summary>
 		public Result SearchByName(string keyword, out DataSet rows)
 		{
+			// The root category (key 1) is never found
 			return Search("SELECT CATKEY, PARENT FROM PROBCAT WHERE CATEGORY LIKE @kw AND CATKEY <> 1", keyword, out rows);
 		}
 	}
@@ -81,6 +84,7 @@ namespace Welririx.CRM
 
 		public override Result Load()
 		{
+			// 0 loads every category
 			return LoadWhere("RequestTypeCategory.ParentCategory", ParentCategory);
 		}
 	}
@@ -110,6 +114,7 @@ namespace Welririx.CRM
 
 		public override Result Load()
 		{
+			// 0 loads every type
 			return LoadWhere("ServiceRequestType.Category", Category);
 		}
 	}
@@ -153,6 +158,7 @@ namespace Welririx.CRM
 			set { m_Setup = value as Welririx.Core.Correspondence.CorrespondenceProcessSetup; }
 		}
 
+		/// <summary>Loads the one row of the global parameters (key 1).</summary>
 		public Result LoadGlobalSettingsInstance()
 		{
 			GlobalSettingKey = 1;
@@ -194,8 +200,13 @@ namespace Welririx.CRM
 		public DateTime ExpireDate { get; set; }
 		[Column("DISPORDER")]
 		public string DisplayOrder { get; set; }
+		/// <summary>The tab the page is shown on; null is kept as "".</summary>
 		[Column("TABPANE")]
-		public string TabPaneID { get { return m_TabPaneID; } set { m_TabPaneID = value ?? ""; } }
+		public string TabPaneID
+		{
+			get { return m_TabPaneID; }
+			set { m_TabPaneID = value ?? ""; }
+		}
 		[Column("ACCESSVIEW")]
 		public IAccessItem AccessIDView
 		{
@@ -211,9 +222,14 @@ namespace Welririx.CRM
 
 	public class DetailPageCollection : ComponentCollection<DetailPage>, IDetailPageCollection
 	{
+		/// <summary>Sorts the pages in place by the comparison.</summary>
 		public void Sort(Comparison<IComponent> comparison)
 		{
-			((System.Collections.Generic.List<DetailPage>)Items).Sort(delegate(DetailPage x, DetailPage y) { return comparison(x, y); });
+			List<DetailPage> oPages = (List<DetailPage>)Items;
+			oPages.Sort(delegate(DetailPage oFirst, DetailPage oSecond)
+			{
+				return comparison(oFirst, oSecond);
+			});
 		}
 	}
 
@@ -259,6 +275,7 @@ namespace Welririx.CRM
 
 		public override Result Load()
 		{
+			// 0 loads the links of every type
 			return LoadWhere("ServiceRequestTypeDetailPage.ServiceRequestType", ServiceRequestType);
 		}
 
@@ -288,7 +305,10 @@ namespace Welririx.CRM
 		[Column("PROBKEY")]
 		public int RequestTypeKey { get; set; }
 		[Column("EMPID")]
-		public IEmployee Employee { get { return m_Employee; } }
+		public IEmployee Employee
+		{
+			get { return m_Employee; }
+		}
 	}
 
 	public interface IServiceRequestTypeMailingListCollection : IComponentCollection
@@ -319,20 +339,22 @@ namespace Welririx.CRM
 
 		public override Result Load()
 		{
+			// The rows' own class names their PROBKEY column
 			return LoadWhere(typeof(T).Name + ".RequestTypeKey", RequestTypeKey);
 		}
 
 		/// <summary>Saves every row as a row of the request type.</summary>
 		public Result Save(int requestTypeKey)
 		{
-			Result result = Result.Success;
+			Result res = Result.Success;
 			RequestTypeKey = requestTypeKey;
-			foreach (T row in this)
+			foreach (T oRow in this)
 			{
-				row.RequestTypeKey = requestTypeKey;
-				result += row.Save();
+				// a new row is added, one already saved is updated
+				oRow.RequestTypeKey = requestTypeKey;
+				res += oRow.Save();
 			}
-			return result;
+			return res;
 		}
 	}
 
