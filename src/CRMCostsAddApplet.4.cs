@@ -17,7 +17,6 @@ using Welririx.Results;
 using Welririx.SIU;
 using Welririx.Workflow;
 using Welririx.Inventory;
-using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
 

@@ -143,7 +143,7 @@ namespace Welririx.CRM
 									// OnCheckIssuesAddAdditionalPartsConfirmationClose.
 									l_Result += OpenMessageBox(l_message,
 										Welririx.UI.Web.Controls.CmdShowMessageBox.MessageBoxType.YesNo,
-										new EventDelegate(this.OnCheckIssuesAddAdditionalPartsConfirmationClose),
+										new Welririx.UI.Web.Events.EventDelegate(this.OnCheckIssuesAddAdditionalPartsConfirmationClose),
 										Welririx.UI.Web.Controls.CmdShowMessageBox.MessageBoxButton.Yes);
 								}
 							}

@@ -125,7 +125,7 @@ namespace Welririx.CRM
 			{
 				GridState gs = (GridState)GridState;
 
-				DataView dv = gs.Data.DefaultView;
+				DataView dv = gs.Data;
 
 				// This walks dv.Table.Rows, which is the underlying table and not the view. Rows
 				// hidden by the view's filter are still added, and they come in table order rather
@@ -500,7 +500,7 @@ namespace Welririx.CRM
 			{
 				GridState gs = (GridState)GridState;
 
-				DataView dv = gs.Data.DefaultView;
+				DataView dv = gs.Data;
 
 				foreach (DataRow row in dv.Table.Rows)
 				{

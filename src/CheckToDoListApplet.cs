@@ -21,6 +21,7 @@ namespace Welririx.CRM
 		private string m_Search_Grid_ID = "gdCheckToDoList";
 		protected const string _STATE_SCHEDULED_DATE = "ScheduledDate";
 		protected const string _STATE_INSPECTOR_ID = "InspectorID";
+		protected const string _STATE_ASSIGN_TO_INSPECTOR_ID = "AssignToInspectorID";
 
 		protected override string PageUrl
 		{
@@ -172,7 +173,7 @@ namespace Welririx.CRM
 					}
 					// For a single selection this holds the inspector object saved by
 					// OpenAssignToWindow, so its ToString text fills ebAssignTo.
-					result += SetControlValue("ebAssignTo", GetStateValue("AssignToInspectorID").ToString());
+					result += SetControlValue("ebAssignTo", GetStateValue(_STATE_ASSIGN_TO_INSPECTOR_ID).ToString());
 				}
 			}
 			return result;
@@ -195,7 +196,7 @@ namespace Welririx.CRM
 			
 			if (gd != null && gd.SelectedRows != null && gd.SelectedRows.Count > 0)
             {
-				this.SaveStateValue("AssignToInspectorID", "");
+				this.SaveStateValue(_STATE_ASSIGN_TO_INSPECTOR_ID, "");
 				this.SaveStateValue(_STATE_SCHEDULED_DATE, "");
 
 				// Inspector and date are prefilled only for a single selection. With several rows
@@ -213,7 +214,7 @@ namespace Welririx.CRM
 						
 						if (result.IsSuccess)
 						{
-							this.SaveStateValue("AssignToInspectorID", sr.Inspector);
+							this.SaveStateValue(_STATE_ASSIGN_TO_INSPECTOR_ID, sr.Inspector);
 							this.SaveStateValue(_STATE_SCHEDULED_DATE, sr.ScheduledStartDateTime);
 						}
 					}

@@ -51,6 +51,7 @@ namespace Welririx.CRM
 			private const string _STATE_REF_SERVICE_REQUEST_NUMBER 						= "RefServiceRequestNumber";
 			private const string _STATE_CURRENT_PAGE									= "CurrentPage";
 			private const string _STATE_LOAD_SEARCH_PAGE								= "LoadSearchPage";
+			private const string _STATE_SERVICE_REQUEST_NUMBER							= "ServiceRequestNumber";
 			#endregion
 		
 			#region Resource Constants
@@ -184,7 +185,7 @@ namespace Welririx.CRM
 			this.ClearStateValue(_STATE_LOAD_SEARCH_PAGE);
 
 			this.ClearStateValue(_STATE_REF_SERVICE_REQUEST_NUMBER);
-			this.ClearStateValue("ServiceRequestNumber");
+			this.ClearStateValue(_STATE_SERVICE_REQUEST_NUMBER);
 
 			this.ClearStateValue(m_STATE_CanCloseWindowAfterFinish);
 		}
@@ -262,7 +263,7 @@ namespace Welririx.CRM
 							// and log deletion both key off this value, the resource tabs off its
 							// copy under the name they read.
 							SaveStateValue(_STATE_REF_SERVICE_REQUEST_NUMBER,ID);
-							SaveStateValue("ServiceRequestNumber",ID);
+							SaveStateValue(_STATE_SERVICE_REQUEST_NUMBER,ID);
 					
 							// The snapshots are stored only once the window has opened
 							// successfully. OnFinish and LoadInspectionLogGrid read them back by

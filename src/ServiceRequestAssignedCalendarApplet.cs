@@ -155,7 +155,7 @@ namespace Welririx.CRM
 		{
 			Result rslt = Result.Success;
 			
-			rslt += CallChildApplet(@"Welririx.CRM.SRInfoViewerChildApplet", new EventDelegate(this.ViewerClosed), Converter.CastToInt(sKey));
+			rslt += CallChildApplet(@"Welririx.CRM.SRInfoViewerChildApplet", new EventDelegate(this.ViewerClosed), Converter.CastToInt(sKey), true);
 			
 			return rslt;
 		}

@@ -174,9 +174,9 @@ namespace Welririx.CRM
 		{			
 			Result res = Result.Success;
 
-			// The key is converted to an int and passed to the child viewer, which takes the key alone.
+			// The key is converted to an int and passed with a flag of true to the child viewer.
 			// When the viewer closes, ViewerClosed tells the parent to refresh.
-			res += CallChildApplet("Welririx.CRM.SRInfoViewerChildApplet", new Welririx.UI.Web.Events.EventDelegate(ViewerClosed), new object[] {Converter.CastToInt(sKey)});
+			res += CallChildApplet("Welririx.CRM.SRInfoViewerChildApplet", new Welririx.UI.Web.Events.EventDelegate(ViewerClosed), new object[] {Converter.CastToInt(sKey), true});
 
 			return res;
 		}

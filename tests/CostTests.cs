@@ -340,7 +340,7 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("~/CRMCostNewMaterialsAutoRecord.ascx", add.Client.Tabs["UserControlContainer1"]);
 			Issue(add, "MAIN", "A1", "P-100", 4);
 			Add(add);
-			System.Data.DataTable issues = ((GridState)add.Client.Values["gridMaterialsUsage"]).Data;
+			System.Data.DataTable issues = ((GridState)add.Client.Values["gridMaterialsUsage"]).Data.Table;
 			Assert.Equal("MAIN A1 P-100 4", string.Join(" ", issues.Rows[issues.Rows.Count - 1].ItemArray.Skip(2).Take(4)));
 			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
 
@@ -447,7 +447,7 @@ namespace Welririx.CRM.Tests
 
 		static string[] Usages(VisualApplet add)
 		{
-			System.Data.DataTable rows = ((GridState)add.Client.Values["gridResourceUsage"]).Data;
+			System.Data.DataTable rows = ((GridState)add.Client.Values["gridResourceUsage"]).Data.Table;
 			return rows.Rows.Cast<System.Data.DataRow>().Select(r => r["gcSummarySROrdinal"].ToString().Substring(0, 1) + " " + r["gcSummaryResource"] + " " + Convert.ToDecimal(r["gcSummaryCost"]).ToString("0.00")).ToArray();
 		}
 

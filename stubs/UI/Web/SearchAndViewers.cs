@@ -142,6 +142,13 @@ namespace Welririx.UI.Web
 		/// <summary>True while the viewer shows its read-only page.</summary>
 		public bool InViewPage { get { return !EditMode; } }
 
+		/// <summary>Opens the viewer on the key; the flag asked for it in a window of its own, which
+		/// a viewer's page is here already.</summary>
+		public Result InitView(object key, bool window)
+		{
+			return InitView(key);
+		}
+
 		/// <summary>Sets the key of the primary component the viewer shows.</summary>
 		protected Result InitInfoViewer(object key, string primaryId)
 		{

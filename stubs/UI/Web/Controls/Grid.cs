@@ -105,7 +105,7 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>The rows shown.</summary>
-		public DataTable Data { get { return State.Data; } }
+		public DataTable Data { get { return State.Data == null ? null : State.Data.Table; } }
 
 		public Result AddData(DataTable table)
 		{
@@ -293,6 +293,18 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
+	/// <summary>The rows a grid shows: a view (DataView) of its table, the table kept as a paged
+	/// table; its rows and columns are the table's.</summary>
+	public class GridData : DataView
+	{
+		public GridData(DataTable table) : base(table as Welririx.Core.Data.Paging.DataTablePager ?? new Welririx.Core.Data.Paging.DataTablePager(table))
+		{
+		}
+
+		public DataRowCollection Rows { get { return Table.Rows; } }
+		public DataColumnCollection Columns { get { return Table.Columns; } }
+	}
+
 	/// <summary>What a grid shows and posts back: its rows, and the rows ticked, added or marked for
 	/// deletion. A grid bound to a collection has it as its DataSource.</summary>
 	public class GridState
@@ -317,13 +329,13 @@ namespace Welririx.UI.Web.Controls
 		{
 			ID = id;
 			m_Columns = new GridColumnCollection();
-			Data = data == null ? null : data as Welririx.Core.Data.Paging.DataTablePager ?? new Welririx.Core.Data.Paging.DataTablePager(data);
+			Data = data == null ? null : new GridData(data);
 		}
 
 		public string ID { get; private set; }
 		public Grid Grid { get; internal set; }
-		/// <summary>The rows shown; a table given to the grid is kept as a paged table.</summary>
-		public Welririx.Core.Data.Paging.DataTablePager Data { get; private set; }
+		/// <summary>The rows shown, as a view of the grid's table.</summary>
+		public GridData Data { get; private set; }
 		public object DataSource { get; set; }
 		/// <summary>Whether the user may add or delete rows.</summary>
 		public bool CanAdd { get; set; }
@@ -389,7 +401,7 @@ namespace Welririx.UI.Web.Controls
 		public GridRow Row(int index)
 		{
 			DataRow row = Data.Rows[index];
-			DataColumn keyColumn = KeyColumn == null ? (Data.PrimaryKey.Length > 0 ? Data.PrimaryKey[0] : Data.Columns[0]) : Data.Columns[KeyColumn];
+			DataColumn keyColumn = KeyColumn == null ? (Data.Table.PrimaryKey.Length > 0 ? Data.Table.PrimaryKey[0] : Data.Columns[0]) : Data.Columns[KeyColumn];
 			foreach (DataColumn column in Data.Columns)
 			{
 				if (keyColumn == null && KeyColumn == column.ExtendedProperties["CommonID"] as string)
@@ -460,9 +472,9 @@ namespace Welririx.UI.Web.Controls
 		public Result AddData(DataTable table, bool append)
 		{
 			if (append && Data != null)
-				Data.Merge(table);
+				Data.Table.Merge(table);
 			else
-				Data = table as Welririx.Core.Data.Paging.DataTablePager ?? new Welririx.Core.Data.Paging.DataTablePager(table);
+				Data = new GridData(table);
 			return Result.Success;
 		}
 
