@@ -340,5 +340,28 @@ namespace Welririx.CRM.Tests
 			Assert.True(charge.Load(new Core.Data.DBOperativeCollection { new Core.Data.IDOperativeByCommonID("Billing", "OneoffCharge.ServiceRequest", Core.Data.ComparisonOperator.Equal, number) }).IsNotNoDataFoundOrEmpty);
 			Assert.Equal(2, charge.Account.AccountKey);
 		}
+
+		[Fact]
+		public void AFailureSavingOneRequestLeavesNoneOfThemInspected()
+		{
+			int first = TakeCall("INSPECT"), second = TakeCall("INSPECT");
+			VisualApplet applet = OpenInspection(m_Database.NewSession(), first, second);
+			EnterInspection(applet, new DateTime(2027, 2, 9, 9, 0, 0));
+			TypeLog(InlineLog(applet, first), "VISIT", "Looked at it");
+			// the database refuses the log entry copied to the second (the latest) request, after the first is saved
+			Core.Data.CDBProvider provider = applet.CurrentUser.GetProvider();
+			provider.Scalar("CREATE TRIGGER REFUSELOG BEFORE INSERT ON SRLOG WHEN NEW.SERVNO = (SELECT MAX(SERVNO) FROM CUSTPROB) BEGIN SELECT RAISE(ABORT, 'refused'); END", null);
+			try
+			{
+				Assert.False(applet.RunRule("button1", "OnFinish").IsSuccess);
+			}
+			finally
+			{
+				provider.Scalar("DROP TRIGGER REFUSELOG", null);
+			}
+			Assert.False(applet.IsClosed);
+			Assert.False(Load(first).WasInspected);
+			Assert.False(Load(second).WasInspected);
+		}
 	}
 }

@@ -34,9 +34,17 @@ namespace Welririx.CRM
 		[Column("CALLKEY", Key = true)]
 		public int CustomerCallKey { get; set; }
 		[Column("CONTACTKEY")]
-		public IContact Contact { get { return m_Contact ?? (m_Contact = new Contact()); } set { m_Contact = value as Contact; } }
+		public IContact Contact
+		{
+			get { return SubComponent.Of(ref m_Contact); }
+			set { m_Contact = value as Contact; }
+		}
 		[Column("TAKENBY")]
-		public IEmployee TakenBy { get { return m_TakenBy ?? (m_TakenBy = new Employee()); } set { m_TakenBy = value as Employee; } }
+		public IEmployee TakenBy
+		{
+			get { return SubComponent.Of(ref m_TakenBy); }
+			set { m_TakenBy = value as Employee; }
+		}
 		[Column("CALLDATE")]
 		public DateTime CallDateTime { get; set; }
 		[Column("DURATION")]
@@ -53,7 +61,9 @@ namespace Welririx.CRM
 			Contact = source.Contact;
 			Comments = source.Comments;
 			if (copyRequest)
+			{
 				ServiceRequest = source.ServiceRequest;
+			}
 			if (copyFlags)
 			{
 				IsInitialCaller = source.IsInitialCaller;
@@ -63,9 +73,8 @@ namespace Welririx.CRM
 		}
 	}
 
-	public interface ICustomerCallCollection : IComponentCollection
+	public interface ICustomerCallCollection : IServiceRequestRecords
 	{
-		int ServiceRequest { get; set; }
 	}
 
 	public class CustomerCallCollection : ServiceRequestRecords<CustomerCall>, ICustomerCallCollection

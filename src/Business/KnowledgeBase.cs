@@ -54,23 +54,8 @@ namespace Welririx.CRM
 
 	/// <summary>A folder of the knowledge base; the root category has the key 1.</summary>
 	[Table("KBCAT")]
-	public class KnowledgeBaseCategory : Component, IKnowledgeBaseCategory
+	public class KnowledgeBaseCategory : Category<KnowledgeBaseCategory, IKnowledgeBaseCategory>, IKnowledgeBaseCategory
 	{
-		KnowledgeBaseCategory m_Parent;
-
-		[Column("CATKEY", Key = true)]
-		public int CategoryKey { get; set; }
-
-		[Column("CATEGORY", ID = true)]
-		public string CategoryName { get; set; }
-
-		[Column("PARENT")]
-		public IKnowledgeBaseCategory ParentCategory
-		{
-			get { return m_Parent ?? (m_Parent = new KnowledgeBaseCategory { AutoLoad = false }); }
-			set { m_Parent = value as KnowledgeBaseCategory; }
-		}
-
 		/// <summary>The categories whose name holds the keyword: CATKEY, PARENT.</summary>
 		public Result SearchByName(string keyword, ref DataSet rows)
 		{
@@ -132,7 +117,7 @@ namespace Welririx.CRM
 		[Column("CATKEY")]
 		public IKnowledgeBaseCategory Category
 		{
-			get { return m_Category ?? (m_Category = new KnowledgeBaseCategory()); }
+			get { return SubComponent.Of(ref m_Category); }
 			set { m_Category = value as KnowledgeBaseCategory; }
 		}
 		[Column("VIEWCOUNT")]
@@ -154,7 +139,12 @@ namespace Welririx.CRM
 
 		static string Filter(string html)
 		{
-			return Regex.Replace(html ?? "", @"<script\b.*?</script\s*>", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			string sHtml = html;
+			if (sHtml == null)
+			{
+				sHtml = "";
+			}
+			return Regex.Replace(sHtml, @"<script\b.*?</script\s*>", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 		}
 
 		/// <summary>Counts one more reading of the entry, now.</summary>
@@ -168,9 +158,9 @@ namespace Welririx.CRM
 		/// <summary>The kind of the entry of that key; None when there is none.</summary>
 		public Type GetKnowledgeBaseType(int key)
 		{
-			Dictionary<string, object> parameters = new Dictionary<string, object>();
-			parameters["@key"] = key;
-			return (Type)Converter.CastToInt(Provider.Scalar("SELECT KBTYPE FROM KB WHERE KBKEY = @key", parameters));
+			Dictionary<string, object> oParameters = new Dictionary<string, object>();
+			oParameters["@key"] = key;
+			return (Type)Converter.CastToInt(Provider.Scalar("SELECT KBTYPE FROM KB WHERE KBKEY = @key", oParameters));
 		}
 
 		/// <summary>The entries whose description matches the keywords as the option says (ALL: the
@@ -179,22 +169,48 @@ namespace Welririx.CRM
 		public Result SearchKnowledgeBase(string option, string keywords, ref DataTablePager rows)
 		{
 			rows = null;
-			SearchOptions match = (SearchOptions)Enum.Parse(typeof(SearchOptions), option, true);
-			string[] words = match == SearchOptions.ALL ? new[] { keywords } : keywords.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
-			DBParameterCollection parameters = new DBParameterCollection();
-			List<string> conditions = new List<string>();
-			foreach (string word in words)
+			SearchOptions eMatch = (SearchOptions)Enum.Parse(typeof(SearchOptions), option, true);
+
+			// the phrase is one word; the other options split the keywords into words
+			string[] sWords = new[] { keywords };
+			if (eMatch != SearchOptions.ALL)
 			{
-				parameters["@w" + conditions.Count] = "%" + word + "%";
-				conditions.Add("KB.KBDESC LIKE @w" + conditions.Count);
+				sWords = keywords.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 			}
-			string sql = "SELECT KB.KBKEY, KB.KBDESC, KB.KBTYPE, KBCAT.CATEGORY, KB.VIEWCOUNT FROM KB LEFT JOIN KBCAT ON KBCAT.CATKEY = KB.CATKEY" +
-				(conditions.Count > 0 ? " WHERE " + string.Join(match == SearchOptions.OR ? " OR " : " AND ", conditions.ToArray()) : "") + " ORDER BY KB.KBDESC";
-			DataSet found = null;
-			Result result = DataServices.ExecSQL(Provider, sql, parameters, ref found);
-			if (!result.IsSuccess || found.Tables[0].Rows.Count == 0)
-				return result.IsSuccess ? Result.NoDataFound : result;
-			rows = new DataTablePager(found.Tables[0]);
+
+			// one condition a word, each word a parameter
+			DBParameterCollection oParameters = new DBParameterCollection();
+			List<string> sConditions = new List<string>();
+			foreach (string sWord in sWords)
+			{
+				oParameters["@w" + sConditions.Count] = "%" + sWord + "%";
+				sConditions.Add("KB.KBDESC LIKE @w" + sConditions.Count);
+			}
+
+			string sSql = "SELECT KB.KBKEY, KB.KBDESC, KB.KBTYPE, KBCAT.CATEGORY, KB.VIEWCOUNT FROM KB LEFT JOIN KBCAT ON KBCAT.CATKEY = KB.CATKEY";
+			if (sConditions.Count > 0)
+			{
+				// any word (OR), or every word
+				string sJoin = " AND ";
+				if (eMatch == SearchOptions.OR)
+				{
+					sJoin = " OR ";
+				}
+				sSql += " WHERE " + string.Join(sJoin, sConditions.ToArray());
+			}
+			sSql += " ORDER BY KB.KBDESC";
+
+			DataSet dsFound = null;
+			Result result = DataServices.ExecSQL(Provider, sSql, oParameters, ref dsFound);
+			if (!result.IsSuccess)
+			{
+				return result;
+			}
+			if (dsFound.Tables[0].Rows.Count == 0)
+			{
+				return Result.NoDataFound;
+			}
+			rows = new DataTablePager(dsFound.Tables[0]);
 			return result;
 		}
 	}

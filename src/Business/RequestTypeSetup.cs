@@ -32,23 +32,8 @@ namespace Welririx.CRM
 
 	/// <summary>A folder of the request type tree; the root category has the key 1.</summary>
 	[Table("PROBCAT")]
-	public class RequestTypeCategory : Component, IRequestTypeCategory
+	public class RequestTypeCategory : Category<RequestTypeCategory, IRequestTypeCategory>, IRequestTypeCategory
 	{
-		RequestTypeCategory m_Parent;
-
-		[Column("CATKEY", Key = true)]
-		public int CategoryKey { get; set; }
-
-		[Column("CATEGORY", ID = true)]
-		public string CategoryName { get; set; }
-
-		[Column("PARENT")]
-		public IRequestTypeCategory ParentCategory
-		{
-			get { return m_Parent ?? (m_Parent = new RequestTypeCategory { AutoLoad = false }); }
-			set { m_Parent = value as RequestTypeCategory; }
-		}
-
 		/// <summary>False when another category has this name, whatever its case.</summary>
 		public bool IsCategoryNameUnique()
 		{

@@ -110,12 +110,9 @@ namespace Welririx.CRM
 	}
 
 	[Table("CUSTPROB")]
-	public class ServiceRequest : Component, IServiceRequest
+	public class ServiceRequest : AssignedComponent, IServiceRequest
 	{
 		ServiceRequestType m_RequestType = new ServiceRequestType();
-		Priority m_Priority;
-		Responsibility m_Responsibility;
-		Project m_Project;
 		Address m_Address = new Address();
 		Account m_Account = new Account();
 		Asset m_Asset = new Asset();
@@ -129,12 +126,6 @@ namespace Welririx.CRM
 		public int ServiceRequestNumber { get; set; }
 		[Column("PROBKEY")]
 		public IServiceRequestType RequestType { get { return m_RequestType; } }
-		[Column("PRIORITY")]
-		public IPriority Priority { get { return m_Priority ?? (m_Priority = new Priority()); } set { m_Priority = value as Priority; } }
-		[Column("RESP")]
-		public IResponsibility Responsibility { get { return m_Responsibility ?? (m_Responsibility = new Responsibility()); } set { m_Responsibility = value as Responsibility; } }
-		[Column("PROJECT")]
-		public IProject Project { get { return m_Project ?? (m_Project = new Project()); } set { m_Project = value as Project; } }
 		[Column("ADDRKEY")]
 		public IAddress Address { get { return m_Address; } }
 		[Column("LOCATION")]

@@ -22,7 +22,10 @@ namespace Welririx.CRM
 		[Column("SRATTACHKEY", Key = true)]
 		public int ServiceRequestAttachmentKey { get; set; }
 		[Column("ATTACHKEY")]
-		public IAttachment Attachment { get { return m_Attachment; } }
+		public IAttachment Attachment
+		{
+			get { return m_Attachment; }
+		}
 
 		public Result CopyFrom(IServiceRequestAttachments source)
 		{
@@ -31,9 +34,8 @@ namespace Welririx.CRM
 		}
 	}
 
-	public interface IServiceRequestAttachmentsCollection : IComponentCollection
+	public interface IServiceRequestAttachmentsCollection : IServiceRequestRecords
 	{
-		int ServiceRequest { get; set; }
 		/// <summary>Holds the links another collection holds now.</summary>
 		Result CopyFrom(IServiceRequestAttachmentsCollection source);
 	}
@@ -42,10 +44,8 @@ namespace Welririx.CRM
 	{
 		public Result CopyFrom(IServiceRequestAttachmentsCollection source)
 		{
-			Clear();
-			foreach (ServiceRequestAttachments link in (ServiceRequestAttachmentsCollection)source)
-				Add(link);
-			return Result.Success;
+			// the same links, not copies of them
+			return CopyRecords(source, delegate(ServiceRequestAttachments oLink) { return oLink; });
 		}
 	}
 

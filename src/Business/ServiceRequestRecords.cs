@@ -21,7 +21,10 @@ namespace Welririx.CRM
 		public string Code { get; set; }
 		[Column("DESCRIPTION")]
 		public string Description { get; set; }
-		public string PrettyName { get { return "Log Type"; } }
+		public string PrettyName
+		{
+			get { return "Log Type"; }
+		}
 	}
 
 	/// <summary>An entry of a request's inspection log: its type, who made it, the times it covers
@@ -50,9 +53,16 @@ namespace Welririx.CRM
 		[Column("LOGKEY", Key = true)]
 		public int CustomerLogKey { get; set; }
 		[Column("LOGBY")]
-		public IEmployee LogBy { get { return m_LogBy ?? (m_LogBy = new Employee()); } set { m_LogBy = value as Employee; } }
+		public IEmployee LogBy
+		{
+			get { return SubComponent.Of(ref m_LogBy); }
+			set { m_LogBy = value as Employee; }
+		}
 		[Column("LOGTYPE")]
-		public IServiceRequestLogType LogType { get { return m_LogType; } }
+		public IServiceRequestLogType LogType
+		{
+			get { return m_LogType; }
+		}
 		[Column("FROMDATE")]
 		public DateTime FromDateTime { get; set; }
 		[Column("TODATE")]
@@ -75,19 +85,18 @@ namespace Welririx.CRM
 
 		public Result CopyFrom(IServiceRequestLog source)
 		{
-			ServiceRequestLog from = (ServiceRequestLog)source;
-			m_LogType = from.m_LogType;
-			LogBy = from.LogBy;
-			FromDateTime = from.FromDateTime;
-			ToDateTime = from.ToDateTime;
-			Comments = from.Comments;
+			ServiceRequestLog oSource = (ServiceRequestLog)source;
+			m_LogType = oSource.m_LogType;
+			LogBy = oSource.LogBy;
+			FromDateTime = oSource.FromDateTime;
+			ToDateTime = oSource.ToDateTime;
+			Comments = oSource.Comments;
 			return Result.Success;
 		}
 	}
 
-	public interface IServiceRequestLogCollection : IComponentCollection
+	public interface IServiceRequestLogCollection : IServiceRequestRecords
 	{
-		int ServiceRequest { get; set; }
 		/// <summary>Copies the entries of another collection as new entries.</summary>
 		Result CopyFrom(IServiceRequestLogCollection source);
 	}
@@ -96,15 +105,18 @@ namespace Welririx.CRM
 	{
 		public Result CopyFrom(IServiceRequestLogCollection source)
 		{
-			Clear();
-			foreach (ServiceRequestLog log in (ServiceRequestLogCollection)source)
-			{
-				ServiceRequestLog copy = (ServiceRequestLog)NewItem();
-				copy.CopyFrom(log);
-				copy.CustomerLogKey = log.CustomerLogKey;
-				copy.ServiceRequest.ServiceRequestNumber = log.ServiceRequest.ServiceRequestNumber;
-			}
-			return Result.Success;
+			return CopyRecords(source, CopyEntry);
+		}
+
+		/// <summary>A new entry holding what the entry holds, its key and request number too.</summary>
+		ServiceRequestLog CopyEntry(ServiceRequestLog oLog)
+		{
+			ServiceRequestLog oCopy = new ServiceRequestLog();
+			oCopy.CurrentUser = CurrentUser;
+			oCopy.CopyFrom(oLog);
+			oCopy.CustomerLogKey = oLog.CustomerLogKey;
+			oCopy.ServiceRequest.ServiceRequestNumber = oLog.ServiceRequest.ServiceRequestNumber;
+			return oCopy;
 		}
 	}
 
@@ -128,29 +140,36 @@ namespace Welririx.CRM
 		[Column("INSPKEY", Key = true)]
 		public int ServiceRequestInspectionKey { get; set; }
 		[Column("SERVNO")]
-		public IServiceRequest ServiceRequest { get { return m_Request; } }
+		public IServiceRequest ServiceRequest
+		{
+			get { return m_Request; }
+		}
 		[Column("STARTDATE")]
 		public DateTime StartDateTime { get; set; }
 		[Column("COMPDATE")]
 		public DateTime CompleteDateTime { get; set; }
 		[Column("INSPECTOR")]
-		public IEmployee Inspector { get { return m_Inspector; } }
+		public IEmployee Inspector
+		{
+			get { return m_Inspector; }
+		}
 		[Column("RESP")]
-		public IResponsibility Responsibility { get { return m_Responsibility; } }
+		public IResponsibility Responsibility
+		{
+			get { return m_Responsibility; }
+		}
 	}
 
-	public interface IServiceRequestInspectionCollection : IComponentCollection
+	public interface IServiceRequestInspectionCollection : IServiceRequestRecords
 	{
-		int ServiceRequest { get; set; }
 	}
 
 	public class ServiceRequestInspectionCollection : ServiceRequestRecords<ServiceRequestInspection>, IServiceRequestInspectionCollection
 	{
 	}
 
-	public interface IIncidentServiceRequestCollection : IComponentCollection
+	public interface IIncidentServiceRequestCollection : IServiceRequestRecords
 	{
-		int ServiceRequest { get; set; }
 	}
 
 	public class IncidentServiceRequestCollection : ServiceRequestRecords<IncidentServiceRequest>, IIncidentServiceRequestCollection, IReadOnlyComponent
@@ -166,9 +185,23 @@ namespace Welririx.CRM
 		[Column("SERVNO")]
 		public IServiceRequest ServiceRequest
 		{
-			get { return m_Request ?? (m_Request = new ServiceRequest { AutoLoad = false }); }
+			get
+			{
+				if (m_Request == null)
+				{
+					// the request is stored as its number: it is not loaded with the record
+					m_Request = new ServiceRequest { AutoLoad = false };
+				}
+				return m_Request;
+			}
 			set { m_Request = value as ServiceRequest; }
 		}
+	}
+
+	/// <summary>The records of one kind kept for a request, loaded by its number.</summary>
+	public interface IServiceRequestRecords : IComponentCollection
+	{
+		int ServiceRequest { get; set; }
 	}
 
 	/// <summary>The records of one kind kept for a request: its calls, log, inspections, links.</summary>
@@ -180,6 +213,18 @@ namespace Welririx.CRM
 		public override Result Load()
 		{
 			return LoadWhere(typeof(T).Name + ".ServiceRequest", ServiceRequest);
+		}
+
+		/// <summary>Holds, in place of its own records, what the copy makes of each record of
+		/// another collection of the kind.</summary>
+		protected Result CopyRecords(IServiceRequestRecords source, Converter<T, T> copy)
+		{
+			Clear();
+			foreach (T oRecord in source)
+			{
+				Add(copy(oRecord));
+			}
+			return Result.Success;
 		}
 	}
 }

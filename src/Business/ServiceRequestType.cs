@@ -69,8 +69,52 @@ namespace Welririx.CRM
 		Result SearchByType(string keyword, out DataSet rows);
 	}
 
+	/// <summary>A component that carries a priority, a responsibility and a project: a request,
+	/// and its type, which gives them to the requests taken of it.</summary>
+	public abstract class AssignedComponent : Component
+	{
+		Priority m_Priority;
+		Responsibility m_Responsibility;
+		Project m_Project;
+
+		[Column("PRIORITY")]
+		public IPriority Priority
+		{
+			get { return SubComponent.Of(ref m_Priority); }
+			set { m_Priority = value as Priority; }
+		}
+
+		[Column("RESP")]
+		public IResponsibility Responsibility
+		{
+			get { return SubComponent.Of(ref m_Responsibility); }
+			set { m_Responsibility = value as Responsibility; }
+		}
+
+		[Column("PROJECT")]
+		public IProject Project
+		{
+			get { return SubComponent.Of(ref m_Project); }
+			set { m_Project = value as Project; }
+		}
+	}
+
+	/// <summary>The sub-components a business component holds, made when first asked for.</summary>
+	internal static class SubComponent
+	{
+		/// <summary>The sub-component the field holds; a new, empty one when it holds none yet.</summary>
+		public static T Of<T>(ref T oField) where T : class, new()
+		{
+			if (oField == null)
+			{
+				oField = new T();
+			}
+			return oField;
+		}
+	}
+
 	[Table("PROBLEM")]
-	public class ServiceRequestType : Component, IServiceRequestType
+	public class ServiceRequestType : AssignedComponent, IServiceRequestType
 	{
 		RequestTypeCategory m_Category = new RequestTypeCategory();
 		CorrespondenceProcessSetup m_Correspondence;
@@ -78,9 +122,6 @@ namespace Welririx.CRM
 		LineItemSetup m_OOCType = new LineItemSetup();
 		ServiceRequestTypeDetailPageCollection m_DetailPages = new ServiceRequestTypeDetailPageCollection();
 		ServiceRequestTypeMailingListCollection m_MailingList;
-		Priority m_Priority;
-		Responsibility m_Responsibility;
-		Project m_Project;
 		Resolution m_Resolution = new Resolution();
 		ServiceRequestImpactCollection m_Impacts;
 		ServiceRequestSeverityCollection m_Severities;
@@ -94,7 +135,10 @@ namespace Welririx.CRM
 		[Column("INTAKEINSTR")]
 		public string IntakeInstructions { get; set; }
 		[Column("CATEGORY")]
-		public IRequestTypeCategory Category { get { return m_Category; } }
+		public IRequestTypeCategory Category
+		{
+			get { return m_Category; }
+		}
 		[Column("EFFDATE")]
 		public DateTime EffectiveDate { get; set; }
 		[Column("EXPDATE")]
@@ -103,14 +147,11 @@ namespace Welririx.CRM
 		public bool ValidOnWeekday { get; set; }
 		[Column("WEEKEND")]
 		public bool ValidOnWeekend { get; set; }
-		[Column("PRIORITY")]
-		public IPriority Priority { get { return m_Priority ?? (m_Priority = new Priority()); } set { m_Priority = value as Priority; } }
-		[Column("RESP")]
-		public IResponsibility Responsibility { get { return m_Responsibility ?? (m_Responsibility = new Responsibility()); } set { m_Responsibility = value as Responsibility; } }
-		[Column("PROJECT")]
-		public IProject Project { get { return m_Project ?? (m_Project = new Project()); } set { m_Project = value as Project; } }
 		[Column("STDRESOLUTION")]
-		public IResolution StandardResolutionCode { get { return m_Resolution; } }
+		public IResolution StandardResolutionCode
+		{
+			get { return m_Resolution; }
+		}
 		[Column("ADDRREQ")]
 		public bool IsAddressRequired { get; set; }
 		[Column("CALLERREQ")]
@@ -124,10 +165,19 @@ namespace Welririx.CRM
 		[Column("AUTORESCONFIRM")]
 		public bool AutoResolveAfterConfirmation { get; set; }
 
+
 		/// <summary>Requests of the type are resolved as they are taken.</summary>
-		public bool IsAutoResolve() { return AutoResolve; }
+		public bool IsAutoResolve()
+		{
+			return AutoResolve;
+		}
+
 		/// <summary>Requests of the type are resolved as they are taken, once the call taker confirms.</summary>
-		public bool IsAutoResolveAfterConfirmation() { return AutoResolveAfterConfirmation; }
+		public bool IsAutoResolveAfterConfirmation()
+		{
+			return AutoResolveAfterConfirmation;
+		}
+
 		[Column("SAMETYPE")]
 		public bool SameRequestType { get; set; }
 		[Column("LASTXMIN")]
@@ -159,7 +209,7 @@ namespace Welririx.CRM
 		[Column("CORRSETUP")]
 		public ICorrespondenceProcessSetup CorrespondenceProcessSetup
 		{
-			get { return m_Correspondence ?? (m_Correspondence = new CorrespondenceProcessSetup()); }
+			get { return SubComponent.Of(ref m_Correspondence); }
 			set { m_Correspondence = value as CorrespondenceProcessSetup; }
 		}
 		[Column("SRASSETTYPE")]
@@ -191,51 +241,81 @@ namespace Welririx.CRM
 		[Column("WHENOOC")]
 		public WhenToCreateBusObj WhenToCreateOOC { get; set; }
 		[Column("ASSETTYPE")]
-		public IAssetType AssetType { get { return m_AssetType; } }
+		public IAssetType AssetType
+		{
+			get { return m_AssetType; }
+		}
 		[Column("ASSETINSPTYPE")]
 		public int AssetInspType { get; set; }
 		[Column("OOCTYPE")]
-		public ILineItemSetup OOCType { get { return m_OOCType; } }
+		public ILineItemSetup OOCType
+		{
+			get { return m_OOCType; }
+		}
 		[Column("ACCTREQ")]
 		public bool IsAccountRequired { get; set; }
 		[Column("DETAILPAGE")]
 		public string DetailPage { get; set; } = "";
 
-		IServiceRequestTypeDetailPageCollection IServiceRequestType.ServiceRequestType { get { return m_DetailPages; } }
+		IServiceRequestTypeDetailPageCollection IServiceRequestType.ServiceRequestType
+		{
+			get { return m_DetailPages; }
+		}
+
 		public bool ProcessCollectionsRecursively { get; set; }
 
 		/// <summary>The employees e-mailed about requests of the type, saved with it.</summary>
-		public IServiceRequestTypeMailingListCollection MailingList { get { return Rows(ref m_MailingList); } }
+		public IServiceRequestTypeMailingListCollection MailingList
+		{
+			get { return Rows(ref m_MailingList); }
+		}
 
-		/// <summary>The impacts and severities a request of the type can have, saved with it.</summary>
-		public IServiceRequestImpactCollection Impacts { get { return Rows(ref m_Impacts); } }
-		public IServiceRequestSeverityCollection Severities { get { return Rows(ref m_Severities); } }
+		/// <summary>The impacts a request of the type can have, saved with it.</summary>
+		public IServiceRequestImpactCollection Impacts
+		{
+			get { return Rows(ref m_Impacts); }
+		}
+
+		/// <summary>The severities a request of the type can have, saved with it.</summary>
+		public IServiceRequestSeverityCollection Severities
+		{
+			get { return Rows(ref m_Severities); }
+		}
 
 		/// <summary>The rows of this type, loaded when first asked for or when the type's key changed.</summary>
-		T Rows<T>(ref T rows) where T : Component, IRequestTypeRows, new()
+		T Rows<T>(ref T oRows) where T : Component, IRequestTypeRows, new()
 		{
-			if (rows == null || rows.RequestTypeKey != RequestTypeKey)
+			if (oRows == null || oRows.RequestTypeKey != RequestTypeKey)
 			{
-				rows = new T { CurrentUser = CurrentUser, RequestTypeKey = RequestTypeKey };
+				oRows = new T { CurrentUser = CurrentUser, RequestTypeKey = RequestTypeKey };
+				// a type not saved yet has no rows to load
 				if (RequestTypeKey > 0)
-					rows.Load();
+				{
+					oRows.Load();
+				}
 			}
-			return rows;
+			return oRows;
 		}
 
 		/// <summary>Saves the rows of the type that were asked for.</summary>
 		Result SaveRows()
 		{
 			Result result = Result.Success;
-			foreach (IRequestTypeRows rows in new IRequestTypeRows[] { m_MailingList, m_Impacts, m_Severities })
+			foreach (IRequestTypeRows oRows in new IRequestTypeRows[] { m_MailingList, m_Impacts, m_Severities })
 			{
-				if (rows != null)
-					result += rows.Save(RequestTypeKey);
+				// rows never asked for are left as they are stored
+				if (oRows != null)
+				{
+					result += oRows.Save(RequestTypeKey);
+				}
 			}
 			return result;
 		}
 
-		public User UserInfo { get { return CurrentUser; } }
+		public User UserInfo
+		{
+			get { return CurrentUser; }
+		}
 
 		/// <summary>In force today: effective (or no date) and not expired.</summary>
 		public bool IsEffective
@@ -246,10 +326,25 @@ namespace Welririx.CRM
 			}
 		}
 
-		public Result CalculateScheduleDueDate(DateTime start, out DateTime due) { return Due(start, ScheduleByDays, ScheduleByHours, out due); }
-		public Result CalculateInspStartDueDate(DateTime start, out DateTime due) { return Due(start, StartByDays, StartByHours, out due); }
-		public Result CalculateInspCompDueDate(DateTime start, out DateTime due) { return Due(start, CompleteByDays, CompleteByHours, out due); }
-		public Result CalculateResolveDueDate(DateTime start, out DateTime due) { return Due(start, ResolveByDays, ResolveByHours, out due); }
+		public Result CalculateScheduleDueDate(DateTime start, out DateTime due)
+		{
+			return Due(start, ScheduleByDays, ScheduleByHours, out due);
+		}
+
+		public Result CalculateInspStartDueDate(DateTime start, out DateTime due)
+		{
+			return Due(start, StartByDays, StartByHours, out due);
+		}
+
+		public Result CalculateInspCompDueDate(DateTime start, out DateTime due)
+		{
+			return Due(start, CompleteByDays, CompleteByHours, out due);
+		}
+
+		public Result CalculateResolveDueDate(DateTime start, out DateTime due)
+		{
+			return Due(start, ResolveByDays, ResolveByHours, out due);
+		}
 
 		/// <summary>The start plus a target of days and hours; no target gives no date. Days the
 		/// type is not valid on (weekdays or weekends) are not counted.</summary>
@@ -257,14 +352,26 @@ namespace Welririx.CRM
 		{
 			due = DateTime.MinValue;
 			if (days <= 0 && hours <= 0)
+			{
+				// no target: the request has no due date
 				return Result.Success;
+			}
 			due = start.AddHours(hours);
-			for (int counted = 0; counted < days; )
+			int nCounted = 0;
+			while (nCounted < days)
 			{
 				due = due.AddDays(1);
-				bool weekend = due.DayOfWeek == DayOfWeek.Saturday || due.DayOfWeek == DayOfWeek.Sunday;
-				if (weekend ? ValidOnWeekend || !ValidOnWeekday : ValidOnWeekday)
-					counted++;
+				bool bWeekend = due.DayOfWeek == DayOfWeek.Saturday || due.DayOfWeek == DayOfWeek.Sunday;
+				bool bValid = ValidOnWeekday;
+				if (bWeekend)
+				{
+					// weekends count when the type is valid on them, or on no weekday
+					bValid = ValidOnWeekend || !ValidOnWeekday;
+				}
+				if (bValid)
+				{
+					nCounted++;
+				}
 			}
 			return Result.Success;
 		}
@@ -274,14 +381,17 @@ namespace Welririx.CRM
 		{
 			Result result = base.Add();
 			if (result.IsSuccess)
+			{
 				result += SaveRows();
+			}
 			if (result.IsSuccess && ProcessCollectionsRecursively)
 			{
-				foreach (ServiceRequestTypeDetailPage link in m_DetailPages)
+				// the links queued before the type had its key are added now
+				foreach (ServiceRequestTypeDetailPage oLink in m_DetailPages)
 				{
-					link.CurrentUser = CurrentUser;
-					link.ServiceRequestType = this;
-					result += link.Add();
+					oLink.CurrentUser = CurrentUser;
+					oLink.ServiceRequestType = this;
+					result += oLink.Add();
 				}
 				m_DetailPages.Clear();
 			}
@@ -291,7 +401,11 @@ namespace Welririx.CRM
 		public override Result Update()
 		{
 			Result result = base.Update();
-			return result.IsSuccess ? result + SaveRows() : result;
+			if (result.IsSuccess)
+			{
+				result += SaveRows();
+			}
+			return result;
 		}
 
 		public override Result Clear()
@@ -302,9 +416,6 @@ namespace Welririx.CRM
 			m_OOCType = new LineItemSetup();
 			m_DetailPages = new ServiceRequestTypeDetailPageCollection();
 			m_MailingList = null;
-			m_Priority = null;
-			m_Responsibility = null;
-			m_Project = null;
 			m_Resolution = new Resolution();
 			m_Impacts = null;
 			m_Severities = null;

@@ -99,13 +99,13 @@ namespace Welririx.Property
 		string ParcelID { get; set; }
 		/// <summary>The row version a load checks; 0 loads whatever is stored.</summary>
 		int Version { get; set; }
-		IAddressParcelLinkCollection AddressParcelLinks { get; }
+		IAddressLinkCollection AddressParcelLinks { get; }
 	}
 
 	[Table("PARCEL")]
 	public class Parcel : Component, IParcel
 	{
-		AddressParcelLinkCollection m_Links;
+		AddressLinkCollection<AddressParcelLink> m_Links;
 
 		[Column("PARCELKEY", Key = true)]
 		public int ParcelKey { get; set; }
@@ -114,9 +114,30 @@ namespace Welririx.Property
 		public int Version { get; set; }
 
 		/// <summary>The addresses on the parcel, loaded when first asked for.</summary>
-		public IAddressParcelLinkCollection AddressParcelLinks
+		public IAddressLinkCollection AddressParcelLinks
 		{
 			get { return LoadChildren(ref m_Links, "Property", "AddressParcelLink.ParcelKey", ParcelKey); }
+		}
+	}
+
+	/// <summary>A property (PROPERTY) and its addresses (PROPADDR).</summary>
+	public interface IPropertyInformation : IComponent
+	{
+		int PropertyKey { get; set; }
+		IAddressLinkCollection PropertyAddressLinks { get; }
+	}
+
+	[Table("PROPERTY")]
+	public class PropertyInformation : Component, IPropertyInformation
+	{
+		AddressLinkCollection<PropertyAddressLink> m_Links;
+
+		[Column("PROPKEY", Key = true)]
+		public int PropertyKey { get; set; }
+
+		public IAddressLinkCollection PropertyAddressLinks
+		{
+			get { return LoadChildren(ref m_Links, "Property", "PropertyAddressLink.PropertyKey", PropertyKey); }
 		}
 	}
 
@@ -125,75 +146,45 @@ namespace Welririx.Property
 		IAddress Address { get; }
 	}
 
-	[Table("PARCELADDR")]
-	public class AddressParcelLink : Component, IAddressParcelLink
-	{
-		readonly Address m_Address = new Address();
-
-		[Column("LINKKEY", Key = true)]
-		public int LinkKey { get; set; }
-		[Column("PARCELKEY")]
-		public int ParcelKey { get; set; }
-		[Column("ADDRKEY")]
-		public IAddress Address { get { return m_Address; } }
-	}
-
-	public interface IAddressParcelLinkCollection : IComponentCollection
-	{
-		IComponent this[int index] { get; }
-	}
-
-	public class AddressParcelLinkCollection : ComponentCollection<AddressParcelLink>, IAddressParcelLinkCollection
-	{
-		IComponent IAddressParcelLinkCollection.this[int index] { get { return this[index]; } }
-	}
-
-	/// <summary>A property (PROPERTY) and its addresses (PROPADDR).</summary>
-	public interface IPropertyInformation : IComponent
-	{
-		int PropertyKey { get; set; }
-		IPropertyAddressLinkCollection PropertyAddressLinks { get; }
-	}
-
-	[Table("PROPERTY")]
-	public class PropertyInformation : Component, IPropertyInformation
-	{
-		PropertyAddressLinkCollection m_Links;
-
-		[Column("PROPKEY", Key = true)]
-		public int PropertyKey { get; set; }
-
-		public IPropertyAddressLinkCollection PropertyAddressLinks
-		{
-			get { return LoadChildren(ref m_Links, "Property", "PropertyAddressLink.PropertyKey", PropertyKey); }
-		}
-	}
-
 	public interface IPropertyAddressLink : IComponent
 	{
 		IAddress AddressKey { get; }
 	}
 
-	[Table("PROPADDR")]
-	public class PropertyAddressLink : Component, IPropertyAddressLink
+	/// <summary>A link of an address to a parcel or a property.</summary>
+	public abstract class AddressLink : Component
 	{
 		readonly Address m_Address = new Address();
 
 		[Column("LINKKEY", Key = true)]
 		public int LinkKey { get; set; }
-		[Column("PROPKEY")]
-		public int PropertyKey { get; set; }
 		[Column("ADDRKEY")]
-		public IAddress AddressKey { get { return m_Address; } }
+		public IAddress Address { get { return m_Address; } }
 	}
 
-	public interface IPropertyAddressLinkCollection : IComponentCollection
+	[Table("PARCELADDR")]
+	public class AddressParcelLink : AddressLink, IAddressParcelLink
+	{
+		[Column("PARCELKEY")]
+		public int ParcelKey { get; set; }
+	}
+
+	[Table("PROPADDR")]
+	public class PropertyAddressLink : AddressLink, IPropertyAddressLink
+	{
+		[Column("PROPKEY")]
+		public int PropertyKey { get; set; }
+		public IAddress AddressKey { get { return Address; } }
+	}
+
+	/// <summary>The address links of a parcel or of a property.</summary>
+	public interface IAddressLinkCollection : IComponentCollection
 	{
 		IComponent this[int index] { get; }
 	}
 
-	public class PropertyAddressLinkCollection : ComponentCollection<PropertyAddressLink>, IPropertyAddressLinkCollection
+	public class AddressLinkCollection<T> : ComponentCollection<T>, IAddressLinkCollection where T : AddressLink, new()
 	{
-		IComponent IPropertyAddressLinkCollection.this[int index] { get { return this[index]; } }
+		IComponent IAddressLinkCollection.this[int index] { get { return this[index]; } }
 	}
 }
