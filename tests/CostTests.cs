@@ -22,18 +22,7 @@ namespace Welririx.CRM.Tests
 		/// <summary>The number of a request taken through the take-a-call job.</summary>
 		int TakenRequest()
 		{
-			VisualApplet call = m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet");
-			ServiceRequestType type = new ServiceRequestType { CurrentUser = call.CurrentUser, RequestType = "COSTS" };
-			if (!type.LoadByID().IsSuccess || !type.IsLoaded)
-			{
-				type.ValidOnWeekday = true;
-				type.Category.CategoryKey = 1;
-				Assert.True(type.Add().IsSuccess);
-			}
-			call = TakeACallTests.StartCall(m_Database, "Costa", 2, "COSTS");
-			Assert.True(call.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
-			TakeACallTests.SubmitFromAdditionalInfo(call);
-			return TakeACallTests.Request(call).ServiceRequestNumber;
+			return TakeACallTests.TakeCall(m_Database, "Costa", "COSTS");
 		}
 
 		/// <summary>The cost summary of the request opened from the start page; its grid reads the
@@ -60,6 +49,26 @@ namespace Welririx.CRM.Tests
 			Assert.True(add.LoadPage().IsSuccess);
 			Choose(add, kind);
 			return add;
+		}
+
+		/// <summary>The add window on a kind, opened from the summary of a new request.</summary>
+		VisualApplet AddWindow(string kind)
+		{
+			return AddWindow(Summary(m_Database.NewSession(), TakenRequest()), kind);
+		}
+
+		/// <summary>Closes the add window: the rows of the summary it returns to.</summary>
+		static string[] Closed(VisualApplet add)
+		{
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			return Rows(add.ParentApplet);
+		}
+
+		/// <summary>Adds the cost of the window's fields and closes the window: the rows of the summary.</summary>
+		static string[] AddedAndClosed(VisualApplet add)
+		{
+			Add(add);
+			return Closed(add);
 		}
 
 		static void Choose(VisualApplet add, string kind)
@@ -161,8 +170,7 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void TheAddWindowOffersTheKindsTheUserMayAddAndChecksTheChargePeriod()
 		{
-			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
-			VisualApplet add = AddWindow(costs, "DirectDelivery");
+			VisualApplet add = AddWindow("DirectDelivery");
 			Assert.Equal("~/CostNewDirectDelivery.ascx", add.Client.Tabs["UserControlContainer1"]);
 			Assert.Equal(true, add.Client.Attributes("AddButton")["disabled"]);
 			Choose(add, "Tool");
@@ -183,24 +191,20 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void AContractorIsChargedAtHisRate()
 		{
-			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
-			VisualApplet add = AddWindow(costs, "Professional");
+			VisualApplet add = AddWindow("Professional");
 			Form<IContractorInspectionCost>(add, "ContractorInspectionCost").HoursWorked = 3;
 			Charge(add, 0);
 			add.Client.Values["editboxContractor"] = "NOPE";
 			Add(add);
 			Assert.Equal("The contractor does not exist.", add.Client.ValidationMessages["editboxContractor"]);
 			add.Client.Values["editboxContractor"] = "ACME";
-			Add(add);
-			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
-			Assert.Equal(new[] { "Contractor ACME 195.00" }, Rows(costs));
+			Assert.Equal(new[] { "Contractor ACME 195.00" }, AddedAndClosed(add));
 		}
 
 		[Fact]
 		public void AContractedServiceIsChargedAtTheRateOfItsLineItem()
 		{
-			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
-			VisualApplet add = AddWindow(costs, "ServiceContract");
+			VisualApplet add = AddWindow("ServiceContract");
 			IContractorInspectionCost service = Form<IContractorInspectionCost>(add, "ContractorInspectionCost");
 			service.Contract.ContractID = "C-2024-01";
 			Charge(add, 0);
@@ -225,19 +229,16 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("The cost is outside the costs the contract approves.", Add(add));
 			service.HoursWorked = 4;
 			Charge(add, 0);
-			Add(add);
-			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
-			Assert.Equal(new[] { "Service Contract ACME 200.00" }, Rows(costs));
+			Assert.Equal(new[] { "Service Contract ACME 200.00" }, AddedAndClosed(add));
 		}
 
 		[Fact]
 		public void ToolsAndExtraItemsAreChargedAtTheirRates()
 		{
-			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
-			VisualApplet add = AddWindow(costs, "Tool");
+			VisualApplet add = AddWindow("Tool");
 			IToolInspectionCost tool = Form<IToolInspectionCost>(add, "ToolInspectionCost");
-			tool.Tool.Code = "JACKHAMMER";
 			tool.QuantityUsed = 2;
+			tool.Tool.Code = "JACKHAMMER";
 			Charge(add, 0);
 			ILaborInspectionCost window = Form<ILaborInspectionCost>(add, "persist2");
 			window.ChargeDateTimeStart = Day.AddHours(22);
@@ -251,16 +252,13 @@ namespace Welririx.CRM.Tests
 			item.ExtraItem.Code = "CONES";
 			item.QuantityUsed = 10;
 			Charge(add, 0);
-			Add(add);
-			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
-			Assert.Equal(new[] { "Tool JACKHAMMER 30.00", "Extra Item CONES 25.00" }, Rows(costs));
+			Assert.Equal(new[] { "Tool JACKHAMMER 30.00", "Extra Item CONES 25.00" }, AddedAndClosed(add));
 		}
 
 		[Fact]
 		public void EquipmentAndVehiclesAreChargedByUnitOrTypeAndAnUnknownUnitIsRefused()
 		{
-			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
-			VisualApplet add = AddWindow(costs, "Vehicle");
+			VisualApplet add = AddWindow("Vehicle");
 			IVehicleInspectionCost vehicle = Form<IVehicleInspectionCost>(add, "VehicleInspectionCost");
 			add.Client.Values["AssetControl_VEH_SearchEdit_ebID"] = "TRK-101";
 			vehicle.QuantityUsed = 2;
@@ -294,8 +292,7 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("The vehicle does not exist.", add.Client.ValidationMessages["gridVehicleUsage!gcVehicle"]);
 			Assert.Equal("The budget number does not exist.", add.Client.ValidationMessages["gridVehicleUsage!gcSourceBudgetNum"]);
 
-			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
-			Assert.Equal(new[] { "Fleet Equipment GEN-7 90.00", "Plant Equipment Type EXCAVATOR 120.00", "Vehicle TRK-101 90.00", "Vehicle Type DUMP 90.00" }, Rows(costs));
+			Assert.Equal(new[] { "Fleet Equipment GEN-7 90.00", "Plant Equipment Type EXCAVATOR 120.00", "Vehicle TRK-101 90.00", "Vehicle Type DUMP 90.00" }, Closed(add));
 			Welririx.AssetManagement.Fleet.Vehicle unit = new Welririx.AssetManagement.Fleet.Vehicle { CurrentUser = add.CurrentUser, ID = "TRK-101" };
 			Assert.True(unit.LoadByID().IsSuccess);
 			Assert.Equal(1200, unit.TotalUsage);
@@ -510,8 +507,7 @@ namespace Welririx.CRM.Tests
 			usages.DeletedKeys.Add(usages.Row(1).Key);
 			Assert.True(add.RunRule("gridResourceUsage", "EventDeleteCost").IsSuccess);
 			Assert.Equal(new[] { "L jsmith 100.00" }, Usages(add));
-			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
-			Assert.Equal(new[] { "Labor jsmith 100.00" }, Rows(costs));
+			Assert.Equal(new[] { "Labor jsmith 100.00" }, Closed(add));
 			Assert.Equal("100", Total(costs));
 		}
 	}

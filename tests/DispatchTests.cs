@@ -25,29 +25,7 @@ namespace Welririx.CRM.Tests
 		/// <summary>Takes a call through the take-a-call job for a type of the ROADS responsibility.</summary>
 		int TakeCall()
 		{
-			VisualApplet call = m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet");
-			ServiceRequestType type = new ServiceRequestType { CurrentUser = call.CurrentUser, RequestType = "POTHOLE" };
-			if (!type.LoadByID().IsSuccess || !type.IsLoaded)
-			{
-				type.ValidOnWeekday = true;
-				type.Category.CategoryKey = 1;
-				type.Responsibility.Code = "ROADS";
-				type.Priority.Code = "3";
-				Assert.True(type.Add().IsSuccess);
-			}
-			Assert.True(call.Open().IsSuccess);
-			Assert.True(call.LoadPage().IsSuccess);
-			((AddressControlStandIn)call.FindChild("Welririx.Property.AddressFullApplet").Applet).LoadPrimaryKey(2);
-			((IServiceRequest)call.CompList.GetByID("ServiceRequest")).RequestType.RequestType = "POTHOLE";
-			call.Client.Values["ebAccountNumber"] = "";
-			Assert.True(call.RunRule("ebRequestType", "OnRequestTypeChange").IsSuccess);
-			foreach (string[] step in new[] { new[] { "btnReqInfoNext", "ProcessServiceRequest" }, new[] { "btnAddInfoNext", "ProcessServiceRequestStep6" }, new[] { "btnScheduleSubmit", "ProcessServiceRequestStep7" } })
-			{
-				call.LoadPage();
-				Assert.True(call.RunRule(step[0], step[1]).IsSuccess);
-			}
-			Assert.Equal("~/PostSubmitSR.aspx", call.ViewPage);
-			return ((IServiceRequest)call.CompList.GetByID("ServiceRequest")).ServiceRequestNumber;
+			return TakeACallTests.TakeCall(m_Database, "Dispatch", "POTHOLE", "ROADS", "3");
 		}
 
 		static string MarkupPath(string name)

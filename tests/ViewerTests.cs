@@ -18,8 +18,9 @@ namespace Welririx.CRM.Tests
 		}
 
 		/// <summary>A request of the type, with its primary call.</summary>
-		static int NewRequest(VisualApplet applet, string typeCode)
+		int NewRequest(string typeCode)
 		{
+			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
 			ServiceRequestType type = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = typeCode };
 			if (!type.LoadByID().IsSuccess || !type.IsLoaded)
 			{
@@ -46,6 +47,13 @@ namespace Welririx.CRM.Tests
 			return viewer;
 		}
 
+		/// <summary>The applet that a button of the viewer opens.</summary>
+		static VisualApplet Opened(VisualApplet viewer, string button, string rule)
+		{
+			Assert.True(viewer.RunRule(button, rule).IsSuccess);
+			return viewer.ActiveChild;
+		}
+
 		static ServiceRequest Saved(VisualApplet applet, int number)
 		{
 			ServiceRequest request = new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = number };
@@ -56,9 +64,8 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void ViewerStepsThroughTheSearchResultsToTheirEnds()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int first = NewRequest(setup, "STEP");
-			int second = NewRequest(setup, "STEP");
+			int first = NewRequest("STEP");
+			int second = NewRequest("STEP");
 			InfoViewerApplet viewer = OpenViewer(first, first, second);
 			Assert.Equal(2, ((ICustomerCall)viewer.CompList.GetByID("CustomerCall")).Contact.ContactKey);
 
@@ -75,8 +82,7 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void AnEditIsSavedUnlessTheTypeNeedsACallerThatIsMissing()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = NewRequest(setup, "EDIT");
+			int number = NewRequest("EDIT");
 			InfoViewerApplet viewer = OpenViewer(number, number);
 			Assert.True(viewer.InfoEditButtonClicked("btnEdit").IsSuccess);
 			((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).Priority.Code = "1";
@@ -98,14 +104,12 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void CallsAreAddedAndDeletedWithTheCount()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = NewRequest(setup, "CALL");
+			int number = NewRequest("CALL");
 			InfoViewerApplet viewer = OpenViewer(number, number);
 			GridState others = new GridState("gdOtherCalls", null) { KeyColumn = "CustomerCall.CustomerCallKey" };
 			viewer.Client.Values["gdOtherCalls"] = others;
 
-			Assert.True(viewer.RunRule("btnAddCall", "AddCustomerCall").IsSuccess);
-			VisualApplet popup = viewer.ActiveChild;
+			VisualApplet popup = Opened(viewer, "btnAddCall", "AddCustomerCall");
 			((ICustomerCall)popup.CompList.GetByID("CustomerCall")).Comments = "Called again";
 			Assert.True(popup.RunRule("btnSave", "SaveCustomerCall").IsSuccess);
 			Assert.Equal(2, Saved(viewer, number).NumberOfCallsReceived);
@@ -120,8 +124,7 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void DetailPaneShowsTheRequestAndItsPrimaryCallerAndRefusesOtherKeys()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = NewRequest(setup, "PANE");
+			int number = NewRequest("PANE");
 			VisualApplet pane = m_Database.NewSession().Create("Welririx.CRM.CRMInfoApplet");
 			Assert.True(pane.Open(number.ToString()).IsSuccess);
 			Assert.Equal("~/ContainedApplet.aspx", pane.ViewPage);
@@ -135,13 +138,11 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void ALogEntryIsAddedAndDeleted()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = NewRequest(setup, "LOG");
+			int number = NewRequest("LOG");
 			InfoViewerApplet viewer = OpenViewer(number, number);
 			viewer.Client.Values["gdInspectionLog"] = new GridState("gdInspectionLog", null) { KeyColumn = "CustomerLogKey" };
 
-			Assert.True(viewer.RunRule("btnAddLog", "AddInspectionLog").IsSuccess);
-			VisualApplet log = viewer.ActiveChild;
+			VisualApplet log = Opened(viewer, "btnAddLog", "AddInspectionLog");
 			IServiceRequestLog entry = (IServiceRequestLog)log.CompList.GetByID("ServiceRequestLog");
 			entry.LogType.Code = "VISIT";
 			entry.Comments = "Cones placed";
@@ -158,12 +159,10 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void ResolvingFromTheViewerReloadsTheRequest()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = NewRequest(setup, "RES");
+			int number = NewRequest("RES");
 			InfoViewerApplet viewer = OpenViewer(number, number);
 
-			Assert.True(viewer.RunRule("btnResolve", "CallResolveRequestApplet").IsSuccess);
-			VisualApplet resolve = viewer.ActiveChild;
+			VisualApplet resolve = Opened(viewer, "btnResolve", "CallResolveRequestApplet");
 			Assert.Equal("Welririx.CRM.ResolveRequestApplet", resolve.GetType().FullName);
 			((IServiceRequest)resolve.CompList.GetByID("ServiceRequest")).Resolution.Code = "FIXED";
 			Assert.True(resolve.RunRule("button1", "UpdateServiceRequest").IsSuccess);
@@ -173,12 +172,10 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void AnEmployeeIsBookedThroughTheSchedulerAndTheBookingDeleted()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = NewRequest(setup, "BOOK");
+			int number = NewRequest("BOOK");
 			InfoViewerApplet viewer = OpenViewer(number, number);
 
-			Assert.True(viewer.RunRule("btnAddSchedules", "OnAddSchedules").IsSuccess);
-			VisualApplet scheduler = viewer.ActiveChild;
+			VisualApplet scheduler = Opened(viewer, "btnAddSchedules", "OnAddSchedules");
 			scheduler.Client.Values["ebValue"] = "admin, 2026-12-20 09:00, 2026-12-20 11:00";
 			Assert.True(scheduler.RunRule("btnOK", "OnOK").IsSuccess);
 			Assert.Equal(new System.DateTime(2026, 12, 20, 9, 0, 0), Saved(viewer, number).ScheduledStartDateTime);
@@ -196,9 +193,8 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void ALinkedRequestIsListedAndUnlinked()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int parent = NewRequest(setup, "LINK");
-			int child = NewRequest(setup, "LINK");
+			int parent = NewRequest("LINK");
+			int child = NewRequest("LINK");
 			InfoViewerApplet viewer = OpenViewer(parent, parent);
 			viewer.Client.Values["gdLinkedRequests"] = new GridState("gdLinkedRequests", null) { KeyColumn = "SERVNO" };
 
