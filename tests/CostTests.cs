@@ -543,7 +543,7 @@ namespace Welririx.CRM.Tests
 			Add(add);
 			Issue(add, "MAIN", "B2", "P-200", 2);
 			Add(add);
-			System.Data.DataTable issues = ((GridState)add.Client.Values["gridMaterialsUsage"]).Data;
+			System.Data.DataTable issues = ((GridState)add.Client.Values["gridMaterialsUsage"]).Data.Table;
 			Assert.Equal("MAIN B2 P-200 2", string.Join(" ", issues.Rows[1].ItemArray.Skip(2).Take(4)));
 			for (int returned = 0; returned < 2; returned++)
 			{

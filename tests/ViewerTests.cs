@@ -212,7 +212,7 @@ namespace Welririx.CRM.Tests
 		/// id) for it.</summary>
 		int BookedRequest(VisualApplet applet, System.DateTime start, System.DateTime end, ResourcesManager.Scheduling.Schedule booking, string resource)
 		{
-			int number = NewRequest(applet, "CONFLICT");
+			int number = NewRequest("CONFLICT");
 			ServiceRequest request = Saved(applet, number);
 			request.ScheduledStartDateTime = start;
 			request.ScheduledDueDateTime = end;
@@ -238,7 +238,7 @@ namespace Welririx.CRM.Tests
 		{
 			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
 			BookedRequest(setup, new System.DateTime(2027, 3, 1, 9, 0, 0), new System.DateTime(2027, 3, 1, 11, 0, 0), new ResourcesManager.Scheduling.EmployeeSchedule(), "admin");
-			int number = NewRequest(setup, "CONFLICT");
+			int number = NewRequest("CONFLICT");
 			ServiceRequest request = Saved(setup, number);
 			request.ScheduledStartDateTime = new System.DateTime(2027, 3, 1, 12, 0, 0);
 			request.ScheduledDueDateTime = new System.DateTime(2027, 3, 1, 13, 0, 0);
