@@ -298,8 +298,8 @@ namespace Welririx.CRM.Tests
 			SearchApplet applet = OpenSearch("Welririx.CRM.CRMKnowledgeBaseSearchApplet");
 			applet.Client.Values["ebGroup"] = "Snow";
 
-			Assert.Equal(new[] { "Salt bins" }, Search(applet, "PerformSearch", "ExactMatch", "salt bins", "KnowledgeBase.Description"));
-			Assert.Empty(Search(applet, "PerformSearch", "ExactMatch", "salt", "KnowledgeBase.Description"));
+			Assert.Equal(new[] { "Snow plow route" }, Search(applet, "PerformSearch", "ExactMatch", "plow route", "KnowledgeBase.Description"));
+			Assert.Empty(Search(applet, "PerformSearch", "ExactMatch", "route plow", "KnowledgeBase.Description"));
 			Assert.Equal(new[] { "Salt bins", "Snow plow route" }, Search(applet, "PerformSearch", "AnyMatch", "plow, salt", "KnowledgeBase.Description"));
 			Assert.Equal(new[] { "Icy sidewalk" }, Search(applet, "PerformSearch", "NotContain", "plow, salt", "KnowledgeBase.Description"));
 		}

@@ -321,6 +321,17 @@ namespace Welririx.Core.Business
 
 		readonly Dictionary<string, object> m_Loaded = new Dictionary<string, object>();
 
+		/// <summary>Loads the row of a key set since the component was last filled (a related
+		/// component set by its key), so that a page shows that row; no key, or 1, loads nothing.</summary>
+		internal void LoadChangedKey()
+		{
+			object key = Map.Table == null || Map.Key == null ? null : Map.Key.Property.GetValue(this, null);
+			object loaded;
+			if (ColumnMap.IsEmptyKey(key) || key.Equals(1) || m_Loaded.TryGetValue(Map.Key.Property.Name, out loaded) && Equals(ComponentMap.Convert(loaded, key.GetType()), key))
+				return;
+			LoadByKey();
+		}
+
 		public bool IsDataChanged(string propertyName)
 		{
 			ColumnMap column = Map.Columns.Find(c => c.Property.Name == propertyName);

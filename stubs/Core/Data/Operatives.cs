@@ -13,12 +13,13 @@ namespace Welririx.Core.Data
 		GreaterThanEqual = 3, GreaterThanOrEqual = 3, GreaterThanOrEqualTo = 3, GreaterOrEquals = 3,
 		LessThan = 4,
 		LessThanOrEqual = 5, LessThanOrEqualTo = 5,
-		Like = 6, Contains = 6,
+		Like = 6,
 		IsNull = 7, IS = 7, Is = 7, wotIsNull = 7,
 		IsNot = 8,
 		InList = 9,
 		NotIn = 10,
-		NotContains = 11
+		NotContains = 11,
+		Contains = 12
 	}
 
 	public enum Concatinator

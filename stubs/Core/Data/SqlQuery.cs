@@ -183,11 +183,12 @@ namespace Welririx.Core.Data
 				case ComparisonOperator.GreaterThanEqual: return name + " >= " + Parameter(value);
 				case ComparisonOperator.LessThan: return name + " < " + Parameter(value);
 				case ComparisonOperator.LessThanOrEqual: return name + " <= " + Parameter(value);
-				case ComparisonOperator.NotContains: return name + " NOT LIKE " + Parameter(value);
-				case ComparisonOperator.Like:
-					// Contains with a list of values: in the list.
+				case ComparisonOperator.NotContains: return name + " NOT LIKE '%' || " + Parameter(value) + " || '%'";
+				case ComparisonOperator.Like: return name + " LIKE " + Parameter(value);
+				case ComparisonOperator.Contains:
+					// Text anywhere in the column; with a list of values: in the list.
 					if (value is string || !(value is IEnumerable))
-						return name + " LIKE " + Parameter(value);
+						return name + " LIKE '%' || " + Parameter(value) + " || '%'";
 					goto default;
 				default:
 					List<string> items = new List<string>();

@@ -41,6 +41,17 @@ namespace Welririx.UI.Web
 		public Dictionary<string, string[]> AddedTabs { get { return m_AddedTabs; } }
 		readonly Dictionary<string, string[]> m_AddedTabs = new Dictionary<string, string[]>();
 
+		/// <summary>The control values last posted from a page, by control id: the page shows them
+		/// again when it comes back from a window.</summary>
+		public Hashtable Posted(string page)
+		{
+			Hashtable values;
+			if (!m_Posted.TryGetValue(page, out values))
+				m_Posted[page] = values = new Hashtable();
+			return values;
+		}
+		readonly Dictionary<string, Hashtable> m_Posted = new Dictionary<string, Hashtable>();
+
 		/// <summary>The content loaded into each tab page, by tab page id.</summary>
 		public Dictionary<string, string> Tabs { get { return m_Tabs; } }
 

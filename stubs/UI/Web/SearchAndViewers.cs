@@ -56,10 +56,17 @@ namespace Welririx.Search
 			return result;
 		}
 
-		/// <summary>Runs the search of the page's search fields.</summary>
+		bool m_Refreshing;
+
+		/// <summary>Runs the search of the page's search fields. Called by the applet's own code (a
+		/// refresh after a change), it runs the applet's search, with the conditions that adds.</summary>
 		public virtual Result PerformSearch()
 		{
-			return PerformSearch(new DBOperativeCollection(), false);
+			if (m_Refreshing)
+				return PerformSearch(new DBOperativeCollection(), false);
+			m_Refreshing = true;
+			try { return PerformSearch(); }
+			finally { m_Refreshing = false; }
 		}
 
 		protected Result PerformSearchAddingWhereOps(DBOperativeCollection criteria)

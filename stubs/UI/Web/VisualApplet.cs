@@ -170,7 +170,12 @@ namespace Welririx.UI.Web
 			CleanUpStateSettings();
 			IsClosed = true;
 			if (ParentApplet != null)
+			{
 				ParentApplet.ActiveChild = null;
+				// A message the applet opened as it closed shows on the page below.
+				ParentApplet.Client.Messages.AddRange(Client.Messages);
+				Client.Messages.Clear();
+			}
 			return m_OnClose == null || !notify ? Result.Success : m_OnClose(values);
 		}
 

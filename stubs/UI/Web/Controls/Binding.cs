@@ -19,6 +19,13 @@ namespace Welririx.UI.Web.Controls
 				string path = BindPath(control);
 				if (path != null)
 				{
+					// A related component on the path, set by its key since it was filled, is loaded to show its row.
+					for (int dot = path.IndexOf('.', path.IndexOf('.') + 1); dot > 0; dot = path.IndexOf('.', dot + 1))
+					{
+						Component related = GetValue(components, path.Substring(0, dot)) as Component;
+						if (related != null)
+							related.LoadChangedKey();
+					}
 					object value = GetValue(components, path);
 					if (control is ICheckBoxControl)
 						((ICheckBoxControl)control).Checked = value is bool && (bool)value;

@@ -64,7 +64,7 @@ namespace Welririx.UI.Web.Controls
 	[ParseChildren(true), PersistChildren(false)]
 	public class Grid : WebControl, IPostBackEventHandler
 	{
-		readonly GridColumnCollection m_Columns = new GridColumnCollection();
+		GridColumnCollection m_Columns = new GridColumnCollection();
 		GridState m_Own;
 
 		public Grid() : base(HtmlTextWriterTag.Table) { }
@@ -80,6 +80,19 @@ namespace Welririx.UI.Web.Controls
 		public bool CanAdd { get { return State.CanAdd; } set { State.CanAdd = value; } }
 		public bool CanEdit { get; set; }
 		public bool CanDelete { get { return State.CanDelete; } set { State.CanDelete = value; } }
+
+		/// <summary>A grid the applet hides or shows stays so on the next requests.</summary>
+		public override bool Visible
+		{
+			get { return base.Visible; }
+			set
+			{
+				base.Visible = value;
+				Page page = Page as Page;
+				if (Parent != null && ID != null && page != null && page.Applet != null)
+					Welririx.UI.Web.Controls.Page.AppletOf(this).Client.Attributes(ID)["visible"] = value;
+			}
+		}
 
 		public GridColumn FindColById(string id)
 		{
@@ -99,6 +112,9 @@ namespace Welririx.UI.Web.Controls
 				GridState state = applet.Client.GetValue(ID) as GridState;
 				if (state == null)
 					applet.Client.Values[ID] = state = new GridState(this);
+				// The columns the applet set on the page's earlier requests stay.
+				if (state.Grid != null && state.Grid != this && string.Equals(state.Grid.Page == null ? null : state.Grid.Page.AppRelativeVirtualPath, page.AppRelativeVirtualPath))
+					m_Columns = state.Grid.Columns;
 				state.Grid = this;
 				return state;
 			}
@@ -261,6 +277,12 @@ namespace Welririx.UI.Web.Controls
 				{
 					DataColumn data = state.DataColumn(column);
 					string text = data == null ? "" : Binding.Text(state.Data.Rows[i][data]);
+					// A column that a contained applet draws (SourceMoniker) shows the parts its row holds under the column's id.
+					foreach (DataColumn part in state.Data.Columns)
+					{
+						if (data == null && column.SourceMoniker != null && ((part.ExtendedProperties["CommonID"] as string) ?? part.ColumnName).StartsWith((column.Bind ?? column.ID) + "."))
+							text = (text + " " + Binding.Text(state.Data.Rows[i][part])).Trim();
+					}
 					writer.RenderBeginTag(HtmlTextWriterTag.Td);
 					if (editing)
 						writer.Write("<input name=\"" + UniqueID + "$cell$" + column.ID + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(text) + "\"/>");

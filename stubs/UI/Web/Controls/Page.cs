@@ -18,7 +18,7 @@ namespace Welririx.UI.Web.Controls
 		string m_SourceId, m_Rule;
 		object[] m_RuleArgs;
 		VisualApplet m_RuleApplet;
-		bool m_Close;
+		bool m_Close, m_Returned;
 		string m_Messages;
 
 		public string HeaderTitle { get; set; }
@@ -141,6 +141,9 @@ namespace Welririx.UI.Web.Controls
 				if (result.HasFailed)
 					Applet.Client.Messages.Add(result.Description);
 			}
+			// Shown again below a window that closed: the page comes back as it was left.
+			else if (!IsPostBack)
+				m_Returned = true;
 			base.OnLoad(e);
 		}
 
@@ -159,8 +162,7 @@ namespace Welririx.UI.Web.Controls
 				{
 					VisualApplet owner = AppletOf(control);
 					owner.Client.Values[control.ID] = value;
-					if (control.ClientID != control.ID)
-						owner.Client.Values[control.ClientID] = value;
+					owner.Client.Posted(ViewPage)[control.ID] = value;
 				}
 			}
 			if (Request.Form["__answer"] != null)
@@ -184,9 +186,33 @@ namespace Welririx.UI.Web.Controls
 				Welririx.Core.Result result = (m_RuleApplet ?? Applet).RunRule(m_SourceId, m_Rule, m_RuleArgs);
 				if (result.HasFailed)
 					Applet.Client.Messages.Add(result.Description);
+				// A grid whose delete rule went through (asking nothing first) drops the rows marked for deletion.
+				foreach (Grid grid in All<Grid>(this).FindAll(g => g.ID == m_SourceId && Request.Form[g.UniqueID + "$delete"] != null && !result.HasFailed && Applet.Client.Question == null && Over(Applet) == null))
+					DropDeleted(grid.State);
 			}
 			if (m_Close)
 				Applet.CloseWindow();
+		}
+
+		/// <summary>Takes the rows of the deleted keys off a grid: the items off the collection it
+		/// shows, else the rows off its data.</summary>
+		static void DropDeleted(GridState state)
+		{
+			foreach (object key in state.DeletedKeys)
+			{
+				Welririx.Core.Business.IComponentCollection collection = state.DataSource as Welririx.Core.Business.IComponentCollection;
+				foreach (object item in collection == null ? new System.Collections.ArrayList() : new System.Collections.ArrayList(collection.Items))
+				{
+					if (Convert.ToString(Binding.GetPath(item, state.KeyColumn)) == Convert.ToString(key))
+						collection.Remove((Welririx.Core.Business.IComponent)item);
+				}
+				for (int i = state.Data == null || collection != null ? -1 : state.Data.Rows.Count - 1; i >= 0; i--)
+				{
+					if (Convert.ToString(state.Row(i).Key) == Convert.ToString(key))
+						state.Data.Rows.RemoveAt(i);
+				}
+			}
+			state.DeletedKeys.Clear();
 		}
 
 		/// <summary>What the browser sent for the control (a text box's posted text, even when the
@@ -224,6 +250,14 @@ namespace Welririx.UI.Web.Controls
 			}
 			foreach (Grid grid in All<Grid>(this))
 				grid.State.Grid = grid;
+			// An applet hosted during the post (a tab's contained applet) loads before the page is drawn.
+			foreach (UserControlContainer host in Hosts().FindAll(h => h.Hosted.PageNeedsLoad))
+			{
+				host.Hosted.PageNeedsLoad = false;
+				Welririx.Core.Result loaded = host.Hosted.LoadPage();
+				if (loaded.HasFailed)
+					Applet.Client.Messages.Add(loaded.Description);
+			}
 			Applet.ShowGrids();
 			Binding.Read(this, Applet.CompList);
 			foreach (UserControlContainer host in Hosts())
@@ -237,11 +271,11 @@ namespace Welririx.UI.Web.Controls
 		void ShowClientPage()
 		{
 			ClientPage client = Applet.Client;
-			ShowClient(client, this);
+			ShowClient(client, this, m_Returned ? client.Posted(ViewPage) : null);
 			foreach (UserControlContainer host in Hosts())
 			{
 				ClientPage hosted = host.Hosted.Client;
-				ShowClient(hosted, host);
+				ShowClient(hosted, host, m_Returned ? hosted.Posted(ViewPage) : null);
 				client.Messages.AddRange(hosted.Messages);
 				foreach (object message in hosted.ValidationMessages.Values)
 					client.Messages.Add(Convert.ToString(message));
@@ -268,8 +302,9 @@ namespace Welririx.UI.Web.Controls
 			client.ValidationMessages.Clear();
 		}
 
-		/// <summary>Shows what a client holds on the controls below the root.</summary>
-		static void ShowClient(ClientPage client, Control root)
+		/// <summary>Shows what a client holds on the controls below the root; the values last posted
+		/// (when given) on the controls that no command set and no binding fills.</summary>
+		static void ShowClient(ClientPage client, Control root, System.Collections.Hashtable posted)
 		{
 			foreach (Control control in All<Control>(root))
 			{
@@ -285,6 +320,8 @@ namespace Welririx.UI.Web.Controls
 				}
 				if (client.Changed.Contains(id))
 					SetValue(control, client.GetValue(id));
+				else if (posted != null && posted.ContainsKey(id) && string.IsNullOrEmpty(control is IAttributeAccessor ? ((IAttributeAccessor)control).GetAttribute("Bind") : null))
+					SetValue(control, posted[id]);
 				if (client.HasAttributes(id))
 					SetAttributes(control, client.Attributes(id));
 			}
@@ -327,6 +364,12 @@ namespace Welririx.UI.Web.Controls
 			base.OnUnload(e);
 			if (Applet != null && Applet.CurrentPage == this)
 				Applet.CurrentPage = null;
+			// The applets hosted in the page's containers let go of them too.
+			foreach (VisualDelegate hosted in Applet == null ? new List<VisualDelegate>() : Applet.ChildDelegates.FindAll(d => d.Applet.CurrentPage == this))
+			{
+				hosted.Applet.CurrentPage = null;
+				hosted.Applet.HostControl = null;
+			}
 		}
 
 		/// <summary>Renders the page with its messages at the top of its form.</summary>

@@ -102,6 +102,15 @@ namespace Welririx.UI.Web.Controls
 				page.Applet.Client.AddedTabs[tab.ID] = new[] { ID, tab.ID, tab.Caption, tab.Method, tab.Moniker };
 		}
 
+		/// <summary>A tab the applet takes off stays off on the next requests.</summary>
+		protected override void RemovedControl(Control control)
+		{
+			base.RemovedControl(control);
+			Page page = Page as Page;
+			if (control is TabPage && control.ID != null && page != null && page.Applet != null)
+				Welririx.UI.Web.Controls.Page.AppletOf(this).Client.Attributes(control.ID)["visible"] = false;
+		}
+
 		/// <summary>Puts back the tabs the applet added on earlier requests.</summary>
 		internal void Restore(ClientPage client)
 		{
