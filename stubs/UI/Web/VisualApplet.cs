@@ -171,6 +171,9 @@ namespace Welririx.UI.Web
 			IsClosed = true;
 			if (ParentApplet != null)
 			{
+				// A contained applet shows its control afresh once a child it opened closes.
+				if (ParentApplet.ActiveChild == this && ParentApplet is ContainedVisualApplet)
+					ParentApplet.PageNeedsLoad = true;
 				ParentApplet.ActiveChild = null;
 				// A message the applet opened as it closed shows on the page below.
 				ParentApplet.Client.Messages.AddRange(Client.Messages);

@@ -141,9 +141,14 @@ namespace Welririx.UI.Web.Controls
 				if (result.HasFailed)
 					Applet.Client.Messages.Add(result.Description);
 			}
-			// Shown again below a window that closed: the page comes back as it was left.
+			// Shown again below a window that closed: the page comes back as it was left, before its
+			// hosted applets load.
 			else if (!IsPostBack)
+			{
 				m_Returned = true;
+				foreach (Control control in All<Control>(this))
+					Restore(control, AppletOf(control).Client.Posted(ViewPage));
+			}
 			base.OnLoad(e);
 		}
 
@@ -303,7 +308,7 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>Shows what a client holds on the controls below the root; the values last posted
-		/// (when given) on the controls that no command set and no binding fills.</summary>
+		/// (when given) on the drop-down boxes it fills again.</summary>
 		static void ShowClient(ClientPage client, Control root, System.Collections.Hashtable posted)
 		{
 			foreach (Control control in All<Control>(root))
@@ -320,11 +325,18 @@ namespace Welririx.UI.Web.Controls
 				}
 				if (client.Changed.Contains(id))
 					SetValue(control, client.GetValue(id));
-				else if (posted != null && posted.ContainsKey(id) && string.IsNullOrEmpty(control is IAttributeAccessor ? ((IAttributeAccessor)control).GetAttribute("Bind") : null))
-					SetValue(control, posted[id]);
+				else if (posted != null && client.HasDropDown(id))
+					Restore(control, posted);
 				if (client.HasAttributes(id))
 					SetAttributes(control, client.Attributes(id));
 			}
+		}
+
+		/// <summary>Shows the value last posted for an unbound control.</summary>
+		static void Restore(Control control, System.Collections.Hashtable posted)
+		{
+			if (control.ID != null && posted.ContainsKey(control.ID) && string.IsNullOrEmpty(control is IAttributeAccessor ? ((IAttributeAccessor)control).GetAttribute("Bind") : null))
+				SetValue(control, posted[control.ID]);
 		}
 
 		static void SetValue(Control control, object value)
@@ -343,7 +355,7 @@ namespace Welririx.UI.Web.Controls
 
 		static void SetAttributes(Control control, System.Collections.Hashtable attributes)
 		{
-			foreach (System.Collections.DictionaryEntry attribute in attributes)
+			foreach (System.Collections.DictionaryEntry attribute in new System.Collections.Hashtable(attributes))
 			{
 				string name = (string)attribute.Key;
 				bool on = attribute.Value is bool ? (bool)attribute.Value : Convert.ToString(attribute.Value).ToLowerInvariant() == "true";
