@@ -393,5 +393,29 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(new object[] { "admin", new DateTime(2027, 5, 4, 14, 0, 0) }, new object[] { Saved(number).Inspector.EmployeeID, Saved(number).ScheduledStartDateTime });
 			Assert.Equal(number.ToString(), Items(assigned, new SummaryCalendarItemCollection(new DateTime(2027, 5, 1), new DateTime(2027, 5, 31)), "admin").Single().Key);
 		}
+
+		[Fact]
+		public void DispatchKeepsItsResponsibilityFilterAcrossAPopup()
+		{
+			int roads = TakeCall(), water = TakeCall();
+			ServiceRequest other = Saved(water);
+			other.Responsibility.Code = "WATER";
+			Assert.True(other.Update().IsSuccess);
+			SearchApplet dispatch = OpenList("DispatchApplet", "DispatchRequests.ascx");
+			dispatch.Client.Values["ebResponsibility"] = "ROADS";
+			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
+			Assert.Contains(roads, Shown(Grid(dispatch)));
+			Assert.DoesNotContain(water, Shown(Grid(dispatch)));
+
+			Tick(Grid(dispatch), roads);
+			Assert.True(dispatch.RunRule("btnPriority", "OpenChangePriWindow").IsSuccess);
+			Assert.Equal("~/ChangePriorityPopup.aspx", dispatch.ViewPage);
+			Assert.True(dispatch.RunRule("button3", "ClosePopupNoAction").IsSuccess);
+			Assert.Equal("~/CustomSearch.aspx", dispatch.ViewPage);
+			Assert.Equal("ROADS", dispatch.Client.Values["ebResponsibility"]);
+			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
+			Assert.Contains(roads, Shown(Grid(dispatch)));
+			Assert.DoesNotContain(water, Shown(Grid(dispatch)));
+		}
 	}
 }

@@ -162,5 +162,25 @@ namespace Welririx.CRM.Tests
 			Assert.True(search.RunRule("button1", "AssociateCase").IsSuccess);
 			Assert.Equal("This Service Request Type does not Allow cases.", search.Client.Messages.Last());
 		}
+
+		[Fact]
+		public void ATypePickedInItsLookupFillsTheTypeBoxAndFilters()
+		{
+			SearchApplet search = OpenSearch(m_Database);
+			int sign = NewRequest(search, "SIGN");
+			NewRequest(search, "GRAFFITI");
+			search.Client.Values["ebReqType"] = "";
+			Assert.True(search.RunRule("btnReqType", "OpenReqTypeLookupWin").IsSuccess);
+			VisualApplet lookup = search.ActiveChild;
+			Assert.True(lookup.LoadPage().IsSuccess);
+			lookup.Client.Values["trReqTypes"] = new TreeSelectionState("TYPE_SIGN");
+			Assert.True(lookup.RunRule("button2", "OnSelect").IsSuccess);
+			Assert.Equal("SIGN", search.Client.Values["ebReqType"]);
+			Assert.Contains("ebReqType", search.Client.Changed);
+
+			Assert.True(search.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			GridState grid = (GridState)search.Client.Values["gdSearch"];
+			Assert.Equal(new[] { sign }, Enumerable.Range(0, grid.Data.Rows.Count).Select(i => System.Convert.ToInt32(grid.Row(i).Key)));
+		}
 	}
 }

@@ -234,5 +234,35 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("Saving the type\r\n\r\nThe code exists.", thrown.Message);
 			Assert.Equal(7, thrown.Res.Code);
 		}
+
+		[Fact]
+		public void GlobalParametersEnteredAreKeptAcrossTheCorrespondenceLookup()
+		{
+			VisualApplet applet = OpenTree();
+			Assert.True(applet.RunRule("button2", "OnEditGlobalSetting").IsSuccess);
+			Assert.True(applet.LoadPage().IsSuccess);
+			applet.Client.Values["cbSearchDuplicateRequest"] = true;
+			applet.Client.Values["cbSameRequestType"] = true;
+			applet.Client.Values["cbLocalSearch"] = false;
+			applet.Client.Values["ebCreatedInLastXMin"] = "45";
+			applet.Client.Values["ebSearchRadius"] = "25";
+			applet.Client.Values["cbNotifyCustomer"] = true;
+			applet.Client.Values["ebGlobalCorrespondenceSetup"] = "";
+			Assert.True(applet.RunRule("btnCorrespondence", "OnGlobalCorrespondenceProcessSetupPopup").IsSuccess);
+			VisualApplet lookup = applet.ActiveChild;
+			Assert.True(lookup.LoadPage().IsSuccess);
+			((GridState)lookup.Client.Values["gdRows"]).Select(1);
+			Assert.True(lookup.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.Equal("~/RequestTypeGlobalDef.aspx", applet.ViewPage);
+			Assert.Equal("Standard letters", applet.Client.Values["ebGlobalCorrespondenceSetup"]);
+			Assert.True(applet.RunRule("btnSave", "OnSaveGlobalSetting").IsSuccess);
+
+			ServiceRequestTypeGlobalSetting saved = new ServiceRequestTypeGlobalSetting { CurrentUser = applet.CurrentUser };
+			Assert.True(saved.LoadGlobalSettingsInstance().IsSuccess);
+			Assert.True(saved.CheckDuplicateRequest && saved.SameRequestType && saved.NotifyCustomerForSRProgress);
+			Assert.Equal(45, saved.CreatedInLastXMin);
+			Assert.Equal(25, saved.SearchRadius);
+			Assert.Equal(2, saved.CorrespondenceProcessSetup.CorrespondenceProcessSetupKey);
+		}
 	}
 }

@@ -205,5 +205,31 @@ namespace Welririx.CRM.Tests
 			Assert.True(viewer.ActiveChild.RunRule("button1", "OnLinkSR").IsSuccess);
 			Assert.Equal("7", back[0]);
 		}
+
+		[Fact]
+		public void AnAccountPickedInItsLookupLetsTheCallGoOn()
+		{
+			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet");
+			ServiceRequestType type = NewType(applet, "METER", false);
+			type.IsAccountRequired = true;
+			Assert.True(type.Update().IsSuccess);
+			applet = StartCall(m_Database, "Green", 2, "METER");
+			Assert.True(applet.RunRule("btnAccountLookup", "OnAccountNumberPopup").IsSuccess);
+			VisualApplet lookup = applet.ActiveChild;
+			Assert.True(lookup.LoadPage().IsSuccess);
+			((GridState)lookup.Client.Values["gdRows"]).Select(1);
+			Assert.True(lookup.RunRule("btnOK", "OnOK").IsSuccess);
+
+			// The request page shows the account picked in its bound box, and posts it with Next.
+			EditBox box = new EditBox { ID = "ebAccountNumber" };
+			box.Attributes["Bind"] = "ServiceRequest.Account.Number";
+			System.Web.UI.WebControls.Panel page = new System.Web.UI.WebControls.Panel();
+			page.Controls.Add(box);
+			Binding.Read(page, applet.CompList);
+			Assert.Equal("A-1001", box.Text);
+			applet.Client.Values["ebAccountNumber"] = box.Text;
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			Assert.Equal("~/AdditionalInfo.aspx", applet.ViewPage);
+		}
 	}
 }
