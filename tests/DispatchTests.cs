@@ -386,5 +386,29 @@ namespace Welririx.CRM.Tests
 			Assert.True(list.RunRule("button1", "OnLinkSR").IsSuccess);
 			Assert.Equal(numbers[1], Saved(numbers[0]).LinkedServiceRequest.ServiceRequestNumber);
 		}
+
+		[Fact]
+		public void DispatchKeepsItsResponsibilityFilterAcrossAPopup()
+		{
+			int roads = TakeCall(), water = TakeCall();
+			ServiceRequest other = Saved(water);
+			other.Responsibility.Code = "WATER";
+			Assert.True(other.Update().IsSuccess);
+			SearchApplet dispatch = OpenList("DispatchApplet", "DispatchRequests.ascx");
+			dispatch.Client.Values["ebResponsibility"] = "ROADS";
+			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
+			Assert.Contains(roads, Shown(Grid(dispatch)));
+			Assert.DoesNotContain(water, Shown(Grid(dispatch)));
+
+			Tick(Grid(dispatch), roads);
+			Assert.True(dispatch.RunRule("btnPriority", "OpenChangePriWindow").IsSuccess);
+			Assert.Equal("~/ChangePriorityPopup.aspx", dispatch.ViewPage);
+			Assert.True(dispatch.RunRule("button3", "ClosePopupNoAction").IsSuccess);
+			Assert.Equal("~/CustomSearch.aspx", dispatch.ViewPage);
+			Assert.Equal("ROADS", dispatch.Client.Values["ebResponsibility"]);
+			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
+			Assert.Contains(roads, Shown(Grid(dispatch)));
+			Assert.DoesNotContain(water, Shown(Grid(dispatch)));
+		}
 	}
 }

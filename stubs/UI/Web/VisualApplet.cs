@@ -170,7 +170,15 @@ namespace Welririx.UI.Web
 			CleanUpStateSettings();
 			IsClosed = true;
 			if (ParentApplet != null)
+			{
+				// A contained applet shows its control afresh once a child it opened closes.
+				if (ParentApplet.ActiveChild == this && ParentApplet is ContainedVisualApplet)
+					ParentApplet.PageNeedsLoad = true;
 				ParentApplet.ActiveChild = null;
+				// A message the applet opened as it closed shows on the page below.
+				ParentApplet.Client.Messages.AddRange(Client.Messages);
+				Client.Messages.Clear();
+			}
 			return m_OnClose == null || !notify ? Result.Success : m_OnClose(values);
 		}
 
