@@ -2043,8 +2043,6 @@ namespace Welririx.CRM
                     {
                         string sSelectedAcctKey = Welririx.Core.Converter.CastToString(gdState.SelectedKey);
                         (oServiceRequest.Account).AccountKey = Welririx.Core.Converter.CastToInt(sSelectedAcctKey);
-                        // the account number box shows the picked account's number
-                        res += oServiceRequest.Account.LoadByKey();
                     }
                 }
             }
