@@ -216,7 +216,10 @@ namespace Welririx.CRM
 		[Column("DUEDATE")]
 		public DateTime DueDateTime { get; set; }
 		[Column("LINKEDSERVNO")]
-		public IServiceRequest LinkedServiceRequest { get { return m_Linked ?? (m_Linked = new ServiceRequest { AutoLoad = false, ServiceRequestNumber = 1 }); } }
+		public IServiceRequest LinkedServiceRequest
+		{
+			get { return m_Linked ?? (m_Linked = new ServiceRequest { AutoLoad = false, ServiceRequestNumber = 1 }); }
+		}
 		ServiceRequest m_Linked;
 
 		CustomerCallCollection m_Calls;
@@ -231,66 +234,90 @@ namespace Welririx.CRM
 			get { return m_Logs ?? (m_Logs = LoadRecords(new ServiceRequestLogCollection { ServiceRequest = ServiceRequestNumber })); }
 		}
 
+		/// <summary>Readies a collection of the request's own rows for the signed-in user; it is
+		/// loaded only when the request has been saved (a number above 1).</summary>
 		T LoadRecords<T>(T records) where T : Component
 		{
 			records.CurrentUser = CurrentUser;
 			if (ServiceRequestNumber > 1)
+			{
 				records.Load();
+			}
 			return records;
 		}
 
+		/// <summary>Links each request of the list to the request linkTo (1 unlinks them). A request
+		/// to link to that does not exist, or a request linked to itself, is told in message.</summary>
 		public Result LinkServiceRequest(System.Collections.IEnumerable requestNumbers, int linkTo, ref string message)
 		{
-			ServiceRequest target = new ServiceRequest { CurrentUser = CurrentUser, AutoLoad = false, ServiceRequestNumber = linkTo };
-			if (linkTo > 1 && !target.LoadByKey().IsSuccess || linkTo > 1 && !target.IsLoaded)
+			ServiceRequest oTarget = new ServiceRequest { CurrentUser = CurrentUser, AutoLoad = false, ServiceRequestNumber = linkTo };
+			if (linkTo > 1)
 			{
-				message = "Service request " + linkTo + " does not exist.";
-				return Result.Success;
+				// The request linked to must exist; 1 (no request) unlinks
+				Result resTarget = oTarget.LoadByKey();
+				if (!resTarget.IsSuccess || !oTarget.IsLoaded)
+				{
+					message = "Service request " + linkTo + " does not exist.";
+					return Result.Success;
+				}
 			}
-			Result result = Result.Success;
-			foreach (object number in requestNumbers)
+			Result res = Result.Success;
+			foreach (object oNumber in requestNumbers)
 			{
-				ServiceRequest request = new ServiceRequest { CurrentUser = CurrentUser, AutoLoad = false, ServiceRequestNumber = Converter.CastToInt(number) };
-				if (request.ServiceRequestNumber == linkTo)
+				ServiceRequest oRequest = new ServiceRequest { CurrentUser = CurrentUser, AutoLoad = false, ServiceRequestNumber = Converter.CastToInt(oNumber) };
+				if (oRequest.ServiceRequestNumber == linkTo)
 				{
 					message = "A service request cannot be linked to itself.";
 					continue;
 				}
-				result += request.LoadByKey();
-				request.LinkedServiceRequest.ServiceRequestNumber = linkTo;
-				if (result.IsSuccess)
-					result += request.Update();
+				res += oRequest.LoadByKey();
+				oRequest.LinkedServiceRequest.ServiceRequestNumber = linkTo;
+				if (res.IsSuccess)
+				{
+					res += oRequest.Update();
+				}
 			}
-			return result;
+			return res;
 		}
 
 		/// <summary>Checks a request in from the mobile inspectors: it is no longer mobile. A request
 		/// known only by its number is read first.</summary>
 		public Result SetServiceRequestNotMobile()
 		{
-			Result result = IsLoaded ? Result.Success : LoadByKey();
+			Result res = Result.Success;
+			if (!IsLoaded)
+			{
+				res = LoadByKey();
+			}
 			IsMobile = "N";
-			return result.IsSuccess ? Update() : result;
+			if (res.IsSuccess)
+			{
+				res = Update();
+			}
+			return res;
 		}
 
 		/// <summary>True when resources (labour, equipment, materials …) are recorded against the
 		/// request.</summary>
 		public bool HasResourceUsage()
 		{
-			DataSet costs;
-			return SummarizeServiceRequestCosts(out costs, null).IsSuccess && costs.Tables[0].Rows.Count > 0;
+			DataSet oCosts;
+			Result res = SummarizeServiceRequestCosts(out oCosts, null);
+			return res.IsSuccess && oCosts.Tables[0].Rows.Count > 0;
 		}
 
+		/// <summary>Empties the request's columns and gives it new sub-components and no calls or
+		/// log entries; the request type keeps its AutoLoad setting.</summary>
 		public override Result Clear()
 		{
-			Result result = base.Clear();
+			Result res = base.Clear();
 			m_RequestType = new ServiceRequestType { AutoLoad = m_RequestType.AutoLoad };
 			m_Address = new Address();
 			m_Account = new Account();
 			m_Asset = new Asset();
 			m_Calls = null;
 			m_Logs = null;
-			return result;
+			return res;
 		}
 
 		/// <summary>Deletes the request with the rows of its own that other tables keep: its calls,
@@ -324,12 +351,13 @@ namespace Welririx.CRM
 		/// <summary>Copies what a new request repeats of another: what, where, who and its texts.</summary>
 		public Result DuplicateFrom(IServiceRequest source)
 		{
-			ServiceRequest from = (ServiceRequest)source;
-			CopyColumns(from);
-			m_RequestType = from.m_RequestType;
-			m_Address = from.m_Address;
-			m_Account = from.m_Account;
-			m_Asset = from.m_Asset;
+			ServiceRequest oFrom = (ServiceRequest)source;
+			CopyColumns(oFrom);
+			m_RequestType = oFrom.m_RequestType;
+			m_Address = oFrom.m_Address;
+			m_Account = oFrom.m_Account;
+			m_Asset = oFrom.m_Asset;
+			// the copy is a new request, with its one call
 			ServiceRequestNumber = 0;
 			NumberOfCallsReceived = 1;
 			return Result.Success;
@@ -338,32 +366,47 @@ namespace Welririx.CRM
 		/// <summary>The request's primary call; NoDataFound when it has none.</summary>
 		public Result GetPrimaryCall(ref ICustomerCall call)
 		{
-			CustomerCallCollection calls = new CustomerCallCollection { CurrentUser = CurrentUser, ServiceRequest = ServiceRequestNumber };
-			Result result = calls.Load();
-			foreach (CustomerCall found in calls)
+			CustomerCallCollection oCalls = new CustomerCallCollection { CurrentUser = CurrentUser, ServiceRequest = ServiceRequestNumber };
+			Result res = oCalls.Load();
+			foreach (CustomerCall oFound in oCalls)
 			{
-				if (found.IsPrimaryCaller)
+				if (oFound.IsPrimaryCaller)
 				{
-					call = found;
+					call = oFound;
 					return Result.Success;
 				}
 			}
-			return result.IsSuccess ? Result.NoDataFound : result;
+			if (res.IsSuccess)
+			{
+				// the calls were read, but none is the primary one
+				res = Result.NoDataFound;
+			}
+			return res;
 		}
 
 		/// <summary>The detail pages of the request's type.</summary>
 		public Result GetAllDetailPageRecords(ref IDetailPageCollection pages)
 		{
-			DetailPageCollection found = new DetailPageCollection { CurrentUser = CurrentUser };
-			ServiceRequestTypeDetailPageCollection links = new ServiceRequestTypeDetailPageCollection { CurrentUser = CurrentUser, ServiceRequestType = RequestType.RequestTypeKey };
-			Result result = RequestType.RequestTypeKey > 0 ? links.Load() : Result.NoDataFound;
-			foreach (ServiceRequestTypeDetailPage link in links)
+			DetailPageCollection oPages = new DetailPageCollection { CurrentUser = CurrentUser };
+			ServiceRequestTypeDetailPageCollection oLinks = new ServiceRequestTypeDetailPageCollection { CurrentUser = CurrentUser, ServiceRequestType = RequestType.RequestTypeKey };
+			Result res = Result.NoDataFound;
+			if (RequestType.RequestTypeKey > 0)
 			{
-				if (link.DetailPageKey.DetailPageKey > 0)
-					found.Add((DetailPage)link.DetailPageKey);
+				res = oLinks.Load();
 			}
-			pages = found;
-			return result.IsSuccess ? Result.Success : result;
+			foreach (ServiceRequestTypeDetailPage oLink in oLinks)
+			{
+				if (oLink.DetailPageKey.DetailPageKey > 0)
+				{
+					oPages.Add((DetailPage)oLink.DetailPageKey);
+				}
+			}
+			pages = oPages;
+			if (res.IsSuccess)
+			{
+				res = Result.Success;
+			}
+			return res;
 		}
 
 		/// <summary>False when the type needs a location and the request has no address, asset,
@@ -377,30 +420,61 @@ namespace Welririx.CRM
 		/// <summary>Works out the due dates from the request's start and its type's targets.</summary>
 		public Result CalculateDueDates()
 		{
-			Result result = RequestType.RequestTypeKey > 0 ? Result.Success : RequestType.LoadByID();
-			if (!result.IsSuccess)
-				return result;
-			DateTime start = InitiatedDateTime == DateTime.MinValue ? ServerApplication.GetDateNow() : InitiatedDateTime;
-			DateTime due;
-			RequestType.CalculateScheduleDueDate(start, out due);
-			ScheduledDueDateTime = due;
-			RequestType.CalculateInspStartDueDate(start, out due);
-			InspectionStartDueDateTime = due;
-			RequestType.CalculateInspCompDueDate(start, out due);
-			InspCompDueDateTime = due;
-			RequestType.CalculateResolveDueDate(start, out due);
-			ResolutionDueDateTime = due;
-			DueDateTime = due;
+			Result res = Result.Success;
+			if (RequestType.RequestTypeKey <= 0)
+			{
+				// a type known only by its code is read first
+				res = RequestType.LoadByID();
+			}
+			if (!res.IsSuccess)
+			{
+				return res;
+			}
+			DateTime dtStart = InitiatedDateTime;
+			if (dtStart == DateTime.MinValue)
+			{
+				// a request not yet initiated counts from now
+				dtStart = ServerApplication.GetDateNow();
+			}
+			DateTime dtDue;
+			RequestType.CalculateScheduleDueDate(dtStart, out dtDue);
+			ScheduledDueDateTime = dtDue;
+			RequestType.CalculateInspStartDueDate(dtStart, out dtDue);
+			InspectionStartDueDateTime = dtDue;
+			RequestType.CalculateInspCompDueDate(dtStart, out dtDue);
+			InspCompDueDateTime = dtDue;
+			RequestType.CalculateResolveDueDate(dtStart, out dtDue);
+			ResolutionDueDateTime = dtDue;
+			DueDateTime = dtDue;
 			return Result.Success;
 		}
 
-		public string CreateScheduleMessage() { return DueMessage("Schedule", ScheduledDueDateTime); }
-		public string CreateInspectMessage() { return DueMessage("Inspect", InspCompDueDateTime); }
-		public string CreateResolveMessage() { return DueMessage("Resolve", ResolutionDueDateTime); }
-
-		static string DueMessage(string what, DateTime due)
+		/// <summary>The line that tells when the request is due to be scheduled.</summary>
+		public string CreateScheduleMessage()
 		{
-			return due == DateTime.MinValue ? what + " by: no target" : what + " by " + due.ToString("yyyy-MM-dd HH:mm");
+			return DueMessage("Schedule", ScheduledDueDateTime);
+		}
+
+		/// <summary>The line that tells when the request's inspection is due to be complete.</summary>
+		public string CreateInspectMessage()
+		{
+			return DueMessage("Inspect", InspCompDueDateTime);
+		}
+
+		/// <summary>The line that tells when the request is due to be resolved.</summary>
+		public string CreateResolveMessage()
+		{
+			return DueMessage("Resolve", ResolutionDueDateTime);
+		}
+
+		/// <summary>"What by" the due date and time, or "no target" when there is none.</summary>
+		static string DueMessage(string sWhat, DateTime dtDue)
+		{
+			if (dtDue == DateTime.MinValue)
+			{
+				return sWhat + " by: no target";
+			}
+			return sWhat + " by " + dtDue.ToString("yyyy-MM-dd HH:mm");
 		}
 
 		/// <summary>Saves the request (a new one when its number is 0) and its call, in one
@@ -422,36 +496,55 @@ namespace Welririx.CRM
 				}
 				Account.AccountKey = oAccount.AccountKey;
 			}
-			Result result = BeginTransaction("SaveSubmittedRequest");
-			if (!result.IsSuccess)
-				return result;
-			result = ServiceRequestNumber > 1 ? Update() : Add();
-			if (result.IsSuccess)
+			Result rslt = BeginTransaction("SaveSubmittedRequest");
+			if (!rslt.IsSuccess)
+			{
+				return rslt;
+			}
+			// A request already saved is saved again; a new one is added
+			if (ServiceRequestNumber > 1)
+			{
+				rslt = Update();
+			}
+			else
+			{
+				rslt = Add();
+			}
+			if (rslt.IsSuccess)
 			{
 				call.ServiceRequest.ServiceRequestNumber = ServiceRequestNumber;
-				result = ((CustomerCall)call).CustomerCallKey > 0 ? call.Update() : call.Add();
+				if (((CustomerCall)call).CustomerCallKey > 0)
+				{
+					rslt = call.Update();
+				}
+				else
+				{
+					rslt = call.Add();
+				}
 			}
-			if (result.IsSuccess)
+			if (rslt.IsSuccess)
+			{
 				return CommitTransaction("SaveSubmittedRequest");
+			}
 			RollBackTransaction("SaveSubmittedRequest");
-			return result;
+			return rslt;
 		}
 
 		/// <summary>Sets the scheduled start of each request and saves it.</summary>
 		public Result ChangeScheduleStartDateTime(System.Collections.IEnumerable requestNumbers, DateTime start)
 		{
-			Result result = Result.Success;
-			foreach (object number in requestNumbers)
+			Result res = Result.Success;
+			foreach (object oNumber in requestNumbers)
 			{
-				ServiceRequest request = new ServiceRequest { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(number) };
-				result += request.LoadByKey();
-				if (result.IsSuccess && !result.IsNoDataFound)
+				ServiceRequest oRequest = new ServiceRequest { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(oNumber) };
+				res += oRequest.LoadByKey();
+				if (res.IsSuccess && !res.IsNoDataFound)
 				{
-					request.ScheduledStartDateTime = start;
-					result += request.Update();
+					oRequest.ScheduledStartDateTime = start;
+					res += oRequest.Update();
 				}
 			}
-			return result;
+			return res;
 		}
 
 		/// <summary>The GIS data miners fill request fields from the map; there is no map here.</summary>
@@ -506,39 +599,49 @@ namespace Welririx.CRM
 		}
 
 		#region dispatch: the changes the dispatch and to-do lists make to the ticked requests
-		public DateTime ScheduledInspCompDateTime { get { return ScheduledDueDateTime; } }
+		/// <summary>The scheduled end of the inspection: the end of the request's schedule.</summary>
+		public DateTime ScheduledInspCompDateTime
+		{
+			get { return ScheduledDueDateTime; }
+		}
 
 		/// <summary>Hands each request to the inspector for the date (DateTime.MinValue: none); an
 		/// empty inspector unassigns it. The earlier inspector's bookings for the request give way
 		/// to a booking of the new inspector on that date.</summary>
 		public Result AssignInspector(System.Collections.IEnumerable requestNumbers, string inspector, DateTime scheduledOn)
 		{
-			return ChangeEach(requestNumbers, delegate(ServiceRequest request)
+			return ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
 			{
-				EmployeeScheduleCollection bookings = new EmployeeScheduleCollection { CurrentUser = CurrentUser, ServiceRequestNumber = request.ServiceRequestNumber, Employee = request.Inspector.EmployeeID };
-				Result result = string.IsNullOrEmpty(bookings.Employee) ? Result.Success : bookings.Load();
-				if (result.IsSuccess)
-					result = bookings.Delete();
-				request.Inspector.EmployeeID = inspector ?? "";
-				request.IsAssigned = !string.IsNullOrEmpty(inspector);
-				request.ScheduledStartDateTime = scheduledOn;
-				if (result.IsSuccess && request.IsAssigned && scheduledOn != DateTime.MinValue)
+				EmployeeScheduleCollection oBookings = new EmployeeScheduleCollection { CurrentUser = CurrentUser, ServiceRequestNumber = oRequest.ServiceRequestNumber, Employee = oRequest.Inspector.EmployeeID };
+				Result res = Result.Success;
+				if (!string.IsNullOrEmpty(oBookings.Employee))
 				{
-					EmployeeSchedule booking = new EmployeeSchedule { CurrentUser = CurrentUser, ScheduledStartDateTime = scheduledOn, ScheduledCompletionDateTime = scheduledOn };
-					booking.Employee.EmployeeID = inspector;
-					booking.ServiceRequestNumber.PrimaryKey = request.ServiceRequestNumber;
-					result = booking.Add();
+					res = oBookings.Load();
 				}
-				return result;
+				if (res.IsSuccess)
+				{
+					res = oBookings.Delete();
+				}
+				oRequest.Inspector.EmployeeID = inspector ?? "";
+				oRequest.IsAssigned = !string.IsNullOrEmpty(inspector);
+				oRequest.ScheduledStartDateTime = scheduledOn;
+				if (res.IsSuccess && oRequest.IsAssigned && scheduledOn != DateTime.MinValue)
+				{
+					EmployeeSchedule oBooking = new EmployeeSchedule { CurrentUser = CurrentUser, ScheduledStartDateTime = scheduledOn, ScheduledCompletionDateTime = scheduledOn };
+					oBooking.Employee.EmployeeID = inspector;
+					oBooking.ServiceRequestNumber.PrimaryKey = oRequest.ServiceRequestNumber;
+					res = oBooking.Add();
+				}
+				return res;
 			});
 		}
 
 		/// <summary>Gives each request to the responsibility of that code.</summary>
 		public Result ChangeResponsibility(System.Collections.IEnumerable requestNumbers, string responsibility)
 		{
-			return ChangeEach(requestNumbers, delegate(ServiceRequest request)
+			return ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
 			{
-				request.Responsibility.Code = responsibility;
+				oRequest.Responsibility.Code = responsibility;
 				return Result.Success;
 			});
 		}
@@ -546,9 +649,9 @@ namespace Welririx.CRM
 		/// <summary>Gives each request the priority of that code.</summary>
 		public Result ChangePriority(System.Collections.IEnumerable requestNumbers, string priority)
 		{
-			return ChangeEach(requestNumbers, delegate(ServiceRequest request)
+			return ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
 			{
-				request.Priority.Code = priority;
+				oRequest.Priority.Code = priority;
 				return Result.Success;
 			});
 		}
@@ -556,21 +659,30 @@ namespace Welririx.CRM
 		/// <summary>Loads each request of the list, changes it and saves it, all in one transaction.</summary>
 		Result ChangeEach(System.Collections.IEnumerable requestNumbers, Func<ServiceRequest, Result> change)
 		{
-			Result result = BeginTransaction("ChangeServiceRequests");
-			foreach (object number in requestNumbers)
+			Result res = BeginTransaction("ChangeServiceRequests");
+			foreach (object oNumber in requestNumbers)
 			{
-				ServiceRequest request = new ServiceRequest { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(number) };
-				if (result.IsSuccess)
-					result = request.LoadByKey();
-				if (result.IsSuccess && !result.IsNoDataFound)
-					result = change(request);
-				if (result.IsSuccess && !result.IsNoDataFound)
-					result = request.Update();
+				// After a failure the rest are neither changed nor saved
+				ServiceRequest oRequest = new ServiceRequest { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(oNumber) };
+				if (res.IsSuccess)
+				{
+					res = oRequest.LoadByKey();
+				}
+				if (res.IsSuccess && !res.IsNoDataFound)
+				{
+					res = change(oRequest);
+				}
+				if (res.IsSuccess && !res.IsNoDataFound)
+				{
+					res = oRequest.Update();
+				}
 			}
-			if (result.IsSuccess)
+			if (res.IsSuccess)
+			{
 				return CommitTransaction("ChangeServiceRequests");
+			}
 			RollBackTransaction("ChangeServiceRequests");
-			return result;
+			return res;
 		}
 		#endregion
 		ServiceRequestAttachmentsCollection m_Attachments;
@@ -589,43 +701,50 @@ namespace Welririx.CRM
 			{
 				IsResolved = true;
 				if (ResolvedDateTime == DateTime.MinValue)
+				{
 					ResolvedDateTime = ServerApplication.GetDateNow();
+				}
 			}
-			bool inspected = WasInspected && IsDataChanged("WasInspected");
-			bool resolved = IsResolved && IsDataChanged("IsResolved");
-			Result result = Update();
-			if (!result.IsSuccess || items == null)
-				return result;
-			IServiceRequestType type = RequestType;
-			AssociatedItems item = new AssociatedItems { oServiceRequest = this };
-			bool made = false;
-			if (Makes(type.AllowWorkOrder, type.HowToCreateWO, type.WhenToCreateWO, inspected, resolved))
+			// what this save records: an inspection or a resolution not saved before
+			bool bInspected = WasInspected && IsDataChanged("WasInspected");
+			bool bResolved = IsResolved && IsDataChanged("IsResolved");
+			Result res = Update();
+			if (!res.IsSuccess || items == null)
 			{
-				item.oWorkOrder = new Welririx.WorkManagement.WorkOrder { CurrentUser = CurrentUser };
-				item.oResWorkOrder = Refusal("Work Management", "work order");
-				made = true;
+				return res;
 			}
-			if (Makes(type.AllowCase, type.HowToCreateCase, type.WhenToCreateCase, inspected, resolved))
+			IServiceRequestType oType = RequestType;
+			AssociatedItems oItem = new AssociatedItems { oServiceRequest = this };
+			bool bMade = false;
+			if (Makes(oType.AllowWorkOrder, oType.HowToCreateWO, oType.WhenToCreateWO, bInspected, bResolved))
 			{
-				item.oCase = new Welririx.CDR.CodeEnforcement.Case { CurrentUser = CurrentUser };
-				item.oResCase = Refusal("CDR Code Enforcement", "case");
-				made = true;
+				oItem.oWorkOrder = new Welririx.WorkManagement.WorkOrder { CurrentUser = CurrentUser };
+				oItem.oResWorkOrder = Refusal("Work Management", "work order");
+				bMade = true;
 			}
-			if (Makes(type.AllowAssetInsp, type.HowToCreateInsp, type.WhenToCreateInsp, inspected, resolved))
+			if (Makes(oType.AllowCase, oType.HowToCreateCase, oType.WhenToCreateCase, bInspected, bResolved))
 			{
-				item.oAssetInsp = new AssetInspection { CurrentUser = CurrentUser };
-				item.oResAssetInsp = Refusal("Asset Management", "asset inspection");
-				made = true;
+				oItem.oCase = new Welririx.CDR.CodeEnforcement.Case { CurrentUser = CurrentUser };
+				oItem.oResCase = Refusal("CDR Code Enforcement", "case");
+				bMade = true;
 			}
-			if (Makes(type.AllowOOC, type.HowToCreateOOC, type.WhenToCreateOOC, inspected, resolved))
+			if (Makes(oType.AllowAssetInsp, oType.HowToCreateInsp, oType.WhenToCreateInsp, bInspected, bResolved))
 			{
-				item.oOneoffCharge = new OneoffCharge { CurrentUser = CurrentUser };
-				item.oResOneoffCharge = Refusal("Billing", "one-off charge");
-				made = true;
+				oItem.oAssetInsp = new AssetInspection { CurrentUser = CurrentUser };
+				oItem.oResAssetInsp = Refusal("Asset Management", "asset inspection");
+				bMade = true;
 			}
-			if (made)
-				items.Add(item);
-			return result;
+			if (Makes(oType.AllowOOC, oType.HowToCreateOOC, oType.WhenToCreateOOC, bInspected, bResolved))
+			{
+				oItem.oOneoffCharge = new OneoffCharge { CurrentUser = CurrentUser };
+				oItem.oResOneoffCharge = Refusal("Billing", "one-off charge");
+				bMade = true;
+			}
+			if (bMade)
+			{
+				items.Add(oItem);
+			}
+			return res;
 		}
 
 		/// <summary>Whether the type makes the output at the point this save reached: it is allowed,
@@ -663,14 +782,39 @@ namespace Welririx.CRM
 		ExtraItemInspectionCostCollection m_ExtraItemCosts;
 		MaterialInspectionCostCollection m_MaterialCosts;
 
-		public ILaborInspectionCostCollection LaborInspectionCosts { get { return m_LaborCosts ?? (m_LaborCosts = LoadRecords(new LaborInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
-		public IContractorInspectionCostCollection ContractorInspectionCosts { get { return m_ContractorCosts ?? (m_ContractorCosts = LoadRecords(new ContractorInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
-		public IFleetEquipmentInspectionCostCollection FleetEquipmentInspectionCosts { get { return m_FleetCosts ?? (m_FleetCosts = LoadRecords(new FleetEquipmentInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
-		public IPlantEquipmentInspectionCostCollection PlantEquipmentInspectionCosts { get { return m_PlantCosts ?? (m_PlantCosts = LoadRecords(new PlantEquipmentInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
-		public IVehicleInspectionCostCollection VehicleInspectionCosts { get { return m_VehicleCosts ?? (m_VehicleCosts = LoadRecords(new VehicleInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
-		public IToolInspectionCostCollection ToolInspectionCosts { get { return m_ToolCosts ?? (m_ToolCosts = LoadRecords(new ToolInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
-		public IExtraItemInspectionCostCollection ExtraItemInspectionCosts { get { return m_ExtraItemCosts ?? (m_ExtraItemCosts = LoadRecords(new ExtraItemInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
-		public IMaterialInspectionCostCollection MaterialInspectionCosts { get { return m_MaterialCosts ?? (m_MaterialCosts = LoadRecords(new MaterialInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); } }
+
+		public ILaborInspectionCostCollection LaborInspectionCosts
+		{
+			get { return m_LaborCosts ?? (m_LaborCosts = LoadRecords(new LaborInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+		public IContractorInspectionCostCollection ContractorInspectionCosts
+		{
+			get { return m_ContractorCosts ?? (m_ContractorCosts = LoadRecords(new ContractorInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+		public IFleetEquipmentInspectionCostCollection FleetEquipmentInspectionCosts
+		{
+			get { return m_FleetCosts ?? (m_FleetCosts = LoadRecords(new FleetEquipmentInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+		public IPlantEquipmentInspectionCostCollection PlantEquipmentInspectionCosts
+		{
+			get { return m_PlantCosts ?? (m_PlantCosts = LoadRecords(new PlantEquipmentInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+		public IVehicleInspectionCostCollection VehicleInspectionCosts
+		{
+			get { return m_VehicleCosts ?? (m_VehicleCosts = LoadRecords(new VehicleInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+		public IToolInspectionCostCollection ToolInspectionCosts
+		{
+			get { return m_ToolCosts ?? (m_ToolCosts = LoadRecords(new ToolInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+		public IExtraItemInspectionCostCollection ExtraItemInspectionCosts
+		{
+			get { return m_ExtraItemCosts ?? (m_ExtraItemCosts = LoadRecords(new ExtraItemInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
+		public IMaterialInspectionCostCollection MaterialInspectionCosts
+		{
+			get { return m_MaterialCosts ?? (m_MaterialCosts = LoadRecords(new MaterialInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+		}
 
 		/// <summary>The request's costs of every kind, read afresh. A labour cost with no employee is
 		/// a job class's, a contractor's cost with a contract a contracted service's, a unit cost
@@ -678,55 +822,109 @@ namespace Welririx.CRM
 		public Result SummarizeServiceRequestCosts(out DataSet costs, string costingMethod)
 		{
 			costs = new DataSet();
-			DataTable rows = costs.Tables.Add();
-			rows.Columns.Add("gcSummarySROrdinal", typeof(string));
-			rows.Columns.Add("gcSummaryType", typeof(string));
-			rows.Columns.Add("gcSummaryResource", typeof(string));
-			rows.Columns.Add("gcSummaryQuantity", typeof(double));
-			rows.Columns.Add("gcSummaryRate", typeof(decimal));
-			rows.Columns.Add("gcSummaryChargeFrom", typeof(DateTime));
-			rows.Columns.Add("gcSummaryChargeTo", typeof(DateTime));
-			rows.Columns.Add("gcSummaryCost", typeof(decimal));
-			Result result = Result.Success;
+			DataTable oRows = costs.Tables.Add();
+			oRows.Columns.Add("gcSummarySROrdinal", typeof(string));
+			oRows.Columns.Add("gcSummaryType", typeof(string));
+			oRows.Columns.Add("gcSummaryResource", typeof(string));
+			oRows.Columns.Add("gcSummaryQuantity", typeof(double));
+			oRows.Columns.Add("gcSummaryRate", typeof(decimal));
+			oRows.Columns.Add("gcSummaryChargeFrom", typeof(DateTime));
+			oRows.Columns.Add("gcSummaryChargeTo", typeof(DateTime));
+			oRows.Columns.Add("gcSummaryCost", typeof(decimal));
+			Result res = Result.Success;
 			if (ServiceRequestNumber <= 1)
-				return result;
-			foreach (LaborInspectionCost cost in Costs(new LaborInspectionCostCollection(), ref result))
 			{
-				bool employee = cost.Employee.EmployeeID != "";
-				AddCostRow(rows, "L", employee ? "Labor" : "Job Class", employee ? cost.Employee.EmployeeID : cost.JobClassification.Code, cost);
+				// a request not saved yet has no costs
+				return res;
 			}
-			foreach (ContractorInspectionCost cost in Costs(new ContractorInspectionCostCollection(), ref result))
-				AddCostRow(rows, "C", cost.Contract.ContractKey > 1 ? "Service Contract" : "Contractor", cost.ContractorContact.ContractorId, cost);
-			foreach (FleetEquipmentInspectionCost cost in Costs(new FleetEquipmentInspectionCostCollection(), ref result))
-				AddCostRow(rows, "F", cost.EquipmentUnit.AssetKey > 1 ? "Fleet Equipment" : "Fleet Equipment Type", cost.EquipmentUnit.AssetKey > 1 ? cost.EquipmentUnit.ID : cost.EquipmentType.Code, cost);
-			foreach (PlantEquipmentInspectionCost cost in Costs(new PlantEquipmentInspectionCostCollection(), ref result))
-				AddCostRow(rows, "P", cost.EquipmentUnit.AssetKey > 1 ? "Plant Equipment" : "Plant Equipment Type", cost.EquipmentUnit.AssetKey > 1 ? cost.EquipmentUnit.ID : cost.EquipmentType.Code, cost);
-			foreach (VehicleInspectionCost cost in Costs(new VehicleInspectionCostCollection(), ref result))
-				AddCostRow(rows, "V", cost.Vehicle.AssetKey > 1 ? "Vehicle" : "Vehicle Type", cost.Vehicle.AssetKey > 1 ? cost.Vehicle.ID : cost.VehicleType.Code, cost);
-			foreach (ToolInspectionCost cost in Costs(new ToolInspectionCostCollection(), ref result))
-				AddCostRow(rows, "T", "Tool", cost.Tool.Code, cost);
-			foreach (ExtraItemInspectionCost cost in Costs(new ExtraItemInspectionCostCollection(), ref result))
-				AddCostRow(rows, "X", "Extra Item", cost.ExtraItem.Code, cost);
-			foreach (MaterialInspectionCost cost in Costs(new MaterialInspectionCostCollection(), ref result))
-				AddCostRow(rows, "M", "Materials", cost.Part.PartNumber, cost);
-			return result;
+			foreach (LaborInspectionCost oCost in Costs(new LaborInspectionCostCollection(), ref res))
+			{
+				if (oCost.Employee.EmployeeID != "")
+				{
+					AddCostRow(oRows, "L", "Labor", oCost.Employee.EmployeeID, oCost);
+				}
+				else
+				{
+					AddCostRow(oRows, "L", "Job Class", oCost.JobClassification.Code, oCost);
+				}
+			}
+			foreach (ContractorInspectionCost oCost in Costs(new ContractorInspectionCostCollection(), ref res))
+			{
+				string sType = "Contractor";
+				if (oCost.Contract.ContractKey > 1)
+				{
+					sType = "Service Contract";
+				}
+				AddCostRow(oRows, "C", sType, oCost.ContractorContact.ContractorId, oCost);
+			}
+			foreach (FleetEquipmentInspectionCost oCost in Costs(new FleetEquipmentInspectionCostCollection(), ref res))
+			{
+				AddUnitCostRow(oRows, "F", "Fleet Equipment", oCost.EquipmentType.Code, oCost);
+			}
+			foreach (PlantEquipmentInspectionCost oCost in Costs(new PlantEquipmentInspectionCostCollection(), ref res))
+			{
+				AddUnitCostRow(oRows, "P", "Plant Equipment", oCost.EquipmentType.Code, oCost);
+			}
+			foreach (VehicleInspectionCost oCost in Costs(new VehicleInspectionCostCollection(), ref res))
+			{
+				AddUnitCostRow(oRows, "V", "Vehicle", oCost.VehicleType.Code, oCost);
+			}
+			foreach (ToolInspectionCost oCost in Costs(new ToolInspectionCostCollection(), ref res))
+			{
+				AddCostRow(oRows, "T", "Tool", oCost.Tool.Code, oCost);
+			}
+			foreach (ExtraItemInspectionCost oCost in Costs(new ExtraItemInspectionCostCollection(), ref res))
+			{
+				AddCostRow(oRows, "X", "Extra Item", oCost.ExtraItem.Code, oCost);
+			}
+			foreach (MaterialInspectionCost oCost in Costs(new MaterialInspectionCostCollection(), ref res))
+			{
+				AddCostRow(oRows, "M", "Materials", oCost.Part.PartNumber, oCost);
+			}
+			return res;
 		}
 
+		/// <summary>Loads the request's costs into the collection; a failure to load is added to result.</summary>
 		T Costs<T>(T costs, ref Result result) where T : Component, IInspectionCostCollection
 		{
 			costs.CurrentUser = CurrentUser;
 			costs.ServiceRequest = ServiceRequestNumber;
-			Result loaded = costs.Load();
-			if (!loaded.IsSuccess)
-				result += loaded;
+			Result resLoad = costs.Load();
+			if (!resLoad.IsSuccess)
+			{
+				result += resLoad;
+			}
 			return costs;
 		}
 
-		static void AddCostRow(DataTable rows, string kind, string type, string resource, InspectionCost cost)
+		/// <summary>The row of a unit's cost: the unit's ID under sType, or with no unit (key 1 or
+		/// less) the type's code under sType + " Type".</summary>
+		static void AddUnitCostRow(DataTable oRows, string sKind, string sType, string sTypeCode, UnitInspectionCost oCost)
 		{
-			rows.Rows.Add(kind + cost.CostKey, type, resource, cost.QuantityUsed, cost.Rate,
-				cost.ChargeDateTimeStart == DateTime.MinValue ? (object)DBNull.Value : cost.ChargeDateTimeStart,
-				cost.ChargeDateTimeEnd == DateTime.MinValue ? (object)DBNull.Value : cost.ChargeDateTimeEnd, cost.TotalCost);
+			if (oCost.EquipmentUnit.AssetKey > 1)
+			{
+				AddCostRow(oRows, sKind, sType, oCost.EquipmentUnit.ID, oCost);
+			}
+			else
+			{
+				AddCostRow(oRows, sKind, sType + " Type", sTypeCode, oCost);
+			}
+		}
+
+		/// <summary>Adds the cost's row; a charge time not set is left empty.</summary>
+		static void AddCostRow(DataTable oRows, string sKind, string sType, string sResource, InspectionCost oCost)
+		{
+			object oChargeFrom = DBNull.Value;
+			object oChargeTo = DBNull.Value;
+			if (oCost.ChargeDateTimeStart != DateTime.MinValue)
+			{
+				oChargeFrom = oCost.ChargeDateTimeStart;
+			}
+			if (oCost.ChargeDateTimeEnd != DateTime.MinValue)
+			{
+				oChargeTo = oCost.ChargeDateTimeEnd;
+			}
+			oRows.Rows.Add(sKind + oCost.CostKey, sType, sResource, oCost.QuantityUsed, oCost.Rate, oChargeFrom, oChargeTo, oCost.TotalCost);
 		}
 		#endregion
 	}
@@ -759,6 +957,7 @@ namespace Welririx.CRM
 		/// <summary>When set, Load finds the requests of this request type.</summary>
 		public int RequestType { get; set; }
 
+		/// <summary>Loads the requests of the request type (every request when it is 0).</summary>
 		public override Result Load()
 		{
 			return LoadWhere("ServiceRequest.RequestType", RequestType);
@@ -769,37 +968,67 @@ namespace Welririx.CRM
 		/// the map, which is not there: searchResult says so when a radius is set.</summary>
 		public Result GetPossibleDuplicateServiceRequests(out Result searchResult, IGISMapApplication map, IServiceRequest request)
 		{
-			ServiceRequestTypeGlobalSetting global = new ServiceRequestTypeGlobalSetting { CurrentUser = CurrentUser };
-			global.LoadGlobalSettingsInstance();
-			ServiceRequestType type = (ServiceRequestType)request.RequestType;
-			bool sameType = type.OverrideGlobalSetting ? type.SameRequestType : global.SameRequestType;
-			int lastMinutes = type.OverrideGlobalSetting ? type.CreatedInLastXMin : global.CreatedInLastXMin;
-			double radius = type.OverrideGlobalSetting ? type.SearchRadius : global.SearchRadius;
-			searchResult = radius > 0 && (map == null || !map.IsAvailable) ? new Result(1, ResultSeverity.Warning, "The map is not available for the search by radius.") : Result.Success;
+			ServiceRequestTypeGlobalSetting oGlobal = new ServiceRequestTypeGlobalSetting { CurrentUser = CurrentUser };
+			oGlobal.LoadGlobalSettingsInstance();
+			ServiceRequestType oType = (ServiceRequestType)request.RequestType;
+			// The type's own settings stand when it overrides the global ones
+			bool bSameType = oGlobal.SameRequestType;
+			int nLastMinutes = oGlobal.CreatedInLastXMin;
+			double dRadius = oGlobal.SearchRadius;
+			if (oType.OverrideGlobalSetting)
+			{
+				bSameType = oType.SameRequestType;
+				nLastMinutes = oType.CreatedInLastXMin;
+				dRadius = oType.SearchRadius;
+			}
+			searchResult = Result.Success;
+			if (dRadius > 0 && (map == null || !map.IsAvailable))
+			{
+				searchResult = new Result(1, ResultSeverity.Warning, "The map is not available for the search by radius.");
+			}
 
-			DBOperativeCollection criteria = new DBOperativeCollection();
-			criteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.Address", ComparisonOperator.Equal, request.Address.AddressKey));
-			criteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.IsResolved", ComparisonOperator.NotEqual, true));
-			if (sameType)
-				criteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.RequestType", ComparisonOperator.Equal, type.RequestTypeKey));
-			if (lastMinutes > 0)
-				criteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.InitiatedDateTime", ComparisonOperator.GreaterThanEqual, ServerApplication.GetDateNow().AddMinutes(-lastMinutes)));
-			Result result = request.Address.AddressKey > 1 ? Load(criteria) : Result.NoDataFound;
-			return result.IsSuccess ? Result.Success : result;
+			DBOperativeCollection oCriteria = new DBOperativeCollection();
+			oCriteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.Address", ComparisonOperator.Equal, request.Address.AddressKey));
+			oCriteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.IsResolved", ComparisonOperator.NotEqual, true));
+			if (bSameType)
+			{
+				oCriteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.RequestType", ComparisonOperator.Equal, oType.RequestTypeKey));
+			}
+			if (nLastMinutes > 0)
+			{
+				oCriteria.Add(new IDOperativeByCommonID("CRM", "ServiceRequest.InitiatedDateTime", ComparisonOperator.GreaterThanEqual, ServerApplication.GetDateNow().AddMinutes(-nLastMinutes)));
+			}
+			// A request with no address has no duplicates
+			Result res = Result.NoDataFound;
+			if (request.Address.AddressKey > 1)
+			{
+				res = Load(oCriteria);
+			}
+			if (res.IsSuccess)
+			{
+				res = Result.Success;
+			}
+			return res;
 		}
 
-		IServiceRequest IServiceRequestCollection.this[int index] { get { return this[index]; } }
+		IServiceRequest IServiceRequestCollection.this[int index]
+		{
+			get { return this[index]; }
+		}
 
+		/// <summary>Adds the requests a component list holds; its other components are passed over.</summary>
 		public Result Add(ComponentList list)
 		{
-			Result result = Result.Success;
-			foreach (System.Collections.DictionaryEntry entry in list)
+			Result res = Result.Success;
+			foreach (System.Collections.DictionaryEntry oEntry in list)
 			{
-				ServiceRequest request = entry.Value as ServiceRequest;
-				if (request != null)
-					result += Add(request);
+				ServiceRequest oRequest = oEntry.Value as ServiceRequest;
+				if (oRequest != null)
+				{
+					res += Add(oRequest);
+				}
 			}
-			return result;
+			return res;
 		}
 	}
 
@@ -847,20 +1076,27 @@ namespace Welririx.CRM
 		[Column("ISRKEY", Key = true)]
 		public int IncidentSRKey { get; set; }
 		[Column("SERVNO")]
-		public IServiceRequest ServiceRequest { get { return m_Request; } }
+		public IServiceRequest ServiceRequest
+		{
+			get { return m_Request; }
+		}
 		[Column("INCKEY")]
-		public Welririx.Incident.IIncident Incident { get { return m_Incident; } }
+		public Welririx.Incident.IIncident Incident
+		{
+			get { return m_Incident; }
+		}
 
 		/// <summary>True when the request is already linked to the incident.</summary>
 		public bool LinkExists(int incidentKey, int serviceRequestNumber)
 		{
-			DBOperativeCollection link = new DBOperativeCollection
+			DBOperativeCollection oLink = new DBOperativeCollection
 			{
 				new IDOperativeByCommonID("CRM", "IncidentServiceRequest.Incident", ComparisonOperator.Equal, incidentKey),
 				new IDOperativeByCommonID("CRM", "IncidentServiceRequest.ServiceRequest", ComparisonOperator.Equal, serviceRequestNumber)
 			};
-			IncidentServiceRequest found = new IncidentServiceRequest { CurrentUser = CurrentUser };
-			return found.Load(link).IsSuccess && found.IsLoaded;
+			IncidentServiceRequest oFound = new IncidentServiceRequest { CurrentUser = CurrentUser };
+			Result res = oFound.Load(oLink);
+			return res.IsSuccess && oFound.IsLoaded;
 		}
 	}
 }
