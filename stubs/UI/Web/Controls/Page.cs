@@ -168,6 +168,10 @@ namespace Welririx.UI.Web.Controls
 					VisualApplet owner = AppletOf(control);
 					owner.Client.Values[control.ID] = value;
 					owner.Client.Posted(ViewPage)[control.ID] = value;
+					// A grid's state is one object: it is found by its page-wide id too (the quick
+					// lookup's "_gdSearch").
+					if (value is GridState && control.ClientID != control.ID)
+						owner.Client.Values[control.ClientID] = value;
 				}
 			}
 			if (Request.Form["__answer"] != null)
