@@ -286,6 +286,9 @@ namespace Welririx.CRM.Tests
 			ServiceRequestTypeDetailPageCollection links = new ServiceRequestTypeDetailPageCollection { CurrentUser = applet.CurrentUser, ServiceRequestType = bench.RequestTypeKey };
 			Assert.True(links.Load().IsSuccess);
 			Assert.Equal("CRM/BenchDetail.ascx", links[0].DetailPageKey.ClassName);
+			ServiceRequestType saved = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = "BENCH" };
+			Assert.True(saved.LoadByID().IsSuccess);
+			Assert.Equal("CRM/BenchDetail.ascx", saved.DetailPage);
 		}
 
 		[Fact]

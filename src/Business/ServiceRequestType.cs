@@ -379,6 +379,14 @@ namespace Welririx.CRM
 		/// <summary>Adds the type, and with ProcessCollectionsRecursively the detail page links queued on it.</summary>
 		public override Result Add()
 		{
+			if (ProcessCollectionsRecursively)
+			{
+				// the type's page is the last one queued, as an existing type's is the last one linked
+				foreach (ServiceRequestTypeDetailPage oLink in m_DetailPages)
+				{
+					DetailPage = oLink.DetailPageKey.ClassName;
+				}
+			}
 			Result result = base.Add();
 			if (result.IsSuccess)
 			{
