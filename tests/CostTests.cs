@@ -98,6 +98,19 @@ namespace Welririx.CRM.Tests
 			return add.CompList.GetByID(id) as T;
 		}
 
+		/// <summary>Adds four hours of the job class LABORER at the rate (0: none typed), then closes the window.</summary>
+		static void AddJobClassLabourAndClose(VisualApplet add, decimal rate)
+		{
+			Choose(add, "LaborJobClass");
+			ILaborInspectionCost labor = Form<ILaborInspectionCost>(add, "LaborInspectionCost");
+			labor.Employee.EmployeeID = "";
+			labor.JobClassification.Code = "LABORER";
+			labor.HoursWorked = 4;
+			Charge(add, rate);
+			Add(add);
+			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+		}
+
 		static string[] Rows(VisualApplet costs)
 		{
 			GridState grid = (GridState)costs.Client.Values["gdCostsGrid"];
@@ -125,14 +138,7 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("The employee nobody does not exist.", Add(add));
 			labor.Employee.EmployeeID = "jsmith";
 			Add(add);
-
-			Choose(add, "LaborJobClass");
-			labor.Employee.EmployeeID = "";
-			labor.JobClassification.Code = "LABORER";
-			labor.HoursWorked = 4;
-			Charge(add, 30);
-			Add(add);
-			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			AddJobClassLabourAndClose(add, 30);
 
 			Assert.Equal(new[] { "Labor jsmith 320.00", "Job Class LABORER 120.00" }, Rows(costs));
 			Assert.Equal("440", Total(costs));
@@ -570,15 +576,7 @@ namespace Welririx.CRM.Tests
 			Charge(add, 0);
 			Add(add);
 			Assert.Equal(new[] { "L jsmith 64.00" }, Usages(add));
-
-			Choose(add, "LaborJobClass");
-			ILaborInspectionCost labor = Form<ILaborInspectionCost>(add, "LaborInspectionCost");
-			labor.Employee.EmployeeID = "";
-			labor.JobClassification.Code = "LABORER";
-			labor.HoursWorked = 4;
-			Charge(add, 0);
-			Add(add);
-			Assert.True(add.RunRule("btnClose", "CloseView").IsSuccess);
+			AddJobClassLabourAndClose(add, 0);
 			Assert.Equal(new[] { "Labor jsmith 64.00", "Job Class LABORER 100.00" }, Rows(costs));
 		}
 

@@ -273,22 +273,26 @@ namespace Welririx.CRM.Tests
 			return viewer.Client.Question == null ? null : viewer.Client.Question.Text;
 		}
 
+		/// <summary>A request with the unit booked for its day's work, whose schedule narrowed to
+		/// hours the unit is booked for another request is asked about and not saved.</summary>
+		void NarrowedScheduleIsAConflict<TSchedule>(string unit, int day) where TSchedule : ResourcesManager.Scheduling.Schedule, new()
+		{
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			int number = BookedRequest(setup, new System.DateTime(2027, 3, day, 8, 0, 0), new System.DateTime(2027, 3, day, 17, 0, 0), new TSchedule(), unit);
+			Assert.Equal(setup.LoadLocalString("ConfirmChangeScheduleUpdate"), SaveNarrowedSchedule(number, new TSchedule(), unit, new System.DateTime(2027, 3, day, 10, 0, 0), new System.DateTime(2027, 3, day, 11, 0, 0)));
+			Assert.Equal(new System.DateTime(2027, 3, day, 8, 0, 0), Saved(setup, number).ScheduledStartDateTime);
+		}
+
 		[Fact]
 		public void AFleetUnitBookedForAnotherRequestInTheNarrowedScheduleIsAConflict()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = BookedRequest(setup, new System.DateTime(2027, 3, 2, 8, 0, 0), new System.DateTime(2027, 3, 2, 17, 0, 0), new ResourcesManager.Scheduling.FleetEquipmentSchedule(), "F-16");
-			Assert.Equal(setup.LoadLocalString("ConfirmChangeScheduleUpdate"), SaveNarrowedSchedule(number, new ResourcesManager.Scheduling.FleetEquipmentSchedule(), "F-16", new System.DateTime(2027, 3, 2, 10, 0, 0), new System.DateTime(2027, 3, 2, 11, 0, 0)));
-			Assert.Equal(new System.DateTime(2027, 3, 2, 8, 0, 0), Saved(setup, number).ScheduledStartDateTime);
+			NarrowedScheduleIsAConflict<ResourcesManager.Scheduling.FleetEquipmentSchedule>("F-16", 2);
 		}
 
 		[Fact]
 		public void AVehicleBookedForAnotherRequestInTheNarrowedScheduleIsAConflict()
 		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = BookedRequest(setup, new System.DateTime(2027, 3, 3, 8, 0, 0), new System.DateTime(2027, 3, 3, 17, 0, 0), new ResourcesManager.Scheduling.VehicleSchedule(), "V-16");
-			Assert.Equal(setup.LoadLocalString("ConfirmChangeScheduleUpdate"), SaveNarrowedSchedule(number, new ResourcesManager.Scheduling.VehicleSchedule(), "V-16", new System.DateTime(2027, 3, 3, 10, 0, 0), new System.DateTime(2027, 3, 3, 11, 0, 0)));
-			Assert.Equal(new System.DateTime(2027, 3, 3, 8, 0, 0), Saved(setup, number).ScheduledStartDateTime);
+			NarrowedScheduleIsAConflict<ResourcesManager.Scheduling.VehicleSchedule>("V-16", 3);
 		}
 
 		[Fact]

@@ -68,15 +68,8 @@ namespace Welririx.CRM
 		int ParentCategory { get; set; }
 	}
 
-	public class KnowledgeBaseCategoryCollection : ComponentCollection<KnowledgeBaseCategory>, IKnowledgeBaseCategoryCollection
+	public class KnowledgeBaseCategoryCollection : CategoryCollection<KnowledgeBaseCategory>, IKnowledgeBaseCategoryCollection
 	{
-		/// <summary>When set, Load finds the categories directly under this one.</summary>
-		public int ParentCategory { get; set; }
-
-		public override Result Load()
-		{
-			return LoadWhere("KnowledgeBaseCategory.ParentCategory", ParentCategory);
-		}
 	}
 	#endregion
 
@@ -221,16 +214,8 @@ namespace Welririx.CRM
 		Result GetCategoryMembers(string category);
 	}
 
-	public class KnowledgeBaseCollection : ComponentCollection<KnowledgeBase>, IKnowledgeBaseCollection
+	public class KnowledgeBaseCollection : CategoryMemberCollection<KnowledgeBase>, IKnowledgeBaseCollection
 	{
-		/// <summary>When set, Load finds the entries of this category.</summary>
-		public int Category { get; set; }
-
-		public override Result Load()
-		{
-			return LoadWhere("KnowledgeBase.Category", Category);
-		}
-
 		/// <summary>Loads the entries of the category of that key; of the root (1) for a key of 1
 		/// or less, or for none ("Root").</summary>
 		public Result GetCategoryMembers(string category)

@@ -62,16 +62,8 @@ namespace Welririx.CRM
 	{
 	}
 
-	public class RequestTypeCategoryCollection : ComponentCollection<RequestTypeCategory>, IRequestTypeCategoryCollection
+	public class RequestTypeCategoryCollection : CategoryCollection<RequestTypeCategory>, IRequestTypeCategoryCollection
 	{
-		/// <summary>When set, Load finds the categories directly under this one.</summary>
-		public int ParentCategory { get; set; }
-
-		public override Result Load()
-		{
-			// 0 loads every category
-			return LoadWhere("RequestTypeCategory.ParentCategory", ParentCategory);
-		}
 	}
 	#endregion
 
@@ -92,16 +84,8 @@ namespace Welririx.CRM
 	{
 	}
 
-	public class ServiceRequestTypeCollection : ComponentCollection<ServiceRequestType>, IServiceRequestTypeCollection
+	public class ServiceRequestTypeCollection : CategoryMemberCollection<ServiceRequestType>, IServiceRequestTypeCollection
 	{
-		/// <summary>When set, Load finds the types of this category.</summary>
-		public int Category { get; set; }
-
-		public override Result Load()
-		{
-			// 0 loads every type
-			return LoadWhere("ServiceRequestType.Category", Category);
-		}
 	}
 
 	/// <summary>The request-type parameters that every type not overriding them follows: one row, key 1.</summary>
