@@ -21,14 +21,7 @@ namespace Welririx.CRM
 		[Column("PARENT")]
 		public ICategory ParentCategory
 		{
-			get
-			{
-				if (m_Parent == null)
-				{
-					m_Parent = new TCategory { AutoLoad = false };
-				}
-				return m_Parent;
-			}
+			get { return SubComponent.Unloaded(ref m_Parent); }
 			set { m_Parent = value as TCategory; }
 		}
 	}

@@ -123,7 +123,7 @@ namespace Welririx.CRM
 		[Column("CORRSETUP")]
 		public Welririx.Core.Correspondence.ICorrespondenceProcessSetup CorrespondenceProcessSetup
 		{
-			get { return m_Setup ?? (m_Setup = new Welririx.Core.Correspondence.CorrespondenceProcessSetup()); }
+			get { return SubComponent.Of(ref m_Setup); }
 			set { m_Setup = value as Welririx.Core.Correspondence.CorrespondenceProcessSetup; }
 		}
 
@@ -179,7 +179,7 @@ namespace Welririx.CRM
 		[Column("ACCESSVIEW")]
 		public IAccessItem AccessIDView
 		{
-			get { return m_Access ?? (m_Access = new AccessItem()); }
+			get { return SubComponent.Of(ref m_Access); }
 			set { m_Access = value as AccessItem; }
 		}
 	}
@@ -220,13 +220,13 @@ namespace Welririx.CRM
 		[Column("PROBKEY")]
 		public IServiceRequestType ServiceRequestType
 		{
-			get { return m_Type ?? (m_Type = new ServiceRequestType { AutoLoad = false }); }
+			get { return SubComponent.Unloaded(ref m_Type); }
 			set { m_Type = value as ServiceRequestType; }
 		}
 		[Column("DPKEY", ID = true)]
 		public IDetailPage DetailPageKey
 		{
-			get { return m_Page ?? (m_Page = new DetailPage()); }
+			get { return SubComponent.Of(ref m_Page); }
 			set { m_Page = value as DetailPage; }
 		}
 	}

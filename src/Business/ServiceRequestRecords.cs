@@ -131,19 +131,13 @@ namespace Welririx.CRM
 	}
 
 	[Table("SRINSP")]
-	public class ServiceRequestInspection : Component, IServiceRequestInspection
+	public class ServiceRequestInspection : ServiceRequestRecord, IServiceRequestInspection
 	{
-		readonly ServiceRequest m_Request = new ServiceRequest { AutoLoad = false };
 		readonly Employee m_Inspector = new Employee();
 		readonly Responsibility m_Responsibility = new Responsibility();
 
 		[Column("INSPKEY", Key = true)]
 		public int ServiceRequestInspectionKey { get; set; }
-		[Column("SERVNO")]
-		public IServiceRequest ServiceRequest
-		{
-			get { return m_Request; }
-		}
 		[Column("STARTDATE")]
 		public DateTime StartDateTime { get; set; }
 		[Column("COMPDATE")]
@@ -176,8 +170,8 @@ namespace Welririx.CRM
 	{
 	}
 
-	/// <summary>A record kept for a request (a call, a log entry, a cost, an attachment link): its
-	/// request is stored as the request's number.</summary>
+	/// <summary>A record kept for a request (a call, a log entry, an earlier inspection, a cost, an
+	/// attachment link): its request is stored as the request's number.</summary>
 	public abstract class ServiceRequestRecord : Component
 	{
 		ServiceRequest m_Request;
@@ -185,15 +179,8 @@ namespace Welririx.CRM
 		[Column("SERVNO")]
 		public IServiceRequest ServiceRequest
 		{
-			get
-			{
-				if (m_Request == null)
-				{
-					// the request is stored as its number: it is not loaded with the record
-					m_Request = new ServiceRequest { AutoLoad = false };
-				}
-				return m_Request;
-			}
+			// the request is stored as its number: it is not loaded with the record
+			get { return SubComponent.Unloaded(ref m_Request); }
 			set { m_Request = value as ServiceRequest; }
 		}
 	}

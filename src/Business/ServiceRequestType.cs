@@ -111,6 +111,17 @@ namespace Welririx.CRM
 			}
 			return oField;
 		}
+
+		/// <summary>The sub-component the field holds; a new one, not loaded with its holder, when
+		/// it holds none yet (it is stored as its key).</summary>
+		public static T Unloaded<T>(ref T oField) where T : Component, new()
+		{
+			if (oField == null)
+			{
+				oField = new T { AutoLoad = false };
+			}
+			return oField;
+		}
 	}
 
 	[Table("PROBLEM")]

@@ -50,7 +50,7 @@ namespace Welririx.CDR
 		[Column("SERVNO")]
 		public IComponent ServiceRequest
 		{
-			get { return m_ServiceRequest ?? (m_ServiceRequest = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
+			get { return CrmServiceRequest.Of(ref m_ServiceRequest); }
 		}
 		dynamic IApplicationServiceRequest.ServiceRequest { get { return ServiceRequest; } }
 

@@ -23,7 +23,7 @@ namespace Welririx.AssetManagement
 		[Column("SERVNO")]
 		public IComponent ServiceRequest
 		{
-			get { return m_Request ?? (m_Request = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
+			get { return CrmServiceRequest.Of(ref m_Request); }
 		}
 	}
 }
@@ -44,7 +44,7 @@ namespace Welririx.Billing
 		[Column("SERVNO")]
 		public IComponent ServiceRequest
 		{
-			get { return m_Request ?? (m_Request = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
+			get { return CrmServiceRequest.Of(ref m_Request); }
 		}
 	}
 }

@@ -316,7 +316,7 @@ namespace Welririx.Inventory
 		[Column("SERVNO")]
 		public IComponent ServiceRequestNumber
 		{
-			get { return m_Request ?? (m_Request = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
+			get { return CrmServiceRequest.Of(ref m_Request); }
 		}
 		dynamic IIssueTransaction.ServiceRequestNumber { get { return ServiceRequestNumber; } }
 		[Column("RECEIPTNO")]

@@ -107,6 +107,16 @@ namespace Welririx.Core.Business
 		Result Load();
 		Result Clear();
 	}
+
+	/// <summary>The CRM module's service request that another module's record is kept for (stored
+	/// as its number): made by its moniker, which this assembly cannot name, when first asked for.</summary>
+	public static class CrmServiceRequest
+	{
+		public static IComponent Of(ref IComponent request)
+		{
+			return request ?? (request = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest"));
+		}
+	}
 }
 
 namespace Welririx.AssetManagement
@@ -298,7 +308,7 @@ namespace Welririx.WorkManagement
 		[Column("SERVNO")]
 		public IComponent ServiceRequest
 		{
-			get { return m_Request ?? (m_Request = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
+			get { return CrmServiceRequest.Of(ref m_Request); }
 		}
 		dynamic IWorkOrder.ServiceRequest { get { return ServiceRequest; } }
 

@@ -19,7 +19,7 @@ namespace Welririx.ResourcesManager.Scheduling
 		[Column("SERVNO")]
 		public IComponent ServiceRequestNumber
 		{
-			get { return m_Request ?? (m_Request = (IComponent)Monikers.Create("Welririx.CRM.ServiceRequest")); }
+			get { return CrmServiceRequest.Of(ref m_Request); }
 		}
 		[Column("STARTDATE")]
 		public DateTime ScheduledStartDateTime { get; set; }
