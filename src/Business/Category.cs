@@ -1,3 +1,4 @@
+using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
 
@@ -20,15 +21,34 @@ namespace Welririx.CRM
 		[Column("PARENT")]
 		public ICategory ParentCategory
 		{
-			get
-			{
-				if (m_Parent == null)
-				{
-					m_Parent = new TCategory { AutoLoad = false };
-				}
-				return m_Parent;
-			}
+			get { return SubComponent.Unloaded(ref m_Parent); }
 			set { m_Parent = value as TCategory; }
+		}
+	}
+
+	/// <summary>The categories of a tree directly under one category (ParentCategory).</summary>
+	public abstract class CategoryCollection<TCategory> : ComponentCollection<TCategory> where TCategory : Component, new()
+	{
+		/// <summary>When set, Load finds the categories directly under this one.</summary>
+		public int ParentCategory { get; set; }
+
+		public override Result Load()
+		{
+			// 0 loads every category
+			return LoadWhere(typeof(TCategory).Name + ".ParentCategory", ParentCategory);
+		}
+	}
+
+	/// <summary>What a tree holds in one category (Category): the knowledge base's entries, the request types.</summary>
+	public abstract class CategoryMemberCollection<T> : ComponentCollection<T> where T : Component, new()
+	{
+		/// <summary>When set, Load finds the members of this category.</summary>
+		public int Category { get; set; }
+
+		public override Result Load()
+		{
+			// 0 loads the members of every category
+			return LoadWhere(typeof(T).Name + ".Category", Category);
 		}
 	}
 }
