@@ -79,7 +79,7 @@ namespace Welririx.Core.Data
 					if (byId == null)
 						continue;
 					ColumnMap column;
-					columns.Add(query.Column(byId.Prefix, byId.CommonID, out column) + " AS c" + selected.Count);
+					columns.Add(query.Column(byId.Prefix, byId.CommonID, out column, true) + " AS c" + selected.Count);
 					selected.Add(byId);
 					names.Add(column.Column);
 					types.Add(column.IsComponent ? column.Target.Key.Property.PropertyType : column.Property.PropertyType);

@@ -54,10 +54,10 @@ namespace Welririx.Core.Data
 		}
 
 		/// <summary>Resolves a common id to "alias.COLUMN", joining the tables on its way. A path
-		/// that ends at a component (or at a component's key) is that component's key column.</summary>
-		public string Column(string prefix, string commonID, out ColumnMap column)
+		/// that ends at a component (or, unless selected, at a component's key) is that component's key column.</summary>
+		public string Column(string prefix, string commonID, out ColumnMap column, bool selected = false)
 		{
-			return Walk(prefix, commonID, false, out column);
+			return Walk(prefix, commonID, false, out column, selected);
 		}
 
 		/// <summary>Makes sure the tables of a path, down to the component it ends at, are in the query.</summary>
@@ -67,7 +67,7 @@ namespace Welririx.Core.Data
 			Walk(prefix, commonID, true, out column);
 		}
 
-		string Walk(string prefix, string commonID, bool joinToEnd, out ColumnMap column)
+		string Walk(string prefix, string commonID, bool joinToEnd, out ColumnMap column, bool selected = false)
 		{
 			string[] names = commonID.Split('.');
 			ComponentMap map = RootMap(prefix, names[0]);
@@ -90,7 +90,8 @@ namespace Welririx.Core.Data
 				if (!column.IsComponent || (last && !joinToEnd))
 					break;
 				ComponentMap target = column.Target.Checked();
-				if (!joinToEnd && i == names.Length - 2 && target.Key.Property.Name == names[i + 1])
+				// A selected key is read from the row it names: a "none" key (1) names no row and shows nothing.
+				if (!joinToEnd && !selected && i == names.Length - 2 && target.Key.Property.Name == names[i + 1])
 					break;
 				string key = alias + "." + column.Column;
 				string joined;
