@@ -147,6 +147,8 @@ namespace Welririx.CRM.Tests
 			Tick(Grid(dispatch), second);
 			Assert.True(dispatch.RunRule("btnUnlink", "UnlinkServiceRequest").IsSuccess);
 			Assert.Equal(1, Saved(second).LinkedServiceRequest.ServiceRequestNumber);
+			// A request linked to none shows no number in the Linked To column.
+			Assert.Equal(DBNull.Value, Grid(dispatch).Data.Rows[Array.IndexOf(Shown(Grid(dispatch)), second)]["ServiceRequest.LinkedServiceRequest.ServiceRequestNumber"]);
 			dispatch.Client.Values["SearchCheck_cbShowLinkedRequests"] = false;
 			Assert.True(dispatch.RunRule("SearchCheck_cbShowLinkedRequests", "OnLinkedRequestsChange").IsSuccess);
 		}
