@@ -148,7 +148,7 @@ namespace Welririx.CRM.Tests
 			Assert.True(dispatch.RunRule("btnUnlink", "UnlinkServiceRequest").IsSuccess);
 			Assert.Equal(1, Saved(second).LinkedServiceRequest.ServiceRequestNumber);
 			// A request linked to none shows no number in the Linked To column.
-			Assert.Equal(DBNull.Value, Grid(dispatch).Data.Rows[Array.IndexOf(Shown(Grid(dispatch)), second)]["ServiceRequest.LinkedServiceRequest.ServiceRequestNumber"]);
+			Assert.Equal(DBNull.Value, Grid(dispatch).Data.Rows[Array.IndexOf(Shown(Grid(dispatch)), second)]["LINKEDSERVNO"]);
 			dispatch.Client.Values["SearchCheck_cbShowLinkedRequests"] = false;
 			Assert.True(dispatch.RunRule("SearchCheck_cbShowLinkedRequests", "OnLinkedRequestsChange").IsSuccess);
 		}

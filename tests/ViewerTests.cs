@@ -307,5 +307,22 @@ namespace Welririx.CRM.Tests
 			Assert.False(popup.IsClosed);
 			Assert.Equal(popup.LoadLocalString("ScheduleDatesOutOfRange"), popup.Client.Messages.Last());
 		}
+
+		[Fact]
+		public void ALinkedRequestIsListedWithItsPriorityAndInspector()
+		{
+			int parent = NewRequest("LINK");
+			int child = NewRequest("LINK");
+			InfoViewerApplet viewer = OpenViewer(parent, parent);
+			ServiceRequest request = Saved(viewer, child);
+			request.Inspector.EmployeeID = "jsmith";
+			Assert.True(request.Update().IsSuccess);
+			viewer.Client.Values["gdLinkedRequests"] = new GridState("gdLinkedRequests", null) { KeyColumn = "SERVNO" };
+
+			Assert.True(viewer.RunRule(null, "SaveLinkedServiceRequest", child).IsSuccess);
+			GridState linked = (GridState)viewer.Client.Values["gdLinkedRequests"];
+			Assert.Equal("3", System.Convert.ToString(linked.Row(0).Cells["PRIORITY"].Value));
+			Assert.Equal("jsmith", System.Convert.ToString(linked.Row(0).Cells["INSPECTOR"].Value));
+		}
 	}
 }

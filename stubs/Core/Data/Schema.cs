@@ -78,10 +78,12 @@ namespace Welririx.Core.Data
 					IDOperativeByCommonID byId = operative as IDOperativeByCommonID;
 					if (byId == null)
 						continue;
-					ColumnMap column;
+					ColumnMap column, holder;
 					columns.Add(query.Column(byId.Prefix, byId.CommonID, out column, true) + " AS c" + selected.Count);
+					// named by the column of the row that holds the key (a request's PRIORITY, INSPECTOR)
+					query.Column(byId.Prefix, byId.CommonID, out holder);
 					selected.Add(byId);
-					names.Add(column.Column);
+					names.Add(holder.Column);
 					types.Add(column.IsComponent ? column.Target.Key.Property.PropertyType : column.Property.PropertyType);
 				}
 				string filter = query.Where(where, Concatinator.And);
