@@ -8,8 +8,8 @@
 	<Welririx:EditBox id="ebPartDescription" runat="server" ReadOnly="true" />
 	Quantity <Welririx:EditBox id="ebQuantity" runat="server" Bind="IssueTransaction.Quantity" />
 	Unit <Welririx:EditBox id="ebUnitOfIssue" runat="server" ReadOnly="true" />
-	Unit cost (direct delivery) <Welririx:EditBox id="ebUnitCost" runat="server" Bind="IssueTransaction.UnitCost" Enabled="false" />
-	Direct shipment <Welririx:EditBox id="ebDirectShip" runat="server" Bind="IssueTransaction.ReceiptTransactionNumber.TransactionNumber" Enabled="false" />
+	Unit cost (direct delivery) <Welririx:EditBox id="ebUnitCost" runat="server" LabelText="Unit cost (direct delivery)" Bind="IssueTransaction.UnitCost" Enabled="false" />
+	Direct shipment <Welririx:EditBox id="ebDirectShip" runat="server" LabelText="Direct shipment" Bind="IssueTransaction.ReceiptTransactionNumber.TransactionNumber" Enabled="false" />
 	Reserve <Welririx:EditBox id="ebResTransNumber" runat="server" />
 	Comments <Welririx:EditBox id="editBoxComments" runat="server" Bind="IssueTransaction.Comments" />
 	<Welririx:Label id="lblSourceBudgetNum" runat="server" Text="Source budget" /> <Welririx:UserControlContainer id="uccSourceBudgetNum" runat="server" />

@@ -25,7 +25,7 @@
 				<Welririx:Button id="Button1" runat="server" Text="..." Rule="OpenReqTypeLookupWin" />
 				<Welririx:Label id="lbRequestDesc" runat="server" />
 				<Welririx:Button id="btnIntakeInfo" runat="server" Text="Intake instructions" Rule="OpenIntakeInstructions" />
-				Account <Welririx:EditBox id="ebAccountNumber" runat="server" Bind="ServiceRequest.Account.Number" Rule="OnAccountNumberChange" />
+				Account <Welririx:EditBox id="ebAccountNumber" runat="server" LabelText="Account" Bind="ServiceRequest.Account.Number" Rule="OnAccountNumberChange" />
 				<Welririx:Button id="btnAccountLookup" runat="server" Text="..." Rule="OnAccountNumberPopup" />
 				<Welririx:Button id="btnOpenAccount" runat="server" Text="Open account" Rule="OnClickOpenAccount" />
 			</Welririx:GroupBox>

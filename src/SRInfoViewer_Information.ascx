@@ -18,7 +18,7 @@
 	Project <Welririx:EditBox id="ebProjectCode" runat="server" Bind="ServiceRequest.Project.Code" /> <Welririx:EditBox id="ebProjectDescription" runat="server" ReadOnly="true" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="Groupbox3" runat="server" GroupingText="Account">
-	Account <Welririx:EditBox id="ebAccountNumber" runat="server" Bind="ServiceRequest.Account.Number" Rule="OnAccountNumberChange" />
+	Account <Welririx:EditBox id="ebAccountNumber" runat="server" LabelText="Account" Bind="ServiceRequest.Account.Number" Rule="OnAccountNumberChange" />
 	Reference <Welririx:EditBox id="ebReferenceNumber" runat="server" Bind="ServiceRequest.Source" />
 	Comments <Welririx:HTMLComments id="htmReqComments" runat="server" Bind="ServiceRequest.Comments" />
 </Welririx:GroupBox>
