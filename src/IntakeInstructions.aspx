@@ -4,7 +4,7 @@
 	<head runat="server"><title>Standard Operating Procedures</title></head>
 	<body>
 		<form id="Form1" method="post" runat="server">
-			<Welririx:NavigationBar id="NavigationBar1" runat="server" />
+			<Welririx:NavigationBar id="NavigationBar1" runat="server"><Welririx:Button id="btnClose" runat="server" Text="Close" Rule="CloseModalView" /></Welririx:NavigationBar>
 			<Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Intake Instructions">
 				<Welririx:HTMLComments id="HTMLComments1" runat="server" ReadOnly="true" Bind="ServiceRequest.RequestType.IntakeInstructions" />
 			</Welririx:GroupBox>
