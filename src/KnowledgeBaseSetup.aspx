@@ -27,7 +27,7 @@
 				</div>
 			</Welririx:GroupBox>
 			<Welririx:Button id="button1" runat="server" Text="Save" Rule="OnSaveKnowledgeBase" />
-			<Welririx:Button id="btnCancel" runat="server" Text="Cancel" Close="true" />
+			<Welririx:Button id="btnCancel" runat="server" Text="Cancel" Rule="CloseModalView" />
 		</form>
 	</body>
 </html>
