@@ -953,12 +953,14 @@ namespace Welririx.CRM
                     serviceRequest.ScheduledStartDateTime = DateTime.MinValue;
                     serviceRequest.StartDateTime = DateTime.MinValue;
                     serviceRequest.InspectedDateTime = DateTime.MinValue;
+                    serviceRequest.WasInspected = false;
                 });
 
                 res += UpdateDuplicateServiceRequest(ResolutionInformationCheckboxID, oServiceRequest, oCustomerCall, delegate(IServiceRequest serviceRequest, ICustomerCall call)
                 {
                     serviceRequest.ResolvedDateTime = DateTime.MinValue;
                     serviceRequest.Resolution = null;
+                    serviceRequest.IsResolved = false;
                 });
                 AddCurrentPage("RequestInfo.aspx");
                 res += SetViewPage(PageUrl, false);

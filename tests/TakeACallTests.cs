@@ -272,5 +272,32 @@ namespace Welririx.CRM.Tests
 			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
 			Assert.Equal("~/AdditionalInfo.aspx", applet.ViewPage);
 		}
+
+		[Fact]
+		public void ACopyLeftWithoutTheInspectionAndResolutionIsNeitherInspectedNorResolved()
+		{
+			VisualApplet source = SavedCall("Gray", NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "COPYDONE", false).RequestType);
+			ServiceRequest original = new ServiceRequest { CurrentUser = source.CurrentUser, ServiceRequestNumber = Request(source).ServiceRequestNumber };
+			Assert.True(original.LoadByKey().IsSuccess);
+			original.WasInspected = true;
+			original.InspectedDateTime = new System.DateTime(2027, 1, 4, 10, 0, 0);
+			original.IsResolved = true;
+			original.ResolvedDateTime = new System.DateTime(2027, 1, 4, 12, 0, 0);
+			original.Resolution.Code = "FIXED";
+			Assert.True(original.Update().IsSuccess);
+
+			VisualApplet copy = m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet");
+			Assert.True(copy.Open(original).IsSuccess);
+			foreach (string box in new[] { "cbInitiatedInformation", "cbAssignmentInformation", "cbInspectionInformation", "cbResolutionInformation" })
+				copy.Client.Values[box] = false;
+			copy.Client.Values["ebAccountNumber"] = "";
+			Assert.True(copy.RunRule("btnContinue", "ProcessServiceRequestCopyOptions").IsSuccess);
+			Assert.True(copy.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			SubmitFromAdditionalInfo(copy);
+			ServiceRequest saved = new ServiceRequest { CurrentUser = copy.CurrentUser, ServiceRequestNumber = Request(copy).ServiceRequestNumber };
+			Assert.True(saved.LoadByKey().IsSuccess);
+			Assert.False(saved.WasInspected);
+			Assert.False(saved.IsResolved);
+		}
 	}
 }
