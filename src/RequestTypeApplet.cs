@@ -637,7 +637,15 @@ namespace Welririx.CRM
             // delete: the type's links to the page go, and the page too when it is deleted.
             if (val.Length > 2)
             {
-              string sPage = (string)(Converter.CastToInt(val[1]) == 4 ? val[2] : val[0]);
+              string sPage;
+              if (Converter.CastToInt(val[1]) == 4)
+              {
+                sPage = (string)val[2];
+              }
+              else
+              {
+                sPage = (string)val[0];
+              }
               IServiceRequestTypeDetailPageCollection oLinks = oType.ServiceRequestType;
               if (oType.RequestTypeKey > 0)
               {
@@ -649,7 +657,14 @@ namespace Welririx.CRM
               {
                 if (oLink.DetailPageKey.ClassName == sPage)
                 {
-                  res += oType.RequestTypeKey > 0 ? oLink.Delete() : oLinks.Remove(oLink);
+                  if (oType.RequestTypeKey > 0)
+                  {
+                    res += oLink.Delete();
+                  }
+                  else
+                  {
+                    res += oLinks.Remove(oLink);
+                  }
                   if (Converter.CastToInt(val[1]) == 4)
                   {
                     RemoveDetailPageAccessID(oLink.DetailPageKey);

@@ -5,7 +5,6 @@ namespace Welririx.CRM
   using System.Collections.Generic;
   using Welririx.Core;
   using Welririx.Core.Business;
-  //using Welririx.CRM.UI.ValidationRules;
   using Welririx.UI.Web;
   using Welririx.UI.Web.Controls;
   using Welririx.UI.Web.Events;

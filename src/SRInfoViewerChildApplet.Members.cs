@@ -33,7 +33,11 @@ namespace Welririx.CRM
 		/// <summary>A control applet the viewer's page hosts, by moniker.</summary>
 		private class HostedControl
 		{
-			public HostedControl(string moniker) { Moniker = moniker; }
+			public HostedControl(string moniker)
+			{
+				Moniker = moniker;
+			}
+
 			public string Moniker { get; private set; }
 		}
 	}

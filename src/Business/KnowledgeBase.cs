@@ -29,7 +29,15 @@ namespace Welririx.CRM
 
 	/// <summary>How keywords are matched: the whole phrase (ALL, ExactMatch), every word (AND), any
 	/// word (OR, AnyMatch), or none of the words (NotContain).</summary>
-	public enum SearchOptions { ALL, AND, OR, ExactMatch, AnyMatch, NotContain }
+	public enum SearchOptions
+	{
+		ALL,
+		AND,
+		OR,
+		ExactMatch,
+		AnyMatch,
+		NotContain
+	}
 
 	/// <summary>The knowledge base's access rights that its tree checks (ACCESSRIGHT.ACCESSID).</summary>
 	public static class SecureResource
@@ -144,14 +152,14 @@ namespace Welririx.CRM
 		public Result IncreaseViewCount()
 		{
 			ViewCount++;
-			LastViewed = DateTime.Now;
+			LastViewed = ServerApplication.GetDateNow();
 			return Update();
 		}
 
 		/// <summary>The kind of the entry of that key; None when there is none.</summary>
 		public Type GetKnowledgeBaseType(int key)
 		{
-			Dictionary<string, object> oParameters = new Dictionary<string, object>();
+			DBParameterCollection oParameters = new DBParameterCollection();
 			oParameters["@key"] = key;
 			return (Type)Converter.CastToInt(Provider.Scalar("SELECT KBTYPE FROM KB WHERE KBKEY = @key", oParameters));
 		}
@@ -194,17 +202,17 @@ namespace Welririx.CRM
 			sSql += " ORDER BY KB.KBDESC";
 
 			DataSet dsFound = null;
-			Result result = DataServices.ExecSQL(Provider, sSql, oParameters, ref dsFound);
-			if (!result.IsSuccess)
+			Result res = DataServices.ExecSQL(Provider, sSql, oParameters, ref dsFound);
+			if (!res.IsSuccess)
 			{
-				return result;
+				return res;
 			}
 			if (dsFound.Tables[0].Rows.Count == 0)
 			{
 				return Result.NoDataFound;
 			}
 			rows = new DataTablePager(dsFound.Tables[0]);
-			return result;
+			return res;
 		}
 	}
 

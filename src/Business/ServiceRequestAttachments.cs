@@ -45,7 +45,10 @@ namespace Welririx.CRM
 		public Result CopyFrom(IServiceRequestAttachmentsCollection source)
 		{
 			// the same links, not copies of them
-			return CopyRecords(source, delegate(ServiceRequestAttachments oLink) { return oLink; });
+			return CopyRecords(source, delegate(ServiceRequestAttachments oLink)
+			{
+				return oLink;
+			});
 		}
 	}
 

@@ -5,7 +5,12 @@ using Welririx.Core.Data;
 namespace Welririx.CRM
 {
 	/// <summary>Whether a status must hold, must not hold, or either.</summary>
-	public enum YesNoBoth { Both = 0, Yes = 1, No = 2 }
+	public enum YesNoBoth
+	{
+		Both = 0,
+		Yes = 1,
+		No = 2
+	}
 
 	/// <summary>A saved status filter of the request search, by name: assigned, scheduled,
 	/// started, completed, resolved and overdue, each Yes, No or Both.</summary>

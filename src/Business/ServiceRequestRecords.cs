@@ -72,9 +72,9 @@ namespace Welririx.CRM
 
 		public override Result Clear()
 		{
-			Result result = base.Clear();
+			Result res = base.Clear();
 			m_LogType = new ServiceRequestLogType();
-			return result;
+			return res;
 		}
 
 		/// <summary>Drops the agency's own fields of the entry; the stand-in keeps none.</summary>

@@ -141,7 +141,11 @@ namespace Welririx.Core.Business
 			{
 				ComponentMap map = Map.Checked();
 				if (ColumnMap.IsEmptyKey(map.Key.Read(this)) && map.Key.Property.PropertyType == typeof(int))
-					map.Key.Property.SetValue(this, Convert.ToInt32(Provider.Scalar("SELECT MAX(IFNULL(MAX(" + map.Key.Column + "), 1), IFNULL((SELECT seq FROM sqlite_sequence WHERE name = '" + map.Table + "'), 1)) + 1 FROM " + map.Table, null)), null);
+				{
+					Dictionary<string, object> oSequence = new Dictionary<string, object>();
+					oSequence["@table"] = map.Table;
+					map.Key.Property.SetValue(this, Convert.ToInt32(Provider.Scalar("SELECT MAX(IFNULL(MAX(" + map.Key.Column + "), 1), IFNULL((SELECT seq FROM sqlite_sequence WHERE name = @table), 1)) + 1 FROM " + map.Table, oSequence)), null);
+				}
 				List<string> columns = new List<string>();
 				Dictionary<string, object> parameters = new Dictionary<string, object>();
 				foreach (ColumnMap column in map.Columns)

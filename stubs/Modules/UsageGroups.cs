@@ -43,14 +43,33 @@ namespace Welririx.ResourcesManager.Scheduling
 			Result result = items.Load(new DBOperativeCollection { new IDOperativeByCommonID("ResourcesManager.Scheduling", "UsageGroupItem.UsageGroupKey", ComparisonOperator.Equal, UsageGroupKey) });
 			foreach (UsageGroupItem item in items)
 			{
-				Welririx.AssetManagement.IUnit unit = item.Kind == "V" ? new Welririx.AssetManagement.Fleet.Vehicle() : item.Kind == "F" ? new Welririx.AssetManagement.Fleet.FleetEquipment() : item.Kind == "P" ? (Welririx.AssetManagement.IUnit)new Welririx.AssetManagement.Plant.PlantEquipment() : null;
+				Welririx.AssetManagement.IUnit unit = null;
+				string sUsageType = "Plant Equipment";
+				if (item.Kind == "E")
+				{
+					sUsageType = "Labor";
+				}
+				else if (item.Kind == "V")
+				{
+					unit = new Welririx.AssetManagement.Fleet.Vehicle();
+					sUsageType = "Vehicle";
+				}
+				else if (item.Kind == "F")
+				{
+					unit = new Welririx.AssetManagement.Fleet.FleetEquipment();
+					sUsageType = "Fleet Equipment";
+				}
+				else if (item.Kind == "P")
+				{
+					unit = new Welririx.AssetManagement.Plant.PlantEquipment();
+				}
 				if (unit != null)
 				{
 					unit.CurrentUser = CurrentUser;
 					unit.ID = item.ResourceID;
 					unit.LoadByID();
 				}
-				rows.Rows.Add(item.Kind + item.ResourceID, item.Kind == "E" ? "Labor" : item.Kind == "V" ? "Vehicle" : item.Kind == "F" ? "Fleet Equipment" : "Plant Equipment",
+				rows.Rows.Add(item.Kind + item.ResourceID, sUsageType,
 					item.ResourceID, item.ResourceID, unit == null ? "" : unit.UnitType.Code, item.JobClass, unit == null ? 0 : unit.TotalUsage);
 			}
 			return result.IsSuccess ? Result.Success : result;

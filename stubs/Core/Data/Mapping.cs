@@ -134,7 +134,24 @@ namespace Welririx.Core.Data
 		{
 			Type target = Nullable.GetUnderlyingType(type) ?? type;
 			if (value == null || value is DBNull)
-				return target == typeof(DateTime) ? DateTime.MinValue : target == typeof(string) ? NullDefault.StringDefault : type.IsValueType && target == type ? Activator.CreateInstance(type) : null;
+			{
+				if (target == typeof(DateTime))
+				{
+					return DateTime.MinValue;
+				}
+				else if (target == typeof(string))
+				{
+					return NullDefault.StringDefault;
+				}
+				else if (type.IsValueType && target == type)
+				{
+					return Activator.CreateInstance(type);
+				}
+				else
+				{
+					return null;
+				}
+			}
 			if (target.IsInstanceOfType(value))
 				return value;
 			if (target == typeof(bool))

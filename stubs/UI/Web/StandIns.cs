@@ -1,8 +1,8 @@
 // Plain stand-ins for the other modules' applets that the CRM module opens as children, one class
 // per kind, mapped from their monikers (Monikers.Create): a lookup lists a table and returns the
 // key and text of the row the user ticks; a create wizard asks for a name and returns it; a
-// create-applet adds a record for a service request and returns it; an editor shows what it would
-// edit and returns nothing. They show the page StandIn.aspx.
+// create-applet answers with its module's licence refusal and adds nothing; an editor shows what
+// it would edit and returns nothing. They show the page StandIn.aspx.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -45,7 +45,27 @@ namespace Welririx.UI.Web.StandIns
 				return new ContactViewStandIn();
 			if (kind[0] == "Address")
 				return new AddressControlStandIn();
-			StandInApplet applet = kind[0].StartsWith("Lookup") ? new LookupStandIn() : kind[0] == "Create" ? new CreateStandIn() : kind[0] == "CreateFor" ? new CreateForStandIn() : kind[0] == "Schedule" ? new ScheduleStandIn() : (StandInApplet)new EditorStandIn();
+			StandInApplet applet;
+			if (kind[0].StartsWith("Lookup"))
+			{
+				applet = new LookupStandIn();
+			}
+			else if (kind[0] == "Create")
+			{
+				applet = new CreateStandIn();
+			}
+			else if (kind[0] == "CreateFor")
+			{
+				applet = new CreateForStandIn();
+			}
+			else if (kind[0] == "Schedule")
+			{
+				applet = new ScheduleStandIn();
+			}
+			else
+			{
+				applet = new EditorStandIn();
+			}
 			applet.Kind = kind;
 			return applet;
 		}

@@ -80,9 +80,20 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>Fills a tab with a user control.</summary>
 	public class CmdFillTab : Command
 	{
-		readonly string m_Tab; readonly string m_Url;
-		public CmdFillTab(string tabPaneId, string tabId, string url, bool reload, string data) { m_Tab = tabId; m_Url = url; }
-		internal override void Apply(ClientPage page) { page.Tabs[m_Tab] = m_Url; }
+		readonly string m_Tab;
+		readonly string m_Url;
+
+		public CmdFillTab(string tabPaneId, string tabId, string url, bool reload, string data)
+		{
+			m_Tab = tabId;
+			m_Url = url;
+		}
+
+		internal override void Apply(ClientPage page)
+		{
+			page.Tabs[m_Tab] = m_Url;
+		}
+
 		internal VisualApplet Applet;
 
 		/// <summary>Loads the user control into its tab now, so that the applet finds its controls.</summary>
