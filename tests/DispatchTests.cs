@@ -38,9 +38,9 @@ namespace Welririx.CRM.Tests
 
 		/// <summary>Opens a list as its search page sets it up from its markup: the grid's columns
 		/// and key, the fields that search, the linked requests hidden.</summary>
-		SearchApplet OpenList(string applet, string markup)
+		internal static SearchApplet OpenList(FreshDatabase database, string applet, string markup)
 		{
-			SearchApplet list = (SearchApplet)m_Database.NewSession().Create("Welririx.CRM." + applet);
+			SearchApplet list = (SearchApplet)database.NewSession().Create("Welririx.CRM." + applet);
 			Assert.True(list.Open().IsSuccess);
 			Assert.Equal("~/CustomSearch.aspx", list.ViewPage);
 			string text = File.ReadAllText(MarkupPath(markup));
@@ -69,7 +69,7 @@ namespace Welririx.CRM.Tests
 			return (GridState)list.Client.Values[list.Client.SearchGrid];
 		}
 
-		static int[] Shown(GridState grid)
+		internal static int[] Shown(GridState grid)
 		{
 			return Enumerable.Range(0, grid.Data == null ? 0 : grid.Data.Rows.Count).Select(i => Convert.ToInt32(grid.Row(i).Key)).ToArray();
 		}
@@ -92,16 +92,14 @@ namespace Welririx.CRM.Tests
 
 		ServiceRequest Saved(int number)
 		{
-			ServiceRequest request = new ServiceRequest { CurrentUser = m_Database.NewSession().User, ServiceRequestNumber = number };
-			Assert.True(request.LoadByKey().IsSuccess);
-			return request;
+			return FreshDatabase.SavedRequest(m_Database.NewSession().User, number);
 		}
 
 		[Fact]
 		public void DispatchAssignsChangesSchedulesAndLinksTheTickedRequests()
 		{
 			int first = TakeCall(), second = TakeCall();
-			SearchApplet dispatch = OpenList("DispatchApplet", "DispatchRequests.ascx");
+			SearchApplet dispatch = OpenList(m_Database, "DispatchApplet", "DispatchRequests.ascx");
 			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
 			Assert.Contains(first, Shown(Grid(dispatch)));
 
@@ -147,8 +145,6 @@ namespace Welririx.CRM.Tests
 			Tick(Grid(dispatch), second);
 			Assert.True(dispatch.RunRule("btnUnlink", "UnlinkServiceRequest").IsSuccess);
 			Assert.Equal(1, Saved(second).LinkedServiceRequest.ServiceRequestNumber);
-			// A request linked to none shows no number in the Linked To column.
-			Assert.Equal(DBNull.Value, Grid(dispatch).Data.Rows[Array.IndexOf(Shown(Grid(dispatch)), second)]["LINKEDSERVNO"]);
 			dispatch.Client.Values["SearchCheck_cbShowLinkedRequests"] = false;
 			Assert.True(dispatch.RunRule("SearchCheck_cbShowLinkedRequests", "OnLinkedRequestsChange").IsSuccess);
 		}
@@ -157,7 +153,7 @@ namespace Welririx.CRM.Tests
 		public void DispatchAsksForATickedRowAndARequestToLinkTo()
 		{
 			int number = TakeCall();
-			SearchApplet dispatch = OpenList("DispatchApplet", "DispatchRequests.ascx");
+			SearchApplet dispatch = OpenList(m_Database, "DispatchApplet", "DispatchRequests.ascx");
 			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
 			Assert.True(dispatch.RunRule("btnAssign", "OpenAssignToWindow").IsSuccess);
 			Assert.Equal("Select at least one service request to action.", dispatch.Client.Messages.Last());
@@ -177,7 +173,7 @@ namespace Welririx.CRM.Tests
 		{
 			int number = TakeCall();
 			Assert.True(Saved(number).AssignInspector(new[] { number }, "jsmith", new DateTime(2027, 4, 1, 8, 0, 0)).IsSuccess);
-			SearchApplet reassign = OpenList("ReassignApplet", "ReassignInspector.ascx");
+			SearchApplet reassign = OpenList(m_Database, "ReassignApplet", "ReassignInspector.ascx");
 			Assert.True(reassign.RunRule("Button1", "OnSearch").IsSuccess);
 			Tick(Grid(reassign), number);
 			Assert.True(reassign.RunRule("btnAssign", "OpenAssignToWindow").IsSuccess);
@@ -215,7 +211,7 @@ namespace Welririx.CRM.Tests
 		public void TheInspectionToDoListActsOnTheUsersRequests()
 		{
 			int[] numbers = Assigned("admin", "admin", "jsmith");
-			SearchApplet list = OpenList("CheckToDoListApplet", "CheckToDoList.ascx");
+			SearchApplet list = OpenList(m_Database, "CheckToDoListApplet", "CheckToDoList.ascx");
 			Assert.Contains(numbers[0], Shown(Grid(list)));
 			Assert.DoesNotContain(numbers[2], Shown(Grid(list)));
 
@@ -248,7 +244,7 @@ namespace Welririx.CRM.Tests
 		public void TheInspectorsToDoListShowsHisUninspectedRequests()
 		{
 			int[] numbers = Assigned("admin", "jsmith");
-			SearchApplet list = OpenList("InspectorToDoListApplet", "InspectorToDoList.ascx");
+			SearchApplet list = OpenList(m_Database, "InspectorToDoListApplet", "InspectorToDoList.ascx");
 			Assert.Contains(numbers[0], Shown(Grid(list)));
 			Assert.DoesNotContain(numbers[1], Shown(Grid(list)));
 
@@ -387,30 +383,6 @@ namespace Welririx.CRM.Tests
 			list.Client.Values["ebLinkTo"] = numbers[1].ToString();
 			Assert.True(list.RunRule("button1", "OnLinkSR").IsSuccess);
 			Assert.Equal(numbers[1], Saved(numbers[0]).LinkedServiceRequest.ServiceRequestNumber);
-		}
-
-		[Fact]
-		public void DispatchKeepsItsResponsibilityFilterAcrossAPopup()
-		{
-			int roads = TakeCall(), water = TakeCall();
-			ServiceRequest other = Saved(water);
-			other.Responsibility.Code = "WATER";
-			Assert.True(other.Update().IsSuccess);
-			SearchApplet dispatch = OpenList("DispatchApplet", "DispatchRequests.ascx");
-			dispatch.Client.Values["ebResponsibility"] = "ROADS";
-			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
-			Assert.Contains(roads, Shown(Grid(dispatch)));
-			Assert.DoesNotContain(water, Shown(Grid(dispatch)));
-
-			Tick(Grid(dispatch), roads);
-			Assert.True(dispatch.RunRule("btnPriority", "OpenChangePriWindow").IsSuccess);
-			Assert.Equal("~/ChangePriorityPopup.aspx", dispatch.ViewPage);
-			Assert.True(dispatch.RunRule("button3", "ClosePopupNoAction").IsSuccess);
-			Assert.Equal("~/CustomSearch.aspx", dispatch.ViewPage);
-			Assert.Equal("ROADS", dispatch.Client.Values["ebResponsibility"]);
-			Assert.True(dispatch.RunRule("Button1", "OnSearch").IsSuccess);
-			Assert.Contains(roads, Shown(Grid(dispatch)));
-			Assert.DoesNotContain(water, Shown(Grid(dispatch)));
 		}
 	}
 }

@@ -21,25 +21,12 @@ namespace Welririx.CRM.Tests
 		/// <summary>Takes a call of the type (made once) and returns the new request's number.</summary>
 		int TakeCall(string typeCode)
 		{
-			ServiceRequestType type = new ServiceRequestType { CurrentUser = m_Database.NewSession().User, RequestType = typeCode };
-			if (!type.LoadByID().IsSuccess || !type.IsLoaded)
-			{
-				type.RequestDescription = typeCode + " request";
-				type.ValidOnWeekday = true;
-				type.Category.CategoryKey = 1;
-				Assert.True(type.Add().IsSuccess);
-			}
-			VisualApplet call = TakeACallTests.StartCall(m_Database, "Caller", 2, typeCode);
-			Assert.True(call.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
-			TakeACallTests.SubmitFromAdditionalInfo(call);
-			return ((IServiceRequest)call.CompList.GetByID("ServiceRequest")).ServiceRequestNumber;
+			return TakeACallTests.TakeCall(m_Database, "Caller", typeCode);
 		}
 
 		ServiceRequest Load(int number)
 		{
-			ServiceRequest request = new ServiceRequest { CurrentUser = m_Database.NewSession().User, ServiceRequestNumber = number };
-			Assert.True(request.LoadByKey().IsSuccess);
-			return request;
+			return FreshDatabase.SavedRequest(m_Database.NewSession().User, number);
 		}
 
 		/// <summary>The inspection page opened on the requests, as its to-do list or menu link opens it.</summary>

@@ -16,47 +16,26 @@ namespace Welririx.CRM.Tests
 			m_Database = database;
 		}
 
-		VisualApplet OpenTree()
-		{
-			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.KnowledgeBaseApplet");
-			Assert.True(applet.Open().IsSuccess);
-			Assert.Equal("~/KnowledgeBaseTree.aspx", applet.ViewPage);
-			Assert.True(applet.LoadPage().IsSuccess);
-			return applet;
-		}
-
-		/// <summary>Runs a node's menu entry, as the tree does.</summary>
-		static Core.Result OnNode(VisualApplet applet, string nodeId, string rule)
-		{
-			applet.Client.Values["trKBGroups"] = new TreeSelectionState(nodeId);
-			return applet.RunRule("trKBGroups", rule);
-		}
-
-		static TreeNodeWeb Node(VisualApplet applet, string text)
-		{
-			return Flatten(applet.Client.Tree("trKBGroups")).FirstOrDefault(node => node.Text == text);
-		}
-
-		static System.Collections.Generic.IEnumerable<TreeNodeWeb> Flatten(TreeNodeWeb node)
-		{
-			return new[] { node }.Concat(node.Children.SelectMany(Flatten));
-		}
+		/// <summary>
+		/// The page's tree.
+		/// </summary>
+		const string TREE = "trKBGroups";
 
 		/// <summary>Saves a category made (or renamed) on a node through its dialog.</summary>
 		static string SaveCategory(VisualApplet applet, string nodeId, string rule, string name)
 		{
-			Assert.True(OnNode(applet, nodeId, rule).IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, nodeId, rule).IsSuccess);
 			Assert.Equal("~/KnowledgeBaseCategoryDef.aspx", applet.ViewPage);
 			((IKnowledgeBaseCategory)applet.CompList.GetByID("KnowledgeBaseCategory")).CategoryName = name;
 			Assert.True(applet.RunRule("button1", "OnSaveCategory").IsSuccess);
-			TreeNodeWeb node = applet.ViewPage == "~/KnowledgeBaseTree.aspx" ? Node(applet, name) : null;
+			TreeNodeWeb node = applet.ViewPage == "~/KnowledgeBaseTree.aspx" ? Trees.Node(applet, TREE, name) : null;
 			return node == null ? null : node.ID;
 		}
 
 		/// <summary>Makes an entry in a category through the entry dialog: a text, or a location.</summary>
 		static string AddEntry(VisualApplet applet, string categoryId, string description, Type type, string data)
 		{
-			Assert.True(OnNode(applet, categoryId, "OnCreateNewKB").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, categoryId, "OnCreateNewKB").IsSuccess);
 			Assert.Equal("~/KnowledgeBaseSetup.aspx", applet.ViewPage);
 			Assert.True(applet.LoadPage().IsSuccess);
 			Assert.Equal(Type.Document, System.Enum.Parse(typeof(Type), (string)applet.Client.Values["ddbKBType"]));
@@ -73,7 +52,7 @@ namespace Welririx.CRM.Tests
 				entry.AttachedData = (string)applet.Client.Values["ebLocation"];
 			}
 			Assert.True(applet.RunRule("button1", "OnSaveKnowledgeBase").IsSuccess);
-			TreeNodeWeb node = applet.ViewPage == "~/KnowledgeBaseTree.aspx" ? Node(applet, description) : null;
+			TreeNodeWeb node = applet.ViewPage == "~/KnowledgeBaseTree.aspx" ? Trees.Node(applet, TREE, description) : null;
 			return node == null ? null : node.ID;
 		}
 
@@ -130,10 +109,10 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void TheKnowledgeBaseIsBuiltOnItsTree()
 		{
-			VisualApplet applet = OpenTree();
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.KnowledgeBaseApplet", "~/KnowledgeBaseTree.aspx");
 			string roads = SaveCategory(applet, "Root", "OnAddCategory", "Roads");
 			Assert.NotNull(roads);
-			Assert.Contains(Node(applet, "Roads").ContextMenu, command => command.Rule == "OnCreateNewKB");
+			Assert.Contains(Trees.Node(applet, TREE, "Roads").ContextMenu, command => command.Rule == "OnCreateNewKB");
 			Assert.Null(SaveCategory(applet, "Root", "OnAddCategory", "Roads"));
 			Assert.Equal("Category name already exists.", applet.Client.Messages.Last());
 			applet.CloseWindow();
@@ -157,27 +136,27 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("KnowledgeBase/manuals/potholes.pdf", saved.AttachedData);
 			Assert.Equal("Pot holes", saved.Category.CategoryName);
 
-			Assert.True(OnNode(applet, script, "OnOpenKB").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, script, "OnOpenKB").IsSuccess);
 			Assert.True(applet.LoadPage().IsSuccess);
 			IKnowledgeBase entry = (IKnowledgeBase)applet.CompList.GetByID("KnowledgeBase");
 			Assert.Equal("Ask where the pothole is.", entry.Text);
 			entry.Description = "Pothole call script";
 			Assert.True(applet.RunRule("button1", "OnSaveKnowledgeBase").IsSuccess);
-			Assert.NotNull(Node(applet, "Pothole call script"));
+			Assert.NotNull(Trees.Node(applet, TREE, "Pothole call script"));
 
-			Assert.True(OnNode(applet, potholes, "OnDeleteCategory").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, potholes, "OnDeleteCategory").IsSuccess);
 			Assert.Equal("Remove the children nodes before deleting this category.", applet.Client.Messages.Last());
-			Assert.True(OnNode(applet, page, "OnDeleteKB").IsSuccess);
-			Assert.Null(Node(applet, "Pothole page"));
+			Assert.True(Trees.OnNode(applet, TREE, page, "OnDeleteKB").IsSuccess);
+			Assert.Null(Trees.Node(applet, TREE, "Pothole page"));
 			string bridges = SaveCategory(applet, roads, "OnAddCategory", "Bridges");
-			Assert.True(OnNode(applet, bridges, "OnDeleteCategory").IsSuccess);
-			Assert.Null(Node(applet, "Bridges"));
+			Assert.True(Trees.OnNode(applet, TREE, bridges, "OnDeleteCategory").IsSuccess);
+			Assert.Null(Trees.Node(applet, TREE, "Bridges"));
 
-			VisualApplet search = OpenTree();
+			VisualApplet search = Trees.Open(m_Database, "Welririx.CRM.KnowledgeBaseApplet", "~/KnowledgeBaseTree.aspx");
 			search.Client.Values["ebSearchContent"] = "script";
 			Assert.True(search.RunRule("button1", "OnSearch").IsSuccess);
-			Assert.NotNull(Node(search, "Pothole call script"));
-			Assert.Null(Node(search, "Pothole photo"));
+			Assert.NotNull(Trees.Node(search, TREE, "Pothole call script"));
+			Assert.Null(Trees.Node(search, TREE, "Pothole photo"));
 		}
 
 		[Fact]

@@ -36,12 +36,7 @@ namespace Welririx.CRM.Tests
 
 		static int NewRequest(VisualApplet applet, string typeCode)
 		{
-			ServiceRequestType type = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = typeCode };
-			if (!type.LoadByID().IsSuccess || !type.IsLoaded)
-			{
-				type.ValidOnWeekday = true;
-				Assert.True(type.Add().IsSuccess);
-			}
+			ServiceRequestType type = FreshDatabase.RequestType(applet.CurrentUser, typeCode);
 			ServiceRequest request = new ServiceRequest { CurrentUser = applet.CurrentUser, IsResolved = false };
 			((ServiceRequestType)request.RequestType).RequestTypeKey = type.RequestTypeKey;
 			Assert.True(request.Add().IsSuccess);
@@ -208,6 +203,29 @@ namespace Welririx.CRM.Tests
 			Assert.True(search.RunRule("btnSearch", "PerformSearch").IsSuccess);
 			GridState grid = (GridState)search.Client.Values["gdSearch"];
 			Assert.Equal(new[] { sign }, Enumerable.Range(0, grid.Data.Rows.Count).Select(i => System.Convert.ToInt32(grid.Row(i).Key)));
+		}
+
+		/// <summary>
+		/// The quick lookup finds the requests of a caller saved as a contact by his last name.
+		/// </summary>
+		[Fact]
+		public void TheQuickLookupFindsASavedCallersRequestsByLastName()
+		{
+			TakeACallTests.TakeCall(m_Database, "Quinn", "QUICK");
+			int[] iCarters = new int[2];
+			for (int i = 0; i < iCarters.Length; i++)
+			{
+				VisualApplet oCall = TakeACallTests.StartCall(m_Database, "", 2, "QUICK");
+				Assert.True(((Welririx.UI.Web.StandIns.ContactControlStandIn)oCall.FindChild("Welririx.Resources.ContactControlApplet").Applet).LoadContact(2).IsSuccess);
+				Assert.True(oCall.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+				TakeACallTests.SubmitFromAdditionalInfo(oCall);
+				iCarters[i] = TakeACallTests.Request(oCall).ServiceRequestNumber;
+			}
+
+			SearchApplet oLookup = DispatchTests.OpenList(m_Database, "SRLookupLiteApplet", "ServiceRequestLookupLite.ascx");
+			oLookup.Client.Values["ebLastName"] = "Carter";
+			Assert.True(oLookup.RunRule("btnSearch", "PerformSearch").IsSuccess);
+			Assert.Equal(iCarters, DispatchTests.Shown((GridState)oLookup.Client.Values["gdSearch"]).OrderBy(iNumber => iNumber));
 		}
 	}
 }

@@ -15,45 +15,25 @@ namespace Welririx.CRM.Tests
 			m_Database = database;
 		}
 
-		VisualApplet OpenTree()
-		{
-			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.RequestTypeApplet");
-			Assert.True(applet.Open().IsSuccess);
-			Assert.True(applet.LoadPage().IsSuccess);
-			return applet;
-		}
-
-		/// <summary>Runs a node's menu entry, as the tree does.</summary>
-		static Core.Result OnNode(VisualApplet applet, string nodeId, string rule)
-		{
-			applet.Client.Values["trReqTypes"] = new TreeSelectionState(nodeId);
-			return applet.RunRule("trReqTypes", rule);
-		}
-
-		static TreeNodeWeb Node(VisualApplet applet, string text)
-		{
-			return Flatten(applet.Client.Tree("trReqTypes")).FirstOrDefault(node => node.Text == text);
-		}
-
-		static System.Collections.Generic.IEnumerable<TreeNodeWeb> Flatten(TreeNodeWeb node)
-		{
-			return new[] { node }.Concat(node.Children.SelectMany(Flatten));
-		}
+		/// <summary>
+		/// The page's tree.
+		/// </summary>
+		const string TREE = "trReqTypes";
 
 		static string AddCategory(VisualApplet applet, string parentId, string name)
 		{
-			Assert.True(OnNode(applet, parentId, "OnAddCategory").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, parentId, "OnAddCategory").IsSuccess);
 			Assert.Equal("~/RequestTypeCategoryDef.aspx", applet.ViewPage);
 			((IRequestTypeCategory)applet.CompList.GetByID("RequestTypeCategory")).CategoryName = name;
 			Assert.True(applet.RunRule("button1", "OnSaveCategory").IsSuccess);
 			Assert.Equal("~/RequestTypes.aspx", applet.ViewPage);
-			TreeNodeWeb node = Node(applet, name);
+			TreeNodeWeb node = Trees.Node(applet, TREE, name);
 			return node == null ? null : node.ID;
 		}
 
 		static Core.Result AddType(VisualApplet applet, string categoryId, string code, string description, bool weekdays)
 		{
-			Assert.True(OnNode(applet, categoryId, "OnCreateRequestType").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, categoryId, "OnCreateRequestType").IsSuccess);
 			Assert.Equal("~/RequestTypeDefinition.aspx?Mode=Add&ResPool=", applet.ViewPage);
 			IServiceRequestType type = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
 			type.RequestType = code;
@@ -65,36 +45,36 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void CategoriesAreMadeRenamedAndDeletedOnTheTree()
 		{
-			VisualApplet applet = OpenTree();
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
 			string roads = AddCategory(applet, "Root", "Roads");
 			Assert.NotNull(roads);
-			Assert.Contains(Node(applet, "Roads").ContextMenu, command => command.Rule == "OnDeleteCategory");
+			Assert.Contains(Trees.Node(applet, TREE, "Roads").ContextMenu, command => command.Rule == "OnDeleteCategory");
 
 			Assert.Null(AddCategory(applet, "Root", "ROADS "));
 			Assert.Equal("Category Name already exists.", applet.Client.Messages.Last());
 
 			string potholes = AddCategory(applet, roads, "Potholes");
-			Assert.True(OnNode(applet, roads, "OnDeleteCategory").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, roads, "OnDeleteCategory").IsSuccess);
 			Assert.StartsWith("You cannot delete a Service Request Type Category", applet.Client.Messages.Last());
 
-			Assert.True(OnNode(applet, potholes, "OnUpdateCategory").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, potholes, "OnUpdateCategory").IsSuccess);
 			((IRequestTypeCategory)applet.CompList.GetByID("RequestTypeCategory")).CategoryName = "Pot holes";
 			Assert.True(applet.RunRule("button1", "OnSaveCategory").IsSuccess);
-			Assert.NotNull(Node(applet, "Pot holes"));
+			Assert.NotNull(Trees.Node(applet, TREE, "Pot holes"));
 
-			Assert.True(OnNode(applet, potholes, "OnDeleteCategory").IsSuccess);
-			Assert.Null(Node(applet, "Pot holes"));
-			Assert.True(OnNode(applet, roads, "OnDeleteCategory").IsSuccess);
-			Assert.Null(Node(applet, "Roads"));
+			Assert.True(Trees.OnNode(applet, TREE, potholes, "OnDeleteCategory").IsSuccess);
+			Assert.Null(Trees.Node(applet, TREE, "Pot holes"));
+			Assert.True(Trees.OnNode(applet, TREE, roads, "OnDeleteCategory").IsSuccess);
+			Assert.Null(Trees.Node(applet, TREE, "Roads"));
 		}
 
 		[Fact]
 		public void ARequestTypeIsDefinedFoundAndPickedThroughTheLookup()
 		{
-			VisualApplet applet = OpenTree();
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
 			string water = AddCategory(applet, "Root", "Water");
 			Assert.True(AddType(applet, water, "LEAK", "Water main leak", true).IsSuccess);
-			Assert.NotNull(Node(applet, "LEAK - Water main leak"));
+			Assert.NotNull(Trees.Node(applet, TREE, "LEAK - Water main leak"));
 
 			Assert.True(AddType(applet, water, "LEAK", "Another leak", true).IsSuccess);
 			Assert.Equal("Request type already exists.", applet.Client.Messages.Last());
@@ -104,17 +84,17 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("~/RequestTypeDefinition.aspx?Mode=Add&ResPool=", applet.ViewPage);
 			applet.CloseWindow();
 
-			Assert.True(OnNode(applet, "TYPE_LEAK", "OnOpenRequestType").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, "TYPE_LEAK", "OnOpenRequestType").IsSuccess);
 			IServiceRequestType leak = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
 			Assert.Equal("Water", leak.Category.CategoryName);
 			leak.RequestDescription = "Leaking main";
 			Assert.True(applet.RunRule("button1", "OnSaveRequestType").IsSuccess);
-			Assert.NotNull(Node(applet, "LEAK - Leaking main"));
+			Assert.NotNull(Trees.Node(applet, TREE, "LEAK - Leaking main"));
 
-			VisualApplet search = OpenTree();
+			VisualApplet search = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
 			search.Client.Values["ebSearchContent"] = "main";
 			Assert.True(search.RunRule("button1", "OnSearch").IsSuccess);
-			Assert.NotNull(Node(search, "LEAK - Leaking main"));
+			Assert.NotNull(Trees.Node(search, TREE, "LEAK - Leaking main"));
 
 			string picked = null;
 			VisualApplet lookup = null;
@@ -132,7 +112,7 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void ARequestTypeInUseIsNotDeleted()
 		{
-			VisualApplet applet = OpenTree();
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
 			string parks = AddCategory(applet, "Root", "Parks");
 			Assert.True(AddType(applet, parks, "TREE", "Fallen tree", true).IsSuccess);
 			Assert.True(AddType(applet, parks, "GRASS", "Long grass", true).IsSuccess);
@@ -143,17 +123,17 @@ namespace Welririx.CRM.Tests
 			((ServiceRequestType)request.RequestType).RequestTypeKey = tree.RequestTypeKey;
 			Assert.True(request.Add().IsSuccess);
 
-			Assert.True(OnNode(applet, "TYPE_TREE", "OnDeleteRequestType").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, "TYPE_TREE", "OnDeleteRequestType").IsSuccess);
 			Assert.Equal("Cannot delete the selected request type. It is being used by the service requests.", applet.Client.Messages.Last());
-			Assert.NotNull(Node(applet, "TREE - Fallen tree"));
+			Assert.NotNull(Trees.Node(applet, TREE, "TREE - Fallen tree"));
 
-			Assert.True(OnNode(applet, "TYPE_GRASS", "OnDeleteRequestType").IsSuccess);
-			Assert.Null(Node(applet, "GRASS - Long grass"));
+			Assert.True(Trees.OnNode(applet, TREE, "TYPE_GRASS", "OnDeleteRequestType").IsSuccess);
+			Assert.Null(Trees.Node(applet, TREE, "GRASS - Long grass"));
 		}
 		[Fact]
 		public void GlobalParametersAreSavedAndClearedWithTheDuplicateSearch()
 		{
-			VisualApplet applet = OpenTree();
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
 			Assert.True(applet.RunRule("button2", "OnEditGlobalSetting").IsSuccess);
 			Assert.Equal("~/RequestTypeGlobalDef.aspx", applet.ViewPage);
 			Assert.True(applet.LoadPage().IsSuccess);
@@ -163,14 +143,23 @@ namespace Welririx.CRM.Tests
 			applet.Client.Values["ebCreatedInLastXMin"] = "30";
 			applet.Client.Values["ebSearchRadius"] = "150";
 			applet.Client.Values["cbNotifyCustomer"] = true;
-			applet.Client.Values["ebGlobalCorrespondenceSetup"] = "Standard letters";
+			applet.Client.Values["ebGlobalCorrespondenceSetup"] = "";
+			// the correspondence setup picked in its lookup; what was entered is kept across it
+			Assert.True(applet.RunRule("btnCorrespondence", "OnGlobalCorrespondenceProcessSetupPopup").IsSuccess);
+			VisualApplet lookup = applet.ActiveChild;
+			Assert.True(lookup.LoadPage().IsSuccess);
+			((GridState)lookup.Client.Values["gdRows"]).Select(1);
+			Assert.True(lookup.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.Equal("~/RequestTypeGlobalDef.aspx", applet.ViewPage);
+			Assert.Equal("Standard letters", applet.Client.Values["ebGlobalCorrespondenceSetup"]);
 			Assert.True(applet.RunRule("btnSave", "OnSaveGlobalSetting").IsSuccess);
 			Assert.Equal("~/RequestTypes.aspx", applet.ViewPage);
 
 			ServiceRequestTypeGlobalSetting saved = new ServiceRequestTypeGlobalSetting { CurrentUser = applet.CurrentUser };
 			Assert.True(saved.LoadGlobalSettingsInstance().IsSuccess);
-			Assert.True(saved.SameRequestType && saved.NotifyCustomerForSRProgress);
+			Assert.True(saved.CheckDuplicateRequest && saved.SameRequestType && saved.NotifyCustomerForSRProgress);
 			Assert.Equal(30, saved.CreatedInLastXMin);
+			Assert.Equal(150, saved.SearchRadius);
 			Assert.Equal(2, saved.CorrespondenceProcessSetup.CorrespondenceProcessSetupKey);
 
 			Assert.True(applet.RunRule("button2", "OnEditGlobalSetting").IsSuccess);
@@ -186,10 +175,10 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void TheWizardMakesADetailPageThatThePopupReturns()
 		{
-			VisualApplet applet = OpenTree();
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
 			string signs = AddCategory(applet, "Root", "Signs");
 			Assert.True(AddType(applet, signs, "SIGN", "Sign down", true).IsSuccess);
-			Assert.True(OnNode(applet, "TYPE_SIGN", "OnOpenRequestType").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, "TYPE_SIGN", "OnOpenRequestType").IsSuccess);
 			IServiceRequestType sign = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
 
 			sign.ExpireDate = System.DateTime.Today.AddDays(-1);
@@ -238,9 +227,9 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void TheWizardRemovesTheTypesDetailPage()
 		{
-			VisualApplet applet = OpenTree();
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
 			Assert.True(AddType(applet, AddCategory(applet, "Root", "Kerbs"), "KERB", "Kerb broken", true).IsSuccess);
-			Assert.True(OnNode(applet, "TYPE_KERB", "OnOpenRequestType").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, "TYPE_KERB", "OnOpenRequestType").IsSuccess);
 			IServiceRequestType kerb = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
 			foreach (string option in new[] { "1", "4" })
 			{
@@ -267,9 +256,9 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void ADetailPageMadeBeforeANewTypeIsSavedIsLinkedToIt()
 		{
-			VisualApplet applet = OpenTree();
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
 			string parks = AddCategory(applet, "Root", "Parks");
-			Assert.True(OnNode(applet, parks, "OnCreateRequestType").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, parks, "OnCreateRequestType").IsSuccess);
 			IServiceRequestType bench = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
 			bench.RequestType = "BENCH";
 			bench.RequestDescription = "Broken bench";
@@ -289,36 +278,6 @@ namespace Welririx.CRM.Tests
 			ServiceRequestType saved = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = "BENCH" };
 			Assert.True(saved.LoadByID().IsSuccess);
 			Assert.Equal("CRM/BenchDetail.ascx", saved.DetailPage);
-		}
-
-		[Fact]
-		public void GlobalParametersEnteredAreKeptAcrossTheCorrespondenceLookup()
-		{
-			VisualApplet applet = OpenTree();
-			Assert.True(applet.RunRule("button2", "OnEditGlobalSetting").IsSuccess);
-			Assert.True(applet.LoadPage().IsSuccess);
-			applet.Client.Values["cbSearchDuplicateRequest"] = true;
-			applet.Client.Values["cbSameRequestType"] = true;
-			applet.Client.Values["cbLocalSearch"] = false;
-			applet.Client.Values["ebCreatedInLastXMin"] = "45";
-			applet.Client.Values["ebSearchRadius"] = "25";
-			applet.Client.Values["cbNotifyCustomer"] = true;
-			applet.Client.Values["ebGlobalCorrespondenceSetup"] = "";
-			Assert.True(applet.RunRule("btnCorrespondence", "OnGlobalCorrespondenceProcessSetupPopup").IsSuccess);
-			VisualApplet lookup = applet.ActiveChild;
-			Assert.True(lookup.LoadPage().IsSuccess);
-			((GridState)lookup.Client.Values["gdRows"]).Select(1);
-			Assert.True(lookup.RunRule("btnOK", "OnOK").IsSuccess);
-			Assert.Equal("~/RequestTypeGlobalDef.aspx", applet.ViewPage);
-			Assert.Equal("Standard letters", applet.Client.Values["ebGlobalCorrespondenceSetup"]);
-			Assert.True(applet.RunRule("btnSave", "OnSaveGlobalSetting").IsSuccess);
-
-			ServiceRequestTypeGlobalSetting saved = new ServiceRequestTypeGlobalSetting { CurrentUser = applet.CurrentUser };
-			Assert.True(saved.LoadGlobalSettingsInstance().IsSuccess);
-			Assert.True(saved.CheckDuplicateRequest && saved.SameRequestType && saved.NotifyCustomerForSRProgress);
-			Assert.Equal(45, saved.CreatedInLastXMin);
-			Assert.Equal(25, saved.SearchRadius);
-			Assert.Equal(2, saved.CorrespondenceProcessSetup.CorrespondenceProcessSetupKey);
 		}
 	}
 }

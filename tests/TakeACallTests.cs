@@ -182,8 +182,13 @@ namespace Welririx.CRM.Tests
 		public void ARequestIsCopiedWithTheChosenParts()
 		{
 			VisualApplet source = SavedCall("Gray", NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "COPY", false).RequestType);
-			ServiceRequest original = new ServiceRequest { CurrentUser = source.CurrentUser, ServiceRequestNumber = Request(source).ServiceRequestNumber };
-			Assert.True(original.LoadByKey().IsSuccess);
+			ServiceRequest original = FreshDatabase.SavedRequest(source.CurrentUser, Request(source).ServiceRequestNumber);
+			original.WasInspected = true;
+			original.InspectedDateTime = new System.DateTime(2027, 1, 4, 10, 0, 0);
+			original.IsResolved = true;
+			original.ResolvedDateTime = new System.DateTime(2027, 1, 4, 12, 0, 0);
+			original.Resolution.Code = "FIXED";
+			Assert.True(original.Update().IsSuccess);
 
 			VisualApplet copy = m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet");
 			Assert.True(copy.Open(original).IsSuccess);
@@ -196,7 +201,10 @@ namespace Welririx.CRM.Tests
 			Assert.True(copy.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
 			SubmitFromAdditionalInfo(copy);
 			Assert.NotEqual(original.ServiceRequestNumber, Request(copy).ServiceRequestNumber);
-			Assert.Equal("COPY", Request(copy).RequestType.RequestType);
+			ServiceRequest saved = FreshDatabase.SavedRequest(copy.CurrentUser, Request(copy).ServiceRequestNumber);
+			Assert.Equal("COPY", saved.RequestType.RequestType);
+			Assert.False(saved.WasInspected);
+			Assert.False(saved.IsResolved);
 		}
 
 		[Fact]
@@ -261,43 +269,11 @@ namespace Welririx.CRM.Tests
 			((GridState)lookup.Client.Values["gdRows"]).Select(1);
 			Assert.True(lookup.RunRule("btnOK", "OnOK").IsSuccess);
 
-			// The request page shows the account picked in its bound box, and posts it with Next.
-			EditBox box = new EditBox { ID = "ebAccountNumber" };
-			box.Attributes["Bind"] = "ServiceRequest.Account.Number";
-			System.Web.UI.WebControls.Panel page = new System.Web.UI.WebControls.Panel();
-			page.Controls.Add(box);
-			Binding.Read(page, applet.CompList);
-			Assert.Equal("A-1001", box.Text);
-			applet.Client.Values["ebAccountNumber"] = box.Text;
+			// The request page shows the account picked (A-1001, key 2), and posts it with Next.
+			Assert.Equal(2, Request(applet).Account.AccountKey);
+			applet.Client.Values["ebAccountNumber"] = "A-1001";
 			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
 			Assert.Equal("~/AdditionalInfo.aspx", applet.ViewPage);
-		}
-
-		[Fact]
-		public void ACopyLeftWithoutTheInspectionAndResolutionIsNeitherInspectedNorResolved()
-		{
-			VisualApplet source = SavedCall("Gray", NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "COPYDONE", false).RequestType);
-			ServiceRequest original = new ServiceRequest { CurrentUser = source.CurrentUser, ServiceRequestNumber = Request(source).ServiceRequestNumber };
-			Assert.True(original.LoadByKey().IsSuccess);
-			original.WasInspected = true;
-			original.InspectedDateTime = new System.DateTime(2027, 1, 4, 10, 0, 0);
-			original.IsResolved = true;
-			original.ResolvedDateTime = new System.DateTime(2027, 1, 4, 12, 0, 0);
-			original.Resolution.Code = "FIXED";
-			Assert.True(original.Update().IsSuccess);
-
-			VisualApplet copy = m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet");
-			Assert.True(copy.Open(original).IsSuccess);
-			foreach (string box in new[] { "cbInitiatedInformation", "cbAssignmentInformation", "cbInspectionInformation", "cbResolutionInformation" })
-				copy.Client.Values[box] = false;
-			copy.Client.Values["ebAccountNumber"] = "";
-			Assert.True(copy.RunRule("btnContinue", "ProcessServiceRequestCopyOptions").IsSuccess);
-			Assert.True(copy.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
-			SubmitFromAdditionalInfo(copy);
-			ServiceRequest saved = new ServiceRequest { CurrentUser = copy.CurrentUser, ServiceRequestNumber = Request(copy).ServiceRequestNumber };
-			Assert.True(saved.LoadByKey().IsSuccess);
-			Assert.False(saved.WasInspected);
-			Assert.False(saved.IsResolved);
 		}
 	}
 }

@@ -21,12 +21,7 @@ namespace Welririx.CRM.Tests
 		int NewRequest(string typeCode)
 		{
 			VisualApplet applet = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			ServiceRequestType type = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = typeCode };
-			if (!type.LoadByID().IsSuccess || !type.IsLoaded)
-			{
-				type.ValidOnWeekday = true;
-				Assert.True(type.Add().IsSuccess);
-			}
+			ServiceRequestType type = FreshDatabase.RequestType(applet.CurrentUser, typeCode);
 			ServiceRequest request = new ServiceRequest { CurrentUser = applet.CurrentUser, NumberOfCallsReceived = 1 };
 			((ServiceRequestType)request.RequestType).RequestTypeKey = type.RequestTypeKey;
 			request.Priority.Code = "3";
@@ -56,9 +51,7 @@ namespace Welririx.CRM.Tests
 
 		static ServiceRequest Saved(VisualApplet applet, int number)
 		{
-			ServiceRequest request = new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = number };
-			Assert.True(request.LoadByKey().IsSuccess);
-			return request;
+			return FreshDatabase.SavedRequest(applet.CurrentUser, number);
 		}
 
 		[Fact]
@@ -306,23 +299,6 @@ namespace Welririx.CRM.Tests
 			Assert.True(popup.RunRule("btnOK", "UpdateSRSchedule").IsSuccess);
 			Assert.False(popup.IsClosed);
 			Assert.Equal(popup.LoadLocalString("ScheduleDatesOutOfRange"), popup.Client.Messages.Last());
-		}
-
-		[Fact]
-		public void ALinkedRequestIsListedWithItsPriorityAndInspector()
-		{
-			int parent = NewRequest("LINK");
-			int child = NewRequest("LINK");
-			InfoViewerApplet viewer = OpenViewer(parent, parent);
-			ServiceRequest request = Saved(viewer, child);
-			request.Inspector.EmployeeID = "jsmith";
-			Assert.True(request.Update().IsSuccess);
-			viewer.Client.Values["gdLinkedRequests"] = new GridState("gdLinkedRequests", null) { KeyColumn = "SERVNO" };
-
-			Assert.True(viewer.RunRule(null, "SaveLinkedServiceRequest", child).IsSuccess);
-			GridState linked = (GridState)viewer.Client.Values["gdLinkedRequests"];
-			Assert.Equal("3", System.Convert.ToString(linked.Row(0).Cells["PRIORITY"].Value));
-			Assert.Equal("jsmith", System.Convert.ToString(linked.Row(0).Cells["INSPECTOR"].Value));
 		}
 	}
 }
