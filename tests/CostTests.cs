@@ -375,6 +375,30 @@ namespace Welririx.CRM.Tests
 		}
 
 		[Fact]
+		public void TheWindowStillOffersEveryKindOnceTheIssueFormCloses()
+		{
+			VisualApplet costs = Summary(m_Database.NewSession(), TakenRequest());
+			Assert.True(costs.RunRule("gdCostsGrid", "EventAddCost").IsSuccess);
+			VisualApplet add = costs.ActiveChild;
+			add.Page.Controls.Add(new DropDownBox { ID = "DropDownBoxCostType" });
+			Assert.True(add.LoadPage().IsSuccess);
+			add.SaveStateValue("CostingMethod", "Check Issues");
+			add.Client.Values["gridMaterialsUsage"] = new GridState("gridMaterialsUsage", null) { KeyColumn = "gcCostKey" };
+			add.Client.Values["rbIssue"] = "True";
+			Choose(add, "Materials");
+			Charge(add, 0);
+			Issue(add, "MAIN", "A1", "P-100", 0);
+			add.Client.Values["ebQuantity"] = "2";
+			Add(add);
+			Assert.True(add.Client.Answer("Yes").IsSuccess);
+			Assert.True(add.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+
+			Assert.Equal(16, add.Client.DropDown("DropDownBoxCostType").Count);
+			AddJobClassLabourAndClose(add, 0);
+			Assert.Equal(new[] { "Job Class LABORER 100.00", "Materials P-100 20.00" }, Rows(costs));
+		}
+
+		[Fact]
 		public void MaterialsFromUnknownStockOrBeyondTheStockOnHandAreRefused()
 		{
 			VisualApplet add = MaterialsWindow(Summary(m_Database.NewSession(), TakenRequest()), "Auto Record");

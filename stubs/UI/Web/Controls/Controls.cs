@@ -155,9 +155,18 @@ namespace Welririx.UI.Web.Controls
 
 	public class DropDownBox : DropDownList
 	{
+		/// <summary>
+		/// Adds an item to the box. The applet's client lists it too, as a command's item, so that the
+		/// box offers it again when its page is drawn anew (below a window that closed).
+		/// </summary>
 		public void AddItem(DropDownItem item)
 		{
 			Items.Add(new ListItem(item.Text, item.Value));
+			VisualApplet oApplet = Welririx.UI.Web.Controls.Page.AppletOf(this);
+			if (oApplet != null)
+			{
+				oApplet.Client.AddCommand(new CmdAddDropDownSelection(ID, item.Text, item.Value));
+			}
 		}
 
 		/// <summary>The path of a component collection whose items the box lists after the items

@@ -323,9 +323,12 @@ namespace Welririx.UI.Web.Controls
 				if (client.HasDropDown(id) && control is ListControl)
 				{
 					ListControl list = (ListControl)control;
+					// The item the browser posted stays picked once the list is filled again.
+					string sPicked = list.SelectedValue;
 					list.Items.Clear();
 					foreach (DropDownSelection item in client.DropDown(id))
 						list.Items.Add(new ListItem(item.Text, item.Value));
+					SetValue(list, sPicked);
 				}
 				if (client.Changed.Contains(id))
 					SetValue(control, client.GetValue(id));
