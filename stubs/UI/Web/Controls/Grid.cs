@@ -212,8 +212,22 @@ namespace Welririx.UI.Web.Controls
 			return edited;
 		}
 
+		/// <summary>
+		/// The value a zoom column's link opens on: the row's cell of the column that its ZoomColumn
+		/// names, or else the row's key.
+		/// </summary>
+		static object ZoomKey(GridColumn column, GridState.GridRow row)
+		{
+			if (string.IsNullOrEmpty(column.ZoomColumn) || row.Cells.IndexOf(column.ZoomColumn) < 0)
+			{
+				return row.Key;
+			}
+			return row.Cells[column.ZoomColumn].Value;
+		}
+
 		/// <summary>"edit|row": runs the rule of the EditRule attribute with the row's key;
-		/// "zoom|row|column": opens the applet the column zooms to on the row's key;
+		/// "zoom|row|column": opens the applet the column zooms to on the value of the column its
+		/// ZoomColumn names (else the row's key), and lets it step through that of the other rows;
 		/// "cell|row|column": ticks the row and runs the column's rule with the row's key. With
 		/// AllowEdit="true" an edited row is shown in boxes with a Save button; the save posts it as
 		/// an updated row.</summary>
@@ -222,10 +236,17 @@ namespace Welririx.UI.Web.Controls
 			string[] parts = argument.Split('|');
 			if (parts[0] == "zoom")
 			{
+				GridColumn oColumn = FindColById(parts[2]);
 				ArrayList keys = new ArrayList();
 				for (int i = 0; i < State.Data.Rows.Count; i++)
-					keys.Add(State.Row(i).Key);
-				Result result = ((Page)Page).Applet.Zoom(FindColById(parts[2]).Zoom, keys[int.Parse(parts[1])], keys);
+				{
+					object oKey = ZoomKey(oColumn, State.Row(i));
+					if (Convert.ToString(oKey) != "")
+					{
+						keys.Add(oKey);
+					}
+				}
+				Result result = ((Page)Page).Applet.Zoom(oColumn.Zoom, ZoomKey(oColumn, State.Row(int.Parse(parts[1]))), keys);
 				if (result.HasFailed)
 					((Page)Page).Applet.Client.Messages.Add(result.Description);
 				return;
