@@ -7,7 +7,7 @@
 			<Welririx:NavigationBar id="NavigationBar1" runat="server" />
 			<Welririx:GroupBox id="GroupBox1" runat="server">
 				Inspector <Welririx:EditBox id="ebAssignTo" runat="server" />
-				Schedule on <Welririx:EditBox id="ebScheduleOn" runat="server" />
+				Schedule on <Welririx:EditBox id="ebScheduleOn" runat="server" LabelText="Schedule on" DataType="Date" />
 			</Welririx:GroupBox>
 			<Welririx:Button id="button1" runat="server" Text="Assign" Rule="OnAssignTo" />
 			<Welririx:Button id="button2" runat="server" Text="Cancel" Rule="ClosePopupNoAction" />

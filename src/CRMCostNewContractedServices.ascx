@@ -7,7 +7,7 @@
 	Subsection <Welririx:EditBox id="ebSubsection" runat="server" Rule="OnChangeServiceContractInfo" AutoPostBack="true" />
 	Reference <Welririx:EditBox id="ebReference" runat="server" Rule="OnChangeServiceContractInfo" AutoPostBack="true" />
 	Line item <Welririx:Label id="lblLineItem" runat="server" Bind="ContractorInspectionCost.ContractLineItem.ContractLineItemKey" />
-	Hours <Welririx:EditBox id="ebUsage" runat="server" Bind="ContractorInspectionCost.HoursWorked" />
+	Hours <Welririx:EditBox id="ebUsage" runat="server" LabelText="Hours" Bind="ContractorInspectionCost.HoursWorked" />
 	Comments <Welririx:EditBox id="editboxComments" runat="server" Bind="ContractorInspectionCost.Comments" />
 	<Welririx:EditBox id="editBoxExtraItemChargeFrom" runat="server" Visible="false" /> <Welririx:EditBox id="editBoxExtraItemChargeTo" runat="server" Visible="false" />
 	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />

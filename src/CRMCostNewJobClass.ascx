@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
 <Welririx:GroupBox id="GroupBoxJobClass1" runat="server" GroupingText="Labor by job class">
 	Job class <Welririx:EditBox id="editboxJobClassification" runat="server" Bind="LaborInspectionCost.JobClassification.Code" />
-	Hours worked <Welririx:EditBox id="editboxHoursWorked" runat="server" Bind="LaborInspectionCost.HoursWorked" />
+	Hours worked <Welririx:EditBox id="editboxHoursWorked" runat="server" LabelText="Hours worked" Bind="LaborInspectionCost.HoursWorked" />
 	Pay type <Welririx:EditBox id="editboxPayType" runat="server" Bind="persist.PayType.Code" />
 	Comments <Welririx:EditBox id="editboxComments" runat="server" Bind="LaborInspectionCost.Comments" />
 	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />

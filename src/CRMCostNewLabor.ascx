@@ -3,7 +3,7 @@
 <Welririx:GroupBox id="GroupBoxLabor1" runat="server" GroupingText="Labor">
 	Employee <Welririx:EditBox id="editboxEmployee" runat="server" Bind="LaborInspectionCost.Employee.EmployeeID" />
 	Job class <Welririx:EditBox id="editboxJobClassification" runat="server" Bind="LaborInspectionCost.JobClassification.Code" />
-	Hours worked <Welririx:EditBox id="editboxHoursWorked" runat="server" Bind="LaborInspectionCost.HoursWorked" />
+	Hours worked <Welririx:EditBox id="editboxHoursWorked" runat="server" LabelText="Hours worked" Bind="LaborInspectionCost.HoursWorked" />
 	Pay type <Welririx:EditBox id="editboxPayType" runat="server" Bind="persist.PayType.Code" />
 	Comments <Welririx:EditBox id="editboxComments" runat="server" Bind="LaborInspectionCost.Comments" />
 	<Welririx:Label id="Label1" runat="server" Text="An employee, a job class, or both." />

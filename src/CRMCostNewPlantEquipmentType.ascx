@@ -3,7 +3,7 @@
 <Welririx:GroupBox id="groupCostPlantEqType1" runat="server" GroupingText="Plant equipment type">
 	Type <Welririx:EditBox id="editBoxEquipmentType" runat="server" Bind="PlantEquipmentInspectionCost.EquipmentType.Code" />
 	Operator <Welririx:EditBox id="editBoxOperator" runat="server" Bind="PlantEquipmentInspectionCost.Operator.EmployeeID" />
-	Hours <Welririx:EditBox id="editBoxQuantityUsed" runat="server" Bind="PlantEquipmentInspectionCost.QuantityUsed" />
+	Hours <Welririx:EditBox id="editBoxQuantityUsed" runat="server" LabelText="Hours" Bind="PlantEquipmentInspectionCost.QuantityUsed" />
 	Comments <Welririx:EditBox id="editBoxComments" runat="server" Bind="PlantEquipmentInspectionCost.Comments" />
 	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />
 	<Welririx:Label id="lblSourceBudgetNum" runat="server" Text="Source budget" /> <Welririx:UserControlContainer id="uccSourceBudgetNum" runat="server" />

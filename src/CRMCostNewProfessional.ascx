@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
 <Welririx:GroupBox id="GroupBoxProfessional1" runat="server" GroupingText="Contractor">
 	Contractor id <Welririx:EditBox id="editboxContractor" runat="server" />
-	Hours <Welririx:EditBox id="editboxUsage" runat="server" Bind="ContractorInspectionCost.HoursWorked" />
+	Hours <Welririx:EditBox id="editboxUsage" runat="server" LabelText="Hours" Bind="ContractorInspectionCost.HoursWorked" />
 	Comments <Welririx:EditBox id="editboxComments" runat="server" Bind="ContractorInspectionCost.Comments" />
 	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />
 	<Welririx:Label id="lblSourceBudgetNum" runat="server" Text="Source budget" /> <Welririx:UserControlContainer id="uccSourceBudgetNum" runat="server" />

@@ -16,7 +16,7 @@
 	<Welririx:DropDownItem id="dropDownItem1" runat="server" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox2" runat="server" GroupingText="Charge">
-	Hours each <Welririx:EditBox id="ebUsage" runat="server" /> Pay type <Welririx:EditBox id="editboxPayType" runat="server" Bind="persist.PayType.Code" />
+	Hours each <Welririx:EditBox id="ebUsage" runat="server" LabelText="Hours each" DataType="Number" /> Pay type <Welririx:EditBox id="editboxPayType" runat="server" Bind="persist.PayType.Code" />
 	<%-- The window's Add and Add all buttons add the ticked or all bookings. --%>
 	<Welririx:Button id="ButtonAddSelected" runat="server" Text="Add selected" Visible="false" /> <Welririx:Button id="ButtonAddAll" runat="server" Text="Add all" Visible="false" />
 	<%-- The unit id boxes the window reads after it charges a unit: here the units come from the rows. --%>

@@ -5,7 +5,7 @@
 	Meter <Welririx:EditBox id="ebVEHCurrentUsage" runat="server" ReadOnly="true" />
 	<Welririx:EditBox id="ebVehicleID" runat="server" Visible="false" />
 	Operator <Welririx:EditBox id="editBoxOperator" runat="server" Bind="VehicleInspectionCost.Operator.EmployeeID" />
-	Hours <Welririx:EditBox id="editBoxQuantityUsed" runat="server" Bind="VehicleInspectionCost.QuantityUsed" />
+	Hours <Welririx:EditBox id="editBoxQuantityUsed" runat="server" LabelText="Hours" Bind="VehicleInspectionCost.QuantityUsed" />
 	<Welririx:EditBox id="editBoxTotalCost" runat="server" Visible="false" />
 	Comments <Welririx:EditBox id="editBoxComments" runat="server" Bind="VehicleInspectionCost.Comments" />
 	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />

@@ -3,7 +3,7 @@
 <Welririx:GroupBox id="groupCostVehType1" runat="server" GroupingText="Vehicle type">
 	Vehicle type <Welririx:EditBox id="editBoxVehicleType" runat="server" Bind="VehicleInspectionCost.VehicleType.Code" />
 	Operator <Welririx:EditBox id="editBoxOperator" runat="server" Bind="VehicleInspectionCost.Operator.EmployeeID" />
-	Hours <Welririx:EditBox id="editBoxQuantityUsed" runat="server" Bind="VehicleInspectionCost.QuantityUsed" />
+	Hours <Welririx:EditBox id="editBoxQuantityUsed" runat="server" LabelText="Hours" Bind="VehicleInspectionCost.QuantityUsed" />
 	Comments <Welririx:EditBox id="editBoxComments" runat="server" Bind="VehicleInspectionCost.Comments" />
 	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />
 	<Welririx:Label id="lblSourceBudgetNum" runat="server" Text="Source budget" /> <Welririx:UserControlContainer id="uccSourceBudgetNum" runat="server" />

@@ -703,6 +703,8 @@ namespace Welririx.CRM
 		{
 			Result result = Result.Success;
 
+			if (this.ValidatePageControls())
+			{
 				object tmp_obj = this.GetControlValue("ebScheduleOn");
 				if (tmp_obj == null || tmp_obj.ToString() == "")
 				{
@@ -710,7 +712,7 @@ namespace Welririx.CRM
 					tmp_obj = _date.ToString();
 				}
 				result = this.ClosePopupWithAction("Schd", tmp_obj);
-			
+			}
 			return result;   
 		}
 

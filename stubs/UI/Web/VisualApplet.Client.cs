@@ -371,8 +371,10 @@ namespace Welririx.UI.Web
 			return m_Client.AddCommand(new CmdSetValidationMsg(id, message));
 		}
 
-		/// <summary>False when a control that the markup marks Required="true" is empty; only the
-		/// page being posted is checked (not the one below a window that closed).</summary>
+		/// <summary>False when a control that the markup marks Required="true" is empty, or when a
+		/// box holds a value not of its kind: a number or a date, as its DataType attribute or else
+		/// the property its Bind names says. Only the page being posted is checked (not the one
+		/// below a window that closed).</summary>
 		public bool ValidatePageControls()
 		{
 			bool valid = true;
@@ -383,11 +385,67 @@ namespace Welririx.UI.Web
 				if (attributes != null && string.Equals(attributes.GetAttribute("Required"), "true", StringComparison.OrdinalIgnoreCase) && control is ITextControl && ((ITextControl)control).Text.Trim() == "")
 				{
 					valid = false;
-					EditBox box = control as EditBox;
-					SetValidationMessage(control.ID, (box != null && !string.IsNullOrEmpty(box.LabelText) ? box.LabelText : control.ID) + " is required.");
+					SetValidationMessage(control.ID, LabelOf(control) + " is required.");
+				}
+				else if (control is IEditableTextControl && attributes != null)
+				{
+					Type oKind = KindOf(control, attributes);
+					string sText = ((ITextControl)control).Text.Trim();
+					if (oKind != null && sText != "" && !Binding.Converts(sText, oKind))
+					{
+						valid = false;
+						SetValidationMessage(control.ID, LabelOf(control) + (oKind == typeof(DateTime) ? " is not a date." : " is not a number."));
+					}
 				}
 			}
 			return valid;
+		}
+
+		/// <summary>
+		/// The label that messages name a box by: its LabelText, else its id.
+		/// </summary>
+		static string LabelOf(Control control)
+		{
+			EditBox oBox = control as EditBox;
+			if (oBox != null && !string.IsNullOrEmpty(oBox.LabelText))
+			{
+				return oBox.LabelText;
+			}
+			return control.ID;
+		}
+
+		/// <summary>
+		/// The kind of value a box takes: DateTime for a date, decimal or the property's own type for
+		/// a number; null for a box of text. The markup's DataType attribute ("Date", "Number") says
+		/// it, else the type of the property that its Bind attribute names.
+		/// </summary>
+		Type KindOf(Control control, IAttributeAccessor attributes)
+		{
+			DataType eDeclared;
+			string sPath = attributes.GetAttribute("Bind");
+			if (Enum.TryParse(attributes.GetAttribute("DataType"), true, out eDeclared))
+			{
+				if (eDeclared == DataType.Date || eDeclared == DataType.DateTime)
+				{
+					return typeof(DateTime);
+				}
+				if (eDeclared == DataType.Number || eDeclared == DataType.Money)
+				{
+					return typeof(decimal);
+				}
+				return null;
+			}
+			if (string.IsNullOrEmpty(sPath))
+			{
+				return null;
+			}
+			VisualApplet oOwner = Controls.Page.AppletOf(control) ?? this;
+			Type oType = Binding.TypeAt(oOwner.CompList, sPath);
+			if (oType == typeof(DateTime) || (oType != null && oType.IsPrimitive && oType != typeof(bool) && oType != typeof(char)) || oType == typeof(decimal))
+			{
+				return oType;
+			}
+			return null;
 		}
 
 		/// <summary>A text of the module's strings file, with {0}… filled.</summary>

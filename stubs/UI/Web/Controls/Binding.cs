@@ -122,6 +122,47 @@ namespace Welririx.UI.Web.Controls
 				SetPath(components.GetByID(path.Substring(0, first)), path.Substring(first + 1), value);
 		}
 
+		/// <summary>
+		/// True when the text is empty or converts to the type, as a box's text is written into a
+		/// property of that type: "abc" is no number, "tomorrow" no date.
+		/// </summary>
+		public static bool Converts(string text, Type type)
+		{
+			bool bConverts = true;
+			try
+			{
+				if (text != "")
+				{
+					Convert.ChangeType(text, type);
+				}
+			}
+			catch (FormatException)
+			{
+				bConverts = false;
+			}
+			catch (OverflowException)
+			{
+				bConverts = false;
+			}
+			return bConverts;
+		}
+
+		/// <summary>
+		/// The type of the property at a path (a nullable one's underlying type); null where a link
+		/// of the path is missing.
+		/// </summary>
+		public static Type TypeAt(ComponentList components, string path)
+		{
+			int iLast = path.LastIndexOf('.');
+			object oTarget = iLast < 0 ? null : GetValue(components, path.Substring(0, iLast));
+			PropertyInfo oProperty = oTarget == null ? null : oTarget.GetType().GetProperty(path.Substring(iLast + 1));
+			if (oProperty == null)
+			{
+				return null;
+			}
+			return Nullable.GetUnderlyingType(oProperty.PropertyType) ?? oProperty.PropertyType;
+		}
+
 		public static void SetPath(object root, string path, object value)
 		{
 			int last = path.LastIndexOf('.');
@@ -130,6 +171,12 @@ namespace Welririx.UI.Web.Controls
 			if (property == null || !property.CanWrite)
 				return;
 			Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+			// A text not of the property's kind leaves the property as it was: the page's check
+			// names the box.
+			if (value is string && !type.IsEnum && type != typeof(string) && !Converts((string)value, type))
+			{
+				return;
+			}
 			if (value is string && type.IsEnum)
 				value = (string)value == "" ? null : Enum.Parse(type, (string)value, true);
 			else if (value is string && type != typeof(string))
