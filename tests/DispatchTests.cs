@@ -375,6 +375,18 @@ namespace Welririx.CRM.Tests
 		}
 
 		[Fact]
+		public void ACalendarsMonthHoldsTheLastDayOfItsRange()
+		{
+			int number = TakeCall();
+			Assert.True(Saved(number).AssignInspector(new[] { number }, "jsmith", new DateTime(2027, 8, 31, 9, 0, 0)).IsSuccess);
+			VisualApplet host = m_Database.NewSession().Create("Welririx.UI.Web.StandIns.CalendarHost");
+			Assert.True(host.Open("Welririx.CRM.ServiceRequestAssignedCalendarApplet").IsSuccess);
+			SummaryCalendarItemCollection month = new SummaryCalendarItemCollection(new DateTime(2027, 8, 31), new DateTime(2027, 8, 31));
+			Assert.Equal(number.ToString(), Items((ICalendarPopulator)host.ActiveChild, month, "jsmith").Single().Key);
+			Assert.Equal(new DateTime(2027, 8, 31), month.Single().Day);
+		}
+
+		[Fact]
 		public void TheDashboardsLinkWorksAsItsFirstCommand()
 		{
 			int[] numbers = Assigned("admin", "admin");

@@ -73,10 +73,14 @@ namespace Welririx.Core.Calendar
 	/// <summary>The items of a date range.</summary>
 	public abstract class CalendarItemCollection<T> : List<T>
 	{
+		/// <summary>
+		/// The range from the begin day to the end of the end day: the calendar hands on whole
+		/// days, and a populator takes the whole of its last one.
+		/// </summary>
 		protected CalendarItemCollection(DateTime begin, DateTime end)
 		{
 			BeginRange = begin;
-			EndRange = end;
+			EndRange = end.Date.AddDays(1).AddTicks(-1);
 		}
 
 		public DateTime BeginRange { get; private set; }

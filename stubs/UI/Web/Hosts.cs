@@ -107,6 +107,12 @@ namespace Welririx.UI.Web.StandIns
 				Box("ebFrom").Text = new DateTime(today.Year, today.Month, 1).ToString("yyyy-MM-dd");
 				Box("ebTo").Text = new DateTime(today.Year, today.Month, 1).AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd");
 				Box("ebEmployees").Text = Applet.CurrentUser.Employee.EmployeeID;
+				// Shown again once an item's record closed, the page keeps the range, employees and
+				// boxes it was left with.
+				foreach (System.Web.UI.Control oControl in All<System.Web.UI.Control>(this))
+				{
+					Restore(oControl, Applet.Client.Posted(ViewPage));
+				}
 			}
 			else if (Request.Form["__zoom"] != null)
 				RaiseRule("__zoom", "OnZoom", Request.Form["__zoom"]);

@@ -340,7 +340,7 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>Shows the value last posted for an unbound control.</summary>
-		static void Restore(Control control, System.Collections.Hashtable posted)
+		protected static void Restore(Control control, System.Collections.Hashtable posted)
 		{
 			if (control.ID != null && posted.ContainsKey(control.ID) && string.IsNullOrEmpty(control is IAttributeAccessor ? ((IAttributeAccessor)control).GetAttribute("Bind") : null))
 				SetValue(control, posted[control.ID]);
