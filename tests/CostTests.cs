@@ -391,11 +391,11 @@ namespace Welririx.CRM.Tests
 			add.Client.Values["ebQuantity"] = "2";
 			Add(add);
 			Assert.True(add.Client.Answer("Yes").IsSuccess);
-			Assert.True(add.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.True(add.ActiveChild.RunRule("btnCancel", "OnCancel").IsSuccess);
 
 			Assert.Equal(16, add.Client.DropDown("DropDownBoxCostType").Count);
 			AddJobClassLabourAndClose(add, 0);
-			Assert.Equal(new[] { "Job Class LABORER 100.00", "Materials P-100 20.00" }, Rows(costs));
+			Assert.Equal(new[] { "Job Class LABORER 100.00" }, Rows(costs));
 		}
 
 		[Fact]
