@@ -323,9 +323,12 @@ namespace Welririx.UI.Web.Controls
 				if (client.HasDropDown(id) && control is ListControl)
 				{
 					ListControl list = (ListControl)control;
+					// The item the browser posted stays picked once the list is filled again.
+					string sPicked = list.SelectedValue;
 					list.Items.Clear();
 					foreach (DropDownSelection item in client.DropDown(id))
 						list.Items.Add(new ListItem(item.Text, item.Value));
+					SetValue(list, sPicked);
 				}
 				if (client.Changed.Contains(id))
 					SetValue(control, client.GetValue(id));
@@ -337,7 +340,7 @@ namespace Welririx.UI.Web.Controls
 		}
 
 		/// <summary>Shows the value last posted for an unbound control.</summary>
-		static void Restore(Control control, System.Collections.Hashtable posted)
+		protected static void Restore(Control control, System.Collections.Hashtable posted)
 		{
 			if (control.ID != null && posted.ContainsKey(control.ID) && string.IsNullOrEmpty(control is IAttributeAccessor ? ((IAttributeAccessor)control).GetAttribute("Bind") : null))
 				SetValue(control, posted[control.ID]);
