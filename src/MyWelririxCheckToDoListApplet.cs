@@ -334,10 +334,6 @@ namespace Welririx.CRM
 		public Result OnSchedule()
 		{
 			Result result = Result.Success;
-			if( !ValidatePageControls() )
-			{
-				return result;
-			}
 			object oScheduleOn = GetControlValue("ebScheduleOn");
 			if ( oScheduleOn == null || oScheduleOn.ToString() == "" )
 			{
