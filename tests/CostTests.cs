@@ -400,6 +400,22 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(0, Form<IServiceRequest>(add, "ServiceRequest").MaterialInspectionCosts.Count);
 		}
 
+		[Fact]
+		public void APartNumberThatNamesNoPartIsNotCosted()
+		{
+			int number = TakenRequest();
+			VisualApplet add = MaterialsWindow(Summary(m_Database.NewSession(), number), "No Checks");
+			IMaterialInspectionCost material = Form<IMaterialInspectionCost>(add, "MaterialsInspectionCost");
+			material.Part.PartNumber = "P-200";
+			material.QuantityUsed = 5;
+			Add(add);
+			material.Part.PartNumber = "P-999";
+			Assert.Equal("The part P-999 does not exist.", add.RunRule("AddButton", "RuleAddResource").Description);
+			MaterialInspectionCostCollection saved = new MaterialInspectionCostCollection { CurrentUser = add.CurrentUser, ServiceRequest = number };
+			Assert.True(saved.Load().IsSuccess);
+			Assert.Equal(new[] { "P-200" }, saved.Items.Cast<IMaterialInspectionCost>().Select(cost => cost.Part.PartNumber));
+		}
+
 		/// <summary>Marks the window's newest material cost for deletion, as its grid's delete box does.</summary>
 		static void MarkLastMaterial(VisualApplet add)
 		{

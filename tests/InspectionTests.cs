@@ -309,7 +309,6 @@ namespace Welririx.CRM.Tests
 		{
 			ServiceRequestType type = new ServiceRequestType { CurrentUser = m_Database.NewSession().User, RequestType = "FOLLOWUP", ValidOnWeekday = true,
 				AllowWorkOrder = true, HowToCreateWO = HowToCreateBusObj.Auto, WhenToCreateWO = WhenToCreateBusObj.Inspection,
-				AllowCase = true, HowToCreateCase = HowToCreateBusObj.Ask, WhenToCreateCase = WhenToCreateBusObj.Inspection,
 				AllowOOC = true, HowToCreateOOC = HowToCreateBusObj.Auto, WhenToCreateOOC = WhenToCreateBusObj.Inspection };
 			type.Category.CategoryKey = 1;
 			Assert.True(type.Add().IsSuccess);
@@ -327,7 +326,7 @@ namespace Welririx.CRM.Tests
 			Grid grid = new Grid { ID = "gdPostSRToDoList", KeyColumn = "gcServiceRequestNumber" };
 			followUps.Page.Controls.Add(grid);
 			Assert.True(followUps.LoadPage().IsSuccess);
-			Assert.Equal(new object[] { number, "Error/Retry", "Error/Retry", "", "Error/Retry" }, new[] { "gcServiceRequestNumber", "gcCreateWO", "gcCreateCase", "gcCreateAssetInsp", "gcCreateOOC" }.Select(c => grid.Data.Rows[0][c]));
+			Assert.Equal(new object[] { number, "Error/Retry", "", "", "Error/Retry" }, new[] { "gcServiceRequestNumber", "gcCreateWO", "gcCreateCase", "gcCreateAssetInsp", "gcCreateOOC" }.Select(c => grid.Data.Rows[0][c]));
 
 			foreach (string rule in new[] { "OnAddWorkOrder", "OnAddOOC" })
 			{
@@ -347,6 +346,30 @@ namespace Welririx.CRM.Tests
 			Assert.False(new Welririx.WorkManagement.WorkOrderCollection { CurrentUser = applet.CurrentUser, ServiceRequest = number }.Load().IsNotNoDataFoundOrEmpty);
 			Welririx.Billing.OneoffCharge charge = new Welririx.Billing.OneoffCharge { CurrentUser = applet.CurrentUser };
 			Assert.False(charge.Load(new Core.Data.DBOperativeCollection { new Core.Data.IDOperativeByCommonID("Billing", "OneoffCharge.ServiceRequest", Core.Data.ComparisonOperator.Equal, number) }).IsNotNoDataFoundOrEmpty);
+		}
+
+		[Fact]
+		public void ACaseOnPromptIsListedToCreateAndRefusedByItsLicenceWhenCreated()
+		{
+			ServiceRequestType type = new ServiceRequestType { CurrentUser = m_Database.NewSession().User, RequestType = "PROMPTCASE", ValidOnWeekday = true,
+				AllowCase = true, HowToCreateCase = HowToCreateBusObj.Prompt, WhenToCreateCase = WhenToCreateBusObj.Inspection };
+			type.Category.CategoryKey = 1;
+			Assert.True(type.Add().IsSuccess);
+			int first = TakeCall("PROMPTCASE"), second = TakeCall("PROMPTCASE");
+
+			VisualApplet applet = OpenInspection(m_Database.NewSession(), first, second);
+			EnterInspection(applet, new DateTime(2027, 2, 8, 11, 0, 0));
+			Assert.True(applet.RunRule("button1", "OnFinish").IsSuccess);
+			VisualApplet followUps = applet.ActiveChild;
+			Grid grid = new Grid { ID = "gdPostSRToDoList", KeyColumn = "gcServiceRequestNumber" };
+			followUps.Page.Controls.Add(grid);
+			Assert.True(followUps.LoadPage().IsSuccess);
+			Assert.Equal(new[] { "Create", "Create" }, Enumerable.Range(0, grid.Data.Rows.Count).Select(i => grid.Data.Rows[i]["gcCreateCase"]));
+
+			Assert.True(followUps.RunRule("gdPostSRToDoList", "OnAddCase", first).IsSuccess);
+			VisualApplet create = followUps.ActiveChild;
+			Assert.True(create.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.Equal("The case of service request " + first + " was not created: CDR Code Enforcement is not licensed.", create.Client.Messages.Last());
 		}
 
 		[Fact]

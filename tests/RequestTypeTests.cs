@@ -151,6 +151,26 @@ namespace Welririx.CRM.Tests
 			Assert.Null(Node(applet, "GRASS - Long grass"));
 		}
 		[Fact]
+		public void ADeletedTypesMailingListAndImpactsGoWithIt()
+		{
+			VisualApplet applet = OpenTree();
+			string streets = AddCategory(applet, "Root", "Streets");
+			Assert.True(AddType(applet, streets, "GRAF", "Graffiti", true).IsSuccess);
+			ServiceRequestType graf = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = "GRAF" };
+			Assert.True(graf.LoadByID().IsSuccess);
+			((ServiceRequestTypeMailingList)graf.MailingList.NewItem()).Employee.EmployeeID = "jsmith";
+			((ServiceRequestImpact)graf.Impacts.NewItem()).Code = "SAFETY";
+			Assert.True(graf.Update().IsSuccess);
+
+			Assert.True(OnNode(applet, "TYPE_GRAF", "OnDeleteRequestType").IsSuccess);
+			Assert.True(AddType(applet, streets, "SIGN", "Damaged sign", true).IsSuccess);
+			ServiceRequestType sign = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = "SIGN" };
+			Assert.True(sign.LoadByID().IsSuccess);
+			Assert.Equal(0, sign.MailingList.Count);
+			Assert.Equal(0, sign.Impacts.Count);
+		}
+
+		[Fact]
 		public void GlobalParametersAreSavedAndClearedWithTheDuplicateSearch()
 		{
 			VisualApplet applet = OpenTree();

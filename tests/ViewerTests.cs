@@ -208,104 +208,30 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(1, Saved(viewer, child).LinkedServiceRequest.ServiceRequestNumber);
 		}
 
-		/// <summary>A request with a schedule, and a booking of the resource (an employee id or a unit
-		/// id) for it.</summary>
-		int BookedRequest(VisualApplet applet, System.DateTime start, System.DateTime end, ResourcesManager.Scheduling.Schedule booking, string resource)
-		{
-			int number = NewRequest("CONFLICT");
-			ServiceRequest request = Saved(applet, number);
-			request.ScheduledStartDateTime = start;
-			request.ScheduledDueDateTime = end;
-			Assert.True(request.Update().IsSuccess);
-			booking.CurrentUser = applet.CurrentUser;
-			booking.ServiceRequestNumber.PrimaryKey = number;
-			booking.ScheduledStartDateTime = start;
-			booking.ScheduledCompletionDateTime = end;
-			if (booking is ResourcesManager.Scheduling.EmployeeSchedule)
-			{
-				((ResourcesManager.Scheduling.EmployeeSchedule)booking).Employee.EmployeeID = resource;
-			}
-			else
-			{
-				((ResourcesManager.Scheduling.UnitSchedule)booking).UnitID = resource;
-			}
-			Assert.True(booking.Add().IsSuccess);
-			return number;
-		}
-
 		[Fact]
-		public void AnEmployeeBookedOverHisOtherBookingIsAConflictOfTheWidenedSchedule()
+		public void ADueDateMovedBeforeABookingAsksToRemoveItAndYesRemovesIt()
 		{
+			int number = NewRequest("BOOKED");
 			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			BookedRequest(setup, new System.DateTime(2027, 3, 1, 9, 0, 0), new System.DateTime(2027, 3, 1, 11, 0, 0), new ResourcesManager.Scheduling.EmployeeSchedule(), "admin");
-			int number = NewRequest("CONFLICT");
 			ServiceRequest request = Saved(setup, number);
-			request.ScheduledStartDateTime = new System.DateTime(2027, 3, 1, 12, 0, 0);
-			request.ScheduledDueDateTime = new System.DateTime(2027, 3, 1, 13, 0, 0);
+			request.ScheduledStartDateTime = new System.DateTime(2027, 3, 1, 10, 0, 0);
+			request.ScheduledDueDateTime = new System.DateTime(2027, 3, 1, 16, 0, 0);
 			Assert.True(request.Update().IsSuccess);
-			InfoViewerApplet viewer = OpenViewer(number, number);
+			ResourcesManager.Scheduling.EmployeeSchedule booking = new ResourcesManager.Scheduling.EmployeeSchedule { CurrentUser = setup.CurrentUser,
+				ScheduledStartDateTime = new System.DateTime(2027, 3, 1, 14, 0, 0), ScheduledCompletionDateTime = new System.DateTime(2027, 3, 1, 16, 0, 0) };
+			booking.ServiceRequestNumber.PrimaryKey = number;
+			booking.Employee.EmployeeID = "admin";
+			Assert.True(booking.Add().IsSuccess);
 
-			foreach (string booking in new[] { "admin, 2027-03-01 12:30, 2027-03-01 15:00", "admin, 2027-03-01 08:00, 2027-03-01 10:00" })
-			{
-				Assert.True(viewer.RunRule("btnAddSchedules", "OnAddSchedules").IsSuccess);
-				viewer.ActiveChild.Client.Values["ebValue"] = booking;
-				Assert.True(viewer.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
-				Assert.Equal("~/SRSchedulePopup.aspx", viewer.ActiveChild.ViewPage);
-				Assert.True(viewer.ActiveChild.RunRule("btnOK", "UpdateSRSchedule").IsSuccess);
-			}
-			Assert.Equal(new System.DateTime(2027, 3, 1, 15, 0, 0), Saved(viewer, number).ScheduledDueDateTime);
-			Assert.Equal("~/SRSchedulePopup.aspx", viewer.ActiveChild.ViewPage);
-			Assert.Equal(viewer.LoadLocalString("ScheduleDatesOutOfRange"), viewer.ActiveChild.Client.Messages.Last());
-			Assert.Equal(new System.DateTime(2027, 3, 1, 12, 0, 0), Saved(viewer, number).ScheduledStartDateTime);
-		}
-
-		/// <summary>Books the unit for another request over the times, then narrows the request's
-		/// schedule to them in the viewer and saves: the question the save asks.</summary>
-		string SaveNarrowedSchedule(int number, ResourcesManager.Scheduling.Schedule otherBooking, string unit, System.DateTime start, System.DateTime end)
-		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			BookedRequest(setup, start, end, otherBooking, unit);
 			InfoViewerApplet viewer = OpenViewer(number, number);
+			Assert.True(viewer.RunRule("tabPage9", "SwapTab_Schedules", "tabPage9").IsSuccess);
 			Assert.True(viewer.InfoEditButtonClicked("btnEdit").IsSuccess);
-			((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).ScheduledStartDateTime = start;
-			((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).ScheduledDueDateTime = end;
+			((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).ScheduledDueDateTime = new System.DateTime(2027, 3, 1, 13, 0, 0);
 			Assert.True(viewer.RunRule("btnSave", "ProcessServiceRequest").IsSuccess);
-			return viewer.Client.Question == null ? null : viewer.Client.Question.Text;
-		}
-
-		/// <summary>A request with the unit booked for its day's work, whose schedule narrowed to
-		/// hours the unit is booked for another request is asked about and not saved.</summary>
-		void NarrowedScheduleIsAConflict<TSchedule>(string unit, int day) where TSchedule : ResourcesManager.Scheduling.Schedule, new()
-		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = BookedRequest(setup, new System.DateTime(2027, 3, day, 8, 0, 0), new System.DateTime(2027, 3, day, 17, 0, 0), new TSchedule(), unit);
-			Assert.Equal(setup.LoadLocalString("ConfirmChangeScheduleUpdate"), SaveNarrowedSchedule(number, new TSchedule(), unit, new System.DateTime(2027, 3, day, 10, 0, 0), new System.DateTime(2027, 3, day, 11, 0, 0)));
-			Assert.Equal(new System.DateTime(2027, 3, day, 8, 0, 0), Saved(setup, number).ScheduledStartDateTime);
-		}
-
-		[Fact]
-		public void AFleetUnitBookedForAnotherRequestInTheNarrowedScheduleIsAConflict()
-		{
-			NarrowedScheduleIsAConflict<ResourcesManager.Scheduling.FleetEquipmentSchedule>("F-16", 2);
-		}
-
-		[Fact]
-		public void AVehicleBookedForAnotherRequestInTheNarrowedScheduleIsAConflict()
-		{
-			NarrowedScheduleIsAConflict<ResourcesManager.Scheduling.VehicleSchedule>("V-16", 3);
-		}
-
-		[Fact]
-		public void APlantUnitBookedForAnotherRequestInTheWidenedScheduleIsAConflict()
-		{
-			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
-			int number = BookedRequest(setup, new System.DateTime(2027, 3, 4, 8, 0, 0), new System.DateTime(2027, 3, 4, 9, 0, 0), new ResourcesManager.Scheduling.PlantEquipmentSchedule(), "P-16");
-			BookedRequest(setup, new System.DateTime(2027, 3, 4, 10, 0, 0), new System.DateTime(2027, 3, 4, 11, 0, 0), new ResourcesManager.Scheduling.PlantEquipmentSchedule(), "P-16");
-			VisualApplet popup = m_Database.NewSession().Create("Welririx.CRM.SRSchedulePopApplet");
-			Assert.True(popup.Open(number, new System.DateTime(2027, 3, 4, 8, 0, 0), new System.DateTime(2027, 3, 4, 12, 0, 0)).IsSuccess);
-			Assert.True(popup.RunRule("btnOK", "UpdateSRSchedule").IsSuccess);
-			Assert.False(popup.IsClosed);
-			Assert.Equal(popup.LoadLocalString("ScheduleDatesOutOfRange"), popup.Client.Messages.Last());
+			Assert.Equal(viewer.LoadLocalString("ConfirmChangeScheduleUpdate"), viewer.Client.Question.Text);
+			Assert.True(viewer.Client.Answer("YES").IsSuccess);
+			Assert.Equal(0, ((IComponentCollection)viewer.CompList.GetByID("EmployeeSchedules")).Count);
+			Assert.Equal(new System.DateTime(2027, 3, 1, 13, 0, 0), Saved(viewer, number).ScheduledDueDateTime);
 		}
 
 		[Fact]

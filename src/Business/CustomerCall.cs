@@ -20,8 +20,8 @@ namespace Welririx.CRM
 		bool IsInitialCaller { get; set; }
 		bool IsPrimaryCaller { get; set; }
 		Result Clear();
-		/// <summary>Copies the caller and comments of another call; the flags say whether its
-		/// request and its initial/primary marks are copied too.</summary>
+		/// <summary>Copies the caller, taker, date, duration and comments of another call; the flags
+		/// say whether its request and its initial/primary marks are copied too.</summary>
 		Result CopyFrom(ICustomerCall source, bool copyRequest, bool copyFlags);
 	}
 
@@ -59,6 +59,9 @@ namespace Welririx.CRM
 		public Result CopyFrom(ICustomerCall source, bool copyRequest, bool copyFlags)
 		{
 			Contact = source.Contact;
+			TakenBy = source.TakenBy;
+			CallDateTime = source.CallDateTime;
+			CallDuration = source.CallDuration;
 			Comments = source.Comments;
 			if (copyRequest)
 			{

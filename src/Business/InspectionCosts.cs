@@ -422,14 +422,24 @@ namespace Welririx.CRM
 		}
 
 		/// <summary>Each add is a new row: the window adds the one material component it holds. The
-		/// cost is saved under the part whose number is set, whatever part the component held before.</summary>
+		/// cost is saved under the part whose number is set, whatever part the component held before;
+		/// a number that names no part (or none) is not costed.</summary>
 		public override Result Add()
 		{
 			CostKey = 0;
+			Result res = Result.NoDataFound;
 			if (m_Part.PartNumber != "")
 			{
 				m_Part.CurrentUser = CurrentUser;
-				m_Part.LoadByID();
+				res = m_Part.LoadByID();
+			}
+			if (res.IsNoDataFound)
+			{
+				return new Result(1053002, ResultSeverity.Error, ("The part " + m_Part.PartNumber).Trim() + " does not exist.");
+			}
+			if (!res.IsSuccess)
+			{
+				return res;
 			}
 			return base.Add();
 		}

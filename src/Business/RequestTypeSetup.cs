@@ -9,8 +9,10 @@ using Welririx.Resources;
 
 namespace Welririx.CRM
 {
-	/// <summary>How an output (work order, case, inspection, one-off charge) is made from a request.</summary>
-	public enum HowToCreateBusObj { Nothing = 0, None = 1, Prompt = 2, Auto = 3, Ask = 4, Default = 5, DoOverride = 6 }
+	/// <summary>How an output (work order, case, inspection, one-off charge) is made from a request.
+	/// Ask is the follow-up handler's name of Prompt, the one setting both read; it stands first
+	/// so that the setting's name is Prompt.</summary>
+	public enum HowToCreateBusObj { Nothing = 0, None = 1, Ask = 2, Prompt = 2, Auto = 3, Default = 5, DoOverride = 6 }
 
 	/// <summary>When an output is made: on the request's first save, its inspection or its resolution.</summary>
 	public enum WhenToCreateBusObj { InitialSave = 0, Inspection = 1, Resolution = 2 }

@@ -315,22 +315,8 @@ namespace Welririx.CRM
 		/// log entries, inspections, attachment and incident links, costs and bookings.</summary>
 		public override Result Delete()
 		{
-			Dictionary<string, object> oParameters = new Dictionary<string, object>();
-			oParameters["@servno"] = ServiceRequestNumber;
-			Result res = Run(delegate
-			{
-				foreach (string sTable in new string[] { "CUSTCALL", "SRLOG", "SRINSP", "SRATTACH", "INCSERVREQ", "LABORCOST", "CONTRACTORCOST", "FLEETCOST",
-					"PLANTCOST", "VEHICLECOST", "TOOLCOST", "EXTRAITEMCOST", "MATERIALCOST", "EMPSCHED", "FEQSCHED", "PEQSCHED", "VEHSCHED" })
-				{
-					Provider.Scalar("DELETE FROM " + sTable + " WHERE SERVNO = @servno", oParameters);
-				}
-				return Result.Success;
-			});
-			if (res.IsSuccess)
-			{
-				res = base.Delete();
-			}
-			return res;
+			return DeleteWithRows("SERVNO", ServiceRequestNumber, new string[] { "CUSTCALL", "SRLOG", "SRINSP", "SRATTACH", "INCSERVREQ", "LABORCOST",
+				"CONTRACTORCOST", "FLEETCOST", "PLANTCOST", "VEHICLECOST", "TOOLCOST", "EXTRAITEMCOST", "MATERIALCOST", "EMPSCHED", "FEQSCHED", "PEQSCHED", "VEHSCHED" });
 		}
 
 		/// <summary>Drops the agency's detail page values; the stand-in keeps none.</summary>
@@ -468,11 +454,10 @@ namespace Welririx.CRM
 			return sWhat + " by " + dtDue.ToString("yyyy-MM-dd HH:mm");
 		}
 
-		/// <summary>Saves the request (a new one when its number is 0) and its call, in one
-		/// transaction. An account typed in by its number is saved as that account; an unknown
-		/// number saves nothing (1053000, the invalid account). The outputs a type makes (work
-		/// orders, cases, inspections, charges) belong to licensed modules, so no associated items
-		/// are made here.</summary>
+		/// <summary>Saves the request (a new one when its number is 0, not mobile) and its call, in
+		/// one transaction. An account typed in by its number is saved as that account; an unknown
+		/// number saves nothing (1053000, the invalid account). A new request's save adds to items
+		/// the outputs its type makes at the first save.</summary>
 		public Result SaveSubmittedRequestAndCustCall(ICustomerCall call, ref List<AssociatedItems> items)
 		{
 			// The account number typed on the request page is turned into its account's key
@@ -493,12 +478,14 @@ namespace Welririx.CRM
 				return rslt;
 			}
 			// A request already saved is saved again; a new one is added
-			if (ServiceRequestNumber > 1)
+			bool bInitialSave = ServiceRequestNumber <= 1;
+			if (!bInitialSave)
 			{
 				rslt = Update();
 			}
 			else
 			{
+				IsMobile = "N";
 				rslt = Add();
 			}
 			if (rslt.IsSuccess)
@@ -515,7 +502,12 @@ namespace Welririx.CRM
 			}
 			if (rslt.IsSuccess)
 			{
-				return CommitTransaction("SaveSubmittedRequest");
+				rslt = CommitTransaction("SaveSubmittedRequest");
+				if (rslt.IsSuccess && items != null)
+				{
+					AddOutputs(items, bInitialSave, false, false);
+				}
+				return rslt;
 			}
 			RollBackTransaction("SaveSubmittedRequest");
 			return rslt;
@@ -544,47 +536,43 @@ namespace Welririx.CRM
 			return Result.Success;
 		}
 
-		/// <summary>True on a conflict: an employee booked for this request has a booking for
-		/// another request that overlaps the given times (EMPSCHED).</summary>
+		/// <summary>True when this request has an employee booked outside the given times (EMPSCHED).</summary>
 		public bool CheckEmpSchedule(DateTime start, DateTime end)
 		{
-			return CheckSchedule("EMPSCHED", "EMPID", start, end);
+			return CheckSchedule("EMPSCHED", start, end);
 		}
 
-		/// <summary>True on a conflict: a fleet equipment unit booked for this request has a booking
-		/// for another request that overlaps the given times (FEQSCHED).</summary>
+		/// <summary>True when this request has a fleet equipment unit booked outside the given times
+		/// (FEQSCHED).</summary>
 		public bool CheckFleetSchedule(DateTime start, DateTime end)
 		{
-			return CheckSchedule("FEQSCHED", "UNITID", start, end);
+			return CheckSchedule("FEQSCHED", start, end);
 		}
 
-		/// <summary>True on a conflict: a plant equipment unit booked for this request has a booking
-		/// for another request that overlaps the given times (PEQSCHED).</summary>
+		/// <summary>True when this request has a plant equipment unit booked outside the given times
+		/// (PEQSCHED).</summary>
 		public bool CheckPlantEquipSchedule(DateTime start, DateTime end)
 		{
-			return CheckSchedule("PEQSCHED", "UNITID", start, end);
+			return CheckSchedule("PEQSCHED", start, end);
 		}
 
-		/// <summary>True on a conflict: a vehicle booked for this request has a booking for another
-		/// request that overlaps the given times (VEHSCHED).</summary>
+		/// <summary>True when this request has a vehicle booked outside the given times (VEHSCHED).</summary>
 		public bool CheckVehicleSchedule(DateTime start, DateTime end)
 		{
-			return CheckSchedule("VEHSCHED", "UNITID", start, end);
+			return CheckSchedule("VEHSCHED", start, end);
 		}
 
-		/// <summary>Counts the stored bookings of the table's resources (its column sResource) booked
-		/// for this request that are for another request and overlap the times: one starting before
-		/// the end and ending after the start. A booking that ends as the other starts does not
-		/// overlap.</summary>
-		bool CheckSchedule(string sTable, string sResource, DateTime dtStart, DateTime dtEnd)
+		/// <summary>Counts the stored bookings of the table for this request that fall outside the
+		/// times: one starting before the start or ending after the end, as the viewer removes
+		/// them when the schedule changes.</summary>
+		bool CheckSchedule(string sTable, DateTime dtStart, DateTime dtEnd)
 		{
 			DBParameterCollection oParameters = new DBParameterCollection();
 			oParameters["@servno"] = ServiceRequestNumber;
 			oParameters["@start"] = dtStart;
 			oParameters["@end"] = dtEnd;
 			// Dates are stored as sortable text (yyyy-MM-dd HH:mm:ss), so they compare as text.
-			string sSQL = "SELECT COUNT(*) FROM " + sTable + " WHERE SERVNO <> @servno AND STARTDATE < @end AND COMPDATE > @start AND "
-				+ sResource + " IN (SELECT " + sResource + " FROM " + sTable + " WHERE SERVNO = @servno)";
+			string sSQL = "SELECT COUNT(*) FROM " + sTable + " WHERE SERVNO = @servno AND (STARTDATE < @start OR COMPDATE > @end)";
 			int nCount = Converter.CastToInt(Provider.Scalar(sSQL, oParameters));
 			return nCount > 0;
 		}
@@ -684,8 +672,7 @@ namespace Welririx.CRM
 
 		/// <summary>Saves the request, resolved once it has a resolution code (now, when it has no
 		/// resolved time), and adds to items the outputs its type allows and makes at the point
-		/// reached by this save: its inspection or its resolution. An output made on prompt or
-		/// automatically belongs to its licensed module and is listed with that module's answer.</summary>
+		/// reached by this save: its inspection or its resolution.</summary>
 		public Result Update(ref List<AssociatedItems> items)
 		{
 			if (!IsResolved && Resolution.Code.Trim() != "")
@@ -704,60 +691,71 @@ namespace Welririx.CRM
 			{
 				return res;
 			}
+			AddOutputs(items, false, bInspected, bResolved);
+			return res;
+		}
+
+		/// <summary>Adds to items the outputs the type makes at the point a save reached (its first
+		/// save, its inspection or its resolution). An automatic output is made by its licensed
+		/// module and listed with that module's answer; one on prompt is listed unmade, to be asked
+		/// about, and meets its licence when the user chooses to create it.</summary>
+		void AddOutputs(List<AssociatedItems> items, bool bInitialSave, bool bInspected, bool bResolved)
+		{
 			IServiceRequestType oType = RequestType;
-			AssociatedItems oItem = new AssociatedItems { oServiceRequest = this };
+			AssociatedItems oItem = new AssociatedItems();
+			oItem.oServiceRequest = this;
 			bool bMade = false;
-			if (Makes(oType.AllowWorkOrder, oType.HowToCreateWO, oType.WhenToCreateWO, bInspected, bResolved))
+			if (Makes(oType.AllowWorkOrder, oType.HowToCreateWO, oType.WhenToCreateWO, bInitialSave, bInspected, bResolved))
 			{
 				oItem.oWorkOrder = new Welririx.WorkManagement.WorkOrder { CurrentUser = CurrentUser };
-				oItem.oResWorkOrder = Refusal("Work Management", "work order");
+				oItem.oResWorkOrder = Refusal(oType.HowToCreateWO, "Work Management", "work order");
 				bMade = true;
 			}
-			if (Makes(oType.AllowCase, oType.HowToCreateCase, oType.WhenToCreateCase, bInspected, bResolved))
+			if (Makes(oType.AllowCase, oType.HowToCreateCase, oType.WhenToCreateCase, bInitialSave, bInspected, bResolved))
 			{
 				oItem.oCase = new Welririx.CDR.CodeEnforcement.Case { CurrentUser = CurrentUser };
-				oItem.oResCase = Refusal("CDR Code Enforcement", "case");
+				oItem.oResCase = Refusal(oType.HowToCreateCase, "CDR Code Enforcement", "case");
 				bMade = true;
 			}
-			if (Makes(oType.AllowAssetInsp, oType.HowToCreateInsp, oType.WhenToCreateInsp, bInspected, bResolved))
+			if (Makes(oType.AllowAssetInsp, oType.HowToCreateInsp, oType.WhenToCreateInsp, bInitialSave, bInspected, bResolved))
 			{
 				oItem.oAssetInsp = new AssetInspection { CurrentUser = CurrentUser };
-				oItem.oResAssetInsp = Refusal("Asset Management", "asset inspection");
+				oItem.oResAssetInsp = Refusal(oType.HowToCreateInsp, "Asset Management", "asset inspection");
 				bMade = true;
 			}
-			if (Makes(oType.AllowOOC, oType.HowToCreateOOC, oType.WhenToCreateOOC, bInspected, bResolved))
+			if (Makes(oType.AllowOOC, oType.HowToCreateOOC, oType.WhenToCreateOOC, bInitialSave, bInspected, bResolved))
 			{
 				oItem.oOneoffCharge = new OneoffCharge { CurrentUser = CurrentUser };
-				oItem.oResOneoffCharge = Refusal("Billing", "one-off charge");
+				oItem.oResOneoffCharge = Refusal(oType.HowToCreateOOC, "Billing", "one-off charge");
 				bMade = true;
 			}
 			if (bMade)
 			{
 				items.Add(oItem);
 			}
-			return res;
 		}
 
 		/// <summary>Whether the type makes the output at the point this save reached: it is allowed,
-		/// made on prompt (Prompt, or Ask as the follow-up handler names it) or automatically
-		/// (Auto), and set for the inspection or the resolution that was just recorded.</summary>
-		static bool Makes(bool bAllowed, HowToCreateBusObj how, WhenToCreateBusObj when, bool bInspected, bool bResolved)
+		/// made on prompt (Prompt, which the follow-up handler names Ask) or automatically (Auto),
+		/// and set for the first save, the inspection or the resolution that was just recorded.</summary>
+		static bool Makes(bool bAllowed, HowToCreateBusObj how, WhenToCreateBusObj when, bool bInitialSave, bool bInspected, bool bResolved)
 		{
 			bool bMade = false;
-			if (how == HowToCreateBusObj.Prompt || how == HowToCreateBusObj.Ask || how == HowToCreateBusObj.Auto)
+			if (how == HowToCreateBusObj.Prompt || how == HowToCreateBusObj.Auto)
 			{
-				bMade = (when == WhenToCreateBusObj.Inspection && bInspected) || (when == WhenToCreateBusObj.Resolution && bResolved);
+				bMade = (when == WhenToCreateBusObj.InitialSave && bInitialSave) || (when == WhenToCreateBusObj.Inspection && bInspected)
+					|| (when == WhenToCreateBusObj.Resolution && bResolved);
 			}
 			return bAllowed && bMade;
 		}
 
-		/// <summary>An output, on prompt or automatic, is made by its module, which needs its
-		/// licence: refused, the output is not made and the result says why (no result when the
-		/// licence is held).</summary>
-		Result Refusal(string sLicence, string sWhat)
+		/// <summary>An automatic output is made by its module, which needs its licence: refused,
+		/// the output is not made and the result says why. No result when the licence is held, or
+		/// for an output on prompt, which is left as the type's setting for the user to be asked.</summary>
+		Result Refusal(HowToCreateBusObj how, string sLicence, string sWhat)
 		{
 			Result res = null;
-			if (!CurrentUser.HasLicense(sLicence))
+			if (how == HowToCreateBusObj.Auto && !CurrentUser.HasLicense(sLicence))
 			{
 				res = new Result(1053001, ResultSeverity.Error, "The " + sWhat + " of service request " + ServiceRequestNumber + " was not created: " + sLicence + " is not licensed.");
 			}

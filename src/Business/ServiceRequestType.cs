@@ -97,6 +97,27 @@ namespace Welririx.CRM
 			get { return SubComponent.Of(ref m_Project); }
 			set { m_Project = value as Project; }
 		}
+
+		/// <summary>Deletes the component with the rows of its own that the tables keep under its
+		/// key (their column sKeyColumn).</summary>
+		protected Result DeleteWithRows(string sKeyColumn, object oKey, string[] arrTables)
+		{
+			DBParameterCollection oParameters = new DBParameterCollection();
+			oParameters["@key"] = oKey;
+			Result res = Run(delegate
+			{
+				foreach (string sTable in arrTables)
+				{
+					Provider.Scalar("DELETE FROM " + sTable + " WHERE " + sKeyColumn + " = @key", oParameters);
+				}
+				return Result.Success;
+			});
+			if (res.IsSuccess)
+			{
+				res = base.Delete();
+			}
+			return res;
+		}
 	}
 
 	/// <summary>The sub-components a business component holds, made when first asked for.</summary>
@@ -425,6 +446,13 @@ namespace Welririx.CRM
 				result += SaveRows();
 			}
 			return result;
+		}
+
+		/// <summary>Deletes the type with the rows of its own that other tables keep: its detail
+		/// page links, mailing list, impacts and severities.</summary>
+		public override Result Delete()
+		{
+			return DeleteWithRows("PROBKEY", RequestTypeKey, new string[] { "PROBDETAILPAGE", "PROBMAIL", "PROBIMPACT", "PROBSEVERITY" });
 		}
 
 		public override Result Clear()

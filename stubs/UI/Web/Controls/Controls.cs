@@ -138,7 +138,9 @@ namespace Welririx.UI.Web.Controls
 	}
 
 	/// <summary>Picks an asset of a type: assets belong to Asset Management, which is licensed
-	/// separately and refused here, so it offers none.</summary>
+	/// separately and refused here, so it offers none. It answers with the asset the host holds
+	/// (its Bind path, by default the request's), as its drop-down (id + "_ddl") would, and shows
+	/// its key.</summary>
 	public class AssetControl : WebControl
 	{
 		public int AssetTypeValue { get; set; }
@@ -146,10 +148,45 @@ namespace Welririx.UI.Web.Controls
 		public bool AssetRequired { get; set; }
 		public string AssetTypeList { get; set; }
 		public string AssetListID { get; set; }
+		/// <summary>The component path of the host's applet that holds the asset's key.</summary>
+		public string Bind { get; set; }
+
+		/// <summary>The key of the asset the host holds; 1 (none) when it holds none.</summary>
+		int HeldAsset
+		{
+			get
+			{
+				VisualApplet applet = Welririx.UI.Web.Controls.Page.AppletOf(this);
+				if (applet == null)
+				{
+					return 1;
+				}
+				object key = Binding.GetValue(applet.CompList, Bind ?? "ServiceRequest.Asset.AssetKey");
+				return System.Math.Max(1, Welririx.Core.Converter.CastToInt(key));
+			}
+		}
+
+		protected override void OnLoad(System.EventArgs e)
+		{
+			base.OnLoad(e);
+			VisualApplet applet = Welririx.UI.Web.Controls.Page.AppletOf(this);
+			if (applet != null)
+			{
+				applet.Client.Values[ID + "_ddl"] = HeldAsset.ToString();
+			}
+		}
 
 		protected override void RenderContents(HtmlTextWriter writer)
 		{
-			writer.Write("(no assets)");
+			int key = HeldAsset;
+			if (key > 1)
+			{
+				writer.Write("Asset " + key);
+			}
+			else
+			{
+				writer.Write("(no assets)");
+			}
 		}
 	}
 
