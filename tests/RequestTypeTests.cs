@@ -130,10 +130,11 @@ namespace Welririx.CRM.Tests
 			Assert.True(Trees.OnNode(applet, TREE, "TYPE_GRASS", "OnDeleteRequestType").IsSuccess);
 			Assert.Null(Trees.Node(applet, TREE, "GRASS - Long grass"));
 		}
+
 		[Fact]
 		public void ADeletedTypesMailingListAndImpactsGoWithIt()
 		{
-			VisualApplet applet = OpenTree();
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
 			string streets = AddCategory(applet, "Root", "Streets");
 			Assert.True(AddType(applet, streets, "GRAF", "Graffiti", true).IsSuccess);
 			ServiceRequestType graf = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = "GRAF" };
@@ -142,7 +143,7 @@ namespace Welririx.CRM.Tests
 			((ServiceRequestImpact)graf.Impacts.NewItem()).Code = "SAFETY";
 			Assert.True(graf.Update().IsSuccess);
 
-			Assert.True(OnNode(applet, "TYPE_GRAF", "OnDeleteRequestType").IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, "TYPE_GRAF", "OnDeleteRequestType").IsSuccess);
 			Assert.True(AddType(applet, streets, "SIGN", "Damaged sign", true).IsSuccess);
 			ServiceRequestType sign = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = "SIGN" };
 			Assert.True(sign.LoadByID().IsSuccess);
