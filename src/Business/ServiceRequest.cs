@@ -139,15 +139,35 @@ namespace Welririx.CRM
 		[Column("ASSETKEY")]
 		public IAsset Asset { get { return m_Asset; } }
 		[Column("PARCELKEY")]
-		public IParcel Parcel { get { return m_Parcel ?? (m_Parcel = new Welririx.Property.Parcel()); } set { m_Parcel = value as Welririx.Property.Parcel; } }
+		public IParcel Parcel
+		{
+			get { return SubComponent.Of(ref m_Parcel); }
+			set { m_Parcel = value as Welririx.Property.Parcel; }
+		}
 		[Column("PROPKEY")]
-		public IPropertyInformation PropertyKey { get { return m_Property ?? (m_Property = new PropertyInformation()); } set { m_Property = value as PropertyInformation; } }
+		public IPropertyInformation PropertyKey
+		{
+			get { return SubComponent.Of(ref m_Property); }
+			set { m_Property = value as PropertyInformation; }
+		}
 		[Column("TAKENBY")]
-		public IEmployee TakenBy { get { return m_TakenBy ?? (m_TakenBy = new Employee()); } set { m_TakenBy = value as Employee; } }
+		public IEmployee TakenBy
+		{
+			get { return SubComponent.Of(ref m_TakenBy); }
+			set { m_TakenBy = value as Employee; }
+		}
 		[Column("INSPECTOR")]
-		public IEmployee Inspector { get { return m_Inspector ?? (m_Inspector = new Employee()); } set { m_Inspector = value as Employee; } }
+		public IEmployee Inspector
+		{
+			get { return SubComponent.Of(ref m_Inspector); }
+			set { m_Inspector = value as Employee; }
+		}
 		[Column("RESOLUTION")]
-		public IResolution Resolution { get { return m_Resolution ?? (m_Resolution = new Resolution()); } set { m_Resolution = value as Resolution; } }
+		public IResolution Resolution
+		{
+			get { return SubComponent.Of(ref m_Resolution); }
+			set { m_Resolution = value as Resolution; }
+		}
 		[Column("COMMENTS")]
 		public string Comments { get; set; }
 		[Column("NUMCALLS")]
@@ -209,30 +229,56 @@ namespace Welririx.CRM
 		[Column("LINKEDSERVNO")]
 		public IServiceRequest LinkedServiceRequest
 		{
-			get { return m_Linked ?? (m_Linked = new ServiceRequest { AutoLoad = false, ServiceRequestNumber = 1 }); }
+			get
+			{
+				if (m_Linked == null)
+				{
+					// no request linked: the "none" key
+					SubComponent.Unloaded(ref m_Linked).ServiceRequestNumber = 1;
+				}
+				return m_Linked;
+			}
 		}
 		ServiceRequest m_Linked;
 
 		CustomerCallCollection m_Calls;
 		public ICustomerCallCollection CustomerCalls
 		{
-			get { return m_Calls ?? (m_Calls = LoadRecords(new CustomerCallCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_Calls); }
 		}
 
 		ServiceRequestLogCollection m_Logs;
 		public IServiceRequestLogCollection Logs
 		{
-			get { return m_Logs ?? (m_Logs = LoadRecords(new ServiceRequestLogCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_Logs); }
+		}
+
+		/// <summary>The request's own rows of one kind that the field holds: at the first read, a
+		/// new collection of them.</summary>
+		T Records<T>(ref T oField) where T : Component, IServiceRequestRecords, new()
+		{
+			if (oField == null)
+			{
+				Result res = Result.Success;
+				oField = LoadRecords(new T(), ref res);
+			}
+			return oField;
 		}
 
 		/// <summary>Readies a collection of the request's own rows for the signed-in user; it is
-		/// loaded only when the request has been saved (a number above 1).</summary>
-		T LoadRecords<T>(T records) where T : Component
+		/// loaded only when the request has been saved (a number above 1). A failure to load is
+		/// added to result.</summary>
+		T LoadRecords<T>(T records, ref Result result) where T : Component, IServiceRequestRecords
 		{
 			records.CurrentUser = CurrentUser;
+			records.ServiceRequest = ServiceRequestNumber;
 			if (ServiceRequestNumber > 1)
 			{
-				records.Load();
+				Result resLoad = records.Load();
+				if (!resLoad.IsSuccess)
+				{
+					result += resLoad;
+				}
 			}
 			return records;
 		}
@@ -241,7 +287,10 @@ namespace Welririx.CRM
 		/// to link to that does not exist, or a request linked to itself, is told in message.</summary>
 		public Result LinkServiceRequest(System.Collections.IEnumerable requestNumbers, int linkTo, ref string message)
 		{
-			ServiceRequest oTarget = new ServiceRequest { CurrentUser = CurrentUser, AutoLoad = false, ServiceRequestNumber = linkTo };
+			ServiceRequest oTarget = new ServiceRequest();
+			oTarget.CurrentUser = CurrentUser;
+			oTarget.AutoLoad = false;
+			oTarget.ServiceRequestNumber = linkTo;
 			if (linkTo > 1)
 			{
 				// The request linked to must exist; 1 (no request) unlinks
@@ -252,22 +301,21 @@ namespace Welririx.CRM
 					return Result.Success;
 				}
 			}
-			Result res = Result.Success;
-			foreach (object oNumber in requestNumbers)
+			string sMessage = message;
+			Result res = ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
 			{
-				ServiceRequest oRequest = new ServiceRequest { CurrentUser = CurrentUser, AutoLoad = false, ServiceRequestNumber = Converter.CastToInt(oNumber) };
 				if (oRequest.ServiceRequestNumber == linkTo)
 				{
-					message = "A service request cannot be linked to itself.";
-					continue;
+					// the others of the list are linked all the same
+					sMessage = "A service request cannot be linked to itself.";
 				}
-				res += oRequest.LoadByKey();
-				oRequest.LinkedServiceRequest.ServiceRequestNumber = linkTo;
-				if (res.IsSuccess)
+				else
 				{
-					res += oRequest.Update();
+					oRequest.LinkedServiceRequest.ServiceRequestNumber = linkTo;
 				}
-			}
+				return Result.Success;
+			});
+			message = sMessage;
 			return res;
 		}
 
@@ -302,7 +350,9 @@ namespace Welririx.CRM
 		public override Result Clear()
 		{
 			Result res = base.Clear();
-			m_RequestType = new ServiceRequestType { AutoLoad = m_RequestType.AutoLoad };
+			bool bAutoLoad = m_RequestType.AutoLoad;
+			m_RequestType = new ServiceRequestType();
+			m_RequestType.AutoLoad = bAutoLoad;
 			m_Address = new Address();
 			m_Account = new Account();
 			m_Asset = new Asset();
@@ -343,7 +393,9 @@ namespace Welririx.CRM
 		/// <summary>The request's primary call; NoDataFound when it has none.</summary>
 		public Result GetPrimaryCall(ref ICustomerCall call)
 		{
-			CustomerCallCollection oCalls = new CustomerCallCollection { CurrentUser = CurrentUser, ServiceRequest = ServiceRequestNumber };
+			CustomerCallCollection oCalls = new CustomerCallCollection();
+			oCalls.CurrentUser = CurrentUser;
+			oCalls.ServiceRequest = ServiceRequestNumber;
 			Result res = oCalls.Load();
 			foreach (CustomerCall oFound in oCalls)
 			{
@@ -364,8 +416,11 @@ namespace Welririx.CRM
 		/// <summary>The detail pages of the request's type.</summary>
 		public Result GetAllDetailPageRecords(ref IDetailPageCollection pages)
 		{
-			DetailPageCollection oPages = new DetailPageCollection { CurrentUser = CurrentUser };
-			ServiceRequestTypeDetailPageCollection oLinks = new ServiceRequestTypeDetailPageCollection { CurrentUser = CurrentUser, ServiceRequestType = RequestType.RequestTypeKey };
+			DetailPageCollection oPages = new DetailPageCollection();
+			oPages.CurrentUser = CurrentUser;
+			ServiceRequestTypeDetailPageCollection oLinks = new ServiceRequestTypeDetailPageCollection();
+			oLinks.CurrentUser = CurrentUser;
+			oLinks.ServiceRequestType = RequestType.RequestTypeKey;
 			Result res = Result.NoDataFound;
 			if (RequestType.RequestTypeKey > 0)
 			{
@@ -464,7 +519,9 @@ namespace Welririx.CRM
 			string sAccountNumber = Account.Number.Trim();
 			if (sAccountNumber != "")
 			{
-				Account oAccount = new Account { CurrentUser = CurrentUser, Number = sAccountNumber };
+				Account oAccount = new Account();
+				oAccount.CurrentUser = CurrentUser;
+				oAccount.Number = sAccountNumber;
 				Result res = oAccount.LoadByID();
 				if (!res.IsSuccess || !oAccount.IsLoaded)
 				{
@@ -516,18 +573,11 @@ namespace Welririx.CRM
 		/// <summary>Sets the scheduled start of each request and saves it.</summary>
 		public Result ChangeScheduleStartDateTime(System.Collections.IEnumerable requestNumbers, DateTime start)
 		{
-			Result res = Result.Success;
-			foreach (object oNumber in requestNumbers)
+			return ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
 			{
-				ServiceRequest oRequest = new ServiceRequest { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(oNumber) };
-				res += oRequest.LoadByKey();
-				if (res.IsSuccess && !res.IsNoDataFound)
-				{
-					oRequest.ScheduledStartDateTime = start;
-					res += oRequest.Update();
-				}
-			}
-			return res;
+				oRequest.ScheduledStartDateTime = start;
+				return Result.Success;
+			});
 		}
 
 		/// <summary>The GIS data miners fill request fields from the map; there is no map here.</summary>
@@ -591,7 +641,10 @@ namespace Welririx.CRM
 		{
 			return ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
 			{
-				EmployeeScheduleCollection oBookings = new EmployeeScheduleCollection { CurrentUser = CurrentUser, ServiceRequestNumber = oRequest.ServiceRequestNumber, Employee = oRequest.Inspector.EmployeeID };
+				EmployeeScheduleCollection oBookings = new EmployeeScheduleCollection();
+				oBookings.CurrentUser = CurrentUser;
+				oBookings.ServiceRequestNumber = oRequest.ServiceRequestNumber;
+				oBookings.Employee = oRequest.Inspector.EmployeeID;
 				Result res = Result.Success;
 				if (!string.IsNullOrEmpty(oBookings.Employee))
 				{
@@ -606,7 +659,10 @@ namespace Welririx.CRM
 				oRequest.ScheduledStartDateTime = scheduledOn;
 				if (res.IsSuccess && oRequest.IsAssigned && scheduledOn != DateTime.MinValue)
 				{
-					EmployeeSchedule oBooking = new EmployeeSchedule { CurrentUser = CurrentUser, ScheduledStartDateTime = scheduledOn, ScheduledCompletionDateTime = scheduledOn };
+					EmployeeSchedule oBooking = new EmployeeSchedule();
+					oBooking.CurrentUser = CurrentUser;
+					oBooking.ScheduledStartDateTime = scheduledOn;
+					oBooking.ScheduledCompletionDateTime = scheduledOn;
 					oBooking.Employee.EmployeeID = inspector;
 					oBooking.ServiceRequestNumber.PrimaryKey = oRequest.ServiceRequestNumber;
 					res = oBooking.Add();
@@ -642,7 +698,9 @@ namespace Welririx.CRM
 			foreach (object oNumber in requestNumbers)
 			{
 				// After a failure the rest are neither changed nor saved
-				ServiceRequest oRequest = new ServiceRequest { CurrentUser = CurrentUser, ServiceRequestNumber = Converter.CastToInt(oNumber) };
+				ServiceRequest oRequest = new ServiceRequest();
+				oRequest.CurrentUser = CurrentUser;
+				oRequest.ServiceRequestNumber = Converter.CastToInt(oNumber);
 				if (res.IsSuccess)
 				{
 					res = oRequest.LoadByKey();
@@ -667,7 +725,7 @@ namespace Welririx.CRM
 		ServiceRequestAttachmentsCollection m_Attachments;
 		public IServiceRequestAttachmentsCollection LinkedAttachments
 		{
-			get { return m_Attachments ?? (m_Attachments = LoadRecords(new ServiceRequestAttachmentsCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_Attachments); }
 		}
 
 		/// <summary>Saves the request, resolved once it has a resolution code (now, when it has no
@@ -707,25 +765,29 @@ namespace Welririx.CRM
 			bool bMade = false;
 			if (Makes(oType.AllowWorkOrder, oType.HowToCreateWO, oType.WhenToCreateWO, bInitialSave, bInspected, bResolved))
 			{
-				oItem.oWorkOrder = new Welririx.WorkManagement.WorkOrder { CurrentUser = CurrentUser };
+				oItem.oWorkOrder = new Welririx.WorkManagement.WorkOrder();
+				oItem.oWorkOrder.CurrentUser = CurrentUser;
 				oItem.oResWorkOrder = Refusal(oType.HowToCreateWO, "Work Management", "work order");
 				bMade = true;
 			}
 			if (Makes(oType.AllowCase, oType.HowToCreateCase, oType.WhenToCreateCase, bInitialSave, bInspected, bResolved))
 			{
-				oItem.oCase = new Welririx.CDR.CodeEnforcement.Case { CurrentUser = CurrentUser };
+				oItem.oCase = new Welririx.CDR.CodeEnforcement.Case();
+				oItem.oCase.CurrentUser = CurrentUser;
 				oItem.oResCase = Refusal(oType.HowToCreateCase, "CDR Code Enforcement", "case");
 				bMade = true;
 			}
 			if (Makes(oType.AllowAssetInsp, oType.HowToCreateInsp, oType.WhenToCreateInsp, bInitialSave, bInspected, bResolved))
 			{
-				oItem.oAssetInsp = new AssetInspection { CurrentUser = CurrentUser };
+				oItem.oAssetInsp = new AssetInspection();
+				oItem.oAssetInsp.CurrentUser = CurrentUser;
 				oItem.oResAssetInsp = Refusal(oType.HowToCreateInsp, "Asset Management", "asset inspection");
 				bMade = true;
 			}
 			if (Makes(oType.AllowOOC, oType.HowToCreateOOC, oType.WhenToCreateOOC, bInitialSave, bInspected, bResolved))
 			{
-				oItem.oOneoffCharge = new OneoffCharge { CurrentUser = CurrentUser };
+				oItem.oOneoffCharge = new OneoffCharge();
+				oItem.oOneoffCharge.CurrentUser = CurrentUser;
 				oItem.oResOneoffCharge = Refusal(oType.HowToCreateOOC, "Billing", "one-off charge");
 				bMade = true;
 			}
@@ -757,7 +819,7 @@ namespace Welririx.CRM
 			Result res = null;
 			if (how == HowToCreateBusObj.Auto && !CurrentUser.HasLicense(sLicence))
 			{
-				res = new Result(1053001, ResultSeverity.Error, "The " + sWhat + " of service request " + ServiceRequestNumber + " was not created: " + sLicence + " is not licensed.");
+				res = new Result(1053001, ResultSeverity.Error, Welririx.Core.Users.User.NotLicensed(sWhat, ServiceRequestNumber, sLicence));
 			}
 			return res;
 		}
@@ -774,35 +836,35 @@ namespace Welririx.CRM
 
 		public ILaborInspectionCostCollection LaborInspectionCosts
 		{
-			get { return m_LaborCosts ?? (m_LaborCosts = LoadRecords(new LaborInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_LaborCosts); }
 		}
 		public IContractorInspectionCostCollection ContractorInspectionCosts
 		{
-			get { return m_ContractorCosts ?? (m_ContractorCosts = LoadRecords(new ContractorInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_ContractorCosts); }
 		}
 		public IFleetEquipmentInspectionCostCollection FleetEquipmentInspectionCosts
 		{
-			get { return m_FleetCosts ?? (m_FleetCosts = LoadRecords(new FleetEquipmentInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_FleetCosts); }
 		}
 		public IPlantEquipmentInspectionCostCollection PlantEquipmentInspectionCosts
 		{
-			get { return m_PlantCosts ?? (m_PlantCosts = LoadRecords(new PlantEquipmentInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_PlantCosts); }
 		}
 		public IVehicleInspectionCostCollection VehicleInspectionCosts
 		{
-			get { return m_VehicleCosts ?? (m_VehicleCosts = LoadRecords(new VehicleInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_VehicleCosts); }
 		}
 		public IToolInspectionCostCollection ToolInspectionCosts
 		{
-			get { return m_ToolCosts ?? (m_ToolCosts = LoadRecords(new ToolInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_ToolCosts); }
 		}
 		public IExtraItemInspectionCostCollection ExtraItemInspectionCosts
 		{
-			get { return m_ExtraItemCosts ?? (m_ExtraItemCosts = LoadRecords(new ExtraItemInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_ExtraItemCosts); }
 		}
 		public IMaterialInspectionCostCollection MaterialInspectionCosts
 		{
-			get { return m_MaterialCosts ?? (m_MaterialCosts = LoadRecords(new MaterialInspectionCostCollection { ServiceRequest = ServiceRequestNumber })); }
+			get { return Records(ref m_MaterialCosts); }
 		}
 
 		/// <summary>The request's costs of every kind, read afresh. A labour cost with no employee is
@@ -826,7 +888,7 @@ namespace Welririx.CRM
 				// a request not saved yet has no costs
 				return res;
 			}
-			foreach (LaborInspectionCost oCost in Costs(new LaborInspectionCostCollection(), ref res))
+			foreach (LaborInspectionCost oCost in LoadRecords(new LaborInspectionCostCollection(), ref res))
 			{
 				if (oCost.Employee.EmployeeID != "")
 				{
@@ -837,7 +899,7 @@ namespace Welririx.CRM
 					AddCostRow(oRows, "L", "Job Class", oCost.JobClassification.Code, oCost);
 				}
 			}
-			foreach (ContractorInspectionCost oCost in Costs(new ContractorInspectionCostCollection(), ref res))
+			foreach (ContractorInspectionCost oCost in LoadRecords(new ContractorInspectionCostCollection(), ref res))
 			{
 				string sType = "Contractor";
 				if (oCost.Contract.ContractKey > 1)
@@ -846,44 +908,31 @@ namespace Welririx.CRM
 				}
 				AddCostRow(oRows, "C", sType, oCost.ContractorContact.ContractorId, oCost);
 			}
-			foreach (FleetEquipmentInspectionCost oCost in Costs(new FleetEquipmentInspectionCostCollection(), ref res))
+			foreach (FleetEquipmentInspectionCost oCost in LoadRecords(new FleetEquipmentInspectionCostCollection(), ref res))
 			{
 				AddUnitCostRow(oRows, "F", "Fleet Equipment", oCost.EquipmentType.Code, oCost);
 			}
-			foreach (PlantEquipmentInspectionCost oCost in Costs(new PlantEquipmentInspectionCostCollection(), ref res))
+			foreach (PlantEquipmentInspectionCost oCost in LoadRecords(new PlantEquipmentInspectionCostCollection(), ref res))
 			{
 				AddUnitCostRow(oRows, "P", "Plant Equipment", oCost.EquipmentType.Code, oCost);
 			}
-			foreach (VehicleInspectionCost oCost in Costs(new VehicleInspectionCostCollection(), ref res))
+			foreach (VehicleInspectionCost oCost in LoadRecords(new VehicleInspectionCostCollection(), ref res))
 			{
 				AddUnitCostRow(oRows, "V", "Vehicle", oCost.VehicleType.Code, oCost);
 			}
-			foreach (ToolInspectionCost oCost in Costs(new ToolInspectionCostCollection(), ref res))
+			foreach (ToolInspectionCost oCost in LoadRecords(new ToolInspectionCostCollection(), ref res))
 			{
 				AddCostRow(oRows, "T", "Tool", oCost.Tool.Code, oCost);
 			}
-			foreach (ExtraItemInspectionCost oCost in Costs(new ExtraItemInspectionCostCollection(), ref res))
+			foreach (ExtraItemInspectionCost oCost in LoadRecords(new ExtraItemInspectionCostCollection(), ref res))
 			{
 				AddCostRow(oRows, "X", "Extra Item", oCost.ExtraItem.Code, oCost);
 			}
-			foreach (MaterialInspectionCost oCost in Costs(new MaterialInspectionCostCollection(), ref res))
+			foreach (MaterialInspectionCost oCost in LoadRecords(new MaterialInspectionCostCollection(), ref res))
 			{
 				AddCostRow(oRows, "M", "Materials", oCost.Part.PartNumber, oCost);
 			}
 			return res;
-		}
-
-		/// <summary>Loads the request's costs into the collection; a failure to load is added to result.</summary>
-		T Costs<T>(T costs, ref Result result) where T : Component, IInspectionCostCollection
-		{
-			costs.CurrentUser = CurrentUser;
-			costs.ServiceRequest = ServiceRequestNumber;
-			Result resLoad = costs.Load();
-			if (!resLoad.IsSuccess)
-			{
-				result += resLoad;
-			}
-			return costs;
 		}
 
 		/// <summary>The row of a unit's cost: the unit's ID under sType, or with no unit (key 1 or
@@ -957,7 +1006,8 @@ namespace Welririx.CRM
 		/// the map, which is not there: searchResult says so when a radius is set.</summary>
 		public Result GetPossibleDuplicateServiceRequests(out Result searchResult, IGISMapApplication map, IServiceRequest request)
 		{
-			ServiceRequestTypeGlobalSetting oGlobal = new ServiceRequestTypeGlobalSetting { CurrentUser = CurrentUser };
+			ServiceRequestTypeGlobalSetting oGlobal = new ServiceRequestTypeGlobalSetting();
+			oGlobal.CurrentUser = CurrentUser;
 			oGlobal.LoadGlobalSettingsInstance();
 			ServiceRequestType oType = (ServiceRequestType)request.RequestType;
 			// The type's own settings stand when it overrides the global ones
@@ -1059,31 +1109,30 @@ namespace Welririx.CRM
 	[Table("INCSERVREQ")]
 	public class IncidentServiceRequest : Component, IIncidentServiceRequest
 	{
-		readonly ServiceRequest m_Request = new ServiceRequest { AutoLoad = false };
-		readonly Welririx.Incident.Incident m_Incident = new Welririx.Incident.Incident { AutoLoad = false };
+		ServiceRequest m_Request;
+		Welririx.Incident.Incident m_Incident;
 
 		[Column("ISRKEY", Key = true)]
 		public int IncidentSRKey { get; set; }
 		[Column("SERVNO")]
 		public IServiceRequest ServiceRequest
 		{
-			get { return m_Request; }
+			get { return SubComponent.Unloaded(ref m_Request); }
 		}
 		[Column("INCKEY")]
 		public Welririx.Incident.IIncident Incident
 		{
-			get { return m_Incident; }
+			get { return SubComponent.Unloaded(ref m_Incident); }
 		}
 
 		/// <summary>True when the request is already linked to the incident.</summary>
 		public bool LinkExists(int incidentKey, int serviceRequestNumber)
 		{
-			DBOperativeCollection oLink = new DBOperativeCollection
-			{
-				new IDOperativeByCommonID("CRM", "IncidentServiceRequest.Incident", ComparisonOperator.Equal, incidentKey),
-				new IDOperativeByCommonID("CRM", "IncidentServiceRequest.ServiceRequest", ComparisonOperator.Equal, serviceRequestNumber)
-			};
-			IncidentServiceRequest oFound = new IncidentServiceRequest { CurrentUser = CurrentUser };
+			DBOperativeCollection oLink = new DBOperativeCollection();
+			oLink.Add(new IDOperativeByCommonID("CRM", "IncidentServiceRequest.Incident", ComparisonOperator.Equal, incidentKey));
+			oLink.Add(new IDOperativeByCommonID("CRM", "IncidentServiceRequest.ServiceRequest", ComparisonOperator.Equal, serviceRequestNumber));
+			IncidentServiceRequest oFound = new IncidentServiceRequest();
+			oFound.CurrentUser = CurrentUser;
 			Result res = oFound.Load(oLink);
 			return res.IsSuccess && oFound.IsLoaded;
 		}

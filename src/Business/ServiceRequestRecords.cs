@@ -192,7 +192,7 @@ namespace Welririx.CRM
 	}
 
 	/// <summary>The records of one kind kept for a request: its calls, log, inspections, links.</summary>
-	public abstract class ServiceRequestRecords<T> : ComponentCollection<T> where T : Component, new()
+	public abstract class ServiceRequestRecords<T> : ComponentCollection<T>, IServiceRequestRecords where T : Component, new()
 	{
 		/// <summary>When set, Load finds the records of this request.</summary>
 		public int ServiceRequest { get; set; }

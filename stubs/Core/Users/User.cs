@@ -157,6 +157,12 @@ namespace Welririx.Core.Users
 		public bool HasAssignedServerLicense(string product) { return false; }
 		public bool HasPurchasedServerLicense(string product) { return false; }
 
+		/// <summary>What a module says when its licence refuses to make a record for a service request.</summary>
+		public static string NotLicensed(string what, object serviceRequest, string product)
+		{
+			return "The " + what + " of service request " + serviceRequest + " was not created: " + product + " is not licensed.";
+		}
+
 		public CDBProvider GetProvider()
 		{
 			return m_Provider ?? (m_Provider = new CDBProvider());

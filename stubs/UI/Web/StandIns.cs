@@ -181,7 +181,7 @@ namespace Welririx.UI.Web.StandIns
 		{
 			Welririx.Core.Business.IComponent request = Request;
 			if (!CurrentUser.HasLicense(Kind[2]))
-				return OpenMessageBox("The " + Kind[3] + " of service request " + request.PrimaryKey + " was not created: " + Kind[2] + " is not licensed.");
+				return OpenMessageBox(Welririx.Core.Users.User.NotLicensed(Kind[3], request.PrimaryKey, Kind[2]));
 			Welririx.Core.Business.IComponent record = (Welririx.Core.Business.IComponent)Monikers.Create(Kind[1]);
 			record.CurrentUser = CurrentUser;
 			Result result = Result.Success;
