@@ -55,13 +55,13 @@ namespace Welririx.CRM
 		[Column("SRCBUDGET")]
 		public IBudgetNumber SourceBudgetKey
 		{
-			get { return m_Source ?? (m_Source = new BudgetNumber()); }
+			get { return SubComponent.Of(ref m_Source); }
 			set { m_Source = value as BudgetNumber; }
 		}
 		[Column("DESTBUDGET")]
 		public IBudgetNumber DestinationBudgetKey
 		{
-			get { return m_Destination ?? (m_Destination = new BudgetNumber()); }
+			get { return SubComponent.Of(ref m_Destination); }
 			set { m_Destination = value as BudgetNumber; }
 		}
 
@@ -392,8 +392,13 @@ namespace Welririx.CRM
 	{
 		readonly PartCatalog m_Part = new PartCatalog();
 		readonly StockInformation m_Stock = new StockInformation();
-		readonly IssueTransaction m_Issue = new IssueTransaction { AutoLoad = false };
+		readonly IssueTransaction m_Issue = new IssueTransaction();
 		readonly ReceiptTransaction m_Receipt = new ReceiptTransaction();
+
+		public MaterialInspectionCost()
+		{
+			m_Issue.AutoLoad = false;
+		}
 
 		[Column("PARTKEY")]
 		public IPartCatalog Part
@@ -446,7 +451,10 @@ namespace Welririx.CRM
 
 		public Result SetRateForCheckIssues()
 		{
-			IssueTransactionCollection oIssues = new IssueTransactionCollection { CurrentUser = CurrentUser, StockInformation = m_Stock.StockInformationKey, ServiceRequestNumber = ServiceRequest.ServiceRequestNumber };
+			IssueTransactionCollection oIssues = new IssueTransactionCollection();
+			oIssues.CurrentUser = CurrentUser;
+			oIssues.StockInformation = m_Stock.StockInformationKey;
+			oIssues.ServiceRequestNumber = ServiceRequest.ServiceRequestNumber;
 			Result res = oIssues.Load();
 			// with no issue, the stock's average cost
 			Rate = m_Stock.AverageCost;

@@ -12,10 +12,24 @@ namespace Welririx.CRM
 	/// <summary>How an output (work order, case, inspection, one-off charge) is made from a request.
 	/// Ask is the follow-up handler's name of Prompt, the one setting both read; it stands first
 	/// so that the setting's name is Prompt.</summary>
-	public enum HowToCreateBusObj { Nothing = 0, None = 1, Ask = 2, Prompt = 2, Auto = 3, Default = 5, DoOverride = 6 }
+	public enum HowToCreateBusObj
+	{
+		Nothing = 0,
+		None = 1,
+		Ask = 2,
+		Prompt = 2,
+		Auto = 3,
+		Default = 5,
+		DoOverride = 6
+	}
 
 	/// <summary>When an output is made: on the request's first save, its inspection or its resolution.</summary>
-	public enum WhenToCreateBusObj { InitialSave = 0, Inspection = 1, Resolution = 2 }
+	public enum WhenToCreateBusObj
+	{
+		InitialSave = 0,
+		Inspection = 1,
+		Resolution = 2
+	}
 
 	#region categories
 	public interface IRequestTypeCategoryBase : IComponent
@@ -40,7 +54,7 @@ namespace Welririx.CRM
 		public bool IsCategoryNameUnique()
 		{
 			// The name is compared trimmed and in upper case with every other category's
-			Dictionary<string, object> oParameters = new Dictionary<string, object>();
+			DBParameterCollection oParameters = new DBParameterCollection();
 			oParameters["@name"] = (CategoryName ?? "").Trim();
 			oParameters["@key"] = CategoryKey;
 			int nCount = Convert.ToInt32(Provider.Scalar("SELECT COUNT(*) FROM PROBCAT WHERE UPPER(TRIM(CATEGORY)) = UPPER(@name) AND CATKEY <> @key", oParameters));

@@ -139,7 +139,8 @@ namespace Welririx.CRM
 		{
 			if (oField == null)
 			{
-				oField = new T { AutoLoad = false };
+				oField = new T();
+				oField.AutoLoad = false;
 			}
 			return oField;
 		}
@@ -157,6 +158,7 @@ namespace Welririx.CRM
 		Resolution m_Resolution = new Resolution();
 		ServiceRequestImpactCollection m_Impacts;
 		ServiceRequestSeverityCollection m_Severities;
+		string m_DetailPage = "";
 
 		[Column("PROBKEY", Key = true)]
 		public int RequestTypeKey { get; set; }
@@ -287,7 +289,11 @@ namespace Welririx.CRM
 		[Column("ACCTREQ")]
 		public bool IsAccountRequired { get; set; }
 		[Column("DETAILPAGE")]
-		public string DetailPage { get; set; } = "";
+		public string DetailPage
+		{
+			get { return m_DetailPage; }
+			set { m_DetailPage = value; }
+		}
 
 		IServiceRequestTypeDetailPageCollection IServiceRequestType.ServiceRequestType
 		{
@@ -319,7 +325,9 @@ namespace Welririx.CRM
 		{
 			if (oRows == null || oRows.RequestTypeKey != RequestTypeKey)
 			{
-				oRows = new T { CurrentUser = CurrentUser, RequestTypeKey = RequestTypeKey };
+				oRows = new T();
+				oRows.CurrentUser = CurrentUser;
+				oRows.RequestTypeKey = RequestTypeKey;
 				// a type not saved yet has no rows to load
 				if (RequestTypeKey > 0)
 				{
@@ -332,16 +340,16 @@ namespace Welririx.CRM
 		/// <summary>Saves the rows of the type that were asked for.</summary>
 		Result SaveRows()
 		{
-			Result result = Result.Success;
+			Result res = Result.Success;
 			foreach (IRequestTypeRows oRows in new IRequestTypeRows[] { m_MailingList, m_Impacts, m_Severities })
 			{
 				// rows never asked for are left as they are stored
 				if (oRows != null)
 				{
-					result += oRows.Save(RequestTypeKey);
+					res += oRows.Save(RequestTypeKey);
 				}
 			}
-			return result;
+			return res;
 		}
 
 		public User UserInfo
@@ -354,7 +362,7 @@ namespace Welririx.CRM
 		{
 			get
 			{
-				return EffectiveDate <= ServerApplication.GetDateNow() && (ExpireDate == DateTime.MinValue || ExpireDate >= DateTime.Today);
+				return EffectiveDate <= ServerApplication.GetDateNow() && (ExpireDate == DateTime.MinValue || ExpireDate >= ServerApplication.GetDateNow().Date);
 			}
 		}
 
@@ -419,33 +427,33 @@ namespace Welririx.CRM
 					DetailPage = oLink.DetailPageKey.ClassName;
 				}
 			}
-			Result result = base.Add();
-			if (result.IsSuccess)
+			Result res = base.Add();
+			if (res.IsSuccess)
 			{
-				result += SaveRows();
+				res += SaveRows();
 			}
-			if (result.IsSuccess && ProcessCollectionsRecursively)
+			if (res.IsSuccess && ProcessCollectionsRecursively)
 			{
 				// the links queued before the type had its key are added now
 				foreach (ServiceRequestTypeDetailPage oLink in m_DetailPages)
 				{
 					oLink.CurrentUser = CurrentUser;
 					oLink.ServiceRequestType = this;
-					result += oLink.Add();
+					res += oLink.Add();
 				}
 				m_DetailPages.Clear();
 			}
-			return result;
+			return res;
 		}
 
 		public override Result Update()
 		{
-			Result result = base.Update();
-			if (result.IsSuccess)
+			Result res = base.Update();
+			if (res.IsSuccess)
 			{
-				result += SaveRows();
+				res += SaveRows();
 			}
-			return result;
+			return res;
 		}
 
 		/// <summary>Deletes the type with the rows of its own that other tables keep: its detail
@@ -457,7 +465,7 @@ namespace Welririx.CRM
 
 		public override Result Clear()
 		{
-			Result result = base.Clear();
+			Result res = base.Clear();
 			m_Category = new RequestTypeCategory();
 			m_AssetType = new AssetTypeDefinition();
 			m_OOCType = new LineItemSetup();
@@ -466,7 +474,7 @@ namespace Welririx.CRM
 			m_Resolution = new Resolution();
 			m_Impacts = null;
 			m_Severities = null;
-			return result;
+			return res;
 		}
 
 		/// <summary>The types whose description holds the keyword: PROBCODE, CATEGORY.</summary>
