@@ -4,8 +4,10 @@ using Welririx.Core.Data;
 
 namespace Welririx.CRM
 {
-	/// <summary>A folder of a tree of categories (the request types', the knowledge base's): its key,
-	/// its name and the category it is under. The root category has the key 1.</summary>
+	/// <summary>
+	/// A folder of a tree of categories (the request types', the knowledge base's): its key,
+	/// its name and the category it is under. The root category has the key 1.
+	/// </summary>
 	public abstract class Category<TCategory, ICategory> : Component
 		where TCategory : Category<TCategory, ICategory>, ICategory, new()
 		where ICategory : class
@@ -26,10 +28,14 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>The categories of a tree directly under one category (ParentCategory).</summary>
+	/// <summary>
+	/// The categories of a tree directly under one category (ParentCategory).
+	/// </summary>
 	public abstract class CategoryCollection<TCategory> : ComponentCollection<TCategory> where TCategory : Component, new()
 	{
-		/// <summary>When set, Load finds the categories directly under this one.</summary>
+		/// <summary>
+		/// When set, Load finds the categories directly under this one.
+		/// </summary>
 		public int ParentCategory { get; set; }
 
 		public override Result Load()
@@ -39,10 +45,14 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>What a tree holds in one category (Category): the knowledge base's entries, the request types.</summary>
+	/// <summary>
+	/// What a tree holds in one category (Category): the knowledge base's entries, the request types.
+	/// </summary>
 	public abstract class CategoryMemberCollection<T> : ComponentCollection<T> where T : Component, new()
 	{
-		/// <summary>When set, Load finds the members of this category.</summary>
+		/// <summary>
+		/// When set, Load finds the members of this category.
+		/// </summary>
 		public int Category { get; set; }
 
 		public override Result Load()

@@ -6,8 +6,10 @@ using Welririx.Resources;
 
 namespace Welririx.CRM
 {
-	/// <summary>A call received about a service request: the caller, who took it, when, for how
-	/// long, and whether it was the first or is the primary call.</summary>
+	/// <summary>
+	/// A call received about a service request: the caller, who took it, when, for how
+	/// long, and whether it was the first or is the primary call.
+	/// </summary>
 	public interface ICustomerCall : IComponent
 	{
 		int CustomerCallKey { get; set; }
@@ -20,8 +22,10 @@ namespace Welririx.CRM
 		bool IsInitialCaller { get; set; }
 		bool IsPrimaryCaller { get; set; }
 		Result Clear();
-		/// <summary>Copies the caller, taker, date, duration and comments of another call; the flags
-		/// say whether its request and its initial/primary marks are copied too.</summary>
+		/// <summary>
+		/// Copies the caller, taker, date, duration and comments of another call; the flags
+		/// say whether its request and its initial/primary marks are copied too.
+		/// </summary>
 		Result CopyFrom(ICustomerCall source, bool copyRequest, bool copyFlags);
 	}
 

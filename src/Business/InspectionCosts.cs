@@ -12,8 +12,10 @@ using Welririx.WorkManagement;
 
 namespace Welririx.CRM
 {
-	/// <summary>What every cost spent on a request holds: its request, the charged period, the
-	/// quantity, rate and total, the budget numbers it moves between, and the comments.</summary>
+	/// <summary>
+	/// What every cost spent on a request holds: its request, the charged period, the
+	/// quantity, rate and total, the budget numbers it moves between, and the comments.
+	/// </summary>
 	public interface IInspectionCost : IComponent
 	{
 		int CostKey { get; set; }
@@ -27,11 +29,15 @@ namespace Welririx.CRM
 		IBudgetNumber SourceBudgetKey { get; set; }
 		IBudgetNumber DestinationBudgetKey { get; set; }
 		Result Clear();
-		/// <summary>Takes the other cost's values (not its key).</summary>
+		/// <summary>
+		/// Takes the other cost's values (not its key).
+		/// </summary>
 		Result CopyFrom(IInspectionCost source);
 	}
 
-	/// <summary>Each kind of resource keeps its costs in its own table.</summary>
+	/// <summary>
+	/// Each kind of resource keeps its costs in its own table.
+	/// </summary>
 	public abstract class InspectionCost : ServiceRequestRecord, IInspectionCost
 	{
 		BudgetNumber m_Source, m_Destination;
@@ -46,12 +52,16 @@ namespace Welririx.CRM
 		public double QuantityUsed { get; set; }
 		[Column("RATE")]
 		public decimal Rate { get; set; }
-		/// <summary>The rate times the quantity, as the cost was saved.</summary>
+		/// <summary>
+		/// The rate times the quantity, as the cost was saved.
+		/// </summary>
 		[Column("TOTALCOST")]
 		public decimal TotalCost { get; set; }
 		[Column("COMMENTS")]
 		public string Comments { get; set; }
-		/// <summary>No budget number (null) is kept as none.</summary>
+		/// <summary>
+		/// No budget number (null) is kept as none.
+		/// </summary>
 		[Column("SRCBUDGET")]
 		public IBudgetNumber SourceBudgetKey
 		{
@@ -72,14 +82,18 @@ namespace Welririx.CRM
 			return Result.Success;
 		}
 
-		/// <summary>A cost is saved with its total: the rate times the quantity.</summary>
+		/// <summary>
+		/// A cost is saved with its total: the rate times the quantity.
+		/// </summary>
 		public override Result Add()
 		{
 			TotalCost = Rate * (decimal)QuantityUsed;
 			return base.Add();
 		}
 
-		/// <summary>A cost is saved again with its total worked out afresh.</summary>
+		/// <summary>
+		/// A cost is saved again with its total worked out afresh.
+		/// </summary>
 		public override Result Update()
 		{
 			TotalCost = Rate * (decimal)QuantityUsed;
@@ -90,13 +104,17 @@ namespace Welririx.CRM
 	public interface IInspectionCostCollection : IComponentCollection
 	{
 		int ServiceRequest { get; set; }
-		/// <summary>The loaded cost of that key and its place; null and NoDataFound when none.</summary>
+		/// <summary>
+		/// The loaded cost of that key and its place; null and NoDataFound when none.
+		/// </summary>
 		Result FindByKey(int key, ref IComponent found, ref int index);
 		Result FindByKey(int key, out Component found, out int index);
 		Result FindByKey(int key, out Component found);
 	}
 
-	/// <summary>The costs of one kind spent on a request.</summary>
+	/// <summary>
+	/// The costs of one kind spent on a request.
+	/// </summary>
 	public abstract class InspectionCostCollection<T> : ServiceRequestRecords<T>, IInspectionCostCollection where T : InspectionCost, new()
 	{
 		public Result FindByKey(int key, ref IComponent found, ref int index)
@@ -129,15 +147,19 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>Labour: hours of an employee, or of a job class when no employee is named, at the
-	/// rate typed or else at the rate of its pay type, employee or job class.</summary>
+	/// <summary>
+	/// Labour: hours of an employee, or of a job class when no employee is named, at the
+	/// rate typed or else at the rate of its pay type, employee or job class.
+	/// </summary>
 	public interface ILaborInspectionCost : IInspectionCost
 	{
 		IEmployee Employee { get; }
 		IJobClassification JobClassification { get; }
 		IPayType PayType { get; }
 		double HoursWorked { get; set; }
-		/// <summary>The share of the hours worked that falls on one of the days charged.</summary>
+		/// <summary>
+		/// The share of the hours worked that falls on one of the days charged.
+		/// </summary>
 		Result CalculateHoursWorked(double hoursWorked, double days, double percentageHours, ref double hours);
 	}
 
@@ -175,8 +197,10 @@ namespace Welririx.CRM
 			return ResourceUsageUtils.CalculateUsagePercentage(hoursWorked, days, percentageHours, ref hours);
 		}
 
-		/// <summary>A cost with no rate typed is costed at the rate of its pay type, else of its
-		/// employee, else of its job class.</summary>
+		/// <summary>
+		/// A cost with no rate typed is costed at the rate of its pay type, else of its
+		/// employee, else of its job class.
+		/// </summary>
 		public override Result Add()
 		{
 			if (Rate == 0)
@@ -186,8 +210,10 @@ namespace Welririx.CRM
 			return base.Add();
 		}
 
-		/// <summary>The rate of the cost's pay type, else of its employee, else of its job class;
-		/// 0 when none of them has one.</summary>
+		/// <summary>
+		/// The rate of the cost's pay type, else of its employee, else of its job class;
+		/// 0 when none of them has one.
+		/// </summary>
 		decimal ReadRate()
 		{
 			decimal dRate = 0;
@@ -211,8 +237,10 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>A contractor's hours, at his own rate or, for a contracted service, at the rate of
-	/// a contract's line item.</summary>
+	/// <summary>
+	/// A contractor's hours, at his own rate or, for a contracted service, at the rate of
+	/// a contract's line item.
+	/// </summary>
 	public interface IContractorInspectionCost : IInspectionCost
 	{
 		IContactIdentity ContractorContact { get; }
@@ -263,8 +291,10 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>Equipment used by the hour: a unit, or only its type when no unit is named (unit
-	/// key 1), and its operator.</summary>
+	/// <summary>
+	/// Equipment used by the hour: a unit, or only its type when no unit is named (unit
+	/// key 1), and its operator.
+	/// </summary>
 	public interface IFleetEquipmentInspectionCost : IInspectionCost
 	{
 		IAssetBase EquipmentUnit { get; }
@@ -286,7 +316,9 @@ namespace Welririx.CRM
 		IEmployee Operator { get; }
 	}
 
-	/// <summary>A cost of a unit (asset key 1 when only its type is named) and its operator.</summary>
+	/// <summary>
+	/// A cost of a unit (asset key 1 when only its type is named) and its operator.
+	/// </summary>
 	public abstract class UnitInspectionCost : InspectionCost
 	{
 		readonly AssetBase m_Unit = new AssetBase();
@@ -373,8 +405,10 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>A part used on a request: from stock (its stock record and the issue that took it
-	/// out), or delivered straight to the job (its direct shipment receipt).</summary>
+	/// <summary>
+	/// A part used on a request: from stock (its stock record and the issue that took it
+	/// out), or delivered straight to the job (its direct shipment receipt).
+	/// </summary>
 	public interface IMaterialInspectionCost : IInspectionCost
 	{
 		IPartCatalog Part { get; }
@@ -382,8 +416,10 @@ namespace Welririx.CRM
 		IIssueTransaction TransactionNumber { get; }
 		IReceiptTransaction DirectShipmentTransaction { get; }
 		DateTime ChargeDateTime { get; set; }
-		/// <summary>The rate of a part costed against its issues: what the request's issues of
-		/// the stock cost.</summary>
+		/// <summary>
+		/// The rate of a part costed against its issues: what the request's issues of
+		/// the stock cost.
+		/// </summary>
 		Result SetRateForCheckIssues();
 	}
 
@@ -426,9 +462,11 @@ namespace Welririx.CRM
 			set { ChargeDateTimeStart = value; }
 		}
 
-		/// <summary>Each add is a new row: the window adds the one material component it holds. The
+		/// <summary>
+		/// Each add is a new row: the window adds the one material component it holds. The
 		/// cost is saved under the part whose number is set, whatever part the component held before;
-		/// a number that names no part (or none) is not costed.</summary>
+		/// a number that names no part (or none) is not costed.
+		/// </summary>
 		public override Result Add()
 		{
 			CostKey = 0;
@@ -497,8 +535,10 @@ namespace Welririx.CRM
 
 	public interface IMaterialInspectionCostCollection : IInspectionCostCollection
 	{
-		/// <summary>When set (above 0), Load finds only the costs of this stock record, direct
-		/// shipment or part.</summary>
+		/// <summary>
+		/// When set (above 0), Load finds only the costs of this stock record, direct
+		/// shipment or part.
+		/// </summary>
 		int StockInformation { get; set; }
 		int DirectShipmentTransaction { get; set; }
 		int Part { get; set; }
@@ -556,7 +596,9 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>The module's own result codes.</summary>
+	/// <summary>
+	/// The module's own result codes.
+	/// </summary>
 	public enum Errors : long
 	{
 		CRMGENERICERROR = 1229000

@@ -9,9 +9,11 @@ using Welririx.Core.Data.Paging;
 
 namespace Welririx.CRM
 {
-	/// <summary>The kind of a knowledge-base entry (KBTYPE). The screens name the kinds each in
+	/// <summary>
+	/// The kind of a knowledge-base entry (KBTYPE). The screens name the kinds each in
 	/// their own words: a document is a PDF, an HTML page a URL or web page, an image a file or
-	/// video, a text the article read in place.</summary>
+	/// video, a text the article read in place.
+	/// </summary>
 	public enum Type
 	{
 		None = 0,
@@ -27,8 +29,10 @@ namespace Welririx.CRM
 		TEXT = Text
 	}
 
-	/// <summary>How keywords are matched: the whole phrase (ALL, ExactMatch), every word (AND), any
-	/// word (OR, AnyMatch), or none of the words (NotContain).</summary>
+	/// <summary>
+	/// How keywords are matched: the whole phrase (ALL, ExactMatch), every word (AND), any
+	/// word (OR, AnyMatch), or none of the words (NotContain).
+	/// </summary>
 	public enum SearchOptions
 	{
 		ALL,
@@ -39,7 +43,9 @@ namespace Welririx.CRM
 		NotContain
 	}
 
-	/// <summary>The knowledge base's access rights that its tree checks (ACCESSRIGHT.ACCESSID).</summary>
+	/// <summary>
+	/// The knowledge base's access rights that its tree checks (ACCESSRIGHT.ACCESSID).
+	/// </summary>
 	public static class SecureResource
 	{
 		public const int CREATE_CATEGORY = 17201;
@@ -60,11 +66,15 @@ namespace Welririx.CRM
 		Result SearchByName(string keyword, ref DataSet rows);
 	}
 
-	/// <summary>A folder of the knowledge base; the root category has the key 1.</summary>
+	/// <summary>
+	/// A folder of the knowledge base; the root category has the key 1.
+	/// </summary>
 	[Table("KBCAT")]
 	public class KnowledgeBaseCategory : Category<KnowledgeBaseCategory, IKnowledgeBaseCategory>, IKnowledgeBaseCategory
 	{
-		/// <summary>The categories whose name holds the keyword: CATKEY, PARENT.</summary>
+		/// <summary>
+		/// The categories whose name holds the keyword: CATKEY, PARENT.
+		/// </summary>
 		public Result SearchByName(string keyword, ref DataSet rows)
 		{
 			return Search("SELECT CATKEY, PARENT FROM KBCAT WHERE CATEGORY LIKE @kw AND CATKEY <> 1", keyword, out rows);
@@ -98,8 +108,10 @@ namespace Welririx.CRM
 		Result SearchKnowledgeBase(string option, string keywords, ref DataTablePager rows);
 	}
 
-	/// <summary>An entry of the knowledge base: a document, HTML page or image at a location
-	/// (AttachedData), or a text, in a category; with how often and when it was last read.</summary>
+	/// <summary>
+	/// An entry of the knowledge base: a document, HTML page or image at a location
+	/// (AttachedData), or a text, in a category; with how often and when it was last read.
+	/// </summary>
 	[Table("KB")]
 	public class KnowledgeBase : Component, IKnowledgeBase
 	{
@@ -126,13 +138,17 @@ namespace Welririx.CRM
 		[Column("LASTVIEWED")]
 		public DateTime LastViewed { get; set; }
 
-		/// <summary>The description as it is shown: without script.</summary>
+		/// <summary>
+		/// The description as it is shown: without script.
+		/// </summary>
 		public string GetFilteredDescription()
 		{
 			return Filter(Description);
 		}
 
-		/// <summary>The text as it is shown: without script.</summary>
+		/// <summary>
+		/// The text as it is shown: without script.
+		/// </summary>
 		public string GetFilteredText()
 		{
 			return Filter(Text);
@@ -148,7 +164,9 @@ namespace Welririx.CRM
 			return Regex.Replace(sHtml, @"<script\b.*?</script\s*>", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 		}
 
-		/// <summary>Counts one more reading of the entry, now.</summary>
+		/// <summary>
+		/// Counts one more reading of the entry, now.
+		/// </summary>
 		public Result IncreaseViewCount()
 		{
 			ViewCount++;
@@ -156,7 +174,9 @@ namespace Welririx.CRM
 			return Update();
 		}
 
-		/// <summary>The kind of the entry of that key; None when there is none.</summary>
+		/// <summary>
+		/// The kind of the entry of that key; None when there is none.
+		/// </summary>
 		public Type GetKnowledgeBaseType(int key)
 		{
 			DBParameterCollection oParameters = new DBParameterCollection();
@@ -164,9 +184,11 @@ namespace Welririx.CRM
 			return (Type)Converter.CastToInt(Provider.Scalar("SELECT KBTYPE FROM KB WHERE KBKEY = @key", oParameters));
 		}
 
-		/// <summary>The entries whose description matches the keywords as the option says (ALL: the
+		/// <summary>
+		/// The entries whose description matches the keywords as the option says (ALL: the
 		/// phrase, AND: every word, OR: any word), with their category: KBKEY, KBDESC, KBTYPE,
-		/// CATEGORY, VIEWCOUNT. No rows come back when none matches.</summary>
+		/// CATEGORY, VIEWCOUNT. No rows come back when none matches.
+		/// </summary>
 		public Result SearchKnowledgeBase(string option, string keywords, ref DataTablePager rows)
 		{
 			rows = null;
@@ -224,8 +246,10 @@ namespace Welririx.CRM
 
 	public class KnowledgeBaseCollection : CategoryMemberCollection<KnowledgeBase>, IKnowledgeBaseCollection
 	{
-		/// <summary>Loads the entries of the category of that key; of the root (1) for a key of 1
-		/// or less, or for none ("Root").</summary>
+		/// <summary>
+		/// Loads the entries of the category of that key; of the root (1) for a key of 1
+		/// or less, or for none ("Root").
+		/// </summary>
 		public Result GetCategoryMembers(string category)
 		{
 			Category = Math.Max(Converter.CastToInt(category), 1);

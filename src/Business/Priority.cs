@@ -3,7 +3,9 @@ using Welririx.Core.Data;
 
 namespace Welririx.CRM
 {
-	/// <summary>How urgent a service request is, by code.</summary>
+	/// <summary>
+	/// How urgent a service request is, by code.
+	/// </summary>
 	public interface IPriority : IComponent
 	{
 		string Code { get; set; }

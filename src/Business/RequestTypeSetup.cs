@@ -9,9 +9,11 @@ using Welririx.Resources;
 
 namespace Welririx.CRM
 {
-	/// <summary>How an output (work order, case, inspection, one-off charge) is made from a request.
+	/// <summary>
+	/// How an output (work order, case, inspection, one-off charge) is made from a request.
 	/// Ask is the follow-up handler's name of Prompt, the one setting both read; it stands first
-	/// so that the setting's name is Prompt.</summary>
+	/// so that the setting's name is Prompt.
+	/// </summary>
 	public enum HowToCreateBusObj
 	{
 		Nothing = 0,
@@ -23,7 +25,9 @@ namespace Welririx.CRM
 		DoOverride = 6
 	}
 
-	/// <summary>When an output is made: on the request's first save, its inspection or its resolution.</summary>
+	/// <summary>
+	/// When an output is made: on the request's first save, its inspection or its resolution.
+	/// </summary>
 	public enum WhenToCreateBusObj
 	{
 		InitialSave = 0,
@@ -46,11 +50,15 @@ namespace Welririx.CRM
 		Result SearchByName(string keyword, out DataSet rows);
 	}
 
-	/// <summary>A folder of the request type tree; the root category has the key 1.</summary>
+	/// <summary>
+	/// A folder of the request type tree; the root category has the key 1.
+	/// </summary>
 	[Table("PROBCAT")]
 	public class RequestTypeCategory : Category<RequestTypeCategory, IRequestTypeCategory>, IRequestTypeCategory
 	{
-		/// <summary>False when another category has this name, whatever its case.</summary>
+		/// <summary>
+		/// False when another category has this name, whatever its case.
+		/// </summary>
 		public bool IsCategoryNameUnique()
 		{
 			// The name is compared trimmed and in upper case with every other category's
@@ -61,7 +69,9 @@ namespace Welririx.CRM
 			return nCount == 0;
 		}
 
-		/// <summary>The categories whose name holds the keyword: CATKEY, PARENT.</summary>
+		/// <summary>
+		/// The categories whose name holds the keyword: CATKEY, PARENT.
+		/// </summary>
 		public Result SearchByName(string keyword, out DataSet rows)
 		{
 			// The root category (key 1) is never found
@@ -104,7 +114,9 @@ namespace Welririx.CRM
 	{
 	}
 
-	/// <summary>The request-type parameters that every type not overriding them follows: one row, key 1.</summary>
+	/// <summary>
+	/// The request-type parameters that every type not overriding them follows: one row, key 1.
+	/// </summary>
 	public interface IServiceRequestTypeGlobalSetting : IComponent
 	{
 		bool CheckDuplicateRequest { get; set; }
@@ -143,7 +155,9 @@ namespace Welririx.CRM
 			set { m_Setup = value as Welririx.Core.Correspondence.CorrespondenceProcessSetup; }
 		}
 
-		/// <summary>Loads the one row of the global parameters (key 1).</summary>
+		/// <summary>
+		/// Loads the one row of the global parameters (key 1).
+		/// </summary>
 		public Result LoadGlobalSettingsInstance()
 		{
 			GlobalSettingKey = 1;
@@ -153,7 +167,9 @@ namespace Welririx.CRM
 	#endregion
 
 	#region detail pages
-	/// <summary>A page of extra fields shown for a request (its ClassName is the page's file).</summary>
+	/// <summary>
+	/// A page of extra fields shown for a request (its ClassName is the page's file).
+	/// </summary>
 	public interface IDetailPage : IComponent
 	{
 		int DetailPageKey { get; set; }
@@ -185,7 +201,9 @@ namespace Welririx.CRM
 		public DateTime ExpireDate { get; set; }
 		[Column("DISPORDER")]
 		public string DisplayOrder { get; set; }
-		/// <summary>The tab the page is shown on; null is kept as "".</summary>
+		/// <summary>
+		/// The tab the page is shown on; null is kept as "".
+		/// </summary>
 		[Column("TABPANE")]
 		public string TabPaneID
 		{
@@ -207,7 +225,9 @@ namespace Welririx.CRM
 
 	public class DetailPageCollection : ComponentCollection<DetailPage>, IDetailPageCollection
 	{
-		/// <summary>Sorts the pages in place by the comparison.</summary>
+		/// <summary>
+		/// Sorts the pages in place by the comparison.
+		/// </summary>
 		public void Sort(Comparison<IComponent> comparison)
 		{
 			List<DetailPage> oPages = (List<DetailPage>)Items;
@@ -218,7 +238,9 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>The link of a request type to one of its detail pages.</summary>
+	/// <summary>
+	/// The link of a request type to one of its detail pages.
+	/// </summary>
 	public interface IServiceRequestTypeDetailPage : IComponent
 	{
 		IServiceRequestType ServiceRequestType { get; set; }
@@ -255,7 +277,9 @@ namespace Welririx.CRM
 
 	public class ServiceRequestTypeDetailPageCollection : ComponentCollection<ServiceRequestTypeDetailPage>, IServiceRequestTypeDetailPageCollection
 	{
-		/// <summary>When set, Load finds the links of this request type.</summary>
+		/// <summary>
+		/// When set, Load finds the links of this request type.
+		/// </summary>
 		public int ServiceRequestType { get; set; }
 
 		public override Result Load()
@@ -264,7 +288,9 @@ namespace Welririx.CRM
 			return LoadWhere("ServiceRequestTypeDetailPage.ServiceRequestType", ServiceRequestType);
 		}
 
-		/// <summary>Adds the link to the collection (the collection's own Add of its item).</summary>
+		/// <summary>
+		/// Adds the link to the collection (the collection's own Add of its item).
+		/// </summary>
 		public Result Add(IServiceRequestTypeDetailPage link)
 		{
 			return base.Add((ServiceRequestTypeDetailPage)link);
@@ -273,7 +299,9 @@ namespace Welririx.CRM
 	#endregion
 
 	#region mailing list, impacts and severities
-	/// <summary>An employee who gets the e-mail notices of a request type.</summary>
+	/// <summary>
+	/// An employee who gets the e-mail notices of a request type.
+	/// </summary>
 	public interface IServiceRequestTypeMailingList : IComponent
 	{
 		int ServiceRequestTypeMailingListKey { get; set; }
@@ -304,7 +332,9 @@ namespace Welririx.CRM
 	{
 	}
 
-	/// <summary>A row that belongs to a request type (PROBKEY).</summary>
+	/// <summary>
+	/// A row that belongs to a request type (PROBKEY).
+	/// </summary>
 	public interface IRequestTypeRow
 	{
 		int RequestTypeKey { get; set; }
@@ -316,10 +346,14 @@ namespace Welririx.CRM
 		Result Save(int requestTypeKey);
 	}
 
-	/// <summary>The rows of one request type, saved with it.</summary>
+	/// <summary>
+	/// The rows of one request type, saved with it.
+	/// </summary>
 	public abstract class RequestTypeRows<T> : ComponentCollection<T>, IRequestTypeRows where T : Component, IRequestTypeRow, new()
 	{
-		/// <summary>When set, Load finds the rows of this request type.</summary>
+		/// <summary>
+		/// When set, Load finds the rows of this request type.
+		/// </summary>
 		public int RequestTypeKey { get; set; }
 
 		public override Result Load()
@@ -328,7 +362,9 @@ namespace Welririx.CRM
 			return LoadWhere(typeof(T).Name + ".RequestTypeKey", RequestTypeKey);
 		}
 
-		/// <summary>Saves every row as a row of the request type.</summary>
+		/// <summary>
+		/// Saves every row as a row of the request type.
+		/// </summary>
 		public Result Save(int requestTypeKey)
 		{
 			Result res = Result.Success;
@@ -353,7 +389,9 @@ namespace Welririx.CRM
 		string Code { get; set; }
 	}
 
-	/// <summary>A coded value a request of a type can have: its code and description.</summary>
+	/// <summary>
+	/// A coded value a request of a type can have: its code and description.
+	/// </summary>
 	public abstract class RequestTypeCode : Component, IRequestTypeRow
 	{
 		[Column("PROBKEY")]

@@ -13,8 +13,10 @@ using Welririx.ResourcesManager.Scheduling;
 
 namespace Welririx.CRM
 {
-	/// <summary>A service request recorded for a caller: what, where, who took it and who works on
-	/// it, its dates and due dates, and its calls.</summary>
+	/// <summary>
+	/// A service request recorded for a caller: what, where, who took it and who works on
+	/// it, its dates and due dates, and its calls.
+	/// </summary>
 	public interface IServiceRequest : IComponent
 	{
 		int ServiceRequestNumber { get; set; }
@@ -54,17 +56,25 @@ namespace Welririx.CRM
 		bool HasOOC { get; set; }
 		bool HasWO { get; set; }
 		bool HasIncompleteWork { get; set; }
-		/// <summary>"Y" while the request is out with the mobile inspectors.</summary>
+		/// <summary>
+		/// "Y" while the request is out with the mobile inspectors.
+		/// </summary>
 		string IsMobile { get; set; }
 		bool IsAssigned { get; set; }
 		DateTime DueDateTime { get; set; }
 		IServiceRequest LinkedServiceRequest { get; }
-		/// <summary>The calls received about the request, loaded when first read.</summary>
+		/// <summary>
+		/// The calls received about the request, loaded when first read.
+		/// </summary>
 		ICustomerCallCollection CustomerCalls { get; }
-		/// <summary>The request's inspection log, loaded when first read.</summary>
+		/// <summary>
+		/// The request's inspection log, loaded when first read.
+		/// </summary>
 		IServiceRequestLogCollection Logs { get; }
-		/// <summary>Links each request of the list to the request linkTo (1 unlinks them); a
-		/// link that cannot be made is told in message.</summary>
+		/// <summary>
+		/// Links each request of the list to the request linkTo (1 unlinks them); a
+		/// link that cannot be made is told in message.
+		/// </summary>
 		Result LinkServiceRequest(System.Collections.IEnumerable requestNumbers, int linkTo, ref string message);
 		Result SetServiceRequestNotMobile();
 		bool HasResourceUsage();
@@ -85,16 +95,24 @@ namespace Welririx.CRM
 		bool CheckFleetSchedule(DateTime start, DateTime end);
 		bool CheckPlantEquipSchedule(DateTime start, DateTime end);
 		bool CheckVehicleSchedule(DateTime start, DateTime end);
-		/// <summary>The scheduled end of the inspection: the end of the request's schedule.</summary>
+		/// <summary>
+		/// The scheduled end of the inspection: the end of the request's schedule.
+		/// </summary>
 		DateTime ScheduledInspCompDateTime { get; }
 		Result AssignInspector(System.Collections.IEnumerable requestNumbers, string inspector, DateTime scheduledOn);
 		Result ChangeResponsibility(System.Collections.IEnumerable requestNumbers, string responsibility);
 		Result ChangePriority(System.Collections.IEnumerable requestNumbers, string priority);
-		/// <summary>The attachments linked to the request, loaded when first read.</summary>
+		/// <summary>
+		/// The attachments linked to the request, loaded when first read.
+		/// </summary>
 		IServiceRequestAttachmentsCollection LinkedAttachments { get; }
-		/// <summary>Saves the request and adds to items the outputs its type makes now.</summary>
+		/// <summary>
+		/// Saves the request and adds to items the outputs its type makes now.
+		/// </summary>
 		Result Update(ref List<AssociatedItems> items);
-		/// <summary>The costs of each kind spent on the request, loaded when first read.</summary>
+		/// <summary>
+		/// The costs of each kind spent on the request, loaded when first read.
+		/// </summary>
 		ILaborInspectionCostCollection LaborInspectionCosts { get; }
 		IContractorInspectionCostCollection ContractorInspectionCosts { get; }
 		IFleetEquipmentInspectionCostCollection FleetEquipmentInspectionCosts { get; }
@@ -103,9 +121,11 @@ namespace Welririx.CRM
 		IToolInspectionCostCollection ToolInspectionCosts { get; }
 		IExtraItemInspectionCostCollection ExtraItemInspectionCosts { get; }
 		IMaterialInspectionCostCollection MaterialInspectionCosts { get; }
-		/// <summary>One row a cost of the request, every kind: gcSummarySROrdinal (the kind's
+		/// <summary>
+		/// One row a cost of the request, every kind: gcSummarySROrdinal (the kind's
 		/// letter and the cost key, "L42"), gcSummaryType, gcSummaryResource, gcSummaryQuantity,
-		/// gcSummaryRate, gcSummaryChargeFrom, gcSummaryChargeTo, gcSummaryCost.</summary>
+		/// gcSummaryRate, gcSummaryChargeFrom, gcSummaryChargeTo, gcSummaryCost.
+		/// </summary>
 		Result SummarizeServiceRequestCosts(out System.Data.DataSet costs, string costingMethod);
 	}
 
@@ -253,8 +273,10 @@ namespace Welririx.CRM
 			get { return Records(ref m_Logs); }
 		}
 
-		/// <summary>The request's own rows of one kind that the field holds: at the first read, a
-		/// new collection of them.</summary>
+		/// <summary>
+		/// The request's own rows of one kind that the field holds: at the first read, a
+		/// new collection of them.
+		/// </summary>
 		T Records<T>(ref T oField) where T : Component, IServiceRequestRecords, new()
 		{
 			if (oField == null)
@@ -265,9 +287,11 @@ namespace Welririx.CRM
 			return oField;
 		}
 
-		/// <summary>Readies a collection of the request's own rows for the signed-in user; it is
+		/// <summary>
+		/// Readies a collection of the request's own rows for the signed-in user; it is
 		/// loaded only when the request has been saved (a number above 1). A failure to load is
-		/// added to result.</summary>
+		/// added to result.
+		/// </summary>
 		T LoadRecords<T>(T records, ref Result result) where T : Component, IServiceRequestRecords
 		{
 			records.CurrentUser = CurrentUser;
@@ -283,8 +307,10 @@ namespace Welririx.CRM
 			return records;
 		}
 
-		/// <summary>Links each request of the list to the request linkTo (1 unlinks them). A request
-		/// to link to that does not exist, or a request linked to itself, is told in message.</summary>
+		/// <summary>
+		/// Links each request of the list to the request linkTo (1 unlinks them). A request
+		/// to link to that does not exist, or a request linked to itself, is told in message.
+		/// </summary>
 		public Result LinkServiceRequest(System.Collections.IEnumerable requestNumbers, int linkTo, ref string message)
 		{
 			ServiceRequest oTarget = new ServiceRequest();
@@ -319,8 +345,10 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>Checks a request in from the mobile inspectors: it is no longer mobile. A request
-		/// known only by its number is read first.</summary>
+		/// <summary>
+		/// Checks a request in from the mobile inspectors: it is no longer mobile. A request
+		/// known only by its number is read first.
+		/// </summary>
 		public Result SetServiceRequestNotMobile()
 		{
 			Result res = Result.Success;
@@ -336,8 +364,10 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>True when resources (labour, equipment, materials …) are recorded against the
-		/// request.</summary>
+		/// <summary>
+		/// True when resources (labour, equipment, materials …) are recorded against the
+		/// request.
+		/// </summary>
 		public bool HasResourceUsage()
 		{
 			DataSet oCosts;
@@ -345,8 +375,10 @@ namespace Welririx.CRM
 			return res.IsSuccess && oCosts.Tables[0].Rows.Count > 0;
 		}
 
-		/// <summary>Empties the request's columns and gives it new sub-components and no calls or
-		/// log entries; the request type keeps its AutoLoad setting.</summary>
+		/// <summary>
+		/// Empties the request's columns and gives it new sub-components and no calls or
+		/// log entries; the request type keeps its AutoLoad setting.
+		/// </summary>
 		public override Result Clear()
 		{
 			Result res = base.Clear();
@@ -361,21 +393,27 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>Deletes the request with the rows of its own that other tables keep: its calls,
-		/// log entries, inspections, attachment and incident links, costs and bookings.</summary>
+		/// <summary>
+		/// Deletes the request with the rows of its own that other tables keep: its calls,
+		/// log entries, inspections, attachment and incident links, costs and bookings.
+		/// </summary>
 		public override Result Delete()
 		{
 			return DeleteWithRows("SERVNO", ServiceRequestNumber, new string[] { "CUSTCALL", "SRLOG", "SRINSP", "SRATTACH", "INCSERVREQ", "LABORCOST",
 				"CONTRACTORCOST", "FLEETCOST", "PLANTCOST", "VEHICLECOST", "TOOLCOST", "EXTRAITEMCOST", "MATERIALCOST", "EMPSCHED", "FEQSCHED", "PEQSCHED", "VEHSCHED" });
 		}
 
-		/// <summary>Drops the agency's detail page values; the stand-in keeps none.</summary>
+		/// <summary>
+		/// Drops the agency's detail page values; the stand-in keeps none.
+		/// </summary>
 		public Result ClearAgencyChildren()
 		{
 			return Result.Success;
 		}
 
-		/// <summary>Copies what a new request repeats of another: what, where, who and its texts.</summary>
+		/// <summary>
+		/// Copies what a new request repeats of another: what, where, who and its texts.
+		/// </summary>
 		public Result DuplicateFrom(IServiceRequest source)
 		{
 			ServiceRequest oFrom = (ServiceRequest)source;
@@ -390,7 +428,9 @@ namespace Welririx.CRM
 			return Result.Success;
 		}
 
-		/// <summary>The request's primary call; NoDataFound when it has none.</summary>
+		/// <summary>
+		/// The request's primary call; NoDataFound when it has none.
+		/// </summary>
 		public Result GetPrimaryCall(ref ICustomerCall call)
 		{
 			CustomerCallCollection oCalls = new CustomerCallCollection();
@@ -413,7 +453,9 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>The detail pages of the request's type.</summary>
+		/// <summary>
+		/// The detail pages of the request's type.
+		/// </summary>
 		public Result GetAllDetailPageRecords(ref IDetailPageCollection pages)
 		{
 			DetailPageCollection oPages = new DetailPageCollection();
@@ -441,15 +483,19 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>False when the type needs a location and the request has no address, asset,
-		/// parcel, property or map point.</summary>
+		/// <summary>
+		/// False when the type needs a location and the request has no address, asset,
+		/// parcel, property or map point.
+		/// </summary>
 		public bool LocationValidForRequestType()
 		{
 			return !RequestType.IsAddressRequired || Address.AddressKey > 1 || Asset.AssetKey > 1 || Parcel.ParcelKey > 1
 				|| PropertyKey.PropertyKey > 1 || XCoordinate != 0 || YCoordinate != 0 || !string.IsNullOrEmpty(Location);
 		}
 
-		/// <summary>Works out the due dates from the request's start and its type's targets.</summary>
+		/// <summary>
+		/// Works out the due dates from the request's start and its type's targets.
+		/// </summary>
 		public Result CalculateDueDates()
 		{
 			Result res = Result.Success;
@@ -481,25 +527,33 @@ namespace Welririx.CRM
 			return Result.Success;
 		}
 
-		/// <summary>The line that tells when the request is due to be scheduled.</summary>
+		/// <summary>
+		/// The line that tells when the request is due to be scheduled.
+		/// </summary>
 		public string CreateScheduleMessage()
 		{
 			return DueMessage("Schedule", ScheduledDueDateTime);
 		}
 
-		/// <summary>The line that tells when the request's inspection is due to be complete.</summary>
+		/// <summary>
+		/// The line that tells when the request's inspection is due to be complete.
+		/// </summary>
 		public string CreateInspectMessage()
 		{
 			return DueMessage("Inspect", InspCompDueDateTime);
 		}
 
-		/// <summary>The line that tells when the request is due to be resolved.</summary>
+		/// <summary>
+		/// The line that tells when the request is due to be resolved.
+		/// </summary>
 		public string CreateResolveMessage()
 		{
 			return DueMessage("Resolve", ResolutionDueDateTime);
 		}
 
-		/// <summary>"What by" the due date and time, or "no target" when there is none.</summary>
+		/// <summary>
+		/// "What by" the due date and time, or "no target" when there is none.
+		/// </summary>
 		static string DueMessage(string sWhat, DateTime dtDue)
 		{
 			if (dtDue == DateTime.MinValue)
@@ -509,10 +563,12 @@ namespace Welririx.CRM
 			return sWhat + " by " + dtDue.ToString("yyyy-MM-dd HH:mm");
 		}
 
-		/// <summary>Saves the request (a new one when its number is 0, not mobile) and its call, in
+		/// <summary>
+		/// Saves the request (a new one when its number is 0, not mobile) and its call, in
 		/// one transaction. An account typed in by its number is saved as that account; an unknown
 		/// number saves nothing (1053000, the invalid account). A new request's save adds to items
-		/// the outputs its type makes at the first save.</summary>
+		/// the outputs its type makes at the first save.
+		/// </summary>
 		public Result SaveSubmittedRequestAndCustCall(ICustomerCall call, ref List<AssociatedItems> items)
 		{
 			// The account number typed on the request page is turned into its account's key
@@ -570,7 +626,9 @@ namespace Welririx.CRM
 			return rslt;
 		}
 
-		/// <summary>Sets the scheduled start of each request and saves it.</summary>
+		/// <summary>
+		/// Sets the scheduled start of each request and saves it.
+		/// </summary>
 		public Result ChangeScheduleStartDateTime(System.Collections.IEnumerable requestNumbers, DateTime start)
 		{
 			return ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
@@ -580,41 +638,53 @@ namespace Welririx.CRM
 			});
 		}
 
-		/// <summary>The GIS data miners fill request fields from the map; there is no map here.</summary>
+		/// <summary>
+		/// The GIS data miners fill request fields from the map; there is no map here.
+		/// </summary>
 		public Result ProcessesDataMiners(string name, string kind)
 		{
 			return Result.Success;
 		}
 
-		/// <summary>True when this request has an employee booked outside the given times (EMPSCHED).</summary>
+		/// <summary>
+		/// True when this request has an employee booked outside the given times (EMPSCHED).
+		/// </summary>
 		public bool CheckEmpSchedule(DateTime start, DateTime end)
 		{
 			return CheckSchedule("EMPSCHED", start, end);
 		}
 
-		/// <summary>True when this request has a fleet equipment unit booked outside the given times
-		/// (FEQSCHED).</summary>
+		/// <summary>
+		/// True when this request has a fleet equipment unit booked outside the given times
+		/// (FEQSCHED).
+		/// </summary>
 		public bool CheckFleetSchedule(DateTime start, DateTime end)
 		{
 			return CheckSchedule("FEQSCHED", start, end);
 		}
 
-		/// <summary>True when this request has a plant equipment unit booked outside the given times
-		/// (PEQSCHED).</summary>
+		/// <summary>
+		/// True when this request has a plant equipment unit booked outside the given times
+		/// (PEQSCHED).
+		/// </summary>
 		public bool CheckPlantEquipSchedule(DateTime start, DateTime end)
 		{
 			return CheckSchedule("PEQSCHED", start, end);
 		}
 
-		/// <summary>True when this request has a vehicle booked outside the given times (VEHSCHED).</summary>
+		/// <summary>
+		/// True when this request has a vehicle booked outside the given times (VEHSCHED).
+		/// </summary>
 		public bool CheckVehicleSchedule(DateTime start, DateTime end)
 		{
 			return CheckSchedule("VEHSCHED", start, end);
 		}
 
-		/// <summary>Counts the stored bookings of the table for this request that fall outside the
+		/// <summary>
+		/// Counts the stored bookings of the table for this request that fall outside the
 		/// times: one starting before the start or ending after the end, as the viewer removes
-		/// them when the schedule changes.</summary>
+		/// them when the schedule changes.
+		/// </summary>
 		bool CheckSchedule(string sTable, DateTime dtStart, DateTime dtEnd)
 		{
 			DBParameterCollection oParameters = new DBParameterCollection();
@@ -628,15 +698,19 @@ namespace Welririx.CRM
 		}
 
 		#region dispatch: the changes the dispatch and to-do lists make to the ticked requests
-		/// <summary>The scheduled end of the inspection: the end of the request's schedule.</summary>
+		/// <summary>
+		/// The scheduled end of the inspection: the end of the request's schedule.
+		/// </summary>
 		public DateTime ScheduledInspCompDateTime
 		{
 			get { return ScheduledDueDateTime; }
 		}
 
-		/// <summary>Hands each request to the inspector for the date (DateTime.MinValue: none); an
+		/// <summary>
+		/// Hands each request to the inspector for the date (DateTime.MinValue: none); an
 		/// empty inspector unassigns it. The earlier inspector's bookings for the request give way
-		/// to a booking of the new inspector on that date.</summary>
+		/// to a booking of the new inspector on that date.
+		/// </summary>
 		public Result AssignInspector(System.Collections.IEnumerable requestNumbers, string inspector, DateTime scheduledOn)
 		{
 			return ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
@@ -671,7 +745,9 @@ namespace Welririx.CRM
 			});
 		}
 
-		/// <summary>Gives each request to the responsibility of that code.</summary>
+		/// <summary>
+		/// Gives each request to the responsibility of that code.
+		/// </summary>
 		public Result ChangeResponsibility(System.Collections.IEnumerable requestNumbers, string responsibility)
 		{
 			return ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
@@ -681,7 +757,9 @@ namespace Welririx.CRM
 			});
 		}
 
-		/// <summary>Gives each request the priority of that code.</summary>
+		/// <summary>
+		/// Gives each request the priority of that code.
+		/// </summary>
 		public Result ChangePriority(System.Collections.IEnumerable requestNumbers, string priority)
 		{
 			return ChangeEach(requestNumbers, delegate(ServiceRequest oRequest)
@@ -691,7 +769,9 @@ namespace Welririx.CRM
 			});
 		}
 
-		/// <summary>Loads each request of the list, changes it and saves it, all in one transaction.</summary>
+		/// <summary>
+		/// Loads each request of the list, changes it and saves it, all in one transaction.
+		/// </summary>
 		Result ChangeEach(System.Collections.IEnumerable requestNumbers, Func<ServiceRequest, Result> change)
 		{
 			Result res = BeginTransaction("ChangeServiceRequests");
@@ -728,9 +808,11 @@ namespace Welririx.CRM
 			get { return Records(ref m_Attachments); }
 		}
 
-		/// <summary>Saves the request, resolved once it has a resolution code (now, when it has no
+		/// <summary>
+		/// Saves the request, resolved once it has a resolution code (now, when it has no
 		/// resolved time), and adds to items the outputs its type allows and makes at the point
-		/// reached by this save: its inspection or its resolution.</summary>
+		/// reached by this save: its inspection or its resolution.
+		/// </summary>
 		public Result Update(ref List<AssociatedItems> items)
 		{
 			if (!IsResolved && Resolution.Code.Trim() != "")
@@ -753,10 +835,12 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>Adds to items the outputs the type makes at the point a save reached (its first
+		/// <summary>
+		/// Adds to items the outputs the type makes at the point a save reached (its first
 		/// save, its inspection or its resolution). An automatic output is made by its licensed
 		/// module and listed with that module's answer; one on prompt is listed unmade, to be asked
-		/// about, and meets its licence when the user chooses to create it.</summary>
+		/// about, and meets its licence when the user chooses to create it.
+		/// </summary>
 		void AddOutputs(List<AssociatedItems> items, bool bInitialSave, bool bInspected, bool bResolved)
 		{
 			IServiceRequestType oType = RequestType;
@@ -797,9 +881,11 @@ namespace Welririx.CRM
 			}
 		}
 
-		/// <summary>Whether the type makes the output at the point this save reached: it is allowed,
+		/// <summary>
+		/// Whether the type makes the output at the point this save reached: it is allowed,
 		/// made on prompt (Prompt, which the follow-up handler names Ask) or automatically (Auto),
-		/// and set for the first save, the inspection or the resolution that was just recorded.</summary>
+		/// and set for the first save, the inspection or the resolution that was just recorded.
+		/// </summary>
 		static bool Makes(bool bAllowed, HowToCreateBusObj how, WhenToCreateBusObj when, bool bInitialSave, bool bInspected, bool bResolved)
 		{
 			bool bMade = false;
@@ -811,9 +897,11 @@ namespace Welririx.CRM
 			return bAllowed && bMade;
 		}
 
-		/// <summary>An automatic output is made by its module, which needs its licence: refused,
+		/// <summary>
+		/// An automatic output is made by its module, which needs its licence: refused,
 		/// the output is not made and the result says why. No result when the licence is held, or
-		/// for an output on prompt, which is left as the type's setting for the user to be asked.</summary>
+		/// for an output on prompt, which is left as the type's setting for the user to be asked.
+		/// </summary>
 		Result Refusal(HowToCreateBusObj how, string sLicence, string sWhat)
 		{
 			Result res = null;
@@ -867,9 +955,11 @@ namespace Welririx.CRM
 			get { return Records(ref m_MaterialCosts); }
 		}
 
-		/// <summary>The request's costs of every kind, read afresh. A labour cost with no employee is
+		/// <summary>
+		/// The request's costs of every kind, read afresh. A labour cost with no employee is
 		/// a job class's, a contractor's cost with a contract a contracted service's, a unit cost
-		/// with no unit (key 1 or less) its type's. The costing method does not change the rows.</summary>
+		/// with no unit (key 1 or less) its type's. The costing method does not change the rows.
+		/// </summary>
 		public Result SummarizeServiceRequestCosts(out DataSet costs, string costingMethod)
 		{
 			costs = new DataSet();
@@ -935,8 +1025,10 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>The row of a unit's cost: the unit's ID under sType, or with no unit (key 1 or
-		/// less) the type's code under sType + " Type".</summary>
+		/// <summary>
+		/// The row of a unit's cost: the unit's ID under sType, or with no unit (key 1 or
+		/// less) the type's code under sType + " Type".
+		/// </summary>
 		static void AddUnitCostRow(DataTable oRows, string sKind, string sType, string sTypeCode, UnitInspectionCost oCost)
 		{
 			if (oCost.EquipmentUnit.AssetKey > 1)
@@ -949,7 +1041,9 @@ namespace Welririx.CRM
 			}
 		}
 
-		/// <summary>Adds the cost's row; a charge time not set is left empty.</summary>
+		/// <summary>
+		/// Adds the cost's row; a charge time not set is left empty.
+		/// </summary>
 		static void AddCostRow(DataTable oRows, string sKind, string sType, string sResource, InspectionCost oCost)
 		{
 			object oChargeFrom = DBNull.Value;
@@ -967,7 +1061,9 @@ namespace Welririx.CRM
 		#endregion
 	}
 
-	/// <summary>The outputs made for a saved request and the results of making them.</summary>
+	/// <summary>
+	/// The outputs made for a saved request and the results of making them.
+	/// </summary>
 	public class AssociatedItems
 	{
 		public IServiceRequest oServiceRequest;
@@ -984,7 +1080,9 @@ namespace Welririx.CRM
 	public interface IServiceRequestCollection : IComponentCollection
 	{
 		IServiceRequest this[int index] { get; }
-		/// <summary>Adds the requests a component list holds.</summary>
+		/// <summary>
+		/// Adds the requests a component list holds.
+		/// </summary>
 		Result Add(ComponentList list);
 		int RequestType { get; set; }
 		Result GetPossibleDuplicateServiceRequests(out Result searchResult, IGISMapApplication map, IServiceRequest request);
@@ -992,18 +1090,24 @@ namespace Welririx.CRM
 
 	public class ServiceRequestCollection : ComponentCollection<ServiceRequest>, IServiceRequestCollection
 	{
-		/// <summary>When set, Load finds the requests of this request type.</summary>
+		/// <summary>
+		/// When set, Load finds the requests of this request type.
+		/// </summary>
 		public int RequestType { get; set; }
 
-		/// <summary>Loads the requests of the request type (every request when it is 0).</summary>
+		/// <summary>
+		/// Loads the requests of the request type (every request when it is 0).
+		/// </summary>
 		public override Result Load()
 		{
 			return LoadWhere("ServiceRequest.RequestType", RequestType);
 		}
 
-		/// <summary>The unresolved requests at the same address (of the same type when the settings
+		/// <summary>
+		/// The unresolved requests at the same address (of the same type when the settings
 		/// ask for it, made in the last minutes when they give a number). A search by radius needs
-		/// the map, which is not there: searchResult says so when a radius is set.</summary>
+		/// the map, which is not there: searchResult says so when a radius is set.
+		/// </summary>
 		public Result GetPossibleDuplicateServiceRequests(out Result searchResult, IGISMapApplication map, IServiceRequest request)
 		{
 			ServiceRequestTypeGlobalSetting oGlobal = new ServiceRequestTypeGlobalSetting();
@@ -1055,7 +1159,9 @@ namespace Welririx.CRM
 			get { return this[index]; }
 		}
 
-		/// <summary>Adds the requests a component list holds; its other components are passed over.</summary>
+		/// <summary>
+		/// Adds the requests a component list holds; its other components are passed over.
+		/// </summary>
 		public Result Add(ComponentList list)
 		{
 			Result res = Result.Success;
@@ -1071,7 +1177,9 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>A resolution code of a request (RESOLUTION).</summary>
+	/// <summary>
+	/// A resolution code of a request (RESOLUTION).
+	/// </summary>
 	public interface IResolution : IComponent
 	{
 		string Code { get; set; }
@@ -1084,7 +1192,9 @@ namespace Welririx.CRM
 		public string Code { get; set; }
 	}
 
-	/// <summary>The project a request's work is charged to (PROJECT).</summary>
+	/// <summary>
+	/// The project a request's work is charged to (PROJECT).
+	/// </summary>
 	public interface IProject : IComponent
 	{
 		string Code { get; set; }
@@ -1097,7 +1207,9 @@ namespace Welririx.CRM
 		public string Code { get; set; }
 	}
 
-	/// <summary>The link of an incident to a service request raised for it.</summary>
+	/// <summary>
+	/// The link of an incident to a service request raised for it.
+	/// </summary>
 	public interface IIncidentServiceRequest : IComponent
 	{
 		IServiceRequest ServiceRequest { get; }
@@ -1125,7 +1237,9 @@ namespace Welririx.CRM
 			get { return SubComponent.Unloaded(ref m_Incident); }
 		}
 
-		/// <summary>True when the request is already linked to the incident.</summary>
+		/// <summary>
+		/// True when the request is already linked to the incident.
+		/// </summary>
 		public bool LinkExists(int incidentKey, int serviceRequestNumber)
 		{
 			DBOperativeCollection oLink = new DBOperativeCollection();

@@ -5,12 +5,16 @@ using Welririx.Core.Data;
 
 namespace Welririx.CRM
 {
-	/// <summary>A document attached to a request (SRATTACH): the link of the request to the attachment.</summary>
+	/// <summary>
+	/// A document attached to a request (SRATTACH): the link of the request to the attachment.
+	/// </summary>
 	public interface IServiceRequestAttachments : IComponent
 	{
 		IServiceRequest ServiceRequest { get; set; }
 		IAttachment Attachment { get; }
-		/// <summary>Links the same attachment (not the same request).</summary>
+		/// <summary>
+		/// Links the same attachment (not the same request).
+		/// </summary>
 		Result CopyFrom(IServiceRequestAttachments source);
 	}
 
@@ -36,7 +40,9 @@ namespace Welririx.CRM
 
 	public interface IServiceRequestAttachmentsCollection : IServiceRequestRecords
 	{
-		/// <summary>Holds the links another collection holds now.</summary>
+		/// <summary>
+		/// Holds the links another collection holds now.
+		/// </summary>
 		Result CopyFrom(IServiceRequestAttachmentsCollection source);
 	}
 
@@ -52,7 +58,9 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>The result codes of the inspection log's checks.</summary>
+	/// <summary>
+	/// The result codes of the inspection log's checks.
+	/// </summary>
 	public enum LogDataNumbers
 	{
 		USER_ERROR = 1054001

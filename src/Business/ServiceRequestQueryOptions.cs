@@ -4,7 +4,9 @@ using Welririx.Core.Data;
 
 namespace Welririx.CRM
 {
-	/// <summary>Whether a status must hold, must not hold, or either.</summary>
+	/// <summary>
+	/// Whether a status must hold, must not hold, or either.
+	/// </summary>
 	public enum YesNoBoth
 	{
 		Both = 0,
@@ -12,8 +14,10 @@ namespace Welririx.CRM
 		No = 2
 	}
 
-	/// <summary>A saved status filter of the request search, by name: assigned, scheduled,
-	/// started, completed, resolved and overdue, each Yes, No or Both.</summary>
+	/// <summary>
+	/// A saved status filter of the request search, by name: assigned, scheduled,
+	/// started, completed, resolved and overdue, each Yes, No or Both.
+	/// </summary>
 	public interface IServiceRequestQueryOptions : IComponent
 	{
 		int ServiceRequestOptionsKey { get; set; }

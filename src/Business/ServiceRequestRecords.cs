@@ -6,11 +6,15 @@ using Welririx.Resources;
 
 namespace Welririx.CRM
 {
-	/// <summary>A kind of inspection log entry (SRLOGTYPE).</summary>
+	/// <summary>
+	/// A kind of inspection log entry (SRLOGTYPE).
+	/// </summary>
 	public interface IServiceRequestLogType : IComponent
 	{
 		string Code { get; set; }
-		/// <summary>The field's name as a message shows it.</summary>
+		/// <summary>
+		/// The field's name as a message shows it.
+		/// </summary>
 		string PrettyName { get; }
 	}
 
@@ -27,8 +31,10 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>An entry of a request's inspection log: its type, who made it, the times it covers
-	/// and the comments.</summary>
+	/// <summary>
+	/// An entry of a request's inspection log: its type, who made it, the times it covers
+	/// and the comments.
+	/// </summary>
 	public interface IServiceRequestLog : IComponent
 	{
 		int CustomerLogKey { get; set; }
@@ -40,7 +46,9 @@ namespace Welririx.CRM
 		string Comments { get; set; }
 		Result Clear();
 		Result ClearAgencyChildren();
-		/// <summary>Copies the entry's type, author, times and comments (not its request).</summary>
+		/// <summary>
+		/// Copies the entry's type, author, times and comments (not its request).
+		/// </summary>
 		Result CopyFrom(IServiceRequestLog source);
 	}
 
@@ -77,7 +85,9 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>Drops the agency's own fields of the entry; the stand-in keeps none.</summary>
+		/// <summary>
+		/// Drops the agency's own fields of the entry; the stand-in keeps none.
+		/// </summary>
 		public Result ClearAgencyChildren()
 		{
 			return Result.Success;
@@ -97,7 +107,9 @@ namespace Welririx.CRM
 
 	public interface IServiceRequestLogCollection : IServiceRequestRecords
 	{
-		/// <summary>Copies the entries of another collection as new entries.</summary>
+		/// <summary>
+		/// Copies the entries of another collection as new entries.
+		/// </summary>
 		Result CopyFrom(IServiceRequestLogCollection source);
 	}
 
@@ -108,7 +120,9 @@ namespace Welririx.CRM
 			return CopyRecords(source, CopyEntry);
 		}
 
-		/// <summary>A new entry holding what the entry holds, its key and request number too.</summary>
+		/// <summary>
+		/// A new entry holding what the entry holds, its key and request number too.
+		/// </summary>
 		ServiceRequestLog CopyEntry(ServiceRequestLog oLog)
 		{
 			ServiceRequestLog oCopy = new ServiceRequestLog();
@@ -120,7 +134,9 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>An earlier inspection of a request, kept when it was sent back for re-inspection.</summary>
+	/// <summary>
+	/// An earlier inspection of a request, kept when it was sent back for re-inspection.
+	/// </summary>
 	public interface IServiceRequestInspection : IComponent
 	{
 		IServiceRequest ServiceRequest { get; }
@@ -170,8 +186,10 @@ namespace Welririx.CRM
 	{
 	}
 
-	/// <summary>A record kept for a request (a call, a log entry, an earlier inspection, a cost, an
-	/// attachment link): its request is stored as the request's number.</summary>
+	/// <summary>
+	/// A record kept for a request (a call, a log entry, an earlier inspection, a cost, an
+	/// attachment link): its request is stored as the request's number.
+	/// </summary>
 	public abstract class ServiceRequestRecord : Component
 	{
 		ServiceRequest m_Request;
@@ -185,16 +203,22 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>The records of one kind kept for a request, loaded by its number.</summary>
+	/// <summary>
+	/// The records of one kind kept for a request, loaded by its number.
+	/// </summary>
 	public interface IServiceRequestRecords : IComponentCollection
 	{
 		int ServiceRequest { get; set; }
 	}
 
-	/// <summary>The records of one kind kept for a request: its calls, log, inspections, links.</summary>
+	/// <summary>
+	/// The records of one kind kept for a request: its calls, log, inspections, links.
+	/// </summary>
 	public abstract class ServiceRequestRecords<T> : ComponentCollection<T>, IServiceRequestRecords where T : Component, new()
 	{
-		/// <summary>When set, Load finds the records of this request.</summary>
+		/// <summary>
+		/// When set, Load finds the records of this request.
+		/// </summary>
 		public int ServiceRequest { get; set; }
 
 		public override Result Load()
@@ -202,8 +226,10 @@ namespace Welririx.CRM
 			return LoadWhere(typeof(T).Name + ".ServiceRequest", ServiceRequest);
 		}
 
-		/// <summary>Holds, in place of its own records, what the copy makes of each record of
-		/// another collection of the kind.</summary>
+		/// <summary>
+		/// Holds, in place of its own records, what the copy makes of each record of
+		/// another collection of the kind.
+		/// </summary>
 		protected Result CopyRecords(IServiceRequestRecords source, Converter<T, T> copy)
 		{
 			Clear();

@@ -11,8 +11,10 @@ using Welririx.Resources;
 
 namespace Welririx.CRM
 {
-	/// <summary>A kind of service request: its code and description, its category, when it is in
-	/// force, the instructions a call taker follows, the outputs it makes, and its detail pages.</summary>
+	/// <summary>
+	/// A kind of service request: its code and description, its category, when it is in
+	/// force, the instructions a call taker follows, the outputs it makes, and its detail pages.
+	/// </summary>
 	public interface IServiceRequestType : IServiceRequestTypeBase
 	{
 		string IntakeInstructions { get; set; }
@@ -43,7 +45,9 @@ namespace Welririx.CRM
 		int AssetInspType { get; set; }
 		ILineItemSetup OOCType { get; }
 		bool IsAccountRequired { get; set; }
-		/// <summary>True when the request shows its asset's usage history.</summary>
+		/// <summary>
+		/// True when the request shows its asset's usage history.
+		/// </summary>
 		bool ShowUsageDetails { get; set; }
 		string DetailPage { get; set; }
 		IPriority Priority { get; set; }
@@ -60,7 +64,9 @@ namespace Welririx.CRM
 		Result CalculateInspStartDueDate(DateTime start, out DateTime due);
 		Result CalculateInspCompDueDate(DateTime start, out DateTime due);
 		Result CalculateResolveDueDate(DateTime start, out DateTime due);
-		/// <summary>The links to the type's detail pages, queued until a new type is added.</summary>
+		/// <summary>
+		/// The links to the type's detail pages, queued until a new type is added.
+		/// </summary>
 		IServiceRequestTypeDetailPageCollection ServiceRequestType { get; }
 		bool ProcessCollectionsRecursively { get; set; }
 		User UserInfo { get; }
@@ -69,8 +75,10 @@ namespace Welririx.CRM
 		Result SearchByType(string keyword, out DataSet rows);
 	}
 
-	/// <summary>A component that carries a priority, a responsibility and a project: a request,
-	/// and its type, which gives them to the requests taken of it.</summary>
+	/// <summary>
+	/// A component that carries a priority, a responsibility and a project: a request,
+	/// and its type, which gives them to the requests taken of it.
+	/// </summary>
 	public abstract class AssignedComponent : Component
 	{
 		Priority m_Priority;
@@ -98,8 +106,10 @@ namespace Welririx.CRM
 			set { m_Project = value as Project; }
 		}
 
-		/// <summary>Deletes the component with the rows of its own that the tables keep under its
-		/// key (their column sKeyColumn).</summary>
+		/// <summary>
+		/// Deletes the component with the rows of its own that the tables keep under its
+		/// key (their column sKeyColumn).
+		/// </summary>
 		protected Result DeleteWithRows(string sKeyColumn, object oKey, string[] arrTables)
 		{
 			DBParameterCollection oParameters = new DBParameterCollection();
@@ -120,10 +130,14 @@ namespace Welririx.CRM
 		}
 	}
 
-	/// <summary>The sub-components a business component holds, made when first asked for.</summary>
+	/// <summary>
+	/// The sub-components a business component holds, made when first asked for.
+	/// </summary>
 	internal static class SubComponent
 	{
-		/// <summary>The sub-component the field holds; a new, empty one when it holds none yet.</summary>
+		/// <summary>
+		/// The sub-component the field holds; a new, empty one when it holds none yet.
+		/// </summary>
 		public static T Of<T>(ref T oField) where T : class, new()
 		{
 			if (oField == null)
@@ -133,8 +147,10 @@ namespace Welririx.CRM
 			return oField;
 		}
 
-		/// <summary>The sub-component the field holds; a new one, not loaded with its holder, when
-		/// it holds none yet (it is stored as its key).</summary>
+		/// <summary>
+		/// The sub-component the field holds; a new one, not loaded with its holder, when
+		/// it holds none yet (it is stored as its key).
+		/// </summary>
 		public static T Unloaded<T>(ref T oField) where T : Component, new()
 		{
 			if (oField == null)
@@ -200,13 +216,17 @@ namespace Welririx.CRM
 		public bool AutoResolveAfterConfirmation { get; set; }
 
 
-		/// <summary>Requests of the type are resolved as they are taken.</summary>
+		/// <summary>
+		/// Requests of the type are resolved as they are taken.
+		/// </summary>
 		public bool IsAutoResolve()
 		{
 			return AutoResolve;
 		}
 
-		/// <summary>Requests of the type are resolved as they are taken, once the call taker confirms.</summary>
+		/// <summary>
+		/// Requests of the type are resolved as they are taken, once the call taker confirms.
+		/// </summary>
 		public bool IsAutoResolveAfterConfirmation()
 		{
 			return AutoResolveAfterConfirmation;
@@ -302,25 +322,33 @@ namespace Welririx.CRM
 
 		public bool ProcessCollectionsRecursively { get; set; }
 
-		/// <summary>The employees e-mailed about requests of the type, saved with it.</summary>
+		/// <summary>
+		/// The employees e-mailed about requests of the type, saved with it.
+		/// </summary>
 		public IServiceRequestTypeMailingListCollection MailingList
 		{
 			get { return Rows(ref m_MailingList); }
 		}
 
-		/// <summary>The impacts a request of the type can have, saved with it.</summary>
+		/// <summary>
+		/// The impacts a request of the type can have, saved with it.
+		/// </summary>
 		public IServiceRequestImpactCollection Impacts
 		{
 			get { return Rows(ref m_Impacts); }
 		}
 
-		/// <summary>The severities a request of the type can have, saved with it.</summary>
+		/// <summary>
+		/// The severities a request of the type can have, saved with it.
+		/// </summary>
 		public IServiceRequestSeverityCollection Severities
 		{
 			get { return Rows(ref m_Severities); }
 		}
 
-		/// <summary>The rows of this type, loaded when first asked for or when the type's key changed.</summary>
+		/// <summary>
+		/// The rows of this type, loaded when first asked for or when the type's key changed.
+		/// </summary>
 		T Rows<T>(ref T oRows) where T : Component, IRequestTypeRows, new()
 		{
 			if (oRows == null || oRows.RequestTypeKey != RequestTypeKey)
@@ -337,7 +365,9 @@ namespace Welririx.CRM
 			return oRows;
 		}
 
-		/// <summary>Saves the rows of the type that were asked for.</summary>
+		/// <summary>
+		/// Saves the rows of the type that were asked for.
+		/// </summary>
 		Result SaveRows()
 		{
 			Result res = Result.Success;
@@ -357,7 +387,9 @@ namespace Welririx.CRM
 			get { return CurrentUser; }
 		}
 
-		/// <summary>In force today: effective (or no date) and not expired.</summary>
+		/// <summary>
+		/// In force today: effective (or no date) and not expired.
+		/// </summary>
 		public bool IsEffective
 		{
 			get
@@ -386,8 +418,10 @@ namespace Welririx.CRM
 			return Due(start, ResolveByDays, ResolveByHours, out due);
 		}
 
-		/// <summary>The start plus a target of days and hours; no target gives no date. Days the
-		/// type is not valid on (weekdays or weekends) are not counted.</summary>
+		/// <summary>
+		/// The start plus a target of days and hours; no target gives no date. Days the
+		/// type is not valid on (weekdays or weekends) are not counted.
+		/// </summary>
 		Result Due(DateTime start, int days, int hours, out DateTime due)
 		{
 			due = DateTime.MinValue;
@@ -416,7 +450,9 @@ namespace Welririx.CRM
 			return Result.Success;
 		}
 
-		/// <summary>Adds the type, and with ProcessCollectionsRecursively the detail page links queued on it.</summary>
+		/// <summary>
+		/// Adds the type, and with ProcessCollectionsRecursively the detail page links queued on it.
+		/// </summary>
 		public override Result Add()
 		{
 			if (ProcessCollectionsRecursively)
@@ -456,8 +492,10 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>Deletes the type with the rows of its own that other tables keep: its detail
-		/// page links, mailing list, impacts and severities.</summary>
+		/// <summary>
+		/// Deletes the type with the rows of its own that other tables keep: its detail
+		/// page links, mailing list, impacts and severities.
+		/// </summary>
 		public override Result Delete()
 		{
 			return DeleteWithRows("PROBKEY", RequestTypeKey, new string[] { "PROBDETAILPAGE", "PROBMAIL", "PROBIMPACT", "PROBSEVERITY" });
@@ -477,20 +515,26 @@ namespace Welririx.CRM
 			return res;
 		}
 
-		/// <summary>The types whose description holds the keyword: PROBCODE, CATEGORY.</summary>
+		/// <summary>
+		/// The types whose description holds the keyword: PROBCODE, CATEGORY.
+		/// </summary>
 		public Result SearchByDescription(string keyword, out DataSet rows)
 		{
 			return Search("SELECT PROBCODE, CATEGORY FROM PROBLEM WHERE PROBDESC LIKE @kw", keyword, out rows);
 		}
 
-		/// <summary>The types whose code holds the keyword: PROBCODE, CATEGORY.</summary>
+		/// <summary>
+		/// The types whose code holds the keyword: PROBCODE, CATEGORY.
+		/// </summary>
 		public Result SearchByType(string keyword, out DataSet rows)
 		{
 			return Search("SELECT PROBCODE, CATEGORY FROM PROBLEM WHERE PROBCODE LIKE @kw", keyword, out rows);
 		}
 	}
 
-	/// <summary>The module's access rights that its screens check (ACCESSRIGHT.ACCESSID).</summary>
+	/// <summary>
+	/// The module's access rights that its screens check (ACCESSRIGHT.ACCESSID).
+	/// </summary>
 	public static class Constants
 	{
 		public enum AccessTokens
