@@ -236,7 +236,7 @@ namespace Welririx.UI.Web.Controls
 			string[] parts = argument.Split('|');
 			if (parts[0] == "zoom")
 			{
-				GridColumn oColumn = FindColById(parts[2]);
+				GridColumn oColumn = State.Columns[parts[2]];
 				ArrayList keys = new ArrayList();
 				for (int i = 0; i < State.Data.Rows.Count; i++)
 				{
