@@ -16,9 +16,9 @@
 				Map no. <Welririx:EditBox id="ebMapNo" runat="server" Bind="ServiceRequest.MapNumber" />
 			</Welririx:GroupBox>
 			<Welririx:GroupBox id="GroupBox2" runat="server" GroupingText="Call">
-				Call date <Welririx:EditBox id="ebCallDate" runat="server" Bind="CustomerCall.CallDateTime" ReadOnly="true" />
+				Call date <Welririx:EditBox id="ebCallDate" runat="server" LabelText="Call date" Bind="CustomerCall.CallDateTime" ReadOnly="true" />
 				Taken by <Welririx:EditBox id="ebTakenBy" runat="server" Bind="CustomerCall.TakenBy.EmployeeID" ReadOnly="true" />
-				Incident date <Welririx:EditBox id="ebIncidentDate" runat="server" Bind="ServiceRequest.IncidentDateTime" />
+				Incident date <Welririx:EditBox id="ebIncidentDate" runat="server" LabelText="Incident date" Bind="ServiceRequest.IncidentDateTime" />
 				Caller comments <Welririx:HTMLComments id="HTMLComments1" runat="server" Rows="3" Bind="CustomerCall.Comments" />
 				Request comments <Welririx:HTMLComments id="htmReqComments" runat="server" Rows="3" Bind="ServiceRequest.Comments" />
 			</Welririx:GroupBox>

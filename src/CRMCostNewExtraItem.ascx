@@ -2,10 +2,10 @@
 <%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
 <Welririx:GroupBox id="groupCostExtraItem1" runat="server" GroupingText="Extra item">
 	Extra item <Welririx:EditBox id="editBoxExtraItem" runat="server" Bind="ExtraItemInspectionCost.ExtraItem.Code" />
-	Quantity <Welririx:EditBox id="editBoxQuantityUsed" runat="server" Bind="ExtraItemInspectionCost.QuantityUsed" />
+	Quantity <Welririx:EditBox id="editBoxQuantityUsed" runat="server" LabelText="Quantity" Bind="ExtraItemInspectionCost.QuantityUsed" />
 	Pay type <Welririx:EditBox id="editboxPayType" runat="server" Bind="persist.PayType.Code" />
 	Comments <Welririx:EditBox id="editBoxComments" runat="server" Bind="ExtraItemInspectionCost.Comments" />
-	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />
+	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" LabelText="Charge from" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" LabelText="Charge to" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" LabelText="Work from (time)" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" LabelText="Work to (time)" Bind="persist2.ChargeDateTimeEnd" /> Rate (empty: the item's) <Welririx:EditBox id="ebRate" runat="server" LabelText="Rate" Bind="persist.Rate" />
 	<Welririx:Label id="lblSourceBudgetNum" runat="server" Text="Source budget" /> <Welririx:UserControlContainer id="uccSourceBudgetNum" runat="server" />
 	<Welririx:Label id="lblDestBudgetNum" runat="server" Text="Destination budget" /> <Welririx:UserControlContainer id="uccDestBudgetNum" runat="server" />
 	<%-- The window's Add button adds the cost. --%>

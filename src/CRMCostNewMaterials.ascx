@@ -2,11 +2,11 @@
 <%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
 <Welririx:GroupBox id="groupCostMaterials1" runat="server" GroupingText="Materials">
 	Part <Welririx:EditBox id="ebPartNumber" runat="server" Bind="MaterialsInspectionCost.Part.PartNumber" />
-	Quantity <Welririx:EditBox id="ebBQuantityUsed" runat="server" Bind="MaterialsInspectionCost.QuantityUsed" />
+	Quantity <Welririx:EditBox id="ebBQuantityUsed" runat="server" LabelText="Quantity" Bind="MaterialsInspectionCost.QuantityUsed" />
 	Pay type <Welririx:EditBox id="editboxPayType" runat="server" Bind="persist.PayType.Code" />
 	Comments <Welririx:EditBox id="editBoxComments" runat="server" Bind="MaterialsInspectionCost.Comments" />
-	Charged on <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" />
-	Rate (empty: the part's bill cost) <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />
+	Charged on <Welririx:EditBox id="editboxChargeFrom" runat="server" LabelText="Charged on" Bind="persist.ChargeDateTimeStart" />
+	Rate (empty: the part's bill cost) <Welririx:EditBox id="ebRate" runat="server" LabelText="Rate" Bind="persist.Rate" />
 	<Welririx:Label id="Label1" runat="server" Text="Costed without checks against stock." />
 	<Welririx:Label id="lblSourceBudgetNum" runat="server" Text="Source budget" /> <Welririx:UserControlContainer id="uccSourceBudgetNum" runat="server" />
 	<Welririx:Label id="lblDestBudgetNum" runat="server" Text="Destination budget" /> <Welririx:UserControlContainer id="uccDestBudgetNum" runat="server" />

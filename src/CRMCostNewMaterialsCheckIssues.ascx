@@ -6,14 +6,14 @@
 	Location <Welririx:EditBox id="ebLocationName" runat="server" Bind="IssueTransaction.StockInformation.StockLocation.LocationName" />
 	Part <Welririx:EditBox id="ebPartNumber" runat="server" Bind="IssueTransaction.Part.PartNumber" Rule="OnLoadPartInfo" AutoPostBack="true" />
 	<Welririx:EditBox id="ebPartDescription" runat="server" ReadOnly="true" />
-	Quantity <Welririx:EditBox id="ebQuantity" runat="server" Bind="IssueTransaction.Quantity" />
+	Quantity <Welririx:EditBox id="ebQuantity" runat="server" LabelText="Quantity" Bind="IssueTransaction.Quantity" />
 	Unit <Welririx:EditBox id="ebUnitOfIssue" runat="server" ReadOnly="true" />
 	Unit cost (direct delivery) <Welririx:EditBox id="ebUnitCost" runat="server" LabelText="Unit cost (direct delivery)" Bind="IssueTransaction.UnitCost" Enabled="false" />
 	Direct shipment <Welririx:EditBox id="ebDirectShip" runat="server" LabelText="Direct shipment" Bind="IssueTransaction.ReceiptTransactionNumber.TransactionNumber" Enabled="false" />
 	Reserve <Welririx:EditBox id="ebResTransNumber" runat="server" />
 	Comments <Welririx:EditBox id="editBoxComments" runat="server" Bind="MaterialsInspectionCost.Comments" />
-	Charged on <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" />
-	Rate <Welririx:EditBox id="ebRate" runat="server" Bind="persist.Rate" />
+	Charged on <Welririx:EditBox id="editboxChargeFrom" runat="server" LabelText="Charged on" Bind="persist.ChargeDateTimeStart" />
+	Rate <Welririx:EditBox id="ebRate" runat="server" LabelText="Rate" Bind="persist.Rate" />
 	<Welririx:EditBox id="ebSourceBudgetNo" runat="server" Visible="false" /> <Welririx:EditBox id="ebDestBudgetNo" runat="server" Visible="false" />
 	<Welririx:Label id="lblSourceBudgetNum" runat="server" Text="Source budget" /> <Welririx:UserControlContainer id="uccSourceBudgetNum" runat="server" />
 	<Welririx:Label id="lblDestBudgetNum" runat="server" Text="Destination budget" /> <Welririx:UserControlContainer id="uccDestBudgetNum" runat="server" />
@@ -21,7 +21,7 @@
 	<Welririx:Button id="buttonAddSelected" runat="server" Text="Add" Visible="false" /> <Welririx:Label id="textButtonAddSelected" runat="server" Visible="false" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="gbAdditionalInfo" runat="server" GroupingText="Transaction">
-	Issued by <Welririx:EditBox id="ebEmployee" runat="server" Bind="IssueTransaction.TransactionBy.EmployeeID" /> Received by <Welririx:EditBox id="ebRecEmployee" runat="server" /> Date <Welririx:EditBox id="ebDate" runat="server" Bind="IssueTransaction.TransactionDateTime" /> Where <Welririx:EditBox id="ebTransactionLocation" runat="server" Bind="IssueTransaction.TransactionLocation" />
+	Issued by <Welririx:EditBox id="ebEmployee" runat="server" Bind="IssueTransaction.TransactionBy.EmployeeID" /> Received by <Welririx:EditBox id="ebRecEmployee" runat="server" /> Date <Welririx:EditBox id="ebDate" runat="server" LabelText="Date" Bind="IssueTransaction.TransactionDateTime" /> Where <Welririx:EditBox id="ebTransactionLocation" runat="server" Bind="IssueTransaction.TransactionLocation" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="groupCostMaterials2" runat="server" GroupingText="Costs of this kind">
 	<Welririx:Grid id="gridMaterialsUsage" runat="server" KeyColumn="gcCostKey" DeleteRule="DeleteMaterialUsageCheckIssues">

@@ -15,7 +15,7 @@
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox2" runat="server" GroupingText="Charge">
 	Hours each <Welririx:EditBox id="ebUsage" runat="server" LabelText="Hours each" DataType="Number" /> Pay type <Welririx:EditBox id="editboxPayType" runat="server" Bind="persist.PayType.Code" />
-	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" Bind="persist2.ChargeDateTimeEnd" />
+	Charge from <Welririx:EditBox id="editboxChargeFrom" runat="server" LabelText="Charge from" Bind="persist.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxChargeTo" runat="server" LabelText="Charge to" Bind="persist.ChargeDateTimeEnd" /> Work from (time) <Welririx:EditBox id="editboxWorkFrom" runat="server" LabelText="Work from (time)" Bind="persist2.ChargeDateTimeStart" /> to <Welririx:EditBox id="editboxWorkTo" runat="server" LabelText="Work to (time)" Bind="persist2.ChargeDateTimeEnd" />
 	<%-- The window's Add and Add all buttons add the ticked or all resources. --%>
 	<Welririx:Button id="ButtonAddSelected" runat="server" Text="Add selected" Visible="false" /> <Welririx:Button id="ButtonAddAll" runat="server" Text="Add all" Visible="false" />
 	<%-- The unit id boxes the window reads after it charges a unit: here the units come from the rows. --%>

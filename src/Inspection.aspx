@@ -16,8 +16,8 @@
 				</Columns>
 			</Welririx:Grid>
 			<Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Inspection">
-				<Welririx:Label id="Label1" runat="server" Text="Started" /> <Welririx:EditBox id="ebStartDate" runat="server" Bind="ServiceRequest.StartDateTime" />
-				<Welririx:Label id="Label2" runat="server" Text="Completed" /> <Welririx:EditBox id="ebCompDate" runat="server" Bind="ServiceRequest.InspectedDateTime" />
+				<Welririx:Label id="Label1" runat="server" Text="Started" /> <Welririx:EditBox id="ebStartDate" runat="server" LabelText="Started" Bind="ServiceRequest.StartDateTime" />
+				<Welririx:Label id="Label2" runat="server" Text="Completed" /> <Welririx:EditBox id="ebCompDate" runat="server" LabelText="Completed" Bind="ServiceRequest.InspectedDateTime" />
 				Inspector <Welririx:EditBox id="ebInspector" runat="server" Bind="ServiceRequest.Inspector.EmployeeID" />
 				<Welririx:CheckBox id="cbIsSubmitSRReInsp" runat="server" Text="Send back for re-inspection" Rule="OnToggleSubmitSRReInsp" AutoPostBack="true" />
 				responsibility <Welririx:EditBox id="ebResp" runat="server" Bind="ServiceRequest.Responsibility.Code" Enabled="false" />

@@ -12,8 +12,8 @@
 				Log type <Welririx:EditBox id="ebLogType" runat="server" LabelText="Log type" Bind="ServiceRequestLog.LogType.Code" Required="true" />
 				<Welririx:Button id="button3" runat="server" Text="..." Rule="OnGenericPopupSelected" />
 				By <Welririx:EditBox id="ebLogBy" runat="server" Bind="ServiceRequestLog.LogBy.EmployeeID" />
-				From <Welririx:EditBox id="ebLogStartDate" runat="server" Bind="ServiceRequestLog.FromDateTime" />
-				to <Welririx:EditBox id="ebLogToDate" runat="server" Bind="ServiceRequestLog.ToDateTime" />
+				From <Welririx:EditBox id="ebLogStartDate" runat="server" LabelText="From" Bind="ServiceRequestLog.FromDateTime" />
+				to <Welririx:EditBox id="ebLogToDate" runat="server" LabelText="To" Bind="ServiceRequestLog.ToDateTime" />
 				<Welririx:Label id="lbComments" runat="server" Text="Comments" />
 				<Welririx:HTMLComments id="HTMLComments1" runat="server" Rows="4" Bind="ServiceRequestLog.Comments" />
 			</Welririx:GroupBox>

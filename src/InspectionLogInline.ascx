@@ -3,8 +3,8 @@
 <Welririx:GroupBox id="gbAddInspectionLog" runat="server" GroupingText="Add a log entry">
 	Log type <Welririx:EditBox id="ebLogType" runat="server" LabelText="Log type" Bind="ServiceRequestLog.LogType.Code" Rule="OnChangeCreateLogMode" AutoPostBack="true" />
 	By <Welririx:EditBox id="ebLogBy" runat="server" Bind="ServiceRequestLog.LogBy.EmployeeID" />
-	From <Welririx:EditBox id="ebLogStartDate" runat="server" Bind="ServiceRequestLog.FromDateTime" />
-	to <Welririx:EditBox id="ebLogToDate" runat="server" Bind="ServiceRequestLog.ToDateTime" />
+	From <Welririx:EditBox id="ebLogStartDate" runat="server" LabelText="From" Bind="ServiceRequestLog.FromDateTime" />
+	to <Welririx:EditBox id="ebLogToDate" runat="server" LabelText="To" Bind="ServiceRequestLog.ToDateTime" />
 	<Welririx:Label id="lbComments" runat="server" Text="Comments" />
 	<Welririx:HTMLComments id="hcLogComments" runat="server" Rows="3" Bind="ServiceRequestLog.Comments" />
 	<Welririx:Button id="btnAddAnotherLog" runat="server" Text="Add the entry" Rule="OnAddAnotherLog" />

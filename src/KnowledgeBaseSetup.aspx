@@ -22,8 +22,8 @@
 				</div>
 				<Welririx:HTMLComments id="htmText" runat="server" Bind="KnowledgeBase.Text" />
 				<div>
-					Viewed <Welririx:EditBox id="EditBox3" runat="server" Bind="KnowledgeBase.ViewCount" Enabled="false" /> times,
-					last on <Welririx:EditBox id="ebLastViewed" runat="server" Bind="KnowledgeBase.LastViewed" Enabled="false" />
+					Viewed <Welririx:EditBox id="EditBox3" runat="server" LabelText="Viewed" Bind="KnowledgeBase.ViewCount" Enabled="false" /> times,
+					last on <Welririx:EditBox id="ebLastViewed" runat="server" LabelText="Viewed last on" Bind="KnowledgeBase.LastViewed" Enabled="false" />
 				</div>
 			</Welririx:GroupBox>
 			<Welririx:Button id="button1" runat="server" Text="Save" Rule="OnSaveKnowledgeBase" />

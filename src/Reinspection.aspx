@@ -9,9 +9,9 @@
 				<Welririx:Button runat="server" Text="Cancel" Rule="CloseView" />
 			</Welririx:NavigationBar>
 			<Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="The inspection kept">
-				Request <Welririx:EditBox id="EditBox1" runat="server" Bind="ServiceRequest.ServiceRequestNumber" ReadOnly="true" />
-				Started <Welririx:EditBox id="EditBox3" runat="server" Bind="ServiceRequestInspection.StartDateTime" ReadOnly="true" />
-				Completed <Welririx:EditBox id="EditBox4" runat="server" Bind="ServiceRequestInspection.CompleteDateTime" ReadOnly="true" />
+				Request <Welririx:EditBox id="EditBox1" runat="server" LabelText="Request" Bind="ServiceRequest.ServiceRequestNumber" ReadOnly="true" />
+				Started <Welririx:EditBox id="EditBox3" runat="server" LabelText="Started" Bind="ServiceRequestInspection.StartDateTime" ReadOnly="true" />
+				Completed <Welririx:EditBox id="EditBox4" runat="server" LabelText="Completed" Bind="ServiceRequestInspection.CompleteDateTime" ReadOnly="true" />
 				Inspector <Welririx:EditBox id="EditBox5" runat="server" Bind="ServiceRequestInspection.Inspector.EmployeeID" ReadOnly="true" />
 				Responsibility <Welririx:EditBox id="EditBox6" runat="server" Bind="ServiceRequestInspection.Responsibility.Code" ReadOnly="true" />
 				Request type for the re-inspection <Welririx:EditBox id="ebRequestTypeforReinsp" runat="server" Bind="ServiceRequest.RequestType.RequestType" Rule="OpenReqTypeLookupWin" AutoPostBack="true" />

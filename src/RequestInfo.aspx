@@ -15,7 +15,7 @@
 				<Property:AddressControl id="addrRequest" runat="server" />
 				Parcel <Welririx:EditBox id="ebParcelID" runat="server" Bind="ServiceRequest.Parcel.ParcelID" />
 				Location <Welririx:EditBox id="ebLocation" runat="server" Bind="ServiceRequest.Location" />
-				X <Welririx:EditBox id="ebGPSX" runat="server" Bind="ServiceRequest.XCoordinate" /> Y <Welririx:EditBox id="ebGPSY" runat="server" Bind="ServiceRequest.YCoordinate" />
+				X <Welririx:EditBox id="ebGPSX" runat="server" LabelText="X" Bind="ServiceRequest.XCoordinate" /> Y <Welririx:EditBox id="ebGPSY" runat="server" LabelText="Y" Bind="ServiceRequest.YCoordinate" />
 				<Welririx:CheckBox id="cdLocationSet" runat="server" Text="Location set on the map" Enabled="false" />
 				<Welririx:MapDrawer id="MapDrawer1" runat="server" />
 				<Welririx:UserControlContainer id="uccAssetControl" runat="server" />

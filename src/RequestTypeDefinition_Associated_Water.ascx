@@ -6,8 +6,8 @@
 	Responsibility <Welririx:EditBox id="ebResponsibility" runat="server" Bind="ServiceRequestType.Responsibility.Code" />
 	Standard resolution <Welririx:EditBox id="ebStandardResolution" runat="server" Bind="ServiceRequestType.StandardResolutionCode.Code" />
 	Project <Welririx:EditBox id="ebProject" runat="server" Bind="ServiceRequestType.Project.Code" />
-	Effective <Welririx:EditBox id="ebEffectiveDate" runat="server" Bind="ServiceRequestType.EffectiveDate" />
-	Expires <Welririx:EditBox id="ebExpireDate" runat="server" Bind="ServiceRequestType.ExpireDate" />
+	Effective <Welririx:EditBox id="ebEffectiveDate" runat="server" LabelText="Effective" Bind="ServiceRequestType.EffectiveDate" />
+	Expires <Welririx:EditBox id="ebExpireDate" runat="server" LabelText="Expires" Bind="ServiceRequestType.ExpireDate" />
 	Detail page <Welririx:EditBox id="ebDetailPage" runat="server" Bind="ServiceRequestType.DetailPage" ReadOnly="true" />
 	Other <Welririx:EditBox id="EditBox1" runat="server" />
 </Welririx:GroupBox>
@@ -25,18 +25,18 @@
 	<Welririx:CheckBox id="cbOverrideGlobalSetting" runat="server" Text="Override the global parameters" Bind="ServiceRequestType.OverrideGlobalSetting" Rule="OnOverrideGlobalSettingChanged" AutoPostBack="true" />
 	<Welririx:CheckBox id="cbCheckForDuplicateRequest" runat="server" Text="Check for duplicate requests" Bind="ServiceRequestType.CheckDuplicateRequest" Rule="OnOverrideGlobalSettingChanged" AutoPostBack="true" />
 	<Welririx:CheckBox id="cbSameRequestType" runat="server" Text="Same request type" Bind="ServiceRequestType.SameRequestType" />
-	Radius <Welririx:EditBox id="ebSearchRadius" runat="server" Bind="ServiceRequestType.SearchRadius" />
-	Created in the last (min) <Welririx:EditBox id="ebCreatedInTheLastMin" runat="server" Bind="ServiceRequestType.CreatedInLastXMin" />
+	Radius <Welririx:EditBox id="ebSearchRadius" runat="server" LabelText="Radius" Bind="ServiceRequestType.SearchRadius" />
+	Created in the last (min) <Welririx:EditBox id="ebCreatedInTheLastMin" runat="server" LabelText="Created in the last (min)" Bind="ServiceRequestType.CreatedInLastXMin" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox4" runat="server" GroupingText="Inspection">
 	Inspector type <Welririx:EditBox id="ebInspectorType" runat="server" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox5" runat="server" GroupingText="Targets">
 	<asp:Label id="Label27" runat="server" Text="Days" /> <asp:Label id="Label28" runat="server" Text="Hours" />
-	Schedule by <Welririx:EditBox id="ebScheduleByDays" runat="server" Bind="ServiceRequestType.ScheduleByDays" /><Welririx:EditBox id="ebScheduleByHours" runat="server" Bind="ServiceRequestType.ScheduleByHours" />
-	Start by <Welririx:EditBox id="ebStartByDays" runat="server" Bind="ServiceRequestType.StartByDays" /><Welririx:EditBox id="ebStartByHours" runat="server" Bind="ServiceRequestType.StartByHours" />
-	Complete by <Welririx:EditBox id="ebCompleteByDays" runat="server" Bind="ServiceRequestType.CompleteByDays" /><Welririx:EditBox id="ebCompleteByHours" runat="server" Bind="ServiceRequestType.CompleteByHours" />
-	Resolve by <Welririx:EditBox id="ebResolveByDays" runat="server" Bind="ServiceRequestType.ResolveByDays" /><Welririx:EditBox id="ebResolveByHours" runat="server" Bind="ServiceRequestType.ResolveByHours" />
+	Schedule by <Welririx:EditBox id="ebScheduleByDays" runat="server" LabelText="Schedule by (days)" Bind="ServiceRequestType.ScheduleByDays" /><Welririx:EditBox id="ebScheduleByHours" runat="server" LabelText="Schedule by (hours)" Bind="ServiceRequestType.ScheduleByHours" />
+	Start by <Welririx:EditBox id="ebStartByDays" runat="server" LabelText="Start by (days)" Bind="ServiceRequestType.StartByDays" /><Welririx:EditBox id="ebStartByHours" runat="server" LabelText="Start by (hours)" Bind="ServiceRequestType.StartByHours" />
+	Complete by <Welririx:EditBox id="ebCompleteByDays" runat="server" LabelText="Complete by (days)" Bind="ServiceRequestType.CompleteByDays" /><Welririx:EditBox id="ebCompleteByHours" runat="server" LabelText="Complete by (hours)" Bind="ServiceRequestType.CompleteByHours" />
+	Resolve by <Welririx:EditBox id="ebResolveByDays" runat="server" LabelText="Resolve by (days)" Bind="ServiceRequestType.ResolveByDays" /><Welririx:EditBox id="ebResolveByHours" runat="server" LabelText="Resolve by (hours)" Bind="ServiceRequestType.ResolveByHours" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox6" runat="server" GroupingText="Valid on">
 	<Welririx:CheckBox id="cbWeekdays" runat="server" Text="Weekdays" Bind="ServiceRequestType.ValidOnWeekday" />

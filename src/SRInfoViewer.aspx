@@ -24,8 +24,8 @@
 				<Welririx:Button id="btnClose" runat="server" Text="Close" Rule="CloseInfoViewer" />
 			</Welririx:NavigationBar>
 			<Welririx:GroupBox id="gbMain" runat="server" GroupingText="Service request">
-				Number <Welririx:EditBox id="ebServiceRequest" runat="server" Bind="ServiceRequest.ServiceRequestNumber" ReadOnly="true" />
-				Date <Welririx:EditBox id="ebRequestDate" runat="server" Bind="ServiceRequest.InitiatedDateTime" ReadOnly="true" />
+				Number <Welririx:EditBox id="ebServiceRequest" runat="server" LabelText="Number" Bind="ServiceRequest.ServiceRequestNumber" ReadOnly="true" />
+				Date <Welririx:EditBox id="ebRequestDate" runat="server" LabelText="Date" Bind="ServiceRequest.InitiatedDateTime" ReadOnly="true" />
 				Type <Welririx:EditBox id="ebRequestType" runat="server" Bind="ServiceRequest.RequestType.RequestType" Rule="OnRequestTypeChange" AutoPostBack="true" />
 				<Welririx:Button id="Button1" runat="server" Text="..." Rule="OpenReqTypeLookupWin" />
 				<Welririx:EditBox id="ebRequestTypeDescription" runat="server" Bind="ServiceRequest.RequestType.RequestDescription" ReadOnly="true" />

@@ -11,7 +11,7 @@
 	<Welririx:UserControlContainer id="uccAssetControl" runat="server" />
 </Welririx:GroupBox>
 <Welririx:GroupBox id="GroupBox2" runat="server" GroupingText="Request">
-	Calls <Welririx:EditBox id="ebNumberOfCalls" runat="server" Bind="ServiceRequest.NumberOfCallsReceived" ReadOnly="true" />
+	Calls <Welririx:EditBox id="ebNumberOfCalls" runat="server" LabelText="Calls" Bind="ServiceRequest.NumberOfCallsReceived" ReadOnly="true" />
 	Taken by <Welririx:EditBox id="ebTakenBy" runat="server" Bind="ServiceRequest.TakenBy.EmployeeID" ReadOnly="true" /> <Welririx:EditBox id="ebTakenByName" runat="server" ReadOnly="true" />
 	Priority <Welririx:EditBox id="ebPriorityCode" runat="server" Bind="ServiceRequest.Priority.Code" /> <Welririx:EditBox id="ebPriorityDescription" runat="server" ReadOnly="true" />
 	Responsibility <Welririx:EditBox id="ebResponsibilityCode" runat="server" Bind="ServiceRequest.Responsibility.Code" /> <Welririx:EditBox id="ebResponsibilityDescription" runat="server" ReadOnly="true" />

@@ -1,11 +1,11 @@
 <%@ Control Language="c#" AutoEventWireup="false" Inherits="Welririx.CRM.SRInfoViewer_Inspection" %>
 <%@ Register TagPrefix="Welririx" Namespace="Welririx.UI.Web.Controls" Assembly="WelririxWebSvrControls" %>
 <Welririx:GroupBox id="GroupBox1" runat="server" GroupingText="Inspection">
-	Scheduled <Welririx:EditBox id="ebScheduledDate" runat="server" Bind="ServiceRequest.ScheduledStartDateTime" /> due <Welririx:EditBox id="ebScheduledDueByDate" runat="server" Bind="ServiceRequest.ScheduledDueDateTime" />
+	Scheduled <Welririx:EditBox id="ebScheduledDate" runat="server" LabelText="Scheduled" Bind="ServiceRequest.ScheduledStartDateTime" /> due <Welririx:EditBox id="ebScheduledDueByDate" runat="server" LabelText="Scheduled due" Bind="ServiceRequest.ScheduledDueDateTime" />
 	<Welririx:Button id="btnSchedule" runat="server" Text="Schedule" Rule="OnAddAssignSchedules" />
-	Started <Welririx:EditBox id="ebStartedDate" runat="server" Bind="ServiceRequest.StartDateTime" /> due <Welririx:EditBox id="ebStartedDueByDate" runat="server" Bind="ServiceRequest.InspectionStartDueDateTime" />
-	Completed <Welririx:EditBox id="ebCompletedDate" runat="server" Bind="ServiceRequest.InspectedDateTime" /> due <Welririx:EditBox id="ebCompletedDueByDate" runat="server" Bind="ServiceRequest.InspCompDueDateTime" />
-	Resolved <Welririx:EditBox id="ebResolvedDate" runat="server" Bind="ServiceRequest.ResolvedDateTime" ReadOnly="true" /> due <Welririx:EditBox id="ebResolvedDueByDate" runat="server" Bind="ServiceRequest.ResolutionDueDateTime" />
+	Started <Welririx:EditBox id="ebStartedDate" runat="server" LabelText="Started" Bind="ServiceRequest.StartDateTime" /> due <Welririx:EditBox id="ebStartedDueByDate" runat="server" LabelText="Started due" Bind="ServiceRequest.InspectionStartDueDateTime" />
+	Completed <Welririx:EditBox id="ebCompletedDate" runat="server" LabelText="Completed" Bind="ServiceRequest.InspectedDateTime" /> due <Welririx:EditBox id="ebCompletedDueByDate" runat="server" LabelText="Completed due" Bind="ServiceRequest.InspCompDueDateTime" />
+	Resolved <Welririx:EditBox id="ebResolvedDate" runat="server" LabelText="Resolved" Bind="ServiceRequest.ResolvedDateTime" ReadOnly="true" /> due <Welririx:EditBox id="ebResolvedDueByDate" runat="server" LabelText="Resolved due" Bind="ServiceRequest.ResolutionDueDateTime" />
 	Inspector <Welririx:EditBox id="ebInspector" runat="server" Bind="ServiceRequest.Inspector.EmployeeID" /> <Welririx:EditBox id="ebInspectorName" runat="server" ReadOnly="true" />
 	Resolution <Welririx:EditBox id="ebResolution" runat="server" Bind="ServiceRequest.Resolution.Code" ReadOnly="true" /> <Welririx:EditBox id="ebResolutionDesc" runat="server" ReadOnly="true" />
 </Welririx:GroupBox>

@@ -7,8 +7,8 @@
 			<Welririx:NavigationBar id="NavigationBar1" runat="server" />
 			<Welririx:GroupArea id="GroupArea1" runat="server">
 				<Welririx:Label id="lblMsg" runat="server" />
-				From <Welririx:EditBox id="btnScheduleStart" runat="server" Bind="ServiceRequest.ScheduledStartDateTime" />
-				To <Welririx:EditBox id="btnScheduleEnd" runat="server" Bind="ServiceRequest.ScheduledDueDateTime" />
+				From <Welririx:EditBox id="btnScheduleStart" runat="server" LabelText="From" Bind="ServiceRequest.ScheduledStartDateTime" />
+				To <Welririx:EditBox id="btnScheduleEnd" runat="server" LabelText="To" Bind="ServiceRequest.ScheduledDueDateTime" />
 			</Welririx:GroupArea>
 			<Welririx:Button id="btnUpdate" runat="server" Text="Update" Rule="UpdateSRSchedule" />
 			<Welririx:Button id="btnClose" runat="server" Text="Close" Rule="CloseSRSchedule" />

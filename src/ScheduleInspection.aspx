@@ -11,7 +11,7 @@
 				<Welririx:EditBox id="ebResolution" runat="server" ReadOnly="true" Columns="40" />
 			</Welririx:GroupBox>
 			<Welririx:GroupBox id="GroupBox2" runat="server" GroupingText="Schedule">
-				Scheduled start <Welririx:EditBox id="ebScheduleDate" runat="server" Bind="ServiceRequest.ScheduledStartDateTime" />
+				Scheduled start <Welririx:EditBox id="ebScheduleDate" runat="server" LabelText="Scheduled start" Bind="ServiceRequest.ScheduledStartDateTime" />
 				Inspector <Welririx:EditBox id="ebSchdInspector" runat="server" Bind="ServiceRequest.Inspector.EmployeeID" />
 			</Welririx:GroupBox>
 			<Welririx:Button id="button1" runat="server" Text="Home" Visible="false" />
