@@ -362,7 +362,12 @@ namespace Welririx.UI.Web.Controls
 	/// <summary>A box whose inner HTML the applet writes.</summary>
 	public class SubProcessBox : Panel
 	{
-		public string Inner { get; set; }
+		/// <summary>Kept in the view state, as a label's text is, across the page's postbacks.</summary>
+		public string Inner
+		{
+			get { return (string)ViewState["Inner"]; }
+			set { ViewState["Inner"] = value; }
+		}
 
 		protected override void RenderContents(HtmlTextWriter writer)
 		{

@@ -272,6 +272,17 @@ namespace Welririx.UI.Web.Controls
 			foreach (UserControlContainer host in Hosts())
 				Binding.Read(host, host.Hosted.CompList);
 			ShowClientPage();
+			// What the code wrote straight on a label or a box is not posted: it is kept too, so that
+			// the page comes back below a closed window as it was left.
+			foreach (Control control in All<Control>(this))
+			{
+				if (control.ID == null)
+					continue;
+				if (control is SubProcessBox)
+					AppletOf(control).Client.Posted(ViewPage)[control.ID] = ((SubProcessBox)control).Inner;
+				else if (control is System.Web.UI.WebControls.Label)
+					AppletOf(control).Client.Posted(ViewPage)[control.ID] = ((System.Web.UI.WebControls.Label)control).Text;
+			}
 			if (Header != null && !string.IsNullOrEmpty(HeaderTitle))
 				Title = HeaderTitle;
 		}
@@ -358,6 +369,8 @@ namespace Welririx.UI.Web.Controls
 			}
 			else if (control is ITextControl)
 				((ITextControl)control).Text = Convert.ToString(value);
+			else if (control is SubProcessBox)
+				((SubProcessBox)control).Inner = Convert.ToString(value);
 		}
 
 		static void SetAttributes(Control control, System.Collections.Hashtable attributes)
