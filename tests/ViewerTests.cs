@@ -184,6 +184,23 @@ namespace Welririx.CRM.Tests
 		}
 
 		[Fact]
+		public void AnAssignedRequestIsBookedFromTheInspectionTab()
+		{
+			int number = NewRequest("BOOK");
+			ServiceRequest request = Saved(m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet"), number);
+			request.Inspector.EmployeeID = "jsmith";
+			Assert.True(request.Update().IsSuccess);
+			InfoViewerApplet viewer = OpenViewer(number, number);
+
+			// with an inspector set, the scheduler is handed the request itself
+			VisualApplet scheduler = Opened(viewer, "btnSchedule", "OnAddAssignSchedules");
+			scheduler.Client.Values["ebValue"] = "admin, 2026-12-20 09:00, 2026-12-20 11:00";
+			Assert.True(scheduler.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.True(viewer.RunRule("tabPage9", "SwapTab_Schedules", "tabPage9").IsSuccess);
+			Assert.Equal(1, ((IComponentCollection)viewer.CompList.GetByID("EmployeeSchedules")).Count);
+		}
+
+		[Fact]
 		public void ALinkedRequestIsListedAndUnlinked()
 		{
 			int parent = NewRequest("LINK");

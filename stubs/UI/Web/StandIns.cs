@@ -133,11 +133,22 @@ namespace Welririx.UI.Web.StandIns
 		}
 	}
 
-	/// <summary>The resource scheduler: (request number) in; it books an employee for the request
-	/// and returns (start, completion, employee id).</summary>
+	/// <summary>The resource scheduler: (request or its number) in; it books an employee for the
+	/// request and returns (start, completion, employee id).</summary>
 	public class ScheduleStandIn : StandInApplet
 	{
-		protected override string Prompt { get { return "Book an employee for request " + Arguments[0] + ": employee id, start, completion (yyyy-MM-dd HH:mm), separated by commas"; } }
+		object RequestNumber
+		{
+			get
+			{
+				Welririx.Core.Business.IComponent request = Arguments[0] as Welririx.Core.Business.IComponent;
+				if (request != null)
+					return request.PrimaryKey;
+				return Arguments[0];
+			}
+		}
+
+		protected override string Prompt { get { return "Book an employee for request " + RequestNumber + ": employee id, start, completion (yyyy-MM-dd HH:mm), separated by commas"; } }
 
 		public Result OnOK()
 		{
@@ -146,7 +157,7 @@ namespace Welririx.UI.Web.StandIns
 			if (parts.Length != 3 || !DateTime.TryParse(parts[1], out start) || !DateTime.TryParse(parts[2], out end))
 				return OpenMessageBox("Enter an employee id, a start and a completion.");
 			ResourcesManager.Scheduling.EmployeeSchedule booking = new ResourcesManager.Scheduling.EmployeeSchedule { CurrentUser = CurrentUser, ScheduledStartDateTime = start, ScheduledCompletionDateTime = end };
-			booking.ServiceRequestNumber.PrimaryKey = Converter.CastToInt(Arguments[0]);
+			booking.ServiceRequestNumber.PrimaryKey = Converter.CastToInt(RequestNumber);
 			booking.Employee.EmployeeID = parts[0].Trim();
 			Result result = booking.Add();
 			return result.IsSuccess ? CloseModalView(start, end, parts[0].Trim()) : result;
