@@ -286,6 +286,11 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(new[] { "Change responsibility", "Link", "Schedule Inspection", "Unlink" }, commands.Select(c => c.Text));
 
 			Tick(grid, numbers[0]);
+			Run(list, commands, "Link");
+			Assert.Equal("~/LinkSRPopup.aspx?link=", list.ViewPage);
+			list.Client.Values["ebLinkTo"] = numbers[1].ToString();
+			Assert.True(list.RunRule("button1", "OnLinkSR").IsSuccess);
+			Tick(grid, numbers[0]);
 			Run(list, commands, "Change responsibility");
 			Assert.Equal("~/ChangeRespPopup.aspx", list.ViewPage);
 			list.Client.Values["ebNewResp"] = "PARKS";
@@ -295,10 +300,6 @@ namespace Welririx.CRM.Tests
 			Run(list, commands, "Schedule Inspection");
 			list.Client.Values["ebScheduleOn"] = "2027-06-01 13:00";
 			Assert.True(list.RunRule("btnOK", "OnSchedule").IsSuccess);
-			Tick(grid, numbers[0]);
-			Run(list, commands, "Link");
-			list.Client.Values["ebLinkTo"] = numbers[1].ToString();
-			Assert.True(list.RunRule("button1", "OnLinkSR").IsSuccess);
 			ServiceRequest changed = Saved(numbers[0]);
 			Assert.Equal(new object[] { "PARKS", new DateTime(2027, 6, 1, 13, 0, 0), numbers[1] }, new object[] { changed.Responsibility.Code, changed.ScheduledStartDateTime, changed.LinkedServiceRequest.ServiceRequestNumber });
 			Tick(grid, numbers[0]);
@@ -380,21 +381,6 @@ namespace Welririx.CRM.Tests
 			SummaryCalendarItemCollection month = new SummaryCalendarItemCollection(new DateTime(2027, 8, 31), new DateTime(2027, 8, 31));
 			Assert.Equal(number.ToString(), Items((ICalendarPopulator)host.ActiveChild, month, "jsmith").Single().Key);
 			Assert.Equal(new DateTime(2027, 8, 31), month.Single().Day);
-		}
-
-		[Fact]
-		public void TheDashboardsLinkWorksAsItsFirstCommand()
-		{
-			int[] numbers = Assigned("admin", "admin");
-			GridState grid;
-			MenuCommandCollection commands;
-			VisualApplet list = Dashboard("MyWelririxCheckToDoListApplet", out grid, out commands);
-			Tick(grid, numbers[0]);
-			Run(list, commands, "Link");
-			Assert.Equal("~/LinkSRPopup.aspx?link=", list.ViewPage);
-			list.Client.Values["ebLinkTo"] = numbers[1].ToString();
-			Assert.True(list.RunRule("button1", "OnLinkSR").IsSuccess);
-			Assert.Equal(numbers[1], Saved(numbers[0]).LinkedServiceRequest.ServiceRequestNumber);
 		}
 	}
 }

@@ -47,9 +47,10 @@ namespace Welririx.CRM.Tests
 		}
 
 		/// <summary>
-		/// The request type of the code, added (valid on weekdays) the first time it is asked for.
+		/// The request type of the code, added (valid on weekdays, with the responsibility and
+		/// priority given) the first time it is asked for.
 		/// </summary>
-		public static ServiceRequestType RequestType(User oUser, string sCode)
+		public static ServiceRequestType RequestType(User oUser, string sCode, string sResponsibility = null, string sPriority = null)
 		{
 			ServiceRequestType oType = new ServiceRequestType();
 			oType.CurrentUser = oUser;
@@ -57,6 +58,8 @@ namespace Welririx.CRM.Tests
 			if (!oType.LoadByID().IsSuccess || !oType.IsLoaded)
 			{
 				oType.ValidOnWeekday = true;
+				oType.Responsibility.Code = sResponsibility ?? oType.Responsibility.Code;
+				oType.Priority.Code = sPriority ?? oType.Priority.Code;
 				Assert.True(oType.Add().IsSuccess);
 			}
 			return oType;

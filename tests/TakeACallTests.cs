@@ -2,7 +2,6 @@ using System.Linq;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Events;
 using Welririx.UI.Web.StandIns;
 using Xunit;
 
@@ -58,18 +57,10 @@ namespace Welririx.CRM.Tests
 		}
 
 		/// <summary>The number of a request taken through the job at address 2, of the type of that
-		/// code: added the first time, with the responsibility and priority given.</summary>
+		/// code (FreshDatabase.RequestType).</summary>
 		internal static int TakeCall(FreshDatabase database, string lastName, string typeCode, string responsibility = null, string priority = null)
 		{
-			ServiceRequestType type = new ServiceRequestType { CurrentUser = database.NewSession().User, RequestType = typeCode };
-			if (!type.LoadByID().IsSuccess || !type.IsLoaded)
-			{
-				type.ValidOnWeekday = true;
-				type.Category.CategoryKey = 1;
-				type.Responsibility.Code = responsibility ?? type.Responsibility.Code;
-				type.Priority.Code = priority ?? type.Priority.Code;
-				Assert.True(type.Add().IsSuccess);
-			}
+			FreshDatabase.RequestType(database.NewSession().User, typeCode, responsibility, priority);
 			VisualApplet call = StartCall(database, lastName, 2, typeCode);
 			Assert.True(call.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
 			SubmitFromAdditionalInfo(call);

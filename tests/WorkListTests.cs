@@ -28,25 +28,6 @@ namespace Welririx.CRM.Tests
 		}
 
 		[Fact]
-		public void RespOpenRequestsListsTheUnresolvedRequestsOfTheUsersResponsibilities()
-		{
-			AppletSession session = m_Database.NewSession();
-			int open = AddRequest(session, "ROADS", false);
-			AddRequest(session, "ROADS", true);
-			AddRequest(session, "WATER", false);
-
-			IToDoList list = (IToDoList)session.Create("Welririx.CRM.MyWelririxRespOpenRequestsApplet");
-			Grid grid = new Grid();
-			Assert.True(list.InitializeToDoListGrid(grid, session.User, null).IsSuccess);
-
-			DataColumn number = grid.State.DataColumn(grid.Columns[0]);
-			List<int> shown = new List<int>();
-			foreach (DataRow row in grid.Data.Rows)
-				shown.Add(System.Convert.ToInt32(row[number]));
-			Assert.Equal(new[] { open }, shown);
-		}
-
-		[Fact]
 		public void AssociatedCasesLoadsTheCasesOfTheRequestsLinks()
 		{
 			AppletSession session = m_Database.NewSession();

@@ -145,9 +145,15 @@ namespace Welririx.CRM
 		[Column("SERVNO", Key = true)]
 		public int ServiceRequestNumber { get; set; }
 		[Column("PROBKEY")]
-		public IServiceRequestType RequestType { get { return m_RequestType; } }
+		public IServiceRequestType RequestType
+		{
+			get { return m_RequestType; }
+		}
 		[Column("ADDRKEY")]
-		public IAddress Address { get { return m_Address; } }
+		public IAddress Address
+		{
+			get { return m_Address; }
+		}
 		[Column("LOCATION")]
 		public string Location { get; set; }
 		[Column("XCOORD")]
@@ -155,9 +161,15 @@ namespace Welririx.CRM
 		[Column("YCOORD")]
 		public double YCoordinate { get; set; }
 		[Column("ACCTKEY")]
-		public IAccount Account { get { return m_Account; } }
+		public IAccount Account
+		{
+			get { return m_Account; }
+		}
 		[Column("ASSETKEY")]
-		public IAsset Asset { get { return m_Asset; } }
+		public IAsset Asset
+		{
+			get { return m_Asset; }
+		}
 		[Column("PARCELKEY")]
 		public IParcel Parcel
 		{
@@ -290,9 +302,9 @@ namespace Welririx.CRM
 		/// <summary>
 		/// Readies a collection of the request's own rows for the signed-in user; it is
 		/// loaded only when the request has been saved (a number above 1). A failure to load is
-		/// added to result.
+		/// added to res.
 		/// </summary>
-		T LoadRecords<T>(T records, ref Result result) where T : Component, IServiceRequestRecords
+		T LoadRecords<T>(T records, ref Result res) where T : Component, IServiceRequestRecords
 		{
 			records.CurrentUser = CurrentUser;
 			records.ServiceRequest = ServiceRequestNumber;
@@ -301,7 +313,7 @@ namespace Welririx.CRM
 				Result resLoad = records.Load();
 				if (!resLoad.IsSuccess)
 				{
-					result += resLoad;
+					res += resLoad;
 				}
 			}
 			return records;
@@ -578,52 +590,52 @@ namespace Welririx.CRM
 				Account oAccount = new Account();
 				oAccount.CurrentUser = CurrentUser;
 				oAccount.Number = sAccountNumber;
-				Result res = oAccount.LoadByID();
-				if (!res.IsSuccess || !oAccount.IsLoaded)
+				Result resLoad = oAccount.LoadByID();
+				if (!resLoad.IsSuccess || !oAccount.IsLoaded)
 				{
 					return new Result(1053000, ResultSeverity.Error, "The account " + sAccountNumber + " does not exist.");
 				}
 				Account.AccountKey = oAccount.AccountKey;
 			}
-			Result rslt = BeginTransaction("SaveSubmittedRequest");
-			if (!rslt.IsSuccess)
+			Result res = BeginTransaction("SaveSubmittedRequest");
+			if (!res.IsSuccess)
 			{
-				return rslt;
+				return res;
 			}
 			// A request already saved is saved again; a new one is added
 			bool bInitialSave = ServiceRequestNumber <= 1;
 			if (!bInitialSave)
 			{
-				rslt = Update();
+				res = Update();
 			}
 			else
 			{
 				IsMobile = "N";
-				rslt = Add();
+				res = Add();
 			}
-			if (rslt.IsSuccess)
+			if (res.IsSuccess)
 			{
 				call.ServiceRequest.ServiceRequestNumber = ServiceRequestNumber;
 				if (((CustomerCall)call).CustomerCallKey > 0)
 				{
-					rslt = call.Update();
+					res = call.Update();
 				}
 				else
 				{
-					rslt = call.Add();
+					res = call.Add();
 				}
 			}
-			if (rslt.IsSuccess)
+			if (res.IsSuccess)
 			{
-				rslt = CommitTransaction("SaveSubmittedRequest");
-				if (rslt.IsSuccess && items != null)
+				res = CommitTransaction("SaveSubmittedRequest");
+				if (res.IsSuccess && items != null)
 				{
 					AddOutputs(items, bInitialSave, false, false);
 				}
-				return rslt;
+				return res;
 			}
 			RollBackTransaction("SaveSubmittedRequest");
-			return rslt;
+			return res;
 		}
 
 		/// <summary>

@@ -122,7 +122,7 @@ namespace Welririx.Core.Business
 		{
 			return Run(delegate
 			{
-				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				DBParameterCollection parameters = new DBParameterCollection();
 				parameters["@v"] = column.Read(this);
 				DataTable rows = Provider.Select("SELECT * FROM " + Map.Table + " WHERE " + column.Column + " = @v", parameters);
 				if (rows.Rows.Count == 0)
@@ -142,12 +142,12 @@ namespace Welririx.Core.Business
 				ComponentMap map = Map.Checked();
 				if (ColumnMap.IsEmptyKey(map.Key.Read(this)) && map.Key.Property.PropertyType == typeof(int))
 				{
-					Dictionary<string, object> oSequence = new Dictionary<string, object>();
+					DBParameterCollection oSequence = new DBParameterCollection();
 					oSequence["@table"] = map.Table;
 					map.Key.Property.SetValue(this, Convert.ToInt32(Provider.Scalar("SELECT MAX(IFNULL(MAX(" + map.Key.Column + "), 1), IFNULL((SELECT seq FROM sqlite_sequence WHERE name = @table), 1)) + 1 FROM " + map.Table, oSequence)), null);
 				}
 				List<string> columns = new List<string>();
-				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				DBParameterCollection parameters = new DBParameterCollection();
 				foreach (ColumnMap column in map.Columns)
 				{
 					columns.Add(column.Column);
@@ -165,7 +165,7 @@ namespace Welririx.Core.Business
 			{
 				ComponentMap map = Map.Checked();
 				List<string> sets = new List<string>();
-				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				DBParameterCollection parameters = new DBParameterCollection();
 				foreach (ColumnMap column in map.Columns)
 				{
 					parameters["@" + column.Column] = column.Read(this);
@@ -191,7 +191,7 @@ namespace Welririx.Core.Business
 		{
 			return Run(delegate
 			{
-				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				DBParameterCollection parameters = new DBParameterCollection();
 				parameters["@v"] = Map.Checked().Key.Read(this);
 				Provider.Execute("DELETE FROM " + Map.Table + " WHERE " + Map.Key.Column + " = @v", parameters);
 				return Result.Success;
@@ -265,7 +265,7 @@ namespace Welririx.Core.Business
 		/// <summary>Runs a search whose SQL compares with @kw: the keyword, found anywhere in the text.</summary>
 		protected Result Search(string sql, string keyword, out DataSet rows)
 		{
-			Dictionary<string, object> parameters = new Dictionary<string, object>();
+			DBParameterCollection parameters = new DBParameterCollection();
 			parameters["@kw"] = "%" + keyword + "%";
 			DataSet found = new DataSet();
 			Result result = Run(delegate

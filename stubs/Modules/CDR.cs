@@ -140,7 +140,7 @@ namespace Welririx.CDR.CodeEnforcement
 			DataTablePager found = null;
 			Result result = Run(delegate
 			{
-				Dictionary<string, object> parameters = new Dictionary<string, object>();
+				DBParameterCollection parameters = new DBParameterCollection();
 				parameters["@a"] = addressKey;
 				found = new DataTablePager(Provider.Select("SELECT * FROM APCASE WHERE ADDRKEY = @a", parameters));
 				return found.Rows.Count == 0 ? Result.NoDataFound : Result.Success;

@@ -78,7 +78,7 @@ namespace Welririx.Core.Data
 			return Result.Success;
 		}
 
-		internal SqliteCommand Command(string sql, IDictionary<string, object> parameters)
+		internal SqliteCommand Command(string sql, DBParameterCollection parameters)
 		{
 			SqliteCommand command = new SqliteCommand(sql, Connection, m_Transaction);
 			if (parameters != null)
@@ -89,7 +89,7 @@ namespace Welririx.Core.Data
 			return command;
 		}
 
-		internal DataTable Select(string sql, IDictionary<string, object> parameters)
+		internal DataTable Select(string sql, DBParameterCollection parameters)
 		{
 			DataTable table = new DataTable();
 			using (SqliteCommand command = Command(sql, parameters))
@@ -100,7 +100,7 @@ namespace Welririx.Core.Data
 			return table;
 		}
 
-		internal int Execute(string sql, IDictionary<string, object> parameters)
+		internal int Execute(string sql, DBParameterCollection parameters)
 		{
 			using (SqliteCommand command = Command(sql, parameters))
 			{
@@ -108,7 +108,7 @@ namespace Welririx.Core.Data
 			}
 		}
 
-		public object Scalar(string sql, IDictionary<string, object> parameters)
+		public object Scalar(string sql, DBParameterCollection parameters)
 		{
 			using (SqliteCommand command = Command(sql, parameters))
 			{

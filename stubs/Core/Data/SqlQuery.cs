@@ -19,7 +19,7 @@ namespace Welririx.Core.Data
 		readonly Dictionary<string, Root> m_RootsByType = new Dictionary<string, Root>();
 		readonly Dictionary<string, string> m_JoinAliases = new Dictionary<string, string>();
 		readonly HashSet<string> m_Aliases = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-		public readonly Dictionary<string, object> Parameters = new Dictionary<string, object>();
+		public readonly DBParameterCollection Parameters = new DBParameterCollection();
 
 		/// <summary>The component class a common id's root names: Welririx.{prefix}.{root}.</summary>
 		public static ComponentMap RootMap(string prefix, string root)

@@ -66,7 +66,7 @@ namespace Welririx.Core.Prefs
 			foreach (string key in m_Changed)
 			{
 				object value = m_Values[key];
-				System.Collections.Generic.Dictionary<string, object> parameters = Parameters(key, value);
+				DBParameterCollection parameters = Parameters(key, value);
 				m_User.GetProvider().Execute("DELETE FROM USERPREF WHERE EMPID = @user AND PREFPATH = @path", parameters);
 				m_User.GetProvider().Execute("INSERT INTO USERPREF (EMPID, PREFPATH, PREFTYPE, PREFVALUE) VALUES (@user, @path, @type, @value)", parameters);
 			}
@@ -74,9 +74,9 @@ namespace Welririx.Core.Prefs
 			return Result.Success;
 		}
 
-		System.Collections.Generic.Dictionary<string, object> Parameters(string key, object value)
+		DBParameterCollection Parameters(string key, object value)
 		{
-			System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
+			DBParameterCollection parameters = new DBParameterCollection();
 			parameters["@user"] = m_User.Name;
 			parameters["@path"] = key;
 			parameters["@type"] = value == null ? null : value.GetType().FullName;
@@ -111,7 +111,7 @@ namespace Welririx.Core.Users
 		/// <summary>True when the user holds the access right: a row of ACCESSRIGHT.</summary>
 		public bool HasAccess(int accessId)
 		{
-			System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
+			DBParameterCollection parameters = new DBParameterCollection();
 			parameters["@user"] = Name;
 			parameters["@id"] = accessId;
 			return System.Convert.ToInt32(GetProvider().Scalar("SELECT COUNT(*) FROM ACCESSRIGHT WHERE EMPID = @user AND ACCESSID = @id", parameters)) > 0;
@@ -130,7 +130,7 @@ namespace Welririx.Core.Users
 		public bool HasAccess(string[] path)
 		{
 			object group = null;
-			System.Collections.Generic.Dictionary<string, object> parameters = new System.Collections.Generic.Dictionary<string, object>();
+			DBParameterCollection parameters = new DBParameterCollection();
 			for (int i = 0; i < path.Length - 1 && (i == 0 || group != null); i++)
 			{
 				parameters["@name"] = path[i];

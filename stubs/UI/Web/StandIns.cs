@@ -165,9 +165,8 @@ namespace Welririx.UI.Web.StandIns
 	}
 
 	/// <summary>A create-applet of another module: (request or its number, …) in, or for a charge
-	/// (account key, request number, …); OK adds the record for the request and returns it with the
-	/// request (a charge returns its key). The module needs its licence (Kind[2]): refused, OK makes
-	/// nothing and shows the refusal that the request's automatic path gives.</summary>
+	/// (account key, request number, …). It asks, then answers with its module's licence refusal
+	/// (Kind[2]) and adds nothing.</summary>
 	public class CreateForStandIn : StandInApplet
 	{
 		bool IsCharge { get { return Kind[1] == "Welririx.Billing.OneoffCharge"; } }
@@ -190,30 +189,7 @@ namespace Welririx.UI.Web.StandIns
 
 		public Result OnOK()
 		{
-			Welririx.Core.Business.IComponent request = Request;
-			if (!CurrentUser.HasLicense(Kind[2]))
-				return OpenMessageBox(Welririx.Core.Users.User.NotLicensed(Kind[3], request.PrimaryKey, Kind[2]));
-			Welririx.Core.Business.IComponent record = (Welririx.Core.Business.IComponent)Monikers.Create(Kind[1]);
-			record.CurrentUser = CurrentUser;
-			Result result = Result.Success;
-			Welririx.CDR.CodeEnforcement.Case found = record as Welririx.CDR.CodeEnforcement.Case;
-			if (found != null)
-			{
-				Welririx.CDR.Application application = new Welririx.CDR.Application { CurrentUser = CurrentUser };
-				result = application.Add();
-				if (result.IsSuccess)
-					result = new Welririx.CDR.ApplicationServiceRequest { CurrentUser = CurrentUser }.AddNew(Converter.CastToInt(request.PrimaryKey), application.ApplicationKey);
-				found.Application.ApplicationKey = application.ApplicationKey;
-			}
-			else
-				Binding.SetPath(record, "ServiceRequest.ServiceRequestNumber", request.PrimaryKey);
-			if (IsCharge)
-				Binding.SetPath(record, "Account.AccountKey", Arguments[0]);
-			if (result.IsSuccess)
-				result = record.Add();
-			if (!result.IsSuccess)
-				return OpenMessageBox(result.Description);
-			return IsCharge ? CloseModalView(record.PrimaryKey) : CloseModalView(record, request);
+			return OpenMessageBox(Welririx.Core.Users.User.NotLicensed(Kind[3], Request.PrimaryKey, Kind[2]));
 		}
 	}
 

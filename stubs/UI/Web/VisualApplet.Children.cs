@@ -9,7 +9,6 @@ using System.Reflection;
 using Welririx.Core;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Events;
 
 namespace Welririx.UI.Web
 {

@@ -11,7 +11,6 @@ using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Controls;
-using Welririx.UI.Web.Events;
 
 namespace Welririx.UI.Web
 {
