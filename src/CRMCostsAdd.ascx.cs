@@ -91,10 +91,8 @@ namespace Welririx.CRM
 							if ( cell.Column.ID.Equals( "gcRate" ) )
 								plantEquipCost.Rate = ( decimal )cell.Value;
 						}
-						// decimal.Parse of the double's string form gives the same digits the
-						// double prints, e.g. 2.5 hours at rate 40 gives 100.00; it fails for
-						// values that print in exponent form, such as 1E-05.
-						plantEquipCost.TotalCost = plantEquipCost.Rate * decimal.Parse( plantEquipCost.QuantityUsed.ToString( ) );
+						// The total is rate times hours, e.g. 2.5 hours at rate 40 gives 100.00.
+						plantEquipCost.TotalCost = plantEquipCost.Rate * ( decimal )plantEquipCost.QuantityUsed;
 					}
 
 					if ( r.IsSuccess )
@@ -235,9 +233,8 @@ namespace Welririx.CRM
 							if ( cell.Column.ID.Equals( "gcRate" ) )
 								fleetEquipCost.Rate = ( decimal )cell.Value;
 						}
-						// The total is rate times quantity, with the quantity converted through
-						// its string form, e.g. 3 hours at 25 gives 75.
-						fleetEquipCost.TotalCost = fleetEquipCost.Rate * decimal.Parse( fleetEquipCost.QuantityUsed.ToString( ) );
+						// The total is rate times quantity, e.g. 3 hours at 25 gives 75.
+						fleetEquipCost.TotalCost = fleetEquipCost.Rate * ( decimal )fleetEquipCost.QuantityUsed;
 					}
 
 					if ( r.IsSuccess )

@@ -71,8 +71,7 @@ namespace Welririx.CRM
                             {
                                 asUnitObj.ID = assetUnit;
                                 // The unit and its type are replaced only when a different unit is
-                                // found. If it is not found, the previous values stay and the
-                                // usage is added with them.
+                                // found.
                                 result += asUnitObj.LoadByID();
 
                                 if (result.IsSuccess && !result.IsNoDataFound)
@@ -81,6 +80,10 @@ namespace Welririx.CRM
                                     // The type is taken from the loaded unit, so unit and type
                                     // agree for a unit-level usage.
                                     feqInspectionCost.EquipmentType.Code = asUnitObj.UnitType.Code;
+                                }
+                                else
+                                {
+                                    return SetValidationMessage(assetUnitControl, LoadLocalString("InvalidFleetEquipmentID"));
                                 }
                             }
                         }
@@ -246,12 +249,14 @@ namespace Welririx.CRM
                                 asUnitObj.ID = assetUnit;
                                 result += asUnitObj.LoadByID();
 
-                                // If the unit is not found, the previous unit and type stay and
-                                // the usage is added with them.
                                 if (result.IsSuccess && !result.IsNoDataFound)
                                 {
                                     plantInspectionCost.EquipmentUnit.ID = asUnitObj.ID;
                                     plantInspectionCost.EquipmentType.Code = asUnitObj.UnitType.Code;
+                                }
+                                else
+                                {
+                                    return SetValidationMessage(assetUnitControl, LoadLocalString("InvalidPlantEquipmentID"));
                                 }
                             }
                         }
@@ -438,12 +443,14 @@ namespace Welririx.CRM
                                 asUnitObj.ID = assetUnit;
                                 result += asUnitObj.LoadByID();
 
-                                // If the vehicle is not found, the previous vehicle and type stay
-                                // and the usage is added with them.
                                 if (result.IsSuccess && !result.IsNoDataFound)
                                 {
                                     vehicleInspectionCost.Vehicle.ID = asUnitObj.ID;
                                     vehicleInspectionCost.VehicleType.Code = asUnitObj.UnitType.Code;
+                                }
+                                else
+                                {
+                                    return SetValidationMessage(assetUnitControl, LoadLocalString("InvalidVehicleID"));
                                 }
                             }
                         }

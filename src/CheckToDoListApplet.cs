@@ -121,11 +121,11 @@ namespace Welririx.CRM
 							cbShowLinkedRequests.Checked = (bool)obj;
 							if ((bool)obj)
 							{
-								GridColumn gc = new GridColumn("SERVLINK", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
+								GridColumn gc = new GridColumn("ServiceRequest.LinkedServiceRequest.ServiceRequestNumber", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
 								gc.Moniker = "Welririx.CRM.ServiceRequest";
 								gc.ConvertNullRecs = true;
 								gc.Zoom = "Welririx.CRM.SRInfoViewerChildApplet";
-								gc.ZoomColumn = "SERVLINK";
+								gc.ZoomColumn = "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber";
 								gc.ExcludeFromUniqueId = true;
 								grid.Columns.Add(gc);
 							}

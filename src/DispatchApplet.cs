@@ -122,15 +122,12 @@ namespace Welririx.CRM
                             checkShowLinkedRequests.Checked = (bool)showLinkedServReqPref;
                             if ((bool)showLinkedServReqPref)
                             {
-                                // The column ID used here, "SERVLINK", differs from the one
-                                // OnLinkedRequestsChange uses and filters out. The two paths
-                                // therefore do not recognise each other's linked column.
-                                GridColumn linkedColumn = new GridColumn("SERVLINK", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
+                                GridColumn linkedColumn = new GridColumn("ServiceRequest.LinkedServiceRequest.ServiceRequestNumber", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
                                 linkedColumn.HideAlways = !checkShowLinkedRequests.Checked;
                                 linkedColumn.Moniker = "Welririx.CRM.ServiceRequest";
                                 linkedColumn.ConvertNullRecs = true;
                                 linkedColumn.Zoom = "Welririx.CRM.SRInfoViewerChildApplet";
-                                linkedColumn.ZoomColumn = "SERVLINK";
+                                linkedColumn.ZoomColumn = "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber";
                                 linkedColumn.ExcludeFromUniqueId = true;
                                 searchGrid.Columns.Add(linkedColumn);
                             }

@@ -145,15 +145,11 @@ namespace Welririx.CRM
 							cbShowLinkedRequests.Checked = (bool)oPref;
 							if ((bool)oPref)
 							{
-								// This column is built with the ID "SERVLINK", while
-								// OnLinkedRequestsChange adds and removes it under its full field
-								// path. A column added here is therefore not matched by that
-								// removal filter.
-								GridColumn col = new GridColumn ("SERVLINK", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
+								GridColumn col = new GridColumn ("ServiceRequest.LinkedServiceRequest.ServiceRequestNumber", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
 								col.Moniker = m_Moniker_SERVREQ;
 								col.ConvertNullRecs = true;
 								col.Zoom = "Welririx.CRM.SRInfoViewerChildApplet";
-								col.ZoomColumn = "SERVLINK";
+								col.ZoomColumn = "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber";
 								col.ExcludeFromUniqueId = true;
 								grid.Columns.Add (col);
 							}

@@ -165,12 +165,13 @@ namespace Welririx.CRM
                 // The grid id is kept in state under a shared name; the unresolved-requests applet
                 // reads the same key to find its grid.
                 SaveStateValue("CRMTODOListGridID", sGridID);
-                IServiceRequest cptServReq = NewComponent("Welririx.CRM.ServiceRequest", CurrentUser) as IServiceRequest;
-                // Only the single selected key is set, so with several rows selected only that one
-                // request is checked in.
-                cptServReq.ServiceRequestNumber = (int)g.SelectedKey;
-                AddComponent(cptServReq, m_ServiceRequestCompID);
-                r = cptServReq.SetServiceRequestNotMobile();
+                foreach (GridState.GridRow gdRow in g.SelectedRows)
+                {
+                    IServiceRequest cptServReq = NewComponent("Welririx.CRM.ServiceRequest", CurrentUser) as IServiceRequest;
+                    cptServReq.ServiceRequestNumber = (int)gdRow.Key;
+                    AddComponent(cptServReq, m_ServiceRequestCompID);
+                    r += cptServReq.SetServiceRequestNotMobile();
+                }
 
                 if (r.IsSuccess)
                 {

@@ -141,14 +141,11 @@ namespace Welririx.CRM
 							// add linked request column
 							if ((bool)pref)
 							{
-								// This column uses the ID "SERVLINK", but OnLinkedRequestsChange
-								// looks the linked column up by its data path. A grid built here
-								// may therefore end up with a second linked column after a toggle.
-								GridColumn linkedReqColumn = new GridColumn("SERVLINK", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
+								GridColumn linkedReqColumn = new GridColumn("ServiceRequest.LinkedServiceRequest.ServiceRequestNumber", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
 								linkedReqColumn.Moniker = "Welririx.CRM.ServiceRequest";
 								linkedReqColumn.ConvertNullRecs = true;
 								linkedReqColumn.Zoom = "Welririx.CRM.SRInfoViewerChildApplet";
-								linkedReqColumn.ZoomColumn = "SERVLINK";
+								linkedReqColumn.ZoomColumn = "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber";
 								linkedReqColumn.ExcludeFromUniqueId = true;
 								MainGrid.Columns.Add(linkedReqColumn);
 							}

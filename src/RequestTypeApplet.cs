@@ -1320,6 +1320,10 @@ namespace Welririx.CRM
     public Result OnSaveGlobalSetting()
     {
       Result res = Result.Success;
+      if (!base.ValidatePageControls())
+      {
+        return res;
+      }
       IServiceRequestTypeGlobalSetting oSrtg = (IServiceRequestTypeGlobalSetting)this.CompList.GetByID(m_RequestTypeGlobal);
       if (oSrtg != null)
       {
@@ -1328,7 +1332,6 @@ namespace Welririx.CRM
           oSrtg.CheckDuplicateRequest = (bool)GetControlValue(GetDecoratedName("cbSearchDuplicateRequest"));
           oSrtg.SameRequestType = (bool)GetControlValue(GetDecoratedName("cbSameRequestType"));
           oSrtg.CheckDuplicateLocalOnly = (bool)GetControlValue(GetDecoratedName("cbLocalSearch"));
-          // Convert throws on text that is not a number in the minutes or radius box.
           oSrtg.CreatedInLastXMin = Convert.ToInt32(GetControlValue(GetDecoratedName("ebCreatedInLastXMin")));
           oSrtg.SearchRadius = Convert.ToDouble(GetControlValue(GetDecoratedName("ebSearchRadius")));
         }

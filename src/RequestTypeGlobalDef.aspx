@@ -10,8 +10,8 @@
 				<Welririx:CheckBox id="cbSearchDuplicateRequest" runat="server" Text="Search for duplicate requests" Rule="OnSelectCheckDuplicateRequest" AutoPostBack="true" />
 				<Welririx:CheckBox id="cbSameRequestType" runat="server" Text="Same request type" />
 				<Welririx:CheckBox id="cbLocalSearch" runat="server" Text="Local search only" />
-				Radius <Welririx:EditBox id="ebSearchRadius" runat="server" />
-				Created in the last (min) <Welririx:EditBox id="ebCreatedInLastXMin" runat="server" />
+				Radius <Welririx:EditBox id="ebSearchRadius" runat="server" LabelText="Radius" DataType="Number" />
+				Created in the last (min) <Welririx:EditBox id="ebCreatedInLastXMin" runat="server" LabelText="Created in the last (min)" DataType="Number" />
 			</div>
 			<Welririx:Label id="lblEmailNotification" runat="server" Text="Notification" />
 			<div>

@@ -120,15 +120,11 @@ namespace Welririx.CRM
 
                             if ((bool)objShowLinkPref == true)
                             {
-                                // This column uses the short ID SERVLINK, while
-                                // OnLinkedRequestsChange removes and re-adds the column by its
-                                // full field path, so the two ways of adding it do not share an
-                                // ID.
-                                GridColumn linkedColumn = new GridColumn("SERVLINK", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
+                                GridColumn linkedColumn = new GridColumn("ServiceRequest.LinkedServiceRequest.ServiceRequestNumber", "Linked To", "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber");
                                 linkedColumn.Moniker = "Welririx.CRM.ServiceRequest";
                                 linkedColumn.ConvertNullRecs = true;
                                 linkedColumn.Zoom = "Welririx.CRM.SRInfoViewerChildApplet";
-                                linkedColumn.ZoomColumn = "SERVLINK";
+                                linkedColumn.ZoomColumn = "ServiceRequest.LinkedServiceRequest.ServiceRequestNumber";
                                 gdInspectionReq.Columns.Add(linkedColumn);
                          }
 
@@ -364,12 +360,11 @@ namespace Welririx.CRM
             DBOpsSubAndCol.Add(new IDOperativeByCommonID(provider, serviceRequest + ".IsResolved", ComparisonOperator.IS, "null"));
             DBOpsAndCol.Add(new IDOpNestCollection(DBOpsSubAndCol, Concatinator.OR, Concatinator.AND));
 
-            if (responsibility != null && responsibility != "")
+            if (responsibility != null && responsibility.Trim() != "")
                 DBOpsAndCol.Add(new IDOperativeByCommonID(provider, serviceRequest + ".Responsibility.Code", ComparisonOperator.EQ, responsibility));
 
             // The inspector ID is trimmed before the empty check, so a blank entry of spaces
-            // applies no inspector filter; the responsibility check above has no trim, so spaces
-            // there still filter.
+            // applies no inspector filter, as for the responsibility above.
             if (inspectorID != null && inspectorID.Trim() != "")
                 DBOpsAndCol.Add(new IDOperativeByCommonID(provider, serviceRequest + ".Inspector.EmployeeID", ComparisonOperator.EQ, inspectorID));
 

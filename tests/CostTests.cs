@@ -304,6 +304,21 @@ namespace Welririx.CRM.Tests
 			Assert.Equal(1200, unit.TotalUsage);
 		}
 
+		[Fact]
+		public void AnUnknownVehicleIsNotCosted()
+		{
+			VisualApplet add = AddWindow("Vehicle");
+			foreach (string unit in new[] { "TRK-999", "TRK-101", "TRK-999" })
+			{
+				add.Client.Values["AssetControl_VEH_SearchEdit_ebID"] = unit;
+				Form<IVehicleInspectionCost>(add, "VehicleInspectionCost").QuantityUsed = 2;
+				Charge(add, 0);
+				Add(add);
+			}
+			Assert.Equal(new[] { "Vehicle TRK-101 90.00" }, Closed(add));
+			Assert.Equal("The vehicle does not exist.", add.Client.ValidationMessages["AssetControl_VEH_SearchEdit_ebID"]);
+		}
+
 		/// <summary>The add window showing the materials page of a costing method of the settings.</summary>
 		static VisualApplet MaterialsWindow(VisualApplet costs, string costingMethod)
 		{

@@ -149,6 +149,40 @@ namespace Welririx.CRM.Tests
 			Assert.True(dispatch.RunRule("SearchCheck_cbShowLinkedRequests", "OnLinkedRequestsChange").IsSuccess);
 		}
 
+		/// <summary>Dispatch opened on its page: the grid of its markup and the linked box.</summary>
+		SearchApplet DispatchPage()
+		{
+			SearchApplet dispatch = (SearchApplet)m_Database.NewSession().Create("Welririx.CRM.DispatchApplet");
+			Assert.True(dispatch.Open().IsSuccess);
+			Grid grid = new Grid { ID = "gdDispatchList", KeyColumn = "ServiceRequest.ServiceRequestNumber", UseBindForId = true };
+			grid.Attributes["Prefix"] = "CRM";
+			foreach (Match column in Regex.Matches(File.ReadAllText(MarkupPath("DispatchRequests.ascx")), "<Welririx:GridColumn[^>]* Bind=\"([^\"]+)\""))
+				grid.Columns.Add(new GridColumn(column.Groups[1].Value, "", column.Groups[1].Value));
+			dispatch.Page.Controls.Add(grid);
+			dispatch.Page.Controls.Add(new CheckBox { ID = "SearchCheck_cbShowLinkedRequests" });
+			dispatch.Client.SearchGrid = grid.ID;
+			dispatch.Client.Values["ebResponsibility"] = "";
+			Assert.True(dispatch.LoadPage().IsSuccess);
+			return dispatch;
+		}
+
+		/// <summary>Ticks or unticks "Show linked requests": the Linked To columns the grid then has.</summary>
+		static int LinkedColumns(SearchApplet dispatch, bool show)
+		{
+			dispatch.Client.Values["SearchCheck_cbShowLinkedRequests"] = show;
+			Assert.True(dispatch.RunRule("SearchCheck_cbShowLinkedRequests", "OnLinkedRequestsChange").IsSuccess);
+			return Grid(dispatch).Columns.Cast<GridColumn>().Count(column => column.Caption == "Linked To");
+		}
+
+		[Fact]
+		public void DispatchReopenedWithLinkedRequestsShownTogglesOneLinkedColumn()
+		{
+			Assert.Equal(1, LinkedColumns(DispatchPage(), true));
+			SearchApplet reopened = DispatchPage();
+			Assert.Equal(0, LinkedColumns(reopened, false));
+			Assert.Equal(1, LinkedColumns(reopened, true));
+		}
+
 		[Fact]
 		public void DispatchAsksForATickedRowAndARequestToLinkTo()
 		{
