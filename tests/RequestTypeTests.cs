@@ -42,6 +42,17 @@ namespace Welririx.CRM.Tests
 			return applet.RunRule("button1", "OnSaveRequestType");
 		}
 
+		/// <summary>
+		/// The tree's applet with the dialog open of a new type (valid on weekdays) of a new category.
+		/// </summary>
+		VisualApplet OpenedType(string category, string code, string description)
+		{
+			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
+			Assert.True(AddType(applet, AddCategory(applet, "Root", category), code, description, true).IsSuccess);
+			Assert.True(Trees.OnNode(applet, TREE, "TYPE_" + code, "OnOpenRequestType").IsSuccess);
+			return applet;
+		}
+
 		[Fact]
 		public void CategoriesAreMadeRenamedAndDeletedOnTheTree()
 		{
@@ -196,10 +207,7 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void TheWizardMakesADetailPageThatThePopupReturns()
 		{
-			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
-			string signs = AddCategory(applet, "Root", "Signs");
-			Assert.True(AddType(applet, signs, "SIGN", "Sign down", true).IsSuccess);
-			Assert.True(Trees.OnNode(applet, TREE, "TYPE_SIGN", "OnOpenRequestType").IsSuccess);
+			VisualApplet applet = OpenedType("Signs", "SIGN", "Sign down");
 			IServiceRequestType sign = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
 
 			sign.ExpireDate = System.DateTime.Today.AddDays(-1);
@@ -248,9 +256,7 @@ namespace Welririx.CRM.Tests
 		[Fact]
 		public void TheWizardRemovesTheTypesDetailPage()
 		{
-			VisualApplet applet = Trees.Open(m_Database, "Welririx.CRM.RequestTypeApplet", "~/RequestTypes.aspx");
-			Assert.True(AddType(applet, AddCategory(applet, "Root", "Kerbs"), "KERB", "Kerb broken", true).IsSuccess);
-			Assert.True(Trees.OnNode(applet, TREE, "TYPE_KERB", "OnOpenRequestType").IsSuccess);
+			VisualApplet applet = OpenedType("Kerbs", "KERB", "Kerb broken");
 			IServiceRequestType kerb = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
 			foreach (string option in new[] { "1", "4" })
 			{
@@ -299,6 +305,35 @@ namespace Welririx.CRM.Tests
 			ServiceRequestType saved = new ServiceRequestType { CurrentUser = applet.CurrentUser, RequestType = "BENCH" };
 			Assert.True(saved.LoadByID().IsSuccess);
 			Assert.Equal("CRM/BenchDetail.ascx", saved.DetailPage);
+		}
+
+		/// <summary>
+		/// The pages the type dialog's Detail pages tab lists, opened as its page opens it: the tab's
+		/// rule runs unless the window shows the tab already.
+		/// </summary>
+		static string[] DetailPages(VisualApplet applet)
+		{
+			if (!applet.Client.Tabs.ContainsKey("tabPage3"))
+				Assert.True(applet.RunRule("tabPage3", "SwapDetails", "tabPage3").IsSuccess);
+			GridState grid = (GridState)applet.Client.Values["detailListGrid"];
+			return Enumerable.Range(0, grid.Data.Count).Select(i => System.Convert.ToString(grid.Row(i).Cells["gridClassName"].Value)).ToArray();
+		}
+
+		[Fact]
+		public void ATypesDetailPagesTabListsItsOwnPagesAfterAnotherTypesDialog()
+		{
+			VisualApplet applet = OpenedType("Closures", "TMPC", "Temporary closure");
+			applet.Client.Values["detailListGrid"] = new GridState("detailListGrid", null);
+			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
+			applet.ActiveChild.Client.Values["rbaCreateDetailPageOption"] = "1";
+			Assert.True(applet.ActiveChild.RunRule("btnNext", "OnNext").IsSuccess);
+			applet.ActiveChild.ActiveChild.Client.Values["ebValue"] = "TempCDetails";
+			Assert.True(applet.ActiveChild.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			Assert.Equal(new[] { "CRM/TempCDetails.ascx" }, DetailPages(applet));
+			applet.CloseWindow();
+
+			Assert.True(Trees.OnNode(applet, TREE, "Root", "OnCreateRequestType").IsSuccess);
+			Assert.Empty(DetailPages(applet));
 		}
 	}
 }

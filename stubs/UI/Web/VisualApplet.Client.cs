@@ -54,6 +54,8 @@ namespace Welririx.UI.Web
 		readonly ClientPage m_Client;
 		readonly VisualContext m_Context = new VisualContext();
 		readonly Stack<string> m_Windows = new Stack<string>();
+		/// <summary>The tabs loaded below each open window, when it opened.</summary>
+		readonly Stack<List<string>> m_BelowTabs = new Stack<List<string>>();
 
 		/// <summary>What the client shows of this applet's controls.</summary>
 		public ClientPage Client { get { return m_Client; } }
@@ -333,7 +335,7 @@ namespace Welririx.UI.Web
 		{
 			if (m_Windows.Count == 0)
 				return CloseView(notify, values);
-			ViewPage = m_Windows.Pop();
+			ViewPage = PopWindow();
 			PageNeedsLoad = false;
 			string rule = values != null && values.Length > 0 ? values[0] as string : null;
 			if (rule == null || !Array.Exists(GetType().GetMethods(), delegate(MethodInfo m) { return m.Name == rule; }))
@@ -350,9 +352,29 @@ namespace Welririx.UI.Web
 		public Result CloseWindow()
 		{
 			if (m_Windows.Count > 0)
-				ViewPage = m_Windows.Pop();
+				ViewPage = PopWindow();
 			PageNeedsLoad = false;
 			return Result.Success;
+		}
+
+		/// <summary>Keeps the page below a window that opens, and the tabs it has loaded.</summary>
+		void PushWindow()
+		{
+			m_Windows.Push(ViewPage);
+			m_BelowTabs.Push(new List<string>(m_Client.Tabs.Keys));
+		}
+
+		/// <summary>The page below the window that closes. The tabs the window loaded go with it, so
+		/// that the window opened again starts with none of its tabs loaded.</summary>
+		string PopWindow()
+		{
+			List<string> below = m_BelowTabs.Pop();
+			foreach (string tab in new List<string>(m_Client.Tabs.Keys))
+			{
+				if (!below.Contains(tab))
+					m_Client.Tabs.Remove(tab);
+			}
+			return m_Windows.Pop();
 		}
 
 		public Result OpenMessageBox(string text)

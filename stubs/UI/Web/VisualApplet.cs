@@ -110,7 +110,7 @@ namespace Welririx.UI.Web
 		protected Result OpenModalWindow(string url, int width, int height, string title)
 		{
 			if (ViewPage != null)
-				m_Windows.Push(ViewPage);
+				PushWindow();
 			return SetViewPage(url);
 		}
 
