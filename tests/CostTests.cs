@@ -399,6 +399,24 @@ namespace Welririx.CRM.Tests
 		}
 
 		[Fact]
+		public void CancelOnTheIssueFormCostsNothing()
+		{
+			int number = TakenRequest();
+			VisualApplet add = MaterialsWindow(Summary(m_Database.NewSession(), number), "Check Issues");
+			foreach (string rule in new[] { "OnOK", "OnCancel" })
+			{
+				Issue(add, "MAIN", "B2", "P-200", 0);
+				add.Client.Values["ebQuantity"] = "1";
+				Add(add);
+				Assert.True(add.Client.Answer("Yes").IsSuccess);
+				Assert.True(add.ActiveChild.RunRule(null, rule).IsSuccess);
+			}
+			MaterialInspectionCostCollection saved = new MaterialInspectionCostCollection { CurrentUser = add.CurrentUser, ServiceRequest = number };
+			Assert.True(saved.Load().IsSuccess);
+			Assert.Equal(new[] { 1.0 }, saved.Items.Cast<IMaterialInspectionCost>().Select(cost => cost.QuantityUsed));
+		}
+
+		[Fact]
 		public void MaterialsFromUnknownStockOrBeyondTheStockOnHandAreRefused()
 		{
 			VisualApplet add = MaterialsWindow(Summary(m_Database.NewSession(), TakenRequest()), "Auto Record");

@@ -86,9 +86,10 @@ namespace Welririx.UI.Web.StandIns
 			return SetControlValue("lblPrompt", Prompt);
 		}
 
+		/// <summary>Closes the window without calling back its opener: the page below comes back as it was.</summary>
 		public Result OnCancel()
 		{
-			return CloseModalView();
+			return CloseModalView(false);
 		}
 	}
 
