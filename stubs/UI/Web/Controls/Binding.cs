@@ -48,7 +48,8 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
-		/// <summary>Writes the posted value of every bound control into the components.</summary>
+		/// <summary>Writes the posted value of every bound control into the components; a read-only
+		/// box, which takes no posted value, writes nothing back.</summary>
 		public static void Write(Control root, ComponentList components)
 		{
 			foreach (Control control in root.Controls)
@@ -58,7 +59,7 @@ namespace Welririx.UI.Web.Controls
 				{
 					if (control is ICheckBoxControl)
 						SetValue(components, path, ((ICheckBoxControl)control).Checked);
-					else if (control is IEditableTextControl)
+					else if (control is IEditableTextControl && !(control is TextBox && ((TextBox)control).ReadOnly))
 						SetValue(components, path, ((ITextControl)control).Text);
 				}
 				Write(control, components);
