@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -36,6 +37,12 @@ namespace Welririx.CRM.Tests
 			return Path.Combine(dir, "src", name);
 		}
 
+		/// <summary>The binds of the grid columns of the markup's text.</summary>
+		static IEnumerable<string> ColumnBinds(string text)
+		{
+			return Regex.Matches(text, "<Welririx:GridColumn[^>]* Bind=\"([^\"]+)\"").Cast<Match>().Select(column => column.Groups[1].Value);
+		}
+
 		/// <summary>Opens a list as its search page sets it up from its markup: the grid's columns
 		/// and key, the fields that search, the linked requests hidden.</summary>
 		internal static SearchApplet OpenList(FreshDatabase database, string applet, string markup)
@@ -46,8 +53,8 @@ namespace Welririx.CRM.Tests
 			string text = File.ReadAllText(MarkupPath(markup));
 			Match grid = Regex.Match(text, "<Welririx:Grid id=\"(\\w+)\"[^>]*KeyColumn=\"([^\"]+)\"");
 			GridState state = new GridState(grid.Groups[1].Value, null) { KeyColumn = grid.Groups[2].Value, Prefix = "CRM" };
-			foreach (Match column in Regex.Matches(text, "<Welririx:GridColumn[^>]* Bind=\"([^\"]+)\""))
-				state.Columns.Add(new GridColumn { Bind = column.Groups[1].Value });
+			foreach (string bind in ColumnBinds(text))
+				state.Columns.Add(new GridColumn { Bind = bind });
 			list.Client.SearchGrid = state.ID;
 			list.Client.Values[state.ID] = state;
 			foreach (Match field in Regex.Matches(text, "id=\"(\\w+)\" runat=\"server\"(?: Search=\"([^\"]+)\")?"))
@@ -156,8 +163,8 @@ namespace Welririx.CRM.Tests
 			Assert.True(dispatch.Open().IsSuccess);
 			Grid grid = new Grid { ID = "gdDispatchList", KeyColumn = "ServiceRequest.ServiceRequestNumber", UseBindForId = true };
 			grid.Attributes["Prefix"] = "CRM";
-			foreach (Match column in Regex.Matches(File.ReadAllText(MarkupPath("DispatchRequests.ascx")), "<Welririx:GridColumn[^>]* Bind=\"([^\"]+)\""))
-				grid.Columns.Add(new GridColumn(column.Groups[1].Value, "", column.Groups[1].Value));
+			foreach (string bind in ColumnBinds(File.ReadAllText(MarkupPath("DispatchRequests.ascx"))))
+				grid.Columns.Add(new GridColumn(bind, "", bind));
 			dispatch.Page.Controls.Add(grid);
 			dispatch.Page.Controls.Add(new CheckBox { ID = "SearchCheck_cbShowLinkedRequests" });
 			dispatch.Client.SearchGrid = grid.ID;

@@ -53,6 +53,19 @@ namespace Welririx.CRM.Tests
 			return applet;
 		}
 
+		/// <summary>
+		/// Makes the type's detail page of the name through the wizard's "create" option.
+		/// </summary>
+		static void CreateDetailPage(VisualApplet applet, string name)
+		{
+			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
+			VisualApplet wizard = applet.ActiveChild;
+			wizard.Client.Values["rbaCreateDetailPageOption"] = "1";
+			Assert.True(wizard.RunRule("btnNext", "OnNext").IsSuccess);
+			wizard.ActiveChild.Client.Values["ebValue"] = name;
+			Assert.True(wizard.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+		}
+
 		[Fact]
 		public void CategoriesAreMadeRenamedAndDeletedOnTheTree()
 		{
@@ -215,13 +228,7 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("Detail pages cannot be set up for a request type that is not in force.", applet.Client.Messages.Last());
 			sign.ExpireDate = System.DateTime.MinValue;
 
-			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
-			VisualApplet wizard = applet.ActiveChild;
-			wizard.Client.Values["rbaCreateDetailPageOption"] = "1";
-			Assert.True(wizard.RunRule("btnNext", "OnNext").IsSuccess);
-			VisualApplet create = wizard.ActiveChild;
-			create.Client.Values["ebValue"] = "SignDetail";
-			Assert.True(create.RunRule("btnOK", "OnOK").IsSuccess);
+			CreateDetailPage(applet, "SignDetail");
 			Assert.Null(applet.ActiveChild);
 			Assert.Equal("CRM/SignDetail.ascx", sign.DetailPage);
 			ServiceRequestTypeDetailPageCollection links = new ServiceRequestTypeDetailPageCollection { CurrentUser = applet.CurrentUser, ServiceRequestType = sign.RequestTypeKey };
@@ -258,19 +265,12 @@ namespace Welririx.CRM.Tests
 		{
 			VisualApplet applet = OpenedType("Kerbs", "KERB", "Kerb broken");
 			IServiceRequestType kerb = (IServiceRequestType)applet.CompList.GetByID("ServiceRequestType");
-			foreach (string option in new[] { "1", "4" })
-			{
-				Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
-				VisualApplet wizard = applet.ActiveChild;
-				wizard.Client.Values["rbaCreateDetailPageOption"] = option;
-				Assert.True(wizard.RunRule("btnNext", "OnNext").IsSuccess);
-				if (option == "1")
-				{
-					wizard.ActiveChild.Client.Values["ebValue"] = "KerbDetail";
-					Assert.True(wizard.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
-				}
-				Assert.Null(applet.ActiveChild);
-			}
+			CreateDetailPage(applet, "KerbDetail");
+			Assert.Null(applet.ActiveChild);
+			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
+			applet.ActiveChild.Client.Values["rbaCreateDetailPageOption"] = "4";
+			Assert.True(applet.ActiveChild.RunRule("btnNext", "OnNext").IsSuccess);
+			Assert.Null(applet.ActiveChild);
 			Assert.Equal("", kerb.DetailPage);
 			ServiceRequestTypeDetailPageCollection links = new ServiceRequestTypeDetailPageCollection { CurrentUser = applet.CurrentUser, ServiceRequestType = kerb.RequestTypeKey };
 			links.Load();
@@ -290,12 +290,7 @@ namespace Welririx.CRM.Tests
 			bench.RequestType = "BENCH";
 			bench.RequestDescription = "Broken bench";
 			bench.ValidOnWeekday = true;
-			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
-			VisualApplet wizard = applet.ActiveChild;
-			wizard.Client.Values["rbaCreateDetailPageOption"] = "1";
-			Assert.True(wizard.RunRule("btnNext", "OnNext").IsSuccess);
-			wizard.ActiveChild.Client.Values["ebValue"] = "BenchDetail";
-			Assert.True(wizard.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			CreateDetailPage(applet, "BenchDetail");
 			Assert.True(applet.RunRule("button1", "OnSaveRequestType").IsSuccess);
 
 			Assert.True(bench.RequestTypeKey > 1);
@@ -324,11 +319,7 @@ namespace Welririx.CRM.Tests
 		{
 			VisualApplet applet = OpenedType("Closures", "TMPC", "Temporary closure");
 			applet.Client.Values["detailListGrid"] = new GridState("detailListGrid", null);
-			Assert.True(applet.RunRule("btnDetailPage", "OnPage").IsSuccess);
-			applet.ActiveChild.Client.Values["rbaCreateDetailPageOption"] = "1";
-			Assert.True(applet.ActiveChild.RunRule("btnNext", "OnNext").IsSuccess);
-			applet.ActiveChild.ActiveChild.Client.Values["ebValue"] = "TempCDetails";
-			Assert.True(applet.ActiveChild.ActiveChild.RunRule("btnOK", "OnOK").IsSuccess);
+			CreateDetailPage(applet, "TempCDetails");
 			Assert.Equal(new[] { "CRM/TempCDetails.ascx" }, DetailPages(applet));
 			applet.CloseWindow();
 
