@@ -18,9 +18,7 @@ namespace Welririx.CRM
 		private const string m_STATE_RequestTypeChanged = "RequestTypeChanged";
 
 		/// <summary>
-
 		/// The right to read a caller's billing account (the account-number right).
-
 		/// </summary>
 		private const int WACrmAccountInquire = 17415;
 
@@ -28,9 +26,7 @@ namespace Welririx.CRM
 		private static readonly HostedControl contactAppletAdapter = new HostedControl("Welririx.Resources.ContactControlApplet");
 
 		/// <summary>
-
 		/// The names of the licences the viewer checks.
-
 		/// </summary>
 		private static class Strings
 		{
@@ -41,9 +37,7 @@ namespace Welririx.CRM
 		}
 
 		/// <summary>
-
 		/// A control applet the viewer's page hosts, by moniker.
-
 		/// </summary>
 		private class HostedControl
 		{
@@ -57,9 +51,7 @@ namespace Welririx.CRM
 	}
 
 	/// <summary>
-
 	/// Pages of the module that more than one applet opens.
-
 	/// </summary>
 	public static class Global
 	{
