@@ -128,9 +128,9 @@ namespace Welririx.CRM
             Result result = Result.Success;
 
             GridState grdState = GetControlValue(m_CASE_GRID_ID) as GridState;
-            if (grdState != null)
+            if (grdState != null && grdState.DeletedKeys.Count > 0)
             {
-                // Uses only the first deleted key; an empty DeletedKeys list throws here.
+                // Uses only the first deleted key; nothing is removed when no key is marked.
                 int caseKey = Converter.CastToInt(grdState.DeletedKeys[0].ToString());
                 // Keys of 0 and 1 are treated as no case and nothing is removed.
                 if (caseKey > 1)
