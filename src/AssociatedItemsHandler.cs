@@ -149,6 +149,11 @@ namespace Welririx.CRM
             foreach (int servno in ItemsHash.Keys)
             {
                 object[] objArray = (object[])ItemsHash[servno];
+                object slot = objArray[index];
+                if (slot is HowToCreateBusObj ? (HowToCreateBusObj)slot != HowToCreateBusObj.Ask : slot is IComponent)
+                {
+                    continue;
+                }
                 result = HandleSingleItemPrompt(servno, index);
                 if (!result.IsSuccess)
                 {
