@@ -279,9 +279,12 @@ namespace Welririx.CRM
 
 			Stack vsPageList;
 			vsPageList = (Stack)GetStateValue(m_PAGE_LIST);
-			if (vsPageList != null)
+			if (vsPageList != null && vsPageList.Count > 0)
 			{
-				vsPageList.Pop();
+				if (vsPageList.Count > 1)
+				{
+					vsPageList.Pop();
+				}
 				sPrevPage = vsPageList.Peek() as string;
 			}
 			return sPrevPage;
