@@ -155,6 +155,7 @@ namespace Welririx.CRM
 						fleetEquipment.EquipmentUnit.AssetKey = (int)gridState.SelectedKey;
 					else if (gridState.SelectedKey is string)
 						fleetEquipment.EquipmentUnit.AssetKey = int.Parse( gridState.SelectedKey.ToString() );
+					result += ( ( Welririx.Core.Business.Component )fleetEquipment.EquipmentUnit ).LoadByKey( );
 
 					// This assumes the selected unit's Detail is fleet equipment; labour hours are
 					// set to its total usage. laborCost is taken from "persist" without a null
@@ -163,7 +164,7 @@ namespace Welririx.CRM
 					fleetEquipment.EquipmentType.Code = fleetEquipment.EquipmentUnit.UnitType;
 					// The equipment type code is copied from the unit's type, and the type is
 					// loaded by that code.
-					result = fleetEquipment.EquipmentType.LoadByKey( );
+					result += fleetEquipment.EquipmentType.LoadByKey( );
 				}
 			}
 			return result;
@@ -416,7 +417,7 @@ namespace Welririx.CRM
 									}
 									else
 									{
-										result = contractorCost.RollBackTransaction("DeleteCost");
+										contractorCost.RollBackTransaction("DeleteCost");
 									}
 								}
 								break;
@@ -439,7 +440,7 @@ namespace Welririx.CRM
 									}
 									else
 									{
-										result = laborCost.RollBackTransaction("DeleteCost");
+										laborCost.RollBackTransaction("DeleteCost");
 									}
 								}
 								break;
@@ -462,7 +463,7 @@ namespace Welririx.CRM
 									}
 									else
 									{
-										result = fleetCost.RollBackTransaction("DeleteCost");
+										fleetCost.RollBackTransaction("DeleteCost");
 									}
 								}
 								break;
@@ -508,7 +509,7 @@ namespace Welririx.CRM
 									}
 									else
 									{
-										result = toolCost.RollBackTransaction("DeleteCost");
+										toolCost.RollBackTransaction("DeleteCost");
 									}
 								}
 								break;
@@ -547,7 +548,7 @@ namespace Welririx.CRM
 										}
 										else
 										{
-											result = materialCost.RollBackTransaction("DeleteMatCost");
+											materialCost.RollBackTransaction("DeleteMatCost");
 										}
 									}
 									break;
@@ -571,7 +572,7 @@ namespace Welririx.CRM
 									}
 									else
 									{
-										result = extraItemCost.RollBackTransaction("DeleteCost");
+										extraItemCost.RollBackTransaction("DeleteCost");
 									}
 								}
 								break;
@@ -594,7 +595,7 @@ namespace Welririx.CRM
 									}
 									else
 									{
-										result = vehicleCost.RollBackTransaction("DeleteCost");
+										vehicleCost.RollBackTransaction("DeleteCost");
 									}
 								}
 								break;
