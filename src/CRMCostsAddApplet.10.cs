@@ -92,7 +92,7 @@ namespace Welririx.CRM
 				
 					if (oResult.IsSuccess)
 					{
-						oMatCost.CommitTransaction("AddMatCost");
+						oResult += oMatCost.CommitTransaction("AddMatCost");
 					}
 					else
 					{
@@ -306,7 +306,14 @@ namespace Welririx.CRM
 
 			if (oResult.IsSuccess)
 			{
-				oResult = AddNewVehicleUsage(vehicleID, vehicleType, operatorID, usage, totalUsage, comments, taskKey, persist1.ChargeDateTimeStart, persist1.ChargeDateTimeEnd, persist2.ChargeDateTimeStart, persist2.ChargeDateTimeEnd); 
+				DateTime dtChargeDateEnd = persist1.ChargeDateTimeEnd;
+				// A defaulted end date is emptied again, so the overload's own validation defaults
+				// it once more and clears it after saving.
+				if ((string)GetStateValue("DateChargeTo") == "No" )
+				{
+					persist1.ChargeDateTimeEnd = DateTime.MinValue;
+				}
+				oResult = AddNewVehicleUsage(vehicleID, vehicleType, operatorID, usage, totalUsage, comments, taskKey, persist1.ChargeDateTimeStart, dtChargeDateEnd, persist2.ChargeDateTimeStart, persist2.ChargeDateTimeEnd); 
 			}
 
 			return oResult;
@@ -351,9 +358,8 @@ namespace Welririx.CRM
 				if (oResult.IsSuccess == true)
 				{
 					oResult += sr.CommitTransaction(CostTransactionName);
-					// This is an assignment, not an addition, so a successful reload replaces the
-					// result of the commit.
-					oResult = sr.VehicleInspectionCosts.Load();
+					// The reload result is added to the result of the commit.
+					oResult += sr.VehicleInspectionCosts.Load();
 				}
 				else
 				{
@@ -409,9 +415,9 @@ namespace Welririx.CRM
 			if (vehParams.EquipmentAssetID.Length > 0)
 			{
 				vehicle.ID = vehParams.EquipmentAssetID;	
-				// An assignment: a failed vehicle load replaces the prior result. Later steps
-				// check vehicle.IsLoaded rather than this result.
-				oResult = vehicle.LoadByID();
+				// A failed vehicle load is not recorded in the result. Later steps
+				// check vehicle.IsLoaded instead.
+				vehicle.LoadByID();
 			}
 
 
@@ -471,8 +477,8 @@ namespace Welririx.CRM
 			newCost.DestinationBudgetKey = persist1.DestinationBudgetKey.BudgetNumberKey > 1 ? persist1.DestinationBudgetKey : null;
 			newCost.SourceBudgetKey = persist1.SourceBudgetKey.BudgetNumberKey > 1 ? persist1.SourceBudgetKey : null;
 
-			// An assignment: any earlier error in oResult is discarded at this point.
-			oResult = newCost.BeginTransaction("AddVehCosts");
+			// Any earlier error in oResult is kept, so the cost is rolled back.
+			oResult += newCost.BeginTransaction("AddVehCosts");
 			if (oResult.IsSuccess)
 			{
 				oResult = newCost.Add();
@@ -496,7 +502,7 @@ namespace Welririx.CRM
 
 			if (oResult.IsSuccess == true)
 			{
-				newCost.CommitTransaction("AddVehCosts");
+				oResult += newCost.CommitTransaction("AddVehCosts");
 			}
 			else
 			{
