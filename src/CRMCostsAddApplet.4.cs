@@ -113,7 +113,7 @@ namespace Welririx.CRM
 									// side. A rate is skipped if it expires before the charge
 									// start or end, or takes effect after either of them, so the
 									// whole charge period must fall inside the rate's dates.
-									if (sCR.ExpireDate != NullDefault.DateTimeDefault && sCR.ExpireDate.Date < materialCost.ChargeDateTimeStart)
+									if (sCR.ExpireDate != NullDefault.DateTimeDefault && sCR.ExpireDate.Date < materialCost.ChargeDateTimeStart.Date)
 
                                             continue;
 											
@@ -121,7 +121,7 @@ namespace Welririx.CRM
                                             continue;
 											
 											
-									if (sCR.ExpireDate != NullDefault.DateTimeDefault && sCR.ExpireDate.Date < materialCost.ChargeDateTimeEnd)
+									if (sCR.ExpireDate != NullDefault.DateTimeDefault && sCR.ExpireDate.Date < materialCost.ChargeDateTimeEnd.Date)
                                             continue;
 
 									if (sCR.EffectiveDate != NullDefault.DateTimeDefault)
