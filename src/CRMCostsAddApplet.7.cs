@@ -101,7 +101,7 @@ namespace Welririx.CRM
 								}
 								else
 								{
-									gs.ClearData();
+									gsState.ClearData();
 								}
 							}
 						}
@@ -433,7 +433,7 @@ namespace Welririx.CRM
 					}
 					else
 					{
-						gs.ClearData();
+						gsState.ClearData();
 					}
 				}
 			}

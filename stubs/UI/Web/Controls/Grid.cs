@@ -134,6 +134,11 @@ namespace Welririx.UI.Web.Controls
 			return State.AddData(table, append);
 		}
 
+		public Result ClearData()
+		{
+			return State.ClearData();
+		}
+
 		DataTable m_Added;
 
 		/// <summary>Shows a row of these cells, in the order of the grid's columns, after the rows
