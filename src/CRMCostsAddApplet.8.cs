@@ -62,10 +62,10 @@ namespace Welririx.CRM
                 }
             }
 
-            if (res.IsSuccess)
+            if (res.IsSuccess && ddb.Items.Count > 0)
             {
-                // Shows the first added item's page, so at least one item must have passed the
-                // access checks.
+                // Shows the first added item's page, when at least one item passed the access
+                // checks.
                 res = SwapDetailsPage(ddb.Items[0].Value);
             }
 
@@ -350,7 +350,7 @@ namespace Welririx.CRM
                 if (res.IsSuccess)
                 {
                     res += serviceRequest.CommitTransaction(CostTransactionName);
-                    res = serviceRequest.FleetEquipmentInspectionCosts.Load();
+                    res += serviceRequest.FleetEquipmentInspectionCosts.Load();
                 }
                 else
                 {
@@ -555,7 +555,7 @@ namespace Welririx.CRM
             {
                 res += serviceRequest.CommitTransaction(CostTransactionName);
                 // Reloaded after the commit so the plant cost collection includes the new rows.
-                res = serviceRequest.PlantEquipmentInspectionCosts.Load();
+                res += serviceRequest.PlantEquipmentInspectionCosts.Load();
             }
             else
             {
