@@ -44,7 +44,7 @@ namespace Welririx.CRM
                     if (res.IsSuccess && !res.IsNoDataFound)
                     {
                         if (employee.ExpireDate != NullDefault.DateTimeDefault &&
-                            employee.ExpireDate < ChargeDateEnd)
+                            employee.ExpireDate < (ChargeDateEnd > ChargeDate ? ChargeDateEnd : ChargeDate))
                         {
                             string errorMsg = "ExpiredEmployee";
                             base.LoadLocalString(ref errorMsg, errorMsg, new string[] { employeeID });
