@@ -127,7 +127,7 @@ namespace Welririx.CRM
 
             this.CompList.Add((IComponent)oSR, "ServiceRequest");
 
-            result = OpenWindow(PagePath + "/CRMCostNewSchedulesOnly.aspx", 800, 636);
+            result += OpenWindow(PagePath + "/CRMCostNewSchedulesOnly.aspx", 800, 636);
             // The flag is saved through SaveStateSettings, so InitialLoad on the schedules-only
             // page takes its own path.
             m_bCostNewScheduleOnly = true;
@@ -357,7 +357,7 @@ namespace Welririx.CRM
             if (!blGridSet)
             {
                 Grid oGrid = (Grid)this.FindControl("gridResourceUsage");
-                if (oGrid != null)
+                if (oGrid != null && oIServReq != null)
                 {
                     DataSet dsGrid;
                     string strCostingMethod = GetStateValue("CostingMethod").ToString();
