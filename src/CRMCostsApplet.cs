@@ -211,26 +211,29 @@ namespace Welririx.CRM
 					}
 
 					// Walk through the menu items section
-					foreach (ItemConfigElement item in sect.Menu.Items)
+					if (sect != null)
 					{
-						// Get the menuItem's name, accessID
-						string sectionItemName = item.Name;
-						int sectionItemAccessId = item.AccessId;
-
-						// Under "Auto Record", material entries also need the issue-transaction
-						// right, because adding them creates inventory issues. Without it the
-						// Materials item cannot switch on the Add button.
-						if (sectionItemName == @"Materials" && costingMethod == @"Auto Record" && !(CurrentUser.HasAccess(CreateIssTranAccessID)))
+						foreach (ItemConfigElement item in sect.Menu.Items)
 						{
-							continue;
-						}
+							// Get the menuItem's name, accessID
+							string sectionItemName = item.Name;
+							int sectionItemAccessId = item.AccessId;
 
-						// Compare the current user to the access settings.
-						// If any one section's Access matches add the Add button. 
-						if (CurrentUser.HasAccess(sectionItemAccessId) == true)
-						{
-							gridCanAdd = true;
-							break;
+							// Under "Auto Record", material entries also need the issue-transaction
+							// right, because adding them creates inventory issues. Without it the
+							// Materials item cannot switch on the Add button.
+							if (sectionItemName == @"Materials" && costingMethod == @"Auto Record" && !(CurrentUser.HasAccess(CreateIssTranAccessID)))
+							{
+								continue;
+							}
+
+							// Compare the current user to the access settings.
+							// If any one section's Access matches add the Add button. 
+							if (CurrentUser.HasAccess(sectionItemAccessId) == true)
+							{
+								gridCanAdd = true;
+								break;
+							}
 						}
 					}
 
@@ -326,10 +329,13 @@ namespace Welririx.CRM
 				}
 				IServiceRequest sr = (IServiceRequest)base.CompList.GetByID("ServiceRequest");
 				IWorkOrderCollection wocoll = Welririx.Core.ServerApplication.NewComponent<IWorkOrderCollection>();
-				// sr is dereferenced here before the null test below, so a missing service request
-				// throws at this point.
-				wocoll.ServiceRequest = sr.ServiceRequestNumber;
-				result += wocoll.Load();
+				// The collection is loaded only when a service request is registered; otherwise
+				// the null test below skips the work order costs.
+				if (sr != null)
+				{
+					wocoll.ServiceRequest = sr.ServiceRequestNumber;
+					result += wocoll.Load();
+				}
 
 				if (sr != null && wocoll != null && result.IsSuccess)
 				{
