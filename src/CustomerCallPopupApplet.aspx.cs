@@ -343,25 +343,25 @@ public class CustomerCallPopupApplet : Welririx.UI.Web.ChildVisualApplet
 		ICustomerCall oCustomerCall = (ICustomerCall) CompList.GetByID(m_CUSTCALL);
 		if (oCustomerCall != null)
 		{
-			string lastName = oContact.Identity.LastName;
-			string firstName = oContact.Identity.FirstName;
-			string middleName  = oContact.Identity.MiddleName;
-			string title = oContact.Identity.Title;
+			string lastName = System.Web.HttpUtility.HtmlEncode(oContact.Identity.LastName);
+			string firstName = System.Web.HttpUtility.HtmlEncode(oContact.Identity.FirstName);
+			string middleName  = System.Web.HttpUtility.HtmlEncode(oContact.Identity.MiddleName);
+			string title = System.Web.HttpUtility.HtmlEncode(oContact.Identity.Title);
 
-			string addressLine1 = oContact.AddressLine1;
-			string addressLine2 = oContact.AddressLine2;
-			string city = oContact.City;
-			string state = oContact.State;
-			string postalCode = oContact.PostalCode;
-			string country = oContact.Country;
+			string addressLine1 = System.Web.HttpUtility.HtmlEncode(oContact.AddressLine1);
+			string addressLine2 = System.Web.HttpUtility.HtmlEncode(oContact.AddressLine2);
+			string city = System.Web.HttpUtility.HtmlEncode(oContact.City);
+			string state = System.Web.HttpUtility.HtmlEncode(oContact.State);
+			string postalCode = System.Web.HttpUtility.HtmlEncode(oContact.PostalCode);
+			string country = System.Web.HttpUtility.HtmlEncode(oContact.Country);
 
-			string dayPhone = oContact.DayPhone;
-			string eveningPhone = oContact.EveningPhone;
-			string faxNumber = oContact.FaxNumber;
-			string pagerNumber = oContact.PagerNumber;
-			string pagerPin = oContact.PagerPIN;
-			string mobileNumber = oContact.MobileNumber;
-			string eMailAddress = oContact.EMailAddress;
+			string dayPhone = System.Web.HttpUtility.HtmlEncode(oContact.DayPhone);
+			string eveningPhone = System.Web.HttpUtility.HtmlEncode(oContact.EveningPhone);
+			string faxNumber = System.Web.HttpUtility.HtmlEncode(oContact.FaxNumber);
+			string pagerNumber = System.Web.HttpUtility.HtmlEncode(oContact.PagerNumber);
+			string pagerPin = System.Web.HttpUtility.HtmlEncode(oContact.PagerPIN);
+			string mobileNumber = System.Web.HttpUtility.HtmlEncode(oContact.MobileNumber);
+			string eMailAddress = System.Web.HttpUtility.HtmlEncode(oContact.EMailAddress);
 
 			string contactInfo = "";
 
