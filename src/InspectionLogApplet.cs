@@ -431,7 +431,16 @@ namespace Welririx.CRM
 				IServiceRequestLog ServiceRequestLog = (IServiceRequestLog) CompList.GetByID(m_SERVREQLOG);
 				if (ServiceRequestLog != null)
 				{
-					bool? bSaveLogToDB = GetStateValue(m_STATE_bSaveLogToDB) as bool?;
+					object oSaveLogToDB = GetStateValue(m_STATE_bSaveLogToDB);
+					bool? bSaveLogToDB = oSaveLogToDB as bool?;
+					if (!bSaveLogToDB.HasValue && oSaveLogToDB is string)
+					{
+						bool bParsed;
+						if (bool.TryParse((string)oSaveLogToDB, out bParsed))
+						{
+							bSaveLogToDB = bParsed;
+						}
+					}
 
 					//If bSaveLogToDB is null or true, it means we want to save it to the DB
 					//If it's not null and explicitly false (user said save it in inline mode),
