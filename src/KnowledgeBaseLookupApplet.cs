@@ -156,7 +156,8 @@ namespace Welririx.CRM
 			string strOption = GetControlValueContaining("ddbOptions") as string;
 			string strKeyWords = GetControlValueContaining("ebKeywords") as string; 	//search description
 
-			strKeyWords = strKeyWords.Replace("'", "%").Replace("\\", "%");
+			if(strKeyWords != null)
+				strKeyWords = strKeyWords.Replace("'", "%").Replace("\\", "%");
 
 			if(( strType != null && strType !="") || (strKeyWords != null && strKeyWords !="")) 
 			{	
@@ -198,7 +199,9 @@ namespace Welririx.CRM
 
 					string stmp = " ,";
 					char[] separator = stmp.ToCharArray();
-					string[] strKeyWord = strKeyWords.Split(separator, 1000);
+					string[] strKeyWord = strKeyWords.Split(separator, 1000, StringSplitOptions.RemoveEmptyEntries);
+					if(strKeyWord.Length == 0)
+						strKeyWord = new string[] { "" };
 					SearchOptions option = (SearchOptions)System.Enum.Parse(typeof(SearchOptions), strOption);
 
 					if(option == SearchOptions.ALL)
