@@ -280,10 +280,12 @@ namespace Welririx.CRM
         {
             Result rslt = Result.Success;
 
+            if (!ValidatePageControls()) // Validate page controls
+                return rslt;
+
             object dSchedStrt = GetControlValue("ebScheduleOn");
 
-            // Same empty-date replacement as assignment; this path does not validate page controls
-            // first.
+            // Same empty-date replacement as assignment, after the page controls are validated.
             if (dSchedStrt == null || dSchedStrt.ToString() == "")
             {
                 DateTime dSchd = new DateTime(1, 1, 1);
