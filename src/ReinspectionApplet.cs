@@ -181,10 +181,10 @@ namespace Welririx.CRM
 			res = base.InitialLoad ();
 			if (res.IsSuccess)
 			{
-				// CurrentPage is null unless InitView saved it, and CompareTo on null throws.
+				// CurrentPage is null unless InitView saved it; then nothing is set up here.
 				string CurrentPage = GetStateValue("CurrentPage") as string;
 
-				if (CurrentPage.CompareTo("Reinspection.aspx") == 0)
+				if (CurrentPage != null && CurrentPage.CompareTo("Reinspection.aspx") == 0)
 				{
 
 				}
