@@ -574,10 +574,14 @@ namespace Welririx.CRM
       }
       catch (WelririxException e)
       {
+        try { oDetailPage.RollBackTransaction(); }
+        catch { }
         return e.Res;
       }
       catch (Exception ex)
       {
+        try { oDetailPage.RollBackTransaction(); }
+        catch { }
         return new Result(0, ResultSeverity.Severe, ex.Message, ex);
       }
 
@@ -722,10 +726,14 @@ namespace Welririx.CRM
       }
       catch (WelririxException e)
       {
+        try { oDetailPage.RollBackTransaction(); }
+        catch { }
         return e.Res;
       }
       catch (Exception ex)
       {
+        try { oDetailPage.RollBackTransaction(); }
+        catch { }
         return new Result(0, ResultSeverity.Severe, ex.Message, ex);
       }
 
@@ -3360,6 +3368,10 @@ namespace Welririx.CRM
               {
                 oMatchList.Add(nLoopCategoryID);
               }
+            }
+            else
+            {
+              break;
             }
           }
         }
