@@ -509,9 +509,12 @@ namespace Welririx.CRM
                 }
               }
             }
-            l_tx.ResolvedDateTime = l_sr.ResolvedDateTime;
-            l_tx.Resolution.Code = l_sr.Resolution.Code;
-            l_result = l_tx.Update(ref l_ValReturn);
+            if (l_result.IsSuccess)
+            {
+              l_tx.ResolvedDateTime = l_sr.ResolvedDateTime;
+              l_tx.Resolution.Code = l_sr.Resolution.Code;
+              l_result = l_tx.Update(ref l_ValReturn);
+            }
             if (l_result.IsSuccess)
             {
               l_result = itemsHandler.SetSRTxGenMatrix(l_ValReturn);
@@ -836,8 +839,9 @@ namespace Welririx.CRM
             // A request that fails to load or is not found is left out of the selection. Its
             // result is still added into the total, so it can affect the caller's IsNoDataFound
             // test.
-            l_result += l_sr.LoadByKey();
-            if (l_result.IsSuccess && !l_result.IsNoDataFound)
+            Result l_loadResult = l_sr.LoadByKey();
+            l_result += l_loadResult;
+            if (l_loadResult.IsSuccess && !l_loadResult.IsNoDataFound)
             {
               l_result += l_srCol.Add(l_sr);
             }
