@@ -36,6 +36,11 @@ namespace Welririx.CRM
                     SaveStateValue("ServiceRequestNumber", val);
                     sr.ServiceRequestNumber = Converter.CastToInt(str);
                     
+                    if (result.IsSuccess)
+                    {
+                        result += RefreshServiceRequest();
+                    }
+
                     // The session copy of the address and account is kept for the other applets.
                     // Without access right 17415, the account number is stored as an empty string,
                     // not left unchanged.
@@ -47,11 +52,6 @@ namespace Welririx.CRM
                     else
                     {
                         VContext.Session[SessionAccountNumber] = "";
-                    }
-
-                    if (result.IsSuccess)
-                    {
-                        result += RefreshServiceRequest();
                     }
 
                     if (result.IsSuccess)
@@ -332,6 +332,7 @@ namespace Welririx.CRM
             bool bInvalidChangeSchedule = false;
             bool bShowMapPickerDialog = false;
             bool searchForConAndAdd = false;
+            bool bAutoResolve = false;
 
             if (ValidatePageControls())
             {
@@ -517,21 +518,11 @@ namespace Welririx.CRM
                                                             // "UpdateServiceRequest".
                                                             if (!sr.IsResolved)
                                                             {
-                                                                if (sr.RequestType.IsAutoResolve())
-                                                                {
-                                                                    // In this path the auto-resolve call, the parcel
-                                                                    // picker below, and the schedule and update steps
-                                                                    // can all run in one pass. Each one overwrites
-                                                                    // result.
-                                                                    result = AutoResolveRequest();
-                                                                }
-                                                                else if (sr.RequestType.IsAutoResolveAfterConfirmation())
-                                                                {
-                                                                    SaveStateValue("CurrentPage", "AutoResConfirmation.aspx");
-                                                                    result = OpenModalWindow(PagePath +
-                                                                           "/AutoResConfirmationInfoViewer.aspx", 400, 236,
-                                                                           LoadLocalString("AutoResConfirmation"));
-                                                                }
+                                                                // Auto-resolution, or its confirmation, takes the
+                                                                // place of the update below, after the parcel
+                                                                // picker and the schedule checks.
+                                                                bAutoResolve = sr.RequestType.IsAutoResolve() ||
+                                                                    sr.RequestType.IsAutoResolveAfterConfirmation();
                                                             }
 
                                                             // When the parcel picker opens, every assignment,
@@ -676,6 +667,17 @@ namespace Welririx.CRM
                                                                                     CmdShowMessageBox.MessageBoxType.YESNO,
                                                                                     ReturnFromScheduleUpdate,
                                                                                     CmdShowMessageBox.MessageBoxButton.YES | CmdShowMessageBox.MessageBoxButton.NO);
+                                                                }
+                                                                else if (bAutoResolve && sr.RequestType.IsAutoResolve())
+                                                                {
+                                                                    result = AutoResolveRequest();
+                                                                }
+                                                                else if (bAutoResolve)
+                                                                {
+                                                                    SaveStateValue("CurrentPage", "AutoResConfirmation.aspx");
+                                                                    result = OpenModalWindow(PagePath +
+                                                                           "/AutoResConfirmationInfoViewer.aspx", 400, 236,
+                                                                           LoadLocalString("AutoResConfirmation"));
                                                                 }
                                                                 else
                                                                 {
@@ -912,7 +914,8 @@ namespace Welririx.CRM
 
         /// <summary>
         /// With no standard resolution code on the type, the user must choose one in a popup, which
-        /// then closes with "UpdateServiceRequest". Otherwise the update runs directly.
+        /// then closes with "UpdateServiceRequest". Otherwise the request is resolved now with the
+        /// type's standard code and the update runs directly.
         /// </summary>
         public Result AutoResolveRequest()
         {
@@ -930,6 +933,9 @@ namespace Welririx.CRM
                 }
                 else
                 {
+                    sr.ResolvedDateTime = ServerApplication.GetDateNow();
+                    sr.IsResolved = true;
+                    sr.Resolution.Code = sr.RequestType.StandardResolutionCode.Code;
                     result = UpdateServiceRequest();
                 }
             }
