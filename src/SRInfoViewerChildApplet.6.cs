@@ -19,6 +19,7 @@ using Welririx.UI.Web.Grids;
 using System;
 using System.Collections;
 using System.Data;
+using System.Web;
 using System.Xml;
 
 namespace Welririx.CRM
@@ -68,23 +69,23 @@ namespace Welririx.CRM
             if (oCustomerCall != null)
             {
                 //Change Comments---Begin
-                string strLastName = oContact.Identity.LastName;
-                string strFirstName = oContact.Identity.FirstName;
-                string strMiddleInitial = oContact.Identity.MiddleName;
-                string strTitle = oContact.Identity.Title;
-                string strAddressLine1 = oContact.AddressLine1;
-                string strAddressLine2 = oContact.AddressLine2;
-                string strCity = oContact.City;
-                string strState = oContact.State;
-                string strZip = oContact.PostalCode;
-                string strCountry = oContact.Country;
-                string strPhone = oContact.DayPhone;
-                string strEveningPhone = oContact.EveningPhone;
-                string strFax = oContact.FaxNumber;
-                string strPagerNum = oContact.PagerNumber;
-                string strPagerPIN = oContact.PagerPIN;
-                string strMobNum = oContact.MobileNumber;
-                string strEmailAddr = oContact.EMailAddress;
+                string strLastName = HttpUtility.HtmlEncode(oContact.Identity.LastName);
+                string strFirstName = HttpUtility.HtmlEncode(oContact.Identity.FirstName);
+                string strMiddleInitial = HttpUtility.HtmlEncode(oContact.Identity.MiddleName);
+                string strTitle = HttpUtility.HtmlEncode(oContact.Identity.Title);
+                string strAddressLine1 = HttpUtility.HtmlEncode(oContact.AddressLine1);
+                string strAddressLine2 = HttpUtility.HtmlEncode(oContact.AddressLine2);
+                string strCity = HttpUtility.HtmlEncode(oContact.City);
+                string strState = HttpUtility.HtmlEncode(oContact.State);
+                string strZip = HttpUtility.HtmlEncode(oContact.PostalCode);
+                string strCountry = HttpUtility.HtmlEncode(oContact.Country);
+                string strPhone = HttpUtility.HtmlEncode(oContact.DayPhone);
+                string strEveningPhone = HttpUtility.HtmlEncode(oContact.EveningPhone);
+                string strFax = HttpUtility.HtmlEncode(oContact.FaxNumber);
+                string strPagerNum = HttpUtility.HtmlEncode(oContact.PagerNumber);
+                string strPagerPIN = HttpUtility.HtmlEncode(oContact.PagerPIN);
+                string strMobNum = HttpUtility.HtmlEncode(oContact.MobileNumber);
+                string strEmailAddr = HttpUtility.HtmlEncode(oContact.EMailAddress);
                 string strResult = "";
                 String strComments = oCustomerCall.Comments;
 
@@ -441,9 +442,8 @@ namespace Welririx.CRM
                         }
 
                     }
-                    // keys[2] is read whenever at least two keys were passed, so a two-key call
-                    // fails at this line.
-                    if (keys[2] is string)
+                    // keys[2], when passed, holds the inspector ID chosen in the scheduling applet.
+                    if (keys.Length > 2 && keys[2] is string)
                     {
                         IEmployee oEmp = (IEmployee)NewComponent("Welririx.Resources.Employee");
                         // The inspector is replaced only when the ID differs and the employee
@@ -461,12 +461,12 @@ namespace Welririx.CRM
                         }
                     }
 
-                    // Both keys are cast to DateTime here, although bNewDates may have been set by
-                    // only one of them.
+                    // A key that is not a DateTime is replaced by the request's own date, since
+                    // bNewDates may have been set by only one of them.
                     if (bNewDates == true)
                     {
-                        DateTime dtStartDate = (DateTime)keys[0];
-                        DateTime dtEndDate = (DateTime)keys[1];
+                        DateTime dtStartDate = (keys[0] is DateTime) ? (DateTime)keys[0] : oServiceRequest.ScheduledStartDateTime;
+                        DateTime dtEndDate = (keys[1] is DateTime) ? (DateTime)keys[1] : oServiceRequest.ScheduledDueDateTime;
                         // The popup is offered only when the booked range falls outside the
                         // request's range, either starting earlier or ending later. A range that
                         // fits inside it needs no change.
@@ -582,7 +582,8 @@ namespace Welririx.CRM
                             if (eResults.IsSuccess)
                             {
                                 // Each booking is deleted in its own named transaction, so one
-                                // failure does not undo the others. eResults keeps only the
+                                // failure does not undo the others. A failed delete stops the
+                                // loop and is kept in eResults; otherwise eResults keeps the
                                 // outcome of the last booking handled.
                                 eResults = ((IComponent)empSchedule).Delete();
                                 if (eResults.IsSuccess)
@@ -591,7 +592,8 @@ namespace Welririx.CRM
                                 }
                                 else
                                 {
-                                    eResults = ((IComponent)empSchedule).RollBackTransaction("DeleteEmpSchedule");
+                                    ((IComponent)empSchedule).RollBackTransaction("DeleteEmpSchedule");
+                                    break;
                                 }
                             }
                         }
@@ -628,7 +630,8 @@ namespace Welririx.CRM
                             }
                             else
                             {
-                                eResults = ((IComponent)empSchedule).RollBackTransaction("DeleteEmpSchedule");
+                                ((IComponent)empSchedule).RollBackTransaction("DeleteEmpSchedule");
+                                return eResults;
                             }
                         }
                     }
@@ -652,7 +655,8 @@ namespace Welririx.CRM
                             }
                             else
                             {
-                                eResults = ((IComponent)feqSchedule).RollBackTransaction("DeleteFeqSchedule");
+                                ((IComponent)feqSchedule).RollBackTransaction("DeleteFeqSchedule");
+                                return eResults;
                             }
                         }
                     }
@@ -675,7 +679,8 @@ namespace Welririx.CRM
                             }
                             else
                             {
-                                eResults = ((IComponent)peqSchedule).RollBackTransaction("DeletePeqSchedule");
+                                ((IComponent)peqSchedule).RollBackTransaction("DeletePeqSchedule");
+                                return eResults;
                             }
                         }
                     }
@@ -698,7 +703,8 @@ namespace Welririx.CRM
                             }
                             else
                             {
-                                eResults = ((IComponent)vehSchedule).RollBackTransaction("DeleteVehSchedule");
+                                ((IComponent)vehSchedule).RollBackTransaction("DeleteVehSchedule");
+                                return eResults;
                             }
                         }
                     }
@@ -734,7 +740,7 @@ namespace Welririx.CRM
                         }
                         else
                         {
-                            eResults = ((IComponent)iEmpSchedule).RollBackTransaction("DeleteScheduleEmp");
+                            ((IComponent)iEmpSchedule).RollBackTransaction("DeleteScheduleEmp");
                         }
                     }
                 }
