@@ -132,9 +132,9 @@ namespace Welririx.CRM
                         alOneRow.Add(rwh.Percentage);
                         alHistory.Add(alOneRow);   //generates the search hit grid
 
-                        // Rows arrive in descending OperationDate order, so the first one kept
-                        // holds the newest operation date. Later rows never replace it.
-                        if (SRInitiatedDate == NullDefault.DateTimeDefault)
+                        // Rows arrive in descending OperationDate order; a later row kept with an
+                        // earlier date replaces it, so the earliest operation date is kept.
+                        if (SRInitiatedDate == NullDefault.DateTimeDefault || rwh.OperationDate < SRInitiatedDate)
                         {
                             SRInitiatedDate = rwh.OperationDate;
                         }
@@ -150,7 +150,7 @@ namespace Welririx.CRM
             alOneRowSR.Add(100d);
             // The request's own row always goes first, above the history rows that were sorted
             // newest first. It is added even when no history loads, so alHistory is never empty;
-            // its second column is the first kept history date, or the null default when there is
+            // its second column is the earliest kept history date, or the null default when there is
             // none.
             alHistory.Insert(0, alOneRowSR);
             return result;
