@@ -827,6 +827,10 @@ namespace Welririx.CRM
 
 			UserControlContainer ucc = (UserControlContainer)FindControl("uccUsageGrid");
 			IServiceRequest sr = (IServiceRequest)this.CompList.GetByID(m_ServiceRequest);
+			if (sr == null)
+			{
+				return HandleSessionExpiration();
+			}
 
 			//Load child applet to display usage readings grid
 			if (res.IsSuccess && ucc != null)
