@@ -948,7 +948,7 @@ namespace Welririx.CRM
                                     double FromFeet = Converter.CastToDouble(this.GetStateValue(stateKey));
                                     // A value of 0 counts as not entered and adds no bound. For
                                     // example, from 0 and to 500 filters only on LinearToFeet
-                                    // being greater than 500.
+                                    // being at most 500.
                                     if (FromFeet != 0)
                                     {
                                         oOpsCollection.Add(new IDOperativeByCommonID("CRM",
@@ -968,7 +968,7 @@ namespace Welririx.CRM
                                     {
                                         oOpsCollection.Add(new IDOperativeByCommonID("CRM",
                                             "ServiceRequest.LinearToFeet",
-                                            ComparisonOperator.GreaterThan, ToFeet));
+                                            ComparisonOperator.LessThanOrEqual, ToFeet));
                                     }
                                     this.ClearStateValue(stateKey);
                                 }                                
