@@ -130,7 +130,11 @@ namespace Welririx.CRM
             // failed link can still close the view and return the error.
             if (state.SelectedRows.Count > 0) 
             {
-                rErr = CloseModalView(state);
+                Result rClose = CloseModalView(state);
+                if (rErr.IsSuccess)
+                {
+                    rErr = rClose;
+                }
             }
             else
             {
