@@ -169,10 +169,18 @@ namespace Welririx.CRM
 		/// </summary>
 		private bool CheckSchedule()
 		{
-			// These casts assume InitView(int, DateTime, DateTime) saved both dates; if either is
-			// missing from state the unboxing throws.
-			m_StartDate = (DateTime)GetStateValue("StartDateTime");
-			m_EndDate = (DateTime)GetStateValue("EndDateTime");
+			// InitView(int, DateTime, DateTime) saves both dates; if either is missing from state
+			// the field keeps its current value.
+			object oStart = GetStateValue("StartDateTime");
+			object oEnd = GetStateValue("EndDateTime");
+			if (oStart != null)
+			{
+				m_StartDate = (DateTime)oStart;
+			}
+			if (oEnd != null)
+			{
+				m_EndDate = (DateTime)oEnd;
+			}
 
 			IServiceRequest comp = (IServiceRequest) CompList.GetByID(bo_SR);
 			if (comp != null)
