@@ -75,7 +75,7 @@ namespace Welririx.CRM
         private const int m_FLAG_Nil = 0;
         private const int m_FLAG_SearchAddress = 0x1;
         private const int m_FLAG_SearchContact = 0x2;
-        private const int m_FLAG_SearchWelririxComponent = 0x3;
+        private const int m_FLAG_SearchWelririxComponent = 0x4;
 
         // License references
         private const string m_licWorkMgmt = "Work Management";
@@ -2099,7 +2099,7 @@ namespace Welririx.CRM
                         {
                             foreach (IPropertyAddressLink link in property.PropertyAddressLinks)
                             {
-                                if (Welririx.Core.Converter.CastToInt(link.AddressKey) == Welririx.Core.Converter.CastToInt(gdPropAddrState.SelectedKey)
+                                if (link.AddressKey.AddressKey == Welririx.Core.Converter.CastToInt(gdPropAddrState.SelectedKey)
                                     && link.AddressKey.IsEffective)
                                 {
                                     (oServiceRequest.Address).AddressKey = Welririx.Core.Converter.CastToInt(gdPropAddrState.SelectedKey);
