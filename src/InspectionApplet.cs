@@ -1216,6 +1216,10 @@ namespace Welririx.CRM
 
 			string sGridName = this.GetControlName(_INSPECTION_LOG_GRID_ID);
 			GridState gs = this.GetControlValue(sGridName) as GridState;
+			if (gs.DeletedKeys.Count == 0)
+			{
+				return rslt;
+			}
 
 			// Only the first deleted key in the grid state is handled. A deletion removes one log
 			// per call.

@@ -3043,6 +3043,10 @@ namespace Welririx.CRM
 
       // Retrieves actioning GridState
       GridState gsSimpleExample = GetControlValue(VContext.SourceID) as GridState;
+      if (gsSimpleExample.DeletedKeys.Count == 0)
+      {
+        return res;
+      }
 
       int nMailKey = Converter.CastToInt(gsSimpleExample.DeletedKeys[0]);
       if (nMailKey > 1)

@@ -778,7 +778,11 @@ namespace Welririx.CRM
     {
       Result l_result = Result.Success;
       GridState l_gridState = base.GetControlValue(m_InspectionLogGrid_ID) as GridState;
-      // Only the first deleted key is handled, and the grid state must hold at least one.
+      if (l_gridState.DeletedKeys.Count == 0)
+      {
+        return l_result;
+      }
+      // Only the first deleted key is handled.
       int l_logID = Converter.CastToInt(l_gridState.DeletedKeys[0].ToString());
       IServiceRequestCollection l_srCol = (IServiceRequestCollection)CompList.GetByID(m_SELECTED_SERVICE_REQUESTS);
       IServiceRequestLog l_logDelete = (IServiceRequestLog)NewComponent(m_Component_ServiceRequestLog, this.CurrentUser);

@@ -423,10 +423,10 @@ namespace Welririx.CRM
             {
 
                 GridState gridState = this.GetControlValue(key) as GridState;
-                if (gridState != null)
+                if (gridState != null && gridState.DeletedKeys.Count > 0)
                 {
-                    // Only the first deleted key in the grid state is acted on; a grid state with
-                    // no deleted keys fails on this index.
+                    // Only the first deleted key in the grid state is acted on; nothing is deleted
+                    // when no key is marked.
                     int customerCallKey = Converter.CastToInt(gridState.DeletedKeys[0]);
                     ICustomerCall customerCall = (ICustomerCall)NewComponent("Welririx.CRM.CustomerCall", CurrentUser);
 
@@ -742,7 +742,7 @@ namespace Welririx.CRM
             {
 
                 GridState gridState = this.GetControlValue(key) as GridState;
-                if (gridState != null)
+                if (gridState != null && gridState.DeletedKeys.Count > 0)
                 {
                     int customerLogKey = Converter.CastToInt(gridState.DeletedKeys[0]);
 
@@ -836,7 +836,7 @@ namespace Welririx.CRM
             {
 
                 GridState gridState = this.GetControlValue(key) as GridState;
-                if (gridState != null)
+                if (gridState != null && gridState.DeletedKeys.Count > 0)
                 {
                     int caseKey = Converter.CastToInt(gridState.DeletedKeys[0]);
                     // Keys of 1 or below are treated as empty rows and ignored.
@@ -956,7 +956,7 @@ namespace Welririx.CRM
             if (key != null && key.Length > 0)
             {
                 GridState gridState = this.GetControlValue(key) as GridState;
-                if (gridState != null)
+                if (gridState != null && gridState.DeletedKeys.Count > 0)
                 {
                     int serviceRequestNumber = Converter.CastToInt(gridState.DeletedKeys[0]);
                     // Request numbers of 1 or below are treated as empty rows and ignored.

@@ -128,10 +128,10 @@ namespace Welririx.CRM
             if (gridName != null && gridName.Length > 0)
             {
                 GridState gsWorkOrders = this.GetControlValue(gridName) as GridState;
-                if (gsWorkOrders != null)
+                if (gsWorkOrders != null && gsWorkOrders.DeletedKeys.Count > 0)
                 {
-                    // Only the first deleted key is handled, and DeletedKeys must hold at least
-                    // one entry. Other deleted keys in the same postback are ignored.
+                    // Only the first deleted key is handled. Other deleted keys in the same
+                    // postback are ignored.
                     int deleteWorkOrderNumber = Converter.CastToInt(gsWorkOrders.DeletedKeys[0]);
                     Welririx.WorkManagement.IWorkOrder workOrder = this.NewComponent("Welririx.WorkManagement.WorkOrder", this.CurrentUser) as Welririx.WorkManagement.IWorkOrder;
                     if (workOrder != null)
@@ -354,7 +354,7 @@ namespace Welririx.CRM
             if (strControlGridIDValue != null && strControlGridIDValue.Length > 0)
             {
                 GridState gsAssetInspSR = this.GetControlValue(strControlGridIDValue) as GridState;
-                if (gsAssetInspSR != null)
+                if (gsAssetInspSR != null && gsAssetInspSR.DeletedKeys.Count > 0)
                 {
                     // Only the first deleted key is used. Keys of 1 or less skip the unlink, but
                     // the grid is still refreshed.
@@ -543,7 +543,7 @@ namespace Welririx.CRM
             if (strControlGridIDValue != null && strControlGridIDValue.Length > 0)
             {
                 GridState gsOneOffChargeSR = this.GetControlValue(strControlGridIDValue) as GridState;
-                if (gsOneOffChargeSR != null)
+                if (gsOneOffChargeSR != null && gsOneOffChargeSR.DeletedKeys.Count > 0)
                 {
                     // The same unlink pattern as for inspections is used. Only the first deleted
                     // key is processed, and only keys greater than 1 are acted on.
@@ -657,7 +657,7 @@ namespace Welririx.CRM
             if (strControlGridIDValue != null && strControlGridIDValue.Length > 0)
             {
                 GridState gsIncidentSR = this.GetControlValue(strControlGridIDValue) as GridState;
-                if (gsIncidentSR != null)
+                if (gsIncidentSR != null && gsIncidentSR.DeletedKeys.Count > 0)
                 {
                     int deleteIncidentKey = Converter.CastToInt(gsIncidentSR.DeletedKeys[0]);
                     if (deleteIncidentKey > 1)
