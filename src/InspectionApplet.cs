@@ -302,9 +302,9 @@ namespace Welririx.CRM
 				IServiceRequestCollection srCol = 
 					(IServiceRequestCollection)this.CompList.GetByID(m_SELECTED_SERVICE_REQUESTS);
 				
-				// Setup runs only when the state says this applet opened the inspection page. A
-				// missing state value makes sourcePage null.
-				if (sourcePage.CompareTo("Inspection.aspx") == 0)
+				// Setup runs only when the state says this applet opened the inspection page; a
+				// missing state value skips it.
+				if (sourcePage != null && sourcePage.CompareTo("Inspection.aspx") == 0)
 				{
 					IServiceRequest sr = (IServiceRequest)this.CompList.GetByID(_COMPLIST_SERVICE_REQUEST);
 					if(sr != null)
