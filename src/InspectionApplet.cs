@@ -700,7 +700,7 @@ namespace Welririx.CRM
 										sReq.InspectedDateTime = dtInspected;
 										sReq.Inspector.EmployeeID = sInspector;
 										sReq.Responsibility.Code = sResp;
-										result = PopulateDataForReinspection(sReq);
+										result = result + PopulateDataForReinspection(sReq);
 									}
 									else
 									{
