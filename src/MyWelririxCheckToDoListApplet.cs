@@ -334,6 +334,10 @@ namespace Welririx.CRM
 		public Result OnSchedule()
 		{
 			Result result = Result.Success;
+			if( !ValidatePageControls() )
+			{
+				return result;
+			}
 			object oScheduleOn = GetControlValue("ebScheduleOn");
 			if ( oScheduleOn == null || oScheduleOn.ToString() == "" )
 			{
