@@ -1879,6 +1879,10 @@ namespace Welririx.CRM
         public Result OnSchedule()
         {
             Result res = Result.Success;
+            if (!ValidatePageControls())
+            {
+                return res;
+            }
             object schedule = GetControlValue("ebScheduleOn");
 
             if (schedule == null || schedule.ToString() == "")
