@@ -77,7 +77,7 @@ namespace Welririx.CRM
 			}
 			if (result.IsSuccess)
 			{
-				newTool.CommitTransaction("AddToolCosts");
+				result += newTool.CommitTransaction("AddToolCosts");
 			}
 			else
 			{

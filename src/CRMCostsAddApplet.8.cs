@@ -283,7 +283,7 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                newExtraCost.CommitTransaction("AddExtraCosts");
+                res += newExtraCost.CommitTransaction("AddExtraCosts");
             }
             else
             {
@@ -487,7 +487,7 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                newFleetCost.CommitTransaction("AddFEQCosts");
+                res += newFleetCost.CommitTransaction("AddFEQCosts");
             }
             else
             {
@@ -686,7 +686,7 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                newPlantCost.CommitTransaction("AddPEQCosts");
+                res += newPlantCost.CommitTransaction("AddPEQCosts");
             }
             else
             {

@@ -160,9 +160,7 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                // The commit result is not merged into res, so a failed commit still reports the
-                // add's outcome.
-                persist.CommitTransaction("AddLaborCosts");
+                res += persist.CommitTransaction("AddLaborCosts");
             }
             else
             {
@@ -398,7 +396,7 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                persist.CommitTransaction("AddCSCost");
+                res += persist.CommitTransaction("AddCSCost");
             }
             else
             {
@@ -548,7 +546,7 @@ namespace Welririx.CRM
                 }
                 if (errors.IsSuccess)
                 {
-                    procure.CommitTransaction("AddMatCost");
+                    errors += procure.CommitTransaction("AddMatCost");
                 }
                 else
                 {
