@@ -311,7 +311,12 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                res = AddNewFleetEquipmentUsage(fleetUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, laborCost.ChargeDateTimeEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
+                DateTime dtChargeDateEnd = laborCost.ChargeDateTimeEnd;
+                if ((string)GetStateValue("DateChargeTo") == "No")
+                {
+                    laborCost.ChargeDateTimeEnd = DateTime.MinValue;
+                }
+                res = AddNewFleetEquipmentUsage(fleetUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, dtChargeDateEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
             }
             
             return res;
@@ -515,7 +520,12 @@ namespace Welririx.CRM
 
         if (res.IsSuccess)
         {
-            res = AddNewPlantEquipmentUsage(plantUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, laborCost.ChargeDateTimeEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
+            DateTime dtChargeDateEnd = laborCost.ChargeDateTimeEnd;
+            if ((string)GetStateValue("DateChargeTo") == "No")
+            {
+                laborCost.ChargeDateTimeEnd = DateTime.MinValue;
+            }
+            res = AddNewPlantEquipmentUsage(plantUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, dtChargeDateEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
         }
 
         return res;
@@ -716,7 +726,12 @@ namespace Welririx.CRM
             {
                 // Passes the charge start and end from "persist" and "persist2" to the full labour
                 // overload, only after the charge fields pass.
-                res = AddNewLaborUsage(employeeID, jobClassification, hoursWorked, comments, taskKey, laborCost.ChargeDateTimeStart, laborCost.ChargeDateTimeEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
+                DateTime dtChargeDateEnd = laborCost.ChargeDateTimeEnd;
+                if ((string)GetStateValue("DateChargeTo") == "No")
+                {
+                    laborCost.ChargeDateTimeEnd = DateTime.MinValue;
+                }
+                res = AddNewLaborUsage(employeeID, jobClassification, hoursWorked, comments, taskKey, laborCost.ChargeDateTimeStart, dtChargeDateEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
             }
 
             return res;
