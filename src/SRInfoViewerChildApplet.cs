@@ -834,10 +834,12 @@ namespace Welririx.CRM
                 if (destpk.CompareTo("") != 0)
                 {
                     this.SaveStateValue("ServiceRequestNumber", val);
-                    // The component's number is changed before the session values are read from
-                    // it. Those values therefore come from the component as it stands before
-                    // RefreshServiceRequest runs.
                     l_componentServiceRequest.ServiceRequestNumber = Welririx.Core.Converter.CastToInt(destpk);
+
+                    if (l_Result.IsSuccess)
+                    {
+                        l_Result += this.RefreshServiceRequest();
+                    }
 
                     VContext.Session[SessionAddressKey] = l_componentServiceRequest.Address.AddressKey;
                     if (CurrentUser.HasAccess(17415))
@@ -849,11 +851,6 @@ namespace Welririx.CRM
                         VContext.Session[SessionAccountNumber] = "";
                     }
 
-                    if (l_Result.IsSuccess)
-                    {
-                        l_Result += this.RefreshServiceRequest();
-                    }
-                    
                     if (l_Result.IsSuccess)
                     {
                         // The base navigation runs only after the refresh succeeds. Its result
