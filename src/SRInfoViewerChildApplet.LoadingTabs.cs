@@ -496,7 +496,7 @@ namespace Welririx.CRM
 			Result result = Result.Success;
 			// The account number is copied into session only for users with access right 17415,
 			// the same right that makes the field required below.
-			if (CurrentUser.HasAccess(17415))
+			if (CurrentUser.HasAccess(WACrmAccountInquire))
 			{
 				VContext.Session[SessionAccountNumber] = (string)GetControlValContaining(CONTROL_EDITBOX_ACCOUNT_NUMBER);
 			}
@@ -541,7 +541,7 @@ namespace Welririx.CRM
                     result += Page.AddCommand(new CmdSetControlAttribute(
                         GetDecoratedName(CONTROL_EDITBOX_ACCOUNT_NUMBER), 
                         "Required", 
-                        oServiceRequest.RequestType.IsAccountRequired && CurrentUser.HasAccess(17415)));
+                        oServiceRequest.RequestType.IsAccountRequired && CurrentUser.HasAccess(WACrmAccountInquire)));
 				}				
 			}
 			else
@@ -581,7 +581,7 @@ namespace Welririx.CRM
                     result += Page.AddCommand(new CmdSetControlAttribute(
                         GetDecoratedName(CONTROL_EDITBOX_ACCOUNT_NUMBER),
                         "Required",
-                        oServiceRequest.RequestType.IsAccountRequired && CurrentUser.HasAccess(17415)));
+                        oServiceRequest.RequestType.IsAccountRequired && CurrentUser.HasAccess(WACrmAccountInquire)));
                 }				
 			}
 			else

@@ -841,7 +841,7 @@ namespace Welririx.CRM
                     {
                         //Return control to service request info viewer
                         SaveStateValue(m_STATE_ProcessFlag,
-                         ((int)(GetStateValue(m_STATE_ProcessFlag)) | 3));
+                         ((int)(GetStateValue(m_STATE_ProcessFlag)) | m_FLAG_SearchWelririxComponent));
 
                         SaveStateValue(m_STATE_SearchWelririxComponentForVisualDelegate, infoViewerForSearchOverride);
                     }

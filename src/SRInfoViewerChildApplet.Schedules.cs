@@ -759,7 +759,7 @@ namespace Welririx.CRM
             if (oServiceRequest != null)
             {
                 // The history tab is added only for assets of type 100.
-                if (((int)oServiceRequest.Asset.AssetType.AssetType) == 100)   /// RW 
+                if (oServiceRequest.Asset.AssetType.AssetType == (int)HreTreatment.AssetTypes.Road)   /// RW 
                 {
                     // When the tab pane is already in the control tree, the page is added to it
                     // directly. Otherwise a client-side add-tab command is queued with the same

@@ -232,7 +232,7 @@ namespace Welririx.CRM
                 // The session copies follow the component in the list, using the same 17415 rule
                 // as InitView.
                 VContext.Session[SessionAddressKey] = l_SR.Address.AddressKey;
-                if (CurrentUser.HasAccess(17415))
+                if (CurrentUser.HasAccess(WACrmAccountInquire))
                 {
                     VContext.Session[SessionAccountNumber] = l_SR.Account.Number;
                 }
@@ -498,7 +498,7 @@ namespace Welririx.CRM
                     // The account number is exposed to the session only for users with right
                     // 17415. Everyone else gets an empty string, so a value from an earlier
                     // request cannot remain.
-                    if (CurrentUser.HasAccess(17415))
+                    if (CurrentUser.HasAccess(WACrmAccountInquire))
                     {
                         VContext.Session[SessionAccountNumber] = l_sr.Account.Number;
                     }
@@ -842,7 +842,7 @@ namespace Welririx.CRM
                     }
 
                     VContext.Session[SessionAddressKey] = l_componentServiceRequest.Address.AddressKey;
-                    if (CurrentUser.HasAccess(17415))
+                    if (CurrentUser.HasAccess(WACrmAccountInquire))
                     {
                         VContext.Session[SessionAccountNumber] = l_componentServiceRequest.Account.Number;
                     }

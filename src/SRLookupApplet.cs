@@ -930,7 +930,7 @@ namespace Welririx.CRM
                     // The linear range filter only applies when asset type 100 is selected. Its
                     // lookup applet writes the from and to feet into this applet's state under the
                     // given keys.
-                    if(nAssetType == 100)
+                    if(nAssetType == (int)HreTreatment.AssetTypes.Road)
                     {
                         IAsset asset = this.NewComponent<IAsset>();
                         asset.AssetType.AssetType = nAssetType;
