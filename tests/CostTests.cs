@@ -319,6 +319,30 @@ namespace Welririx.CRM.Tests
 			Assert.Equal("The vehicle does not exist.", add.Client.ValidationMessages["AssetControl_VEH_SearchEdit_ebID"]);
 		}
 
+		[Fact]
+		public void AnAddWithNoEndDateTypedDoesNotKeepTheEndForTheNextAddOnALaterDay()
+		{
+			VisualApplet add = AddWindow("Vehicle");
+			add.Client.Values["AssetControl_VEH_SearchEdit_ebID"] = "TRK-101";
+			Form<IVehicleInspectionCost>(add, "VehicleInspectionCost").QuantityUsed = 2;
+			ILaborInspectionCost persist = Charge(add, 0);
+			Add(add);
+			Assert.Equal(DateTime.MinValue, persist.ChargeDateTimeEnd);
+			persist.ChargeDateTimeStart = Day.AddDays(3);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+
+			Choose(add, "Labor");
+			ILaborInspectionCost labor = Form<ILaborInspectionCost>(add, "LaborInspectionCost");
+			labor.Employee.EmployeeID = "jsmith";
+			labor.HoursWorked = 1;
+			Charge(add, 40);
+			Add(add);
+			Assert.Equal(DateTime.MinValue, persist.ChargeDateTimeEnd);
+			persist.ChargeDateTimeStart = Day.AddDays(3);
+			Assert.True(add.RunRule("AddButton", "RuleAddResource").IsSuccess);
+			Assert.Equal(new[] { "Labor jsmith 40.00", "Labor jsmith 40.00", "Vehicle TRK-101 90.00", "Vehicle TRK-101 90.00" }, Closed(add));
+		}
+
 		/// <summary>The add window showing the materials page of a costing method of the settings.</summary>
 		static VisualApplet MaterialsWindow(VisualApplet costs, string costingMethod)
 		{
