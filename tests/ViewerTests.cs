@@ -59,14 +59,24 @@ namespace Welririx.CRM.Tests
 		{
 			int first = NewRequest("STEP");
 			int second = NewRequest("STEP");
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			foreach (int number in new[] { first, second })
+			{
+				ServiceRequest request = Saved(setup, number);
+				request.Address.AddressKey = number == first ? 2 : 3;
+				Assert.True(request.Update().IsSuccess);
+			}
 			InfoViewerApplet viewer = OpenViewer(first, first, second);
 			Assert.Equal(2, ((ICustomerCall)viewer.CompList.GetByID("CustomerCall")).Contact.ContactKey);
 
+			// the session address the other applets read is the one of the request stepped to
 			Assert.True(viewer.InfoNext().IsSuccess);
 			Assert.Equal(second, ((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).ServiceRequestNumber);
+			Assert.Equal(3, viewer.AppletSession.Values["AddressKey"]);
 			Assert.True(viewer.InfoNext().IsSuccess);
 			Assert.StartsWith("Last Record", viewer.Client.Messages.Last());
 			Assert.True(viewer.InfoPrevious().IsSuccess);
+			Assert.Equal(2, viewer.AppletSession.Values["AddressKey"]);
 			Assert.True(viewer.InfoPrevious().IsSuccess);
 			Assert.Equal(first, ((IServiceRequest)viewer.CompList.GetByID("ServiceRequest")).ServiceRequestNumber);
 			Assert.StartsWith("First Record", viewer.Client.Messages.Last());
@@ -242,6 +252,26 @@ namespace Welririx.CRM.Tests
 			Assert.True(viewer.Client.Answer("YES").IsSuccess);
 			Assert.Equal(0, ((IComponentCollection)viewer.CompList.GetByID("EmployeeSchedules")).Count);
 			Assert.Equal(new System.DateTime(2027, 3, 1, 13, 0, 0), Saved(viewer, number).ScheduledDueDateTime);
+		}
+
+		[Fact]
+		public void ChangingToAnAutoResolveTypeSavesItsStandardResolutionCode()
+		{
+			int number = NewRequest("MANUAL");
+			VisualApplet setup = m_Database.NewSession().Create("Welririx.CRM.SRLookupApplet");
+			ServiceRequestType type = FreshDatabase.RequestType(setup.CurrentUser, "AUTO");
+			type.AutoResolve = true;
+			type.StandardResolutionCode.Code = "FIXED";
+			Assert.True(type.Update().IsSuccess);
+
+			InfoViewerApplet viewer = OpenViewer(number, number);
+			Assert.True(viewer.InfoEditButtonClicked("btnEdit").IsSuccess);
+			Assert.True(viewer.RunRule("ebRequestType", "OnRequestTypeChange", "AUTO").IsSuccess);
+			Assert.True(viewer.RunRule("btnSave", "ProcessServiceRequest").IsSuccess);
+			ServiceRequest saved = Saved(viewer, number);
+			Assert.Equal("AUTO", saved.RequestType.RequestType);
+			Assert.Equal("FIXED", saved.Resolution.Code);
+			Assert.True(saved.IsResolved);
 		}
 	}
 }
