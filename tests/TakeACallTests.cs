@@ -72,6 +72,11 @@ namespace Welririx.CRM.Tests
 		{
 			VisualApplet applet = StartCall(m_Database, "Jones", 2, NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "POTHOLE", false).RequestType);
 			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			// Previous pressed more times than there are pages stays on the first page.
+			for (int i = 0; i < 3; i++)
+				Assert.True(applet.RunRule("btnAddInfoCancel", "GetPreviousPage").IsSuccess);
+			Assert.Equal("~/RequestInfo.aspx", applet.ViewPage);
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
 			SubmitFromAdditionalInfo(applet);
 
 			ServiceRequest saved = new ServiceRequest { CurrentUser = applet.CurrentUser, ServiceRequestNumber = Request(applet).ServiceRequestNumber };
@@ -82,6 +87,33 @@ namespace Welririx.CRM.Tests
 			CustomerCallCollection calls = new CustomerCallCollection { CurrentUser = applet.CurrentUser, ServiceRequest = saved.ServiceRequestNumber };
 			Assert.True(calls.Load().IsSuccess);
 			Assert.Contains("Jones", calls[0].Comments);
+		}
+
+		[Fact]
+		public void TheAddressPickedFromThePropertysAddressesIsSaved()
+		{
+			VisualApplet applet = StartCall(m_Database, "Lane", 1, NewType(m_Database.NewSession().Create("Welririx.CRM.TakeACallApplet"), "YARD", false).RequestType);
+			Property.PropertyInformation property = new Property.PropertyInformation { CurrentUser = applet.CurrentUser };
+			Assert.True(property.Add().IsSuccess);
+			foreach (int address in new[] { 2, 3 })
+			{
+				Property.PropertyAddressLink link = new Property.PropertyAddressLink { CurrentUser = applet.CurrentUser, PropertyKey = property.PropertyKey };
+				link.Address.AddressKey = address;
+				Assert.True(link.Add().IsSuccess);
+			}
+			Request(applet).PropertyKey.PropertyKey = property.PropertyKey;
+			Assert.True(applet.RunRule("btnReqInfoNext", "ProcessServiceRequest").IsSuccess);
+			Assert.Equal("~/SelectPropertyAddress.aspx", applet.ViewPage);
+			System.Data.DataTable rows = new System.Data.DataTable();
+			rows.Columns.Add("AddressKey", typeof(int));
+			rows.Rows.Add(2);
+			rows.Rows.Add(3);
+			GridState grid = new GridState("gdPropertyAddress", rows) { KeyColumn = "AddressKey" };
+			grid.Select(1);
+			applet.Client.Values["gdPropertyAddress"] = grid;
+			Assert.True(applet.RunRule("button1", "OnSelectPropertyAddressContinue").IsSuccess);
+			SubmitFromAdditionalInfo(applet);
+			Assert.Equal(3, FreshDatabase.SavedRequest(applet.CurrentUser, Request(applet).ServiceRequestNumber).Address.AddressKey);
 		}
 
 		[Fact]
