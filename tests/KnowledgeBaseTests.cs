@@ -248,6 +248,7 @@ namespace Welririx.CRM.Tests
 			NewEntry("Parks", "Tree fell on path", Type.Text, "Ask which path.");
 			NewEntry("Parks", "Tree planting guide", Type.Document, "KnowledgeBase/trees.pdf");
 			NewEntry("Parks", "Path closures", Type.Html, "http://parks.example/paths");
+			NewEntry("Parks", "Bench repair", Type.Document, "KnowledgeBase/bench.pdf");
 			SearchApplet applet = OpenSearch("Welririx.CRM.KnowledgeBaseLookupApplet", new GridColumn("gcTypeText", "Type", null), new GridColumn("gcType", null, "KnowledgeBase.Type"));
 
 			applet.Client.Values["ebGroup"] = "Parks";
@@ -265,6 +266,7 @@ namespace Welririx.CRM.Tests
 			applet.Client.Values["ebType"] = "";
 			Assert.Equal(new[] { "Tree fell on path" }, Search(applet, "PerformSearch", "AND", "path tree", "KnowledgeBase.Description"));
 			Assert.Equal(new[] { "Path closures", "Tree fell on path", "Tree planting guide" }, Search(applet, "PerformSearch", "OR", "path tree", "KnowledgeBase.Description"));
+			Assert.DoesNotContain("Bench repair", Search(applet, "PerformSearch", "OR", "path, tree", "KnowledgeBase.Description"));
 			Assert.Equal(new[] { "Tree planting guide" }, Search(applet, "PerformSearch", "ALL", "planting guide", "KnowledgeBase.Description"));
 		}
 

@@ -43,6 +43,10 @@ namespace Welririx.CRM.Tests
 			foreach (ICase item in (ICaseCollection)applet.CompList.GetByID("Case"))
 				cases.Add(item.CaseKey);
 			Assert.Equal(new[] { linked }, cases);
+
+			applet.Client.Values["gdCases"] = new GridState("gdCases", null);
+			Assert.True(applet.RunRule("gdCases", "RemoveAssociatedCase").IsSuccess);
+			Assert.Equal(1, ((ICaseCollection)applet.CompList.GetByID("Case")).Count);
 		}
 
 		static int AddCase(AppletSession session, int request)
