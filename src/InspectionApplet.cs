@@ -302,9 +302,9 @@ namespace Welririx.CRM
 				IServiceRequestCollection srCol = 
 					(IServiceRequestCollection)this.CompList.GetByID(m_SELECTED_SERVICE_REQUESTS);
 				
-				// Setup runs only when the state says this applet opened the inspection page. A
-				// missing state value makes sourcePage null.
-				if (sourcePage.CompareTo("Inspection.aspx") == 0)
+				// Setup runs only when the state says this applet opened the inspection page; a
+				// missing state value skips it.
+				if (sourcePage != null && sourcePage.CompareTo("Inspection.aspx") == 0)
 				{
 					IServiceRequest sr = (IServiceRequest)this.CompList.GetByID(_COMPLIST_SERVICE_REQUEST);
 					if(sr != null)
@@ -700,7 +700,7 @@ namespace Welririx.CRM
 										sReq.InspectedDateTime = dtInspected;
 										sReq.Inspector.EmployeeID = sInspector;
 										sReq.Responsibility.Code = sResp;
-										result = PopulateDataForReinspection(sReq);
+										result = result + PopulateDataForReinspection(sReq);
 									}
 									else
 									{
@@ -1216,6 +1216,10 @@ namespace Welririx.CRM
 
 			string sGridName = this.GetControlName(_INSPECTION_LOG_GRID_ID);
 			GridState gs = this.GetControlValue(sGridName) as GridState;
+			if (gs.DeletedKeys.Count == 0)
+			{
+				return rslt;
+			}
 
 			// Only the first deleted key in the grid state is handled. A deletion removes one log
 			// per call.

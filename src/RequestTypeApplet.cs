@@ -574,10 +574,14 @@ namespace Welririx.CRM
       }
       catch (WelririxException e)
       {
+        try { oDetailPage.RollBackTransaction(); }
+        catch { }
         return e.Res;
       }
       catch (Exception ex)
       {
+        try { oDetailPage.RollBackTransaction(); }
+        catch { }
         return new Result(0, ResultSeverity.Severe, ex.Message, ex);
       }
 
@@ -722,10 +726,14 @@ namespace Welririx.CRM
       }
       catch (WelririxException e)
       {
+        try { oDetailPage.RollBackTransaction(); }
+        catch { }
         return e.Res;
       }
       catch (Exception ex)
       {
+        try { oDetailPage.RollBackTransaction(); }
+        catch { }
         return new Result(0, ResultSeverity.Severe, ex.Message, ex);
       }
 
@@ -3035,6 +3043,10 @@ namespace Welririx.CRM
 
       // Retrieves actioning GridState
       GridState gsSimpleExample = GetControlValue(VContext.SourceID) as GridState;
+      if (gsSimpleExample.DeletedKeys.Count == 0)
+      {
+        return res;
+      }
 
       int nMailKey = Converter.CastToInt(gsSimpleExample.DeletedKeys[0]);
       if (nMailKey > 1)
@@ -3360,6 +3372,10 @@ namespace Welririx.CRM
               {
                 oMatchList.Add(nLoopCategoryID);
               }
+            }
+            else
+            {
+              break;
             }
           }
         }

@@ -232,7 +232,7 @@ namespace Welririx.CRM
                 // The session copies follow the component in the list, using the same 17415 rule
                 // as InitView.
                 VContext.Session[SessionAddressKey] = l_SR.Address.AddressKey;
-                if (CurrentUser.HasAccess(17415))
+                if (CurrentUser.HasAccess(WACrmAccountInquire))
                 {
                     VContext.Session[SessionAccountNumber] = l_SR.Account.Number;
                 }
@@ -498,7 +498,7 @@ namespace Welririx.CRM
                     // The account number is exposed to the session only for users with right
                     // 17415. Everyone else gets an empty string, so a value from an earlier
                     // request cannot remain.
-                    if (CurrentUser.HasAccess(17415))
+                    if (CurrentUser.HasAccess(WACrmAccountInquire))
                     {
                         VContext.Session[SessionAccountNumber] = l_sr.Account.Number;
                     }
@@ -834,13 +834,15 @@ namespace Welririx.CRM
                 if (destpk.CompareTo("") != 0)
                 {
                     this.SaveStateValue("ServiceRequestNumber", val);
-                    // The component's number is changed before the session values are read from
-                    // it. Those values therefore come from the component as it stands before
-                    // RefreshServiceRequest runs.
                     l_componentServiceRequest.ServiceRequestNumber = Welririx.Core.Converter.CastToInt(destpk);
 
+                    if (l_Result.IsSuccess)
+                    {
+                        l_Result += this.RefreshServiceRequest();
+                    }
+
                     VContext.Session[SessionAddressKey] = l_componentServiceRequest.Address.AddressKey;
-                    if (CurrentUser.HasAccess(17415))
+                    if (CurrentUser.HasAccess(WACrmAccountInquire))
                     {
                         VContext.Session[SessionAccountNumber] = l_componentServiceRequest.Account.Number;
                     }
@@ -849,11 +851,6 @@ namespace Welririx.CRM
                         VContext.Session[SessionAccountNumber] = "";
                     }
 
-                    if (l_Result.IsSuccess)
-                    {
-                        l_Result += this.RefreshServiceRequest();
-                    }
-                    
                     if (l_Result.IsSuccess)
                     {
                         // The base navigation runs only after the refresh succeeds. Its result

@@ -62,10 +62,10 @@ namespace Welririx.CRM
                 }
             }
 
-            if (res.IsSuccess)
+            if (res.IsSuccess && ddb.Items.Count > 0)
             {
-                // Shows the first added item's page, so at least one item must have passed the
-                // access checks.
+                // Shows the first added item's page, when at least one item passed the access
+                // checks.
                 res = SwapDetailsPage(ddb.Items[0].Value);
             }
 
@@ -283,7 +283,7 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                newExtraCost.CommitTransaction("AddExtraCosts");
+                res += newExtraCost.CommitTransaction("AddExtraCosts");
             }
             else
             {
@@ -311,7 +311,12 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                res = AddNewFleetEquipmentUsage(fleetUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, laborCost.ChargeDateTimeEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
+                DateTime dtChargeDateEnd = laborCost.ChargeDateTimeEnd;
+                if ((string)GetStateValue("DateChargeTo") == "No")
+                {
+                    laborCost.ChargeDateTimeEnd = DateTime.MinValue;
+                }
+                res = AddNewFleetEquipmentUsage(fleetUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, dtChargeDateEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
             }
             
             return res;
@@ -350,7 +355,7 @@ namespace Welririx.CRM
                 if (res.IsSuccess)
                 {
                     res += serviceRequest.CommitTransaction(CostTransactionName);
-                    res = serviceRequest.FleetEquipmentInspectionCosts.Load();
+                    res += serviceRequest.FleetEquipmentInspectionCosts.Load();
                 }
                 else
                 {
@@ -487,7 +492,7 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                newFleetCost.CommitTransaction("AddFEQCosts");
+                res += newFleetCost.CommitTransaction("AddFEQCosts");
             }
             else
             {
@@ -515,7 +520,12 @@ namespace Welririx.CRM
 
         if (res.IsSuccess)
         {
-            res = AddNewPlantEquipmentUsage(plantUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, laborCost.ChargeDateTimeEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
+            DateTime dtChargeDateEnd = laborCost.ChargeDateTimeEnd;
+            if ((string)GetStateValue("DateChargeTo") == "No")
+            {
+                laborCost.ChargeDateTimeEnd = DateTime.MinValue;
+            }
+            res = AddNewPlantEquipmentUsage(plantUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, dtChargeDateEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
         }
 
         return res;
@@ -555,7 +565,7 @@ namespace Welririx.CRM
             {
                 res += serviceRequest.CommitTransaction(CostTransactionName);
                 // Reloaded after the commit so the plant cost collection includes the new rows.
-                res = serviceRequest.PlantEquipmentInspectionCosts.Load();
+                res += serviceRequest.PlantEquipmentInspectionCosts.Load();
             }
             else
             {
@@ -686,7 +696,7 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                newPlantCost.CommitTransaction("AddPEQCosts");
+                res += newPlantCost.CommitTransaction("AddPEQCosts");
             }
             else
             {
@@ -716,7 +726,12 @@ namespace Welririx.CRM
             {
                 // Passes the charge start and end from "persist" and "persist2" to the full labour
                 // overload, only after the charge fields pass.
-                res = AddNewLaborUsage(employeeID, jobClassification, hoursWorked, comments, taskKey, laborCost.ChargeDateTimeStart, laborCost.ChargeDateTimeEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
+                DateTime dtChargeDateEnd = laborCost.ChargeDateTimeEnd;
+                if ((string)GetStateValue("DateChargeTo") == "No")
+                {
+                    laborCost.ChargeDateTimeEnd = DateTime.MinValue;
+                }
+                res = AddNewLaborUsage(employeeID, jobClassification, hoursWorked, comments, taskKey, laborCost.ChargeDateTimeStart, dtChargeDateEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
             }
 
             return res;
