@@ -311,12 +311,7 @@ namespace Welririx.CRM
 
             if (res.IsSuccess)
             {
-                DateTime dtChargeDateEnd = laborCost.ChargeDateTimeEnd;
-                if ((string)GetStateValue("DateChargeTo") == "No")
-                {
-                    laborCost.ChargeDateTimeEnd = DateTime.MinValue;
-                }
-                res = AddNewFleetEquipmentUsage(fleetUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, dtChargeDateEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
+                res = AddNewFleetEquipmentUsage(fleetUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, TakeChargeDateEnd(laborCost), laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
             }
             
             return res;
@@ -520,12 +515,7 @@ namespace Welririx.CRM
 
         if (res.IsSuccess)
         {
-            DateTime dtChargeDateEnd = laborCost.ChargeDateTimeEnd;
-            if ((string)GetStateValue("DateChargeTo") == "No")
-            {
-                laborCost.ChargeDateTimeEnd = DateTime.MinValue;
-            }
-            res = AddNewPlantEquipmentUsage(plantUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, dtChargeDateEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
+            res = AddNewPlantEquipmentUsage(plantUnitID, equipmentType, operatorID, usage, totalUsage, comments, taskKey, laborCost.ChargeDateTimeStart, TakeChargeDateEnd(laborCost), laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
         }
 
         return res;
@@ -726,12 +716,7 @@ namespace Welririx.CRM
             {
                 // Passes the charge start and end from "persist" and "persist2" to the full labour
                 // overload, only after the charge fields pass.
-                DateTime dtChargeDateEnd = laborCost.ChargeDateTimeEnd;
-                if ((string)GetStateValue("DateChargeTo") == "No")
-                {
-                    laborCost.ChargeDateTimeEnd = DateTime.MinValue;
-                }
-                res = AddNewLaborUsage(employeeID, jobClassification, hoursWorked, comments, taskKey, laborCost.ChargeDateTimeStart, dtChargeDateEnd, laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
+                res = AddNewLaborUsage(employeeID, jobClassification, hoursWorked, comments, taskKey, laborCost.ChargeDateTimeStart, TakeChargeDateEnd(laborCost), laborCost2.ChargeDateTimeStart, laborCost2.ChargeDateTimeEnd);
             }
 
             return res;

@@ -306,14 +306,7 @@ namespace Welririx.CRM
 
 			if (oResult.IsSuccess)
 			{
-				DateTime dtChargeDateEnd = persist1.ChargeDateTimeEnd;
-				// A defaulted end date is emptied again, so the overload's own validation defaults
-				// it once more and clears it after saving.
-				if ((string)GetStateValue("DateChargeTo") == "No" )
-				{
-					persist1.ChargeDateTimeEnd = DateTime.MinValue;
-				}
-				oResult = AddNewVehicleUsage(vehicleID, vehicleType, operatorID, usage, totalUsage, comments, taskKey, persist1.ChargeDateTimeStart, dtChargeDateEnd, persist2.ChargeDateTimeStart, persist2.ChargeDateTimeEnd); 
+				oResult = AddNewVehicleUsage(vehicleID, vehicleType, operatorID, usage, totalUsage, comments, taskKey, persist1.ChargeDateTimeStart, TakeChargeDateEnd(persist1), persist2.ChargeDateTimeStart, persist2.ChargeDateTimeEnd); 
 			}
 
 			return oResult;
@@ -569,6 +562,21 @@ namespace Welririx.CRM
 				}
 			}
 			return oResult;
+		}
+
+		/// <summary>
+		/// The charge end date that CheckChargeFields left in "persist", for a full overload. A
+		/// defaulted end date is emptied there again, so the overload's own check defaults it once
+		/// more and clears it after saving.
+		/// </summary>
+		private DateTime TakeChargeDateEnd(ILaborInspectionCost persist1)
+		{
+			DateTime dtChargeDateEnd = persist1.ChargeDateTimeEnd;
+			if ((string)GetStateValue("DateChargeTo") == "No")
+			{
+				persist1.ChargeDateTimeEnd = DateTime.MinValue;
+			}
+			return dtChargeDateEnd;
 		}
 		#endregion
 		/// <summary>
