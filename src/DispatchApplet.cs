@@ -271,6 +271,9 @@ namespace Welririx.CRM
             if (gridState != null && gridState.SelectedRows != null && gridState.SelectedRows.Count > 0)
             {
             
+                // The ticked rows are the targets, not a drawer list left by an earlier drawer action.
+                this.ClearStateValue(m_CHANGEWINDOWSOURCE);
+                this.ClearStateValue(m_MAPDRAWERLIST);
                 // Linking to number 1 is how this applet unlinks, the same value the search filter
                 // treats as unlinked.
                 object srnum = 1;

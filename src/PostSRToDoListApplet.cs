@@ -173,7 +173,7 @@ namespace Welririx.CRM
 
 		public override Result InitView()
 		{
-			return InitView(null, false);
+			return InitView(new System.Collections.Hashtable(), false);
 		}
 		/// <summary>
 		/// Opens the page for a matrix built by SetSRTxGenMatrix. p_TxCreationMatrix must not be

@@ -149,6 +149,10 @@ namespace Welririx.CRM.Tests
 
 			dispatch.Client.Values["SearchCheck_cbShowLinkedRequests"] = true;
 			Assert.True(dispatch.RunRule("SearchCheck_cbShowLinkedRequests", "OnLinkedRequestsChange").IsSuccess);
+			// an unlink from the map drawer first: the list's unlink still takes the ticked rows
+			Core.Business.ComponentList drawer = new Core.Business.ComponentList();
+			drawer.Add(Saved(first), "first");
+			Assert.True(((DispatchApplet)dispatch).UnlinkServiceRequestFromMapDrawer(drawer).IsSuccess);
 			Tick(Grid(dispatch), second);
 			Assert.True(dispatch.RunRule("btnUnlink", "UnlinkServiceRequest").IsSuccess);
 			Assert.Equal(1, Saved(second).LinkedServiceRequest.ServiceRequestNumber);

@@ -357,6 +357,14 @@ namespace Welririx.CRM.Tests
 			VisualApplet create = followUps.ActiveChild;
 			Assert.True(create.RunRule("btnOK", "OnOK").IsSuccess);
 			Assert.Equal("The case of service request " + first + " was not created: CDR Code Enforcement is not licensed.", create.Client.Messages.Last());
+
+			// opened by its name alone, with no requests, the list shows none
+			VisualApplet empty = m_Database.NewSession().Create("Welririx.CRM.PostSRToDoListApplet");
+			Assert.True(empty.Open().IsSuccess);
+			Grid none = new Grid { ID = "gdPostSRToDoList", KeyColumn = "gcServiceRequestNumber" };
+			empty.Page.Controls.Add(none);
+			Assert.True(empty.LoadPage().IsSuccess);
+			Assert.Equal(0, none.Data.Rows.Count);
 		}
 
 		[Fact]
